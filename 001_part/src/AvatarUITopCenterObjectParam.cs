@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty marker type used to match this object in setParam.
+/// </summary>
+public class AvatarUITopCenterObjectParam : AbstractPrefabParam {
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// バナーウインドウパラメータ
+/// </summary>
+public class BannerWindowParam : AbstractPrefabParam {}

@@ -1,0 +1,6 @@
+/*
+	描画部品（右下）パラメタ
+*/
+public class CockpitBottomRightObjectParam : AbstractPrefabParam
+{
+}

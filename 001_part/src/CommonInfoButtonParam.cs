@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// CommonInfoButtonのパラメーター.
+/// </summary>
+public class CommonInfoButtonParam : AbstractPrefabParam
+{
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Empty parameter type for the top center object; setParam does not cast to it.
+/// </summary>
+public class DeckEditUITopObjectParam : AbstractPrefabParam {
+}

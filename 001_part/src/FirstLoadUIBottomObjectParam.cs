@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// No fields of its own.
+/// </summary>
+public class FirstLoadUIBottomObjectParam : AbstractPrefabParam {
+}

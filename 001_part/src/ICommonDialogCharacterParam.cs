@@ -1,0 +1,7 @@
+/// <summary>
+/// Dialog parameter that carries the character being shown.
+/// </summary>
+public interface ICommonDialogCharacterParam
+{
+	AbstractCharacter character { set; get; }
+}

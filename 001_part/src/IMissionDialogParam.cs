@@ -1,0 +1,7 @@
+/// <summary>
+/// Dialog parameters that name a mission treasure.
+/// </summary>
+public interface IMissionDialogParam : IDialogParam, ICommonDialogSingleButtonParam
+{
+	string treasureName { get; set; }
+}

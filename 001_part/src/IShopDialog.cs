@@ -1,0 +1,7 @@
+/// <summary>
+/// Lets a shop dialog accept queued tasks.
+/// </summary>
+public interface IShopDialog
+{
+	void addTask( ITask task );
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Dialog parameters for getting a treasure.
+/// </summary>
+public interface ITreasureGetDialogParam : IDialogParam, ICommonDialogSingleButtonParam
+{
+	Treasure treasure { get; set; }
+}

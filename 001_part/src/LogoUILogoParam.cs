@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// ロゴ用ロゴのパラメータ
+/// </summary>
+public class LogoUILogoParam : AbstractPrefabParam
+{
+}

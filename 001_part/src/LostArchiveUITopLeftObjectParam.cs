@@ -1,0 +1,6 @@
+/// <summary>
+/// Has no members; it only gives this prefab a param type of its own.
+/// </summary>
+public class LostArchiveUITopLeftObjectParam : AbstractPrefabParam {
+	public LostArchiveUITopLeftObjectParam() : base() {}
+}

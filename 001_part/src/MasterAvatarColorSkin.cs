@@ -1,0 +1,6 @@
+/// <summary>
+/// Skin colour row; uses the base parsing unchanged.
+/// </summary>
+public class MasterAvatarColorSkin : AbstractMasterAvatarColor
+{
+}

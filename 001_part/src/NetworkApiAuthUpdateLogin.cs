@@ -1,0 +1,45 @@
+/// <summary>
+/// ログイン情報変更.
+/// </summary>
+public class NetworkApiAuthUpdateLogin : AbstractNetworkAuthApi
+{
+	// public methods.
+	// ------------------------------------------------------------
+	public NetworkApiAuthUpdateLogin() {
+		initRequestId();
+	}
+	// ============================================================
+
+
+
+	// public properties.
+	// ------------------------------------------------------------
+	/// <summary>
+	/// 接続先のパス.
+	/// </summary>
+	public override string connectPath {
+		get {
+			return "app/api/auth/update_login";
+		}
+	}
+	// ============================================================
+
+
+
+	// protected methods.
+	// ------------------------------------------------------------
+	/// <summary>
+	/// リクエストを生成して返す.
+	/// </summary>
+	protected override NetworkRequest createRequest() {
+		NetworkRequest request = base.createRequest();
+
+		DataManager dataManager = SingletonBase<DataManager>.getInstance();
+		Auth auth               = dataManager.auth.get();
+		Sys.assert(auth.nativeSessionId != null, "nativeSessionId is null.");
+		request.setUrlParam("native_session_id", auth.nativeSessionId);
+
+		return request;
+	}
+	// ============================================================
+}

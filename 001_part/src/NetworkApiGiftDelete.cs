@@ -1,0 +1,18 @@
+/// <summary>
+/// ギフトを削除する.
+/// </summary>
+public class NetworkApiGiftDelete : AbstractNetworkApiGiftOperate
+{
+	//
+	// プロパティ
+	//
+	
+	/// <summary>
+	/// API接続先のURLパス.
+	/// </summary>
+	public override string connectPath
+	{
+		// The gift IDs come from the base class.
+		get { return "app/api/gift/delete"; }
+	}
+}

@@ -1,0 +1,18 @@
+/// <summary>
+/// ランカーズユニオンメイン画面のランキング一覧.
+/// </summary>
+public class NetworkApiRankersUnionBaseEntry : AbstractNetworkGameApi
+{
+	//
+	// プロパティ
+	//
+	
+	/// <summary>
+	/// API接続先のURLパス.
+	/// </summary>
+	public override string connectPath
+	{
+		// No parameters beyond those of the base class are added.
+		get { return "app/api/rankers_union_base/entry"; }
+	}
+}

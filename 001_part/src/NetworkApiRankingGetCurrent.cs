@@ -1,0 +1,18 @@
+/// <summary>
+/// ランキング現在.
+/// </summary>
+public class NetworkApiRankingGetCurrent : AbstractNetworkApiRankingGet
+{
+	//
+	// プロパティ
+	//
+	
+	/// <summary>
+	/// API接続先のURLパス.
+	/// </summary>
+	public override string connectPath
+	{
+		// The ranking and rank range come from the base class.
+		get { return "app/api/ranking/get_current"; }
+	}
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// パラメータ
+/// </summary>
+public class NoticeListDialogParam : AbstractDialogParam {
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Holds no values; it serves as this object's param type.
+/// </summary>
+public class NoticeUITopLeftObjectParam : AbstractPrefabParam
+{
+}

@@ -1,0 +1,6 @@
+// ダミーデータドライバ
+public interface IDummyDataDriver
+{
+	// ダミーデータを更新
+	void updateDummyData();
+}

@@ -1,0 +1,8 @@
+// マスターデータのインターフェース
+public interface IMasterData
+{
+	// マスターから作る
+	void deserializeMaster(
+		CSVObj.Row header,
+		CSVObj.Row data);
+}

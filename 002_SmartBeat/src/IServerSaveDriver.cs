@@ -1,0 +1,7 @@
+/// <summary>
+/// Applies a raw server response whose type is not fixed here.
+/// </summary>
+public interface IServerSaveDriver
+{
+	void updateFromServerSave(object response);
+}

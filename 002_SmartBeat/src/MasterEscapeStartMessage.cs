@@ -1,0 +1,7 @@
+/// <summary>
+/// Separate type for escape-start lines.
+/// </summary>
+public class MasterEscapeStartMessage : AbstractMasterExRankerMessage
+{
+
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Separate type for escape-success lines.
+/// </summary>
+public class MasterEscapeSuccessMessage : AbstractMasterExRankerMessage
+{
+
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Separate type for shop-purchase lines.
+/// </summary>
+public class MasterShopBuySuccessMessage : AbstractMasterExRankerMessage
+{
+
+}

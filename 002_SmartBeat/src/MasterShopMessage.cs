@@ -1,0 +1,7 @@
+/// <summary>
+/// Separate type for shop lines.
+/// </summary>
+public class MasterShopMessage : AbstractMasterExRankerMessage
+{
+	
+}
