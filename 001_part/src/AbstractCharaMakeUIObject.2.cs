@@ -4,7 +4,7 @@ using UnityEngine;
 /// Shared base for the character-creation UI pieces. A caller can poll isLoaded to know when a
 /// piece has finished its asynchronous loading.
 /// </summary>
-public abstract class AbstractCharaMakeUIObject : AbstractUIObject {
+public abstract partial class AbstractCharaMakeUIObject : AbstractUIObject {
   //--------------------------------------------------------------------------------------------------
   // 定数定義
   //--------------------------------------------------------------------------------------------------

@@ -3,7 +3,7 @@ using UnityEngine;
 /**
  キャラメイクUIオブジェクト 基底クラス
  */
-public abstract class AbstractCharaMakeUIObject : AbstractPrefab, ICharaMakeUIObject
+public abstract partial class AbstractCharaMakeUIObject : ICharaMakeUIObject
 {
 	[SerializeField]
 	protected CharaMakeUI.Button[]	_buttons = null;
@@ -22,6 +22,4 @@ public abstract class AbstractCharaMakeUIObject : AbstractPrefab, ICharaMakeUIOb
 	public void		undisp() { }
 	//====================================================================
 
-
-	protected virtual void	Start() {}
 }

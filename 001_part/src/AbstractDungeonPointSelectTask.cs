@@ -1,10 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using gcc3;
-using commonbase;
-using GameDataConvertSupport;
-using dungeon;
 
 /// <summary>
 /// Base task for choosing a dungeon point as a target. Subclasses supply the enabled points and at

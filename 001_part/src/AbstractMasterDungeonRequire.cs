@@ -1,5 +1,4 @@
 using UnityEngine;
-using CLOVER.Logic;
 
 // ダンジョン出現条件規定基底クラス
 public abstract class AbstractMasterDungeonRequire : AbstractData, IMasterData

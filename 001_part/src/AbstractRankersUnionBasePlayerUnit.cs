@@ -1,6 +1,4 @@
 using UnityEngine;
-using SingleActionSystem;
-using Master;
 using System;
 
 /** プレイヤーインスタンス 抽象クラス */

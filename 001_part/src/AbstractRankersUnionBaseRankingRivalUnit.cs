@@ -1,4 +1,3 @@
-using Master;
 
 /// <summary>
 /// Ranking-based unit that remembers which season and ranking its grade comes from.

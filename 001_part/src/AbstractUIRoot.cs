@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Extensions;
-using TaskSystem;
+using static TaskSystem;
 
 /// <summary>
 /// UIパーツ/エレメント管理

@@ -1,5 +1,5 @@
 using System;
-using TaskSystem;
+using static TaskSystem;
 using UnityEngine;
 
 public class AssistHandCard : AbstractScrollObject<AbstractCharacter> {

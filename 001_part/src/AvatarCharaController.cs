@@ -1,4 +1,4 @@
-using TaskSystem;
+using static TaskSystem;
 using UnityEngine;
 
 public class AvatarCharaController : MonoBehaviour {

@@ -1,5 +1,4 @@
-using CSVObj = CsvReader.CSVObj;
-using Row = CsvReader.CSVObj.Row;
+using Row = CSVObj.Row;
 
 //#==========================================
 //#==========================================

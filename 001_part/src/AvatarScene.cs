@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using ModelNS;
-using ClientDataNS;
 
 /// <summary>
 /// アバター画面シーン.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 
-using TaskSystem;
+using static TaskSystem;
 using UnityEngine;
 
 public class AvatarUI : AbstractUIRoot {

@@ -1,4 +1,3 @@
-using Star;
 
 using System.Collections;
 using System.Collections.Generic;

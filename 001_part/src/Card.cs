@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Text;
-using Rpn;
+using static Rpn;
 
 /// <summary>
 /// Base for every card: rolls or restores per-card random values, then derives reload, display

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Master;
-using TaskSystem;
+using static TaskSystem;
 
 /// <summary>
 /// 効果付与処理
@@ -468,12 +467,6 @@ public static partial class CardFunc
 		return RESULT.END;
 	}
 
-	enum MOVE_OPT_RESULT
-	{
-		NONE,
-		STOP,
-		BACK_PREV,
-	}
 	
 	private static MOVE_OPT_RESULT checkInvocateEvent (GameMainScene scene, GameMainPlayer invoker, GameMainDungeonPoint point, bool isLast, MoveOption option)
 	{

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TaskSystem;
-using Message;
+using static TaskSystem;
 using UnityEngine;
 
 public static partial class CardFunc

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using CharaInfo;
 
 /**
  * カード効果の用途ごとにクラスを分けている。関数名は基本的にCommon.BATTLE_FUNC_TYPEの名前となる。

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TaskSystem;
+using static TaskSystem;
 using UnityEngine;
 using LOCALE_CARD_SUBSKILL = LocaleDef.CARD_SUBSKILL;
 

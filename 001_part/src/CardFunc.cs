@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Template;
 
 // カードの効果ロジックを管理する
 public static partial class CardFunc

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FlowBuilderUtil;
 using UnityEngine;
 
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using CSVObj = CsvReader.CSVObj;
-using Row = CsvReader.CSVObj.Row;
+using Row = CSVObj.Row;
 
 /// <summary>
 /// Monthly charge cap tied to the user's birth date.

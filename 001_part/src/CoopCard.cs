@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using Rpn;
+using static Rpn;
 
 /// <summary>
 /// Coop card whose target range, area and time limit come from its resolved display values.

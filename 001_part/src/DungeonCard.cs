@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Rpn;
+using static Rpn;
 
 public abstract class DungeonCard : Card, ISelectCard {
 

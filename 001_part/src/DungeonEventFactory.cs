@@ -1,4 +1,3 @@
-using gcc3;
 
 /// <summary>
 /// Builds the runtime event for a master record from its eventId. The cast in each case assumes the

@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using SerializableTypes;
-using UI.DungeonInformationDialog;
 using UnityEngine;
-using Config;
 
 /**
 * ダンジョン情報ダイアログ.

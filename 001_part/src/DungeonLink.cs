@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Sour.Lib.Parser;
 
 /// <summary>
 /// 道リンク情報

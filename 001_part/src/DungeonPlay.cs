@@ -1,4 +1,3 @@
-using Sour.Lib.Parser;
 using System.Collections;
 using System.Collections.Generic;
 

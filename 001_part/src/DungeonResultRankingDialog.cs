@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using SerializableTypes;
 using UnityEngine;
-using UI.Common;
 
 
 /**

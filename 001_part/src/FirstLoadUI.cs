@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TaskSystem;
+using static TaskSystem;
 
 using This = FirstLoadUI;
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using TaskSystem;
+using static TaskSystem;
 
 
 /**

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using TaskSystem;
+using static TaskSystem;
 
 /**
  *  避難所

@@ -3,8 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using GameObjectEvents;
-using TaskSystem;
+using static TaskSystem;
 
 /// <summary>
 /// Field-side unit for one enemy on a dungeon point: owns its model, sound, effect and battle

@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MasterData;
-using FSMSystem;
-using TaskSystem;
+using static FSMSystem;
+using static TaskSystem;
 
 public class GameMainHeritage : IGameMainController {
 	//--------------------------------

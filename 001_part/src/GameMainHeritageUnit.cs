@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LocaleDef;
-using MasterData;
+using static LocaleDef;
+using static TaskSystem;
 
 
 public class GameMainHeritageUnit : IDungeonPointIconInfo {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Manager;
-using CameraManager = DeviceCamera.CameraManager;
 
 /// <summary>
 /// A task that builds one overlay dialog, shows it, and reports SUCCESS from update() only after

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using SM;
-using Tutorial;
 
 /// <summary>
 /// Shared base for scenes: waits for child UI roots and prefab loaders before starting, then fits

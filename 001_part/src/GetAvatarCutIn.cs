@@ -1,8 +1,7 @@
-using ModelBase;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using TaskSystem;
+using static TaskSystem;
 
 /// <summary>
 /// 獲得キャラクターカットイン.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using _SocialPlus.Protocol.NgPlayer;
-using MasterClass;
+using static MasterClass;
 using UnityEngine;
 
 public class HandCardController : AbstractHandCardController {

@@ -2,8 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Common.Enum;
-using TaskSystem;
+using static TaskSystem;
 
 /// <summary>
 /// Lists the player's owned items together with the current character's temporary items, filtered

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Common.Enum;
 
 /** アイテム表示 */
 public class ItemDialogCell : AbstractScrollObject<ItemDialogCell.Data> {

@@ -1,7 +1,6 @@
 using System;
 
-using TaskSystem;
-using Common.Enum;
+using static TaskSystem;
 
 // =========================================================
 /** アイテムダイアログのパラメータ */

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SM;
 
 /// <summary>
 /// Loading screen before the dungeon: loads 2D additive prefabs, static, environment, floor, effect

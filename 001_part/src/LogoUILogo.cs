@@ -3,7 +3,6 @@ using UnityEngine;
 /// <summary>
 /// ロゴ表示
 /// </summary>
-public interface ILogoUIObject {}
 
 
 /// <summary>

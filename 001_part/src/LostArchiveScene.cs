@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Tutorial;
 
 /// <summary>
 /// Archive screen: marks series as viewed and drops their new flags on entry, saves locally, then

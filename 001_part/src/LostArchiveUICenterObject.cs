@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TaskSystem;
+using static TaskSystem;
 
 /// <summary>
 /// Drives the three views (dungeon list, series list, detail). Every transition goes through one

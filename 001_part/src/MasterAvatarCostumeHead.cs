@@ -1,8 +1,7 @@
 using UnityEngine;               // Vector3
 using System.Collections;        // Hashtable
 using System.Collections.Generic;    // List
-using CSVObj = CsvReader.CSVObj;
-using Row = CsvReader.CSVObj.Row;
+using Row = CSVObj.Row;
 
 //#==========================================
 //#==========================================

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using LocaleDef;
-using MasterLocale;
+using static LocaleDef;
+using static MasterLocale;
 using UnityEngine;
 using GRADE = MasterClass.GRADE;
 

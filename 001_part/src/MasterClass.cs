@@ -1,7 +1,6 @@
 using System.Collections.Generic;    // List
 using System.Collections;        // Hashtable
-using CSVObj = CsvReader.CSVObj;
-using Row = CsvReader.CSVObj.Row;
+using Row = CSVObj.Row;
 
 
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using CSVObj = CsvFile;
-using HeaderCSVObj = HeaderCsvFile;
 
 /** マスターデータ：チュートリアル用の特別なプレイヤー （自動生成されたファイルです）*/
 public class MasterTutorialRealPlayer : AbstractData, IMasterData

@@ -1,4 +1,3 @@
-using GameDataDef;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;	// Dictionary
-using GameSaveData;
 
 //#==========================================
 // ゲームで共通のプレイヤーが所持するクラス着脱情報クラス

@@ -1,10 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using eltadex.entity.avatar;
-using eltadex.master;
-using eltadex.entity.task;
-using eltadex.soundef;
 
 /// <summary>
 /// Vote dialog for one question choice; the vote is sent only after the player confirms in a second

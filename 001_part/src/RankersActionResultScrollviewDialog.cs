@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using eltadex.entity.avatar;
-using eltadex.entity.task;
 
 public class RankersActionResultScrollviewDialog : AbstractDialog<RankersActionResultScrollviewDialogParam>
 {

@@ -1,8 +1,5 @@
 using System;
 using UnityEngine;
-using eltadex.entity.avatar;
-using eltadex.enm;
-using eltadex.entity.task;
 
 /// <summary>
 /// One row: portrait, name, class emblem, card item and a highlight shown when the card's request

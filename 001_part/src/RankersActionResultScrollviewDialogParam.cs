@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using eltadex.entity.avatar;
-using eltadex.entity.task;
 
 public class RankersActionResultScrollviewDialogParam : AbstractDialogParam
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SingleActionSystem;
 
 /** カメラ制御 */
 public class RankersUnionBaseCamera : AbstractCameraController {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SingleActionSystem;
 using System;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SingleActionSystem;
 
 // ロビーに表示されるフレンドYUI
 public class RankersUnionBaseFriendUnit : AbstractRankersUnionBasePlayerUnit<RankersUnionBaseFriendUnit>, IRankersUnionBasePlayerUnit {

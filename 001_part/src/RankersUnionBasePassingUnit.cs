@@ -1,5 +1,4 @@
 using UnityEngine;
-using SingleActionSystem;
 
 /** プレイヤーインスタンス 通行者 */
 public class RankersUnionBasePassingUnit : AbstractRankersUnionBasePlayerUnit<RankersUnionBasePassingUnit>, IRankersUnionBasePlayerUnit{

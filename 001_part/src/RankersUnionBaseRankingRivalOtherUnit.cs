@@ -1,5 +1,5 @@
 using UnityEngine;
-using TaskSystem;
+using static TaskSystem;
 
 public class RankersUnionBaseRankingRivalOtherUnit : AbstractRankersUnionBaseRankingRivalUnit<RankersUnionBaseRankingRivalOtherUnit>, IRankersUnionBasePlayerUnit, IRankersUnionBaseRankingRivalUnit
 {

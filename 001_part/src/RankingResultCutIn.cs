@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using TaskSystem;
+using static TaskSystem;
 
 /// <summary>
 /// ランキング集計終了カットイン.

@@ -1,10 +1,7 @@
-using MasterDataTable;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Task = MultipleTask.Task;
-using TaskSystem = MultipleTask.TaskSystem;
 /// <summary>
 /// Compares the player's and a rival's rank in one ranking and shows the rival's class avatar in
 /// 3D.

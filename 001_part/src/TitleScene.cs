@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SmartBeat;
 using UnityEngine;
 
-using SoundDef = SoundDefinitions;
 
 /// <summary>
 /// Title scene flow driven by _fsm each frame; state handlers queue work on _taskQ and most execute

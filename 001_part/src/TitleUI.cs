@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SoundDef = SoundDefinitions;
 
 /// <summary>
 /// Title screen UI: logo and loading animations, the UI prefab, and button handlers that only act

@@ -1,6 +1,5 @@
-using Extensions;
 using System;
-using TaskSystem;
+using static TaskSystem;
 using UnityEngine;
 
 /// <summary>

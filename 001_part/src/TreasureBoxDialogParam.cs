@@ -1,4 +1,4 @@
-using TaskSystem;
+using static TaskSystem;
 
 public class TreasureBoxDialogParam : AbstractDialogParam
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using TaskSystem;
+using static TaskSystem;
 
 public class TutorialMessageWindow : AbstractMessageWindow
 {

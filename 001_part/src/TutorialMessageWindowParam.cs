@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using TaskSystem;
+using static TaskSystem;
 
 /// <summary>
 /// Only the message pack is required; the speaker notification, arrow handler and onEnd may all

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using SM;
-using Tutorial;
 
 /// <summary>
 /// Tutorial dungeon scene: records which cooperative card was used and which real player allies it

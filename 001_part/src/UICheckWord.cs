@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Master;
 using UnityEngine;
-using GameDataMaster;
 
 /// <summary>
 /// 検索ワードチェック

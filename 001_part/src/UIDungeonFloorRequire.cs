@@ -1,8 +1,5 @@
 using System;
 using UnityEngine;
-using GameDataMaster;
-using Master;
-using Json.DungeonRequire;
 
 /// <summary>
 /// ダンジョンフロア解放条件画面に関するユーティリティ

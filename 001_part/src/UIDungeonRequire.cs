@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using GameDataMaster;
-using Master;
 
 
 
