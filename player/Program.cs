@@ -1,0 +1,121 @@
+// The start of the program: what the Unity engine does when the game starts, and no more.
+// It sets the data folder, points the game at the server (the stand-in on this machine unless
+// --server names one), creates the "Entrance" scene with its Entrance behaviour, runs frames at
+// the engine's fixed step and is the touch screen: it reads commands from standard input.
+//
+//   tap NAME            a click through UICamera on the active object called NAME
+//   tap Class.method    calls that public handler of the active component of that class, as the
+//                       button that the screen's layout wires to it would
+//   wait N              runs N frames
+//   show                the current scene, and for each active screen object its labels' text
+//                       and the public onClick... handlers of its components
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+	// frames run before the first command: ten seconds of game time at 30 frames a second
+	private const int START_FRAMES = 300;
+
+	private static string _scene = "";
+
+	public static int Main(string[] args)
+	{
+		string data = null;
+		string server = null;
+		for(int i = 0; i + 1 < args.Length; i++) {
+			if(args[i] == "--data") data = args[++i];
+			else if(args[i] == "--server") server = args[++i];
+		}
+		if(data == null) data = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(data);
+		StandIn.setDataFolder(data);
+		DataBundles.writeInApp(Application.streamingAssetsPath);
+		if(server == null) server = GameServer.start(0);
+		if(!server.EndsWith("/")) server += "/";
+		NetworkConfig.URL_ROOT = server;
+		NetworkConfig.URL_CDN_ROOT = server;
+		NetworkConfig.URL_BRIDGE_ROOT = server;
+		Console.WriteLine("data " + data);
+		Console.WriteLine("server " + server);
+
+		StandIn.sceneLoaded += (string name) => { _scene = name; Console.WriteLine("scene " + name); };
+		Application.LoadLevel("Entrance");
+		frames(START_FRAMES);
+
+		string line;
+		while((line = Console.ReadLine()) != null) {
+			string[] words = line.Trim().Split(new char[]{' '}, 2, StringSplitOptions.RemoveEmptyEntries);
+			if(words.Length == 0) continue;
+			Console.WriteLine("> " + line.Trim());
+			try {
+				if(words[0] == "wait" && words.Length == 2) frames(int.Parse(words[1]));
+				else if(words[0] == "tap" && words.Length == 2) { tap(words[1]); frames(1); }
+				else if(words[0] == "show") show();
+				else Console.WriteLine("commands: tap NAME | tap Class.method | wait N | show");
+			} catch(Exception e) {
+				Console.WriteLine("error " + e);
+			}
+		}
+		GameServer.stop();
+		return 0;
+	}
+
+	// Frames at the fixed step; a short real pause each lets the network answer, as it would
+	// in the time a frame takes on a device.
+	private static void frames(int count)
+	{
+		for(int i = 0; i < count; i++) {
+			StandIn.runFrame();
+			Thread.Sleep(1);
+		}
+	}
+
+	private static IEnumerable<GameObject> active()
+	{
+		return StandIn.allObjects().Where(o => o != null && o.activeInHierarchy).ToList();
+	}
+
+	private static void tap(string target)
+	{
+		int dot = target.LastIndexOf('.');
+		if(dot > 0) {
+			string cls = target.Substring(0, dot), method = target.Substring(dot + 1);
+			foreach(GameObject o in active()) {
+				foreach(Component c in o.GetComponents<Component>()) {
+					if(c == null || c.GetType().Name != cls) continue;
+					MethodInfo m = c.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
+					if(m == null) continue;
+					m.Invoke(c, null);
+					return;
+				}
+			}
+		} else {
+			GameObject o = active().FirstOrDefault(g => g.name == target);
+			if(o != null) { UICamera.tap(o); return; }
+		}
+		Console.WriteLine("nothing active called " + target);
+	}
+
+	private static void show()
+	{
+		Console.WriteLine("scene " + _scene);
+		foreach(GameObject o in active()) {
+			List<string> parts = new List<string>();
+			foreach(Component c in o.GetComponents<Component>()) {
+				UILabel label = c as UILabel;
+				if(label != null && !string.IsNullOrEmpty(label.text)) parts.Add("\"" + label.text + "\"");
+				if(c == null) continue;
+				foreach(MethodInfo m in c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)) {
+					if(m.Name.StartsWith("onClick") && m.GetParameters().Length == 0) parts.Add(c.GetType().Name + "." + m.Name);
+				}
+			}
+			if(parts.Count > 0) Console.WriteLine("  " + o.name + ": " + string.Join(" ", parts));
+		}
+	}
+}
