@@ -1,0 +1,208 @@
+// Stand-in for the Unity engine: Instantiate and the placeholders of assets that are not here.
+// Instantiate clones an object's hierarchy; each component gets the values of the fields the
+// engine serialises (public or [SerializeField], not [NonSerialized]), references into the
+// cloned hierarchy pointing into the clone. A placeholder (what Resources and asset bundles give
+// for an asset that is not here) gives any component asked of it, made on first ask, whose null
+// serialised fields get placeholders in turn (named after the field), to a bounded depth.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+	public static partial class StandIn
+	{
+		const int PLACEHOLDER_DEPTH = 4;
+		const int SERIALIZE_DEPTH = 7;
+
+		internal static Object instantiate(Object original) {
+			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
+			GameObject go = original is GameObject ? (GameObject)original : (original is Component ? ((Component)original).gameObject : null);
+			if (go == null) {
+				// an asset: a copy with its serialised values
+				Object copy = (Object)RuntimeHelpers.GetUninitializedObject(original.GetType());
+				ConstructorInfo ctor = original.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+				if (ctor != null) invoke(copy, ctor);
+				copyFields(original, copy, new Dictionary<Object, Object>(), 0);
+				copy.name = original.name + "(Clone)";
+				return copy;
+			}
+			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
+			GameObject clone = cloneTree(go, null, map);
+			clone.name = go.name + "(Clone)";
+			foreach (KeyValuePair<Object, Object> p in new List<KeyValuePair<Object, Object>>(map)) {
+				if (p.Key is Component && !(p.Key is Transform)) copyFields(p.Key, p.Value, map, 0);
+			}
+			foreach (GameObject o in hierarchy(clone, true)) {
+				register(o);
+			}
+			if (clone.activeInHierarchy) changeActive(clone, true);
+			return map[original];
+		}
+
+		// the objects and their components, without values or messages yet
+		static GameObject cloneTree(GameObject go, Transform parent, Dictionary<Object, Object> map) {
+			GameObject c = new GameObject(go.name, false);
+			c._activeSelf = go._activeSelf;
+			c.layer = go.layer;
+			c.tag = go.tag;
+			c._placeholderDepth = go._placeholderDepth;
+			map[go] = c;
+			map[go._transform] = c._transform;
+			Transform t = c._transform;
+			t.localPosition = go._transform.localPosition;
+			t.localRotation = go._transform.localRotation;
+			t.localScale = go._transform.localScale;
+			t._parent = parent;
+			if (parent != null) parent._children.Add(t);
+			foreach (Component comp in go._components) {
+				if (comp is Transform || comp._destroyed) continue;
+				Component cc = (Component)RuntimeHelpers.GetUninitializedObject(comp.GetType());
+				cc._gameObject = c;
+				c._components.Add(cc);
+				ConstructorInfo ctor = comp.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+				if (ctor != null) invoke(cc, ctor);
+				if (comp is Behaviour) ((Behaviour)cc).enabled = ((Behaviour)comp).enabled;
+				map[comp] = cc;
+			}
+			foreach (Transform child in go._transform._children) {
+				cloneTree(child._gameObject, t, map);
+			}
+			return c;
+		}
+
+		// the fields the engine serialises: public or [SerializeField], neither static nor [NonSerialized]
+		internal static IEnumerable<FieldInfo> serializedFields(Type type) {
+			for (Type t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType) {
+				if (t == typeof(MonoBehaviour) || t == typeof(Behaviour) || t == typeof(Component) || t == typeof(ScriptableObject)) break;
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+					if (!f.IsPublic && f.GetCustomAttribute(typeof(SerializeField)) == null) continue;
+					yield return f;
+				}
+			}
+		}
+
+		static void copyFields(object from, object to, Dictionary<Object, Object> map, int depth) {
+			foreach (FieldInfo f in serializedFields(from.GetType())) {
+				object v;
+				if (cloneValue(f.GetValue(from), f.FieldType, map, depth, out v)) f.SetValue(to, v);
+			}
+		}
+
+		// false where the engine would not serialise the value (the clone keeps its own)
+		static bool cloneValue(object v, Type type, Dictionary<Object, Object> map, int depth, out object result) {
+			result = v;
+			if (v == null) return typeof(Object).IsAssignableFrom(type) || type == typeof(string);
+			if (v is Object) {
+				Object mapped;
+				if (map.TryGetValue((Object)v, out mapped)) result = mapped;
+				return true;
+			}
+			Type vt = v.GetType();
+			if (vt.IsPrimitive || vt.IsEnum || v is string || vt.IsValueType) return true;
+			if (depth >= SERIALIZE_DEPTH) return false;
+			if (vt.IsArray) {
+				Array a = (Array)v;
+				Array c = Array.CreateInstance(vt.GetElementType(), a.Length);
+				for (int i = 0; i < a.Length; i++) {
+					object e;
+					cloneValue(a.GetValue(i), vt.GetElementType(), map, depth + 1, out e);
+					c.SetValue(e, i);
+				}
+				result = c;
+				return true;
+			}
+			if (vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(List<>)) {
+				IList l = (IList)Activator.CreateInstance(vt);
+				foreach (object item in (IList)v) {
+					object e;
+					cloneValue(item, vt.GetGenericArguments()[0], map, depth + 1, out e);
+					l.Add(e);
+				}
+				result = l;
+				return true;
+			}
+			if (vt.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(vt) && vt.Namespace != "System.Collections.Generic") {
+				object c = RuntimeHelpers.GetUninitializedObject(vt);
+				copyFields(v, c, map, depth + 1);
+				result = c;
+				return true;
+			}
+			return false;
+		}
+
+		// ---- placeholders
+
+		// a blank object standing for an asset that is not here
+		internal static GameObject placeholder(string name) {
+			GameObject go = new GameObject(name, false);
+			go._placeholderDepth = 0;
+			return go;
+		}
+
+		// the component asked of a placeholder, made now; null for an ordinary object
+		internal static Component placeholderComponent(GameObject go, Type type) {
+			if (go._placeholderDepth < 0 || go._destroyed || !typeof(Component).IsAssignableFrom(type)) return null;
+			if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters) return null;
+			Component c = createComponent(go, type);
+			fillPlaceholders(c, go, go._placeholderDepth);
+			awake(c);
+			return c;
+		}
+
+		// the null serialised fields as the engine's loading leaves them: strings empty, arrays and
+		// lists empty, serialisable classes made, and objects as placeholders named after the field
+		internal static void fillPlaceholders(object target, GameObject owner, int depth) {
+			foreach (FieldInfo f in serializedFields(target.GetType())) {
+				if (f.GetValue(target) != null) continue;
+				object v = blankValue(f.FieldType, f.Name, owner, depth);
+				if (v != null) f.SetValue(target, v);
+			}
+		}
+
+		static object blankValue(Type type, string name, GameObject owner, int depth) {
+			if (type == typeof(string)) return "";
+			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+			if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters) return null;
+			if (typeof(Object).IsAssignableFrom(type)) {
+				if (depth >= PLACEHOLDER_DEPTH) return null;
+				if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) {
+					// a child of the object, so that Instantiate takes it along
+					GameObject child = new GameObject(name, false);
+					child._placeholderDepth = depth + 1;
+					child._transform._parent = owner == null ? null : owner._transform;
+					if (owner != null) owner._transform._children.Add(child._transform);
+					if (owner != null && owner._inScene) register(child);
+					if (type == typeof(GameObject)) return child;
+					return child.GetComponent(type);
+				}
+				return placeholderAsset(type, name, depth + 1);
+			}
+			if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type) && type.Namespace != "System.Collections.Generic") {
+				ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+				if (ctor == null) return null;
+				object o = ctor.Invoke(null);
+				fillPlaceholders(o, owner, depth + 1);
+				return o;
+			}
+			return null;
+		}
+
+		// an asset that is not a scene object (ScriptableObject, texture, material ...), blank
+		internal static Object placeholderAsset(Type type, string name, int depth) {
+			if (type == typeof(GameObject)) return placeholder(name);
+			if (typeof(Component).IsAssignableFrom(type)) return placeholder(name).GetComponent(type);
+			if (type.IsAbstract) return null;
+			Object o = (Object)RuntimeHelpers.GetUninitializedObject(type);
+			ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			if (ctor != null) invoke(o, ctor);
+			o.name = name;
+			if (o is ScriptableObject) fillPlaceholders(o, null, depth);
+			return o;
+		}
+	}
+}

@@ -1,0 +1,36 @@
+// Stand-in for the Unity engine: MonoBehaviour, the base of the game's scripts. The engine calls
+// their Awake, OnEnable, Start, Update, LateUpdate, OnDisable and OnDestroy by name (StandIn).
+using System.Collections;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool _awoken;
+		internal bool _started;
+
+		public Coroutine StartCoroutine(IEnumerator routine) {
+			return StandIn.startCoroutine(this, routine, null);
+		}
+
+		// the method of that name on this script, run as a coroutine that StopCoroutine(name) can stop
+		public Coroutine StartCoroutine(string methodName) {
+			MethodInfo m = StandIn.findMessage(GetType(), methodName);
+			if (m == null) {
+				StandIn.log("Coroutine '" + methodName + "' couldn't be started!", LogType.Error);
+				return null;
+			}
+			IEnumerator routine = m.Invoke(this, null) as IEnumerator;
+			return routine == null ? null : StandIn.startCoroutine(this, routine, methodName);
+		}
+
+		public void StopCoroutine(Coroutine routine) {
+			StandIn.stopCoroutine(this, routine, null);
+		}
+
+		public void StopCoroutine(string methodName) {
+			StandIn.stopCoroutine(this, null, methodName);
+		}
+	}
+}
