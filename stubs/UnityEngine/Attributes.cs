@@ -8,6 +8,15 @@ namespace UnityEngine
 	public sealed class SerializeField : Attribute {}
 
 	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute {}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class TooltipAttribute : Attribute
+	{
+		public TooltipAttribute(string tooltip) {}
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class MultilineAttribute : Attribute
 	{
 		public MultilineAttribute() {}

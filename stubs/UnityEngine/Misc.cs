@@ -30,6 +30,10 @@ namespace UnityEngine
 
 	public class Shader : Object
 	{
+		internal const int GEOMETRY_QUEUE = 2000;
+
+		public int renderQueue { get { return GEOMETRY_QUEUE; } }
+
 		public static void WarmupAllShaders() {}
 	}
 

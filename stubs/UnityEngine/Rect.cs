@@ -20,6 +20,11 @@ namespace UnityEngine
 		public float xMax { get { return _x + _width; } set { _width = value - _x; } }
 		public float yMax { get { return _y + _height; } set { _height = value - _y; } }
 
+		public static bool operator ==(Rect a, Rect b) { return a._x == b._x && a._y == b._y && a._width == b._width && a._height == b._height; }
+		public static bool operator !=(Rect a, Rect b) { return !(a == b); }
+		public override bool Equals(object other) { return other is Rect && this == (Rect)other; }
+		public override int GetHashCode() { return _x.GetHashCode() ^ (_width.GetHashCode() << 2) ^ (_y.GetHashCode() >> 2) ^ (_height.GetHashCode() >> 1); }
+
 		public Vector2 center { get { return new Vector2(_x + _width / 2f, _y + _height / 2f); } }
 
 		public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", _x, _y, _width, _height); }

@@ -16,7 +16,13 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
 
+		int _renderQueue = -1;
+
 		public Material() {}
+
+		public Material(Shader shader) {
+			this.shader = shader;
+		}
 
 		public Material(Material source) {
 			name = source.name;
@@ -24,7 +30,11 @@ namespace UnityEngine
 		}
 
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; } = -1;
+		// the shader's queue until one of its own is set
+		public int renderQueue {
+			get { return _renderQueue >= 0 ? _renderQueue : (shader != null ? shader.renderQueue : Shader.GEOMETRY_QUEUE); }
+			set { _renderQueue = value; }
+		}
 		public Color color { get { return get("_Color", Color.white); } set { _properties["_Color"] = value; } }
 		public Texture mainTexture { get { return get<Texture>("_MainTex", null); } set { _properties["_MainTex"] = value; } }
 
@@ -33,7 +43,7 @@ namespace UnityEngine
 
 		public void CopyPropertiesFromMaterial(Material mat) {
 			shader = mat.shader;
-			renderQueue = mat.renderQueue;
+			_renderQueue = mat._renderQueue;
 			foreach (KeyValuePair<string, object> p in mat._properties) _properties[p.Key] = p.Value;
 		}
 
@@ -62,6 +72,8 @@ namespace UnityEngine
 		public BoneWeight[] boneWeights { get; set; } = new BoneWeight[0];
 		public Matrix4x4[] bindposes { get; set; } = new Matrix4x4[0];
 		public int vertexCount { get { return vertices.Length; } }
+		// no blend shapes come with a mesh made here
+		public int blendShapeCount { get { return 0; } }
 
 		public int subMeshCount {
 			get { return _triangles.Count; }
