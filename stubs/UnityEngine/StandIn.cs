@@ -62,6 +62,8 @@ namespace UnityEngine
 		public static void runFrame() {
 			frameCount++;
 			Time.advance();
+			// a server answers in real time: while a request is on the wire, frames keep its pace
+			if (WWW._pending > 0) System.Threading.Thread.Sleep((int)(Time.deltaTime * 1000f));
 			foreach (MonoBehaviour b in _behaviours.ToArray()) {
 				if (!b._destroyed && !b._started && b.isActiveAndEnabled) {
 					b._started = true;

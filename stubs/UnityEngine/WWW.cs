@@ -16,6 +16,8 @@ namespace UnityEngine
 	public class WWW : IDisposable
 	{
 		static readonly HttpClient _client = new HttpClient();
+		// requests on the wire; while there are any, a frame takes its real time (StandIn.runFrame)
+		internal static int _pending;
 
 		readonly string _url;
 		readonly CancellationTokenSource _cancel = new CancellationTokenSource();
@@ -35,6 +37,7 @@ namespace UnityEngine
 				readFile(new Uri(url).LocalPath);
 				return;
 			}
+			Interlocked.Increment(ref _pending);
 			_task = Task.Run(() => request(postData, headers));
 		}
 
@@ -100,6 +103,8 @@ namespace UnityEngine
 				}
 			} catch (Exception e) {
 				_error = e is OperationCanceledException ? "aborted" : e.Message;
+			} finally {
+				Interlocked.Decrement(ref _pending);
 			}
 		}
 
