@@ -60,9 +60,16 @@ namespace UnityEngine
 			get { return NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
 		}
 
-		// the scene object "name" comes at the end of this frame
+		// at the end of this frame the scene's objects go and the scene object "name" comes
 		public static void LoadLevel(string name) {
-			StandIn.loadLevel(name);
+			StandIn.loadLevel(name, null);
+		}
+
+		// at the end of this frame the scene object "name" comes beside the others
+		public static AsyncOperation LoadLevelAdditiveAsync(string name) {
+			AsyncOperation op = new AsyncOperation();
+			StandIn.loadLevel(name, op);
+			return op;
 		}
 
 		// the device would hand the address to its browser; here it is logged

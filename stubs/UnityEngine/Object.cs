@@ -50,6 +50,12 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
+		// the object (a root) stays when a scene is loaded
+		public static void DontDestroyOnLoad(Object target) {
+			GameObject go = target is Component ? ((Component)target).gameObject : target as GameObject;
+			if (go != null) go._transform.root()._gameObject._keepOnLoad = true;
+		}
+
 		static bool isNull(Object o) {
 			return ReferenceEquals(o, null) || o._destroyed;
 		}

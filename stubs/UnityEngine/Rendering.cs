@@ -4,8 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	// a blank texture is 4x4, as the engine's plain white one
 	public class Texture : Object
 	{
+		public int width { get; internal set; } = 4;
+		public int height { get; internal set; } = 4;
 	}
 
 	public class Texture2D : Texture

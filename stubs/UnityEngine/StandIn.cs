@@ -17,6 +17,7 @@ namespace UnityEngine
 		static readonly List<Object> _pendingDestroy = new List<Object>();
 		static readonly Dictionary<string, MethodInfo> _messages = new Dictionary<string, MethodInfo>();
 		static string _pendingScene;
+		static readonly List<KeyValuePair<string, AsyncOperation>> _pendingAdditive = new List<KeyValuePair<string, AsyncOperation>>();
 
 		// frames run so far
 		public static int frameCount;
@@ -49,6 +50,7 @@ namespace UnityEngine
 			_pendingDestroy.Clear();
 			_coroutines.Clear();
 			_pendingScene = null;
+			_pendingAdditive.Clear();
 			sceneLoaded = null;
 			frameCount = 0;
 			Time.reset();
@@ -86,20 +88,33 @@ namespace UnityEngine
 			if (_pendingScene != null) {
 				string scene = _pendingScene;
 				_pendingScene = null;
-				loadScene(scene);
+				loadScene(scene, true);
+			}
+			foreach (KeyValuePair<string, AsyncOperation> p in _pendingAdditive.ToArray()) {
+				_pendingAdditive.Remove(p);
+				loadScene(p.Key, false);
+				p.Value._isDone = true;
 			}
 		}
 
 		// ---- scenes
 
-		internal static void loadLevel(string name) {
-			_pendingScene = name;
+		// a whole scene (op null) or one added beside the others
+		internal static void loadLevel(string name, AsyncOperation op) {
+			if (op == null) {
+				_pendingScene = name;
+			} else {
+				_pendingAdditive.Add(new KeyValuePair<string, AsyncOperation>(name, op));
+			}
 		}
 
-		// the scene's objects go; a new object of the scene's name with its root class XScene (or X) comes
-		static void loadScene(string name) {
-			foreach (GameObject go in _objects.ToArray()) {
-				if (!go._destroyed && go._transform._parent == null) destroyNow(go);
+		// the scene's objects go (but those kept by DontDestroyOnLoad) unless it is added; a new
+		// object of the scene's name with its root class XScene (or X) comes
+		static void loadScene(string name, bool single) {
+			if (single) {
+				foreach (GameObject go in _objects.ToArray()) {
+					if (!go._destroyed && go._transform._parent == null && !go._keepOnLoad) destroyNow(go);
+				}
 			}
 			Type root = findType(name + "Scene") ?? findType(name);
 			if (root == null || !typeof(Component).IsAssignableFrom(root)) {

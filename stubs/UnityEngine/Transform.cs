@@ -90,6 +90,12 @@ namespace UnityEngine
 
 		static float div(float a, float b) { return b == 0f ? a : a / b; }
 
+		internal Transform root() {
+			Transform t = this;
+			while (t._parent != null) t = t._parent;
+			return t;
+		}
+
 		public int childCount { get { return _children.Count; } }
 
 		// a child by name, or a descendant by path ("a/b/c")
