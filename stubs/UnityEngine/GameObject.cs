@@ -116,16 +116,18 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		// an active object of the scene by name, or by path ("a/b") from a root
+		// an active object of the scene by name, or by path ("a/b"; "/a/b" from a root object)
 		public static GameObject Find(string name) {
+			string[] parts = name.TrimStart('/').Split('/');
 			foreach (GameObject go in StandIn.allObjects()) {
 				if (!go.activeInHierarchy) continue;
-				if (name.IndexOf('/') < 0) {
-					if (go.name == name) return go;
-				} else if (go._transform._parent == null) {
-					Transform t = go._transform.Find(name.TrimStart('/').Substring(name.TrimStart('/').IndexOf('/') + 1));
-					if (go.name == name.TrimStart('/').Split('/')[0] && t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+				Transform t = go._transform;
+				int i = parts.Length - 1;
+				while (i >= 0 && t != null && t.name == parts[i]) {
+					t = t._parent;
+					i--;
 				}
+				if (i < 0 && (!name.StartsWith("/") || t == null)) return go;
 			}
 			return null;
 		}

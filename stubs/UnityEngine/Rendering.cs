@@ -21,7 +21,7 @@ namespace UnityEngine
 
 		int _renderQueue = -1;
 
-		public Material() {}
+		internal Material() {}
 
 		public Material(Shader shader) {
 			this.shader = shader;

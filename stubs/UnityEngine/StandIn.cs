@@ -15,7 +15,7 @@ namespace UnityEngine
 		static readonly List<GameObject> _objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
 		static readonly List<Object> _pendingDestroy = new List<Object>();
-		static readonly Dictionary<string, MethodInfo> _messages = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> _messages = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
 		static string _pendingScene;
 		static readonly List<KeyValuePair<string, AsyncOperation>> _pendingAdditive = new List<KeyValuePair<string, AsyncOperation>>();
 
@@ -291,7 +291,7 @@ namespace UnityEngine
 
 		// the parameterless method of that name on the script or its bases, whatever its access
 		internal static MethodInfo findMessage(Type type, string name) {
-			string key = type.FullName + ":" + name;
+			KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, name);
 			MethodInfo m;
 			if (_messages.TryGetValue(key, out m)) return m;
 			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType) {

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: WWW (real HTTP through HttpClient, and file:// reads), WWWForm,
+// Stand-in for the Unity engine: WWW (real HTTP through HttpClient; file:// and plain paths are
+// read from the disk), WWWForm,
 // and Caching, the folder (data folder/wwwcache) that WWW.LoadFromCacheOrDownload keeps: one file
 // a URL and version. A crc other than 0 must match the CRC-32 (IEEE) of the downloaded bytes.
 using System;
@@ -35,6 +36,12 @@ namespace UnityEngine
 			_url = url;
 			if (url.StartsWith("file://")) {
 				readFile(new Uri(url).LocalPath);
+				return;
+			}
+			// Application.streamingAssetsPath is a plain folder here, where the device's is in
+			// its package and read by WWW: a plain path is read as a file
+			if (Path.IsPathRooted(url) && !url.Contains("://")) {
+				readFile(url);
 				return;
 			}
 			Interlocked.Increment(ref _pending);
