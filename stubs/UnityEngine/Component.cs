@@ -9,7 +9,7 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return _gameObject; } }
 		public Transform transform { get { return _gameObject.transform; } }
-		public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
+		public override string name { get { return _gameObject != null ? _gameObject.name : base.name; } set { _gameObject.name = value; } }
 
 		public Collider collider { get { return _gameObject.collider; } }
 		public Renderer renderer { get { return _gameObject.renderer; } }

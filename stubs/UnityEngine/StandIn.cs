@@ -109,7 +109,7 @@ namespace UnityEngine
 		}
 
 		// the scene's objects go (but those kept by DontDestroyOnLoad) unless it is added; a new
-		// object of the scene's name with its root class XScene (or X) comes
+		// object of the scene's name with its root class XScene (or X) comes, as a placeholder
 		static void loadScene(string name, bool single) {
 			if (single) {
 				foreach (GameObject go in _objects.ToArray()) {
@@ -121,8 +121,11 @@ namespace UnityEngine
 				log("Level '" + name + "' couldn't be loaded because it has no root class " + name + "Scene or " + name, LogType.Error);
 				return;
 			}
+			// there are no scene files: the scene object is a placeholder, so the root's serialised
+			// fields get placeholders as the scene's other objects
 			GameObject scene = new GameObject(name);
-			scene.AddComponent(root);
+			scene._placeholderDepth = 0;
+			scene.GetComponent(root);
 			if (sceneLoaded != null) sceneLoaded(name);
 		}
 
