@@ -10,6 +10,9 @@ namespace UnityEngine
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
+		public int cullingMask { get; set; } = -1;
+		public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
+		public RenderTexture targetTexture { get; set; }
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		// the part of the screen drawn on, in viewport units
@@ -61,6 +64,9 @@ namespace UnityEngine
 			Vector3 local = new Vector3((vx - 0.5f) * 2f * h * aspect, (vy - 0.5f) * 2f * h, position.z);
 			return transform.position + transform.rotation * local;
 		}
+
+		// nothing is drawn here
+		public void Render() {}
 
 		public Ray ScreenPointToRay(Vector3 position) {
 			Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));

@@ -11,8 +11,35 @@ namespace UnityEngine
 		public int height { get; internal set; } = 4;
 	}
 
+	public enum TextureFormat
+	{
+		RGB24 = 3,
+		ARGB32 = 5,
+	}
+
+	// nothing is drawn here, so what a texture reads from the screen stays blank
 	public class Texture2D : Texture
 	{
+		public Texture2D() {}
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) {
+			this.width = width;
+			this.height = height;
+		}
+
+		public void ReadPixels(Rect source, int destX, int destY) {}
+		public void Apply() {}
+	}
+
+	public class RenderTexture : Texture
+	{
+		// the texture that rendering and ReadPixels use, null for the screen
+		public static RenderTexture active { get; set; }
+
+		public RenderTexture(int width, int height, int depth) {
+			this.width = width;
+			this.height = height;
+		}
 	}
 
 	public class Material : Object
