@@ -65,7 +65,7 @@ namespace UnityEngine
 			frameCount++;
 			Time.advance();
 			// a server answers in real time: while a request is on the wire, frames keep its pace
-			if (WWW._pending > 0) System.Threading.Thread.Sleep((int)(Time.deltaTime * 1000f));
+			if (WWW._pending > 0) System.Threading.Thread.Sleep(1000 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30));
 			foreach (MonoBehaviour b in _behaviours.ToArray()) {
 				if (!b._destroyed && !b._started && b.isActiveAndEnabled) {
 					b._started = true;
