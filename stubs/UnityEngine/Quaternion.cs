@@ -55,7 +55,7 @@ namespace UnityEngine
 		static float wrap(float deg) {
 			deg %= 360f;
 			if (deg < 0f) deg += 360f;
-			return deg;
+			return deg + 0f;
 		}
 
 		public static Quaternion Inverse(Quaternion q) {
