@@ -32,7 +32,9 @@ namespace UnityEngine
 		public static Camera[] allCameras {
 			get {
 				List<Camera> list = new List<Camera>();
-				foreach (Object o in StandIn.findObjects(typeof(Camera))) list.Add((Camera)o);
+				foreach (Object o in StandIn.findObjects(typeof(Camera))) {
+					if (((Camera)o).enabled) list.Add((Camera)o);
+				}
 				return list.ToArray();
 			}
 		}

@@ -163,13 +163,13 @@ namespace UnityEngine
 			}
 		}
 
-		// active, enabled components of a type in the scene
+		// the objects and components of a type on active objects of the scene
 		internal static IEnumerable<Object> findObjects(Type type) {
 			foreach (GameObject go in _objects.ToArray()) {
 				if (go._destroyed || !go.activeInHierarchy) continue;
 				if (type.IsInstanceOfType(go)) yield return go;
 				foreach (Component c in go._components.ToArray()) {
-					if (!c._destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)) yield return c;
+					if (!c._destroyed && type.IsInstanceOfType(c)) yield return c;
 				}
 			}
 		}
