@@ -1,13 +1,12 @@
 // Stand-in for the Unity engine: WWW (real HTTP through HttpClient; file:// and plain paths are
 // read from the disk), WWWForm,
 // and Caching, the folder (data folder/wwwcache) that WWW.LoadFromCacheOrDownload keeps: one file
-// a URL and version. A crc other than 0 must match the CRC-32 (IEEE) of the downloaded bytes.
+// a URL's file name and version. A crc other than 0 must match the CRC-32 (IEEE) of the downloaded bytes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -178,9 +177,12 @@ namespace UnityEngine
 
 		public static bool ready { get { return true; } }
 
+		// a cached file is known by the file name at the end of its URL and the version, as in
+		// the engine, so that IsVersionCached("jn/x.bin", v) finds what "http://host/jn/x.bin" left
 		internal static string file(string url, int version) {
-			string hash = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(url))).ToLowerInvariant();
-			return Path.Combine(folder, hash + "_" + version);
+			string name = url.Split('?', '#')[0];
+			name = name.Substring(name.LastIndexOf('/') + 1);
+			return Path.Combine(folder, name + "." + version);
 		}
 
 		public static bool IsVersionCached(string url, int version) {
