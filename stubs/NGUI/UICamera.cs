@@ -1,0 +1,137 @@
+// Replaces NGUI's UICamera: the input side of the UI. NGUI tells objects about touches by
+// sending them messages (OnPress, OnClick, ...). Here a touch only comes from the program that
+// drives the game, through tap(); nothing is ever pressed by itself.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+	/// <summary>
+	/// One finger on the screen (or the mouse).
+	/// </summary>
+	public class MouseOrTouch
+	{
+		public Vector2 pos;					// screen position
+		public Vector2 delta;				// movement since the last frame
+		public GameObject current;			// object under the touch
+		public GameObject pressed;			// object the touch went down on
+	}
+
+	public bool allowMultiTouch = true;
+
+	public static MouseOrTouch currentTouch = null;
+	public static int currentTouchID = -100;
+	public static GameObject hoveredObject = null;
+
+	/// <summary>
+	/// Gets the messages of touches that hit no UI object.
+	/// </summary>
+	public static GameObject fallThrough = null;
+
+	/// <summary>
+	/// Touches reach objects only while no more fingers than this are down.
+	/// </summary>
+	public static uint permissionButtonTouchFingerCount = 1;
+
+	static readonly List<MouseOrTouch> mTouches = new List<MouseOrTouch>();
+
+	public static int touchCount { get { return mTouches.Count; } }
+
+	public static MouseOrTouch GetTouch(int id)
+	{
+		return id >= 0 && id < mTouches.Count ? mTouches[id] : null;
+	}
+
+	/// <summary>
+	/// One finger goes down on the object and comes up again: the object gets OnPress(true),
+	/// OnPress(false) and OnClick, as NGUI sends them. The touch sits at the object's place on the
+	/// screen of the camera that shows its layer. A null object means a touch on no UI object, which
+	/// goes to fallThrough. An inactive object is under no touch and gets nothing.
+	/// </summary>
+	public static void tap(GameObject go)
+	{
+		GameObject target = go != null ? go : fallThrough;
+		tap(go, screenPosOf(target));
+	}
+
+	/// <summary>
+	/// As tap(go), at the given screen position.
+	/// </summary>
+	public static void tap(GameObject go, Vector2 screenPos)
+	{
+		GameObject target = go != null ? go : fallThrough;
+		if (target == null || !target.activeInHierarchy) return;
+
+		MouseOrTouch touch = new MouseOrTouch();
+		touch.pos = screenPos;
+		touch.delta = Vector2.zero;
+		touch.current = target;
+		touch.pressed = target;
+		mTouches.Add(touch);
+		currentTouch = touch;
+		currentTouchID = mTouches.Count - 1;
+		hoveredObject = target;
+		try
+		{
+			if (mTouches.Count <= permissionButtonTouchFingerCount)
+			{
+				send(target, "OnPress", true);
+				send(target, "OnPress", false);
+				send(target, "OnClick", null);
+			}
+		}
+		finally
+		{
+			touch.pressed = null;
+			mTouches.Remove(touch);
+			currentTouch = null;
+			currentTouchID = -100;
+		}
+	}
+
+	static Vector2 screenPosOf(GameObject go)
+	{
+		Camera cam = go != null ? NGUITools.cameraFor(go) : null;
+		if (cam == null) return Vector2.zero;
+		Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+		return new Vector2(p.x, p.y);
+	}
+
+	/// <summary>
+	/// Calls the message's method on every script of the object, as the engine's SendMessage does:
+	/// the method of that name (public or not, declared on the script or a base) that takes the
+	/// argument, or that takes nothing.
+	/// </summary>
+	static void send(GameObject go, string message, object arg)
+	{
+		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+		{
+			if (mb == null) continue;
+			MethodInfo m = findMethod(mb.GetType(), message, arg);
+			if (m == null) continue;
+			try
+			{
+				m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[] { arg });
+			}
+			catch (TargetInvocationException e)
+			{
+				ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw();
+			}
+		}
+	}
+
+	static MethodInfo findMethod(Type type, string name, object arg)
+	{
+		BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+		{
+			MethodInfo m = arg != null ? t.GetMethod(name, flags, null, new Type[] { arg.GetType() }, null) : null;
+			if (m == null) m = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
+			if (m != null) return m;
+		}
+		return null;
+	}
+}
