@@ -1,0 +1,59 @@
+// Replaces NGUI's UIProgressBar: a bar whose foreground fills the background by its value
+// (0 to 1), optionally in a number of steps; scroll views use it as their scroll bars.
+using UnityEngine;
+
+public class UIProgressBar : UIWidgetContainer
+{
+	[SerializeField] protected UIWidget mBG;
+	[SerializeField] protected UIWidget mFG;
+	[SerializeField] protected float mValue = 1f;
+
+	/// <summary>
+	/// With more than one step the value snaps to the nearest step (0, 1/(n-1), ..., 1).
+	/// </summary>
+	public int numberOfSteps = 0;
+
+	public UIWidget backgroundWidget
+	{
+		get { return mBG; }
+		set { mBG = value; }
+	}
+
+	public UIWidget foregroundWidget
+	{
+		get { return mFG; }
+		set { mFG = value; }
+	}
+
+	public float value
+	{
+		get
+		{
+			if (numberOfSteps > 1) return (float)Mathf.RoundToInt(mValue * (numberOfSteps - 1)) / (numberOfSteps - 1);
+			return mValue;
+		}
+		set
+		{
+			mValue = Mathf.Clamp01(value);
+			ForceUpdate();
+		}
+	}
+
+	/// <summary>
+	/// Shows the value: a filled sprite fills by it, another foreground takes that part of the
+	/// background's width.
+	/// </summary>
+	public virtual void ForceUpdate()
+	{
+		if (mFG == null) return;
+		UIBasicSprite sprite = mFG as UIBasicSprite;
+		if (sprite != null)
+		{
+			sprite.fillAmount = value;
+		}
+		else if (mBG != null)
+		{
+			mFG.width = Mathf.RoundToInt(mBG.width * value);
+		}
+	}
+}
