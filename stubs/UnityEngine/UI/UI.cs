@@ -1,0 +1,8 @@
+// Replaces Unity's UI library (UnityEngine.UI). The game's files only name the namespace in a
+// using line and use none of its types, so the namespace is all there is.
+namespace UnityEngine.UI
+{
+	static class NamespaceMark
+	{
+	}
+}
