@@ -109,6 +109,18 @@ public class UIWidget : UIRect
 		ResetAnchors();
 	}
 
+	/// <summary>
+	/// Sets the pixel offsets of the four anchors, keeping their targets, and lays the widget out.
+	/// </summary>
+	public void setAncher(int left, int right, int bottom, int top)
+	{
+		leftAnchor.absolute = left;
+		rightAnchor.absolute = right;
+		bottomAnchor.absolute = bottom;
+		topAnchor.absolute = top;
+		ResetAnchors();
+	}
+
 	static void copyAnchor(AnchorPoint from, AnchorPoint to)
 	{
 		if (from == null) return;
