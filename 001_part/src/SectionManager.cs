@@ -273,6 +273,136 @@ public class SectionManager : SingletonBaseWithGameObject<SectionManager> {
 	}
 
 	//==========================================================================
+	// public move methods
+	//============================================================
+	// タイトルへ
+	public void moveToTitle() {
+		moveTo("Title", null, null, null, false, MOVE_TYPE.REPLACE);
+	}
+
+	// ファーストロードへ
+	public void moveToFirstLoad() {
+		moveTo("FirstLoad", null, null, null, false, MOVE_TYPE.REPLACE);
+	}
+
+	// ブートタイトルへ
+	public void moveToBootTitle() {
+		moveTo("BootTitle", null, null, null, false, MOVE_TYPE.REPLACE);
+	}
+
+	// キャラメイクへ
+	public void moveToCharaMake(
+		AbstractNetworkApi networkApi = null,
+		Action onSwitch = null,
+		FADE_TYPE fadeType = FADE_TYPE.CAPTURE,
+		DataManager.PullParam[] pullParams = null
+	) {
+		setFadeType(fadeType);
+		moveTo("CharaMake", networkApi, onSwitch, pullParams, false, MOVE_TYPE.REPLACE);
+	}
+
+	// ワールドマップへ
+	public void moveToWorldMap(
+		AbstractNetworkApi networkApi = null,
+		Action onSwitch = null,
+		DataManager.PullParam[] pullParams = null,
+		FADE_TYPE fadeType = FADE_TYPE.CAPTURE,
+		bool isSave = false
+	) {
+		setFadeType(fadeType);
+		moveTo("WorldMap", networkApi, onSwitch, pullParams, isSave, MOVE_TYPE.REPLACE);
+	}
+
+	// ダンジョンへ(エントリー通信をしてローディング画面から)
+	// connected: the entry request has already been made by the caller.
+	public void moveToDungeon(
+		GameSceneRoot scene,
+		uint dungeonId,
+		uint floorId,
+		uint appearId,
+		bool invite = false,
+		bool connected = false,
+		bool initEnabled = true,
+		bool isContinue = false
+	) {
+		initMoveToGameMain(scene, dungeonId, isContinue, initEnabled);
+		if (connected) {
+			moveToGameMain(true, dungeonId, floorId, (AbstractNetworkApi)null);
+		} else {
+			moveToGameMain(true, dungeonId, floorId, appearId, invite, isContinue);
+		}
+	}
+
+	// ゲームメインへの遷移準備(エントリー通信の前に呼ぶ)
+	// The move into a dungeon always goes with the capture fade; initEnabled false leaves the
+	// current setting. The scene and dungeon are those the move starts from.
+	public void initMoveToGameMain(GameSceneRoot scene, uint dungeonId, bool isContinue, bool initEnabled) {
+		if (!initEnabled) {
+			return;
+		}
+		setFadeType(FADE_TYPE.CAPTURE);
+	}
+
+	// ゲームメインへ(ダンジョンのエントリー通信付き)
+	// isLoading: through the LoadingGameMain scene, which then moves on to the game main.
+	public void moveToGameMain(
+		bool isLoading,
+		uint dungeonId,
+		uint floorId,
+		uint appearId,
+		bool invite,
+		bool isContinue,
+		Action onSwitch = null,
+		bool isSave = false
+	) {
+		var api = new NetworkApiDungeonEntry();
+		api.dungeonId = dungeonId;
+		api.floorId = floorId;
+		api.appearId = appearId;
+		api.invite = invite;
+		api.isContinue = isContinue;
+		moveToGameMain(isLoading, dungeonId, floorId, api, onSwitch, isSave);
+	}
+
+	// ゲームメインへ(通信は指定のもの)
+	// The game main opens on the player's current dungeon and floor (dungeonId, floorId), which
+	// the scenes read from the player's data.
+	public void moveToGameMain(
+		bool isLoading,
+		uint dungeonId,
+		uint floorId,
+		AbstractNetworkApi networkApi,
+		Action onSwitch = null,
+		bool isSave = false,
+		MOVE_TYPE moveType = MOVE_TYPE.REPLACE
+	) {
+		setFadeType(FADE_TYPE.CAPTURE);
+		moveTo(isLoading ? "LoadingGameMain" : "GameMain", networkApi, onSwitch, null, isSave, moveType);
+	}
+
+	// 観戦へ
+	// isEntry: sends the public viewing entry request with the move.
+	public void moveToPublicViewing(
+		bool isLoading,
+		uint dungeonId,
+		uint floorId,
+		uint appearId,
+		Action onSwitch = null,
+		bool isSave = false,
+		bool isEntry = true
+	) {
+		NetworkApiHeroDungeonPublicViewingEntry api = null;
+		if (isEntry) {
+			api = new NetworkApiHeroDungeonPublicViewingEntry();
+			api.dungeonId = dungeonId;
+			api.floorId = floorId;
+			api.appearId = appearId;
+		}
+		setFadeType(FADE_TYPE.CAPTURE);
+		moveTo(isLoading ? "LoadingGameMain" : "PublicViewing", api, onSwitch, null, isSave, MOVE_TYPE.REPLACE);
+	}
+
+	//==========================================================================
 	// public affecter
 	//============================================================
 	// 遷移タイプ設定
@@ -322,6 +452,24 @@ public class SectionManager : SingletonBaseWithGameObject<SectionManager> {
 	//==========================================================================
 	// private methods
 	//============================================================
+	private void moveTo(
+		string sceneName,
+		AbstractNetworkApi networkApi,
+		Action onSwitch,
+		DataManager.PullParam[] pullParams,
+		bool isSave,
+		MOVE_TYPE moveType
+	) {
+		var param = new SectionParam();
+		param.nextSceneName = sceneName;
+		param.networkApi = networkApi;
+		param.onSwitch = onSwitch;
+		param.pullParams = pullParams;
+		param.isSave = isSave;
+		param.moveType = moveType;
+		moveSection(param);
+	}
+
 	private void Awake() {
 		_taskFsm.init(new Dictionary<STATE, FSMState>{
 			{STATE.IDLE, null},
