@@ -102,7 +102,7 @@ public class ErrorController : SingletonBase<ErrorController>
 		// preAndPostProcess before the dialog is closed.
 		if( !ERROR_EXEC_LIST.ContainsKey( error ) || (ERROR_EXEC)ERROR_EXEC_LIST[ error ] != ERROR_EXEC.NO_RETURN )
 		{
-			param.button.se = SoundDef.INVALID;
+			param.button.se = SoundDef.SE_COMMON.NONE;
 		}
 		if( option != null )
 		{

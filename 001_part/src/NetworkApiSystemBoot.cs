@@ -30,7 +30,7 @@ public class NetworkApiSystemBoot : AbstractNetworkAuthApi
 		NetworkRequest request = base.createRequest();
 		// The app version sent is fixed in the code, and the device type is always Android.
 		request.setUrlParam<string>(APPRI_VERSION_PARAM_KEY, "1.2.3");
-		request.setUrlParam<string>(DEVICE_TYPE_PARAM_KEY, ((int)DEVICE_TYPE.ANDROID).ToString());
+		request.setUrlParam<string>(DEVICE_TYPE_PARAM_KEY, ((int)Device.TYPE.ANDROID).ToString());
 		return request;
 	}
 }

@@ -35,6 +35,22 @@ public static class Sys {
 	}
 
 
+	/// <summary>
+	/// Reports an error the way a failed assert does.
+	/// </summary>
+	public static void err( string message ) {
+		SmartBeat.SmartBeat.throwError( message );
+	}
+
+
+	/// <summary>
+	/// Reports a failure the way a failed assert does.
+	/// </summary>
+	public static void failedf( string message ) {
+		SmartBeat.SmartBeat.throwError( message );
+	}
+
+
 	public static void addLogCallback( Application.LogCallback cb )	{
 		if ( cb == null )  {
 			return;
