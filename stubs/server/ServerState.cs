@@ -1,0 +1,750 @@
+// Part of the game server's stand-in (see GameServer.cs): the accounts, sessions and what each API
+// path does to them. A player is kept in the shape the client reads from body.player (Player,
+// PlayerCharacter, DungeonPlay deserializeServerSave), so an answer hands out the state itself.
+// Ids come from the project's master tables (ServerMaster); rules that only the real server knows
+// (battle rewards, gacha odds, starter decks, floor layouts) are not made up: such calls answer with
+// what the request and the state allow.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+
+public class NativeSession
+{
+	public string id;
+	public string uuid;
+	public string sharedKey;
+	public int[] packReplaceTable;
+}
+
+public class Session
+{
+	public string id;
+	public Account account;
+	public NativeSession native;
+}
+
+public class Account
+{
+	public string uuid;
+	public uint playerId;
+	public string inviteCode;
+	public uint inviteCount;
+	public string localSaveCryptKey;
+	public string saveDataBackup;
+	public string notificationId;
+	public Dictionary<string, object> player;
+	public uint nextUid = 1;
+	public uint nextGiftId = 1;
+}
+
+public class ApiResult
+{
+	public uint errorCode;
+	public string errorMessage;
+	public Dictionary<string, object> body = new Dictionary<string, object>();
+}
+
+public class ServerState
+{
+	const int INVITE_COUNT_MAX = 10;
+	const int DECK_COUNT_MAX = 4;	// PlayerCharacter.DECK_COUNT_MAX
+	const int CHARACTER_COUNT_MAX = 5;	// Player's character slots
+	const string TIME_FORMAT = "yyyy-MM-dd HH:mm:ss";
+
+	// the paths of AbstractNetworkAuthApi's own subclasses: the auth key and table crypt them
+	static readonly HashSet<string> AUTH_PATHS = new HashSet<string> {
+		"app/api/system/boot", "app/api/auth/create_nativetoken", "app/api/auth/login", "app/api/auth/create",
+		"debug/api/auth/create", "debug/api/auth/login", "app/api/auth/get_update_login_url", "app/api/auth/update_login",
+		"app/api/auth/savedata_restore", "app/api/auth/close_support", "app/api/auth/get_register_url",
+	};
+
+	public static bool isAuthApi(string path)
+	{
+		return AUTH_PATHS.Contains(path);
+	}
+
+	ServerMaster _master;
+	HashSet<string> _nativeTokens = new HashSet<string>();
+	List<NativeSession> _natives = new List<NativeSession>();
+	Dictionary<string, Session> _sessions = new Dictionary<string, Session>();
+	Dictionary<string, Account> _accounts = new Dictionary<string, Account>();
+	uint _nextPlayerId = 1;
+	uint _nextBridgeTransId = 1;
+	Dictionary<string, Func<Call, ApiResult>> _handlers;
+
+	class Call
+	{
+		public Dictionary<string, string> param;
+		public Session session;
+		public Account account { get { return session.account; } }
+		public string get(string key) { string v; return param.TryGetValue(key, out v) ? v : null; }
+		public uint getUint(string key) { uint v; return uint.TryParse(get(key), out v) ? v : 0; }
+		public int getInt(string key) { int v; return int.TryParse(get(key), out v) ? v : 0; }
+		public List<uint> getUints(string key)
+		{
+			List<uint> ret = new List<uint>();
+			string s = get(key);
+			if (string.IsNullOrEmpty(s)) return ret;
+			foreach (string part in s.Split(',')) {
+				uint v;
+				if (uint.TryParse(part.Trim(), out v)) ret.Add(v);
+			}
+			return ret;
+		}
+	}
+
+	public ServerState(ServerMaster master)
+	{
+		_master = master;
+		_handlers = createHandlers();
+	}
+
+	public IEnumerable<NativeSession> nativeSessions { get { return _natives; } }
+
+	public Session getSession(string id)
+	{
+		Session s;
+		return _sessions.TryGetValue(id, out s) ? s : null;
+	}
+
+	/// <summary>
+	/// native/session: a native token handed out by auth/create_nativetoken, once, for a UUID.
+	/// </summary>
+	public NativeSession createNativeSession(string uuid, string nativeToken)
+	{
+		if (string.IsNullOrEmpty(uuid) || nativeToken == null || !_nativeTokens.Remove(nativeToken)) return null;
+		NativeSession native = new NativeSession {
+			id = randomText(32), uuid = uuid, sharedKey = randomText(32), packReplaceTable = randomTable(),
+		};
+		_natives.Add(native);
+		return native;
+	}
+
+	public ApiResult call(string path, Dictionary<string, string> param, Session session)
+	{
+		Func<Call, ApiResult> handler;
+		if (!_handlers.TryGetValue(path, out handler)) return error(GameServer.ERROR_INVALID_REQUEST_PARAM, "unknown api " + path);
+		return handler(new Call { param = param, session = session });
+	}
+
+	// ------------------------------------------------------------
+	Dictionary<string, Func<Call, ApiResult>> createHandlers()
+	{
+		Dictionary<string, Func<Call, ApiResult>> h = new Dictionary<string, Func<Call, ApiResult>>();
+		const string A = "app/api/";
+
+		// --- auth (auth key) ---
+		h[A + "system/boot"] = c => answer("system", new Dictionary<string, object>());
+		h[A + "auth/create_nativetoken"] = c => {
+			string token = randomText(40);
+			_nativeTokens.Add(token);
+			return answer("auth", new Dictionary<string, object> { { "nativeToken", token } });
+		};
+		h[A + "auth/create"] = c => create(c, c.get("native_session_id") == null ? null : nativeUuid(c.get("native_session_id")));
+		h[A + "auth/login"] = c => login(c, c.get("native_session_id") == null ? null : nativeUuid(c.get("native_session_id")));
+		h["debug/api/auth/create"] = c => nativeUuid(c.get("native_session_id")) == null ? badSession() : create(c, c.get("uuid"));
+		h["debug/api/auth/login"] = c => nativeUuid(c.get("native_session_id")) == null ? badSession() : login(c, c.get("uuid"));
+		h[A + "auth/update_login"] = c => restore(c);
+		h[A + "auth/savedata_restore"] = c => restore(c);
+		// web pages of the real service (take-over, register, repayment): the stand-in has none
+		h[A + "auth/get_update_login_url"] = c => error(GameServer.ERROR_INVALID_OPERATION, "no take-over page");
+		h[A + "auth/get_register_url"] = c => error(GameServer.ERROR_INVALID_OPERATION, "no register page");
+		h[A + "auth/close_support"] = c => error(GameServer.ERROR_INVALID_OPERATION, "service has not ended");
+
+		// --- game (shared key, session) ---
+		h[A + "auth/get_deposit_detail"] = c => answer("auth", new Dictionary<string, object> {
+			{ "depositDetail", new Dictionary<string, object> { { "total", stone(c) }, { "paid", 0u }, { "free", stone(c) } } } });
+		h[A + "auth/get_support_param"] = c => error(GameServer.ERROR_INVALID_OPERATION, "no support page");
+		h[A + "auth/set_notification_data"] = c => { c.account.notificationId = c.get("notification_id"); return ok(); };
+		h[A + "auth/savedata_backup"] = c => { c.account.saveDataBackup = c.get("saveData"); return ok(); };
+		h[A + "data/get"] = c => {
+			ApiResult r = ok();
+			foreach (string type in (c.get("types") ?? "").Split(',')) addSection(r, c, type.Trim());
+			return r;
+		};
+		h[A + "session/keep_alive"] = c => ok();
+		h[A + "news/get_list"] = c => answer("news", new List<object>());
+		h[A + "news/get_detail"] = c => error(GameServer.ERROR_INVALID_ARGUMENT, "no such news");
+		h[A + "banner/get_detail"] = c => error(GameServer.ERROR_INVALID_ARGUMENT, "no such banner");
+		h[A + "world_map/entry"] = c => sections(c, "player", "dungeon", "ranking", "banner");
+		h[A + "world_map/delete_master_medal"] = c => {
+			items(c).RemoveAll(i => effectType(num((Dictionary<string, object>)i, "itemId")) == 7);	// MasterItem.EFFECT_TYPE.MASTER_MEDAL
+			return sections(c, "player");
+		};
+		h[A + "rankers_union_base/entry"] = c => {
+			ApiResult r = sections(c, "player", "ranking");
+			List<object> players = (List<object>)r.body["player"];
+			foreach (Account other in _accounts.Values) {
+				if (other != c.account && chars(other.player).Count > 0) players.Add(realPlayer(other));
+			}
+			return r;
+		};
+		h[A + "rankers_union_base/entry_ranking_board"] = c => sections(c, "ranking");
+		h[A + "rankers_union_base/receive_medal"] = c => sections(c, "player", "ranking");
+		h[A + "rankers_union_base/recover"] = c => {
+			Dictionary<string, object> ch = current(c);
+			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
+			ch["hp"] = ServerMaster.toUint(_master.find("Player/MasterLevel", "level", num(ch, "level").ToString()), "hp", num(ch, "hp"));
+			return sections(c, "player");
+		};
+		h[A + "ranking/get_current"] = c => sections(c, "ranking");
+		h[A + "ranking/get_fixed"] = c => sections(c, "ranking");
+
+		// --- characters, decks, cards, items, gifts ---
+		h[A + "character/add"] = addCharacter;
+		h[A + "character/set_class"] = c => {
+			Dictionary<string, object> ch = current(c);
+			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
+			uint classId = c.getUint("class_id"), grade = c.getUint("class_grade");
+			if (!list(ch, "classes").Cast<Dictionary<string, object>>().Any(k => num(k, "classId") == classId && num(k, "classGrade") == grade)) {
+				return error(GameServer.ERROR_INVALID_ARGUMENT, "class not possessed");
+			}
+			Dictionary<string, object> avatar = (Dictionary<string, object>)ch["avatar"];
+			avatar["classId"] = classId;
+			avatar["classGrade"] = grade;
+			avatar["classPattern"] = c.getUint("class_pattern");
+			avatar["classSeason"] = c.getUint("season");
+			if (c.get("accessories") != null) avatar["accessories"] = c.get("accessories");
+			return sections(c, "player");
+		};
+		h[A + "deck/update"] = c => {
+			Dictionary<string, object> ch = current(c);
+			int deckId = c.getInt("deck_id");
+			if (ch == null || deckId < 0 || deckId >= DECK_COUNT_MAX) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such deck");
+			List<uint> uids = c.getUints("ids");
+			if (uids.Any(u => findCard(c, u) == null)) return error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed");
+			Dictionary<string, object> deck = (Dictionary<string, object>)list(ch, "decks")[deckId];
+			deck["name"] = c.get("name") ?? "";
+			deck["cards"] = uids.Select(u => (object)u.ToString()).ToList();
+			return sections(c, "player");
+		};
+		h[A + "card/sell"] = c => {
+			List<uint> uids = c.getUints("uids");
+			if (uids.Count == 0 || uids.Any(u => findCard(c, u) == null)) return error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed");
+			uint money = num(c.account.player, "money");
+			foreach (uint uid in uids) {
+				Dictionary<string, object> card = findCard(c, uid);
+				money += ServerMaster.toUint(_master.find("Card/MasterCardBase", "cardId", num(card, "cardId").ToString()), "price");
+				cards(c).Remove(card);
+				foreach (Dictionary<string, object> ch in chars(c.account.player)) {
+					foreach (Dictionary<string, object> deck in list(ch, "decks")) list(deck, "cards").Remove(uid.ToString());
+				}
+			}
+			c.account.player["money"] = money;
+			return sections(c, "player");
+		};
+		h[A + "card/shuffle"] = c => c.getUints("uids").Any(u => findCard(c, u) == null) ? error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed") : sections(c, "player");
+		h[A + "card/use"] = c => findCard(c, c.getUint("uid")) == null && findTemp(c, "tempCards", "uid", c.getUint("uid")) == null
+			? error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed") : sections(c, "player");
+		h[A + "item/use"] = c => {
+			uint count = Math.Max(1u, c.getUint("count"));
+			Dictionary<string, object> item = items(c).Cast<Dictionary<string, object>>().FirstOrDefault(i => num(i, "itemId") == c.getUint("item_id"));
+			if (item == null || num(item, "count") < count) return error(GameServer.ERROR_INVALID_ARGUMENT, "item not possessed");
+			item["count"] = num(item, "count") - count;
+			return sections(c, "player");
+		};
+		h[A + "gift/receive"] = c => {
+			foreach (uint giftId in c.getUints("gift_ids")) {
+				Dictionary<string, object> gift = findGift(c, giftId);
+				if (gift == null || num(gift, "received") != 0) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such gift");
+				if (num(gift, "contentType") == 2) return error(GameServer.ERROR_INVALID_OPERATION, "privilege gift");	// Gift.TYPE.PRIVILEGE: receive_privilege
+				give(c, num(gift, "contentType"), num(gift, "contentId"), num(gift, "count"));
+				gift["received"] = 1u;
+			}
+			return sections(c, "player");
+		};
+		h[A + "gift/delete"] = c => {
+			foreach (uint giftId in c.getUints("gift_ids")) {
+				Dictionary<string, object> gift = findGift(c, giftId);
+				if (gift == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such gift");
+				list(c.account.player, "gifts").Remove(gift);
+			}
+			return sections(c, "player");
+		};
+		h[A + "gift/receive_privilege"] = c => {
+			Dictionary<string, object> gift = findGift(c, c.getUint("gift_id"));
+			Dictionary<string, object> ch = current(c);
+			if (gift == null || ch == null || num(gift, "received") != 0 || num(gift, "contentType") != 2) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such gift");
+			addClass(ch, c.getUint("class_id"), c.getUint("grade"), c.getUint("pattern"));
+			gift["received"] = 1u;
+			return sections(c, "player");
+		};
+		h[A + "gacha/entry"] = c => sections(c, "gacha", "banner");
+		h[A + "gacha/execute"] = c => error(GameServer.ERROR_INVALID_ARGUMENT, "no such gacha");
+		h[A + "lost/update_completed"] = c => {
+			foreach (Dictionary<string, string> series in _master.rows("Lost/MasterSeries")) {
+				uint seriesId = ServerMaster.toUint(series, "seriesId");
+				List<uint> needed = _master.rows("Lost/MasterLost").Where(l => ServerMaster.toUint(l, "seriesId") == seriesId).Select(l => ServerMaster.toUint(l, "lostId")).ToList();
+				bool completed = needed.Count > 0 && needed.All(id => list(c.account.player, "losts").Cast<Dictionary<string, object>>().Any(l => num(l, "lostId") == id && num(l, "count") > 0));
+				if (!completed) continue;
+				Dictionary<string, object> entry = list(c.account.player, "serieses").Cast<Dictionary<string, object>>().FirstOrDefault(s => num(s, "seriesId") == seriesId);
+				if (entry == null) {
+					entry = new Dictionary<string, object> { { "seriesId", seriesId }, { "isCompleteViewed", false }, { "isNew", true } };
+					list(c.account.player, "serieses").Add(entry);
+				}
+				entry["completed"] = true;
+			}
+			return sections(c, "player");
+		};
+		h[A + "serial_code/receive"] = c => error(201, "invalid serial code");	// the stand-in hands out no serial codes
+
+		// --- shop ---
+		h[A + "shop/update"] = c => sections(c, "player");
+		h[A + "shop/buy"] = c => {
+			Dictionary<string, string> sale = _master.find("Shop/MasterShopSaleItem", "saleitemId", c.get("sale_item_id"));
+			if (sale == null) return error(501, "no such sale item");
+			uint price = ServerMaster.toUint(sale, "price");
+			if (stone(c) < price) return error(GameServer.ERROR_INVALID_OPERATION, "not enough stones");
+			c.account.player["stone"] = stone(c) - price;
+			uint packId = ServerMaster.toUint(sale, "itemPackId");
+			foreach (Dictionary<string, string> content in _master.rows("Shop/MasterShopItemPack").Where(p => ServerMaster.toUint(p, "itemPackId") == packId)) {
+				give(c, ServerMaster.toUint(content, "contentType"), ServerMaster.toUint(content, "contentId"), ServerMaster.toUint(content, "count", 1));
+			}
+			List<object> packs = list(c.account.player, "shopItemPacks");
+			Dictionary<string, object> bought = packs.Cast<Dictionary<string, object>>().FirstOrDefault(p => num(p, "saleItemId") == ServerMaster.toUint(sale, "saleitemId"));
+			if (bought == null) packs.Add(bought = new Dictionary<string, object> { { "saleItemId", ServerMaster.toUint(sale, "saleitemId") }, { "buyCount", 0u } });
+			bought["buyCount"] = num(bought, "buyCount") + 1;
+			return sections(c, "player");
+		};
+		h[A + "shop/register_birth"] = c => {
+			DateTime now = DateTime.UtcNow;
+			int year = c.getInt("year"), month = c.getInt("month");
+			if (year <= 0 || month < 1 || month > 12) return error(GameServer.ERROR_INVALID_ARGUMENT, "invalid birth");
+			int age = now.Year - year - (now.Month < month ? 1 : 0);
+			c.account.player["chargeMoney"] = new Dictionary<string, object> {
+				{ "birthYear", (uint)year }, { "birthMonth", (uint)month }, { "age", (uint)Math.Max(0, age) }, { "usedMonth", 0u }, { "limitMonth", 0u },
+			};
+			return sections(c, "player");
+		};
+		h[A + "shop/deposit_create"] = c => { c.account.player["bridgeTransId"] = _nextBridgeTransId++; return sections(c, "player"); };
+		// a purchase the stand-in cannot verify is not paid
+		h[A + "shop/deposit_update_android"] = c => error(GameServer.ERROR_INVALID_DATA, "purchase not verified");
+
+		// --- tutorial ---
+		h[A + "tutorial/up_tutorial"] = c => { setTutorial(c.account.player, c.getUint("tutorial")); return sections(c, "player"); };
+		h[A + "tutorial/add_luck_max"] = c => changeCurrent(c, ch => ch["luckMax"] = num(ch, "luckMax") + c.getUint("value"));
+		h[A + "tutorial/sub_hp"] = c => changeCurrent(c, ch => ch["hp"] = num(ch, "hp") - Math.Min(num(ch, "hp"), c.getUint("value")));
+
+		// --- dungeon ---
+		h[A + "dungeon/entry"] = c => {
+			Dictionary<string, object> ch = current(c);
+			uint dungeonId = c.getUint("dungeon_id");
+			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
+			if (!_master.has("Dungeon/MasterDungeon", "dungeonId", dungeonId)) return error(101, "no such dungeon");	// DUNGEON_CLOSED
+			uint appearId = c.getUint("dungeon_appear_id");
+			ch["dungeonPlay"] = new Dictionary<string, object> {
+				{ "dungeonId", dungeonId }, { "floorId", c.getUint("floor_id") }, { "pointId", 0u }, { "appearId", appearId },
+				{ "groupId", c.account.playerId }, { "inviteCode", c.account.inviteCode + "-" + dungeonId }, { "inviteCharacterCode", "" },
+			};
+			characterDungeon(ch, dungeonId, appearId)["isAccepted"] = true;
+			return sections(c, "player", "dungeon");
+		};
+		h[A + "dungeon/entry_from_invite"] = c => {
+			Dictionary<string, object> host = findInvite(c.get("invite_code"));
+			Dictionary<string, object> ch = current(c);
+			if (host == null) return error(104, "invalid invite code");
+			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
+			Dictionary<string, object> play = new Dictionary<string, object>(dungeonPlay(host));
+			play["pointId"] = 0u;
+			play["inviteCharacterCode"] = host["characterCode"];
+			ch["dungeonPlay"] = play;
+			ch["dungeonInviteCharacterCode"] = host["characterCode"];
+			return sections(c, "player", "dungeon");
+		};
+		h[A + "dungeon/get_invite_detail"] = c => {
+			Dictionary<string, object> host = findInvite(c.get("invite_code"));
+			if (host == null) return error(104, "invalid invite code");
+			Dictionary<string, object> ch = current(c);
+			if (ch != null) ch["dungeonInviteCharacterCode"] = host["characterCode"];
+			ApiResult r = sections(c, "player");
+			Account owner = _accounts.Values.First(a => chars(a.player).Contains(host));
+			if (owner != c.account) ((List<object>)r.body["player"]).Add(realPlayer(owner));
+			return r;
+		};
+		h[A + "dungeon/entry_next_floor"] = c => inDungeon(c, (ch, play) => {
+			uint floorCount = ServerMaster.toUint(_master.find("Dungeon/MasterDungeon", "dungeonId", num(play, "dungeonId").ToString()), "floorCount", uint.MaxValue);
+			if (num(play, "floorId") + 1 > floorCount) return error(102, "no next floor");	// DUNGEON_ENDED
+			play["floorId"] = num(play, "floorId") + 1;
+			play["pointId"] = 0u;
+			return sections(c, "player", "dungeon");
+		});
+		h[A + "dungeon/move"] = c => inDungeon(c, (ch, play) => {
+			List<uint> points = c.getUints("point_ids");
+			if (points.Count == 0) return error(GameServer.ERROR_INVALID_ARGUMENT, "no point");
+			play["pointId"] = points[points.Count - 1];
+			return sections(c, "player", "dungeon");
+		});
+		h[A + "dungeon/update_status"] = c => inDungeon(c, (ch, play) => { updateStatus(c, ch, play); return sections(c, "player"); });
+		h[A + "dungeon/create_action_log"] = c => inDungeon(c, (ch, play) => { updateStatus(c, ch, play); return sections(c, "player", "dungeon"); });
+		h[A + "dungeon/set_request"] = c => inDungeon(c, (ch, play) => { ch["dungeonRequest"] = new Dictionary<string, object> { { "type", c.getUint("type") } }; return sections(c, "player"); });
+		h[A + "dungeon/clear_request"] = c => inDungeon(c, (ch, play) => { ch["dungeonRequest"] = new Dictionary<string, object> { { "type", 0u } }; return sections(c, "player"); });
+		h[A + "dungeon/finish"] = c => leaveDungeon(c, true);
+		h[A + "dungeon/escape"] = c => leaveDungeon(c, true);
+		h[A + "dungeon/give_up"] = c => leaveDungeon(c, false);
+		h[A + "dungeon/give_up_battle"] = c => leaveDungeon(c, false);
+		h[A + "dungeon/keep_alive"] = c => inDungeon(c, (ch, play) => ok());
+		foreach (string path in new[] {
+			"turn_start", "turn_end", "share_point", "limit_open_point", "reflect_action_log", "create_replys", "receive_replys",
+			"receive_heritage", "battle_start", "kill_enemy", "escape_battle", "eliminate", "exit_mission", "event_condition",
+			"event_cure", "event_heal_area", "event_luck_up_area", "event_luck_down_area", "event_random", "event_shorten_reload",
+			"event_survey", "event_treasure_box", "event_locked_treasure_box_force_open", "update_treasure_box", "event_buff_area",
+			"event_debuff_trap", "get_result",
+		}) {
+			// what these change is the real server's dungeon rules: they answer the play as it stands
+			h[A + "dungeon/" + path] = c => inDungeon(c, (ch, play) => sections(c, "player", "dungeon"));
+		}
+		foreach (string path in new[] { "enemy/floor_skill_buff", "enemy/floor_skill_set_event", "enemy/floor_skill_warp_player", "hero_dungeon/public_viewing_update" }) {
+			h[A + path] = c => inDungeon(c, (ch, play) => sections(c, "player", "dungeon"));
+		}
+		h[A + "hero_dungeon/public_viewing_entry"] = c => _master.has("Dungeon/MasterDungeon", "dungeonId", c.getUint("dungeon_id"))
+			? sections(c, "player", "dungeon") : error(108, "no hero dungeon");
+		h[A + "hero_dungeon/public_viewing_exit"] = c => sections(c, "player");
+		h[A + "hero_dungeon/finish"] = c => leaveDungeon(c, false);
+		return h;
+	}
+
+	// ------------------------------------------------------------
+	// accounts
+	string nativeUuid(string nativeSessionId)
+	{
+		NativeSession native = _natives.FirstOrDefault(n => n.id == nativeSessionId);
+		return native == null ? null : native.uuid;
+	}
+
+	ApiResult create(Call c, string uuid)
+	{
+		if (uuid == null) return badSession();
+		if (_accounts.ContainsKey(uuid)) return error(GameServer.ERROR_DUPLICATE_ACCOUNT, "duplicate account");
+		string invite = c.get("invite_code");
+		Account inviter = null;
+		if (!string.IsNullOrEmpty(invite)) {
+			inviter = _accounts.Values.FirstOrDefault(a => a.inviteCode == invite);
+			if (inviter == null || inviter.inviteCount >= INVITE_COUNT_MAX) return error(301, "invalid invite code");
+		}
+		if (inviter != null) inviter.inviteCount++;
+		Account account = new Account {
+			uuid = uuid, playerId = _nextPlayerId++, inviteCode = randomText(8).ToUpperInvariant(), localSaveCryptKey = randomText(32),
+		};
+		account.player = new Dictionary<string, object> {
+			{ "playerId", account.playerId }, { "owner", true }, { "stone", 0u }, { "money", 0u },
+			{ "cards", new List<object>() }, { "items", new List<object>() }, { "losts", new List<object>() },
+			{ "serieses", new List<object>() }, { "gifts", new List<object>() }, { "shopItemPacks", new List<object>() },
+			{ "characters", new List<object>() },
+		};
+		setTutorial(account.player, 0);
+		_accounts.Add(uuid, account);
+		return login(c, uuid);
+	}
+
+	ApiResult login(Call c, string uuid)
+	{
+		if (uuid == null) return badSession();
+		Account account;
+		if (!_accounts.TryGetValue(uuid, out account)) return error(GameServer.ERROR_INVALID_DATA, "no account");
+		NativeSession native = _natives.FirstOrDefault(n => n.id == c.get("native_session_id"));
+		foreach (string old in _sessions.Where(p => p.Value.account == account).Select(p => p.Key).ToList()) _sessions.Remove(old);
+		Session session = new Session { id = randomText(32), account = account, native = native };
+		_sessions.Add(session.id, session);
+		c.session = session;
+		ApiResult r = sections(c, "auth", "player");
+		return r;
+	}
+
+	// auth/update_login, auth/savedata_restore: the backup that auth/savedata_backup left
+	ApiResult restore(Call c)
+	{
+		string uuid = nativeUuid(c.get("native_session_id"));
+		if (uuid == null) return badSession();
+		Account account;
+		if (!_accounts.TryGetValue(uuid, out account) || account.saveDataBackup == null) return error(401, "nothing to take over");
+		return answer("auth", new Dictionary<string, object> { { "saveData", account.saveDataBackup } });
+	}
+
+	Dictionary<string, object> authSection(Session session)
+	{
+		return new Dictionary<string, object> {
+			{ "sessionId", session.id },
+			{ "packReplaceTable", string.Join(",", session.native.packReplaceTable) },
+			{ "localSaveCryptKey", session.account.localSaveCryptKey },
+			{ "inviteCode", session.account.inviteCode },
+			{ "inviteCount", session.account.inviteCount },
+			{ "inviteCountMax", (uint)INVITE_COUNT_MAX },
+		};
+	}
+
+	// another account as the client sees it: no owner flag, its characters' public part
+	Dictionary<string, object> realPlayer(Account other)
+	{
+		List<object> characters = new List<object>();
+		foreach (Dictionary<string, object> ch in chars(other.player)) {
+			characters.Add(new Dictionary<string, object> {
+				{ "characterCode", ch["characterCode"] }, { "name", ch["name"] }, { "level", ch["level"] }, { "avatar", ch["avatar"] },
+			});
+		}
+		return new Dictionary<string, object> { { "playerId", other.playerId }, { "characters", characters } };
+	}
+
+	void setTutorial(Dictionary<string, object> player, uint tutorialId)
+	{
+		uint last = _master.rows("Tutorial/MasterTutorial").Select(r => ServerMaster.toUint(r, "id")).DefaultIfEmpty(0u).Max();
+		player["tutorialId"] = tutorialId;
+		player["isTutorialEnd"] = tutorialId >= last;
+	}
+
+	// ------------------------------------------------------------
+	// sections
+	ApiResult sections(Call c, params string[] names)
+	{
+		ApiResult r = ok();
+		foreach (string name in names) addSection(r, c, name);
+		return r;
+	}
+
+	void addSection(ApiResult r, Call c, string name)
+	{
+		switch (name) {
+		case "auth": r.body["auth"] = authSection(c.session); break;
+		case "player": r.body["player"] = new List<object> { c.account.player }; break;
+		case "dungeon":
+			List<object> dungeons = new List<object>();
+			foreach (Dictionary<string, object> ch in chars(c.account.player)) {
+				Dictionary<string, object> play = dungeonPlay(ch);
+				if (play == null || num(play, "dungeonId") == 0) continue;
+				if (dungeons.Cast<Dictionary<string, object>>().Any(d => num(d, "dungeonId") == num(play, "dungeonId"))) continue;
+				DateTime now = DateTime.UtcNow;
+				// the floors' layouts are the real server's: a floor the stand-in opens has no points
+				dungeons.Add(new Dictionary<string, object> {
+					{ "dungeonId", play["dungeonId"] }, { "appearId", play["appearId"] },
+					{ "startTime", now.Date.ToString(TIME_FORMAT) }, { "closeTime", now.Date.AddDays(1).ToString(TIME_FORMAT) },
+					{ "floors", new List<object> { new Dictionary<string, object> {
+						{ "floorId", play["floorId"] }, { "timestamp", now.ToString(TIME_FORMAT) }, { "points", new List<object>() }, { "links", new List<object>() },
+					} } },
+				});
+			}
+			r.body["dungeon"] = dungeons;
+			break;
+		case "ranking": r.body["ranking"] = new List<object>(); break;
+		case "news": r.body["news"] = new List<object>(); break;
+		case "system": r.body["system"] = new Dictionary<string, object>(); break;
+		case "banner": r.body["banner"] = new Dictionary<string, object> { { "bannerList", new List<object>() }, { "bannerDetails", new List<object>() } }; break;
+		case "gacha": r.body["gacha"] = new Dictionary<string, object> { { "gachaList", new List<object>() } }; break;
+		}
+	}
+
+	// ------------------------------------------------------------
+	// characters
+	ApiResult addCharacter(Call c)
+	{
+		List<object> characters = chars(c.account.player);
+		if (characters.Count >= CHARACTER_COUNT_MAX) return error(GameServer.ERROR_INVALID_OPERATION, "no free character slot");
+		string name = c.get("name");
+		if (string.IsNullOrEmpty(name)) return error(GameServer.ERROR_INVALID_ARGUMENT, "no name");
+		uint classId = c.getUint("class_id"), grade = c.getUint("class_grade");
+		if (_master.rows("Avatar/MasterClass").Count > 0 && !_master.rows("Avatar/MasterClass").Any(r => ServerMaster.toUint(r, "typeId") == classId && ServerMaster.toUint(r, "grade") == grade)) {
+			return error(GameServer.ERROR_INVALID_ARGUMENT, "no such class");
+		}
+		Dictionary<string, string> level1 = _master.find("Player/MasterLevel", "level", "1");
+		uint hp = ServerMaster.toUint(level1, "hp"), luck = ServerMaster.toUint(level1, "luck");
+		List<object> decks = new List<object>();
+		for (int i = 0; i < DECK_COUNT_MAX; ++i) decks.Add(new Dictionary<string, object> { { "deckId", i }, { "cards", new List<object>() } });
+		Dictionary<string, object> ch = new Dictionary<string, object> {
+			{ "characterCode", c.account.playerId + "-" + (characters.Count + 1) },
+			{ "name", name }, { "level", 1u }, { "exp", 0u }, { "hp", hp }, { "luck", luck }, { "luckMax", luck },
+			{ "avatar", new Dictionary<string, object> {
+				{ "gender", c.getUint("gender") }, { "mouth", c.getUint("mouth") }, { "face", c.getUint("face") }, { "hair", c.getUint("hair") },
+				{ "eye", c.getUint("eye") }, { "personality", c.getUint("personality") }, { "skinColor", c.getUint("skin_color") },
+				{ "hairColor", c.getUint("hair_color") }, { "eyeColor", c.getUint("eye_color") }, { "classSeason", 0u }, { "classRank", 0u },
+				{ "classId", classId }, { "classGrade", grade }, { "classPattern", 1u }, { "accessories", c.get("accessories") ?? "" },
+			} },
+			{ "currentDeckId", 0 }, { "decks", decks }, { "classes", new List<object>() }, { "dungeons", new List<object>() },
+		};
+		addClass(ch, classId, grade, 1);
+		characters.Add(ch);
+		return sections(c, "player");
+	}
+
+	void addClass(Dictionary<string, object> ch, uint classId, uint grade, uint pattern)
+	{
+		List<object> classes = list(ch, "classes");
+		if (classes.Cast<Dictionary<string, object>>().Any(k => num(k, "classId") == classId && num(k, "classGrade") == grade && num(k, "classPattern") == pattern)) return;
+		classes.Add(new Dictionary<string, object> { { "classId", classId }, { "classGrade", grade }, { "classPattern", pattern }, { "season", 0u }, { "rank", 0u } });
+	}
+
+	// the character the client names in "cccode"
+	Dictionary<string, object> current(Call c)
+	{
+		string code = c.get("cccode");
+		return chars(c.account.player).Cast<Dictionary<string, object>>().FirstOrDefault(ch => (string)ch["characterCode"] == code);
+	}
+
+	ApiResult changeCurrent(Call c, Action<Dictionary<string, object>> change)
+	{
+		Dictionary<string, object> ch = current(c);
+		if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
+		change(ch);
+		return sections(c, "player");
+	}
+
+	// ------------------------------------------------------------
+	// dungeon play
+	static Dictionary<string, object> dungeonPlay(Dictionary<string, object> ch)
+	{
+		object play;
+		return ch.TryGetValue("dungeonPlay", out play) ? (Dictionary<string, object>)play : null;
+	}
+
+	Dictionary<string, object> characterDungeon(Dictionary<string, object> ch, uint dungeonId, uint appearId)
+	{
+		List<object> dungeons = list(ch, "dungeons");
+		Dictionary<string, object> d = dungeons.Cast<Dictionary<string, object>>().FirstOrDefault(x => num(x, "dungeonId") == dungeonId);
+		if (d == null) {
+			dungeons.Add(d = new Dictionary<string, object> { { "dungeonId", dungeonId }, { "isOpened", true }, { "isEnabled", true } });
+		}
+		d["appearId"] = appearId;
+		return d;
+	}
+
+	ApiResult inDungeon(Call c, Func<Dictionary<string, object>, Dictionary<string, object>, ApiResult> action)
+	{
+		Dictionary<string, object> ch = current(c);
+		Dictionary<string, object> play = ch == null ? null : dungeonPlay(ch);
+		if (play == null || num(play, "dungeonId") == 0) return error(107, "not in a dungeon");	// DUNGEON_SESSION_EXPIRED
+		return action(ch, play);
+	}
+
+	// hp, exp and luck as the client reports them after its own dungeon rules
+	void updateStatus(Call c, Dictionary<string, object> ch, Dictionary<string, object> play)
+	{
+		if (c.get("hp") != null) ch["hp"] = c.getUint("hp");
+		if (c.get("exp") != null) ch["exp"] = c.getUint("exp");
+		if (c.get("luck") != null) ch["luck"] = c.getUint("luck");
+		if (c.get("point_id") != null) play["pointId"] = c.getUint("point_id");
+	}
+
+	// finish and escape keep what the client says it carried out ("id,count,..."); giving up keeps nothing
+	ApiResult leaveDungeon(Call c, bool keep)
+	{
+		return inDungeon(c, (ch, play) => {
+			if (keep) {
+				foreach (KeyValuePair<uint, uint> p in pairs(c.get("cards"))) give(c, 4, p.Key, p.Value);
+				foreach (KeyValuePair<uint, uint> p in pairs(c.get("items"))) give(c, 3, p.Key, p.Value);
+				foreach (KeyValuePair<uint, uint> p in pairs(c.get("losts"))) give(c, 5, p.Key, p.Value);
+			}
+			ch["dungeonPlay"] = new Dictionary<string, object> { { "dungeonId", 0u }, { "floorId", 0u }, { "pointId", 0u }, { "appearId", 0u } };
+			return sections(c, "player");
+		});
+	}
+
+	static List<KeyValuePair<uint, uint>> pairs(string s)
+	{
+		List<KeyValuePair<uint, uint>> ret = new List<KeyValuePair<uint, uint>>();
+		if (string.IsNullOrEmpty(s)) return ret;
+		string[] parts = s.Split(',');
+		for (int i = 0; i + 1 < parts.Length; i += 2) {
+			uint id, count;
+			if (uint.TryParse(parts[i], out id) && uint.TryParse(parts[i + 1], out count)) ret.Add(new KeyValuePair<uint, uint>(id, count));
+		}
+		return ret;
+	}
+
+	Dictionary<string, object> findInvite(string inviteCode)
+	{
+		if (string.IsNullOrEmpty(inviteCode)) return null;
+		foreach (Account a in _accounts.Values) {
+			foreach (Dictionary<string, object> ch in chars(a.player)) {
+				Dictionary<string, object> play = dungeonPlay(ch);
+				if (play != null && num(play, "dungeonId") != 0 && (string)play["inviteCode"] == inviteCode) return ch;
+			}
+		}
+		return null;
+	}
+
+	// ------------------------------------------------------------
+	// possessions: contentType as Gift.TYPE (EURO, STONE, PRIVILEGE, ITEM, CARD, LOST)
+	void give(Call c, uint contentType, uint contentId, uint count)
+	{
+		Dictionary<string, object> player = c.account.player;
+		switch (contentType) {
+		case 0: player["money"] = num(player, "money") + count; break;
+		case 1: player["stone"] = num(player, "stone") + count; break;
+		case 3:
+			if (!_master.has("Item/MasterItem", "itemId", contentId)) break;
+			Dictionary<string, object> item = items(c).Cast<Dictionary<string, object>>().FirstOrDefault(i => num(i, "itemId") == contentId);
+			if (item == null) items(c).Add(item = new Dictionary<string, object> { { "itemId", contentId }, { "count", 0u } });
+			item["count"] = num(item, "count") + count;
+			break;
+		case 4:
+			if (!_master.has("Card/MasterCardBase", "cardId", contentId)) break;
+			for (uint i = 0; i < count; ++i) cards(c).Add(new Dictionary<string, object> { { "uid", c.account.nextUid++ }, { "cardId", contentId } });
+			break;
+		case 5:
+			if (!_master.has("Lost/MasterLost", "lostId", contentId)) break;
+			List<object> losts = list(player, "losts");
+			Dictionary<string, object> lost = losts.Cast<Dictionary<string, object>>().FirstOrDefault(l => num(l, "lostId") == contentId);
+			if (lost == null) losts.Add(lost = new Dictionary<string, object> { { "lostId", contentId }, { "count", 0u } });
+			lost["count"] = num(lost, "count") + count;
+			lost["isNew"] = true;
+			break;
+		}
+	}
+
+	uint effectType(uint itemId)
+	{
+		return ServerMaster.toUint(_master.find("Item/MasterItem", "itemId", itemId.ToString()), "effectType");
+	}
+
+	Dictionary<string, object> findCard(Call c, uint uid)
+	{
+		return cards(c).Cast<Dictionary<string, object>>().FirstOrDefault(k => num(k, "uid") == uid);
+	}
+
+	Dictionary<string, object> findTemp(Call c, string key, string idKey, uint id)
+	{
+		Dictionary<string, object> ch = current(c);
+		if (ch == null || !ch.ContainsKey(key)) return null;
+		return list(ch, key).Cast<Dictionary<string, object>>().FirstOrDefault(k => num(k, idKey) == id);
+	}
+
+	Dictionary<string, object> findGift(Call c, uint giftId)
+	{
+		return list(c.account.player, "gifts").Cast<Dictionary<string, object>>().FirstOrDefault(g => num(g, "giftId") == giftId);
+	}
+
+	List<object> cards(Call c) { return list(c.account.player, "cards"); }
+	List<object> items(Call c) { return list(c.account.player, "items"); }
+	uint stone(Call c) { return num(c.account.player, "stone"); }
+
+	static List<object> chars(Dictionary<string, object> player) { return list(player, "characters"); }
+	static List<object> list(Dictionary<string, object> d, string key) { return (List<object>)d[key]; }
+	static uint num(Dictionary<string, object> d, string key)
+	{
+		object v;
+		return d.TryGetValue(key, out v) && v != null ? Convert.ToUInt32(v) : 0;
+	}
+
+	// ------------------------------------------------------------
+	static ApiResult ok() { return new ApiResult(); }
+	static ApiResult answer(string section, object value) { ApiResult r = ok(); r.body[section] = value; return r; }
+	static ApiResult error(uint code, string message) { return new ApiResult { errorCode = code, errorMessage = message, body = null }; }
+	static ApiResult badSession() { return error(GameServer.ERROR_SESSION_EXPIRED, "unknown native session"); }
+
+	static string randomText(int length)
+	{
+		const string CHARS = "abcdefghijklmnopqrstuvwxyz0123456789";
+		StringBuilder sb = new StringBuilder(length);
+		for (int i = 0; i < length; ++i) sb.Append(CHARS[RandomNumberGenerator.GetInt32(CHARS.Length)]);
+		return sb.ToString();
+	}
+
+	static int[] randomTable()
+	{
+		int[] table = Enumerable.Range(0, 32).ToArray();
+		for (int i = table.Length - 1; i > 0; --i) {
+			int j = RandomNumberGenerator.GetInt32(i + 1);
+			int t = table[i]; table[i] = table[j]; table[j] = t;
+		}
+		return table;
+	}
+}
