@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The program's own network code (the NetworkApi classes through NetworkProcessManager, crypt,
+// MessagePack and the game-common checks, the drivers) against the server's stand-in.
+[Collection("engine")]
+public class ServerTests : IDisposable
+{
+	readonly string _folder;
+	readonly List<ErrorManager.ERROR> _errors = new List<ErrorManager.ERROR>();
+
+	public ServerTests()
+	{
+		StandIn.reset();
+		SingletonBase<DataManager>.reset();
+		SingletonBase<ErrorManager>.reset();
+		SingletonBase<ServerSaveDataManager>.reset();
+		_folder = Path.Combine(Path.GetTempPath(), "server-tests-" + Guid.NewGuid().ToString("N"));
+		StandIn.setDataFolder(_folder);
+		string url = GameServer.start();
+		NetworkConfig.URL_ROOT = url;
+		NetworkConfig.URL_BRIDGE_ROOT = url;
+		NetworkConfig.URL_CDN_ROOT = url;
+		SingletonBase<ErrorManager>.getInstance().init((error, option, close) => { _errors.Add(error); close(); });
+		SingletonBaseWithGameObject<ResourceManager>.getInstance();
+		SingletonBaseWithGameObject<NetworkProcessManager>.getInstance();
+		SingletonBase<DataManager>.getInstance();
+	}
+
+	public void Dispose()
+	{
+		GameServer.stop();
+		StandIn.reset();
+		try { Directory.Delete(_folder, true); } catch (IOException) { }
+	}
+
+	// adds the request and runs frames until it has succeeded (true) or failed (false)
+	static bool run(AbstractNetworkApi api)
+	{
+		bool? result = null;
+		api.successConnectCallback = (request, response) => result = true;
+		api.failConnectCallback = (request, response) => result = false;
+		api.addRequest();
+		for (int frame = 0; frame < 3000 && result == null; ++frame) {
+			StandIn.runFrame();
+			Thread.Sleep(2);
+		}
+		Assert.True(result.HasValue, "no answer from " + api.GetType().Name);
+		return result.Value;
+	}
+
+	static Auth auth { get { return SingletonBase<DataManager>.getInstance().auth.get(); } }
+
+	// system/boot, auth/create_nativetoken, the bridge's native/session and auth/create
+	void createAccount()
+	{
+		Assert.True(run(new NetworkApiSystemBoot()));
+		Assert.True(run(new NetworkApiAuthCreateNativeToken()));
+		NetworkApiBridgeCreateNativeSession bridge = new NetworkApiBridgeCreateNativeSession();
+		bridge.uuid = Guid.NewGuid().ToString();
+		bridge.nativeToken = auth.nativeToken;
+		Assert.True(run(bridge));
+		Assert.True(run(new NetworkApiAuthCreate()));
+	}
+
+	[Fact]
+	public void accountIsCreatedLoggedInAndItsDataFillsTheDrivers()
+	{
+		createAccount();
+		DataManager dm = SingletonBase<DataManager>.getInstance();
+		SystemData system = dm.system.getData();
+		Assert.False(system.inReview);
+		Assert.False(system.isEndService);
+		Assert.Equal(DataBundles.revision, system.svrResVer);
+		Assert.Equal(32, auth.sharedCryptKey.Length);
+		Assert.NotNull(auth.nativeSessionId);
+		string created = auth.appSessionId;
+		Assert.NotNull(created);
+		Player mine = dm.player.getMine();
+		Assert.NotNull(mine);
+
+		// login hands out a new session and the shuffle of the shared key, which data/get then uses
+		Assert.True(run(new NetworkApiAuthLogin()));
+		Assert.NotEqual(created, auth.appSessionId);
+		NetworkApiDataGet get = new NetworkApiDataGet();
+		get.addDataType(DataManager.TYPE.PLAYER, DataManager.TYPE.SYSTEM, DataManager.TYPE.NEWS);
+		Assert.True(run(get));
+		Assert.Same(mine, dm.player.getMine());
+		Assert.Single(dm.player.getAll());
+		Assert.Empty(_errors);
+	}
+
+	[Fact]
+	public void aWrongSessionIsRefusedAsExpired()
+	{
+		createAccount();
+		auth.deserializeServerSave(new Dictionary<string, object> { { "sessionId", "not-a-session" } });
+		NetworkApiDataGet get = new NetworkApiDataGet();
+		get.addDataType(DataManager.TYPE.PLAYER);
+		Assert.False(run(get));
+		Assert.Equal(new[] { ErrorManager.ERROR.SESSION_EXPIRED }, _errors);
+	}
+}
