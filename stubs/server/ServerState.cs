@@ -52,6 +52,10 @@ public class ServerState
 	const int DECK_COUNT_MAX = 4;	// PlayerCharacter.DECK_COUNT_MAX
 	const int CHARACTER_COUNT_MAX = 5;	// Player's character slots
 	const string TIME_FORMAT = "yyyy-MM-dd HH:mm:ss";
+	const int PERIOD_DAYS = 30;	// the one period the stand-in runs its dungeons and ranking season over
+	const uint SEASON = 1;
+	const uint APPEAR_ID = 1;
+	const uint REQUIRE_LEVEL = 1;	// AbstractMasterDungeonRequire.REQUIRE_TYPE.LEVEL
 
 	// the paths of AbstractNetworkAuthApi's own subclasses: the auth key and table crypt them
 	static readonly HashSet<string> AUTH_PATHS = new HashSet<string> {
@@ -70,6 +74,7 @@ public class ServerState
 	List<NativeSession> _natives = new List<NativeSession>();
 	Dictionary<string, Session> _sessions = new Dictionary<string, Session>();
 	Dictionary<string, Account> _accounts = new Dictionary<string, Account>();
+	DateTime _started = DateTime.UtcNow;
 	uint _nextPlayerId = 1;
 	uint _nextBridgeTransId = 1;
 	Dictionary<string, Func<Call, ApiResult>> _handlers;
@@ -334,6 +339,9 @@ public class ServerState
 			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
 			if (!_master.has("Dungeon/MasterDungeon", "dungeonId", dungeonId)) return error(101, "no such dungeon");	// DUNGEON_CLOSED
 			uint appearId = c.getUint("dungeon_appear_id");
+			if (appearId != APPEAR_ID) return error(103, "dungeon updated");	// DUNGEON_UPDATED
+			openDungeons(ch);
+			if (!(bool)characterDungeon(ch, dungeonId, appearId)["isOpened"]) return error(110, "dungeon requirements not met");	// DUNGEON_REQUIRE_FAILED
 			ch["dungeonPlay"] = new Dictionary<string, object> {
 				{ "dungeonId", dungeonId }, { "floorId", c.getUint("floor_id") }, { "pointId", 0u }, { "appearId", appearId },
 				{ "groupId", c.account.playerId }, { "inviteCode", c.account.inviteCode + "-" + dungeonId }, { "inviteCharacterCode", "" },
@@ -506,32 +514,101 @@ public class ServerState
 	{
 		switch (name) {
 		case "auth": r.body["auth"] = authSection(c.session); break;
-		case "player": r.body["player"] = new List<object> { c.account.player }; break;
-		case "dungeon":
-			List<object> dungeons = new List<object>();
-			foreach (Dictionary<string, object> ch in chars(c.account.player)) {
-				Dictionary<string, object> play = dungeonPlay(ch);
-				if (play == null || num(play, "dungeonId") == 0) continue;
-				if (dungeons.Cast<Dictionary<string, object>>().Any(d => num(d, "dungeonId") == num(play, "dungeonId"))) continue;
-				DateTime now = DateTime.UtcNow;
-				// the floors' layouts are the real server's: a floor the stand-in opens has no points
-				dungeons.Add(new Dictionary<string, object> {
-					{ "dungeonId", play["dungeonId"] }, { "appearId", play["appearId"] },
-					{ "startTime", now.Date.ToString(TIME_FORMAT) }, { "closeTime", now.Date.AddDays(1).ToString(TIME_FORMAT) },
-					{ "floors", new List<object> { new Dictionary<string, object> {
-						{ "floorId", play["floorId"] }, { "timestamp", now.ToString(TIME_FORMAT) }, { "points", new List<object>() }, { "links", new List<object>() },
-					} } },
-				});
-			}
-			r.body["dungeon"] = dungeons;
+		case "player":
+			foreach (Dictionary<string, object> ch in chars(c.account.player)) openDungeons(ch);
+			r.body["player"] = new List<object> { c.account.player };
 			break;
-		case "ranking": r.body["ranking"] = new List<object>(); break;
+		case "dungeon": r.body["dungeon"] = dungeonSection(c); break;
+		case "ranking": r.body["ranking"] = new List<object> { rankingSeason() }; break;
 		case "news": r.body["news"] = new List<object>(); break;
 		case "system": r.body["system"] = new Dictionary<string, object>(); break;
 		case "banner": r.body["banner"] = new Dictionary<string, object> { { "bannerList", new List<object>() }, { "bannerDetails", new List<object>() } }; break;
 		case "gacha": r.body["gacha"] = new Dictionary<string, object> { { "gachaList", new List<object>() } }; break;
 		}
 	}
+
+	// every dungeon of the master, open through the stand-in's one period; the floor a character of
+	// this account plays is sent with it (floor layouts are the real server's: it has no points)
+	List<object> dungeonSection(Call c)
+	{
+		List<object> dungeons = new List<object>();
+		foreach (Dictionary<string, string> m in _master.rows("Dungeon/MasterDungeon")) {
+			uint dungeonId = ServerMaster.toUint(m, "dungeonId");
+			if (dungeonId == 0 || dungeons.Cast<Dictionary<string, object>>().Any(d => num(d, "dungeonId") == dungeonId)) continue;
+			List<object> floors = new List<object>();
+			foreach (Dictionary<string, object> ch in chars(c.account.player)) {
+				Dictionary<string, object> play = dungeonPlay(ch);
+				if (play == null || num(play, "dungeonId") != dungeonId || floors.Cast<Dictionary<string, object>>().Any(f => num(f, "floorId") == num(play, "floorId"))) continue;
+				floors.Add(new Dictionary<string, object> {
+					{ "floorId", play["floorId"] }, { "timestamp", DateTime.UtcNow.ToString(TIME_FORMAT) }, { "points", new List<object>() }, { "links", new List<object>() },
+				});
+			}
+			dungeons.Add(new Dictionary<string, object> {
+				{ "dungeonId", dungeonId }, { "appearId", APPEAR_ID }, { "noticeTime", periodStart.ToString(TIME_FORMAT) },
+				{ "startTime", periodStart.ToString(TIME_FORMAT) }, { "closeTime", periodEnd.ToString(TIME_FORMAT) }, { "floors", floors },
+			});
+		}
+		return dungeons;
+	}
+
+	// a character's dungeons: open when the level requirements of MasterDungeonRequire hold (the other
+	// kinds count things only the real server keeps)
+	void openDungeons(Dictionary<string, object> ch)
+	{
+		foreach (Dictionary<string, string> m in _master.rows("Dungeon/MasterDungeon")) {
+			uint dungeonId = ServerMaster.toUint(m, "dungeonId");
+			if (dungeonId == 0) continue;
+			bool open = _master.rows("Dungeon/MasterDungeonRequire").Where(q => ServerMaster.toUint(q, "dungeon_id") == dungeonId && ServerMaster.toUint(q, "require_type") == REQUIRE_LEVEL)
+				.All(q => ServerMaster.toUint(q, "require_param0") <= num(ch, "level"));
+			Dictionary<string, object> d = characterDungeon(ch, dungeonId, APPEAR_ID);
+			d["isOpened"] = open;
+			d["isEnabled"] = open;
+		}
+	}
+
+	// the stand-in's one ranking season, over the same period; every character of every account
+	// takes part, with the points the state holds (the real server's scoring is not rebuilt)
+	Dictionary<string, object> rankingSeason()
+	{
+		List<object> rankings = new List<object>();
+		List<Dictionary<string, object>> all = _accounts.Values.SelectMany(a => chars(a.player).Cast<Dictionary<string, object>>()).ToList();
+		foreach (Dictionary<string, string> m in _master.rows("Ranking/MasterRanking")) {
+			uint rankingId = ServerMaster.toUint(m, "rankingId");
+			List<Dictionary<string, object>> ordered = all.OrderByDescending(ch => rankingPoint(ch, rankingId)).ThenBy(ch => (string)ch["characterCode"]).ToList();
+			List<object> ranks = new List<object>();
+			for (int i = 0; i < ordered.Count; ++i) {
+				uint point = rankingPoint(ordered[i], rankingId);
+				uint rank = (uint)(ordered.FindIndex(ch => rankingPoint(ch, rankingId) == point) + 1);
+				ranks.Add(new Dictionary<string, object> {
+					{ "rank", rank }, { "displayRank", rank }, { "point", point },
+					{ "characterCode", ordered[i]["characterCode"] }, { "characterName", ordered[i]["name"] },
+				});
+				myRanking(ordered[i], rankingId)["rank"] = rank;
+				myRanking(ordered[i], rankingId)["displayRank"] = rank;
+			}
+			rankings.Add(new Dictionary<string, object> { { "rankingId", rankingId }, { "ranks", ranks }, { "joined", (uint)ordered.Count } });
+		}
+		return new Dictionary<string, object> {
+			{ "season", SEASON }, { "startTime", periodStart.ToString(TIME_FORMAT) }, { "endTime", periodEnd.ToString(TIME_FORMAT) },
+			{ "fixed", false }, { "rankings", rankings }, { "rankHighests", new List<object>() },
+		};
+	}
+
+	Dictionary<string, object> myRanking(Dictionary<string, object> ch, uint rankingId)
+	{
+		if (!ch.ContainsKey("rankings")) ch["rankings"] = new List<object>();
+		Dictionary<string, object> r = list(ch, "rankings").Cast<Dictionary<string, object>>().FirstOrDefault(x => num(x, "rankingId") == rankingId);
+		if (r == null) list(ch, "rankings").Add(r = new Dictionary<string, object> { { "rankingId", rankingId }, { "point", 0u } });
+		return r;
+	}
+
+	uint rankingPoint(Dictionary<string, object> ch, uint rankingId)
+	{
+		return num(myRanking(ch, rankingId), "point");
+	}
+
+	DateTime periodStart { get { return _started.Date; } }
+	DateTime periodEnd { get { return _started.Date.AddDays(PERIOD_DAYS); } }
 
 	// ------------------------------------------------------------
 	// characters
@@ -600,7 +677,7 @@ public class ServerState
 		List<object> dungeons = list(ch, "dungeons");
 		Dictionary<string, object> d = dungeons.Cast<Dictionary<string, object>>().FirstOrDefault(x => num(x, "dungeonId") == dungeonId);
 		if (d == null) {
-			dungeons.Add(d = new Dictionary<string, object> { { "dungeonId", dungeonId }, { "isOpened", true }, { "isEnabled", true } });
+			dungeons.Add(d = new Dictionary<string, object> { { "dungeonId", dungeonId } });
 		}
 		d["appearId"] = appearId;
 		return d;
