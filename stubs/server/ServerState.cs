@@ -244,10 +244,20 @@ public class ServerState
 		h[A + "card/use"] = c => findCard(c, c.getUint("uid")) == null && findTemp(c, "tempCards", "uid", c.getUint("uid")) == null
 			? error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed") : sections(c, "player");
 		h[A + "item/use"] = c => {
-			uint count = Math.Max(1u, c.getUint("count"));
-			Dictionary<string, object> item = items(c).Cast<Dictionary<string, object>>().FirstOrDefault(i => num(i, "itemId") == c.getUint("item_id"));
-			if (item == null || num(item, "count") < count) return error(GameServer.ERROR_INVALID_ARGUMENT, "item not possessed");
-			item["count"] = num(item, "count") - count;
+			// the current character's dungeon items go first, then the player's own (Player.subItem)
+			uint itemId = c.getUint("item_id"), count = Math.Max(1u, c.getUint("count"));
+			Dictionary<string, object> ch = current(c);
+			List<object> temps = ch != null && ch.ContainsKey("tempItems") ? list(ch, "tempItems") : new List<object>();
+			Dictionary<string, object> temp = temps.Cast<Dictionary<string, object>>().FirstOrDefault(i => num(i, "itemId") == itemId);
+			Dictionary<string, object> item = items(c).Cast<Dictionary<string, object>>().FirstOrDefault(i => num(i, "itemId") == itemId);
+			if ((temp == null ? 0 : num(temp, "count")) + (item == null ? 0 : num(item, "count")) < count) return error(GameServer.ERROR_INVALID_ARGUMENT, "item not possessed");
+			foreach (Dictionary<string, object> from in new[] { temp, item }) {
+				if (from == null || count == 0) continue;
+				uint used = Math.Min(count, num(from, "count"));
+				from["count"] = num(from, "count") - used;
+				count -= used;
+				if (num(from, "count") == 0) { temps.Remove(from); items(c).Remove(from); }
+			}
 			return sections(c, "player");
 		};
 		h[A + "gift/receive"] = c => {
@@ -347,6 +357,7 @@ public class ServerState
 				{ "groupId", c.account.playerId }, { "inviteCode", c.account.inviteCode + "-" + dungeonId }, { "inviteCharacterCode", "" },
 			};
 			characterDungeon(ch, dungeonId, appearId)["isAccepted"] = true;
+			clearTemps(ch);
 			return sections(c, "player", "dungeon");
 		};
 		h[A + "dungeon/entry_from_invite"] = c => {
@@ -700,6 +711,16 @@ public class ServerState
 		if (c.get("point_id") != null) play["pointId"] = c.getUint("point_id");
 	}
 
+	// what a character carries in a dungeon goes with the play
+	static void clearTemps(Dictionary<string, object> ch)
+	{
+		ch["tempCards"] = new List<object>();
+		ch["tempItems"] = new List<object>();
+		ch["tempLosts"] = new List<object>();
+		ch["tempMoney"] = 0u;
+		ch["tempStone"] = 0u;
+	}
+
 	// finish and escape keep what the client says it carried out ("id,count,..."); giving up keeps nothing
 	ApiResult leaveDungeon(Call c, bool keep)
 	{
@@ -710,6 +731,7 @@ public class ServerState
 				foreach (KeyValuePair<uint, uint> p in pairs(c.get("losts"))) give(c, 5, p.Key, p.Value);
 			}
 			ch["dungeonPlay"] = new Dictionary<string, object> { { "dungeonId", 0u }, { "floorId", 0u }, { "pointId", 0u }, { "appearId", 0u } };
+			clearTemps(ch);
 			return sections(c, "player");
 		});
 	}
