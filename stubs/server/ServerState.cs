@@ -194,8 +194,18 @@ public class ServerState
 			ch["hp"] = ServerMaster.toUint(_master.find("Player/MasterLevel", "level", num(ch, "level").ToString()), "hp", num(ch, "hp"));
 			return sections(c, "player");
 		};
-		h[A + "ranking/get_current"] = c => sections(c, "ranking");
-		h[A + "ranking/get_fixed"] = c => sections(c, "ranking");
+		h[A + "ranking/get_current"] = c => {
+			// the asked ranking's ranks from start_rank to end_rank
+			uint rankingId = c.getUint("ranking_id"), start = c.getUint("start_rank"), end = c.getUint("end_rank");
+			Dictionary<string, object> season = rankingSeason();
+			List<object> rankings = list(season, "rankings");
+			rankings.RemoveAll(r => num((Dictionary<string, object>)r, "rankingId") != rankingId);
+			if (rankings.Count == 0) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such ranking");
+			list((Dictionary<string, object>)rankings[0], "ranks").RemoveAll(k => num((Dictionary<string, object>)k, "rank") < start || num((Dictionary<string, object>)k, "rank") > end);
+			return answer("ranking", new List<object> { season });
+		};
+		// the stand-in's one season never ends, so no ranking is fixed
+		h[A + "ranking/get_fixed"] = c => error(GameServer.ERROR_INVALID_ARGUMENT, "no fixed ranking");
 
 		// --- characters, decks, cards, items, gifts ---
 		h[A + "character/add"] = addCharacter;
@@ -308,18 +318,25 @@ public class ServerState
 		// --- shop ---
 		h[A + "shop/update"] = c => sections(c, "player");
 		h[A + "shop/buy"] = c => {
+			// paid in the shop's currency (MasterShop.CATEGORY: 101 money, 102 stones); the pack's
+			// contents (MasterShopItemList) go to the player
+			Dictionary<string, string> shop = _master.find("Shop/MasterShopList", "shopId", c.get("shop_id"));
 			Dictionary<string, string> sale = _master.find("Shop/MasterShopSaleItem", "saleitemId", c.get("sale_item_id"));
-			if (sale == null) return error(501, "no such sale item");
+			if (shop == null || sale == null) return error(501, "no such sale item");	// SHOP_CLOSED
+			string currency = ServerMaster.toUint(shop, "category") == 101 ? "money" : ServerMaster.toUint(shop, "category") == 102 ? "stone" : null;
+			if (currency == null) return error(GameServer.ERROR_INVALID_OPERATION, "not a shop of money or stones");
+			uint saleItemId = ServerMaster.toUint(sale, "saleitemId"), packId = ServerMaster.toUint(sale, "itemPackId");
+			List<object> packs = list(c.account.player, "shopItemPacks");
+			Dictionary<string, object> bought = packs.Cast<Dictionary<string, object>>().FirstOrDefault(p => num(p, "saleItemId") == saleItemId);
+			uint limit = ServerMaster.toUint(_master.find("Shop/MasterShopItemPack", "itemPackId", packId.ToString()), "buyCountLimit");
+			if (limit > 0 && bought != null && num(bought, "buyCount") >= limit) return error(GameServer.ERROR_INVALID_OPERATION, "bought up");
 			uint price = ServerMaster.toUint(sale, "price");
-			if (stone(c) < price) return error(GameServer.ERROR_INVALID_OPERATION, "not enough stones");
-			c.account.player["stone"] = stone(c) - price;
-			uint packId = ServerMaster.toUint(sale, "itemPackId");
-			foreach (Dictionary<string, string> content in _master.rows("Shop/MasterShopItemPack").Where(p => ServerMaster.toUint(p, "itemPackId") == packId)) {
+			if (num(c.account.player, currency) < price) return error(GameServer.ERROR_INVALID_OPERATION, "not enough " + currency);
+			c.account.player[currency] = num(c.account.player, currency) - price;
+			foreach (Dictionary<string, string> content in _master.rows("Shop/MasterShopItemList").Where(p => ServerMaster.toUint(p, "itemPackId") == packId)) {
 				give(c, ServerMaster.toUint(content, "contentType"), ServerMaster.toUint(content, "contentId"), ServerMaster.toUint(content, "count", 1));
 			}
-			List<object> packs = list(c.account.player, "shopItemPacks");
-			Dictionary<string, object> bought = packs.Cast<Dictionary<string, object>>().FirstOrDefault(p => num(p, "saleItemId") == ServerMaster.toUint(sale, "saleitemId"));
-			if (bought == null) packs.Add(bought = new Dictionary<string, object> { { "saleItemId", ServerMaster.toUint(sale, "saleitemId") }, { "buyCount", 0u } });
+			if (bought == null) packs.Add(bought = new Dictionary<string, object> { { "saleItemId", saleItemId }, { "buyCount", 0u } });
 			bought["buyCount"] = num(bought, "buyCount") + 1;
 			return sections(c, "player");
 		};
@@ -768,6 +785,13 @@ public class ServerState
 		switch (contentType) {
 		case 0: player["money"] = num(player, "money") + count; break;
 		case 1: player["stone"] = num(player, "stone") + count; break;
+		case 2:
+			// a class to choose: it waits in the gift box for gift/receive_privilege
+			list(player, "gifts").Add(new Dictionary<string, object> {
+				{ "giftId", c.account.nextGiftId++ }, { "received", 0u }, { "contentType", contentType }, { "contentId", contentId },
+				{ "count", count }, { "created", DateTime.UtcNow.ToString(TIME_FORMAT) },
+			});
+			break;
 		case 3:
 			if (!_master.has("Item/MasterItem", "itemId", contentId)) break;
 			Dictionary<string, object> item = items(c).Cast<Dictionary<string, object>>().FirstOrDefault(i => num(i, "itemId") == contentId);
