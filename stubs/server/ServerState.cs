@@ -431,7 +431,8 @@ public class ServerState
 			// what these change is the real server's dungeon rules: they answer the play as it stands
 			h[A + "dungeon/" + path] = c => inDungeon(c, (ch, play) => sections(c, "player", "dungeon"));
 		}
-		foreach (string path in new[] { "enemy/floor_skill_buff", "enemy/floor_skill_set_event", "enemy/floor_skill_warp_player", "hero_dungeon/public_viewing_update" }) {
+		h[A + "enemy/floor_skill_warp_player"] = c => inDungeon(c, (ch, play) => { play["pointId"] = c.getUint("point_id"); return sections(c, "player", "dungeon"); });
+		foreach (string path in new[] { "enemy/floor_skill_buff", "enemy/floor_skill_set_event", "hero_dungeon/public_viewing_update" }) {
 			h[A + path] = c => inDungeon(c, (ch, play) => sections(c, "player", "dungeon"));
 		}
 		h[A + "hero_dungeon/public_viewing_entry"] = c => _master.has("Dungeon/MasterDungeon", "dungeonId", c.getUint("dungeon_id"))
