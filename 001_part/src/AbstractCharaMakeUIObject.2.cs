@@ -20,18 +20,18 @@ public abstract partial class AbstractCharaMakeUIObject : AbstractUIObject {
   //--------------------------------------------------------------------------------------------------
   // public 変数 
   //--------------------------------------------------------------------------------------------------
-  public abstract bool isLoaded
+  public override bool isLoaded
   {
     // Each subclass decides what counts as loaded, such as a finished resource load or a finished
     // icon load.
-    get;
+    get { return true; }
   }
 
   //--------------------------------------------------------------------------------------------------
   // public 関数 
   //--------------------------------------------------------------------------------------------------
-  public abstract void end();
-  public abstract void setParam(AbstractPrefabParam prefabParam);
+  public override void end() {}
+  public abstract override void setParam(AbstractPrefabParam prefabParam);
 
   //--------------------------------------------------------------------------------------------------
   // privete 変数 

@@ -68,9 +68,9 @@ public class AvatarUICenterObject : AbstractAvatarUIObject {
 
 	public override bool isLoaded { get { return _isLoaded; } }
 	//------------------------------------------------------------
-	public class ClassChoices : CustomOrderChoices.IOrderChoices
+	public class ClassChoices : IOrderChoices
 		, AvatarUICenterObject.IAvatarIcon
-		, CustomOrderChoices.IItemChoicesOrder<PossessionClass>
+		, IItemChoicesOrder<PossessionClass>
 	{
 		public ClassChoices(Texture charaIcon, PossessionClass classInfo)
 		{

@@ -132,7 +132,7 @@ public class BattleCard : Card {
 		BattleScene bs = scene as BattleScene;
 
 		// シールのチェック
-		if (bs != null && cm.battleCardType == BattleCardType.ATTACK) {
+		if (bs != null && cm.battleCardType == MasterBattleCard.BATTLE_CARD_TYPE.SKILL) {
 			bool isSealed = false;
 			foreach(BattleAttr.ATTR attr in attrs){
 				if(bs.playerCtrl.unit.isSealAttr(attr)){

@@ -799,7 +799,7 @@ public class BattleScene : GameSceneRoot
 
 				case Treasure.TYPE.ITEM:
 				{
-					FoundItem foundItem = character.getTempItem( ( treasure.item as MasterItem ).itemId );
+					AbstractItem foundItem = character.getTempItem( ( treasure.item as MasterItem ).itemId );
 					treasureList.Add( foundItem );
 				}
 				break;
@@ -807,7 +807,7 @@ public class BattleScene : GameSceneRoot
 				case Treasure.TYPE.LOST_SERIES:
 				case Treasure.TYPE.LOST_ENEMY:
 				{
-					FoundLost foundLost = character.getTempLost( ( treasure.item as IMasterLost ).lostId );
+					Lost foundLost = character.getTempLost( ( treasure.item as IMasterLost ).lostId );
 					treasureList.Add( foundLost );
 				}
 				break;

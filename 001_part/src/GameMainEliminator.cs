@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using DungeonPointAttrDef = DungeonPointAttr.TYPE;
-using ItemResultDef = ItemResultParam.RESULT;
+using ItemResultDef = Treasure.TYPE;
 
 public class GameMainEliminator : IGameMainController, IGameMainUnitController {
     private enum SEQ {

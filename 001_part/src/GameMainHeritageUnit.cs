@@ -195,12 +195,12 @@ public class GameMainHeritageUnit : IDungeonPointIconInfo {
 				case Treasure.TYPE.ITEM: contents.Add( character.getTempItem( (treasure.item as MasterItem).itemId ) ); break;
 				case Treasure.TYPE.LOST_SERIES: 
 				case Treasure.TYPE.LOST_ENEMY : contents.Add( character.getTempLost( (treasure.item as IMasterLost ).lostId ) ); break;
-				case Treasure.TYPE.MONEY      : contents.Add( new FoundMoney( new MasterData.Money( treasure.count ) ) ); break;
-				case Treasure.TYPE.STONE      : contents.Add( new FoundStone( new MasterData.Stone( treasure.count ) ) ); break;
+				case Treasure.TYPE.MONEY      : contents.Add( new FoundMoney( new Money( treasure.count ) ) ); break;
+				case Treasure.TYPE.STONE      : contents.Add( new FoundStone( new Stone( treasure.count ) ) ); break;
 				}
 
 				var contentLabel = masterLocale.get( LocaleDef.DUNGEON.F0399 ).msg;
-				var treasureName = MasterData.Treasure.getTreasureTypeName( _data.item.treasureType );
+				var treasureName = Treasure.getTreasureTypeName( _data.item.treasureType );
 				contentLabel = string.Format( contentLabel, _data.item.characterName, _data.item.rankingGrade.stars, treasureName );
 
 				var openDialogParam = new CommonDialogSingleButtonParam();
@@ -219,9 +219,9 @@ public class GameMainHeritageUnit : IDungeonPointIconInfo {
 					param.titleLabel     = masterLocale.get( LocaleDef.TREASURE.F0746 ).msg;
 					param.contentLabel   = UIFormat.replaceItemName( masterLocale.get( LocaleDef.TREASURE.F0747 ).msg, treasure.item.name );
 
-					if( content.treasureType == MasterData.Treasure.TYPE.MONEY
+					if( content.treasureType == Treasure.TYPE.MONEY
 					    ||
-					    content.treasureType == MasterData.Treasure.TYPE.STONE
+					    content.treasureType == Treasure.TYPE.STONE
 					  ){
 						// For money and stone the amount is put before the item text.
 						param.contentLabel = content.treasure.price.ToString() + param.contentLabel;

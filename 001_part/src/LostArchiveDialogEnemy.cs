@@ -92,7 +92,7 @@ public class LostArchiveDialogEnemy : AbstractDialog<LostArchiveDialogEnemyParam
 			() => { return _taskQ.isEmpty; },
 			() =>
 			{
-				if(_rewardData.item.treasureType == TreasureDef.Type.CARD)
+				if(_rewardData.item.treasureType == Treasure.TYPE.CARD)
 				{
 					_taskQ.add(
 						new GameMainWaitDialogTask(

@@ -66,7 +66,7 @@ public class MissionClearBonusDialog : AbstractDialog<MissionClearBonusDialogPar
 			{
 				// A slot with type NONE, an INVALID id and a zero count marks the end of the list,
 				// so no later slots are read.
-				if(rewards.rewardTypes[rewardIndex] == TreasureDef.Type.NONE &&
+				if(rewards.rewardTypes[rewardIndex] == Treasure.TYPE.NONE &&
 					rewards.rewardIds[rewardIndex] == (uint)MasterMissionReward.REWARD_ITEM_ID.INVALID &&
 					rewards.rewardCounts[rewardIndex] == 0)
 				{

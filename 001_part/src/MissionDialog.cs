@@ -76,11 +76,11 @@ public class MissionDialog : AbstractDialog<MissionDialogParam>
 			// after it are never read.
 			for (uint j = 0; j < 5; ++j)
 			{
-				var type = (MasterDataDefineLabel.RewardType)masterMissionReward.rewardTypes[j];
+				var type = (Treasure.TYPE)masterMissionReward.rewardTypes[j];
 				var rewardItemId = masterMissionReward.rewardIds[j];
 				var rewardItemCount = masterMissionReward.rewardCounts[j];
 
-				if (type == MasterDataDefineLabel.RewardType.NONE && rewardItemId == 0 && rewardItemCount == 0)
+				if (type == Treasure.TYPE.NONE && rewardItemId == 0 && rewardItemCount == 0)
 				{
 					break;
 				}

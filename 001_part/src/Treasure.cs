@@ -199,7 +199,7 @@ public class Treasure : AbstractData
 			break;
 			case TYPE.LOST_SERIES:
 			case TYPE.LOST_ENEMY:
-			invalidTreasureId = MasterLost.INVALID_LOST_ID;
+			invalidTreasureId = MasterLostDriver.INVALID_LOST_ID;
 			break;
 			case TYPE.MONEY:
 			case TYPE.STONE:

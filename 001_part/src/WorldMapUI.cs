@@ -1384,7 +1384,7 @@ public class WorldMapUI : AbstractUIRoot
 			{
 				continue;
 			}
-			RankingFixedStatus status = playerChara.getFixedRanking(mRanking.rankingId);
+			AbstractCharacter.MyRanking status = playerChara.getFixedRanking(mRanking.rankingId);
 			point += status.point;
 		}
 		if (point == 0)
