@@ -972,7 +972,7 @@ public class GameMainRealPlayer : IGameMainController, IGameMainUnitController
 		}));
 
 		// カメラ戻るの待ち(setTargetしたけど、たどり着いてないのにカットインしちゃわないように)
-		GameMainCameraUtils.IWaitCameraFixTask waitMarqueeTask = cCtrl.createWaitCameraFixTask();
+		ITask waitMarqueeTask = cCtrl.createWaitCameraFixTask();
 		cutInTask.Add(waitMarqueeTask);
 		
 		float timer = 0f;
