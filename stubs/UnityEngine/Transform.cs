@@ -66,6 +66,8 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
+		public void SetParent(Transform parent) { SetParent(parent, true); }
+
 		// worldPositionStays keeps the world position, rotation and scale; otherwise the local ones
 		public void SetParent(Transform parent, bool worldPositionStays) {
 			if (parent == _parent) return;
