@@ -10,10 +10,20 @@ public static class NGUITools
 	{
 		for (Transform t = trans; t != null; t = t.parent)
 		{
-			T comp = t.GetComponent<T>();
+			T comp = existing<T>(t.gameObject);
 			if (comp != null) return comp;
 		}
 		return null;
+	}
+
+	/// <summary>
+	/// The object's component of the type if it has one. Unlike GetComponent, this never makes one
+	/// on a placeholder object.
+	/// </summary>
+	internal static T existing<T>(GameObject go) where T : class
+	{
+		T[] comps = go.GetComponents<T>();
+		return comps.Length > 0 ? comps[0] : null;
 	}
 
 	/// <summary>
@@ -23,7 +33,12 @@ public static class NGUITools
 	internal static Camera cameraFor(GameObject go)
 	{
 		UIRoot root = FindInParents<UIRoot>(go.transform);
-		Camera cam = root != null ? root.GetComponentInChildren<Camera>() : null;
+		Camera cam = null;
+		if (root != null)
+		{
+			Camera[] under = root.GetComponentsInChildren<Camera>();
+			if (under.Length > 0) cam = under[0];
+		}
 		if (cam == null) cam = Camera.main;
 		if (cam == null)
 		{

@@ -51,14 +51,14 @@ public class SpringPanel : MonoBehaviour
 
 	void move(Vector3 offset)
 	{
-		UIScrollView sv = GetComponent<UIScrollView>();
+		UIScrollView sv = NGUITools.existing<UIScrollView>(gameObject);
 		if (sv != null)
 		{
 			sv.MoveRelative(offset);
 			return;
 		}
 		transform.localPosition += offset;
-		UIPanel panel = GetComponent<UIPanel>();
+		UIPanel panel = NGUITools.existing<UIPanel>(gameObject);
 		if (panel != null)
 		{
 			Vector2 co = panel.clipOffset;

@@ -13,7 +13,7 @@ public class TweenColor : UITweener
 	{
 		get
 		{
-			if (mWidget == null) mWidget = GetComponent<UIWidget>();
+			if (mWidget == null) mWidget = NGUITools.existing<UIWidget>(gameObject);
 			return mWidget;
 		}
 	}

@@ -50,7 +50,7 @@ public class UIButtonColor : UIWidgetContainer
 	protected virtual void Init()
 	{
 		if (tweenTarget == null) tweenTarget = gameObject;
-		UIWidget widget = tweenTarget.GetComponent<UIWidget>();
+		UIWidget widget = NGUITools.existing<UIWidget>(tweenTarget);
 		if (widget != null) mDefaultColor = widget.color;
 	}
 

@@ -14,7 +14,7 @@ public class UICenterOnChild : MonoBehaviour
 	{
 		UIPanel panel = NGUITools.FindInParents<UIPanel>(transform);
 		if (target == null || panel == null) return;
-		UIScrollView sv = panel.GetComponent<UIScrollView>();
+		UIScrollView sv = NGUITools.existing<UIScrollView>(panel.gameObject);
 		Transform pt = panel.transform;
 
 		Vector3[] c = panel.worldCorners;

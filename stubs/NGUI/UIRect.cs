@@ -35,7 +35,7 @@ public abstract class UIRect : MonoBehaviour
 
 	public abstract float alpha { get; set; }
 
-	public bool isAnchored
+	protected bool isAnchored
 	{
 		get
 		{
@@ -113,9 +113,9 @@ public abstract class UIRect : MonoBehaviour
 	/// </summary>
 	static Vector3[] targetCorners(Transform target)
 	{
-		UIRect rect = target.GetComponent<UIRect>();
+		UIRect rect = NGUITools.existing<UIRect>(target.gameObject);
 		if (rect != null) return rect.worldCorners;
-		UIRoot root = target.GetComponent<UIRoot>();
+		UIRoot root = NGUITools.existing<UIRoot>(target.gameObject);
 		Vector3[] c = new Vector3[4];
 		if (root != null)
 		{

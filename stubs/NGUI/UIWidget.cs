@@ -154,7 +154,7 @@ public class UIWidget : UIRect
 	/// </summary>
 	public void ResizeCollider()
 	{
-		BoxCollider box = GetComponent<BoxCollider>();
+		BoxCollider box = NGUITools.existing<BoxCollider>(gameObject);
 		if (box == null) return;
 		Vector3[] c = localCorners;
 		box.center = (c[0] + c[2]) * 0.5f;
