@@ -16,15 +16,12 @@ public class UICamera : MonoBehaviour
 	{
 		public Vector2 pos;					// screen position
 		public Vector2 delta;				// movement since the last frame
-		public GameObject current;			// object under the touch
 		public GameObject pressed;			// object the touch went down on
 	}
 
 	public bool allowMultiTouch = true;
 
 	public static MouseOrTouch currentTouch = null;
-	public static int currentTouchID = -100;
-	public static GameObject hoveredObject = null;
 
 	/// <summary>
 	/// Gets the messages of touches that hit no UI object.
@@ -48,7 +45,7 @@ public class UICamera : MonoBehaviour
 	/// <summary>
 	/// One finger goes down on the object and comes up again: the object gets OnPress(true),
 	/// OnPress(false) and OnClick, as NGUI sends them. The touch sits at the object's place on the
-	/// screen of the camera that shows its layer. A null object means a touch on no UI object, which
+	/// screen of the camera that shows it. A null object means a touch on no UI object, which
 	/// goes to fallThrough. An inactive object is under no touch and gets nothing.
 	/// </summary>
 	public static void tap(GameObject go)
@@ -68,12 +65,9 @@ public class UICamera : MonoBehaviour
 		MouseOrTouch touch = new MouseOrTouch();
 		touch.pos = screenPos;
 		touch.delta = Vector2.zero;
-		touch.current = target;
 		touch.pressed = target;
 		mTouches.Add(touch);
 		currentTouch = touch;
-		currentTouchID = mTouches.Count - 1;
-		hoveredObject = target;
 		try
 		{
 			if (mTouches.Count <= permissionButtonTouchFingerCount)
@@ -88,7 +82,6 @@ public class UICamera : MonoBehaviour
 			touch.pressed = null;
 			mTouches.Remove(touch);
 			currentTouch = null;
-			currentTouchID = -100;
 		}
 	}
 
