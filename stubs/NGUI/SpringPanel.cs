@@ -7,9 +7,6 @@ public class SpringPanel : MonoBehaviour
 	public Vector3 target = Vector3.zero;
 	public float strength = 10f;
 
-	public delegate void OnFinished();
-	public OnFinished onFinished;
-
 	bool mHasTarget = false;
 
 	/// <summary>
@@ -21,7 +18,6 @@ public class SpringPanel : MonoBehaviour
 		if (sp == null) sp = go.AddComponent<SpringPanel>();
 		sp.target = pos;
 		sp.strength = strength;
-		sp.onFinished = null;
 		sp.mHasTarget = true;
 		sp.enabled = true;
 		return sp;
@@ -45,7 +41,6 @@ public class SpringPanel : MonoBehaviour
 		{
 			mHasTarget = false;
 			enabled = false;
-			if (onFinished != null) onFinished();
 		}
 	}
 

@@ -6,10 +6,6 @@ public class UICenterOnChild : MonoBehaviour
 {
 	public float springStrength = 8f;
 
-	GameObject mCenteredObject;
-
-	public GameObject centeredObject { get { return mCenteredObject; } }
-
 	public void CenterOn(Transform target)
 	{
 		UIPanel panel = NGUITools.FindInParents<UIPanel>(transform);
@@ -27,7 +23,6 @@ public class UICenterOnChild : MonoBehaviour
 			else offset.x = 0f;
 		}
 		offset.z = 0f;
-		mCenteredObject = target.gameObject;
 		SpringPanel.Begin(panel.gameObject, pt.localPosition - offset, springStrength);
 	}
 }

@@ -75,7 +75,7 @@ public class UIWidget : UIRect
 	/// <summary>
 	/// Where the pivot sits in the rectangle: (0,0) bottom-left, (1,1) top-right.
 	/// </summary>
-	public Vector2 pivotOffset
+	protected Vector2 pivotOffset
 	{
 		get
 		{
