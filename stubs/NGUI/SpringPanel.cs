@@ -7,9 +7,6 @@ public class SpringPanel : MonoBehaviour
 	public Vector3 target = Vector3.zero;
 	public float strength = 10f;
 
-	public delegate void OnFinished();
-	public OnFinished onFinished;
-
 	bool mHasTarget = false;
 
 	/// <summary>
@@ -21,7 +18,6 @@ public class SpringPanel : MonoBehaviour
 		if (sp == null) sp = go.AddComponent<SpringPanel>();
 		sp.target = pos;
 		sp.strength = strength;
-		sp.onFinished = null;
 		sp.mHasTarget = true;
 		sp.enabled = true;
 		return sp;
@@ -45,20 +41,19 @@ public class SpringPanel : MonoBehaviour
 		{
 			mHasTarget = false;
 			enabled = false;
-			if (onFinished != null) onFinished();
 		}
 	}
 
 	void move(Vector3 offset)
 	{
-		UIScrollView sv = GetComponent<UIScrollView>();
+		UIScrollView sv = NGUITools.existing<UIScrollView>(gameObject);
 		if (sv != null)
 		{
 			sv.MoveRelative(offset);
 			return;
 		}
 		transform.localPosition += offset;
-		UIPanel panel = GetComponent<UIPanel>();
+		UIPanel panel = NGUITools.existing<UIPanel>(gameObject);
 		if (panel != null)
 		{
 			Vector2 co = panel.clipOffset;

@@ -6,15 +6,11 @@ public class UICenterOnChild : MonoBehaviour
 {
 	public float springStrength = 8f;
 
-	GameObject mCenteredObject;
-
-	public GameObject centeredObject { get { return mCenteredObject; } }
-
 	public void CenterOn(Transform target)
 	{
 		UIPanel panel = NGUITools.FindInParents<UIPanel>(transform);
 		if (target == null || panel == null) return;
-		UIScrollView sv = panel.GetComponent<UIScrollView>();
+		UIScrollView sv = NGUITools.existing<UIScrollView>(panel.gameObject);
 		Transform pt = panel.transform;
 
 		Vector3[] c = panel.worldCorners;
@@ -27,7 +23,6 @@ public class UICenterOnChild : MonoBehaviour
 			else offset.x = 0f;
 		}
 		offset.z = 0f;
-		mCenteredObject = target.gameObject;
 		SpringPanel.Begin(panel.gameObject, pt.localPosition - offset, springStrength);
 	}
 }
