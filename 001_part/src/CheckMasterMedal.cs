@@ -41,7 +41,7 @@ public class CheckMasterMedal : AbstractSceneParam {
 			return false;
 		}
 
-		MasterLocaleDriver locale = DataManager.Instance().masterLocale;
+		MasterLocaleDriver locale = DataManager.getInstance().masterLocale;
 		CommonDialogSingleButtonParam dialogParam = new CommonDialogSingleButtonParam();
 		dialogParam.titleLabel = locale.get(LocaleDef.COMMON.TXT_CONFIRM).msg;
 		dialogParam.contentLabel = locale.get(LocaleDef.WORLD_MAP.TXT_HOLD_MASTER_MEDAL_INFO).msg;

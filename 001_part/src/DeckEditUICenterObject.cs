@@ -1337,7 +1337,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
         DeckEditUICard beforeSelected = null;
         // The first task waits for the first visible card's animation before the view is rebuilt.
         _taskQ.add(new Task(
-            init: () =>
+            taskInit: () =>
             {
                 _packages[deckSet].resetPosition();
                 _packages[posession].resetPosition();
@@ -1379,7 +1379,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
 
         // The switch runs inside a queued task so it happens after the earlier wait task ends.
         _taskQ.add(new Task(
-            init: () =>
+            taskInit: () =>
             {
                 _curType = type;
 

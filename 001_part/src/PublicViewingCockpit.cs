@@ -22,7 +22,7 @@ public class PublicViewingCockpit : GameMainCockpit {
 		// The dungeon and its hero dungeon data are looked up once and captured by the tasks
 		// below.
 		uint dungeonId = chara.dungeon.dungeonId;
-		Dungeon dungeon = DataManager.Instance().dungeon.get( dungeonId );
+		Dungeon dungeon = DataManager.getInstance().dungeon.get( dungeonId );
 		HeroDungeon heroDungeon = dungeon.heroDungeon;
 
 		// The label update is queued as the first task, so it runs before any result effects.
@@ -126,16 +126,16 @@ public class PublicViewingCockpit : GameMainCockpit {
 			return false;
 		}
 
-		DataManager dataMan = DataManager.Instance();
+		DataManager dataMan = DataManager.getInstance();
 		Player player = dataMan.player.getMine();
 		PlayerCharacter actor = player.getCurrentPlayerCharacter();
 
-		MasterLocaleDriver locale = DataManager.Instance().masterLocale;
+		MasterLocaleDriver locale = DataManager.getInstance().masterLocale;
 
 		CommonDialogDoubleButtonParam param = new CommonDialogDoubleButtonParam();
 		param.titleLabel = locale.get( LocaleDef.HERO.HERO_PUBLISHING_END ).msg;
 		string message = locale.get( LocaleDef.HERO.HERO_PUBLISHING_END_MESSAGE ).msg.Replace(
-			"<<dungeonname>>", DataManager.Instance().masterDungeon.get( actor.dungeon.dungeonId ).name
+			"<<dungeonname>>", DataManager.getInstance().masterDungeon.get( actor.dungeon.dungeonId ).name
 		);
 		param.contentLabel = message;
 		param.leftButton.label = locale.get( LocaleDef.COMMON.BTN_CLOSE ).msg;
@@ -331,7 +331,7 @@ public class PublicViewingCockpit : GameMainCockpit {
 	private bool addDispQuestionDialogTask( TaskSystem.Tasks tasks ) {
 		// 必要な変数の取得
 		PlayerCharacter chara = _scene.unitCtrl.playerCtrl.chara;
-		HeroDungeon heroDungeon = DataManager.Instance().dungeon.get( chara.dungeon.dungeonId ).heroDungeon;
+		HeroDungeon heroDungeon = DataManager.getInstance().dungeon.get( chara.dungeon.dungeonId ).heroDungeon;
 
 		// 質問の取得
 		Question question = getVotableQuestion( heroDungeon );
@@ -393,7 +393,7 @@ public class PublicViewingCockpit : GameMainCockpit {
 		}
 
 		// 投票したデータは残ったままになっているので、以前投票したかどうかを確認.
-		PlayerCharacter chara = DataManager.Instance().player.getMine().getCurrentPlayerCharacter();
+		PlayerCharacter chara = DataManager.getInstance().player.getMine().getCurrentPlayerCharacter();
 		Dictionary<uint, uint> questionaireVotes = chara.getCharacterDungeon( chara.dungeon.dungeonId ).getQuestionVotes();
 		// Votes are stored on the character's dungeon data, so a vote from an earlier session also
 		// blocks the question.

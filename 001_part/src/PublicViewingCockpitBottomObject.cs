@@ -30,7 +30,7 @@ public class PublicViewingCockpitBottomObject : AbstractPrefab, IPublicViewingCo
 			return;
 		}
 
-		MasterLocaleDriver locale = DataManager.Instance().masterLocale;
+		MasterLocaleDriver locale = DataManager.getInstance().masterLocale;
 
 		// The order of checks matters. An ended event shows the end text even while a question is
 		// still set.
@@ -68,7 +68,7 @@ public class PublicViewingCockpitBottomObject : AbstractPrefab, IPublicViewingCo
 		Sys.assert( _labelAudienceCount != null, "label Audience Count is null." );
 		Sys.assert( _labelUnderAggreagte != null, "label Under Aggreagte is null." );
 
-		MasterLocaleDriver locale = DataManager.Instance().masterLocale;
+		MasterLocaleDriver locale = DataManager.getInstance().masterLocale;
 
 		_labelUnderAggreagte.text = locale.get( LocaleDef.HERO.HERO_ACCEPTANCE_PROCESSING ).msg;
 		_labelAudienceCount.text = UIFormat.replaceCount( locale.get( LocaleDef.HERO.HERO_BUNDLECOUNT ).msg, 1 );

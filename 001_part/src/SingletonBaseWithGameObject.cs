@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Singleton of a behaviour: getInstance finds the one T in the scene or creates it as the
-/// component of its own object. Destroying the object, or reset, drops it so that the next
-/// getInstance creates it anew.
+/// component of its own object, which is kept across scene loads. Destroying the object, or reset,
+/// drops it so that the next getInstance creates it anew.
 /// </summary>
 public class SingletonBaseWithGameObject<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -21,6 +21,7 @@ public class SingletonBaseWithGameObject<T> : MonoBehaviour where T : MonoBehavi
 			_instance = FindObjectOfType<T>();
 			if (_instance == null) {
 				GameObject go = new GameObject(typeof(T).Name);
+				DontDestroyOnLoad(go);
 				_instance = go.AddComponent<T>();
 			}
 		}

@@ -69,11 +69,11 @@ public static class SoundManagerExtension
 	public static void loadAndSaveVoicePack(
 		this SoundManager sm,
 		string packKey,
-		Action<bool> onLoaded,
-		Action<bool> onSaved,
-		Action<float> getProgress,
-		ResourceManager.IMPORTANCE importance,
-		NetworkRequest.PRIORITY priority)
+		Action<bool> onLoaded = null,
+		Action<bool> onSaved = null,
+		Action<float> getProgress = null,
+		ResourceManager.IMPORTANCE importance = ResourceManager.IMPORTANCE.NEGLECT,
+		NetworkRequest.PRIORITY priority = NetworkRequest.PRIORITY.MIDDLE0)
 	{
 		SingletonBaseWithGameObject<ResourceManager>.getInstance().loadAndSavePack(
 			PathDef.PACK_TYPE.VOICE, packKey, saveDir, onLoaded, onSaved, getProgress, importance, priority);
@@ -118,11 +118,11 @@ public static class SoundManagerExtension
 	public static void loadAndSaveBGM(
 		this SoundManager sm,
 		string name,
-		Action<bool> onLoaded,
-		Action<bool> onSaved,
-		Action<float> getProgress,
-		ResourceManager.IMPORTANCE importance,
-		NetworkRequest.PRIORITY priority)
+		Action<bool> onLoaded = null,
+		Action<bool> onSaved = null,
+		Action<float> getProgress = null,
+		ResourceManager.IMPORTANCE importance = ResourceManager.IMPORTANCE.NEGLECT,
+		NetworkRequest.PRIORITY priority = NetworkRequest.PRIORITY.MIDDLE0)
 	{
 		SingletonBaseWithGameObject<ResourceManager>.getInstance().loadAndSave(
 			PathDef.TYPE.SOUND_BGM, name, saveDir + PathDef.getPath(PathDef.TYPE.SOUND_BGM),
@@ -132,11 +132,11 @@ public static class SoundManagerExtension
 	public static void loadAndSaveBGM(
 		this SoundManager sm,
 		SoundDef.BGM bgm,
-		Action<bool> onLoaded,
-		Action<bool> onSaved,
-		Action<float> getProgress,
-		ResourceManager.IMPORTANCE importance,
-		NetworkRequest.PRIORITY priority)
+		Action<bool> onLoaded = null,
+		Action<bool> onSaved = null,
+		Action<float> getProgress = null,
+		ResourceManager.IMPORTANCE importance = ResourceManager.IMPORTANCE.NEGLECT,
+		NetworkRequest.PRIORITY priority = NetworkRequest.PRIORITY.MIDDLE0)
 	{
 		MasterSound ms = SingletonBase<DataManager>.getInstance().masterSound.get(bgm);
 		if (ms == null) {
@@ -172,6 +172,11 @@ public static class SoundManagerExtension
 		NetworkRequest.PRIORITY priority = NetworkRequest.PRIORITY.MIDDLE0)
 	{
 		sm.loadAndRegisterPack(PathDef.getPackPath(packType, postfix), PathDef.getPackSliceCount(packType), onLoaded, getProgress, importance, priority);
+	}
+
+	public static bool isLoadedPack(this SoundManager sm, PathDef.PACK_TYPE packType, string postfix = null)
+	{
+		return sm.isLoadedPack(PathDef.getPackPath(packType, postfix));
 	}
 
 	public static void unregisterPack(this SoundManager sm, PathDef.PACK_TYPE packType, string postfix = null)

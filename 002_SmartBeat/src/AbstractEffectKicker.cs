@@ -40,5 +40,5 @@ public abstract class AbstractEffectKicker : ScriptableObject
 	/// Returns null when nothing can be emitted; callers must accept a null handle.
 	/// </summary>
 	public abstract IHandle kick(Transform parent);
-	public abstract IHandle kick(Transform parent, Action<AbstractEffect> preEmit, Action onFinished);
+	public abstract IHandle kick(Transform parent, Action<AbstractEffect> preEmit, Action onFinished = null);
 }

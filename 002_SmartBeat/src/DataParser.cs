@@ -16,7 +16,7 @@ public static class DataParser {
 	}
 
 
-	public static void parse<T>( Dictionary<string, System.Object> data, string key, System.Action<T> callback ) {
+	public static void parse<T>( this Dictionary<string, System.Object> data, string key, System.Action<T> callback ) {
 		if ( data == null ) {
 			return;
 		}

@@ -232,7 +232,7 @@ public class SavingObjectScrollView:AbstractPrefab
 	/// <summary>
 	/// 任意の要素を上にするように位置を調節.
 	/// </summary>
-	public void top( int idx )
+	public void top( int idx = 0 )
 	{
 		if( _controller == null ) {
 			return;

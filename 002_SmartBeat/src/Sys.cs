@@ -51,6 +51,14 @@ public static class Sys {
 	}
 
 
+	/// <summary>
+	/// Leaves a log line; the crash reports keep it as a breadcrumb.
+	/// </summary>
+	public static void lf( string message ) {
+		SmartBeat.SmartBeat.leaveBreadcrumb( message );
+	}
+
+
 	public static void addLogCallback( Application.LogCallback cb )	{
 		if ( cb == null )  {
 			return;

@@ -38,7 +38,7 @@ public static class VectorExtension {
   /// Up to three points give the plain average. Four or more give the average of two pairs: the
   /// farthest-apart pair, then the farthest pair that uses neither of those points.
   /// </summary>
-  public static Vector3 Center( params Vector3[] vecs ) {
+  public static Vector3 Center( this Vector3[] vecs ) {
     Sys.assert( vecs != null, "vecs is null." );
     
     int length = vecs.Length;

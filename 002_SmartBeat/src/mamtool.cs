@@ -313,7 +313,7 @@ public static class EffectManagerExtension
     }
 
     // キッカー名を指定してエフェクトを再生
-    public static IHandle emitByKicker(this EffectManager instance, string kickerPath, Transform parent, Action<AbstractEffect> preEmit, Action onFinished)
+    public static IHandle emitByKicker(this EffectManager instance, string kickerPath, Transform parent, Action<AbstractEffect> preEmit, Action onFinished = null)
     {
         var rm = SingletonBaseWithGameObject<ResourceManager>.getInstance();
 
