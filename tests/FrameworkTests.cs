@@ -224,6 +224,7 @@ public class FrameworkTests : IDisposable
 // a scene parameter of no scene in particular
 public class SectionlessParam : AbstractSceneParam
 {
+	public SectionlessParam() : base(TYPE.CAMPAIGN_INFO) {}
 }
 
 public static class ProbeLog
