@@ -29,12 +29,15 @@ public class FrameworkTests : IDisposable
 		try { Directory.Delete(_folder, true); } catch (IOException) { }
 	}
 
+	// frames until done; FileManager reads and writes on the thread pool, so a slow machine gets
+	// real time as well (at most about five seconds)
 	static void runUntil(Func<bool> done)
 	{
-		for (int i = 0; i < 300 && !done(); ++i) {
+		for (int i = 0; i < 5000 && !done(); ++i) {
 			StandIn.runFrame();
+			if (i >= 100) System.Threading.Thread.Sleep(1);
 		}
-		Assert.True(done(), "not done after 300 frames");
+		Assert.True(done(), "not done");
 	}
 
 	// ---- SceneManager
