@@ -15,6 +15,24 @@ public abstract class AbstractUIRoot : AbstractPrefab
     private const string TUTORIAL_HAND_ICON_NAME = "IconTutorialHand";
 
     /// <summary>
+    /// 生成するprefab: ロードするパス、付ける親、生成後に渡すパラメータ
+    /// </summary>
+    [Serializable]
+    public class PrefabCreateParam
+    {
+        [SerializeField]
+        private string _path = string.Empty;
+        [SerializeField]
+        private GameObject _attachGo = null;
+        [SerializeField]
+        private AbstractPrefabParam _prefabParam = null;
+
+        public string path { get { return _path; } }
+        public GameObject attachGo { get { return _attachGo; } }
+        public AbstractPrefabParam prefabParam { get { return _prefabParam; } }
+    }
+
+    /// <summary>
     /// ボタン操作用I/F
     /// </summary>
     /// <typeparam name="E">ボタンキー</typeparam>

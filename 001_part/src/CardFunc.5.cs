@@ -640,7 +640,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの前追加処理
-		protected override bool addPreTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPreTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -651,7 +651,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの後追加処理
-		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -687,7 +687,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの後追加処理
-		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			// Returning true reports that a task was added after the effect.
 			tasks.Add( new WaitTimeTask( _waitTime ) );
@@ -705,7 +705,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの後追加処理
-		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -721,7 +721,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの後追加処理
-		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -736,7 +736,7 @@ public static partial class CardFunc
 		{
 		}
 		/// エフェクトの後追加処理
-		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -752,7 +752,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの後追加処理
-		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -768,7 +768,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの後追加処理
-		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -784,7 +784,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの後追加処理
-		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -800,7 +800,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの後追加処理
-		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -816,7 +816,7 @@ public static partial class CardFunc
 		}
 			
 		/// エフェクトの後追加処理
-		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -854,7 +854,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの前追加処理
-		protected override bool addPreTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPreTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -952,7 +952,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの前追加処理
-		protected override bool addPreTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPreTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -1052,7 +1052,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの前追加処理
-		protected override bool addPreTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPreTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -1090,7 +1090,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの後追加処理
-		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			// 対象がいない場合は何もしない
 			List<ISceneUnit> targetUnits = target.units;
@@ -1155,7 +1155,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの前追加処理
-		protected override bool addPreTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPreTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			return false;
 		}
@@ -1192,7 +1192,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの後追加処理
-		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			// 対象がいない場合は何もしない
 			List<ISceneUnit> targetUnits = target.units;
@@ -1290,7 +1290,7 @@ public static partial class CardFunc
 		}
 
 		/// エフェクトの後追加処理
-		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, Card.Target target )
+		protected override bool addPostTasks( TaskSystem.Tasks tasks, GameSceneRoot scene, ISceneUnit invoker, CardFunc.Target target )
 		{
 			// 対象がいない場合は何もしない
 			List<ISceneUnit> targetUnits = target.units;

@@ -53,7 +53,7 @@ public static partial class CardFunc {
 		/// by an up-arrow effect.
 		/// </summary>
 		protected override bool addPostTasks(
-			Task.Tasks tasks,
+			TaskSystem.Tasks tasks,
 			GameSceneRoot scene,
 			ISceneUnit invoker,
 			Target target
@@ -70,7 +70,7 @@ public static partial class CardFunc {
 
 			//効果対象
 			//1つのタスクにする（対象全員が対象となり1つのカードで決まる）
-			TaskSystem.TaskSystem ts = new TaskSystem.TaskSystem(null, null);
+			TaskSystem ts = new TaskSystem(null, null);
 			// Non-player units get no animation, but the method still returns true when the list
 			// is non-empty.
 			foreach(ISceneUnit unit in units) {
@@ -80,10 +80,10 @@ public static partial class CardFunc {
 					continue;
 				}
 
-				TaskSystem.TaskQueue taskQ = new TaskSystem.TaskQueue(null, null);
+				TaskQueue taskQ = new TaskQueue(null, null);
 
 				//喜び
-				Task.Tasks actTasks = new Task.Tasks();
+				TaskSystem.Tasks actTasks = new TaskSystem.Tasks();
 				controller.addActTasks(actTasks, AbstractPlayerController.FLAGED_ANIM.JOY, 0.0f);
 				taskQ.add(actTasks);
 
@@ -125,7 +125,7 @@ public static partial class CardFunc {
 		}
 
 		protected override bool addPostTasks(
-			Task.Tasks tasks,
+			TaskSystem.Tasks tasks,
 			GameSceneRoot scene,
 			ISceneUnit invoker,
 			Target target
@@ -176,7 +176,7 @@ public static partial class CardFunc {
 		}
 
 		protected override bool addPreTasks(
-			Task.Tasks tasks,
+			TaskSystem.Tasks tasks,
 			GameSceneRoot scene,
 			ISceneUnit invoker,
 			Target target
@@ -220,7 +220,7 @@ public static partial class CardFunc {
 		/// followed by a one second pause.
 		/// </summary>
 		protected override bool addPostTasks(
-			Task.Tasks tasks,
+			TaskSystem.Tasks tasks,
 			GameSceneRoot scene,
 			ISceneUnit invoker,
 			Target target
@@ -382,7 +382,7 @@ public static partial class CardFunc {
 		}
 
 		protected override bool addPreTasks(
-			Task.Tasks tasks,
+			TaskSystem.Tasks tasks,
 			GameSceneRoot scene,
 			ISceneUnit invoker,
 			Target target
@@ -436,7 +436,7 @@ public static partial class CardFunc {
 
 						//効果対象
 						//1つのタスクにする（対象全員が対象となり1つのカードで決まる）
-						TaskSystem.TaskSystem ts = new TaskSystem.TaskSystem(null, null);
+						TaskSystem ts = new TaskSystem(null, null);
 						foreach(ISceneUnit tmpUnit in this._units) {
 
 							// Units on the wrong side are skipped; any other selTarget value
@@ -465,7 +465,7 @@ public static partial class CardFunc {
 							}
 
 							//矢印＋的エフェクト
-							Task.Tasks arrowAndTargetTasks = new Task.Tasks();
+							TaskSystem.Tasks arrowAndTargetTasks = new TaskSystem.Tasks();
 
 							//矢印
 							arrowAndTargetTasks.Add(
@@ -500,10 +500,10 @@ public static partial class CardFunc {
 								ts.add(arrowAndTargetTasks);
 							} else {
 								//上昇または低下状態演出
-								TaskSystem.TaskSystem arrowAndTargetQ = new TaskSystem.TaskSystem(null, null);
+								TaskSystem arrowAndTargetQ = new TaskSystem(null, null);
 
 								//喜び、憂い
-								Task.Tasks actTasks = new Task.Tasks();
+								TaskSystem.Tasks actTasks = new TaskSystem.Tasks();
 								AbstractPlayerController.FLAGED_ANIM flag =
 									isDebuff ? AbstractPlayerController.FLAGED_ANIM.OVERCGLOUDED : AbstractPlayerController.FLAGED_ANIM.JOY;
 								playerCtrl.addActTasks(actTasks, flag, 0.0f);
@@ -519,11 +519,11 @@ public static partial class CardFunc {
 								} else {
 
 									//カットイン再生タスク
-									Task.Tasks cutInUntilArrowTasks = new Task.Tasks();
+									TaskSystem.Tasks cutInUntilArrowTasks = new TaskSystem.Tasks();
 									cutInUntilArrowTasks.Add(arrowAndTargetQ);
 
 
-									Task.Tasks cutInTasks = new Task.Tasks();
+									TaskSystem.Tasks cutInTasks = new TaskSystem.Tasks();
 									string effectiveValue = string.Empty;
 									// The cut-in shows the buff's strength only for condition
 									// types listed in the table; otherwise the string stays empty.
@@ -622,7 +622,7 @@ public static partial class CardFunc {
 		}
 
 		protected override bool addPostTasks(
-			Task.Tasks tasks,
+			TaskSystem.Tasks tasks,
 			GameSceneRoot scene,
 			ISceneUnit invoker,
 			Target target
@@ -686,7 +686,7 @@ public static partial class CardFunc {
 		}
 
 		protected override bool addPreTasks(
-			Task.Tasks tasks,
+			TaskSystem.Tasks tasks,
 			GameSceneRoot scene,
 			ISceneUnit invoker,
 			Target target
@@ -728,7 +728,7 @@ public static partial class CardFunc {
 		}
 
 		protected override bool addPostTasks(
-			Task.Tasks tasks,
+			TaskSystem.Tasks tasks,
 			GameSceneRoot scene,
 			ISceneUnit invoker,
 			Target target
@@ -847,7 +847,7 @@ public static partial class CardFunc {
 		}
 
 		protected override bool addPreTasks(
-			Task.Tasks tasks,
+			TaskSystem.Tasks tasks,
 			GameSceneRoot scene,
 			ISceneUnit invoker,
 			Target target
@@ -856,7 +856,7 @@ public static partial class CardFunc {
 		}
 
 		protected override bool addPostTasks(
-			Task.Tasks tasks,
+			TaskSystem.Tasks tasks,
 			GameSceneRoot scene,
 			ISceneUnit invoker,
 			Target target

@@ -40,10 +40,10 @@ public class DeckEditScene : GameSceneRoot
     SingletonBaseWithGameObject<SectionManager>.getInstance().openSection();
     // The legacy tutorial shares this scene's task queue, so its steps run in order with scene
     // tasks in Update.
-    this._tutorial.init(this, this._deckEditUI, this._taskQ, true, new TutorialMessageWindowParam.SetTargetPointIcon(this._deckEditUI.setTargetPointIcon), (TutorialMessageWindowParam.StartCallback) null);
+    this._tutorial.init(this, this._deckEditUI, this._taskQ, true, new TutorialMessageWindowParam.SetTargetPointIcon(this._deckEditUI.setTargetPointIcon), (TutorialMessageWindowParam.NotificationSpeakerExRanker) null);
     this._tutorial.addTiming(TutorialDef.LOCATION.DECK_EDIT, TutorialDef.TIMING.OPEN);
     NewTutorialManager instance = SingletonBaseWithGameObject<NewTutorialManager>.getInstance();
-    instance.init(this, new NewTutorialManager.AddTaskCb(this.addTutorialTasks), new TutorialMessageWindowParam.SetTargetPointIcon(this._deckEditUI.setTargetPointIcon), (TutorialMessageWindowParam.StartCallback) null);
+    instance.init(this, new NewTutorialManager.AddTaskCb(this.addTutorialTasks), new TutorialMessageWindowParam.SetTargetPointIcon(this._deckEditUI.setTargetPointIcon), (TutorialMessageWindowParam.NotificationSpeakerExRanker) null);
     instance.execTutorial(NewTutorialDef.TIMING.DECK_EDIT, (NewTutorialManager.AddTaskCb) null);
   }
 
