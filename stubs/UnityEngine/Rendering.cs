@@ -4,19 +4,55 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	// a blank texture is 4x4, as the engine's plain white one
 	public class Texture : Object
 	{
+		public int width { get; internal set; } = 4;
+		public int height { get; internal set; } = 4;
 	}
 
+	public enum TextureFormat
+	{
+		RGB24 = 3,
+		ARGB32 = 5,
+	}
+
+	// nothing is drawn here, so what a texture reads from the screen stays blank
 	public class Texture2D : Texture
 	{
+		public Texture2D() {}
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) {
+			this.width = width;
+			this.height = height;
+		}
+
+		public void ReadPixels(Rect source, int destX, int destY) {}
+		public void Apply() {}
+	}
+
+	public class RenderTexture : Texture
+	{
+		// the texture that rendering and ReadPixels use, null for the screen
+		public static RenderTexture active { get; set; }
+
+		public RenderTexture(int width, int height, int depth) {
+			this.width = width;
+			this.height = height;
+		}
 	}
 
 	public class Material : Object
 	{
 		readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
 
-		public Material() {}
+		int _renderQueue = -1;
+
+		internal Material() {}
+
+		public Material(Shader shader) {
+			this.shader = shader;
+		}
 
 		public Material(Material source) {
 			name = source.name;
@@ -24,7 +60,11 @@ namespace UnityEngine
 		}
 
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; } = -1;
+		// the shader's queue until one of its own is set
+		public int renderQueue {
+			get { return _renderQueue >= 0 ? _renderQueue : (shader != null ? shader.renderQueue : Shader.GEOMETRY_QUEUE); }
+			set { _renderQueue = value; }
+		}
 		public Color color { get { return get("_Color", Color.white); } set { _properties["_Color"] = value; } }
 		public Texture mainTexture { get { return get<Texture>("_MainTex", null); } set { _properties["_MainTex"] = value; } }
 
@@ -33,7 +73,7 @@ namespace UnityEngine
 
 		public void CopyPropertiesFromMaterial(Material mat) {
 			shader = mat.shader;
-			renderQueue = mat.renderQueue;
+			_renderQueue = mat._renderQueue;
 			foreach (KeyValuePair<string, object> p in mat._properties) _properties[p.Key] = p.Value;
 		}
 
@@ -62,6 +102,8 @@ namespace UnityEngine
 		public BoneWeight[] boneWeights { get; set; } = new BoneWeight[0];
 		public Matrix4x4[] bindposes { get; set; } = new Matrix4x4[0];
 		public int vertexCount { get { return vertices.Length; } }
+		// no blend shapes come with a mesh made here
+		public int blendShapeCount { get { return 0; } }
 
 		public int subMeshCount {
 			get { return _triangles.Count; }

@@ -15,8 +15,9 @@ namespace UnityEngine
 		static readonly List<GameObject> _objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
 		static readonly List<Object> _pendingDestroy = new List<Object>();
-		static readonly Dictionary<string, MethodInfo> _messages = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> _messages = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
 		static string _pendingScene;
+		static readonly List<KeyValuePair<string, AsyncOperation>> _pendingAdditive = new List<KeyValuePair<string, AsyncOperation>>();
 
 		// frames run so far
 		public static int frameCount;
@@ -49,6 +50,7 @@ namespace UnityEngine
 			_pendingDestroy.Clear();
 			_coroutines.Clear();
 			_pendingScene = null;
+			_pendingAdditive.Clear();
 			sceneLoaded = null;
 			frameCount = 0;
 			Time.reset();
@@ -62,6 +64,8 @@ namespace UnityEngine
 		public static void runFrame() {
 			frameCount++;
 			Time.advance();
+			// a server answers in real time: while a request is on the wire, frames keep its pace
+			if (WWW._pending > 0) System.Threading.Thread.Sleep(1000 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30));
 			foreach (MonoBehaviour b in _behaviours.ToArray()) {
 				if (!b._destroyed && !b._started && b.isActiveAndEnabled) {
 					b._started = true;
@@ -84,28 +88,44 @@ namespace UnityEngine
 			if (_pendingScene != null) {
 				string scene = _pendingScene;
 				_pendingScene = null;
-				loadScene(scene);
+				loadScene(scene, true);
+			}
+			foreach (KeyValuePair<string, AsyncOperation> p in _pendingAdditive.ToArray()) {
+				_pendingAdditive.Remove(p);
+				loadScene(p.Key, false);
+				p.Value._isDone = true;
 			}
 		}
 
 		// ---- scenes
 
-		internal static void loadLevel(string name) {
-			_pendingScene = name;
+		// a whole scene (op null) or one added beside the others
+		internal static void loadLevel(string name, AsyncOperation op) {
+			if (op == null) {
+				_pendingScene = name;
+			} else {
+				_pendingAdditive.Add(new KeyValuePair<string, AsyncOperation>(name, op));
+			}
 		}
 
-		// the scene's objects go; a new object of the scene's name with its root class XScene (or X) comes
-		static void loadScene(string name) {
-			foreach (GameObject go in _objects.ToArray()) {
-				if (!go._destroyed && go._transform._parent == null) destroyNow(go);
+		// the scene's objects go (but those kept by DontDestroyOnLoad) unless it is added; a new
+		// object of the scene's name with its root class XScene (or X) comes, as a placeholder
+		static void loadScene(string name, bool single) {
+			if (single) {
+				foreach (GameObject go in _objects.ToArray()) {
+					if (!go._destroyed && go._transform._parent == null && !go._keepOnLoad) destroyNow(go);
+				}
 			}
 			Type root = findType(name + "Scene") ?? findType(name);
 			if (root == null || !typeof(Component).IsAssignableFrom(root)) {
 				log("Level '" + name + "' couldn't be loaded because it has no root class " + name + "Scene or " + name, LogType.Error);
 				return;
 			}
+			// there are no scene files: the scene object is a placeholder, so the root's serialised
+			// fields get placeholders as the scene's other objects
 			GameObject scene = new GameObject(name);
-			scene.AddComponent(root);
+			scene._placeholderDepth = 0;
+			scene.GetComponent(root);
 			if (sceneLoaded != null) sceneLoaded(name);
 		}
 
@@ -143,13 +163,13 @@ namespace UnityEngine
 			}
 		}
 
-		// active, enabled components of a type in the scene
+		// the objects and components of a type on active objects of the scene
 		internal static IEnumerable<Object> findObjects(Type type) {
 			foreach (GameObject go in _objects.ToArray()) {
 				if (go._destroyed || !go.activeInHierarchy) continue;
 				if (type.IsInstanceOfType(go)) yield return go;
 				foreach (Component c in go._components.ToArray()) {
-					if (!c._destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)) yield return c;
+					if (!c._destroyed && type.IsInstanceOfType(c)) yield return c;
 				}
 			}
 		}
@@ -274,7 +294,7 @@ namespace UnityEngine
 
 		// the parameterless method of that name on the script or its bases, whatever its access
 		internal static MethodInfo findMessage(Type type, string name) {
-			string key = type.FullName + ":" + name;
+			KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, name);
 			MethodInfo m;
 			if (_messages.TryGetValue(key, out m)) return m;
 			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
