@@ -37,9 +37,9 @@ public class BootTitleScene : GameSceneRoot
         }
     }
 
-    public override void onSceneStartAfterUiLoaded()
+    public override void onSceneStartAfterUiLoaded(AbstractSceneParam param)
     {
-        base.onSceneStartAfterUiLoaded();
+        base.onSceneStartAfterUiLoaded(param);
         init();
     }
 

@@ -38,9 +38,9 @@ public class LogoScene : GameSceneRoot
     }
 
     // リソースのロードが終わったらシーンが生成される
-    public override void onSceneStartAfterUiLoaded()
+    public override void onSceneStartAfterUiLoaded(AbstractSceneParam param)
     {
-        base.onSceneStartAfterUiLoaded();
+        base.onSceneStartAfterUiLoaded(param);
         SectionManager.getInstance().openSection();
         // Starts at POST_BOOT_API. INIT, which resets the resource info, is not entered from here.
         _fsm.setState(SEQ.POST_BOOT_API);

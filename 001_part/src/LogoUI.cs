@@ -56,7 +56,7 @@ public class LogoUI : AbstractUIRoot
         base.onCreatedPrefab(obj);
         initUiObj(obj as LogoUILogo);
     }
-    protected override IHandle createConnectingSmall(Action<CommonConnectingDisplay> onCreated) {
+    protected virtual IHandle createConnectingSmall(Action<CommonConnectingDisplay> onCreated) {
         return null;
     }
 
