@@ -151,12 +151,15 @@ public class DungeonActionLog
 			private List<string> _targetCharaCodes = new List<string>();
 			private List<uint> _targetEnemyAppearIds = new List<uint>();
 			private List<uint> _randValues = new List<uint>();
+			private Dictionary<string, List<string>> _effectsValues = new Dictionary<string, List<string>>();
 
 			public uint cardId { get { return _cardId; } }
 			public List<uint> targetPointIds { get { return _targetPointIds; } }
 			public List<string> targetCharaCodes { get { return _targetCharaCodes; } }
 			public List<uint> targetEnemyAppearIds { get { return _targetEnemyAppearIds; } }
 			public List<uint> randValues { get { return _randValues; } }
+			/// <summary>The values each effect of the card ran with, by effect name, where they were logged.</summary>
+			public Dictionary<string, List<string>> effectsValues { get { return _effectsValues; } }
 			public bool isInvalid { get { return _cardId == 0; } }
 
 			public void set( uint cardId, List<uint> targetPointIds, List<string> targetCharaCodes, List<uint> targetEnemyAppearIds, List<uint> randValues )
@@ -178,6 +181,7 @@ public class DungeonActionLog
 					{ "targetCharaCodes", _targetCharaCodes },
 					{ "targetEnemyAppearIds", _targetEnemyAppearIds },
 					{ "randValues", _randValues },
+					{ "effectsValues", _effectsValues },
 				};
 			}
 
@@ -191,6 +195,15 @@ public class DungeonActionLog
 				} );
 				DataParser.parse<List<object>>( data, "targetEnemyAppearIds", ( List<object> list ) => { _targetEnemyAppearIds = parseIds( list ); } );
 				DataParser.parse<List<object>>( data, "randValues", ( List<object> list ) => { _randValues = parseIds( list ); } );
+				DataParser.parse<Dictionary<string, object>>( data, "effectsValues", ( Dictionary<string, object> values ) => {
+					_effectsValues = new Dictionary<string, List<string>>();
+					foreach( KeyValuePair<string, object> item in values )
+					{
+						List<string> list = new List<string>();
+						( item.Value as List<object> ).ForEach( ( v ) => { list.Add( Convert.ToString( v ) ); } );
+						_effectsValues.Add( item.Key, list );
+					}
+				} );
 			}
 		}
 

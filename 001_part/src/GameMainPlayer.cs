@@ -324,7 +324,7 @@ public class GameMainPlayer : AbstractPlayerController, IGameMainController, IGa
         return true;
     }
 
-    public bool addMoveTasks(ITaskHolder tasks, List<Vector3> posList, MOVE_TYPE moveType)
+    public bool addMoveTasks(ITaskHolder tasks, List<Vector3> posList, MOVE_TYPE moveType = MOVE_TYPE.WALKING)
     {
         var moveList = new List<GameMainEntityMoveTask.RoutePoint>();
         posList.ForEach((Vector3 p) =>
@@ -361,13 +361,13 @@ public class GameMainPlayer : AbstractPlayerController, IGameMainController, IGa
         if(charaCode != null && charaCode.Length > 0)
         {
             var pointId = chara.playerDungeon.infoExchangePointId;
-            GameMainDungeonPoint point = null;
+            GameMainDungeonPoint exchangePoint = null;
             if(_scene.dungeonCtrl.isExistPoint(pointId))
             {
-                point = _scene.dungeonCtrl.getPoint(pointId);
+                exchangePoint = _scene.dungeonCtrl.getPoint(pointId);
             }
-            if( point != null &&
-                point.isForceOpened() == false )
+            if( exchangePoint != null &&
+                exchangePoint.isForceOpened() == false )
             {
                 foreach (var unit in realUnits)
                 {
@@ -1017,7 +1017,7 @@ public class GameMainPlayer : AbstractPlayerController, IGameMainController, IGa
         {
             _icon = icon.GetComponentInChildren<CockpitIconPlayer>();
             Sys.assert(_icon != null, "CockpitIconPlayer is not added.");
-            _icon.init(obj, scene);
+            _icon.init(obj, scene, null);
         });
     }
 

@@ -1357,13 +1357,13 @@ public class GameMainRealPlayer : IGameMainController, IGameMainUnitController
 			string charaCode = chara.characterCode;
 			if(_rPlayers.ContainsKey(charaCode))
 			{
-				var unit = _rPlayers[charaCode] as GameMainRealPlayerUnit;
+				var liveUnit = _rPlayers[charaCode] as GameMainRealPlayerUnit;
 				// A live unit is reused only if it holds the same characterId. Otherwise a
 				// temporary unit is made.
-				if( unit.chara.characterId == chara.characterId )
+				if( liveUnit.chara.characterId == chara.characterId )
 				{
 					// 同じならそれを使用する
-					replyUnits.Add(unit);
+					replyUnits.Add(liveUnit);
 					continue;
 				}
 				// キャラクター違うからスルー

@@ -393,7 +393,7 @@ public static class GameMainSceneUtils
 	/// <param name="initCutIn">Init cut in.</param>
 	/// <param name="amongTasks"></param>
 	/// <param name="zoomObj"></param>
-	public static bool addCutInTasks<T>( ITaskHolder tasks, GameMainScene scene, string prefabName, System.Action<T> initCutIn, TaskSystem.Tasks amongTasks, GameObject zoomObj, System.Action<IHandle> receiveHdl = null ) where T : AbstractCutInEffect
+	public static bool addCutInTasks<T>( ITaskHolder tasks, GameMainScene scene, string prefabName, System.Action<T> initCutIn, TaskSystem.Tasks amongTasks, GameObject zoomObj = null, System.Action<IHandle> receiveHdl = null ) where T : AbstractCutInEffect
 	{
 		//cut in時にdetail camera移行
 		if( zoomObj != null )

@@ -21,7 +21,7 @@ public class GameMainWaitDialogTask : ITask {
         // Wrapped before the closure is built, so the dialog is created with the callback that
         // sets _isDialogEnd.
         param.onEnd = this.createOnEndCB(param.onEnd);
-        this._createDialog = (System.Action<Action<AbstractOverlay>> onCreated) => {
+        this._createDialog = (Action<AbstractOverlay> onCreated) => {
             OverlayManager om = SingletonBaseWithGameObject<OverlayManager>.getInstance();
             om.createCommonDialogSingleButton(param, this._hdls, (CommonDialogSingleButton d) => {
                 Action onClick = () => {};
@@ -69,7 +69,7 @@ public class GameMainWaitDialogTask : ITask {
         bool attachMask = true,
         bool clickMaskClose = false) {
         param.onEnd = this.createOnEndCB(param.onEnd);
-        this._createDialog = (System.Action<Action<AbstractOverlay>> onCreated) => {
+        this._createDialog = (Action<AbstractOverlay> onCreated) => {
             OverlayManager om = SingletonBaseWithGameObject<OverlayManager>.getInstance();
             om.createCommonDialogDoubleButton(param, this._hdls, (CommonDialogDoubleButton d) => {
                 Action onClick = () => {};
@@ -100,7 +100,7 @@ public class GameMainWaitDialogTask : ITask {
         CommonDialogThreeButtonParam param,
         Action maskCallback = null) {
         param.onEnd = this.createOnEndCB(param.onEnd);
-        this._createDialog = (System.Action<Action<AbstractOverlay>> onCreated) => {
+        this._createDialog = (Action<AbstractOverlay> onCreated) => {
 			OverlayManager om = SingletonBaseWithGameObject<OverlayManager>.getInstance();
             om.createCommonDialogThreeButton(param, this._hdls, (CommonDialogThreeButton d) => {
 				om.dispOverlay(maskCallback, d);
@@ -121,7 +121,7 @@ public class GameMainWaitDialogTask : ITask {
 		MissionDialogParam param,
         MessageWindowParam mwParam = null) {
 		param.onEnd = this.createOnEndCB(param.onEnd);
-		this._createDialog = (System.Action<Action<AbstractOverlay>> onCreated) => {
+		this._createDialog = (Action<AbstractOverlay> onCreated) => {
 			OverlayManager om = SingletonBaseWithGameObject<OverlayManager>.getInstance();
             // With a message window, a mask click closes both the dialog and the window; without
             // one, it closes only the dialog.
@@ -223,7 +223,7 @@ public class GameMainWaitDialogTask : ITask {
 	/// </summary>
 	public GameMainWaitDialogTask(SelectGetAvatarDialogParam param, ITask task) {
 		param.onEnd = this.createOnEndCB(param.onEnd);
-		this._createDialog = (System.Action<Action<AbstractOverlay>> onCreated) => {
+		this._createDialog = (Action<AbstractOverlay> onCreated) => {
             if (task != null) {
                 this._taskQ.add(task);
             }
@@ -305,7 +305,7 @@ public class GameMainWaitDialogTask : ITask {
         FriendListDialogParam param,
         MessageWindowParam mwp) {
 		param.onEnd = this.createOnEndCB(param.onEnd);
-		this._createDialog = (System.Action<Action<AbstractOverlay>> onCreated) => {
+		this._createDialog = (Action<AbstractOverlay> onCreated) => {
 			OverlayManager om = SingletonBaseWithGameObject<OverlayManager>.getInstance();
             om.createFriendListDialog(param, this._hdls, (FriendListDialog d) => {
                 om.createMessageWindow(mwp, this._hdls, (MessageWindow mw) => {
@@ -363,7 +363,7 @@ public class GameMainWaitDialogTask : ITask {
         // A bare message window has no onEnd, so its closeCallback is wrapped instead to mark the
         // task finished when the window closes.
         param.closeCallback = this.createOnEndCB(param.closeCallback);
-        this._createDialog = (System.Action<Action<AbstractOverlay>> onCreated) => {
+        this._createDialog = (Action<AbstractOverlay> onCreated) => {
 			OverlayManager om = SingletonBaseWithGameObject<OverlayManager>.getInstance();
             om.createMessageWindow(param, this._hdls, (MessageWindow d) => {
 				// maskCB may be null and is passed as it is; attachMask decides whether a mask is
@@ -384,7 +384,7 @@ public class GameMainWaitDialogTask : ITask {
 
     public GameMainWaitDialogTask(ShopBuyNonBillingDialogParam param, MessageWindowParam mwParam = null) {
         param.onEnd = this.createOnEndCB(param.onEnd);
-        this._createDialog = (System.Action<Action<AbstractOverlay>> onCreated) => {
+        this._createDialog = (Action<AbstractOverlay> onCreated) => {
             OverlayManager om = SingletonBaseWithGameObject<OverlayManager>.getInstance();
             om.createShopBuyNonBillingDialog(param, this._hdls, (ShopBuyNonBillingDialog d) => {
                 if (mwParam != null) {
@@ -430,7 +430,7 @@ public class GameMainWaitDialogTask : ITask {
     // Shop->掲示板広告ミッション（購入を促すミッション）
     public GameMainWaitDialogTask(ShopBuyBillingDialogParam param, MessageWindowParam mwParam = null) {
         param.onEnd = this.createOnEndCB(param.onEnd);
-        this._createDialog = (System.Action<Action<AbstractOverlay>> onCreated) => {
+        this._createDialog = (Action<AbstractOverlay> onCreated) => {
             OverlayManager om = SingletonBaseWithGameObject<OverlayManager>.getInstance();
             om.createShopBuyBillingDialog(param, this._hdls, (ShopBuyBillingDialog d) => {
                 if (mwParam != null) {
@@ -492,7 +492,7 @@ public class GameMainWaitDialogTask : ITask {
         Action<Func<Action, Action>, List<IHandle>, Action<AbstractOverlay>> createDialog,
         CameraManager.LAYER layer = CameraManager.LAYER.OVERLAY_MAIN_UI)
     {
-        this._createDialog = (System.Action<Action<AbstractOverlay>> onCreated) => {
+        this._createDialog = (Action<AbstractOverlay> onCreated) => {
             createDialog(this.createOnEndCB, this._hdls, (AbstractOverlay o) => {
                 this.dispOverlay(layer, o);
                 onCreated(o);
@@ -550,7 +550,7 @@ public class GameMainWaitDialogTask : ITask {
 	// シナリオメッセージウィンドウ
     public GameMainWaitDialogTask(TutorialMessageWindowParam param) {
         param.onEnd = this.createOnEndCB(param.onEnd);
-        this._createDialog = (System.Action<Action<AbstractOverlay>> onCreated) => {
+        this._createDialog = (Action<AbstractOverlay> onCreated) => {
 			OverlayManager om = SingletonBaseWithGameObject<OverlayManager>.getInstance();
             om.createTutorialMessageWindow(param, this._hdls, (TutorialMessageWindow d) => {
 				// A ZERO alpha mask is attached, so the message window appears over a mask without
@@ -1091,7 +1091,7 @@ public class GameMainWaitDialogTask : ITask {
 		where Param : AbstractDialogParam, IParam
     {
 		param.onEnd = this.createOnEndCB(param.onEnd);
-		this._createDialog = (System.Action<Action<AbstractOverlay>> onInitialized) => {
+		this._createDialog = (Action<AbstractOverlay> onInitialized) => {
             create(param, this._hdls, (Dialog dialog) => {
 				if (onCreated != null) {
 					onCreated(dialog);

@@ -203,7 +203,7 @@ public class GiftBoxDialog : AbstractDialog<GiftBoxDialogParam>
 			}
 		};
 		setDispState( DISP_STATE.AVATAR_LIST );
-		_taskQ.add( new GameMainWaitDialogTask( avatarParam ) );
+		_taskQ.add( new GameMainWaitDialogTask( avatarParam, null ) );
 		_taskQ.add( new LocalSaveTask() );
 	}
 

@@ -119,18 +119,18 @@ public class MasterDungeonTreasure : AbstractData, IMasterData {
 		Sys.assert(header != null, "header is null.");
 		Sys.assert(data != null, "data is null.");
 
-		this.HeaderCSVObj.find(header, data, "num", (string num) => {
+		HeaderCSVObj.find(header, data, "num", (string num) => {
 			_count = uint.Parse(num);
 		});
 
-		this.HeaderCSVObj.find(header, data, "weight", (string weight) => {
+		HeaderCSVObj.find(header, data, "weight", (string weight) => {
 			_weight = uint.Parse(weight);
 		});						
 
-		this.HeaderCSVObj.find(header, data, "lowerLimitFloor", (string lowerLimitFloor) => {
+		HeaderCSVObj.find(header, data, "lowerLimitFloor", (string lowerLimitFloor) => {
 			_lowerLimitFloor = uint.Parse(lowerLimitFloor);
 		});
-		this.HeaderCSVObj.find(header, data, "upperLimitFloor", (string upperLimitFloor) => {
+		HeaderCSVObj.find(header, data, "upperLimitFloor", (string upperLimitFloor) => {
 			_upperLimitFloor = uint.Parse(upperLimitFloor);
 		});
 		// Dictionary.Add throws on a key already present, so the rank tables are emptied before
@@ -146,7 +146,7 @@ public class MasterDungeonTreasure : AbstractData, IMasterData {
 			var type = (MasterTreasureBox.TYPE) i;
 			// The lambda captures the per-iteration local `type`, so each callback sees its own
 			// box type rather than the loop counter.
-			this.HeaderCSVObj.find(header, data, "flg"+i, (string flg) => {
+			HeaderCSVObj.find(header, data, "flg"+i, (string flg) => {
 				// Only the exact text "True" sets a bit. "False", any other text or an absent
 				// column leaves it down.
 				if(flg.Equals(BIT_UP))
@@ -156,22 +156,22 @@ public class MasterDungeonTreasure : AbstractData, IMasterData {
 				}
 			});
 
-			this.HeaderCSVObj.find(header, data, "lowerLimit"+i, (string lowerLimitRank) => {
+			HeaderCSVObj.find(header, data, "lowerLimit"+i, (string lowerLimitRank) => {
 				_lowerLimitRank.Add(type, (Treasure.RANK) int.Parse(lowerLimitRank));
 			});
-			this.HeaderCSVObj.find(header, data, "upperLimit"+i, (string upperLimitRank) => {
+			HeaderCSVObj.find(header, data, "upperLimit"+i, (string upperLimitRank) => {
 				_upperLimitRank.Add(type, (Treasure.RANK) int.Parse(upperLimitRank));
 			});	
 		}
 
-		this.HeaderCSVObj.find(header, data, "enemyDrop", (string enemyDrop) => {
+		HeaderCSVObj.find(header, data, "enemyDrop", (string enemyDrop) => {
 			if(enemyDrop.Equals(BIT_UP))
 			{
 				_treasureTypes.up(TREASURE_TYPE.ENEMY_DROP);
 			}
 		});
 
-		this.HeaderCSVObj.find(header, data, "enemyIds", (string enemyIds) => {
+		HeaderCSVObj.find(header, data, "enemyIds", (string enemyIds) => {
 			// Ids are '$'-separated, for example "12$40" gives 12 and 40. uint.Parse throws on an
 			// empty piece.
 			string[] ids = enemyIds.Split('$');
@@ -183,7 +183,7 @@ public class MasterDungeonTreasure : AbstractData, IMasterData {
 		// Enemy levels 0 to 3 inclusive are read, four sets of columns.
 		for(int i = 0; i <= 3; i++)
 		{
-			this.HeaderCSVObj.find(header, data, "level"+i+"Drop", (string v) => {
+			HeaderCSVObj.find(header, data, "level"+i+"Drop", (string v) => {
 				if(v.Equals(BIT_UP))
 				{
 					// Stores the level number itself, not a flag, so the list holds only the
@@ -191,12 +191,12 @@ public class MasterDungeonTreasure : AbstractData, IMasterData {
 					_dropLevel.Add((uint) i);
 				}
 			});
-			this.HeaderCSVObj.find(header, data, "lowerLimitEnemyLevel"+i, (string lowerLimitEnemy) => {
+			HeaderCSVObj.find(header, data, "lowerLimitEnemyLevel"+i, (string lowerLimitEnemy) => {
 				// Ranks are appended in column order, so a list index matches an enemy level only
 				// when every level column is present.
 				_enemyDropLowerLimitRanks.Add((Treasure.RANK) int.Parse(lowerLimitEnemy));
 			});
-			this.HeaderCSVObj.find(header, data, "upperLimitEnemyLevel"+i, (string upperLimitEnemy) => {
+			HeaderCSVObj.find(header, data, "upperLimitEnemyLevel"+i, (string upperLimitEnemy) => {
 				_enemyDropUpperLimitRanks.Add((Treasure.RANK) int.Parse(upperLimitEnemy));
 			});	
 		}
