@@ -116,8 +116,8 @@ public class CockpitReloadCard : AbstractScrollObject<CockpitReloadCard.ReloadCa
 
 		UIInteractionUtils.clickIconButtonProc(
 			() => { return _clickCallback(this); },
-			startSound: SoundDef.SE_COMMON.UI_CLICK_ICON,
-			cantSound: SoundDef.SE_COMMON.CANT_ICON_SELECT
+			successSE: SoundDef.SE_COMMON.UI_CLICK_ICON,
+			failSE: SoundDef.SE_COMMON.CANT_ICON_SELECT
 		);
 	}
 

@@ -1091,9 +1091,8 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
     public void onClickMove()
     {
         UIInteractionUtils.clickIconButtonProc(
-            isDoAction: () => selectCardType(CARD_TYPE.MOVE),
-            act: null,
-            addTasks: null
+            () => selectCardType(CARD_TYPE.MOVE),
+            null
         );
     }
 
@@ -1101,9 +1100,8 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
     public void onClickSolo()
     {
         UIInteractionUtils.clickIconButtonProc(
-            isDoAction: () => selectCardType(CARD_TYPE.SOLO),
-            act: null,
-            addTasks: null
+            () => selectCardType(CARD_TYPE.SOLO),
+            null
         );
     }
 
@@ -1111,9 +1109,8 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
     public void onClickCoop()
     {
         UIInteractionUtils.clickIconButtonProc(
-            isDoAction: () => selectCardType(CARD_TYPE.COOP),
-            act: null,
-            addTasks: null
+            () => selectCardType(CARD_TYPE.COOP),
+            null
         );
     }
 
@@ -1121,9 +1118,8 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
     public void onClickSkill()
     {
         UIInteractionUtils.clickIconButtonProc(
-            isDoAction: () => selectCardType(CARD_TYPE.SKILL),
-            act: null,
-            addTasks: null
+            () => selectCardType(CARD_TYPE.SKILL),
+            null
         );
     }
 
@@ -1131,9 +1127,8 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
     public void onClickBurst()
     {
         UIInteractionUtils.clickIconButtonProc(
-            isDoAction: () => selectCardType(CARD_TYPE.BURST),
-            act: null,
-            addTasks: null
+            () => selectCardType(CARD_TYPE.BURST),
+            null
         );
     }
 
@@ -1141,8 +1136,8 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
     public void onClickDeckSelect()
     {
         UIInteractionUtils.clickIconButtonProc(
-            isDoAction: () => _taskQ.isEmpty,
-            act: () =>
+            () => _taskQ.isEmpty,
+            () =>
             {
                 // With unsaved edits, the deck list opens after the save prompt either way; saving
                 // is optional.
@@ -1154,8 +1149,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
                 {
                     createDeckSelectDialog();
                 }
-            },
-            addTasks: null
+            }
         );
     }
 
@@ -1164,9 +1158,8 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
     {
         var tasks = new TaskSystem.Tasks();
         UIInteractionUtils.clickIconButtonProc(
-            isDoAction: () => addSortDialogTasks(tasks),
-            act: () => _taskQ.add(tasks),
-            addTasks: null
+            () => addSortDialogTasks(tasks),
+            () => _taskQ.add(tasks)
         );
     }
 
@@ -1175,9 +1168,8 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
     {
         var tasks = new TaskSystem.Tasks();
         UIInteractionUtils.clickIconButtonProc(
-            isDoAction: () => addRecommendDialogTasks(tasks),
-            act: () => _taskQ.add(tasks),
-            addTasks: null
+            () => addRecommendDialogTasks(tasks),
+            () => _taskQ.add(tasks)
         );
     }
 
@@ -1185,8 +1177,8 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
     public void onClickSave()
     {
         UIInteractionUtils.clickIconButtonProc(
-            isDoAction: () => _taskQ.isEmpty,
-            act: () =>
+            () => _taskQ.isEmpty,
+            () =>
             {
                 var masterLocale = SingletonBase<DataManager>.getInstance().masterLocale;
                 var param = new CommonDialogDoubleButtonParam();
@@ -1196,8 +1188,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
                 param.rightButton.callback = () => { addSaveTasks(_taskQ); };
                 param.leftButton.label = masterLocale.get(LocaleDef.COMMON.NO).msg;
                 _taskQ.add(new GameMainWaitDialogTask(param));
-            },
-            addTasks: null
+            }
         );
     }
 
@@ -1205,8 +1196,8 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
     public void onClickSell()
     {
         UIInteractionUtils.clickIconButtonProc(
-            isDoAction: () => _taskQ.isEmpty,
-            act: () =>
+            () => _taskQ.isEmpty,
+            () =>
             {
                 var charaId = _player.currentCharacterId;
                 var deckId = _player.getCurrentPlayerCharacter().curDeckId;
@@ -1234,8 +1225,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
                 });
 
                 _taskQ.add(new GameMainWaitDialogTask(param));
-            },
-            addTasks: null
+            }
         );
     }
 
@@ -1243,17 +1233,16 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
     public void onClickUnionBase()
     {
         UIInteractionUtils.clickSwitchButtonProc(
-            isDoAction: () => _ui.isEdited,
-            proc: () =>
+            () => _ui.isEdited,
+            () =>
             {
                 // Both choices go to the union base; Yes saves first.
                 createSaveConfirmDialog(_ui.moveToUnionBase, _ui.moveToUnionBase);
             },
-            next: () =>
+            () =>
             {
                 _ui.moveToUnionBase();
-            },
-            addTasks: null
+            }
         );
     }
 
@@ -1490,12 +1479,12 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
     private void onTrigger(DeckEditUICard cardObj, Package package)
     {
         UIInteractionUtils.clickIconButtonProc(
-            isDoAction: () =>
+            () =>
             {
                 // A new touch is ignored while the dummy is still following another card.
                 return _curSelectCardDummyTracking.isTracking == false;
             },
-            act: () =>
+            () =>
             {
                 // Clears the long-press lock so the release of this touch is handled as a click
                 // again.
@@ -1666,8 +1655,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
                         obj.moveInsert(obj.transform.localPosition, new Vector3((targetPackage.scrollStartIdx + Array.IndexOf(targetPackage.cardObjs, obj)) * CARD_ALIGNMENT_WIDTH, 0, 0));
                     }
                 }));
-            },
-            addTasks: null
+            }
         );
     }
     /// <summary>

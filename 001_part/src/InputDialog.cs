@@ -9,7 +9,7 @@ public class InputDialog : AbstractDialog<InputDialogParam> {
 	//----------------------------------
 	public void	onClickDecide() {
 		UIInteractionUtils.clickDecideButtonProc(
-			isInstant: () => {
+			() => {
 				// The text is handed over only inside the close callback, so setText runs after
 				// the dialog has closed and does not go through the cancel path of the override
 				// below.

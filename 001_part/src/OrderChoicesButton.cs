@@ -49,10 +49,10 @@ public class OrderChoicesButton : MonoBehaviour, IOrderChoicesCell {
 	virtual public void onClick() {
 		// クリック時の判定及び、SE処理
 		UIInteractionUtils.clickIconButtonProc(
-			isInstant: () => {
+			() => {
 				return true;	// no requirement.
 			},
-			onClick: () => {
+			() => {
 				// コールバックを呼ぶ.
 				_onClick(_data);
 			}

@@ -56,10 +56,10 @@ public class OrderChoicesCell : AbstractScrollObject<IOrderChoices>, IOrderChoic
 	virtual public void onClick() {
 		// クリック時の判定及び、SE処理
 		UIInteractionUtils.clickIconButtonProc(
-			isInstant: () => {
+			() => {
 				return true;	// no requirement.
 			},
-			onClick: () => {
+			() => {
 				// コールバックを呼ぶ.
 				_onClick(base.data);
 			}

@@ -69,10 +69,10 @@ public class PartsCell : MonoBehaviour
     {
         // The action runs only when the condition returns true, and that condition needs all three
         // callbacks to be non-null at once.
-        UIInteractionUtils.clickIconButtonProc(param_If: () =>
+        UIInteractionUtils.clickIconButtonProc(() =>
         {
             return (this._onClickPersonal != null) && (this._onClick != null) && (this._onClickColor != null);
-        }, param_Act: () =>
+        }, () =>
         {
             // The switch follows the type recorded by the last setData, so only the matching data
             // and callback pair is used.

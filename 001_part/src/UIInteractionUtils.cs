@@ -112,6 +112,14 @@ public static class UIInteractionUtils {
 		return buttonProc(process, successSE, failSE);
 	}
 
+	public static bool clickCancelButtonProc(Process process, SoundDef.SE_COMMON successSE = SoundDef.SE_COMMON.BACK, SoundDef.SE_COMMON failSE = SoundDef.SE_COMMON.DISABLED) {
+		return buttonProc(process, successSE, failSE);
+	}
+
+	public static bool clickCloseButtonProc(Process process, SoundDef.SE_COMMON successSE = SoundDef.SE_COMMON.BACK, SoundDef.SE_COMMON failSE = SoundDef.SE_COMMON.DISABLED) {
+		return buttonProc(process, successSE, failSE);
+	}
+
 	/// <summary>
 	/// A null process returns false without playing any sound. Otherwise the success or fail sound
 	/// follows process's return value.

@@ -61,9 +61,10 @@ public class WorldMapUITopLeftObject : AbstractWorldMapUIObject
         {
             return _ui.onClickUnionBaseIcon();
         },
-                                           clickSe: SoundDef.SE_WORLDMAP.JUMP_TO_UNIONBASE,
-                                           nonClickSe: SoundDef.SE_COMMON.DECIDE,
-                                           unsupportSe: SoundDef.SE_COMMON.DECIDE);
+                                           successCB: null, failCB: null,
+                                           successSE: SoundDef.SE_WORLDMAP.JUMP_TO_UNIONBASE,
+                                           failSE: SoundDef.SE_COMMON.DECIDE,
+                                           disabledSE: SoundDef.SE_COMMON.DECIDE);
     }
 
     //-- キャラ情報ボタン.
@@ -77,9 +78,9 @@ public class WorldMapUITopLeftObject : AbstractWorldMapUIObject
             _commonDialogCharaSelect.characterListOpen();
         },
 
-        clickSe: SoundDef.SE_COMMON.OPEN,
-        nonClickSe: SoundDef.SE_COMMON.DECIDE,
-        unsupportSe: SoundDef.SE_COMMON.DECIDE);
+        successSE: SoundDef.SE_COMMON.OPEN,
+        failSE: SoundDef.SE_COMMON.DECIDE,
+        disabledSE: SoundDef.SE_COMMON.DECIDE);
     }
 
     //-- 所属クラン変更画面を閉じる.
@@ -93,9 +94,9 @@ public class WorldMapUITopLeftObject : AbstractWorldMapUIObject
             _commonDialogCharaSelect.characterListClose();
         },
 
-        clickSe: SoundDef.SE_COMMON.CANCEL,
-        nonClickSe: SoundDef.SE_COMMON.DECIDE,
-        unsupportSe: SoundDef.SE_COMMON.DECIDE);
+        successSE: SoundDef.SE_COMMON.CANCEL,
+        failSE: SoundDef.SE_COMMON.DECIDE,
+        disabledSE: SoundDef.SE_COMMON.DECIDE);
     }
 
     //-- キャラクターアイコンクリック時点.
@@ -105,9 +106,10 @@ public class WorldMapUITopLeftObject : AbstractWorldMapUIObject
             () => {
             return clickStateCharacterIcon();
         },
-           clickSe: SoundDef.SE_COMMON.OPEN,
-           clickClearSe: SoundDef.SE_COMMON.CANCEL,
-           nonClickSe: SoundDef.SE_COMMON.DECIDE);
+           successCB: null,
+           successSE: SoundDef.SE_COMMON.OPEN,
+           failSE: SoundDef.SE_COMMON.CANCEL,
+           disabledSE: SoundDef.SE_COMMON.DECIDE);
     }
 
     //-- セッター
