@@ -470,6 +470,12 @@ public abstract class AbstractUIRoot : AbstractPrefab
     {
     }
 
+    protected void setButtonState<E>(AbstractMasterUIButtonState<E> state, IButton<E>[] buttons)
+        where E : struct, IComparable, IFormattable, IConvertible
+    {
+        setButtonState<E, AbstractMasterUIButtonState<E>, IButton<E>>(state, buttons);
+    }
+
     /// <summary>
     /// ボタンごとにユーザー状態を反映させます.
     /// 
@@ -525,6 +531,12 @@ public abstract class AbstractUIRoot : AbstractPrefab
                 cstmBtn.gameObject.SetActive(isDisplayable == false);
             }
         }
+    }
+
+    protected void instantiateSelectionIcons<E>(AbstractMasterUIButtonState<E> state, IButton<E>[] buttons, Action<CommonSelectionTargetIcon> onEnd)
+        where E : struct, IComparable, IFormattable, IConvertible
+    {
+        instantiateSelectionIcons<E, AbstractMasterUIButtonState<E>, IButton<E>>(state, buttons, onEnd);
     }
 
     /// <summary>

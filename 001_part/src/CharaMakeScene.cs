@@ -144,12 +144,12 @@ public class CharaMakeScene : GameSceneRoot
 			getDataTaskQ.add(
 				new Task(
 					() => {
-						NetworkApiDataGet api = new NetworkApiDataGet();
-						api.addDataType( DataManager.TYPE.PLAYER );
+						NetworkApiDataGet dataApi = new NetworkApiDataGet();
+						dataApi.addDataType( DataManager.TYPE.PLAYER );
 						// These are added while the task runs, so the pull is queued after the
 						// fetch inside the same sub-queue.
 						getDataTaskQ.add(
-							new NetworkApiTask( api )
+							new NetworkApiTask( dataApi )
 						);
 
 						// 引き直し.

@@ -171,11 +171,11 @@ public class MasterDungeonDriver : AbstractDriver , IMasterDriver {
 			// Constructor arguments are read back from the key string; args[0] is dungeonId and
 			// args[4], dispLevel, only keeps keys unique.
 			var args = key.Split('-');
-			var result = new MasterDungeonRandomEvent(uint.Parse(args[1]),
+			var created = new MasterDungeonRandomEvent(uint.Parse(args[1]),
 											   		  (MasterDungeonRandomEvent.TYPE)(int.Parse(args[2])),
 											   		  uint.Parse(args[3])
 				);
-			return result;
+			return created;
 		}, csv);
 
 		var result = new Dictionary<uint, List<MasterDungeonRandomEvent>>();
@@ -204,8 +204,8 @@ public class MasterDungeonDriver : AbstractDriver , IMasterDriver {
 				;
 		}, delegate(CSVObj.Row h, CSVObj.Row r, string key) {
 			var args = key.Split('-');
-			var result = new MasterDungeonReward((Gift.TYPE)(int.Parse(args[1])), uint.Parse(args[2]));
-			return result;
+			var created = new MasterDungeonReward((Gift.TYPE)(int.Parse(args[1])), uint.Parse(args[2]));
+			return created;
 		}, csv);
 
 		var result = new Dictionary<uint, List<MasterDungeonReward>>();
@@ -234,8 +234,8 @@ public class MasterDungeonDriver : AbstractDriver , IMasterDriver {
 				+ "-" + keys[2]				//pageNo
 				;
 		}, delegate(CSVObj.Row h, CSVObj.Row r, string key) {
-			var result = new MasterDungeonMessage();
-			return result;
+			var created = new MasterDungeonMessage();
+			return created;
 		}, csv);
 
 		var result = new Dictionary<uint, List<MasterDungeonMessage>>();
@@ -294,8 +294,8 @@ public class MasterDungeonDriver : AbstractDriver , IMasterDriver {
 				+ "-" + keys[2]				//endFloorId
 				;
 		}, delegate(CSVObj.Row h, CSVObj.Row r, string key) {
-			var result = new MasterDungeonBgm();
-			return result;
+			var created = new MasterDungeonBgm();
+			return created;
 		}, csv);
 		
 		var result = new Dictionary<uint, List<MasterDungeonBgm>>();

@@ -280,12 +280,12 @@ public class MasterFormationCard : MasterCard
 		            HeaderCSVObj.find(header, data, "icon" + i,
 		                    (string v) =>
 		                    {
-		                        bool value;
+		                        bool isOn;
 
 		                        // A value that does not parse leaves value false, so the icon is
 		                        // off.
-		                        bool.TryParse(v, out value);
-		                        _icons[i] = value;
+		                        bool.TryParse(v, out isOn);
+		                        _icons[i] = isOn;
 		                    }
 		                );
 		        }

@@ -637,8 +637,8 @@ public class ShopDialog :
         {
             // Runs when the billing manager reports products. It relies on the master data already
             // holding the product list, so an empty result is shown as billing unavailable.
-            List<Product> products = billingMgr.createProducts();  //!< NOTE. masterDataに通販情報が保存されている前提.
-            if (products.Count <= 0)
+            List<Product> createdProducts = billingMgr.createProducts();  //!< NOTE. masterDataに通販情報が保存されている前提.
+            if (createdProducts.Count <= 0)
             {
                 MasterLocaleDriver masterLocale = SingletonBase<DataManager>.getInstance().masterLocale;
 
@@ -657,8 +657,8 @@ public class ShopDialog :
             else
             {
                 // 値段順に並べる.
-                products.Sort((a, b) => (int)(a.masterProduct.price - b.masterProduct.price));
-                _billingProducts = products;
+                createdProducts.Sort((a, b) => (int)(a.masterProduct.price - b.masterProduct.price));
+                _billingProducts = createdProducts;
             }
         });
 
