@@ -302,7 +302,7 @@ public static partial class CardFunc
 	{
 		MoveOption option = new MoveOption ();
 		// A warp is handled by warpMove inside move(), so it never walks the route below.
-		option.set (MoveOption.TYPE.WARP);
+		option.set (MoveOption.TYPE.WARP, MoveOption.PARAM.NONE);
 		return move (scene, invoker, target, option);
 	}
 

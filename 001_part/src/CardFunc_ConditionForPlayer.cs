@@ -291,7 +291,7 @@ public static partial class CardFunc
 
             addPlayerRecoveryActTasks(tasks, player);
             // Only the one top-ranked debuff is shown in the cut-in, together with the turn count.
-            mine.addConditionCureCutInTasks(tasks, new List<AbstractUnit.AbstractTurnContinueEffectParam>() { restTurnParam }, _turn, Color.white);
+            mine.addConditionCureCutInTasks(tasks, new List<AbstractUnit.AbstractTurnContinueEffectParam>() { restTurnParam }, _turn, Color.white, null);
 
             tasks.add(new Task(() =>
             {

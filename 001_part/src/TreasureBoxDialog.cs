@@ -452,7 +452,7 @@ public class TreasureBoxDialog : AbstractDialog<TreasureBoxDialogParam>
 				}, null, base.param.useItemConnect);
 			}
 			taskQ.add(useItemTasks);
-		});
+		}, null);
 		taskQ.add(tasks2);
 		tasks.Add(taskQ);
 	}
