@@ -944,33 +944,6 @@ public class GameMainWaitDialogTask : ITask {
     /// <summary>
     /// 宝シンプル表示ダイアログ
     /// </summary>
-    /// <summary>
-    /// 得点アップ条件ダイアログ. Shown on the layer the caller picks.
-    /// </summary>
-    public GameMainWaitDialogTask(RankingPointUpConditionDialogParam param, CameraManager.LAYER layer) {
-        this.setup<RankingPointUpConditionDialog, RankingPointUpConditionDialogParam>(
-            param,
-            SingletonBaseWithGameObject<OverlayManager>.getInstance().createRankingPointUpConditionDialog,
-            null,
-            layer);
-    }
-
-    /// <summary>
-    /// A dialog the caller creates itself: create gets the wrapper for its param's onEnd, the
-    /// handle list and the callback that hands back the created dialog, which is then shown on
-    /// the given layer.
-    /// </summary>
-    public GameMainWaitDialogTask(
-        Action<Func<Action, Action>, List<IHandle>, Action<AbstractOverlay>> create,
-        CameraManager.LAYER layer) {
-        this._createDialog = (Action<AbstractOverlay> onInitialized) => {
-            create(this.createOnEndCB, this._hdls, (AbstractOverlay dialog) => {
-                this.dispOverlay(layer, dialog);
-                onInitialized(dialog);
-            });
-        };
-    }
-
     public GameMainWaitDialogTask(TreasureSimpleDispDialogParam param, System.Action<TreasureSimpleDispDialog> onCreated) {
         this.setup<TreasureSimpleDispDialog, TreasureSimpleDispDialogParam>(
             param,
