@@ -14,6 +14,12 @@ public class MasterDungeonRandomEvent : AbstractData, IMasterData
 		COOP_CARD = 1,		// 合戦カード
 		ORIGINAL_EVENT = 2,	// 夢限ダンジョンランダムイベント.
 	}
+
+	/** 良し悪し (selection の値). 0 は良いイベント. */
+	public enum SELECTION : uint
+	{
+		NEGA = 1,	// 悪いイベント.
+	}
 	
 	//=========================================================================
 	// 定数.
