@@ -26,7 +26,7 @@ public abstract class Card : AbstractData, IServerSaveData {
     /// Holds one rolled value per master random slot. Resolved references read it directly, so any
     /// change here must be followed by updateRandomParams.
     /// </summary>
-    protected uint[] _randValues = new uint[MasterCard.RAND_VALUES_COUNT];
+    protected uint[] _randValues = new uint[MasterCard.RAND_COUNT_MAX];
     protected uint _reload;
     protected string[] _dispValues = new string[13];
     protected uint _classTypeId;
@@ -43,7 +43,7 @@ public abstract class Card : AbstractData, IServerSaveData {
         _m = master;
         if (randomValues == null) {
 
-            for (int n = 0;n < MasterCard.RAND_VALUES_COUNT;n++) {
+            for (int n = 0;n < MasterCard.RAND_COUNT_MAX;n++) {
 
                 int min = (int)master.randValuesMin[n];
                 int max = (int)master.randValuesMax[n];
@@ -56,7 +56,7 @@ public abstract class Card : AbstractData, IServerSaveData {
 
         } else {
 
-            Sys.assert(randomValues.Length == MasterCard.RAND_VALUES_COUNT, "random values count is invalid.");
+            Sys.assert(randomValues.Length == MasterCard.RAND_COUNT_MAX, "random values count is invalid.");
 
             // The caller's array is kept, not copied, so a copy made this way shares rolled values
             // with its source.
@@ -351,7 +351,7 @@ public abstract class Card : AbstractData, IServerSaveData {
         
         StringBuilder builder = new StringBuilder (strFromLower);
 
-        for (int n = 0; n < MasterCard.RAND_VALUES_COUNT; n++) {
+        for (int n = 0; n < MasterCard.RAND_COUNT_MAX; n++) {
             string returding = "r" + n;
             // Every <<rN>> token becomes the rolled value, corrected when isCorrected holds.
             builder.Replace("<<" + returding + ">>", getRandRef(returding));
@@ -532,7 +532,7 @@ public abstract class Card : AbstractData, IServerSaveData {
 
         // The array is fixed-size and unfilled slots stay null, so callers skip nulls. More
         // matching effects than EFFECT_COUNT would overrun it.
-        MasterCard.Effect[] effects = new MasterCard.Effect[MasterCard.EFFECT_COUNT];
+        MasterCard.Effect[] effects = new MasterCard.Effect[MasterCard.EFFECT_COUNT_MAX];
         
         int n = 0;
         foreach (MasterCard.Effect effect in _m.effects) {

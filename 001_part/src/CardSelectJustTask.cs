@@ -21,7 +21,7 @@ public class CardSelectJustTask : AbstractDungeonPointSelectTask
 
     // AROUND builds no routes, so _searchedRouteList stays null and every other method returns
     // early for this target.
-    if( select.target == (uint)MasterDungeonCard.BY.AROUND ){
+    if( select.target == (uint)MasterDungeonCard.JUST.AROUND ){
       return;
     }
 
@@ -65,7 +65,7 @@ public class CardSelectJustTask : AbstractDungeonPointSelectTask
 		uint playerPointId 			= SingletonBase< DataManager >.getInstance().player.getMine().getCurrentPlayerCharacter().dungeon.pointId;
 
     switch( select.target ){
-    case (uint)MasterDungeonCard.BY.AROUND:
+    case (uint)MasterDungeonCard.JUST.AROUND:
     	List< uint >		inAreaIds		 	= new List<uint>();
       uint area = uint.Parse( _card.getRef( select.area ) );
       Sys.assert( area != 0, "target AROUND can't set area all" );
@@ -88,7 +88,7 @@ public class CardSelectJustTask : AbstractDungeonPointSelectTask
                             , ( p, s ) => { return p.data.isLocked; } );
       }
     	break;
-    case (uint)MasterDungeonCard.BY.ROUTE:
+    case (uint)MasterDungeonCard.JUST.ENABLE_LOOP:
       if( _searchedRouteList.Count <= 0 ){
         return _enablePointIds;
       }
@@ -118,7 +118,7 @@ public class CardSelectJustTask : AbstractDungeonPointSelectTask
   /// </summary>
   public  override  List< uint >  getTargetPointIds()
   {
-    if( select.target == (uint)MasterDungeonCard.BY.AROUND ){
+    if( select.target == (uint)MasterDungeonCard.JUST.AROUND ){
       return _targetPointIds;
     }
 
@@ -148,7 +148,7 @@ public class CardSelectJustTask : AbstractDungeonPointSelectTask
   {
     AbstractCardSelect.Result result = new AbstractCardSelect.Result();
 
-    if( select.target == (uint)MasterDungeonCard.BY.AROUND ){
+    if( select.target == (uint)MasterDungeonCard.JUST.AROUND ){
       return result;
     }
 

@@ -74,7 +74,7 @@ public class GameMainDungeonEventCure : AbstractGameMainDungeonEventEffect
 		AbstractUnit.ConditionParam cureCond = null;
 		foreach ( AbstractUnit.AbstractTurnContinueEffectParam param in cureBuffList )
 		{
-			if( param.paramType != AbstractUnit.EFF_PARAM_TYPE.CONDITION )
+			if( param.paramType != AbstractUnit.AbstractTurnContinueEffectParam.PARAM_TYPE.CONDITION )
 			{
 				continue;
 			}

@@ -1743,7 +1743,7 @@ public class GameMainDungeonPoint
 		if( _icon == null && _pointObj != null )
 		{
 			// 生成してないのでOKなら生成.
-			if( dungeonIconInfo.iconType == IDungeonPointIconInfo.ICON_TYPE.NONE )
+			if( dungeonIconInfo.iconType == CockpitIconDungeonPoint.ICON_TYPE.NONE )
 			{
 				return;
 			}
