@@ -6,6 +6,9 @@ using System.Collections.Generic;
 /// </summary>
 public class DataManager : SingletonBase<DataManager>
 {
+	/// <summary>The one data manager (as getInstance).</summary>
+	public static DataManager Instance() { return getInstance(); }
+
 	/// <summary>
 	/// 種別
 	/// </summary>
