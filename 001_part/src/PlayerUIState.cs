@@ -12,6 +12,10 @@ public class PlayerUIState : AbstractData, ILocalSaveData, IServerSaveData {
 
 	public PlayerUIState() {
 	}
+	// 状態をすべて消す(初期値は設定しない)
+	public void init() {
+		this._state.Clear();
+	}
 	public void deserializeServerSave(Dictionary<string, object> data){}
 	public void serializeLocalSave(Dictionary<string, object> dstData) {
 		foreach (KeyValuePair<AbstractMasterUIButtonStateBase.TYPE, uint> kv in this._state) {
