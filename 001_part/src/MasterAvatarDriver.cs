@@ -310,7 +310,7 @@ public class MasterAvatarDriver : AbstractDriver, IMasterDriver
 		return this.get<AbstractData>(DATA.COLOR_SKIN, id) as MasterAvatarColorSkin;
 	}
 
-	public MasterClass getClass(uint type, MasterClass.GRADE grade, uint pattern)
+	public MasterClass getClass(uint type, MasterClass.GRADE grade, uint pattern = MasterClass.RANKERS_PATTERN)
 	{
 		// The first level of the CLASS table holds nested Hashtables rather than AbstractData,
 		// which is why this asks for Hashtable. A missing type, grade or pattern returns null, and

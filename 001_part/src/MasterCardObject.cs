@@ -180,7 +180,7 @@ public class MasterCardObject : MonoBehaviour {
 	// PUBLIC
 	//----------------------------------------------------------------------
 	// カードの情報をセットする
-	public void updateCardInfo( MasterCard card, GRADE? grade )
+	public void updateCardInfo( MasterCard card, GRADE? grade = null )
 	{
 		// Stored before setCardFrame because the frame name, postfix, rarity effect and battle
 		// type are all read from _card rather than from the argument.

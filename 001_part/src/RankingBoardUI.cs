@@ -264,7 +264,7 @@ public class RankingBoardUI : AbstractUIRoot
 
 		var treasure = new Treasure();
 		// The reward shows one medal at rank C.
-		treasure.setTreasure(Treasure.TYPE.ITEM, item.itemId, Treasure.RANK.C, 1);
+		treasure.setTreasure(Treasure.TYPE.ITEM, item.itemId, Treasure.RANK.C, 1, 0);
 		dialogParam.treasure = treasure;
 
 		dialogParam.titleLabel = locale.get(LocaleDef.RANKING_BOARD.M0386).msg;
