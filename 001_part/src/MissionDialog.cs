@@ -98,7 +98,7 @@ public class MissionDialog : AbstractDialog<MissionDialogParam>
 		// Scroll to the top and lay out only when something was added.
 		if (dataCount > 0)
 		{
-			_scrollView.top();
+			_scrollView.top(0);
 			_scrollView.resetPosition();
 			_scrollView.reposition();
 			_scrollView.refresh();

@@ -224,7 +224,7 @@ public class RankingResultDialog : AbstractDialog<RankingResultDialogParam>
 	private bool dispTopRanking(uint rankingId)
 	{
 		// Scrolls the detail list so the row for the tapped emblem sits at the top.
-		_detailScrollview.top(_detailScrollview.findIndex((RankingResultDetailCell.Data data) => data?.mr.rankingId == rankingId));
+		_detailScrollview.top(_detailScrollview.findIndex<RankingResultDetailCell.Data, RankingResultDetailCell>((RankingResultDetailCell.Data data) => data?.mr.rankingId == rankingId));
 		return true;
 	}
 

@@ -583,11 +583,11 @@ public class ShopDialog :
         _billingScrollview.init<ShopBillingCell.Data, ShopBillingCell>(
             _billingCellPrefab.gameObject,
             (uint)_billingCellCount,
-			style: UIScrollView.Movement.Vertical,
-            cbUpdateInfo: (cell, i) =>
+			movement: UIScrollView.Movement.Vertical,
+            initAction: (cell, i) =>
         {
             cell.init(addBuyConfirmTasks);
-        }, dontDeletePrefab: true);
+        });
 
         // Both fields are reset, so isBillingReady stays false until a callback below, or an early
         // return with an error, sets one of them.
@@ -700,11 +700,11 @@ public class ShopDialog :
         _categoryScrollview.init<ShopNonBillingCategoryCell.Data, ShopNonBillingCategoryCell>(
             _categoryCellPrefab.gameObject,
             (uint)_categoryCellCount,
-			style: UIScrollView.Movement.Vertical,
-            cbUpdateInfo: (cell, i) =>
+			movement: UIScrollView.Movement.Vertical,
+            initAction: (cell, i) =>
         {
             cell.init(selectNonBillingShopCategory);
-        }, dontDeletePrefab: true);
+        });
     }
 
     /// <summary>
@@ -715,11 +715,11 @@ public class ShopDialog :
         _nonBillingScrollview.init<ShopNonBillingCell.Data, ShopNonBillingCell>(
             _nonBillingCellPrefab.gameObject,
             (uint)_nonBillingCellCount,
-			style: UIScrollView.Movement.Vertical,
-            cbUpdateInfo: (cell, i) =>
+			movement: UIScrollView.Movement.Vertical,
+            initAction: (cell, i) =>
         {
             cell.init(addBuyConfirmTasks);
-        }, dontDeletePrefab: true);
+        });
     }
     #endregion // NON_BILLING_SHOP
 

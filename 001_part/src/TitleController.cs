@@ -354,7 +354,8 @@ public class TitleController : MonoBehaviour {
       new TitleStartTask(
         mode:TitleStartTask.MODE.MINIMUM,
         progressNotification:this.progressNotification,
-        callback:() => {
+        onInit:null,
+        onEnd:() => {
           // Entered once TitleStartTask completes; clears every remaining LOAD task so the queue
           // empties and execTaskQ advances to SAVE.
           this._taskQ.forceEnd();  // Loadと並行稼働しているのでここで強制終了.
@@ -665,7 +666,7 @@ public class TitleController : MonoBehaviour {
             isEnd = false;
             DataManager dataMgr = SingletonBase<DataManager>.getInstance();
             dataMgr.pullUuid(
-              callback:() => {
+              onFinished:() => {
                 isEnd = true;
               }
             );
@@ -686,7 +687,7 @@ public class TitleController : MonoBehaviour {
             isEnd = false;
             DataManager dataMgr = SingletonBase<DataManager>.getInstance();
             dataMgr.pushAndFlushUuid(
-              callback:() => {
+              onFinished:() => {
                 isEnd = true;
               }
             );
@@ -710,11 +711,12 @@ public class TitleController : MonoBehaviour {
     // 実行タスクを定義.
     this._taskQ.add(
       new TakeOverTask(
-        onEndEvent:() => {
+        succeedCB:null,
+        failCB:() => {
           // エラーで終了.
           SingletonBase<ErrorManager>.getInstance().error(ErrorManager.ERROR.TAKE_OVER);
         },
-        createProgressNotification:() => {
+        startLoading:() => {
           // A new notifier for each request, tied to the same progress fields as the other loads.
           return new TitleStartTask.ProgressNotification(this.progressNotification);
         },
@@ -734,7 +736,8 @@ public class TitleController : MonoBehaviour {
       new TitleStartTask(
         mode:TitleStartTask.MODE.ONLY_PRE_LOGIN,
         progressNotification:this.progressNotification,
-        callback:() => {
+        onInit:null,
+        onEnd:() => {
           // Clears the rest of the REPAYMENT queue, including the close-support request and the
           // page task, so the state moves on to IDLE.
           this._taskQ.forceEnd();  // Loadと並行稼働しているのでここで強制終了.
