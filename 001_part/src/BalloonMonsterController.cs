@@ -86,7 +86,7 @@ public class BalloonMonsterController :
         var delegates = new UIInteractionUtils.If(() => {
             return dispEnemyStatusDialog();
         });
-        UIInteractionUtils.clickIconButtonProc(delegates);
+        UIInteractionUtils.clickIconButtonProc(delegates, null);
     }
 
     public bool dispEnemyStatusDialog() {

@@ -360,7 +360,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
     Player player = SingletonBase<DataManager>.getInstance().player.getMine();
     // With no player yet, a new character is used. Otherwise a disabled character slot of the
     // player is taken, and it must exist.
-    PlayerCharacter chara = player == null ? new PlayerCharacter() : player.findDisabledCharacter() as PlayerCharacter;
+    PlayerCharacter chara = player == null ? new PlayerCharacter(0) : player.findDisabledCharacter() as PlayerCharacter;
     Sys.assert(chara != null, "findDisabledCharacter failed.");
     _chara = chara;
     _labelCharaName.text = _chara.name;

@@ -43,7 +43,7 @@ public class GachaResultUITopObject : AbstractGachaUIObject
 
 	public void onClickMoveToAvatar() {
 		UIInteractionUtils.clickCloseButtonProc(
-			moveToAvatar
+			moveToAvatar, null
 		);
 	}
 

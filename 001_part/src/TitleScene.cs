@@ -390,7 +390,7 @@ public class TitleScene : GameSceneRoot {
 		}
 
 		// キャラクター追加アイテム取得済みならキャラメイクシーンへ.
-		List<MasterItem> items = player.getItemsCurrentCharacterByEffectType(MasterItem.EFFECT_TYPE.ADD_CHARACTER);
+		Dictionary<uint, AbstractItem> items = player.getItemsCurrentCharacterByEffectType(MasterItem.EFFECT_TYPE.ADD_CHARACTER);
 		if(items.Count > 0) {
 			sectionMng.moveToCharaMake();
 			return;
