@@ -225,7 +225,7 @@ public abstract class AbstractHandCardController : AbstractPrefab
 	/// </summary>
 	/// <param name="active">ボタン表示状態</param>
 	/// <param name="enable">ボタン反応可能状態</param>
-	public void ctlShuffleButtonDisp(bool active, bool enable)
+	public void ctlShuffleButtonDisp(bool active, bool enable = true)
 	{
 		// 表示・非表示切り替え
 		setShuffleButtonActive(active);

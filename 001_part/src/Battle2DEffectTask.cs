@@ -201,7 +201,7 @@ public class Battle2DEffectTask : ITask
 	        }
 	    }
 
-		public ValueInfo(uint value, Battle2DEffectTask.ValueInfo.TYPE type, Action<Battle2DEffectTask.ValueInfo> emitCB)
+		public ValueInfo(uint value, Battle2DEffectTask.ValueInfo.TYPE type, Action<Battle2DEffectTask.ValueInfo> emitCB = null)
 		{
 			this._value = value;
 			this._type = type;

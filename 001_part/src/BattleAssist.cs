@@ -132,7 +132,7 @@ public class BattleAssist : IBattleController
     /// <summary>
     /// 編成時用モデル初期化
     /// </summary>
-    public void initFormation(List<AbstractCharacter> assistCharas, Vector3[] positions, Vector3[] rotations)
+    public void initFormation(List<AbstractCharacter> assistCharas, Vector3[] positions = null, Vector3[] rotations = null)
     {
         var index = 0;
         _formationUnits.Clear();

@@ -715,7 +715,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 		TaskSystem.Tasks tasks = new TaskSystem.Tasks();
 		tasks.Add(new Task(delegate
 		{
-			_reloadWindowCtrl.setObjsCollider(isEnabled: false);
+			_reloadWindowCtrl.setObjsCollider(false);
 			_reloadWindowCtrl.switchOpen();
 		}, delegate
 		{
@@ -725,7 +725,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 			{
 				return TaskSystem.RESULT.RUNNING;
 			}
-			_reloadWindowCtrl.setObjsCollider(isEnabled: true);
+			_reloadWindowCtrl.setObjsCollider(true);
 			return TaskSystem.RESULT.SUCCEED;
 		}));
 		_taskQ.add(tasks);
@@ -1045,7 +1045,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	{
 		if (!string.IsNullOrEmpty(item.m.battleCutName))
 		{
-			setScreenMask(isActive: true);
+			setScreenMask(true);
 		}
 	}
 
@@ -1053,7 +1053,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	{
 		if (!string.IsNullOrEmpty(item.m.battleCutName))
 		{
-			setScreenMask(isActive: false);
+			setScreenMask(false);
 		}
 	}
 
@@ -1063,7 +1063,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	/// </summary>
 	public override bool dispItemDialog(EnumBit32<MasterItem.EFFECT_TYPE> dispEffectTypes = null)
 	{
-		ItemDialogParam dialogParam = new ItemDialogParam(null, dispEffectTypes, PERMIT_ITEM_EFFECT_TYPE, null, null, isBattle: true);
+		ItemDialogParam dialogParam = new ItemDialogParam(null, dispEffectTypes, PERMIT_ITEM_EFFECT_TYPE, null, null);
 		dialogParam.callUse = delegate(AbstractItem item, Action<AbstractData, uint, Action> callback)
 		{
 			preUseItem(item);
@@ -1253,13 +1253,13 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	private void entryRealAssistAppear()
 	{
 		_descCtrl.undispDescription();
-		_enemyStatusWindowCtrl.setWindowActive(isActive: false);
-		_enemyStatusWindowCtrl.setIconTargetActive(isActive: false);
+		_enemyStatusWindowCtrl.setWindowActive(false);
+		_enemyStatusWindowCtrl.setIconTargetActive(false);
 	}
 
 	private void exitRealAssistAppear()
 	{
-		_enemyStatusWindowCtrl.setIconTargetActive(isActive: true);
+		_enemyStatusWindowCtrl.setIconTargetActive(true);
 	}
 
 	private void entryTurnStart()
@@ -1540,13 +1540,13 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	private void initEntryIdle()
 	{
 		_balloonMonsterCtrl.setEnemy(_enemy);
-		setScreenMask(isActive: true);
+		setScreenMask(true);
 		if (!_realPCListCtrl.isInit)
 		{
 			_realPCListCtrl.enemy = _enemy;
 			_realPCListCtrl.init();
 		}
-		_statusFrameCtrl.setConditionBittpmEnable(isEnabled: true);
+		_statusFrameCtrl.setConditionBittpmEnable(true);
 		dispDialogCondition();
 		_taskQ.add(new Task(delegate
 		{
@@ -1572,7 +1572,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 		_battleHandCtrl.fadeInLabels(_dispMode);
 		_taskQ.add(new Task(delegate
 		{
-			dispBalloonMonster(isEnabled: true);
+			dispBalloonMonster(true);
 		}));
 		// _posType and _formationType are reset first, so the selectDeck and selectAssist calls
 		// below always pass their "already selected" checks. This makes every idle entry reload
@@ -1640,7 +1640,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 
 	private void initEntryPlayerBurst()
 	{
-		setScreenMask(isActive: true);
+		setScreenMask(true);
 		MasterLocaleDriver masterLocale = SingletonBase<DataManager>.getInstance().masterLocale;
 		string content = string.Format(masterLocale.get(LocaleDef.BATTLE.BURST_RETURN_RISK_CHARGE).msg, _riskBetValue);
 		_descCtrl.setDescription(content);
@@ -1648,7 +1648,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 
 	private void initEntryPlayerAttack()
 	{
-		setScreenMask(isActive: true);
+		setScreenMask(true);
 		// With a live bet, the skill name frames in as the bet's slide-out callback, so the two
 		// never overlap. With a zero bet it frames in at once.
 		if (_riskBetValue > 0)
@@ -1934,7 +1934,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 
 	private void initFrameInCards()
 	{
-		setScreenMask(isActive: true);
+		setScreenMask(true);
 		_battleHandCtrl.initFrameInCards();
 	}
 
@@ -1946,19 +1946,19 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 
 	private void exitFrameInCards()
 	{
-		setScreenMask(isActive: false);
+		setScreenMask(false);
 		SingletonBaseWithGameObject<NewTutorialManager>.getInstance().execTutorial(NewTutorialDef.TIMING.BATTLE_START_PROCEED);
 	}
 
 	private void initShuffleCards()
 	{
-		setScreenMask(isActive: true);
+		setScreenMask(true);
 		_battleHandCtrl.initShuffleCards();
 	}
 
 	private void initFrameInFormationCards()
 	{
-		setScreenMask(isActive: true);
+		setScreenMask(true);
 		SingletonBaseWithGameObject<NewTutorialManager>.getInstance().execTutorial(NewTutorialDef.TIMING.BATTLE_START_ASSIST_CARD);
 		// The stored selection index is restored only when the displayed formation type matches
 		// the type it was chosen under. Otherwise -1 clears the icon.
@@ -1975,7 +1975,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 
 	private void exitFrameInFormationCards()
 	{
-		setScreenMask(isActive: false);
+		setScreenMask(false);
 		_battleHandCtrl.allHalfRotationCylinder();
 	}
 
@@ -1996,7 +1996,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	{
 		onShuffle();
 		_battleHandCtrl.exitShuffleCards();
-		setScreenMask(isActive: false);
+		setScreenMask(false);
 		_battleHandCtrl.executeReloadIcon();
 		_taskQ.add(new Task(initUpdateCardsInfo, executeUpdateCardsInfo, exitUpdateCardsInfo));
 		_taskQ.add(new Task(initFrameInCards, executeFrameInCards, exitFrameInCards));
@@ -2004,7 +2004,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 
 	private void initChangeCardsPosType()
 	{
-		setScreenMask(isActive: true);
+		setScreenMask(true);
 		_battleHandCtrl.initChangeCardsPosType();
 		_descCtrl.undispDescription();
 		_battleHandCtrl.setSelectColors();
@@ -2026,14 +2026,14 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	private void exitChangeCardsPosType()
 	{
 		onChangePosType();
-		setScreenMask(isActive: false);
+		setScreenMask(false);
 		_taskQ.add(new Task(initUpdateCardsInfo, executeUpdateCardsInfo, exitUpdateCardsInfo));
 		_taskQ.add(new Task(initFrameInCards, executeFrameInCards, exitFrameInCards));
 	}
 
 	private void initChangeCardsFormation()
 	{
-		setScreenMask(isActive: true);
+		setScreenMask(true);
 		_battleHandCtrl.initChangeCardsPosType();
 	}
 
@@ -2052,14 +2052,14 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	/// </summary>
 	private void exitChangeCardsFormation()
 	{
-		setScreenMask(isActive: false);
+		setScreenMask(false);
 		_taskQ.add(new Task(initFrameInFormationCards, executeFrameInFormationCards, exitFrameInFormationCards));
 	}
 
 	private void initFocusIn()
 	{
-		setScreenMask(isActive: true);
-		_statusFrameCtrl.setConditionBittpmEnable(isEnabled: false);
+		setScreenMask(true);
+		_statusFrameCtrl.setConditionBittpmEnable(false);
 		playBottomEndTweenList();
 		MasterLocaleDriver masterLocale = SingletonBase<DataManager>.getInstance().masterLocale;
 		_battleObjectCtrl.setLabelProceedButton(masterLocale.get(LocaleDef.BATTLE.UI_01).msg);
@@ -2085,15 +2085,15 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	/// </summary>
 	private void exitFocusIn()
 	{
-		setScreenMask(isActive: false);
+		setScreenMask(false);
 		_dispMode = DISP_MODE.DISP_BATTLE_CARD;
 		_fsm.setState(STATE.CARD_FOCUS);
 	}
 
 	private void initBurstDescIn()
 	{
-		setScreenMask(isActive: true);
-		_statusFrameCtrl.setConditionBittpmEnable(isEnabled: false);
+		setScreenMask(true);
+		_statusFrameCtrl.setConditionBittpmEnable(false);
 		_battleHandCtrl.initCardDescIn();
 	}
 
@@ -2108,12 +2108,12 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 
 	private void exitBurstDescIn()
 	{
-		setScreenMask(isActive: false);
+		setScreenMask(false);
 	}
 
 	private void initFocusOut()
 	{
-		setScreenMask(isActive: true);
+		setScreenMask(true);
 		playBottomStartTweenList();
 		_battleObjectCtrl.frameOutProceedButton();
 		_bottomLeftObject.frameOutCancelButton();
@@ -2133,16 +2133,16 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 
 	private void exitFocusOut()
 	{
-		setScreenMask(isActive: false);
+		setScreenMask(false);
 		_battleHandCtrl.exitFocusOut();
-		_statusFrameCtrl.setConditionBittpmEnable(isEnabled: true);
+		_statusFrameCtrl.setConditionBittpmEnable(true);
 		_skillNameObject.deleteLabelSkillName();
 		_fsm.setState(STATE.IDLE);
 	}
 
 	private void initBurstDescOut()
 	{
-		setScreenMask(isActive: true);
+		setScreenMask(true);
 		_battleHandCtrl.initCardDescOut();
 	}
 
@@ -2157,16 +2157,16 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 
 	private void exitBurstDescOut()
 	{
-		setScreenMask(isActive: false);
+		setScreenMask(false);
 		_battleHandCtrl.exitFocusOut();
-		_statusFrameCtrl.setConditionBittpmEnable(isEnabled: true);
+		_statusFrameCtrl.setConditionBittpmEnable(true);
 	}
 
 	private void initFocusInFormation()
 	{
-		setScreenMask(isActive: true);
+		setScreenMask(true);
 		playBottomEndTweenList();
-		_statusFrameCtrl.setConditionBittpmEnable(isEnabled: false);
+		_statusFrameCtrl.setConditionBittpmEnable(false);
 		MasterLocaleDriver masterLocale = SingletonBase<DataManager>.getInstance().masterLocale;
 		_battleObjectCtrl.setLabelProceedButton(masterLocale.get(LocaleDef.BATTLE.UI_02).msg);
 		_battleObjectCtrl.frameInProceedButton();
@@ -2187,21 +2187,21 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 
 	private void exitFocusInFormation()
 	{
-		setScreenMask(isActive: false);
-		_battleHandCtrl.dispAssistCardScroll(isActive: true);
+		setScreenMask(false);
+		_battleHandCtrl.dispAssistCardScroll(true);
 		_dispMode = DISP_MODE.DISP_FORMATION_CARD;
 		_fsm.setState(STATE.CARD_FOCUS);
 	}
 
 	private void initFocusOutFormation()
 	{
-		setScreenMask(isActive: true);
+		setScreenMask(true);
 		SingletonBaseWithGameObject<NewTutorialManager>.getInstance().execTutorial(NewTutorialDef.TIMING.BATTLE_CANCEL_ASSIST_CARD);
 		playBottomStartTweenList();
 		_battleObjectCtrl.frameOutProceedButton();
 		_bottomLeftObject.frameOutCancelButton();
 		_battleHandCtrl.initFocusOutFormation();
-		_battleHandCtrl.dispAssistCardScroll(isActive: false);
+		_battleHandCtrl.dispAssistCardScroll(false);
 		_battleHandCtrl.fadeInLabels(_dispMode);
 		SingletonBaseWithGameObject<SoundManager>.getInstance().playSE(SoundDef.SE_COMMON.SE_POP_REMOVE);
 	}
@@ -2217,9 +2217,9 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 
 	private void exitFocusOutFormation()
 	{
-		setScreenMask(isActive: false);
+		setScreenMask(false);
 		_battleHandCtrl.exitFocusOut();
-		_statusFrameCtrl.setConditionBittpmEnable(isEnabled: true);
+		_statusFrameCtrl.setConditionBittpmEnable(true);
 		_fsm.setState(STATE.IDLE);
 	}
 
@@ -2227,8 +2227,8 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	{
 		SingletonBaseWithGameObject<SoundManager>.getInstance().stopAllSE();
 		SingletonBaseWithGameObject<SoundManager>.getInstance().playSE(SoundDef.SE_COMMON.SE_POP);
-		setScreenMask(isActive: true);
-		_statusFrameCtrl.setConditionBittpmEnable(isEnabled: false);
+		setScreenMask(true);
+		_statusFrameCtrl.setConditionBittpmEnable(false);
 		_battleObjectCtrl.frameOutProceedButton();
 		_bottomLeftObject.frameOutCancelButton();
 		_battleHandCtrl.initProceed();
@@ -2252,13 +2252,13 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 		onStartProcess(_battleHandCtrl.getFocusCard());
 		_realPCListCtrl.clearIsInit();
 		_fsm.setState(STATE.IDLE);
-		setScreenMask(isActive: false);
+		setScreenMask(false);
 	}
 
 	private void initFormationSet()
 	{
 		SingletonBaseWithGameObject<SoundManager>.getInstance().playSE(SoundDef.SE_COMMON.SE_POP);
-		setScreenMask(isActive: true);
+		setScreenMask(true);
 		// The selection index and type are stored before the focus-out, so that
 		// initFrameInFormationCards can restore the icon on the next frame-in.
 		_battleHandCtrl.setFormationCardIndex(_battleHandCtrl.focusCardIndex);
@@ -2268,7 +2268,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 		_battleObjectCtrl.frameOutProceedButton();
 		_bottomLeftObject.frameOutCancelButton();
 		_battleHandCtrl.initFocusOutFormation();
-		_battleHandCtrl.dispAssistCardScroll(isActive: false);
+		_battleHandCtrl.dispAssistCardScroll(false);
 		_battleHandCtrl.fadeInLabels(_dispMode);
 	}
 
@@ -2284,8 +2284,8 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	private void exitFormationSet()
 	{
 		_fsm.setState(STATE.IDLE);
-		setScreenMask(isActive: false);
-		_statusFrameCtrl.setConditionBittpmEnable(isEnabled: true);
+		setScreenMask(false);
+		_statusFrameCtrl.setConditionBittpmEnable(true);
 		SingletonBaseWithGameObject<SoundManager>.getInstance().playSE(SoundDef.SE_BATTLE_PLAYER.SE_648_POP);
 		// Uses the focus index from before exitFocusOut runs on the next line; the order matters
 		// if exitFocusOut resets the focus.
@@ -2333,7 +2333,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	{
 		tasks.Add(new Task(delegate
 		{
-			setScreenMask(isActive: true);
+			setScreenMask(true);
 			// Outside a redisplay, the other panel's cards and buttons are framed out first, so
 			// both panels are never shown together.
 			if (!redisplaying)
@@ -2353,7 +2353,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 		}, delegate
 		{
 			onChangePosType();
-			setScreenMask(isActive: false);
+			setScreenMask(false);
 		}));
 		tasks.Add(new Task(delegate
 		{
@@ -2397,7 +2397,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	{
 		tasks.Add(new Task(delegate
 		{
-			setScreenMask(isActive: true);
+			setScreenMask(true);
 			_battleHandCtrl.initChangeCardsPosType();
 			_battleHandCtrl.frameOutButtons(mode);
 			_battleHandCtrl.fadeOutLabels(mode);
@@ -2410,7 +2410,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 			return TaskSystem.RESULT.SUCCEED;
 		}, delegate
 		{
-			setScreenMask(isActive: false);
+			setScreenMask(false);
 		}));
 		return true;
 	}
@@ -2511,7 +2511,7 @@ public class BattleCockpit : AbstractCockpitController, IBattleController
 	/// </summary>
 	private void setCockpitButtonEnabled()
 	{
-		_battleHandCtrl.setButtonEnabled(isEnable: true, !scene.playerCtrl.unit.isCondition(AbstractUnit.CONDITION.SEAL_ASSIST), !scene.playerCtrl.unit.isCondition(AbstractUnit.CONDITION.SEAL_EXIT));
+		_battleHandCtrl.setButtonEnabled(true, !scene.playerCtrl.unit.isCondition(AbstractUnit.CONDITION.SEAL_ASSIST), !scene.playerCtrl.unit.isCondition(AbstractUnit.CONDITION.SEAL_EXIT));
 		_bottomRightObj.setItemButtonEnabled(!scene.playerCtrl.unit.isCondition(AbstractUnit.CONDITION.SEAL_ITEM));
 		uint uiState = scene.playerCtrl.player.playerUIState.getUIState(uiType);
 		setButtonState(uiState);

@@ -914,7 +914,7 @@ public class BattleHandCardController : AbstractHandCardController, IBattleCockp
 	/// <summary>
 	/// 選択したﾊﾞﾄﾙｶｰﾄﾞの枠線のみ明るくする
 	/// </summary>
-	public void setSelectColors(bool isSelect, bool selectionDisp = false)
+	public void setSelectColors(bool isSelect = false, bool selectionDisp = false)
 	{
 		int index = 0;
 		foreach (BattleHandCard card in this._handCards.Values) {

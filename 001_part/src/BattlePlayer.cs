@@ -212,7 +212,7 @@ public class BattlePlayer : AbstractBattleAvatarUnitController
         // The class card comes from the avatar class's battleCardId; a master lookup miss here
         // breaks init.
         MasterCard classMasterCard = masterCard.get(this.chara.avatar.classInfo.battleCardId);
-        this._classBattleCard = CardFactory.create<MasterCard, Player, PlayerDungeon>(classMasterCard.cardId, classMasterCard) as BattleCard;
+        this._classBattleCard = CardFactory.create(classMasterCard.cardId, classMasterCard) as BattleCard;
     }
     public override void update()
     {
@@ -260,7 +260,7 @@ public class BattlePlayer : AbstractBattleAvatarUnitController
         }
 
         TaskSystem.Tasks tasks = new TaskSystem.Tasks();
-        tasks.Add(new Battle2DEffectTask(info, this.scene));
+        tasks.Add(new Battle2DEffectTask(info, this.scene, this.root));
 
         // Conditions are applied only if the unit survives and the received attacks hit; otherwise
         // planned conditions are discarded so they cannot carry over to a later hit.

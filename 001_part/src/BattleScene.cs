@@ -684,7 +684,7 @@ public class BattleScene : GameSceneRoot
 		// 除外以外は、プレイングカードをゴーストの取得したデータで入れ替える
 		if( !isPrize )
 		{
-			List< PossessionCard > certainCards = playerDungeon.getHandCards( posType, MasterCard.TYPE.BATTLE );
+			PossessionCard[] certainCards = playerDungeon.getHandCards( posType, MasterCard.TYPE.BATTLE );
 			foreach( PossessionCard card in certainCards )
 			{
 				if( card == null )
@@ -3809,7 +3809,7 @@ public class BattleScene : GameSceneRoot
 
 		// Continuing with an item closes this turn and opens a new one by hand, without the state
 		// machine, then applies the item as usual.
-		_gameTaskQ.add( new ContinueDialogTask( () => { }, () => { giveUp(); }, useItem: ( item, callback ) =>
+		_gameTaskQ.add( new ContinueDialogTask( () => { }, () => { giveUp(); }, callUse: ( item, callback ) =>
 		{
 			_cockpitCtrl.preUseItem( item );
 			turnEndProc();

@@ -46,9 +46,11 @@ public class WorldMapUITopRightObject : AbstractWorldMapUIObject
     {
         UIInteractionUtils.clickIconButtonProc(() => { return _ui.onClickScale(); },
 
-        clickSe: SoundDef.SE_COMMON.OPEN,
-        nonClickSe: SoundDef.SE_COMMON.DECIDE,
-        unsupportSe: SoundDef.SE_COMMON.DECIDE);
+        successCB: null,
+
+        successSE: SoundDef.SE_COMMON.OPEN,
+        failSE: SoundDef.SE_COMMON.DECIDE,
+        disabledSE: SoundDef.SE_COMMON.DECIDE);
     }
 
     /// <summary>
@@ -58,9 +60,11 @@ public class WorldMapUITopRightObject : AbstractWorldMapUIObject
     {
         UIInteractionUtils.clickIconButtonProc(() => { return _ui.onClickGiftBox(); },
 
-        clickSe: SoundDef.SE_COMMON.OPEN,
-        nonClickSe: SoundDef.SE_COMMON.DECIDE,
-        unsupportSe: SoundDef.SE_COMMON.DECIDE);
+        successCB: null,
+
+        successSE: SoundDef.SE_COMMON.OPEN,
+        failSE: SoundDef.SE_COMMON.DECIDE,
+        disabledSE: SoundDef.SE_COMMON.DECIDE);
     }
 
     /// <summary>
@@ -70,9 +74,11 @@ public class WorldMapUITopRightObject : AbstractWorldMapUIObject
     {
         UIInteractionUtils.clickIconButtonProc(() => { return _ui.onClickNotice(); },
 
-        clickSe: SoundDef.SE_COMMON.OPEN,
-        nonClickSe: SoundDef.SE_COMMON.DECIDE,
-        unsupportSe: SoundDef.SE_COMMON.DECIDE);
+        successCB: null,
+
+        successSE: SoundDef.SE_COMMON.OPEN,
+        failSE: SoundDef.SE_COMMON.DECIDE,
+        disabledSE: SoundDef.SE_COMMON.DECIDE);
     }
 
     /// <summary>
@@ -81,9 +87,10 @@ public class WorldMapUITopRightObject : AbstractWorldMapUIObject
     public void onClickInputClanId()
     {
         UIInteractionUtils.clickIconButtonProc(() => { return _ui.onClickInputClanId(); },
-                                              clickSe: SoundDef.SE_COMMON.OPEN,
-                                              nonClickSe: SoundDef.SE_COMMON.DECIDE,
-                                              unsupportSe: SoundDef.SE_COMMON.DECIDE);
+                                              successCB: null,
+                                              successSE: SoundDef.SE_COMMON.OPEN,
+                                              failSE: SoundDef.SE_COMMON.DECIDE,
+                                              disabledSE: SoundDef.SE_COMMON.DECIDE);
     }
 
     /// <summary>
