@@ -15,6 +15,24 @@ public abstract class AbstractUIRoot : AbstractPrefab
     private const string TUTORIAL_HAND_ICON_NAME = "IconTutorialHand";
 
     /// <summary>
+    /// 生成するprefab: ロードするパス、付ける親、生成後に渡すパラメータ
+    /// </summary>
+    [Serializable]
+    public class PrefabCreateParam
+    {
+        [SerializeField]
+        private string _path = string.Empty;
+        [SerializeField]
+        private GameObject _attachGo = null;
+        [SerializeField]
+        private AbstractPrefabParam _prefabParam = null;
+
+        public string path { get { return _path; } }
+        public GameObject attachGo { get { return _attachGo; } }
+        public AbstractPrefabParam prefabParam { get { return _prefabParam; } }
+    }
+
+    /// <summary>
     /// ボタン操作用I/F
     /// </summary>
     /// <typeparam name="E">ボタンキー</typeparam>
@@ -452,6 +470,12 @@ public abstract class AbstractUIRoot : AbstractPrefab
     {
     }
 
+    protected void setButtonState<E>(AbstractMasterUIButtonState<E> state, IButton<E>[] buttons)
+        where E : struct, IComparable, IFormattable, IConvertible
+    {
+        setButtonState<E, AbstractMasterUIButtonState<E>, IButton<E>>(state, buttons);
+    }
+
     /// <summary>
     /// ボタンごとにユーザー状態を反映させます.
     /// 
@@ -507,6 +531,12 @@ public abstract class AbstractUIRoot : AbstractPrefab
                 cstmBtn.gameObject.SetActive(isDisplayable == false);
             }
         }
+    }
+
+    protected void instantiateSelectionIcons<E>(AbstractMasterUIButtonState<E> state, IButton<E>[] buttons, Action<CommonSelectionTargetIcon> onEnd)
+        where E : struct, IComparable, IFormattable, IConvertible
+    {
+        instantiateSelectionIcons<E, AbstractMasterUIButtonState<E>, IButton<E>>(state, buttons, onEnd);
     }
 
     /// <summary>
