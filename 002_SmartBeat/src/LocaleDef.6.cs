@@ -137,6 +137,24 @@ public static partial class LocaleDef
         /// 宝箱の名前の「失われた最後の宝箱」
         /// </summary>
         NAME_LOST = 799,
+        // Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+        TT790 = FORCE_OPEN_RESULT,
+        TT791 = FORCE_OPEN_DESC,
+        TT787 = LOCKED,
+        TT788 = UNLOCK,
+        TT789 = FORCE_OPEN,
+        NAME_NORMAL = TITLE_NORMAL,
+        x307 = TITLE_NORMAL,
+        x308 = TITLE_SILVER,
+        x309 = TITLE_GOLD,
+        x30A = TITLE_LOCKED,
+        x30B = TITLE_TIME_LIMIT,
+        x30C = TITLE_ORDER_ARRIVAL,
+        x30D = TITLE_PLATINUM,
+        x30E = TITLE_LOST,
+        x30F = TITLE_LOCKED_LV_2,
+        x310 = TITLE_LOCKED_LV_3,
+        x311 = TITLE_BATTLE,
 
     }
 
@@ -452,6 +470,38 @@ public static partial class LocaleDef
         /// 装備カードを所持可能数以上所持できません
         /// </summary>
         POS_CARD_OVER_WARNING = 322,
+        // Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+        TXT_HOLD_MASTER_MEDAL_INFO = 1690,
+        RE_CHALLENGE_CONFIRM_TITLE = 1691,
+        RE_CHALLENGE_CONFIRM_MSG = 1692,
+        GIFT_ITEM_EURO = 1693,
+        GIFT_BUTTON = 1694,
+        GIFT_RECEIVE_BUTTON = 1695,
+        MOVE_WARNING_001 = 1696,
+        MOVE_WARNING_001_DESC = 1697,
+        MOVE_WARNING_AID_EMPTY = 1698,
+        MOVE_WARNING_EMPTY = 1699,
+        MOVE_WARNING_MEDAL_001 = 1700,
+        MOVE_WARNING_MEDAL_001_DESC = 1701,
+        FLOOR_ESCAPE_VALUE = 1702,
+        FLOOR_VALUE = 1703,
+        HPTFPD_22 = 1704,
+        DECIDE_SOLO_BUTTON = 1705,
+        DECIDE_COOP_BUTTON = 1706,
+        DECIDE_HERODUNGEON_LEFT = 1707,
+        DECIDE_HERODUNGEON_RIGHT = 1708,
+        DUNGEON_FLOOR_UNKNOWN = 1709,
+        ADVENTURE_NOT_YET_CONTINUE = 1710,
+        CARD_POSSESSION_NUM_WARNING = 1711,
+        DUNGEON_INVITE_TITLE_1 = 1712,
+        DUNGEON_INVITE_DETAIL_1 = 1713,
+        DUNGEON_INVITE_TITLE_2 = 1714,
+        DUNGEON_INVITE_DETAIL_2 = 1715,
+        DUNGEON_INVITE_TITLE_3 = 1716,
+        DUNGEON_INVITE_DETAIL_3 = 1717,
+        INVITATION_CLAN_ID_SUGGEST_TITLE = 1718,
+        INVITATION_CLAN_ID_SUGGEST_DETAIL = 1719,
+        INVITATION_CLAN_ID_NONE = 1720,
     }
 
 
