@@ -105,6 +105,10 @@ public static partial class SoundDef
 		SPARE_08,						//予備
 		SPARE_09,						//予備
 		SPARE_10,						//予備
+		// Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef.2.cs).
+		E149 = TORCHES,
+		DUNGEON_PLAYER_152 = WARP_START,
+		DUNGEON_PLAYER_153 = WARP_END,
 	};
 
 	//ダンジョンエネミー
@@ -199,6 +203,10 @@ public static partial class SoundDef
 		SPARE_03,								//予備
 		SPARE_04,								//予備
 		SPARE_05,								//予備
+		// Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef.2.cs).
+		BUFF = 1487,
+		ENEMY_HIT = 1488,
+		NONE = -1,	// no row, so it names no sound and plays nothing
 	};
 
 	//ワールドマップ
@@ -219,5 +227,12 @@ public static partial class SoundDef
 		SPARE_03,							//予備
 		SPARE_04,							//予備
 		SPARE_05,							//予備
+		// Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef.2.cs).
+		CLICK_BACKGROUND = 1489,
+		JUMP_TO_UNIONBASE = 1490,
+		WMAP_DUMMY_BOW = 1491,
+		WMAP_DUMMY_BGM = 1492,
+		WORLDMAP_OPEN = 1493,
+		GO_NEXT_DUNGEON = 1494,
 	};	
 }
