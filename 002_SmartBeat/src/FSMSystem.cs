@@ -38,7 +38,35 @@ public class FSMSystem {
 
     public enum ACTION {
         END,
-        CONTINUE
+        CONTINUE,
+        // Names the callers use: stop until the next call (END), or go on at once into the state set (CONTINUE).
+        NONE = END,
+        STAY_STATE = END,
+        BREAK = END,
+        IGNORED = END,
+        NOOP = END,
+        EXEC = END,
+        STEP = END,
+        KEEP = END,
+        LOOP = END,
+        RETURN = END,
+        RETURN_CURRENT_FRAME = END,
+        RUNNING = END,
+        WAIT = END,
+        NOT_PROCESSED = END,
+        CONTINUE_WITH_DELAY = END,
+        ABORT = END,
+        UPDATE = CONTINUE,
+        FORCE_NEXT = CONTINUE,
+        CONTINUE_STATE = CONTINUE,
+        NEXT = CONTINUE,
+        EXECUTING = CONTINUE,
+        RETURN_DOWN_FRAME = CONTINUE,
+        EXECUTED = CONTINUE,
+        PROCESSED = CONTINUE,
+        CONTINUE_IMMEDIATELY = CONTINUE,
+        SKIP_NEXT_FRAME = CONTINUE,
+        NEED_EXECUTE = CONTINUE,
     }
 
     private int _prevState = STATE_INIT;    // 前の状態のID
