@@ -111,6 +111,57 @@ public static class PathDef
         BANNER_IMAGE,
         AVATAR_IMAGE,
         WORLD_MAP_DUNGEON_ICONS,
+        // Names the callers use: kinds of their own (with table rows below), then other names of the kinds above.
+        STORY_BG,
+        EFFECT,
+        STE_BATTLE_MODEL,
+        RANKING_TEXTURE,
+        FIELD_EFFECT,
+        ICON,
+        DUNGEON_ICON,
+        COMMON_PREFAB_BATTLE_SHADOW = MODEL_CHARA_P_AVT_SHADOW,
+        ETC_PACK = MODEL_CHARA_P_AVT_SHADOW,
+        RESOURCES_SHADOW = MODEL_CHARA_P_AVT_SHADOW,
+        EVENT_POINT = MODEL_DUNGEON_POINTS,
+        Objects = MODEL_DUNGEON_POINTS,
+        PREFAB = MODEL_DUNGEON_COMMON,
+        ENVIRONMENTS = MODEL_DUNGEON_COMMON,
+        ITEM_TEXTURE = ITEM_IMAGE,
+        LOST_TEXTURE = LOST_IMAGES,
+        PRIVATE = LOST_IMAGES,
+        BANNER = BANNER_IMAGE,
+        COMMON_MEDIA_BANNER = BANNER_IMAGE,
+        RESOURCE_BATTLE_ACTION = BATTLE_CUT,
+        BATTLE = ENEMY_DATA_BATTLE,
+        BATTLE_CUT_ENEMY = ENEMY_DATA_BATTLE,
+        FIELD_ENEMY = ENEMY_DATA_DUNGEON,
+        DUNGEON_ELIMINATE = ELIMINATOR_DATA_DUNGEON,
+        TxDISPLAY_CLASS_EMBLEM = FORMATION_EMBLEM,
+        RANKING_MEDAL = MEDAL_IMAGE,
+        MODEL = MODEL_CHARA_P_AVT_COMMON,
+        TEXTURE = MODEL_CHARA_P_AVT_COMMON,
+        WEAPON = MODEL_CHARA_P_AVT_COMMON,
+        FACE = MODEL_CHARA_P_AVT_FACE,
+        HAIR = MODEL_CHARA_P_AVT_HAIR,
+        EYE = MODEL_CHARA_P_AVT_EYE,
+        MOUTH = MODEL_CHARA_P_AVT_MOUTH,
+        ANIME_CONTROLLER = ANIM_FIELD_PLAYER,
+        ITEM_CHANGE = AVATAR_IMAGE,
+        RESOURCES_EX_RANKER_MODEL = EX_RANKER_MODEL_DATA,
+        GACHA_FIELD = MODEL_GACHA_BG,
+        GACHA_BOX = MODEL_GACHA_BOX,
+        GachaCut = GACHA_CUT,
+        CLASS_THUMBNAIL = CHARAMAKE_ICON_IMAGES,
+        IMAGE_COMMON_01 = CHARAMAKE_ICON_IMAGES,
+        DOWNLOADING_TUTORIAL = TUTORIAL_IMAGE,
+        PREVIEW = WORLD_MAP_IMAGES,
+        CARD_IMAGE = CARD_IMAGES,
+        CHARACTER_EXRANKER_ANIM = ANIM_FIELD_EX_RANKER,
+        EX_RANKER = ANIM_FIELD_EX_RANKER,
+        Common_Parts = MODEL_BASE001,
+        WORLD_MAP = WORLD_MAP_IMAGES,
+        IMAGE_WORLD_MAP_DUNGEON_ICON_UNIQUE = WORLD_MAP_IMAGES,
+        PREFAB_WORLD_MAP_DUNGEON_ICON_UNIQUE = WORLD_MAP_DUNGEON_ICONS,
     }
 
     /// <summary>
@@ -181,6 +232,133 @@ public static class PathDef
         SE_BATTLE_COMMON,
         SE_BATTLE_ENEMY,
         VOICE,
+        // Names the callers use: kinds of their own (with table rows below), then other names of the kinds above.
+        SHADER,
+        SE_DUNGEON_ELIMINATE_UNIQUE,
+        BGM_CHARA_DUNGEON,
+        DUNGEON_ITEM_MAIN,
+        UI_SELECT_SERVER,
+        UI_TITLE_ANDROID,
+        UI_MY_PAGE,
+        UI_OGRE,
+        UI_GIFT,
+        UI_HELP,
+        UI_STATUS,
+        UI_SETTING,
+        UI_CARD_LIST,
+        UI_DECK_EDIT_ASSIST_SELECT,
+        UI_SHOP,
+        UI_INFO_UPDATE,
+        UI_ADVERTISEMENT,
+        UI_MISSION,
+        MAX,
+        OUTGAME = EFF_FIELD_COMMON_PREFABS,
+        CMN = EFF_FIELD_COMMON_PREFABS,
+        FXM_REQ = EFF_FIELD_COMMON_PREFABS,
+        IN_GAME = EFF_FIELD_COMMON_PREFABS,
+        EFFECT = EFF_FIELD_COMMON_PREFABS,
+        AUTO = EFF_FIELD_COMMON_PREFABS,
+        TARGET_SHOT = EFF_FIELD_COMMON_PREFABS,
+        EFFECT_COMMON = EFF_FIELD_COMMON_PREFABS,
+        DUNGEON = EFF_FIELD_COMMON_PREFABS,
+        UNIT = EFF_FIELD_COMMON_PREFABS,
+        BG = EFF_FIELD_COMMON_PREFABS,
+        EFFECT_DUNGEON = EFF_FIELD_COMMON_PREFABS,
+        Generated = EFF_FIELD_COMMON_PREFABS,
+        EFFECT_BOSS_EXPLOSION = EFF_FIELD_COMMON_PREFABS,
+        EFFECT_3D_WORLD_UI = EFF_FIELD_COMMON_PREFABS,
+        STAGE = EFF_FIELD_COMMON_PREFABS,
+        FIELD_ENEMY_EFF = EFF_FIELD_COMMON_PREFABS,
+        PACK_EFFECT_DUNGEON = EFF_FIELD_COMMON_PREFABS,
+        PACK_EFFECT_COMMON = EFF_FIELD_COMMON_PREFABS,
+        EFFECT_F_KYOUTOU = EFF_FIELD_COMMON_PREFABS,
+        EFF = EFF_FIELD_COMMON_PREFABS,
+        EN_DUNGEON_EFFECT = EFF_FIELD_COMMON_PREFABS,
+        PUBLIC_VIEWINGBT = EFF_FIELD_COMMON_PREFABS,
+        NORMAL = EFF_CAMERA,
+        GET_AVATAR = EFF_GACHA,
+        RankersBase_RES_EFFECT = EFF_RANKERS_BASE,
+        BATTLE = EFF_BATTLE_COMMON_PREFABS,
+        DG_BATTLE = EFF_BATTLE_COMMON_PREFABS,
+        UI_BATTLE = EFF_BATTLE_COMMON_PREFABS,
+        EF_BATTLE = EFF_BATTLE_COMMON_PREFABS,
+        GENERAL = UI_COMMON_PREFABS,
+        PRELOAD = UI_COMMON_PREFABS,
+        UI = UI_COMMON_PREFABS,
+        SCENE = UI_COMMON_PREFABS,
+        MASTER = UI_COMMON_PREFABS,
+        PLAYER = UI_COMMON_PREFABS,
+        ROOMSCENE = UI_COMMON_PREFABS,
+        DEFAULT = UI_COMMON_PREFABS,
+        COMMON = UI_COMMON_PREFABS,
+        APP_COMMON = UI_COMMON_PREFABS,
+        APP_SYSTEM = UI_COMMON_PREFABS,
+        MENU_UI_SIDE = UI_COMMON_PREFABS,
+        UI_COMMON = UI_COMMON_PREFABS,
+        CORE = UI_COMMON_REFS_1ST,
+        UI_COMMON_FONT = UI_COMMON_REFS_1ST,
+        LOGO = UI_COMMON_REFS_2ND,
+        UI_COMMON_EFFECT = UI_COMMON_REFS_2ND,
+        FONT = BOOT_REFS,
+        ABSOLUTE = UI_BOOT_TITLE_PREFABS,
+        PFB_UI = UI_BOOT_TITLE_PREFABS,
+        FIRST_LOAD = UI_BOOT_FIRST_LOAD_PREFABS,
+        MASTER_UI = UI_BOOT_FIRST_LOAD_PREFABS,
+        MENU = UI_AVATAR_PREFABS,
+        SCENE_AVATARLEADERSKILLLIST = UI_AVATAR_PREFABS,
+        AVATAR = UI_AVATAR_PREFABS,
+        BINDER = UI_BINDER_PREFABS,
+        CHARAMAKE_ENVIRONMENT = UI_CHARA_MAKE_REFS,
+        CHARAMAKE = UI_CHARA_MAKE_PREFABS,
+        GAME_MAIN_ENVIRONMENT = UI_COCKPIT_REFS,
+        GAME_MAIN = UI_COCKPIT_PREFABS,
+        COCKPIT = UI_COCKPIT_PREFABS,
+        PLACE_ICON = UI_COCKPIT_PREFABS,
+        SCENE_COCKPIT = UI_COCKPIT_PREFABS,
+        UI_DUNGEON = UI_COCKPIT_PREFABS,
+        DECK_EDIT = UI_DECK_EDIT_PREFABS,
+        SCENE_DECK = UI_DECK_EDIT_PREFABS,
+        UI_DECK_EDIT = UI_DECK_EDIT_PREFABS,
+        LOST_ARCHIVE_ENVIRONMENT = UI_LOST_ARCHIVE_REFS,
+        LOST_ARCHIVE = UI_LOST_ARCHIVE_PREFABS,
+        SCENE_LOST = UI_LOST_ARCHIVE_PREFABS,
+        RANKERS_UNION_ENVIRONMENT = UI_RANKERS_BASE_REFS,
+        RANKERS_UNION = UI_RANKERS_BASE_PREFABS,
+        SCENE_UNION_WARS = UI_RANKERS_BASE_PREFABS,
+        RANKING_BOARD_ENVIRONMENT = UI_RANKING_BOARD_REFS,
+        RANKING_BOARD = UI_RANKING_BOARD_PREFABS,
+        SCENE_RANKINGBOARD = UI_RANKING_BOARD_PREFABS,
+        Rankings = UI_RANKING_BOARD_PREFABS,
+        UI_RANKING = UI_RANKING_BOARD_PREFABS,
+        STAFF_ROLL = UI_STAFF_ROLL_PREFABS,
+        WORLD_MAP_ENVIRONMENT = UI_WORLD_MAP_REFS,
+        WORLD_MAP = UI_WORLD_MAP_PREFABS,
+        SCENE_WORLDMAP = UI_WORLD_MAP_PREFABS,
+        WORLD_MAP_COMMON = UI_WORLD_MAP_PREFABS,
+        GACHA = UI_GACHA_PREFABS,
+        MOTION = ANIM_BATTLE_PLAYER,
+        BATTLE_CLASS_MOTION = ANIM_BATTLE_PLAYER,
+        ANIM_CHARA_PLAYER = ANIM_BATTLE_PLAYER,
+        MOTION_ENEMY = ANIM_BATTLE_ENEMY,
+        FIELD_ENEMY_BATTLE = ANIM_BATTLE_ENEMY,
+        ANIM_CHARA_ENEMY = ANIM_BATTLE_ENE_ELI_REFS,
+        COMMON_MATERIAL = MODEL_CHARA_P_COMMON,
+        TEXTURE = MODEL_CHARA_P_CLASS_TEX,
+        MATERIAL = MODEL_CHARA_P_CLASS_MAT,
+        VANILLA_2D = DUN_ADD2D_BACK_GROUND,
+        ADDITIVE_2D_SD = DUN_ADD2D_BACK_GROUND,
+        SCENE_IN_DUNGEON_2D_ADDITIVE = DUN_ADD2D_PREFABS,
+        DUNGEON_ADDITIVE_EFFECT_2D = DUN_ADD2D_PREFABS,
+        ADDITIVE_2D_HD = DUN_ADD2D_PREFABS,
+        DUNGEON_ADDITIVE_EFFECT_3D = DUN_ADD3D_PREFABS,
+        SE_DUNGEON_ELIMINATE = SE_DUNGEON_ENEMY,
+        FIELD_ENEMY_SE = SE_DUNGEON_ENEMY,
+        FIELD_ENEMY_VOICE = VOICE,
+        SOUND_SCENE_GAMEMAIN = SE_DUNGEON_COMMON,
+        SE_INGAME_DUNGEON = SE_DUNGEON_COMMON,
+        SE_INGAME_BATTLE = SE_BATTLE_COMMON,
+        _BATTLE = SHADER,
+        RESOURCES = SHADER,
     }
     /// <summary>
     /// 静的コンストラクタ
@@ -240,6 +418,13 @@ public static class PathDef
         pathDef.Add(TYPE.BANNER_IMAGE, "Images/Banner/");
         pathDef.Add(TYPE.AVATAR_IMAGE, "Images/Avatar/");
         pathDef.Add(TYPE.WORLD_MAP_DUNGEON_ICONS, "UIs/Scenes/WorldMap/IconPrefs/");
+        pathDef.Add(TYPE.STORY_BG, "Images/StoryBg/");
+        pathDef.Add(TYPE.EFFECT, "Effects/Prefabs/");
+        pathDef.Add(TYPE.STE_BATTLE_MODEL, "Models/SteBattle/Prefabs/");
+        pathDef.Add(TYPE.RANKING_TEXTURE, "Images/Ranking/");
+        pathDef.Add(TYPE.FIELD_EFFECT, "Effects/Prefabs/Field/");
+        pathDef.Add(TYPE.ICON, "Images/Icon/");
+        pathDef.Add(TYPE.DUNGEON_ICON, "Images/DungeonIcon/");
 
         // PATHS must be assigned here, before the pack source table below is built. Entries such
         // as MODEL_CHARA_P_CLASS_TEX call getPath while this constructor is still running, and an
@@ -312,6 +497,24 @@ public static class PathDef
         packPathDef.Add(PACK_TYPE.SE_DUNGEON_ENEMY, "PackSEDungeonEnemy_" + POSTFIX);
         packPathDef.Add(PACK_TYPE.SE_BATTLE_ENEMY, "PackSEBattleEnemy_" + POSTFIX);
         packPathDef.Add(PACK_TYPE.VOICE, "PackVoice_" + POSTFIX);
+        packPathDef.Add(PACK_TYPE.SHADER, "PackShader");
+        packPathDef.Add(PACK_TYPE.SE_DUNGEON_ELIMINATE_UNIQUE, "PackSEDungeonEliminateUnique_" + POSTFIX);
+        packPathDef.Add(PACK_TYPE.BGM_CHARA_DUNGEON, "PackBGMCharaDungeon");
+        packPathDef.Add(PACK_TYPE.DUNGEON_ITEM_MAIN, "PackDungeonItemMain");
+        packPathDef.Add(PACK_TYPE.UI_SELECT_SERVER, "PackUISelectServerPrefabs");
+        packPathDef.Add(PACK_TYPE.UI_TITLE_ANDROID, "PackUITitleAndroidPrefabs");
+        packPathDef.Add(PACK_TYPE.UI_MY_PAGE, "PackUIMyPagePrefabs");
+        packPathDef.Add(PACK_TYPE.UI_OGRE, "PackUIOgrePrefabs");
+        packPathDef.Add(PACK_TYPE.UI_GIFT, "PackUIGiftPrefabs");
+        packPathDef.Add(PACK_TYPE.UI_HELP, "PackUIHelpPrefabs");
+        packPathDef.Add(PACK_TYPE.UI_STATUS, "PackUIStatusPrefabs");
+        packPathDef.Add(PACK_TYPE.UI_SETTING, "PackUISettingPrefabs");
+        packPathDef.Add(PACK_TYPE.UI_CARD_LIST, "PackUICardListPrefabs");
+        packPathDef.Add(PACK_TYPE.UI_DECK_EDIT_ASSIST_SELECT, "PackUIDeckEditAssistSelectPrefabs");
+        packPathDef.Add(PACK_TYPE.UI_SHOP, "PackUIShopPrefabs");
+        packPathDef.Add(PACK_TYPE.UI_INFO_UPDATE, "PackUIInfoUpdatePrefabs");
+        packPathDef.Add(PACK_TYPE.UI_ADVERTISEMENT, "PackUIAdvertisementPrefabs");
+        packPathDef.Add(PACK_TYPE.UI_MISSION, "PackUIMissionPrefabs");
         PACK_PATHS = packPathDef;
 
         // Source folders are keyed by the same PACK_TYPE values as PACK_PATHS. A kind whose bundle
@@ -388,6 +591,24 @@ public static class PathDef
         packSrcDef.Add(PACK_TYPE.SE_DUNGEON_ENEMY, "Sounds/SE/Dungeon/Enemy/" + POSTFIX);
         packSrcDef.Add(PACK_TYPE.SE_BATTLE_ENEMY, "Sounds/SE/Battle/Enemy/" + POSTFIX);
         packSrcDef.Add(PACK_TYPE.VOICE, "Sounds/Voice/" + POSTFIX);
+        packSrcDef.Add(PACK_TYPE.SHADER, "Shaders/");
+        packSrcDef.Add(PACK_TYPE.SE_DUNGEON_ELIMINATE_UNIQUE, "Sounds/SE/Dungeon/EliminateUnique/" + POSTFIX);
+        packSrcDef.Add(PACK_TYPE.BGM_CHARA_DUNGEON, "Sounds/BGM/CharaDungeon/");
+        packSrcDef.Add(PACK_TYPE.DUNGEON_ITEM_MAIN, "DungeonItems/Main/");
+        packSrcDef.Add(PACK_TYPE.UI_SELECT_SERVER, "UIs/Scenes/SelectServer/Prefabs/");
+        packSrcDef.Add(PACK_TYPE.UI_TITLE_ANDROID, "UIs/Scenes/TitleAndroid/Prefabs/");
+        packSrcDef.Add(PACK_TYPE.UI_MY_PAGE, "UIs/Scenes/MyPage/Prefabs/");
+        packSrcDef.Add(PACK_TYPE.UI_OGRE, "UIs/Scenes/Ogre/Prefabs/");
+        packSrcDef.Add(PACK_TYPE.UI_GIFT, "UIs/Scenes/Gift/Prefabs/");
+        packSrcDef.Add(PACK_TYPE.UI_HELP, "UIs/Scenes/Help/Prefabs/");
+        packSrcDef.Add(PACK_TYPE.UI_STATUS, "UIs/Scenes/Status/Prefabs/");
+        packSrcDef.Add(PACK_TYPE.UI_SETTING, "UIs/Scenes/Setting/Prefabs/");
+        packSrcDef.Add(PACK_TYPE.UI_CARD_LIST, "UIs/Scenes/CardList/Prefabs/");
+        packSrcDef.Add(PACK_TYPE.UI_DECK_EDIT_ASSIST_SELECT, "UIs/Scenes/DeckEditAssistSelect/Prefabs/");
+        packSrcDef.Add(PACK_TYPE.UI_SHOP, "UIs/Scenes/Shop/Prefabs/");
+        packSrcDef.Add(PACK_TYPE.UI_INFO_UPDATE, "UIs/Scenes/InfoUpdate/Prefabs/");
+        packSrcDef.Add(PACK_TYPE.UI_ADVERTISEMENT, "UIs/Scenes/Advertisement/Prefabs/");
+        packSrcDef.Add(PACK_TYPE.UI_MISSION, "UIs/Scenes/Mission/Prefabs/");
         PACK_SRC = packSrcDef;
 
         // Only the kinds listed here are split into more than one slice. For example,
