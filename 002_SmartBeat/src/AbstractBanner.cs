@@ -27,7 +27,13 @@ public abstract class AbstractBanner : AbstractData, IServerSaveData
 		OPEN_HTML	= 2,
 		MOVE_GACHA	= 3,
 		MOVE_UNIONBASE	= 4,
-		NO_ACTION	= 5
+		NO_ACTION	= 5,
+		// Names the callers use: values of their own, then other names of the values above.
+		OPEN_WEB_VIEW = OPEN_URL,
+		GET_AND_OPEN_WEB_VIEW = OPEN_HTML,
+		MOVE_SCENE_GACHA = MOVE_GACHA,
+		MOVE_SCENE_UNION_BASE = MOVE_UNIONBASE,
+		NONE = NO_ACTION,
 	}
 
 	// =========================================================================

@@ -22,6 +22,17 @@ public class News : AbstractData, ILocalSaveData {
         EVENT,
         DEFAULT,
         ETCETERA,
+        // Names the callers use: values of their own, then other names of the values above.
+        NOTICE_PR = 11,
+        NOTICE_NEWS = 12,
+        NOTICE_MAINTENANCE = MAINTENANCE,
+        NOTICE_GLOBAL = IMPORTANT,
+        NOTICE_INFORMATION = DEFAULT,
+        NOTICE_TROUBLE = FAILURE,
+        NOTICE_GENERIC = ETCETERA,
+        NOTICE_CAMPAIGN = CAMPAIGN,
+        NOTICE_EVENT = EVENT,
+        NOTICE_UPDATE = UPDATE,
     }
 
 	//=========================================================================
