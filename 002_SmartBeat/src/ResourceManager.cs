@@ -27,6 +27,20 @@ public class ResourceManager : SingletonBaseWithGameObject<ResourceManager>
 	{
 		REQUIRED,
 		NEGLECT,
+		// Other names the callers use: a failed load that must not be skipped (REQUIRED), or one that may be (NEGLECT).
+		HIGH = REQUIRED,
+		CRITICAL = REQUIRED,
+		MIDDLE = NEGLECT,
+		NORMAL = NEGLECT,
+		DEFAULT = NEGLECT,
+		INITIAL = REQUIRED,
+		NEED_NOW = REQUIRED,
+		MANDATORY = REQUIRED,
+		MINIMUM = NEGLECT,
+		LOW = NEGLECT,
+		SCENE = REQUIRED,
+		CARD_ICON_CACHE = NEGLECT,
+		IMMEDIATE = REQUIRED,
 	}
 	#endregion
 
