@@ -32,7 +32,9 @@ public class AbstractPlayerController : ISceneUnit
 		REFUGE_TWO,
 		REFUGE_THREE,
 		REVIVAL,
-		SIT
+		SIT,
+		// A name the callers use, with a value of its own and a row in ANIM_FLAG_TBL below.
+		OVERCGLOUDED = 20,
 	}
 
 	protected static readonly int IDLE_ANIM_HASH;
@@ -72,7 +74,8 @@ public class AbstractPlayerController : ISceneUnit
 			{ FLAGED_ANIM.REFUGE_TWO,  "refuge02" },
 			{ FLAGED_ANIM.REFUGE_THREE,"refuge03" },
 			{ FLAGED_ANIM.REVIVAL,     "revival" },
-			{ FLAGED_ANIM.SIT,         "sit" }
+			{ FLAGED_ANIM.SIT,         "sit" },
+			{ FLAGED_ANIM.OVERCGLOUDED, "overcglouded" }
 		};
 
 		SHADOW_ROT_OFFSET = new Vector3(90.0f, 0.0f, 0.0f);

@@ -14,6 +14,8 @@ abstract public class AbstractTreasureImage : AbstractImageLoader
     {
         SMALL,
         MIDDLE,
+        // Other names the callers use for the values above.
+        NORMAL = MIDDLE,
     }
 
 

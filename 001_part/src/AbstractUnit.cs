@@ -2671,6 +2671,8 @@ public abstract class AbstractUnit : AbstractData,
         {
             CONDITION = 0,
             ATTR_TOLERANCE,
+            // Other names the callers use for the values above.
+            STATUS = CONDITION,
         }
 
 

@@ -12,6 +12,8 @@ public class CockpitIconDungeonPoint : AbstractCockpitIcon {
         LOCK,
 
         UNLOCK,
+        // Other names the callers use for the values above.
+        RELEASED = UNLOCK,
     }
 
     // 色付きアンダー枠の種別.
@@ -178,6 +180,9 @@ public class CockpitIconDungeonPoint : AbstractCockpitIcon {
 
         // ギミック解除 レベル5 ※ロボ専用.
         LOCK_LV_5,
+        // Other names the callers use for the values above.
+        GOAL_RELEASED = GOAL,
+        GOAL_LOCK = GOAL,
     }
 
     // 下部左アイコン.

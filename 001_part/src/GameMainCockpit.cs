@@ -107,6 +107,11 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		COMMON_ARROW_LEFT_BOTTOM,   // 左下矢印アイコン
 		/// <summary>右上矢印アイコン</summary>
 		COMMON_ARROW_RIGHT_TOP,     // 右上矢印アイコン
+		// Other names the callers use for the values above.
+		CFT_LU = COMMON_ARROW_LEFT_TOP,
+		CFT_RD = COMMON_ARROW_RIGHT_BOTTOM,
+		CFT_LD = COMMON_ARROW_LEFT_BOTTOM,
+		CFT_RU = COMMON_ARROW_RIGHT_TOP,
 	};
 	/// <summary>
 	/// ステート

@@ -38,6 +38,8 @@ public class MasterClass : AbstractData, IMasterData {
 	public enum ROLE_TYPE {
 		ATTACK = 0,
 		SUPPORT,
+		// Names the callers use: values of their own.
+		CENTER = 2,
 	}
 
 	/// <summary>

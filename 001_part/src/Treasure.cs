@@ -44,6 +44,8 @@ public class Treasure : AbstractData
 
 		// 星あかり硬貨
 		STONE = 5,
+		// The name callers use for an empty reward slot, whose type, id and count are all 0.
+		NONE = 0,
 	}
 
 	//========================================

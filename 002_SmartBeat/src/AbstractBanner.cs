@@ -28,7 +28,7 @@ public abstract class AbstractBanner : AbstractData, IServerSaveData
 		MOVE_GACHA	= 3,
 		MOVE_UNIONBASE	= 4,
 		NO_ACTION	= 5,
-		// Names the callers use: values of their own, then other names of the values above.
+		// Other names the callers use for the values above.
 		OPEN_WEB_VIEW = OPEN_URL,
 		GET_AND_OPEN_WEB_VIEW = OPEN_HTML,
 		MOVE_SCENE_GACHA = MOVE_GACHA,

@@ -37,7 +37,11 @@ public class GachaType : AbstractData, IServerSaveData
 		/// </summary>
 		INVALID	= 0,
 		STONE	= 1,
-		TICKET	= 2
+		TICKET	= 2,
+		// Other names the callers use for the values above.
+		GEAR_COIN = TICKET,
+		POS = STONE,
+		ERASER = TICKET,
 	}
 
 	// =========================================================================

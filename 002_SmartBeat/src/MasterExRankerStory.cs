@@ -15,6 +15,11 @@ public class MasterExRankerStory : AbstractData, IMasterData
 		LOCKED_TREASURE = 2,
 		AVATAR		= 3,
 		DUNGEON_GOAL = 4,
+		// Other names the callers use, by the player total each one reads (StoryManager).
+		TREASURE = AVATAR,
+		MEDAL = DAMAGE,
+		DUNGEON_FAILED = GAME_OVER,
+		TREASURE_LOCK = LOCKED_TREASURE,
 	}
 
 	private uint _storyId;

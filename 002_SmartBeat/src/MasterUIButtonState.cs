@@ -19,7 +19,10 @@ public abstract class AbstractMasterUIButtonStateBase : IMasterData
 		ENABLED,
 		DISABLED,
 		HIDE,
-		NOT_CHANGE
+		NOT_CHANGE,
+		// Other names the callers use for the values above.
+		DELETE = NOT_CHANGE,
+		INVISIBLE = HIDE,
 	}
 
 	public enum TYPE
@@ -37,7 +40,15 @@ public abstract class AbstractMasterUIButtonStateBase : IMasterData
 		RANKING_BOARD,
 		WORLD_MAP,
 		STAFF_ROLL,
-		LOGO
+		LOGO,
+		// Names the callers use: values of their own, then other names of the values above.
+		GACHA = 14,
+		AVATAR = CHANGE_CLASS,
+		BTLCOCKPIT = BATTLE_COCKPIT,
+		MASTER_FIRST_LOAD = FIRST_LOAD,
+		IN_GAME = GAME_MAIN_COCKPIT,
+		NOTICES = NOTICE,
+		WorldMap = WORLD_MAP,
 	}
 
 	/// <summary>

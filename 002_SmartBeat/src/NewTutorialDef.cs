@@ -40,7 +40,7 @@ public static class NewTutorialDef
 		UNSET_INVALID_ALL_ONCLICK,	// 画面全体でタップ出来ないように切る
 		SET_BUTTON_ENEBLE_TRUE,		// ボタン常時押下可能
 		SET_BUTTON_ENEBLE_FALSE,	// ボタン常時押下不可
-		// Names the callers use: values of their own, then other names of the values above.
+		// Other names the callers use for the values above.
 		M_MESSAGE_WINDOW = MESSAGE,
 		CAMERA_MOVE = MOVE_CAMERA,
 		ADD_HAND_CARD = ADD_TO_HAND_CARD,

@@ -18,6 +18,9 @@ public class Resource {
       LOAD_RES,           // Resフォルダから読み込む
       UNLOAD_LOOSE,       // AssetBundleのみ開放
       UNLOAD_ALL,         // AssetBundleと読み込んだオブジェクトを開放
+      // Other names the callers use for the values above.
+      UNLOAD_ASSETS_LOOSE = UNLOAD_LOOSE,
+      UNLOAD_ASSETS_STRICT = UNLOAD_ALL,
     }
 
     public TYPE type;

@@ -1150,7 +1150,7 @@ public static class TutorialDef
 		/// Appending new screens here keeps the existing values unchanged.
 		/// </summary>
 		RANKING_BOARD,
-		// Names the callers use: values of their own, then other names of the values above.
+		// Other names the callers use for the values above.
 		EVENT_RANDOM = DUNGEON,
 		TRAINING_DUNGEON = BATTLE,
 		BATTLECOCKPIT = BATTLE,
