@@ -36,18 +36,6 @@ public class NetworkRequest : ICloneable
 		LOW0,
 		LOW1,
 		LOW2,
-		// Other names the callers use for the priorities above.
-		MAX = HIGH,
-		NORMAL = MIDDLE0,
-		LOW = LOW0,
-		INITIAL = HIGH,
-		HIHIG = HIGH,
-		UNNECESSARY = LOW2,
-		IMMEDIATE = HIGH,
-		MEDIUM = MIDDLE0,
-		DUNGEON = MIDDLE1,
-		LOWEST = LOW2,
-		MIDDLE = MIDDLE0,
 	}
 
 	// URLとリクエストパラメータ
