@@ -33,8 +33,6 @@ public class BattleAttr
         INVALID    = 3, // 無効
         REFLECT    = 4, // 反射
         ABSORPTION = 5, // 吸収
-        // Other names the callers use for the values above.
-        NONE = NORMAL,
     }
 
     // 耐性効果の優先度

@@ -180,9 +180,6 @@ public class CockpitIconDungeonPoint : AbstractCockpitIcon {
 
         // ギミック解除 レベル5 ※ロボ専用.
         LOCK_LV_5,
-        // Other names the callers use for the values above.
-        GOAL_RELEASED = GOAL,
-        GOAL_LOCK = GOAL,
     }
 
     // 下部左アイコン.

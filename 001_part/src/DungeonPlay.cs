@@ -34,8 +34,6 @@ public class DungeonPlay : AbstractData, IServerSaveData
 		ACT,
 		SEAL,
 		ATTR,
-		// Other names the callers use for the values above.
-		NULL = NONE,
 	}
 	/// <summary>
 	/// Maps each request to its category; for example, TRAP_POS belongs to MAP and HP belongs to

@@ -13,8 +13,6 @@ public class RankersUnionBaseCharacterPlacePoint : MonoBehaviour
 		OTHER_RIVAL,
 		PASSING,
 		FRIEND,         //フレンド
-		// Other names the callers use for the values above.
-		PLAYER = MINE,
 	}
 
 	[SerializeField] private TYPE _charaType;

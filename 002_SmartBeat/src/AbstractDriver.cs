@@ -9,11 +9,6 @@ public abstract class AbstractDriver
 		MASTER = 0,
 		LOCAL_SAVE,
 		SERVER_SAVE,
-		// Other names the callers use for master drivers (each has getResPaths and updateFromMaster).
-		NONE = MASTER,
-		VALUE = MASTER,
-		UNLOAD_SCENE = MASTER,
-		GAME = MASTER,
  	};
 
 	private EnumBit32<DRIVER_TYPE> _typeBits = new EnumBit32<DRIVER_TYPE>();

@@ -12,12 +12,8 @@ public class Uuid : AbstractData, ILocalSaveData {
         REAL_PC_PLAY,
         REAL_PC_COOP_DIALOG,
         MOVE_FEAR_DIALOG,
-        // Names the callers use: values of their own, then other names of the values above.
+        // A name the callers use, with a value (a skipOptions bit) of its own.
         RELAX_RESTRICTIONS = 4,
-        REAL_PC_VIEW = REAL_PC_EVENT,
-        MOVE = REAL_PC_PLAY,
-        DIALOG = REAL_PC_COOP_DIALOG,
-        EVENT_SCREEN = REAL_PC_EVENT,
     }
 
     /// <summary>
