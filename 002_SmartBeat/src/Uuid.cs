@@ -12,6 +12,8 @@ public class Uuid : AbstractData, ILocalSaveData {
         REAL_PC_PLAY,
         REAL_PC_COOP_DIALOG,
         MOVE_FEAR_DIALOG,
+        // A name the callers use, with a value (a skipOptions bit) of its own.
+        RELAX_RESTRICTIONS = 4,
     }
 
     /// <summary>
