@@ -241,7 +241,7 @@ public class ServerState
 			uint money = num(c.account.player, "money");
 			foreach (uint uid in uids) {
 				Dictionary<string, object> card = findCard(c, uid);
-				money += ServerMaster.toUint(_master.find("Card/MasterCardBase", "cardId", num(card, "cardId").ToString()), "price");
+				money += ServerMaster.toUint(cardRow(num(card, "cardId")), "price");
 				cards(c).Remove(card);
 				foreach (Dictionary<string, object> ch in chars(c.account.player)) {
 					foreach (Dictionary<string, object> deck in list(ch, "decks")) list(deck, "cards").Remove(uid.ToString());
@@ -800,7 +800,7 @@ public class ServerState
 			item["count"] = num(item, "count") + count;
 			break;
 		case 4:
-			if (!_master.has("Card/MasterCardBase", "cardId", contentId)) break;
+			if (cardRow(contentId) == null) break;
 			for (uint i = 0; i < count; ++i) cards(c).Add(new Dictionary<string, object> { { "uid", c.account.nextUid++ }, { "cardId", contentId } });
 			break;
 		case 5:
@@ -812,6 +812,16 @@ public class ServerState
 			lost["isNew"] = true;
 			break;
 		}
+	}
+
+	// a card's row in whichever of MasterCardDriver's tables of card kinds holds it
+	Dictionary<string, string> cardRow(uint cardId)
+	{
+		foreach (string table in new[] { "Card/MasterCardBase", "Card/MasterCardBattleBase", "Card/MasterCardEnemyBase", "Card/MasterCardFormationBase" }) {
+			Dictionary<string, string> row = _master.find(table, "cardId", cardId.ToString());
+			if (row != null) return row;
+		}
+		return null;
 	}
 
 	uint effectType(uint itemId)
