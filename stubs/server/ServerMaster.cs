@@ -64,13 +64,15 @@ public class ServerMaster
 		return ret;
 	}
 
-	// comma-separated values; a field in double quotes may hold commas, line breaks and "" for a quote
+	// comma-separated values; a field in double quotes may hold commas, line breaks and "" for a
+	// quote; blank lines are skipped
 	static List<string[]> parse(string text)
 	{
 		List<string[]> lines = new List<string[]>();
 		List<string> fields = new List<string>();
 		StringBuilder field = new StringBuilder();
-		bool quoted = false;
+		bool quoted = false, any = false;
+		text = text.TrimStart('\uFEFF');
 		for (int i = 0; i < text.Length; ++i) {
 			char ch = text[i];
 			if (quoted) {
@@ -78,21 +80,19 @@ public class ServerMaster
 				else if (ch == '"') quoted = false;
 				else field.Append(ch);
 			} else if (ch == '"') {
-				quoted = true;
+				quoted = any = true;
 			} else if (ch == ',') {
 				fields.Add(field.ToString()); field.Clear();
-			} else if (ch == '\n' || ch == '\r') {
-				if (ch == '\r' && i + 1 < text.Length && text[i + 1] == '\n') ++i;
-				fields.Add(field.ToString()); field.Clear();
-				lines.Add(fields.ToArray()); fields.Clear();
-			} else {
+				any = true;
+			} else if (ch == '\n') {
+				if (any || field.Length > 0) { fields.Add(field.ToString()); lines.Add(fields.ToArray()); }
+				fields.Clear(); field.Clear();
+				any = false;
+			} else if (ch != '\r') {
 				field.Append(ch);
 			}
 		}
-		if (field.Length > 0 || fields.Count > 0) {
-			fields.Add(field.ToString());
-			lines.Add(fields.ToArray());
-		}
+		if (any || field.Length > 0) { fields.Add(field.ToString()); lines.Add(fields.ToArray()); }
 		return lines;
 	}
 }
