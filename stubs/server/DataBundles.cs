@@ -6,9 +6,12 @@
 //                              the file; row 0 holds the column names
 //   data/packs/<name>_<i>.txt  slice i of a pack (PathDef's pack path, as ResourcePack slices it):
 //                              its ResourcePackHeader "header" lists the asset paths, one a line;
-//                              the assets themselves are the engine's blank placeholders
+//                              the assets themselves are the engine's blank placeholders, but for a
+//                              line "<path> TextAsset": an empty TextAsset (what a pack saved to the
+//                              device holds, e.g. voices)
 //   data/assets.txt            single resources (managed paths, one a line) whose bundle holds only
-//                              a blank placeholder
+//                              a blank placeholder, or with " TextAsset" an empty TextAsset as its
+//                              main asset (e.g. a BGM saved to the device)
 //   data/inapp.txt             the managed paths shipped in the app (StreamingAssets/Internal/jn/);
 //                              every other bundle is downloaded and listed in the resource index
 // The resource index "_resInfos" is a HeaderCSVObj with the columns key (the managed path with "/"
@@ -118,8 +121,13 @@ public static class DataBundles
 					bundles[path.Substring(0, path.Length - 4)] = packBundle(readList(file));
 				}
 			}
-			foreach (string managedPath in readList(Path.Combine(root, "assets.txt"))) {
-				bundles[managedPath] = Encoding.UTF8.GetBytes(MAGIC + "\n");
+			foreach (string line in readList(Path.Combine(root, "assets.txt"))) {
+				string managedPath = line;
+				if (isText(ref managedPath)) {
+					bundles[managedPath] = bundle(assetName(managedPath), new KeyValuePair<string, KeyValuePair<string, byte[]>>[] { emptyText(assetName(managedPath)) });
+				} else {
+					bundles[managedPath] = bundle(null, new KeyValuePair<string, KeyValuePair<string, byte[]>>[0]);
+				}
 			}
 		}
 		HashSet<string> inApp = new HashSet<string>(readList(root == null ? null : Path.Combine(root, "inapp.txt")).Where(bundles.ContainsKey));
@@ -203,12 +211,38 @@ public static class DataBundles
 	}
 
 	// a pack: its header lists the asset paths
-	static byte[] packBundle(List<string> names)
+	static byte[] packBundle(List<string> lines)
 	{
+		List<string> names = new List<string>();
+		List<KeyValuePair<string, KeyValuePair<string, byte[]>>> assets = new List<KeyValuePair<string, KeyValuePair<string, byte[]>>>();
+		foreach (string line in lines) {
+			string name = line;
+			if (isText(ref name)) assets.Add(emptyText(name));
+			names.Add(name);
+		}
 		Dictionary<string, object> header = new Dictionary<string, object> { { "_names", names.ToArray() } };
-		return bundle(null, new KeyValuePair<string, KeyValuePair<string, byte[]>>[] {
-			new KeyValuePair<string, KeyValuePair<string, byte[]>>("header", new KeyValuePair<string, byte[]>("ResourcePackHeader", JsonSerializer.SerializeToUtf8Bytes(header))),
-		});
+		assets.Insert(0, new KeyValuePair<string, KeyValuePair<string, byte[]>>("header", new KeyValuePair<string, byte[]>("ResourcePackHeader", JsonSerializer.SerializeToUtf8Bytes(header))));
+		return bundle(null, assets.ToArray());
+	}
+
+	// a list line "<name> TextAsset": the name alone, and true
+	static bool isText(ref string line)
+	{
+		const string TEXT = " TextAsset";
+		if (!line.EndsWith(TEXT)) return false;
+		line = line.Substring(0, line.Length - TEXT.Length).Trim();
+		return true;
+	}
+
+	static KeyValuePair<string, KeyValuePair<string, byte[]>> emptyText(string name)
+	{
+		return new KeyValuePair<string, KeyValuePair<string, byte[]>>(name, new KeyValuePair<string, byte[]>("TextAsset", new byte[0]));
+	}
+
+	// the asset's name in a single resource's bundle: the last part of its path
+	static string assetName(string managedPath)
+	{
+		return managedPath.Substring(managedPath.LastIndexOf('/') + 1);
 	}
 
 	static byte[] bundle(string main, KeyValuePair<string, KeyValuePair<string, byte[]>>[] assets)
