@@ -1,0 +1,121 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The master data as the program reads it: the resource index and the tables from the download
+// host (the server's stand-in serving DataBundles), through ResourceManager and MasterDataManager.
+[Collection("engine")]
+public class DataTests : IDisposable
+{
+	readonly string _folder;
+	readonly List<ErrorManager.ERROR> _errors = new List<ErrorManager.ERROR>();
+
+	public DataTests()
+	{
+		StandIn.reset();
+		SingletonBase<ErrorManager>.reset();
+		_folder = Path.Combine(Path.GetTempPath(), "data-tests-" + Guid.NewGuid().ToString("N"));
+		StandIn.setDataFolder(_folder);
+		NetworkConfig.URL_CDN_ROOT = GameServer.start();
+		SingletonBase<ErrorManager>.getInstance().init((error, option, close) => { _errors.Add(error); close(); });
+		SingletonBaseWithGameObject<FileManager>.getInstance();
+		SingletonBaseWithGameObject<ResourceManager>.getInstance();
+		SingletonBaseWithGameObject<NetworkProcessManager>.getInstance();
+		SingletonBaseWithGameObject<MasterDataManager>.getInstance();
+	}
+
+	public void Dispose()
+	{
+		GameServer.stop();
+		StandIn.reset();
+		try { Directory.Delete(_folder, true); } catch (IOException) { }
+	}
+
+	// runs frames until the callback has answered
+	static bool runUntil(Func<bool?> result)
+	{
+		for (int frame = 0; frame < 3000 && result() == null; ++frame) {
+			StandIn.runFrame();
+			Thread.Sleep(2);
+		}
+		Assert.True(result().HasValue, "no answer");
+		return result().Value;
+	}
+
+	// the resource index of the server's revision, as TitleStartTask's LOAD_RESOURCE_INFO loads it
+	static bool loadResInfo()
+	{
+		bool? loaded = null;
+		SingletonBaseWithGameObject<ResourceManager>.getInstance().loadResInfo(DataBundles.revision, DataBundles.checkSum, true, ok => loaded = ok);
+		return runUntil(() => loaded);
+	}
+
+	static bool pull(IMasterDriver driver, bool onlyCache)
+	{
+		bool? pulled = null;
+		MasterDataManager.getInstance().pull(driver, () => pulled = true, () => pulled = false, null, onlyCache);
+		return runUntil(() => pulled);
+	}
+
+	// the data rows of data/master/<path>.csv by column name (the tables used here hold no quotes)
+	static List<Dictionary<string, string>> csvRows(string path)
+	{
+		string[] lines = File.ReadAllLines(Path.Combine(DataBundles.root, "master", path + ".csv")).Where(l => l.Length > 0).ToArray();
+		string[] header = lines[0].Split(',');
+		return lines.Skip(1).Select(l => {
+			string[] cells = l.Split(',');
+			return header.Select((h, i) => new KeyValuePair<string, string>(h, cells[i])).ToDictionary(kv => kv.Key, kv => kv.Value);
+		}).ToList();
+	}
+
+	[Fact]
+	public void itemTableIsReadFromItsCsvThroughTheDownloadHost()
+	{
+		Assert.True(loadResInfo());
+		MasterItemDriver driver = new MasterItemDriver();
+		Assert.True(pull(driver, false));
+
+		List<Dictionary<string, string>> rows = csvRows("Item/MasterItem");
+		Assert.NotEmpty(rows);
+		Assert.Equal(rows.Count, driver.getDatas().Count);
+		foreach (Dictionary<string, string> row in rows) {
+			MasterItem item = driver.get(uint.Parse(row["itemId"]));
+			Assert.Equal(row["name"], item.name);
+			Assert.Equal((MasterItem.EFFECT_TYPE)int.Parse(row["effectType"]), item.effectType);
+			Assert.Equal(row["enableUseInHeroDungeon"] == "True", item.enableUseInHeroDungeon);
+		}
+		Assert.Empty(_errors);
+	}
+
+	[Fact]
+	public void onlyCachePullWaitsForADownloadedTable()
+	{
+		Assert.True(loadResInfo());
+		MasterMissionDriver driver = new MasterMissionDriver();
+		Assert.False(pull(driver, true));
+		Assert.True(pull(driver, false));
+		Assert.True(pull(new MasterMissionDriver(), true));
+		Assert.Equal(2u, driver.getMission(1).eliminatorId);
+	}
+
+	class MissingTableDriver : IMasterDriver
+	{
+		public bool updated;
+		public string[] getResPaths(string[] keys) { return new string[] { "Item/MasterItem", "Missing/MasterMissing" }; }
+		public IEnumerator updateFromMaster(HeaderCSVObj[] csvs) { updated = true; yield break; }
+	}
+
+	[Fact]
+	public void aTableNeitherIndexedNorInTheAppFailsThePullWithoutUpdatingTheDriver()
+	{
+		Assert.True(loadResInfo());
+		MissingTableDriver driver = new MissingTableDriver();
+		Assert.False(pull(driver, false));
+		Assert.False(driver.updated);
+	}
+}
