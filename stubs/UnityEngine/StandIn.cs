@@ -15,7 +15,7 @@ namespace UnityEngine
 		static readonly List<GameObject> _objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
 		static readonly List<Object> _pendingDestroy = new List<Object>();
-		static readonly Dictionary<string, MethodInfo> _messages = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> _messages = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
 		static string _pendingScene;
 		static readonly List<KeyValuePair<string, AsyncOperation>> _pendingAdditive = new List<KeyValuePair<string, AsyncOperation>>();
 
@@ -65,7 +65,7 @@ namespace UnityEngine
 			frameCount++;
 			Time.advance();
 			// a server answers in real time: while a request is on the wire, frames keep its pace
-			if (WWW._pending > 0) System.Threading.Thread.Sleep((int)(Time.deltaTime * 1000f));
+			if (WWW._pending > 0) System.Threading.Thread.Sleep(1000 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30));
 			foreach (MonoBehaviour b in _behaviours.ToArray()) {
 				if (!b._destroyed && !b._started && b.isActiveAndEnabled) {
 					b._started = true;
@@ -109,7 +109,7 @@ namespace UnityEngine
 		}
 
 		// the scene's objects go (but those kept by DontDestroyOnLoad) unless it is added; a new
-		// object of the scene's name with its root class XScene (or X) comes
+		// object of the scene's name with its root class XScene (or X) comes, as a placeholder
 		static void loadScene(string name, bool single) {
 			if (single) {
 				foreach (GameObject go in _objects.ToArray()) {
@@ -121,8 +121,11 @@ namespace UnityEngine
 				log("Level '" + name + "' couldn't be loaded because it has no root class " + name + "Scene or " + name, LogType.Error);
 				return;
 			}
+			// there are no scene files: the scene object is a placeholder, so the root's serialised
+			// fields get placeholders as the scene's other objects
 			GameObject scene = new GameObject(name);
-			scene.AddComponent(root);
+			scene._placeholderDepth = 0;
+			scene.GetComponent(root);
 			if (sceneLoaded != null) sceneLoaded(name);
 		}
 
@@ -160,13 +163,13 @@ namespace UnityEngine
 			}
 		}
 
-		// active, enabled components of a type in the scene
+		// the objects and components of a type on active objects of the scene
 		internal static IEnumerable<Object> findObjects(Type type) {
 			foreach (GameObject go in _objects.ToArray()) {
 				if (go._destroyed || !go.activeInHierarchy) continue;
 				if (type.IsInstanceOfType(go)) yield return go;
 				foreach (Component c in go._components.ToArray()) {
-					if (!c._destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)) yield return c;
+					if (!c._destroyed && type.IsInstanceOfType(c)) yield return c;
 				}
 			}
 		}
@@ -291,7 +294,7 @@ namespace UnityEngine
 
 		// the parameterless method of that name on the script or its bases, whatever its access
 		internal static MethodInfo findMessage(Type type, string name) {
-			string key = type.FullName + ":" + name;
+			KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, name);
 			MethodInfo m;
 			if (_messages.TryGetValue(key, out m)) return m;
 			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
