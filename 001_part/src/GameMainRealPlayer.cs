@@ -972,7 +972,7 @@ public class GameMainRealPlayer : IGameMainController, IGameMainUnitController
 		}));
 
 		// カメラ戻るの待ち(setTargetしたけど、たどり着いてないのにカットインしちゃわないように)
-		GameMainCameraUtils.IWaitCameraFixTask waitMarqueeTask = cCtrl.createWaitCameraFixTask();
+		ITask waitMarqueeTask = cCtrl.createWaitCameraFixTask();
 		cutInTask.Add(waitMarqueeTask);
 		
 		float timer = 0f;
@@ -1357,13 +1357,13 @@ public class GameMainRealPlayer : IGameMainController, IGameMainUnitController
 			string charaCode = chara.characterCode;
 			if(_rPlayers.ContainsKey(charaCode))
 			{
-				var unit = _rPlayers[charaCode] as GameMainRealPlayerUnit;
+				var liveUnit = _rPlayers[charaCode] as GameMainRealPlayerUnit;
 				// A live unit is reused only if it holds the same characterId. Otherwise a
 				// temporary unit is made.
-				if( unit.chara.characterId == chara.characterId )
+				if( liveUnit.chara.characterId == chara.characterId )
 				{
 					// 同じならそれを使用する
-					replyUnits.Add(unit);
+					replyUnits.Add(liveUnit);
 					continue;
 				}
 				// キャラクター違うからスルー

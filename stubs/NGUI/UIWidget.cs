@@ -109,6 +109,18 @@ public class UIWidget : UIRect
 		ResetAnchors();
 	}
 
+	/// <summary>
+	/// Sets the pixel offsets of the four anchors, keeping their targets, and lays the widget out.
+	/// </summary>
+	public void setAncher(int left, int right, int bottom, int top)
+	{
+		leftAnchor.absolute = left;
+		rightAnchor.absolute = right;
+		bottomAnchor.absolute = bottom;
+		topAnchor.absolute = top;
+		ResetAnchors();
+	}
+
 	static void copyAnchor(AnchorPoint from, AnchorPoint to)
 	{
 		if (from == null) return;
@@ -142,7 +154,7 @@ public class UIWidget : UIRect
 	/// </summary>
 	public void ResizeCollider()
 	{
-		BoxCollider box = GetComponent<BoxCollider>();
+		BoxCollider box = NGUITools.existing<BoxCollider>(gameObject);
 		if (box == null) return;
 		Vector3[] c = localCorners;
 		box.center = (c[0] + c[2]) * 0.5f;
