@@ -7,11 +7,12 @@
 //   data/packs/<name>_<i>.txt  slice i of a pack (PathDef's pack path, as ResourcePack slices it):
 //                              its ResourcePackHeader "header" lists the asset paths, one a line;
 //                              the assets themselves are the engine's blank placeholders, but for a
-//                              line "<path> TextAsset": an empty TextAsset (what a pack saved to the
-//                              device holds, e.g. voices)
+//                              line "<path> <type>": an empty asset of that type, a TextAsset (what
+//                              a pack saved to the device holds, e.g. voices) or a ScriptableObject
+//                              class with no fields set
 //   data/assets.txt            single resources (managed paths, one a line) whose bundle holds only
-//                              a blank placeholder, or with " TextAsset" an empty TextAsset as its
-//                              main asset (e.g. a BGM saved to the device)
+//                              a blank placeholder, or with " <type>" an empty asset of that type as
+//                              its main asset (e.g. a BGM saved to the device, ErrorMessages)
 //   data/inapp.txt             the managed paths shipped in the app (StreamingAssets/Internal/jn/);
 //                              every other bundle is downloaded and listed in the resource index
 // The resource index "_resInfos" is a HeaderCSVObj with the columns key (the managed path with "/"
@@ -123,8 +124,9 @@ public static class DataBundles
 			}
 			foreach (string line in readList(Path.Combine(root, "assets.txt"))) {
 				string managedPath = line;
-				if (isText(ref managedPath)) {
-					bundles[managedPath] = bundle(assetName(managedPath), new KeyValuePair<string, KeyValuePair<string, byte[]>>[] { emptyText(assetName(managedPath)) });
+				string type = typeOf(ref managedPath);
+				if (type != null) {
+					bundles[managedPath] = bundle(assetName(managedPath), new KeyValuePair<string, KeyValuePair<string, byte[]>>[] { emptyAsset(assetName(managedPath), type) });
 				} else {
 					bundles[managedPath] = bundle(null, new KeyValuePair<string, KeyValuePair<string, byte[]>>[0]);
 				}
@@ -217,7 +219,8 @@ public static class DataBundles
 		List<KeyValuePair<string, KeyValuePair<string, byte[]>>> assets = new List<KeyValuePair<string, KeyValuePair<string, byte[]>>>();
 		foreach (string line in lines) {
 			string name = line;
-			if (isText(ref name)) assets.Add(emptyText(name));
+			string type = typeOf(ref name);
+			if (type != null) assets.Add(emptyAsset(name, type));
 			names.Add(name);
 		}
 		Dictionary<string, object> header = new Dictionary<string, object> { { "_names", names.ToArray() } };
@@ -225,18 +228,21 @@ public static class DataBundles
 		return bundle(null, assets.ToArray());
 	}
 
-	// a list line "<name> TextAsset": the name alone, and true
-	static bool isText(ref string line)
+	// a list line "<name> <type>": the name alone, and the type (null for a line without one)
+	static string typeOf(ref string line)
 	{
-		const string TEXT = " TextAsset";
-		if (!line.EndsWith(TEXT)) return false;
-		line = line.Substring(0, line.Length - TEXT.Length).Trim();
-		return true;
+		int sep = line.LastIndexOf(' ');
+		if (sep < 0) return null;
+		string type = line.Substring(sep + 1);
+		line = line.Substring(0, sep).Trim();
+		return type;
 	}
 
-	static KeyValuePair<string, KeyValuePair<string, byte[]>> emptyText(string name)
+	// an empty TextAsset, or a ScriptableObject with no fields set
+	static KeyValuePair<string, KeyValuePair<string, byte[]>> emptyAsset(string name, string type)
 	{
-		return new KeyValuePair<string, KeyValuePair<string, byte[]>>(name, new KeyValuePair<string, byte[]>("TextAsset", new byte[0]));
+		byte[] body = type == "TextAsset" ? new byte[0] : Encoding.UTF8.GetBytes("{}");
+		return new KeyValuePair<string, KeyValuePair<string, byte[]>>(name, new KeyValuePair<string, byte[]>(type, body));
 	}
 
 	// the asset's name in a single resource's bundle: the last part of its path
