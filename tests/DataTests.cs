@@ -95,13 +95,16 @@ public class DataTests : IDisposable
 	}
 
 	[Fact]
-	public void onlyCachePullWaitsForADownloadedTable()
+	public void onlyCachePullDownloadsTheTablesWithoutFillingTheDriver()
 	{
 		Assert.True(loadResInfo());
+		ResourceManager resMgr = SingletonBaseWithGameObject<ResourceManager>.getInstance();
 		MasterMissionDriver driver = new MasterMissionDriver();
-		Assert.False(pull(driver, true));
+		Assert.False(resMgr.isExistsCache(PathDef.TYPE.MASTER_DATA, "Mission/MasterMission"));
+		Assert.True(pull(driver, true));
+		Assert.True(resMgr.isExistsCache(PathDef.TYPE.MASTER_DATA, "Mission/MasterMission"));
+		Assert.Empty(driver.getDatas());
 		Assert.True(pull(driver, false));
-		Assert.True(pull(new MasterMissionDriver(), true));
 		Assert.Equal(2u, driver.getMission(1).eliminatorId);
 	}
 

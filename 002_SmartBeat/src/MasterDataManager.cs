@@ -10,8 +10,9 @@ using UnityEngine;
 public class MasterDataManager : SingletonBaseWithGameObject<MasterDataManager>
 {
 	/// <summary>
-	/// onFinished runs once the driver has taken the tables; onFailed when a table cannot be
-	/// loaded, or, with onlyCache, when a table is not in the download cache yet.
+	/// onFinished runs once the driver has taken the tables (with onlyCache, once the tables are in
+	/// the download cache: they are loaded and released without going to the driver); onFailed when
+	/// a table cannot be loaded.
 	/// </summary>
 	public void pull(IMasterDriver driver, Action onFinished, Action onFailed, string[] keys, bool onlyCache)
 	{
@@ -22,18 +23,6 @@ public class MasterDataManager : SingletonBaseWithGameObject<MasterDataManager>
 	{
 		ResourceManager resMgr	= SingletonBaseWithGameObject<ResourceManager>.getInstance();
 		string[] paths			= driver.getResPaths(keys);
-
-		if( onlyCache )
-		{
-			foreach( string path in paths )
-			{
-				if( !resMgr.isExistsCache(PathDef.TYPE.MASTER_DATA, path) )
-				{
-					if( onFailed != null ) onFailed();
-					yield break;
-				}
-			}
-		}
 
 		HeaderCSVObj[] csvs		= new HeaderCSVObj[paths.Length];
 		IHandle[] hdls			= new IHandle[paths.Length];
@@ -61,7 +50,7 @@ public class MasterDataManager : SingletonBaseWithGameObject<MasterDataManager>
 			{ failed = true; }
 		}
 
-		if( !failed )
+		if( !failed && !onlyCache )
 		{
 			IEnumerator itr		= driver.updateFromMaster(csvs);
 			while( itr.MoveNext() )
