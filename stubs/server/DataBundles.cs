@@ -6,9 +6,13 @@
 //                              the file; row 0 holds the column names
 //   data/packs/<name>_<i>.txt  slice i of a pack (PathDef's pack path, as ResourcePack slices it):
 //                              its ResourcePackHeader "header" lists the asset paths, one a line;
-//                              the assets themselves are the engine's blank placeholders
+//                              the assets themselves are the engine's blank placeholders, but for a
+//                              line "<path> <type>": an empty asset of that type, a TextAsset (what
+//                              a pack saved to the device holds, e.g. voices) or a ScriptableObject
+//                              class with no fields set
 //   data/assets.txt            single resources (managed paths, one a line) whose bundle holds only
-//                              a blank placeholder
+//                              a blank placeholder, or with " <type>" an empty asset of that type as
+//                              its main asset (e.g. a BGM saved to the device, ErrorMessages)
 //   data/inapp.txt             the managed paths shipped in the app (StreamingAssets/Internal/jn/);
 //                              every other bundle is downloaded and listed in the resource index
 // The resource index "_resInfos" is a HeaderCSVObj with the columns key (the managed path with "/"
@@ -118,8 +122,14 @@ public static class DataBundles
 					bundles[path.Substring(0, path.Length - 4)] = packBundle(readList(file));
 				}
 			}
-			foreach (string managedPath in readList(Path.Combine(root, "assets.txt"))) {
-				bundles[managedPath] = Encoding.UTF8.GetBytes(MAGIC + "\n");
+			foreach (string line in readList(Path.Combine(root, "assets.txt"))) {
+				string managedPath = line;
+				string type = typeOf(ref managedPath);
+				if (type != null) {
+					bundles[managedPath] = bundle(assetName(managedPath), new KeyValuePair<string, KeyValuePair<string, byte[]>>[] { emptyAsset(assetName(managedPath), type) });
+				} else {
+					bundles[managedPath] = bundle(null, new KeyValuePair<string, KeyValuePair<string, byte[]>>[0]);
+				}
 			}
 		}
 		HashSet<string> inApp = new HashSet<string>(readList(root == null ? null : Path.Combine(root, "inapp.txt")).Where(bundles.ContainsKey));
@@ -203,12 +213,42 @@ public static class DataBundles
 	}
 
 	// a pack: its header lists the asset paths
-	static byte[] packBundle(List<string> names)
+	static byte[] packBundle(List<string> lines)
 	{
+		List<string> names = new List<string>();
+		List<KeyValuePair<string, KeyValuePair<string, byte[]>>> assets = new List<KeyValuePair<string, KeyValuePair<string, byte[]>>>();
+		foreach (string line in lines) {
+			string name = line;
+			string type = typeOf(ref name);
+			if (type != null) assets.Add(emptyAsset(name, type));
+			names.Add(name);
+		}
 		Dictionary<string, object> header = new Dictionary<string, object> { { "_names", names.ToArray() } };
-		return bundle(null, new KeyValuePair<string, KeyValuePair<string, byte[]>>[] {
-			new KeyValuePair<string, KeyValuePair<string, byte[]>>("header", new KeyValuePair<string, byte[]>("ResourcePackHeader", JsonSerializer.SerializeToUtf8Bytes(header))),
-		});
+		assets.Insert(0, new KeyValuePair<string, KeyValuePair<string, byte[]>>("header", new KeyValuePair<string, byte[]>("ResourcePackHeader", JsonSerializer.SerializeToUtf8Bytes(header))));
+		return bundle(null, assets.ToArray());
+	}
+
+	// a list line "<name> <type>": the name alone, and the type (null for a line without one)
+	static string typeOf(ref string line)
+	{
+		int sep = line.LastIndexOf(' ');
+		if (sep < 0) return null;
+		string type = line.Substring(sep + 1);
+		line = line.Substring(0, sep).Trim();
+		return type;
+	}
+
+	// an empty TextAsset, or a ScriptableObject with no fields set
+	static KeyValuePair<string, KeyValuePair<string, byte[]>> emptyAsset(string name, string type)
+	{
+		byte[] body = type == "TextAsset" ? new byte[0] : Encoding.UTF8.GetBytes("{}");
+		return new KeyValuePair<string, KeyValuePair<string, byte[]>>(name, new KeyValuePair<string, byte[]>(type, body));
+	}
+
+	// the asset's name in a single resource's bundle: the last part of its path
+	static string assetName(string managedPath)
+	{
+		return managedPath.Substring(managedPath.LastIndexOf('/') + 1);
 	}
 
 	static byte[] bundle(string main, KeyValuePair<string, KeyValuePair<string, byte[]>>[] assets)
