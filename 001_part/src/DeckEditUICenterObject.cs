@@ -1348,7 +1348,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
                     beforeSelected = null;
                 }
             },
-            update: () =>
+            taskUpdate: () =>
             {
                 if (beforeSelected == null)
                 {
@@ -1422,7 +1422,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
                     beforeSelected = null;
                 }
             },
-            update: () =>
+            taskUpdate: () =>
             {
                 if (beforeSelected == null)
                 {

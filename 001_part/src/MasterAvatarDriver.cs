@@ -533,7 +533,7 @@ public class MasterAvatarDriver : AbstractDriver, IMasterDriver
 		outClasses.Clear();
 		// Each row is keyed by the tuple (typeId, grade, pattern), parsed as uints, which produces
 		// the three-level nesting that getClass and getFirstRankers walk.
-		outClasses.Update(new string[] { "typeId", "grade", "pattern" },
+		outClasses.Update<uint>(new string[] { "typeId", "grade", "pattern" },
 			(keys) =>
 			{
 				var res = new uint[keys.Length];

@@ -67,7 +67,7 @@ public class MasterShop : AbstractData, IMasterData
 		Sys.assert(data != null, "data is null.");
 
 		// カテゴリ
-		HeaderCSVObj.find<string>(header, data, "category", (category) =>
+		HeaderCSVObj.find(header, data, "category", (category) =>
 		{
 			// The cell holds the numeric enum value, such as 101 or 102. A number outside the enum
 			// is cast anyway without a check, and an empty cell makes Parse throw.

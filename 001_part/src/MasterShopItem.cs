@@ -55,7 +55,7 @@ public class MasterShopItem : AbstractData, IMasterData
 		Sys.assert(data != null, "data is null.");
 
 		// 個数
-		HeaderCSVObj.find<string>(header, data, "count", (count) =>
+		HeaderCSVObj.find(header, data, "count", (count) =>
 		{
 			// Stays at 1 when the column is missing. An empty or non-numeric cell makes Parse
 			// throw.

@@ -108,25 +108,25 @@ public class MasterShopItemPack : AbstractData, IMasterData
 		Sys.assert(data != null, "data is null.");
 
 		// 名称
-		HeaderCSVObj.find<string>(header, data, "name", (name) =>
+		HeaderCSVObj.find(header, data, "name", (name) =>
 		{
 			_name = name;
 		});
 
 		// 説明
-		HeaderCSVObj.find<string>(header, data, "desc", (desc) =>
+		HeaderCSVObj.find(header, data, "desc", (desc) =>
 		{
 			_desc = desc;
 		});
 
 		// 画像
-		HeaderCSVObj.find<string>(header, data, "image", (image) =>
+		HeaderCSVObj.find(header, data, "image", (image) =>
 		{
 			_image = image;
 		});
 
 		// カテゴリ
-		HeaderCSVObj.find<string>(header, data, "categoryId", (categoryId) =>
+		HeaderCSVObj.find(header, data, "categoryId", (categoryId) =>
 		{
 			// セルが空の場合はデータ作成側で対象に入れない想定(互換性確保のため現状0で返却する)
 			if (string.IsNullOrEmpty(categoryId)) return;
@@ -134,7 +134,7 @@ public class MasterShopItemPack : AbstractData, IMasterData
 		});
 
 		// 購入回数制限
-		HeaderCSVObj.find<string>(header, data, "buyCountLimit", (buyCountLimit) =>
+		HeaderCSVObj.find(header, data, "buyCountLimit", (buyCountLimit) =>
 		{
 			// セルが空の場合はデータ作成側で対象に入れない想定(互換性確保のため現状0で返却する)
 			if (string.IsNullOrEmpty(buyCountLimit)) return;
@@ -142,7 +142,7 @@ public class MasterShopItemPack : AbstractData, IMasterData
 		});
 
 		// 購入同時獲得アイテム
-		HeaderCSVObj.find<string>(header, data, "purchaseItemPackIds", (v) =>
+		HeaderCSVObj.find(header, data, "purchaseItemPackIds", (v) =>
 		{
 			// セルが空の場合はデータ作成側で対象に入れない想定(互換性確保のため現状0で返却する)
 			if (string.IsNullOrEmpty(v)) return;

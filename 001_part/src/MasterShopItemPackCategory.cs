@@ -54,7 +54,7 @@ public class MasterShopItemPackCategory : AbstractData, IMasterData
 		Sys.assert(data != null, "data is null.");
 
 		// 表示ID
-		HeaderCSVObj.find<string>(header, data, "dispId", (dispId) =>
+		HeaderCSVObj.find(header, data, "dispId", (dispId) =>
 		{
 			// An empty or missing dispId cell makes Parse throw when present. A missing column
 			// leaves it at zero.
@@ -62,13 +62,13 @@ public class MasterShopItemPackCategory : AbstractData, IMasterData
 		});
 
 		// 名称
-		HeaderCSVObj.find<string>(header, data, "name", (name) =>
+		HeaderCSVObj.find(header, data, "name", (name) =>
 		{
 			_name = name;
 		});
 
 		// 画像
-		HeaderCSVObj.find<string>(header, data, "image", (image) =>
+		HeaderCSVObj.find(header, data, "image", (image) =>
 		{
 			_image = image;
 		});

@@ -130,19 +130,19 @@ public class MasterShopSaleItem : AbstractData, IMasterData
 		Sys.assert(data != null, "data is null.");
 
 		// 表示ID
-		HeaderCSVObj.find<string>(header, data, "dispId", (dispId) =>
+		HeaderCSVObj.find(header, data, "dispId", (dispId) =>
 		{
 			_dispId = uint.Parse(dispId);
 		});
 
 		// 価格
-		HeaderCSVObj.find<string>(header, data, "price", (price) =>
+		HeaderCSVObj.find(header, data, "price", (price) =>
 		{
 			_price = uint.Parse(price);
 		});
 
 		// 開始時間
-		HeaderCSVObj.find<string>(header, data, "startTime", (startTime) =>
+		HeaderCSVObj.find(header, data, "startTime", (startTime) =>
 		{
 			// セルが空の場合はデータ作成側で対象に入れない想定
 			if (string.IsNullOrEmpty(startTime)) return;
@@ -151,7 +151,7 @@ public class MasterShopSaleItem : AbstractData, IMasterData
 		});
 
 		// 終了時間
-		HeaderCSVObj.find<string>(header, data, "closeTime", (closeTime) =>
+		HeaderCSVObj.find(header, data, "closeTime", (closeTime) =>
 		{
 			// セルが空の場合はデータ作成側で対象に入れない想定
 			if (string.IsNullOrEmpty(closeTime)) return;

@@ -120,13 +120,13 @@ public class MasterTreasureBox : AbstractData, IMasterData
 		Sys.assert(data != null, "data is null.");
 
 		// 識別子
-		HeaderCSVObj.find<string>(header, data, "type", (v) =>
+		HeaderCSVObj.find(header, data, "type", (v) =>
 		{
 			_type = (TYPE)int.Parse(v);
 		});
 
 		// Sランクの必要ラック
-		HeaderCSVObj.find<string>(header, data, "sRankLuck", (v) =>
+		HeaderCSVObj.find(header, data, "sRankLuck", (v) =>
 		{
 			// Array slots follow the Treasure.RANK values, with S=0 through C=3. This relies on
 			// that enum keeping exactly four ranks in this order.
@@ -134,31 +134,31 @@ public class MasterTreasureBox : AbstractData, IMasterData
 		});
 
 		// Aランクの必要ラック
-		HeaderCSVObj.find<string>(header, data, "aRankLuck", (v) =>
+		HeaderCSVObj.find(header, data, "aRankLuck", (v) =>
 		{
 			_needLucks[1] = uint.Parse(v);
 		});
 
 		// Bランクの必要ラック
-		HeaderCSVObj.find<string>(header, data, "bRankLuck", (v) =>
+		HeaderCSVObj.find(header, data, "bRankLuck", (v) =>
 		{
 			_needLucks[2] = uint.Parse(v);
 		});
 
 		// Cランクの必要ラック
-		HeaderCSVObj.find<string>(header, data, "cRankLuck", (v) =>
+		HeaderCSVObj.find(header, data, "cRankLuck", (v) =>
 		{
 			_needLucks[3] = uint.Parse(v);
 		});
 
 		// リソース
-		HeaderCSVObj.find<string>(header, data, "resourcePath", (v) =>
+		HeaderCSVObj.find(header, data, "resourcePath", (v) =>
 		{
 			_resource = v;
 		});
 
 		// 開封リソース
-		HeaderCSVObj.find<string>(header, data, "breakResourcePath", (v) =>
+		HeaderCSVObj.find(header, data, "breakResourcePath", (v) =>
 		{
 			_breakResource = v;
 		});

@@ -33,7 +33,7 @@ public class EffectManager : SingletonBaseWithGameObject<EffectManager>
 		return emit(effectPath, parent, null, null, effectParam, delay);
 	}
 
-	public IHandle emit(string effectPath, Transform parent, Action<AbstractEffect> preEmit, Action onFinished, AbstractEffect.Param effectParam = null, float delay = 0.0f){
+	public IHandle emit(string effectPath, Transform parent, Action<AbstractEffect> preEmit, Action onFinished = null, AbstractEffect.Param effectParam = null, float delay = 0.0f){
 		Handle h = null;
 		h = new Handle();
 		// Registered before the coroutine starts, so stop on the returned handle is honoured
@@ -47,7 +47,7 @@ public class EffectManager : SingletonBaseWithGameObject<EffectManager>
 		return emit(effectPrefab, parent, null, null, effectParam, delay);
 	}
 
-	public IHandle emit(GameObject effectPrefab, Transform parent, Action<AbstractEffect> preEmit, Action onFinished, AbstractEffect.Param effectParam = null, float delay = 0.0f){
+	public IHandle emit(GameObject effectPrefab, Transform parent, Action<AbstractEffect> preEmit, Action onFinished = null, AbstractEffect.Param effectParam = null, float delay = 0.0f){
 		Sys.assert(effectPrefab != null, "effectPrefab is null.");
 		Handle h = null;
 		h = new Handle();

@@ -30,13 +30,13 @@ public class FSMState {
 
   public FSMState() { }
 
-  public FSMState( FSMEntry entry, FSMExecute execute, FSMExit exit ) {
+  public FSMState( FSMEntry entry, FSMExecute execute = null, FSMExit exit = null ) {
     _fsmEntry = entry;
     _fsmExecute = execute;
     _fsmExit = exit;
   }
 
-  public FSMState( TaskFSMEntry entry, TaskFSMExecute execute, TaskFSMExit exit ) {
+  public FSMState( TaskFSMEntry entry, TaskFSMExecute execute = null, TaskFSMExit exit = null ) {
     _taskFsmEntry = entry;
     _taskFsmExecute = execute;
     _taskFsmExit = exit;

@@ -287,7 +287,7 @@ public static class EffectManagerExtension
     }
 
     // ScreenEffect エフェクトを再生する.
-    public static IHandle emitScreen(this EffectManager instance, PathDef.PACK_TYPE pack, string effectName, Transform parent, Action<AbstractEffect> preEmit, Action onFinished, float delay = 0.0f)
+    public static IHandle emitScreen(this EffectManager instance, PathDef.PACK_TYPE pack, string effectName, Transform parent, Action<AbstractEffect> preEmit, Action onFinished = null, float delay = 0.0f)
     {
         // Builds the path from the pack source root with no postfix, plus the ScreenEffect folder
         // and the effect name; it is not checked for being loaded before emitting.
