@@ -1348,7 +1348,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
                     beforeSelected = null;
                 }
             },
-            taskUpdate: () =>
+            update: () =>
             {
                 if (beforeSelected == null)
                 {
@@ -1422,7 +1422,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
                     beforeSelected = null;
                 }
             },
-            taskUpdate: () =>
+            update: () =>
             {
                 if (beforeSelected == null)
                 {
