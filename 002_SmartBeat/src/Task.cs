@@ -13,10 +13,10 @@ public class Task : ITask {
     /// <summary>
     /// Every callback is optional; with no update the task ends on its first update.
     /// </summary>
-    public Task( TaskInit taskInit = null, TaskUpdate taskUpdate = null, TaskEnd taskEnd = null ) {
-        this._init = taskInit;
-        this._update = taskUpdate;
-        this._end = taskEnd;
+    public Task( TaskInit init = null, TaskUpdate update = null, TaskEnd end = null ) {
+        this._init = init;
+        this._update = update;
+        this._end = end;
     }
 
 
