@@ -1123,7 +1123,7 @@ public class SectionManager : SingletonBaseWithGameObject<SectionManager> {
 							additive2DPacks,
 							ResourceManager.IMPORTANCE.NORMAL,
 							NetworkRequest.PRIORITY.DUNGEON,
-							isModal:false
+							ignoreTerminalUnload:false
 						);
 					},
 					delegate() {
@@ -1170,7 +1170,7 @@ public class SectionManager : SingletonBaseWithGameObject<SectionManager> {
 									fEnvPacks,
 									ResourceManager.IMPORTANCE.NORMAL,
 									NetworkRequest.PRIORITY.DUNGEON,
-									isModal:false
+									ignoreTerminalUnload:false
 								);
 							}
 						},
