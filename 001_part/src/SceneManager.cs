@@ -113,8 +113,8 @@ public class SceneManager : SingletonBaseWithGameObject<SceneManager> {
 	private IEnumerator loadRoutine(Handle hdl, Action<GameObject> onLoaded) {
 		yield return Application.LoadLevelAdditiveAsync(hdl.name);
 
-		// シーンのルートはシーン名のオブジェクト
-		hdl.obj = GameObject.Find(hdl.name);
+		// シーンのルートはシーン名のルートオブジェクト
+		hdl.obj = GameObject.Find("/" + hdl.name);
 		Sys.assert(hdl.obj != null, "scene root is not found. scene : " + hdl.name);
 		hdl.root = hdl.obj.GetComponent<AbstractSceneRoot>();
 
