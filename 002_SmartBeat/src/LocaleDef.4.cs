@@ -393,9 +393,9 @@ public static partial class LocaleDef {
         /// </summary>
         INFINITY=1138,
         // Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-        TAIL=1540,
-        CONDITION_NOTIFY_TITLE=1541,
-        execution_paralysis_description=1542,
+        TAIL=1534,
+        CONDITION_NOTIFY_TITLE=1535,
+        execution_paralysis_description=1536,
         emnone=CONDITION_NONE,
         empoison=CONDITION_POISON,
         emdisease=CONDITION_DISEASE,
@@ -925,8 +925,8 @@ public static partial class LocaleDef {
         DECK_INIT_COMPLETE_TITLE=344,
         DECK_INIT_COMPLETE_MSG=345,
         // Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-        COPY_MESSAGE_TITLE=1543,
-        SAVE_COMPLETE_TITLE=1544,
+        COPY_MESSAGE_TITLE=1537,
+        SAVE_COMPLETE_TITLE=1538,
         NAME_HELP_MESSAGE=DECK_NAME_INPUT_MSG,
         COPY=DECK_COPY,
         COPY_NONE_TITLE=CANT_DECK_COPY_TITLE,

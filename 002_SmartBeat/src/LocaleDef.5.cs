@@ -864,39 +864,39 @@ public static partial class LocaleDef
 		/// </summary>
 		MOVE_ROUTE_EXIST_FEAR,
 		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		DUNGEON_CARD_USE_FAILED = 1545,
-		DUNGEON_CARD_USE_FAILED_DESC_1 = 1546,
-		DUNGEON_TURN_END_CONTEXT_2 = 1547,
-		DUNGEON_TURN_END_CONTEXT_3 = 1548,
-		DUNGEON_CARD_RECOMMEND_LEVEL_CONFIRM = 1549,
-		ANY_CURE_TITLE = 1550,
-		ESCAPE_DIALOG_MSG = 1551,
-		ESCAPE_POSSIBLE_DIALOG_MSG = 1552,
-		D042 = 1553,
-		D043 = 1554,
-		D213 = 1555,
-		GACHA_HIT = 1556,
-		GACHA_EVENT_AILMENT_MESSAGE = 1557,
-		GACHA_HIT_MESSAGE = 1558,
-		SKIP_ABSENT_TITLE = 1559,
-		SKIP_ABSENT_MSG = 1560,
-		MSG_FRAGMENT_DESCRIPTION = 1561,
-		MENU_FLOOR_RESISTING_FINISH = 1562,
-		MENU_FLOOR_FINISH = 1563,
-		MENU_COMPLETE_FINISH = 1564,
-		MENU_ESCAPE = 1565,
-		MENU_ESCAPE_REW_WARNING = 1566,
-		MENU_CLEAR = 1567,
-		MENU_CLEAR_DIALOG = 1568,
-		dungeon_event_dialog_msg = 1569,
-		ICON_INFO_CONDITION_REAL_PLAYER = 1570,
-		ICON_INFO_DETAIL_REQUIRE = 1571,
-		ICON_INFO_DETAIL_STEP_EXIT_ENABLED = 1572,
-		BUFF_AILMENT_INVALID = 1573,
-		ICON_INFO_CONDITION_INCIDENCE = 1574,
-		ICON_INFO_CONDITION_DISABLED = 1575,
-		ICON_INFO_CONDITION_TREASURE_BOX_INCIDENCE = 1576,
-		ICON_INFO_CONDITION_TREASURE_BOX_DISABLED = 1577,
+		DUNGEON_CARD_USE_FAILED = 1539,
+		DUNGEON_CARD_USE_FAILED_DESC_1 = 1540,
+		DUNGEON_TURN_END_CONTEXT_2 = 1541,
+		DUNGEON_TURN_END_CONTEXT_3 = 1542,
+		DUNGEON_CARD_RECOMMEND_LEVEL_CONFIRM = 1543,
+		ANY_CURE_TITLE = 1544,
+		ESCAPE_DIALOG_MSG = 1545,
+		ESCAPE_POSSIBLE_DIALOG_MSG = 1546,
+		D042 = 1547,
+		D043 = 1548,
+		D213 = 1549,
+		GACHA_HIT = 1550,
+		GACHA_EVENT_AILMENT_MESSAGE = 1551,
+		GACHA_HIT_MESSAGE = 1552,
+		SKIP_ABSENT_TITLE = 1553,
+		SKIP_ABSENT_MSG = 1554,
+		MSG_FRAGMENT_DESCRIPTION = 1555,
+		MENU_FLOOR_RESISTING_FINISH = 1556,
+		MENU_FLOOR_FINISH = 1557,
+		MENU_COMPLETE_FINISH = 1558,
+		MENU_ESCAPE = 1559,
+		MENU_ESCAPE_REW_WARNING = 1560,
+		MENU_CLEAR = 1561,
+		MENU_CLEAR_DIALOG = 1562,
+		dungeon_event_dialog_msg = 1563,
+		ICON_INFO_CONDITION_REAL_PLAYER = 1564,
+		ICON_INFO_DETAIL_REQUIRE = 1565,
+		ICON_INFO_DETAIL_STEP_EXIT_ENABLED = 1566,
+		BUFF_AILMENT_INVALID = 1567,
+		ICON_INFO_CONDITION_INCIDENCE = 1568,
+		ICON_INFO_CONDITION_DISABLED = 1569,
+		ICON_INFO_CONDITION_TREASURE_BOX_INCIDENCE = 1570,
+		ICON_INFO_CONDITION_TREASURE_BOX_DISABLED = 1571,
 		ADV_NEXT_ROOM = SUCCESS_ADVENTURE_CUTIN_MSG,
 		ADV_TIMEUP_TEXT = FAIL_ADVENTURE_CUTIN_MSG,
 		COCKPIT_ACT_MULTIPLE_SENT_REACTION = REPLY_BACK_GRATITUDE_MULTI,
@@ -1109,8 +1109,8 @@ public static partial class LocaleDef
 		/// nothing can be appended here without overlapping that enum.
 		/// </summary>
 		TYPE_8_REMAINING,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		UNLOCK = 1578,
+		// Texts the callers use, with ids of their own from 1388 on (rows in LocaleDef.2.cs).
+		UNLOCK = 1572,
 
 	}
 
@@ -1208,7 +1208,7 @@ public static partial class LocaleDef
 		/// 勇者の依頼内容完了ポップアップ
 		/// </summary>
 		REQUEST_CLEAR_DIALOG_SUCCESS,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Other names the callers use for the texts above.
 		request_mssn = REQUEST_DETAIL_ENEMY_MSSN,
 		request_ericl = REQUEST_DETAIL_ENEMY_ERICL,
 		request_open = REQUEST_DETAIL_MAP_OPEN,
@@ -1265,7 +1265,7 @@ public static partial class LocaleDef
 		/// match the text being asked for.
 		/// </summary>
 		TYPE_8_REQUIRE,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Other names the callers use for the texts above.
 		RELEASE_DEFAULT_TITLE = FLOOR_RELEASE_DIALOG_TITLE,
 		RELEASE_DEFAULT_MESSAGE = FLOOR_RELEASE_DIALOG_MSG,
 	}
@@ -1300,7 +1300,7 @@ public static partial class LocaleDef
 		/// into 618 to 649.
 		/// </summary>
 		RANKING_POINT_SYMBOL,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Other names the callers use for the texts above.
 		CLEAR_BONUS_SUMMARY = CLEAR_BONUS_CONTENT,
 		CLEAR_BONUS_CONFIRM = CLEAR_BONUS_BUTTON,
 		_609 = OVERFLOW_MSG,
@@ -1353,10 +1353,10 @@ public static partial class LocaleDef
 		/// </summary>
 		MISSION_LIST_CONDITION_VALUE_TURN,
 		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		encounter_successcondition_text = 1579,
-		advice_first = 1580,
-		msg_reward_title = 1581,
-		msg_reward_get = 1582,
+		encounter_successcondition_text = 1573,
+		advice_first = 1574,
+		msg_reward_title = 1575,
+		msg_reward_get = 1576,
 		GATE_INFO_PARTICIPANT_NUM = PARTICIPANT_COUNT,
 		GATE_INFO_KILL_NUM = KILLED_NUM,
 		GATE_INFO_TOTAL_DAMAGE = TOTAL_DAMAGE,
@@ -1463,13 +1463,13 @@ public static partial class LocaleDef
 
 		EXECUTE_CONFIRM_MESSAGE,
 		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		USE_CLAENDULA_CONFIRM = 1583,
-		USE_CLAENDULA_EXEC = 1584,
-		FESTIVAL_MENU_BANNER_ALT1 = 1585,
-		FESTIVAL_MENU_BANNER_ALT2 = 1586,
-		USE_BLUE_STONE_ALT1 = 1587,
-		USE_BLUE_STONE_ALT2 = 1588,
-		USE_BLUE_STONE_ALT3 = 1589,
+		USE_CLAENDULA_CONFIRM = 1577,
+		USE_CLAENDULA_EXEC = 1578,
+		FESTIVAL_MENU_BANNER_ALT1 = 1579,
+		FESTIVAL_MENU_BANNER_ALT2 = 1580,
+		USE_BLUE_STONE_ALT1 = 1581,
+		USE_BLUE_STONE_ALT2 = 1582,
+		USE_BLUE_STONE_ALT3 = 1583,
 		None = INVALID_RANK_STRING,
 	}
 
@@ -1579,8 +1579,8 @@ public static partial class LocaleDef
 		/// </summary>
 		UNRECEIVED_CARD_MSG,
 		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		GIFT_PAYMENT_SEASON = 1590,
-		GIFT_TITLE_WIN = 1591,
+		GIFT_PAYMENT_SEASON = 1584,
+		GIFT_TITLE_WIN = 1585,
 		GIFT_ITEM = DEFAULT,
 		GIFT_SINCE_SENT_DAYS = DAY_AGO,
 		GIFT_SINCE_SENT_HOURS = HOUR_AGO,
@@ -1682,31 +1682,31 @@ public static partial class LocaleDef
 
 		CLEAR_DIALOG_REWARD_MSG,
 		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		HERO_RESULT__03_GVING = 1592,
-		HERO_RESULT__03_LIST_CAPTION = 1593,
-		HERO_RESULT__03_ADOPT_0_AND_CHARA = 1594,
-		HERO_RESULT__03_ADOPT_0_AND_NOT_CHARA = 1595,
-		HERO_RESULT__03_ADOPT_0 = 1596,
-		HERO_PUBLISHING_END = 1597,
-		HERO_PUBLISHING_END_MESSAGE = 1598,
-		HERO_EVENT_END = 1599,
-		HERO_QUESTIONNAIRE_NUMBER = 1600,
-		HERO_EVENT_ERR23 = 1601,
-		HERO_ACCEPTANCE_PROCESSING = 1602,
-		HERO_BUNDLECOUNT = 1603,
-		line_26 = 1604,
-		line_27 = 1605,
-		line_34 = 1606,
-		line_35 = 1607,
-		line_20 = 1608,
-		line_21 = 1609,
-		小見出し_つかまりし人を助けるか_2_の2 = 1610,
-		テキスト_つかまりし人を助けるか_2_の3 = 1611,
-		ENTRY_DUNGEON_COMPLETE = 1612,
-		ENTRY_DUNGEON_FIX = 1613,
-		AUDIENCE_DUNGEON_COMPLETE = 1614,
-		AUDIENCE_DUNGEON_FIX = 1615,
-		DUNGEON_DEFAULT = 1616,
+		HERO_QUESTIONNAIRE_NUMBER = 1586,
+		HERO_EVENT_ERR23 = 1587,
+		line_26 = 1588,
+		line_27 = 1589,
+		line_34 = 1590,
+		line_35 = 1591,
+		line_20 = 1592,
+		line_21 = 1593,
+		小見出し_つかまりし人を助けるか_2_の2 = 1594,
+		テキスト_つかまりし人を助けるか_2_の3 = 1595,
+		HERO_RESULT__03_GVING = PRIZE_DESC,
+		HERO_RESULT__03_LIST_CAPTION = QUESTION_RESULT_TITLE,
+		HERO_RESULT__03_ADOPT_0_AND_CHARA = QUESTION_RESULT_CHOICED_TARGET,
+		HERO_RESULT__03_ADOPT_0_AND_NOT_CHARA = QUESTION_RESULT_CHOICED_TARGET_EMPTY,
+		HERO_RESULT__03_ADOPT_0 = QUESTION_RESULT_CHOICED,
+		HERO_PUBLISHING_END = DUNGEON_CLOSED_TITLE,
+		HERO_PUBLISHING_END_MESSAGE = DUNGEON_CLOSED_MSG,
+		HERO_EVENT_END = CLOSED_QUESTION,
+		HERO_ACCEPTANCE_PROCESSING = PUBLICVIEWING_UNDER_AGGREGATE,
+		HERO_BUNDLECOUNT = QUESTION_SPECTATOR_COUNT,
+		ENTRY_DUNGEON_COMPLETE = NOTICE_DIALOG_MSG_ENTRY,
+		ENTRY_DUNGEON_FIX = NOTICE_DIALOG_MSG_ENTRY_FIX,
+		AUDIENCE_DUNGEON_COMPLETE = NOTICE_DIALOG_MSG_AUDIENCE,
+		AUDIENCE_DUNGEON_FIX = NOTICE_DIALOG_MSG_AUDIENCE_FIX,
+		DUNGEON_DEFAULT = NOTICE_DIALOG_MSG_DEFAULT,
 	}
 
 	/// <summary>
@@ -1836,10 +1836,10 @@ public static partial class LocaleDef
 		/// </summary>
 		NOT_ENOUGH_OPEN_SHOP = 1205,
 		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		ITEM_RETRY_CONFIRM = 1617,
-		SEAL_USE_ITEM_MSG = 1618,
-		COLLECT_NO_ITEM = 1619,
-		ITEM_DETAIL_PURCHASE_RESTRICTED = 1620,
+		ITEM_RETRY_CONFIRM = 1596,
+		COLLECT_NO_ITEM = 1597,
+		ITEM_DETAIL_PURCHASE_RESTRICTED = 1598,
+		SEAL_USE_ITEM_MSG = DISABLE_MESSAGE_SEAL_ITEM,
 		TT1176 = POSSESSION_NUM,
 		TT1177 = DONT_HAVE_ITEM,
 		TT1178 = BUY,
@@ -1905,10 +1905,10 @@ public static partial class LocaleDef
 		/// Value 1269.
 		/// </summary>
 		COMPLETE_LOST,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		NoResidueAll = 1621,
-		NoResidue = 1622,
-		等 = 1623,
+		// Other names the callers use for the texts above.
+		NoResidueAll = COMPLETE_LOST,
+		NoResidue = EMPTY_LOST,
+		等 = AND_SO,
 	}
 
 	/// <summary>
@@ -1931,10 +1931,10 @@ public static partial class LocaleDef
 
 		COMMENT,
 		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		EXTRA_NOTICE_SUBTITLE = 1624,
-		EXTRA_NOTICE_DETERMINATION = 1625,
-		CHANGE_NOTICE_BUTTON_NORMAL = 1626,
-		CHANGE_NOTICE_BUTTON_EXTRA = 1627,
+		EXTRA_NOTICE_SUBTITLE = 1599,
+		EXTRA_NOTICE_DETERMINATION = 1600,
+		CHANGE_NOTICE_BUTTON_NORMAL = TO_NORMAL_NOTICE,
+		CHANGE_NOTICE_BUTTON_EXTRA = TO_EXTRA_NOTICE,
 	}
 
 	/// <summary>
@@ -1964,7 +1964,7 @@ public static partial class LocaleDef
 		/// Value 1372. Adding a member after it would take 1373, which is GACHA's first key.
 		/// </summary>
 		VOTE_ADOPT,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Other names the callers use for the texts above.
 		_1372_HERO_RESULT_VOTE_YOU = VOTE_ADOPT,
 		_1369_HERO_RESULT__04_NORMAL = PRIZE_DESC_MSG,
 		line_04_12 = LIVE_OPEN_KEY,
@@ -2081,19 +2081,19 @@ public static partial class LocaleDef
 		/// </summary>
 		GACHA = 379,
 		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		MOVE_WARNING_001 = 1628,
-		MOVE_WARNING_001_DESC = 1629,
-		MOVE_WARNING_AID_EMPTY = 1630,
-		MOVE_WARNING_EMPTY = 1631,
-		MOVE_WARNING_MEDAL_001 = 1632,
-		MOVE_WARNING_MEDAL_001_DESC = 1633,
-		UNION_START_TOP = 1634,
-		UNION_START_UNDER = 1635,
-		RANKING_NOT_FIXED_DIALOG_TITLE = 1636,
-		RANKING_NOT_FIXED_DIALOG_MESSAGE = 1637,
-		UI_REST_CONFIRM_TITLE = 1638,
-		UI_REST_CONFIRM_CONTENT = 1639,
-		Language_0345 = 1640,
+		UNION_START_TOP = 1601,
+		UNION_START_UNDER = 1602,
+		Language_0345 = 1603,
+		MOVE_WARNING_001 = WARNING_LOW_HP_TITLE,
+		MOVE_WARNING_001_DESC = WARNING_LOW_HP_CONTENT,
+		MOVE_WARNING_AID_EMPTY = WARNING_DECK_EMPTY_TITLE,
+		MOVE_WARNING_EMPTY = WARNING_DECK_EMPTY_CONTENT,
+		MOVE_WARNING_MEDAL_001 = WARNING_HAVENT_MASTER_MEDAL_TITLE,
+		MOVE_WARNING_MEDAL_001_DESC = WARNING_HAVENT_MASTER_MEDAL_CONTENT,
+		RANKING_NOT_FIXED_DIALOG_TITLE = NOT_EXIST_RANKING_BOARD_TITLE,
+		RANKING_NOT_FIXED_DIALOG_MESSAGE = NOT_EXIST_RANKING_BOARD_MSG,
+		UI_REST_CONFIRM_TITLE = REST_DIALOG_TITLE,
+		UI_REST_CONFIRM_CONTENT = REST_DIALOG_MSG,
 		Language_0346 = DUNGEON_CHALLENGE_FRIEND_MSG,
 	}
 
@@ -2184,20 +2184,15 @@ public static partial class LocaleDef
 		/// </summary>
 		GRADE_7_SHORT,
 		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		RN_NO_PLACE = 1641,
-		RN_PLACE_RANK = 1642,
-		UI_MY_RANK = 1643,
-		ID_7_HUNGRY = 1644,
-		RESULT_TITLE = 1645,
-		RANK_NOT_RANKIN = 1646,
-		NUMBER_CHAR = 1647,
-		ID_5_RANKING_SELF = 1648,
-		ID_6_RANKING_CURRENT = 1649,
-		MIRAGE_COIN_SHORT = 1650,
-		CURRENCY_POINT_1 = 1651,
-		PRESELECTION_TIME_CURRENT_NOT_RANKING = 1652,
-		RANK_RESULT_TITLE = 1653,
-		RANK_RESULT_DETAIL = 1654,
+		UI_MY_RANK = 1604,
+		ID_7_HUNGRY = 1605,
+		RESULT_TITLE = 1606,
+		ID_5_RANKING_SELF = 1607,
+		ID_6_RANKING_CURRENT = 1608,
+		RANK_RESULT_TITLE = 1609,
+		RANK_RESULT_DETAIL = 1610,
+		RN_NO_PLACE = LOWEST,
+		RN_PLACE_RANK = RANK,
 		FORCE1 = GRADE_1,
 		FORCE2 = GRADE_2,
 		FORCE3 = GRADE_3,
@@ -2214,6 +2209,11 @@ public static partial class LocaleDef
 		GRADE_7_STARS = GRADE_STAR_7,
 		STRING_674 = HELD_PERIOD_FORMAT,
 		STRING_671 = LOWEST,
+		RANK_NOT_RANKIN = LOWEST,
+		NUMBER_CHAR = RANK,
+		MIRAGE_COIN_SHORT = POINT_SYMBOL,
+		CURRENCY_POINT_1 = POINT_SYMBOL,
+		PRESELECTION_TIME_CURRENT_NOT_RANKING = LOWEST,
 		_671 = LOWEST,
 	}
 
@@ -2250,7 +2250,7 @@ public static partial class LocaleDef
 		/// </summary>
 		NO_CANDIDATE,
 		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		POINT_UP_NAME_2 = 1655,
+		POINT_UP_NAME_2 = 1611,
 		M0380 = GET_MASTER_MEDAL_CONFIRM_TITLE,
 		M0381 = GET_MASTER_MEDAL_CONFIRM_CONTENT,
 		M0382 = RECEIVE_MASTER_MEDAL_CONFIRM_TITLE,
@@ -2288,9 +2288,9 @@ public static partial class LocaleDef
 		/// Value 1328. The next key used is SYMBOL.PLUS at 1349.
 		/// </summary>
 		RECEIVED_CONTENT,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		ENTERING_COMPLETE_TITLE = 1656,
-		ENTERING_COMPLETE_CONTENT = 1657,
+		// Other names the callers use for the texts above.
+		ENTERING_COMPLETE_TITLE = RECEIVED_TITLE,
+		ENTERING_COMPLETE_CONTENT = RECEIVED_CONTENT,
 	}
 
 	/// <summary>
@@ -2385,35 +2385,35 @@ public static partial class LocaleDef
 
 		BILLING_SHOP_DISABLE_MSG = 1254,
 		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		BUY_CONFIRM_095_001 = 1658,
-		BUY_CONFIRM_089_001 = 1659,
-		HERO_MAX_STAR_COUNT_TITLE = 1660,
-		TITLE_BILLING = 1661,
-		TITLE_NON_BILLING_CATEGORY = 1662,
-		TITLE_NON_BILLING = 1663,
-		NON_BILLING_TIME_LIMIT = 1664,
-		NON_BILLING_COUNT_LIMIT = 1665,
-		BILL_AGE_AUTH_ERROR = 1666,
-		NON_BILLING_TIME_LIMIT_INFO = 1667,
-		NON_BILLING_COUNT_LIMIT_INFO = 1668,
-		SOLD_OUT = 1669,
-		BILL_DESC_BONUS = 1670,
-		BILL_DESC = 1671,
-		PURCHASE_NOT_ALLOWED = 1672,
-		PURCHASE_ERROR = 1673,
-		TITLE_BILLING_UNAVAILABLE = 1674,
-		DIALOG_BILLING_UNAVAILABLE_ON_APP_SETTING = 1675,
-		DIALOG_ADD_TO_MENU_CARD_OVERFLOW = 1676,
-		DIALOG_OVER_BILLING_LIMIT = 1677,
+		PURCHASE_NOT_ALLOWED = 1612,
+		PURCHASE_ERROR = 1613,
+		DIALOG_OVER_BILLING_LIMIT = 1614,
+		BUY_CONFIRM_095_001 = DISABLE_BUY_MSG_HERO_DUNGEON,
+		BUY_CONFIRM_089_001 = DISABLE_BUY_MSG_BABEL_HIGH_FLOOR,
+		HERO_MAX_STAR_COUNT_TITLE = DISABLE_BUY_TITLE,
+		TITLE_BILLING = BILLING_SHOP,
+		TITLE_NON_BILLING_CATEGORY = NON_BILLING_SHOP_CATEGORY_SELECT,
+		TITLE_NON_BILLING = NON_BILLING_SHOP,
+		NON_BILLING_TIME_LIMIT = LIMITED_DATE,
+		NON_BILLING_COUNT_LIMIT = LIMITED_COUNT,
+		BILL_AGE_AUTH_ERROR = INVALID_BIRTHDAY_MSG,
+		NON_BILLING_TIME_LIMIT_INFO = BUY_REMAINING_TIME,
+		NON_BILLING_COUNT_LIMIT_INFO = BUY_REMAINING_COUNT,
+		SOLD_OUT = INVALID_PRICE,
+		BILL_DESC_BONUS = PRODUCT_DESC_BONUS,
+		BILL_DESC = PRODUCT_DESC,
 		_1232_MESSAGE_ShopBuyToStone = BUY_WITH_STONE_CONFIRM_MSG,
 		_1238_DIALOG_NotEnoughStoneToShopBuy = NOT_ENOUGH_STONE_MSG,
 		_1231_MESSAGE_ShopBuyToMoney = BUY_WITH_MONEY_CONFIRM_MSG,
 		_1237_DIALOG_NotEnoughMoneyToShopBuy = NOT_ENOUGH_MONEY_MSG,
 		_1226_DIALOG_ShopBuyConfirm = BUY_CONFIRM_TITLE,
+		TITLE_BILLING_UNAVAILABLE = BILLING_SHOP_DISABLE_TITLE,
+		DIALOG_BILLING_UNAVAILABLE_ON_APP_SETTING = BILLING_SHOP_DISABLE_MSG,
 		_1230_DIALOG_ShopBuySucceed = BUY_SUCCEED_TITLE,
 		_1229_DIALOG_ShopBuySucceed = BUY_SUCCEED_MSG,
 		_1228_DIALOG_ShopBuyFailed = BUY_FAILED_TITLE,
 		_1227_DIALOG_ShopBuyFailed = BUY_FAILED_MSG,
+		DIALOG_ADD_TO_MENU_CARD_OVERFLOW = DISABLE_BUY_MSG_BINDER_MAX,
 	}
 
 	/// <summary>
@@ -2428,9 +2428,9 @@ public static partial class LocaleDef
 		PERCENT,
 
 		MUL,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		DAT = 1678,
-		USED_NUM_MSG = 1679,
+		// Texts the callers use, with ids of their own from 1388 on (rows in LocaleDef.2.cs).
+		DAT = 1615,
+		USED_NUM_MSG = 1616,
 	}
 
 	/// <summary>
@@ -2472,16 +2472,16 @@ public static partial class LocaleDef
 		/// </summary>
 		BILLING_ALERT_CONTINUE,
 		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
-		STORE_ERROR1_TITLE = 1680,
-		STORE_ERROR1_CONTENT = 1681,
-		TITLE_BILLING_UNAVAILABLE = 1682,
-		DIALOG_BILLING_UNAVAILABLE = 1683,
-		TITLE_600 = 1684,
-		TITLE_601 = 1685,
-		TITLE_603 = 1686,
-		TITLE_604 = 1687,
-		TITLE_605 = 1688,
-		TITLE_606 = 1689,
+		TITLE_BILLING_UNAVAILABLE = 1617,
+		DIALOG_BILLING_UNAVAILABLE = 1618,
+		TITLE_600 = 1619,
+		TITLE_601 = 1620,
+		TITLE_603 = 1621,
+		TITLE_604 = 1622,
+		TITLE_605 = 1623,
+		TITLE_606 = 1624,
+		STORE_ERROR1_TITLE = BILLING_PRODUCT_DETAIL_CONNECT_FAILED_TITLE,
+		STORE_ERROR1_CONTENT = BILLING_PRODUCT_DETAIL_CONNECT_FAILED_DESC,
 	}
 
 	/// <summary>
@@ -2510,7 +2510,7 @@ public static partial class LocaleDef
 		/// starts at 749.
 		/// </summary>
 		TYPE_STONE = 748,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Other names the callers use for the texts above.
 		FOUND_TREASURE_GET_TITLE = GET,
 		FOUND_TREASURE_GET_MESSAGE = GET_MSG,
 		TT746 = GET,
