@@ -113,12 +113,12 @@ public abstract class AbstractGameMainDungeonEvent {
 			AddPreTasks pre, OnExecute onExec, AddExecTasks exec, AddPostTasks post, Func<bool> isBreak) {
 
 			var tbl = new Dictionary<SEQ, FSMSystem.LinkedState<SEQ>>();
-			tbl.Add(SEQ.PRE,	new FSMSystem.LinkedState<SEQ>(new FSMState(this.execPre),		SEQ.EXEC));
-			tbl.Add(SEQ.EXEC,	new FSMSystem.LinkedState<SEQ>(new FSMState(this.execExec),		SEQ.POST));
+			tbl.Add(SEQ.PRE,	new FSMSystem.LinkedState<SEQ>(new FSMState(null, this.execPre, null),		SEQ.EXEC));
+			tbl.Add(SEQ.EXEC,	new FSMSystem.LinkedState<SEQ>(new FSMState(null, this.execExec, null),		SEQ.POST));
 			// Back to PRE, not END: the sequence repeats until the break flag is set. The base
 			// addPostTasks sets it, so an override that skips executeBreak never reaches END.
-			tbl.Add(SEQ.POST,	new FSMSystem.LinkedState<SEQ>(new FSMState(this.execPost),		SEQ.PRE));
-			tbl.Add(SEQ.END,	new FSMSystem.LinkedState<SEQ>(SEQ.END));
+			tbl.Add(SEQ.POST,	new FSMSystem.LinkedState<SEQ>(new FSMState(null, this.execPost, null),		SEQ.PRE));
+			tbl.Add(SEQ.END,	new FSMSystem.LinkedState<SEQ>(null, SEQ.END));
 			_taskFsm.init<SEQ>(tbl);
 
 			_scene = s;

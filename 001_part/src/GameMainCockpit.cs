@@ -509,7 +509,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		if( isBeforeMissionListOpened )
 		{
 			tasks.Add(new Task(
-				taskInit: () =>
+				init: () =>
 				{
 					// リストのコライダー設定
 					_realPCListCtrl.setCellsCollider( false );
@@ -521,7 +521,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 						_reloadWindowCtrl.switchOpen();
 					}
 				},
-				taskUpdate: () =>
+				update: () =>
 				{
 					if (_realPCListCtrl.isStartFramin()) return TaskSystem.RESULT.RETRY;
 		
@@ -534,7 +534,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			tasks.Add( new WaitTimeTask( _realPCListCtrl.changeListInterval ) );
 		}
 		tasks.Add(new Task(
-			taskInit: () =>
+			init: () =>
 			{
 				// リストの内容を依頼人リストにする
 				_rightListViewMode = CockpitRealPlayerListController.RIGHT_LIST_VIEW_MODE.REALPC_LIST;
@@ -549,7 +549,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 					_reloadWindowCtrl.switchOpen();
 				}
 			},
-			taskUpdate: () =>
+			update: () =>
 			{
 				if (_realPCListCtrl.isStartFramin()) return TaskSystem.RESULT.RETRY;
 
@@ -605,7 +605,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		if( isBeforeRealPCListOpened )
 		{
 			tasks.Add(new Task(
-				taskInit: () =>
+				init: () =>
 				{
 					// リストのコライダー設定
 					_realPCListCtrl.setCellsCollider( false );
@@ -617,7 +617,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 						_reloadWindowCtrl.switchOpen();
 					}
 				},
-				taskUpdate: () =>
+				update: () =>
 				{
 					if (_realPCListCtrl.isStartFramin()) return TaskSystem.RESULT.RETRY;
 		
@@ -630,7 +630,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			tasks.Add( new WaitTimeTask( _realPCListCtrl.changeListInterval ) );
 		}
 		tasks.Add(new Task(
-			taskInit: () =>
+			init: () =>
 			{
 				// リストの内容をミッションリストにする
 				_rightListViewMode = CockpitRealPlayerListController.RIGHT_LIST_VIEW_MODE.MISSION_LIST;
@@ -645,7 +645,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 					_reloadWindowCtrl.switchOpen();
 				}
 			},
-			taskUpdate: () =>
+			update: () =>
 			{
 				if (_realPCListCtrl.isStartFramin()) return TaskSystem.RESULT.RETRY;
 
@@ -682,7 +682,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 
 		TaskSystem.Tasks tasks = new TaskSystem.Tasks();
 		tasks.Add(new Task(
-			taskInit: () =>
+			init: () =>
 			{
 				// リストのコライダー設定
 				_reloadWindowCtrl.setObjsCollider( false );
@@ -694,7 +694,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 					_realPCListCtrl.switchOpen();
 				}
 			},
-			taskUpdate: () =>
+			update: () =>
 			{
 				if (_reloadWindowCtrl.isStartFramin()) return TaskSystem.RESULT.RETRY;
 
@@ -749,12 +749,12 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		// Waitの付け替え
 		TaskSystem.Tasks addTasks = new TaskSystem.Tasks();
 		addTasks.Add(new Task(
-			taskInit: () =>
+			init: () =>
 			{
 				playBottomEndTweenList();
 			}));
 		addTasks.Add(new Task(
-			taskInit: () =>
+			init: () =>
 			{
 				_cockpitBottomLeftObj.replyChargerCtrl.exit();
 			}));
@@ -780,7 +780,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		if (!_iconHdls.ContainsKey(iconType))
 		{
 			// ロードが終わったら呼び直し
-			_taskQ.add(new Task(taskInit: () =>
+			_taskQ.add(new Task(init: () =>
 			{
 				cockpitIconCreate(iconType, onCreated);
 			}));
@@ -824,7 +824,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			addFrameOutTasks( tasks, false, true );
 			_taskQ.add( tasks );
 		}
-		_taskQ.add(new Task(taskInit: () =>
+		_taskQ.add(new Task(init: () =>
 		{
 			// 暗幕オブジェクトをアクティブにする
 			setScreenMaskActive( true );
@@ -835,7 +835,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	/// <summary>スタンバイOKプロセスを終了したときに呼ばれる</summary>
 	public void exitReplyProcess()
 	{
-		_taskQ.add(new Task(taskInit: () =>
+		_taskQ.add(new Task(init: () =>
 		{
 			_cockpitBottomLeftObj.replyChargerCtrl.onEndReplyProcess();
 			// 暗幕オブジェクトを非アクティブにする
@@ -1280,7 +1280,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	/// <param name="tasks">ITaskHolder</param>
 	public bool addRightListUpdateTasks(ITaskHolder tasks)
 	{
-		tasks.add(new Task(taskInit: () =>
+		tasks.add(new Task(init: () =>
 		{
 			_realPCListCtrl.updateMissionList();
 			_realPCListCtrl.updateRealPCList();
@@ -1293,7 +1293,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	/// <param name="tasks">ITaskHolder</param>
 	public bool addSetEnableMissionListOpenTasks(ITaskHolder tasks)
 	{
-		tasks.add(new Task(taskInit: () =>
+		tasks.add(new Task(init: () =>
 		{
 			_enableMissionListOpen = true;
 		}));
@@ -1305,7 +1305,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	protected void loadIcon()
 	{
 		_taskQ.add(new Task(
-			taskInit: () =>
+			init: () =>
 			{
 				// ロードするリソースの取得
 				ResourceManager rm = SingletonBaseWithGameObject<ResourceManager>.getInstance();
@@ -1344,7 +1344,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 					_isLoadedIcon = true;
 				});
 			},
-			taskUpdate: () =>
+			update: () =>
 			{
 				// The task holds the queue until every icon load has called back, so everything
 				// queued after it sees the loaded icons.
@@ -1530,7 +1530,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			ctlClassButtonActive( state );
 		}
 
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 		{
 			// ボタン再操作可否データの反映
 			setButtonState( _buttonStateData );
@@ -1655,7 +1655,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	/// <param name="tasks">処理追加先</param>
 	protected bool addStateNoneTasks( TaskSystem.Tasks tasks )
 	{
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 		{
 			_cockpitBottomLeftObj.handCardCtrl.entryStateNone();
 			_state = STATE.IDLE;
@@ -1694,7 +1694,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		HandCardController handCardCtrl = _cockpitBottomLeftObj.handCardCtrl;
 		// The card data load and the frame-in run as two queued tasks: the frame-in waits until
 		// onLoadedMainTex reports the card textures are ready, so the cards never slide in blank.
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 		{
 			// フレームインする枚数はステートに依存する
 			if (!CARD_TYPE.ContainsKey(state))
@@ -1705,7 +1705,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			MasterCard.TYPE type = (MasterCard.TYPE)CARD_TYPE[state];
 			handCardCtrl.updateCardInfo( type, posType, _requests, _conditions, _tolerances);
 		},
-		taskUpdate: () =>
+		update: () =>
 		{
 			// カードのデータがまだ入っていないなら処理を行わない
 			if (!handCardCtrl.onLoadedMainTex()) return TaskSystem.RESULT.RETRY;
@@ -1713,7 +1713,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			return TaskSystem.RESULT.NEXT;
 		}));
 
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 			{
 				// カードのフレームイン開始
 				handCardCtrl.entryFrameIn(changePosType);
@@ -1729,14 +1729,14 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 				_nextState = state;
 				return;
 
-			}, taskUpdate: () =>
+			}, update: () =>
 			{
 				// カードの移動が終わるまで待つ
 				if (!handCardCtrl.isEndFrameInCards()) return TaskSystem.RESULT.RETRY;
 
 				return TaskSystem.RESULT.NEXT;
 
-			}, taskEnd: () =>
+			}, end: () =>
 				{
 					// ハンドコントローラを閉じる
 					handCardCtrl.exitFrameIn();
@@ -1781,7 +1781,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		}
 
 		HandCardController handCardCtrl = _cockpitBottomLeftObj.handCardCtrl;
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 			{
 				// カードオブジェクトフレームアウト開始
 				handCardCtrl.entryFrameOut();
@@ -1791,13 +1791,13 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 				{
 					setScreenMaskActive( true );
 				}
-			}, taskUpdate: () =>
+			}, update: () =>
 			{
 				// カードが指定位置へ戻るまで待つ
 				if (!handCardCtrl.isEndFrameOutCards()) return TaskSystem.RESULT.RETRY;
 
 				return TaskSystem.RESULT.NEXT;
-			}, taskEnd: () =>
+			}, end: () =>
 			{
 				// 暗幕を非表示
 				if (isSetScreenMask)
@@ -1832,7 +1832,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			return false;
 		}
 
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 		{
 			if( !CARD_TYPE.ContainsKey( state ) )
 			{
@@ -1842,7 +1842,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			MasterCard.TYPE type = (MasterCard.TYPE)CARD_TYPE[state];
 			scene.shuffleHandCard( type, _posType );
 		},
-		taskUpdate: () =>
+		update: () =>
 		{
 			// Polls until the shuffle API reports success. A call that never succeeds keeps this
 			// task retrying and the queue blocked.
@@ -1853,7 +1853,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 
 			return TaskSystem.RESULT.NEXT;
 		},
-		taskEnd: () =>
+		end: () =>
 		{
 			// データを受け取った後に数を再取得する
 			_cockpitBottomLeftObj.handCardCtrl.executeReloadIcon();
@@ -1884,7 +1884,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		// 使えないフォーカスになってしまわないための措置
 		bool validation = true;
 
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 			{
 				// フォーカスインと言うステートがある特定のステートで処理ができない
 				// 使えないフォーカスになってしまわないための措置
@@ -1916,7 +1916,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	 			// 条件ビットのポーリングを停止する
 				_statusFrameCtrl.setConditionBittpmEnable(false);
 
-			}, taskUpdate: () =>
+			}, update: () =>
 			{
 				// フォーカスインと言うステートがある特定のステートで処理ができない
 				// 使えないフォーカスになってしまわないための措置
@@ -1930,7 +1930,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 
 				return TaskSystem.RESULT.NEXT;
 
-			}, taskEnd: () =>
+			}, end: () =>
 				{
 					// フォーカスインと言うステートがある特定のステートで処理ができない
 					// 使えないフォーカスになってしまわないための措置
@@ -1967,7 +1967,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		// 使えないフォーカスになってしまわないための措置
 		bool validation = true;
 
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 			{
 				// フォーカスインと言うステートがある特定のステートで処理ができない
 				// 使えないフォーカスになってしまわないための措置
@@ -1995,7 +1995,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 				// 不要なのかもしれないけど
 				_state = STATE.FOCUS;
 
-			}, taskUpdate: () =>
+			}, update: () =>
 			{
 				// フォーカスインと言うステートがある特定のステートで処理ができない
 				// 使えないフォーカスになってしまわないための措置
@@ -2009,7 +2009,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 
 				return TaskSystem.RESULT.NEXT;
 
-			}, taskEnd: () =>
+			}, end: () =>
 			{
 				// フォーカスインと言うステートがある特定のステートで処理ができない
 				// 使えないフォーカスになってしまわないための措置
@@ -2043,7 +2043,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	{
 		HandCardController handCardCtrl = _cockpitBottomLeftObj.handCardCtrl;
 
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 				{
 					// 暗幕オブジェクトをアクティブにする
 					handCardCtrl.entryAfterFocusFrameOut();
@@ -2053,13 +2053,13 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 					// back the card state saved at focus-in.
 					_nextState = STATE.IDLE;
 					_state = STATE.IDLE;
-				}, taskUpdate: () =>
+				}, update: () =>
 				{
 					// カードの移動が終わるまで待つ
 					if( !handCardCtrl.isEndFrameOutNotFocusCards() ) return TaskSystem.RESULT.RETRY;
 					
 					return TaskSystem.RESULT.NEXT;
-				}, taskEnd: () =>
+				}, end: () =>
 				{
 					// 暗幕を非表示
 					setScreenMaskActive( false );
@@ -2079,7 +2079,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			return false;
 		}
 
-		tasks.Add( new Task(taskInit: () =>
+		tasks.Add( new Task(init: () =>
 		{
 			MasterCard.TYPE type = (MasterCard.TYPE)CARD_TYPE[state];
 			updatePrizeNum( type );
@@ -2095,7 +2095,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	/// <returns>成功</returns>
 	protected bool addFadeOutNumLabelTasks( TaskSystem.Tasks tasks )
 	{
-		tasks.Add( new Task(taskInit: () =>
+		tasks.Add( new Task(init: () =>
 		{
 			_cockpitBottomLeftObj.playEndChangePosNumLabelTp();
 		}));

@@ -109,7 +109,7 @@ public class MissionDialogBonusCell : AbstractScrollObject<MissionDialogBonusCel
 		if (data.value > 0)
 		{
 			_baseRewardParent.transform.localPosition = new Vector3(0, _fixPosY, 0);
-			_addRewardDesc.text = masterData.get(LocaleDef.ELIMINATOR.PLUS_BASE_REWARD).msg.replaceCount(data.value);
+			_addRewardDesc.text = UIFormat.replaceCount(masterData.get(LocaleDef.ELIMINATOR.PLUS_BASE_REWARD).msg, data.value);
 		}
 		else
 		{

@@ -348,7 +348,7 @@ public class TreasureBoxDialog : AbstractDialog<TreasureBoxDialogParam>
 
 	private void onClickItemProcess(SELECTED_TYPE type)
 	{
-		UIInteractionUtils.clickButtonProc(() => _taskQ.isEmpty, delegate
+		UIInteractionUtils.clickIconButtonProc(() => _taskQ.isEmpty, delegate
 		{
 			MasterItem.EFFECT_TYPE effectType = MasterItem.EFFECT_TYPE.HEAL_LUCK_IGNORE_LIMIT;
 			Treasure treasure = _treasureCells[(int)type].treasure;

@@ -1312,7 +1312,7 @@ public class WorldMapUI : AbstractUIRoot
 						var effect = go.GetComponent<RankingResultCutIn>();
 						effect.init(season);
 						screenEffectTaskQ.add(effect);
-					});
+					}, null);
 			}, ()=>
 			{
 				return createdScreenEffect ? TaskSystem.RESULT.SUCCEED : TaskSystem.RESULT.RUNNING;
