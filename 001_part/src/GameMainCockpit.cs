@@ -1615,9 +1615,9 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		{
 			if (addFocusInTasks(tasks))
 			{
-				// RETRY from cardFocusIn opens the step view before the focus animation ends, for
-				// the tutorial.
-				if( _cockpitBottomLeftObj.handCardCtrl.cardFocusIn( index ) == TaskSystem.RESULT.RETRY )
+				// A focused move card opens the step view before the focus animation ends, for the
+				// tutorial.
+				if( _cockpitBottomLeftObj.handCardCtrl.cardFocusIn( index ) == MasterCard.TYPE.MOVE )
 				{
 				    // チュートリアルのために先行してステップが開く
 				    setStepActive(true);
