@@ -11,7 +11,7 @@ public class CommonDialogScrollViewDoubleButtonParam : AbstractDialogParam, IDia
 	string _contentLabel = string.Empty;
 
 	CommonButtonParam _leftButton = new CommonButtonParam(SoundDef.SE_COMMON.BUTTON_CANCEL);
-	CommonButtonParam _rightButton = new CommonButtonParam();
+	CommonButtonParam _rightButton = new CommonButtonParam(SoundDef.SE_COMMON.DECIDE);
 
 	public string titleLabel { get { return _titleLabel; } set { _titleLabel = value; } }
 	public string contentLabel { get { return _contentLabel; } set { _contentLabel = value; } }
