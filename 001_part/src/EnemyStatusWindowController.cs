@@ -54,10 +54,10 @@ public class EnemyStatusWindowController : AbstractPrefab, IBattleCockpitPrefab 
 
 		_labelName.text = enemy.m.name;
 		// Only monsters show level and attack; other types show blanks.
-		_labelLevel.dispValue = (enemy.m.type == Enemy.TYPE.MONSTER) ? enemy.level.ToString() : string.Empty;
-		_labelAttack.dispValue = (enemy.m.type == Enemy.TYPE.MONSTER) ? enemy.attack.ToString() : string.Empty;
+		_labelLevel.dispValue = (enemy.m.type == MasterEnemy.TYPE.NORMAL) ? enemy.level.ToString() : string.Empty;
+		_labelAttack.dispValue = (enemy.m.type == MasterEnemy.TYPE.NORMAL) ? enemy.attack.ToString() : string.Empty;
 		string hideValue = locale.get(LocaleDef.BATTLE.MSG_UNKNOW).msg;
-		if(enemy.m.type == Enemy.TYPE.MONSTER) {
+		if(enemy.m.type == MasterEnemy.TYPE.NORMAL) {
 			_labelHpMax.dispValue = enemy.hpMax.ToString();
 			// Current HP shows a number only at full health. Otherwise it shows the unknown text,
 			// although the gauge still shows the ratio.

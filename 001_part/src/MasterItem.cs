@@ -6,6 +6,10 @@ using UnityEngine;
 public class MasterItem : AbstractData, IMasterData, ITreasureContent {
 	public const uint INVALID_ITEM_ID = 0;
 	public const int EFFECT_PARAMS_COUNT_MAX = 8;
+	/** effectParams の添字. */
+	public enum EFFECT_PARAM_IDX {
+		MASTER_MEDAL_RANKING_ID = 2,	// マスターメダルのランキングID.
+	}
     /// <summary>
     /// The enableUseInHeroDungeon column is true only for the exact, case-sensitive string "True".
     /// </summary>

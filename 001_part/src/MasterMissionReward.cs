@@ -5,6 +5,12 @@ public class MasterMissionReward : AbstractData, IMasterData
 	/// </summary>
 	public const uint INVALID_MISSION_REWARD_ID = 0;
 
+	/// <summary>A reward id of none.</summary>
+	public enum REWARD_ID : uint { NONE = INVALID_MISSION_REWARD_ID }
+
+	/// <summary>An empty reward slot's item id.</summary>
+	public enum REWARD_ITEM_ID : uint { INVALID = 0 }
+
 	/// <summary>
 	/// Sets the size of all three parallel arrays and the number of numbered CSV column sets read.
 	/// </summary>

@@ -233,7 +233,7 @@ public class NewTutorialManager : SingletonBaseWithGameObject<NewTutorialManager
 
 		// The pale mask goes up as soon as the step runs, before the dialog task, and comes down
 		// only in the task after the dialog.
-		var mask = SingletonBaseWithGameObject<OverlayManager>.getInstance().dispScreenMask( ScreenMask.ID.TUTORIAL, AbstractScreenMask.ALPHA_TYPE.PALE, null, true );
+		var mask = SingletonBaseWithGameObject<OverlayManager>.getInstance().dispScreenMask( ScreenMaskDef.ID.TUTORIAL, AbstractScreenMask.ALPHA_TYPE.PALE, null, true );
 
 		tasks.Add( new GameMainWaitDialogTask( param ) );
 		tasks.Add(
