@@ -153,7 +153,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 		}
 		if( rankingFixed ){
 			_tutorial.addTutorialEventTasks( tasks, TutorialDef.LOCATION.RANKERS_UNION_BASE, TutorialDef.TIMING.ON_CLICK_RANKING_BOARD_WHEN_RANKING_FIXED );
-			tasks.Add( new Task( (object _) => {
+			tasks.Add( new Task( () => {
 				moveScene( SCENE.RANKING_BOARD );
 				return;
 			} ) );
@@ -314,9 +314,9 @@ public class RankersUnionBaseScene : GameSceneRoot {
 
 		// Returns CONTINUE every frame until the create callback sets isCreated. If creation never
 		// calls back, this queue and the caller's task list stall here.
-		taskQ.add( new Task(null, (object result) => {
+		taskQ.add( new Task(null, () => {
 			return isCreated ? TaskSystem.RESULT.SUCCEED : TaskSystem.RESULT.CONTINUE;
-		},(object result) => {
+		},() => {
 			taskQ.add(tmp);
 		}));
 
@@ -334,7 +334,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 		tasks.Add( _camera.createWaitCameraIdleTask() );
 
 		// ランカーちゃんモーション再生
-		tasks.Add( new Task( (object _) => {
+		tasks.Add( new Task( () => {
 			unit.playAnim( motion );
 		}) );
 
@@ -342,12 +342,12 @@ public class RankersUnionBaseScene : GameSceneRoot {
 		_playerUnit.addLookAtTasks( tasks, unit.obj.transform.position );
 
 		// ランカーちゃん判定Collider更新.
-		_taskQ.add( new Task( (object _) => {
+		_taskQ.add( new Task( () => {
 			_ui.updateIocnDisp();
 		} ) );
 
 		// カメラもとに戻す.
-		tasks.Add( new Task( (object _) => {
+		tasks.Add( new Task( () => {
 			TaskSystem.Tasks tasks2 = new TaskSystem.Tasks();
 			tasks2.Add( new Task( (object __) => {
 				_camera.setTarget( _playerUnit.obj.transform.position, 3500.0f, AbstractCameraController.Target.TYPE.LERP );
@@ -415,7 +415,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 			case SCENE.GAME_MAIN:
 				// ゲームメインへ直接行く場合は、クエストスキップみたいなのができないので、
 				// ここで通信は行わない.
-				_taskQ.add( new Task( (object _) => {
+				_taskQ.add( new Task( () => {
 					_isMovingScene = true;
 					SingletonBaseWithGameObject<SectionManager>.getInstance().moveToGameMain( true, currentPlayerChar.dungeon.dungeonId, currentPlayerChar.dungeon.floorId, currentPlayerChar.dungeon.appearId, false, false );
 				} ) );
@@ -441,7 +441,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 
 		// シーン移動.
 		_taskQ.add( new Task(
-			(object _) => {
+			() => {
 				_isMovingScene = true;
 
 				SectionManager.SectionParam param = new SectionManager.SectionParam();
@@ -500,12 +500,12 @@ public class RankersUnionBaseScene : GameSceneRoot {
 				if( unit.point.type == RankersUnionBaseCharacterPlacePoint.TYPE.PLAYER ){ continue; }
 				unit.addUndispTasks( removeTasks, 0.15f );
 			}
-			removeTasks.Add( new Task( (object _) => {
+			removeTasks.Add( new Task( () => {
 				_playerCtrl.clear();
 			} ) );
 
 			// 入力を外す
-			_taskQ.add( new Task( (object _) => {
+			_taskQ.add( new Task( () => {
 				_camera.isAllowedInput = false;
 				_ui.setClickable( false );
 			} ) );
@@ -513,7 +513,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 			_taskQ.add( removeTasks );
 
 			//入力復活
-			_taskQ.add( new Task( (object _) => {
+			_taskQ.add( new Task( () => {
 				_camera.isAllowedInput = true;
 				_ui.setClickable( true );
 			} ) );
@@ -521,7 +521,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 
 		// キャラクター生成
 		// @memo 全体のタスクキューに追加して、内部実行中にcamera.isAllowedInput=trueにならないように.
-		_taskQ.add( new Task( (object _) => {
+		_taskQ.add( new Task( () => {
 			List<RankersUnionBaseCharacterPlacePoint> regist = _playerCtrl.init( 
 				_ui,
 				_camera,
@@ -753,7 +753,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 			_camera.isAllowedInput = false;
 
 			tasks.Add( new WaitTimeTask( _firstCutInDelay ) );
-			tasks.Add( new Task( (object _) => {
+			tasks.Add( new Task( () => {
 				GameObject targetObj = _playerUnit.obj;
 				int camDist = 3500;
 				// Speed = distance to cover / duration, so the pull-in lasts _firstCutInDuration.
@@ -773,12 +773,12 @@ public class RankersUnionBaseScene : GameSceneRoot {
 			}  );
 			// カットイン演出終了待つ
 			tasks.Add( new Task( null,
-								 (object _) => {
+								 () => {
 									 endWaitTime -= Time.deltaTime;
 									 return endWaitTime <= 0.0f ? TaskSystem.RESULT.SUCCEED : TaskSystem.RESULT.CONTINUE; 
 								 }, null ) );
 
-			tasks.Add( new Task( (object _) => {
+			tasks.Add( new Task( () => {
 				cutIn.cutOut();
 			} ) );
 
@@ -788,13 +788,13 @@ public class RankersUnionBaseScene : GameSceneRoot {
 		}
 		
 		// ボタンの数値アニメーションを追加
-		tasks.Add( new Task( (object _) => {
+		tasks.Add( new Task( () => {
 
 			_ui.frameInButtons();
 		} ) );
 
 		// カメラの入力を再度有効化.
-		tasks.Add( new Task( (object _) => {
+		tasks.Add( new Task( () => {
 			_camera.isAllowedInput = true;
 			
 		} ) );
@@ -839,7 +839,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 		// On a first visit, clicks stay blocked through the first-visit tutorials and are
 		// re-enabled only after them.
 		if( _firstVisitFlg ) {
-			tasks.Add( new Task( (object _) => {
+			tasks.Add( new Task( () => {
 				_firstVisitFlg = false;
 				_ui.setClickable( true );
 			} ) );
@@ -912,7 +912,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 
 	// ベースシーンを始める演出を生成する.
 	protected bool addBaseStartCutInTasks( TaskSystem.Tasks tasks, System.Action<AbstractEffect> preEmit ) {
-		tasks.Add( new Task( (object _) => {
+		tasks.Add( new Task( () => {
 			SingletonBaseWithGameObject<EffectManager>.getInstance().emitScreen( PathDef.PACK_TYPE.COMMON_SCREEN, "RankersUnionBaseComment", transform, preEmit );
 		} ) );
 		return true;
