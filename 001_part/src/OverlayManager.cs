@@ -384,6 +384,17 @@ public class OverlayManager : SingletonBaseWithGameObject<OverlayManager> {
 	}
 
 	/// <summary>
+	/// Shows or hides the waiting indicator (the system loading overlay).
+	/// </summary>
+	public void showCommonAppWait( bool isShow ) {
+		if( isShow ) {
+			dispSystemLoading();
+		} else {
+			endSystemLoading();
+		}
+	}
+
+	/// <summary>
 	/// Returns false when the system prefab is not loaded yet, for example before init has
 	/// completed. In that case nothing is shown.
 	/// </summary>
