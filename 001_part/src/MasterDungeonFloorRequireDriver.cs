@@ -19,7 +19,7 @@ public class MasterDungeonFloorRequireDriver : AbstractDriver, IMasterDriver
 	/// </summary>
 	public MasterDungeonFloorRequireDriver()
 		: base(
-			DRIVER_TYPE.NONE
+			DRIVER_TYPE.MASTER
 		)
 	{
 	}

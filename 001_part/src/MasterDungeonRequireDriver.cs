@@ -22,7 +22,7 @@ public class MasterDungeonRequireDriver : AbstractDriver, IMasterDriver
 	/// </summary>
 	public MasterDungeonRequireDriver()
 		: base(
-			DRIVER_TYPE.NONE
+			DRIVER_TYPE.MASTER
 		)
 	{
 	}

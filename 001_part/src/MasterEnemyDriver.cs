@@ -25,7 +25,7 @@ public class MasterEnemyDriver : AbstractDriver, IMasterDriver
 	/// </summary>
 	public MasterEnemyDriver()
 		: base(
-			DRIVER_TYPE.NONE
+			DRIVER_TYPE.MASTER
 		)
 	{
 	}

@@ -19,7 +19,7 @@ public class MasterEnemyFloorSkillDriver : AbstractDriver, IMasterDriver
 	/// </summary>
 	public MasterEnemyFloorSkillDriver()
 		: base(
-			DRIVER_TYPE.NONE
+			DRIVER_TYPE.MASTER
 		)
 	{
 	}

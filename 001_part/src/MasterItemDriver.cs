@@ -26,7 +26,7 @@ public class MasterItemDriver : AbstractDriver, IMasterDriver
 	/// </summary>
 	public MasterItemDriver()
 		: base(
-			DRIVER_TYPE.NONE
+			DRIVER_TYPE.MASTER
 		)
 	{
 	}

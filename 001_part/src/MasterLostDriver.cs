@@ -56,7 +56,7 @@ public class MasterLostDriver : AbstractDriver, IMasterDriver
 	/// </summary>
 	public MasterLostDriver()
 		: base(
-			DRIVER_TYPE.NONE
+			DRIVER_TYPE.MASTER
 		)
 	{
 	}

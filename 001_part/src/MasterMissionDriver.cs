@@ -24,7 +24,7 @@ public class MasterMissionDriver : AbstractDriver, IMasterDriver
 	/// </summary>
 	public MasterMissionDriver()
 		: base(
-			DRIVER_TYPE.NONE
+			DRIVER_TYPE.MASTER
 		)
 	{
 	}

@@ -21,7 +21,7 @@ public class MasterPlayerDriver : AbstractDriver, IMasterDriver
 	/// </summary>
 	public MasterPlayerDriver()
 		: base(
-			DRIVER_TYPE.NONE
+			DRIVER_TYPE.MASTER
 		)
 	{
 	}

@@ -121,7 +121,7 @@ public abstract class AbstractKeyValueDriver : AbstractDriver, IMasterDriver
 	/// Constructor.
 	/// </summary>
 	public AbstractKeyValueDriver()
-		: base(DRIVER_TYPE.VALUE)
+		: base(DRIVER_TYPE.MASTER)
 	{
 	}
 }

@@ -60,7 +60,7 @@ public class MasterStaffDriver : AbstractDriver, IMasterDriver
 	}
 
 	public MasterStaffDriver()
-		: base(AbstractDriver.DRIVER_TYPE.UNLOAD_SCENE)
+		: base(AbstractDriver.DRIVER_TYPE.MASTER)
 	{
 		// One table per DATA value; the index is the enum value, so DATA must stay contiguous from
 		// zero.

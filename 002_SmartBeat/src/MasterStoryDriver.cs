@@ -15,7 +15,7 @@ public class MasterStoryDriver : AbstractDriver, IMasterDriver
 	private Hashtable _exRankerStorys = new Hashtable();
 
 	public MasterStoryDriver()
-		: base(AbstractDriver.DRIVER_TYPE.UNLOAD_SCENE)
+		: base(AbstractDriver.DRIVER_TYPE.MASTER)
 	{
 	}
 

@@ -5,7 +5,7 @@ public class MasterStoryMessageDriver : AbstractDriver, IMasterDriver
 	private Hashtable _storyMessagePacks = new Hashtable();
 
 	public MasterStoryMessageDriver()
-		: base(AbstractDriver.DRIVER_TYPE.UNLOAD_SCENE)
+		: base(AbstractDriver.DRIVER_TYPE.MASTER)
 	{
 	}
 

@@ -9,7 +9,7 @@ public class MasterTutorialBaseDriver : AbstractDriver, IMasterDriver
 	private Dictionary<TutorialDef.LOCATION, Dictionary<TutorialDef.TIMING, List<TutorialDef.ID>>> _locationToIdListTable = new Dictionary<TutorialDef.LOCATION, Dictionary<TutorialDef.TIMING, List<TutorialDef.ID>>>();
 
 	public MasterTutorialBaseDriver()
-		: base(AbstractDriver.DRIVER_TYPE.UNLOAD_SCENE)
+		: base(AbstractDriver.DRIVER_TYPE.MASTER)
 	{
 	}
 

@@ -18,7 +18,7 @@ public class MasterTutorialDriver : AbstractDriver, IMasterDriver
 	private SortedDictionary<uint, uint> _idConnection = new SortedDictionary<uint, uint>();
 
 	public MasterTutorialDriver()
-		: base(AbstractDriver.DRIVER_TYPE.UNLOAD_SCENE)
+		: base(AbstractDriver.DRIVER_TYPE.MASTER)
 	{
 	}
 

@@ -5,7 +5,7 @@ public class MasterTutorialMessageDriver : AbstractDriver, IMasterDriver
 	private Hashtable _tutorialMessagePacks = new Hashtable();
 
 	public MasterTutorialMessageDriver()
-		: base(AbstractDriver.DRIVER_TYPE.UNLOAD_SCENE)
+		: base(AbstractDriver.DRIVER_TYPE.MASTER)
 	{
 	}
 

@@ -26,7 +26,7 @@ public class MasterUIControllDriver : AbstractDriver, IMasterDriver {
 	//================================================================================
 	// 実装
 	//================================================================================
-	public MasterUIControllDriver() : base(AbstractDriver.DRIVER_TYPE.GAME) {;}
+	public MasterUIControllDriver() : base(AbstractDriver.DRIVER_TYPE.MASTER) {;}
 	//============================================================
 	// データ取得
 	//------------------------------

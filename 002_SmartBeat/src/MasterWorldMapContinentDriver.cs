@@ -14,7 +14,7 @@ public class MasterWorldMapContinentDriver : AbstractDriver, IMasterDriver {
 	//================================================================================
 	// 実装
 	//================================================================================
-	public MasterWorldMapContinentDriver() : base(AbstractDriver.DRIVER_TYPE.GAME) {;}
+	public MasterWorldMapContinentDriver() : base(AbstractDriver.DRIVER_TYPE.MASTER) {;}
 
 	//============================================================
 	// データ取得

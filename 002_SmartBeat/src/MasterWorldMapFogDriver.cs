@@ -14,7 +14,7 @@ public class MasterWorldMapFogDriver : AbstractDriver, IMasterDriver {
 	//================================================================================
 	// 実装
 	//================================================================================
-	public MasterWorldMapFogDriver() : base(AbstractDriver.DRIVER_TYPE.GAME) {;}
+	public MasterWorldMapFogDriver() : base(AbstractDriver.DRIVER_TYPE.MASTER) {;}
 
 	//============================================================
 	// データ取得
