@@ -222,7 +222,7 @@ public class ConfigDialog : AbstractDialog<ConfigDialogParam> {
 		Uuid uuid = SingletonBase<DataManager>.getInstance().uuid.uuid;
 		// The toggle shows "enabled" when the skip flag is not set, so the stored flag is the
 		// inverse of the button.
-		setSkipRealPcEffectEnable(!uuid.isSkip(Uuid.SKIP_OPTIONS.REAL_PC_VIEW));
+		setSkipRealPcEffectEnable(!uuid.isSkip(Uuid.SKIP_OPTIONS.REAL_PC_EVENT));
 
 		// Together with preStartAnim, this hides the content until the opening tween has finished.
 		player.onStartTweenerFinished.Add(
@@ -497,7 +497,7 @@ public class ConfigDialog : AbstractDialog<ConfigDialogParam> {
 		Uuid uuid = SingletonBase<DataManager>.getInstance().uuid.uuid;
 
 		// The flag is inverted: the button being enabled means the skip is off.
-		uuid.setSkip(Uuid.SKIP_OPTIONS.REAL_PC_VIEW, !_skipRealPcEffectButton.enabled);
+		uuid.setSkip(Uuid.SKIP_OPTIONS.REAL_PC_EVENT, !_skipRealPcEffectButton.enabled);
 	}
 
 	/// <summary>

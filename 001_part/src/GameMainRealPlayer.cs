@@ -1285,7 +1285,7 @@ public class GameMainRealPlayer : IGameMainController, IGameMainUnitController
 		var uuid = dMgr.uuid.uuid;
 		// Skipping the dialog still stores its data for the icon below, so the results stay
 		// viewable.
-		if (!uuid.isSkip(Uuid.SKIP_OPTIONS.DIALOG))
+		if (!uuid.isSkip(Uuid.SKIP_OPTIONS.REAL_PC_COOP_DIALOG))
 		{
 			tasks.Add (new GameMainWaitDialogTask (dg));
 		}
@@ -1304,7 +1304,7 @@ public class GameMainRealPlayer : IGameMainController, IGameMainUnitController
 		var uuid = SingletonBase<DataManager>.getInstance().uuid.uuid;
 		// When the event screen is skipped, no unit event tasks are queued and the state still
 		// moves on to END.
-		if (uuid.isSkip(Uuid.SKIP_OPTIONS.EVENT_SCREEN))
+		if (uuid.isSkip(Uuid.SKIP_OPTIONS.REAL_PC_EVENT))
 		{
 			return;
 		}

@@ -633,7 +633,7 @@ public class GameMainRealPlayerUnit : AbstractPlayerController
 					if (mCard.forceDirection) { continue; }
 					// When move animation is skipped, only the last non-forced coop card is
 					// remembered, and it is played once after the jump to the final point.
-					if (uuid.isSkip(Uuid.SKIP_OPTIONS.MOVE)) { forceMasterCard = mCard; }
+					if (uuid.isSkip(Uuid.SKIP_OPTIONS.REAL_PC_PLAY)) { forceMasterCard = mCard; }
 					else { addUniteTasks(tasks, mCard); }
 					break;
 				default:
@@ -641,7 +641,7 @@ public class GameMainRealPlayerUnit : AbstractPlayerController
 					if (moveOption == null) { continue; }
 					// When move animation is skipped, only the final point of the route is kept;
 					// the model later jumps there with a fade instead of walking.
-					if (uuid.isSkip(Uuid.SKIP_OPTIONS.MOVE)) { lastPointId = moveOption.moveRoute.Last(); }
+					if (uuid.isSkip(Uuid.SKIP_OPTIONS.REAL_PC_PLAY)) { lastPointId = moveOption.moveRoute.Last(); }
 					else { addMoveTasks(tasks, log.snapshot.pointId, moveOption.moveRoute); }
 					break;
 			}
