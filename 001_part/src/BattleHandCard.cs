@@ -742,7 +742,7 @@ public class BattleHandCard : AbstractHandCard {
 				Sys.assert(Enum.IsDefined(typeof(BattleAttr.TOLERANCE), tolerance), "unknown tolerance \"" + tolerance + "\"");
 
 				// 表示しないで終了
-				if (tolerance == BattleAttr.TOLERANCE.NONE) {
+				if (tolerance == BattleAttr.TOLERANCE.NORMAL) {
 						_toleranceSprite.gameObject.SetActive(false);
 						return;
 				}

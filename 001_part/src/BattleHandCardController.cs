@@ -867,7 +867,7 @@ public class BattleHandCardController : AbstractHandCardController, IBattleCockp
 
 	/// <summary>
 	/// Returns an empty list for a null card, a card that is not a BattleCard, or one with
-	/// isDrawTolerances off. A tolerance is added once per attribute that is not NONE, so repeats
+	/// isDrawTolerances off. A tolerance is added once per attribute that is not NORMAL, so repeats
 	/// are kept.
 	/// </summary>
 	List<BattleAttr.TOLERANCE> getTolerances( PossessionCard card, Enemy enemy)
@@ -891,7 +891,7 @@ public class BattleHandCardController : AbstractHandCardController, IBattleCockp
 		foreach (BattleAttr.ATTR attr in battleCard.attrs) {
 			BattleAttr.TOLERANCE tolerance = enemy.getAttrToleranceByAttr (attr);
 
-			if (tolerance == BattleAttr.TOLERANCE.NONE) {
+			if (tolerance == BattleAttr.TOLERANCE.NORMAL) {
 				continue;
 			}
 

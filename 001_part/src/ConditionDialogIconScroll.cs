@@ -172,9 +172,9 @@ public class ConditionDialogIconScroll : MonoBehaviour
 		int loopCnt = 1;
 		foreach ( BattleAttr.TOLERANCE tolerance in EnumExtension.Values<BattleAttr.TOLERANCE>() )
 		{
-			// NONE, WEAKNESS and REFLECT are left out here; weakness has its own row in
+			// NORMAL, WEAKNESS and REFLECT are left out here; weakness has its own row in
 			// setScrollViewItemsAttrDebuff.
-			if ( tolerance == BattleAttr.TOLERANCE.NONE || tolerance == BattleAttr.TOLERANCE.WEAKNESS || tolerance == BattleAttr.TOLERANCE.REFLECT )
+			if ( tolerance == BattleAttr.TOLERANCE.NORMAL || tolerance == BattleAttr.TOLERANCE.WEAKNESS || tolerance == BattleAttr.TOLERANCE.REFLECT )
 			{
 				continue;
 			}
