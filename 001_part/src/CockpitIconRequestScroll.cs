@@ -156,7 +156,7 @@ public class CockpitIconRequestScroll : AbstractCockpitIcon
 	 */
 	public bool isSelected( DungeonPlay.REQUEST request ) {
 		// With no request chosen yet, every cell is drawn as selected.
-		if( _character.dungeon.request == DungeonPlay.REQUEST.NULL ) {
+		if( _character.dungeon.request == DungeonPlay.REQUEST.NONE ) {
 			return true;
 		} else {
 			return _character.dungeon.request == request;

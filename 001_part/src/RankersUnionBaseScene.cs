@@ -497,7 +497,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 			List<IRankersUnionBasePlayerUnit> units = new List<IRankersUnionBasePlayerUnit>( _playerCtrl.units );
 			units.Reverse();
 			foreach( IRankersUnionBasePlayerUnit unit in units ) {
-				if( unit.point.type == RankersUnionBaseCharacterPlacePoint.TYPE.PLAYER ){ continue; }
+				if( unit.point.type == RankersUnionBaseCharacterPlacePoint.TYPE.MINE ){ continue; }
 				unit.addUndispTasks( removeTasks, 0.15f );
 			}
 			removeTasks.Add( new Task( () => {
@@ -541,10 +541,10 @@ public class RankersUnionBaseScene : GameSceneRoot {
 					}
 				},
 				createExRankerParams );
-			// The camera is aimed at the PLAYER point right after registration, before that unit
+			// The camera is aimed at the MINE point right after registration, before that unit
 			// finishes loading; the callback above re-aims it at the loaded model.
 			foreach( RankersUnionBaseCharacterPlacePoint point in regist ) {
-				if( point.type == RankersUnionBaseCharacterPlacePoint.TYPE.PLAYER ) {
+				if( point.type == RankersUnionBaseCharacterPlacePoint.TYPE.MINE ) {
 					_camera.setTarget( point.gameObject.transform.position, 3500.0f, AbstractCameraController.Target.TYPE.LERP );
 					break;
 				}
@@ -700,8 +700,8 @@ public class RankersUnionBaseScene : GameSceneRoot {
 		}
 
 		// 画面を中央にキャラに向ける
-		List <IRankersUnionBasePlayerUnit> units = _playerCtrl.getUnit( new EnumBit32<RankersUnionBaseCharacterPlacePoint.TYPE>( new RankersUnionBaseCharacterPlacePoint.TYPE[]{ RankersUnionBaseCharacterPlacePoint.TYPE.PLAYER } ) );
-		// Requires at least one PLAYER unit, which changeCharacter placed once the prefabs
+		List <IRankersUnionBasePlayerUnit> units = _playerCtrl.getUnit( new EnumBit32<RankersUnionBaseCharacterPlacePoint.TYPE>( new RankersUnionBaseCharacterPlacePoint.TYPE[]{ RankersUnionBaseCharacterPlacePoint.TYPE.MINE } ) );
+		// Requires at least one MINE unit, which changeCharacter placed once the prefabs
 		// finished loading.
 		Sys.assert( units.Count > 0, "units count is zero." );
 		_camera.setTarget( units[0].obj.transform.position, 3500.0f, AbstractCameraController.Target.TYPE.LERP );
