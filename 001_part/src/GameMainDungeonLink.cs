@@ -64,7 +64,7 @@ public class GameMainDungeonLink : IDungeonPointIconInfo
             {
                 return CockpitIconDungeonPoint.ICON_TYPE.STEP;
             }
-            return _isReleased ? CockpitIconDungeonPoint.ICON_TYPE.GOAL_RELEASED : CockpitIconDungeonPoint.ICON_TYPE.GOAL_LOCK;
+            return _isReleased ? CockpitIconDungeonPoint.ICON_TYPE.GOAL : CockpitIconDungeonPoint.ICON_TYPE.GOAL;
         }
     }
     public CockpitIconDungeonPoint.LEFT_BOTTOM_ICON leftBottomIcon { get { return CockpitIconDungeonPoint.LEFT_BOTTOM_ICON.NONE; } }
