@@ -802,7 +802,7 @@ public class DungeonPoint : AbstractData
 
 		uint eff = values[(uint)COMMON_HEAL_PARAM_ID.HEAL_VALUE];
 
-		MasterDungeonEventLuckUpArea eventData = SingletonBase<DataManager>.getInstance().masterDungeonEvent.get( (uint)AbstractMasterDungeonEvent.EVENT_ID.LUCK_UP_AREA ) as MasterDungeonEventLuckUpArea;
+		MasterDungeonEventLuckUpArea eventData = SingletonBase<DataManager>.getInstance().masterDungeonEvent.get( (uint)AbstractMasterDungeonEvent.EVENT_ID.LUCK_UP ) as MasterDungeonEventLuckUpArea;
 		setDefaultEvent( eventData, eff );
 	}
 	//----------------------------
@@ -811,7 +811,7 @@ public class DungeonPoint : AbstractData
 
 		uint eff = values[(uint)COMMON_SUBTRACTION_PARAM_ID.EFF_VALUE];
 
-		MasterDungeonEventLuckDownArea eventData = SingletonBase<DataManager>.getInstance().masterDungeonEvent.get( (uint)AbstractMasterDungeonEvent.EVENT_ID.LUCK_DOWN_AREA ) as MasterDungeonEventLuckDownArea;
+		MasterDungeonEventLuckDownArea eventData = SingletonBase<DataManager>.getInstance().masterDungeonEvent.get( (uint)AbstractMasterDungeonEvent.EVENT_ID.LUCK_DOWN ) as MasterDungeonEventLuckDownArea;
 		setDefaultEvent( eventData, eff );
 	}
 	//----------------------------
@@ -1010,7 +1010,7 @@ public class DungeonPoint : AbstractData
 
 		uint eff = values[(uint)COMMON_SUBTRACTION_PARAM_ID.EFF_VALUE];
 
-		MasterDungeonEventHpDownArea eventData = SingletonBase<DataManager>.getInstance().masterDungeonEvent.get( (uint)AbstractMasterDungeonEvent.EVENT_ID.HP_DOWN_AREA ) as MasterDungeonEventHpDownArea;
+		MasterDungeonEventHpDownArea eventData = SingletonBase<DataManager>.getInstance().masterDungeonEvent.get( (uint)AbstractMasterDungeonEvent.EVENT_ID.HP_DOWN ) as MasterDungeonEventHpDownArea;
 		setDefaultEvent( eventData, eff );
 	}
 }
