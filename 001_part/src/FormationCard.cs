@@ -267,13 +267,13 @@ public class FormationCard : Card {
                     // 他メンバーの順にクラス・グレードが一致してる場合に配列に登録
                     for (int i = 0; i < classTypes.Length; i++) {
                         // Each slot takes the first unused member whose class matches and whose
-                        // grade is allowed. GRADE.NONE in a slot accepts any grade.
+                        // grade is allowed. Grade 0 in a slot accepts any grade.
                         foreach (AbstractCharacter members in tmpMembers) {
                             MasterClass masterClass = members.avatar.classInfo;
                             if (classTypes[i] != masterClass.type) {
                                 continue;
                             }
-                            if (!grades[i].Contains(MasterClass.GRADE.NONE) && !grades[i].Contains(masterClass.grade)) {
+                            if (!grades[i].Contains((MasterClass.GRADE)0) && !grades[i].Contains(masterClass.grade)) {
                                 continue;
                             }
                             if (assistCharacters.Contains(members)) {
