@@ -202,19 +202,19 @@ public class BattleHandCardController : AbstractHandCardController, IBattleCockp
 	{
 		get 
 		{ 
-			// SHUFFLE is listed twice because two controls, the button and its arrow, share the
+			// SHAFFLE is listed twice because two controls, the button and its arrow, share the
 			// same button state.
 			return new BattleCockpit.Button[] {
 				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.BATTLE, _buttonBattle),
-				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.ASSIST, _buttonAssist ),
-				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.DECK, _buttonDeckCard ),
-				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.PRIZE, _buttonPrizeCard ),
-				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.EX_ASSIST, _buttonAssistCard ),
-				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.EX_PARTY, _buttonPartyCard ),
-				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.EX_RANKER, _buttonExRankerCard ),
+				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.ASSISIT, _buttonAssist ),
+				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.DECK_CARD, _buttonDeckCard ),
+				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.PRIZE_CARD, _buttonPrizeCard ),
+				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.ASSIST_CARD, _buttonAssistCard ),
+				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.PARTY_CARD, _buttonPartyCard ),
+				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.EX_RANKER_CARD, _buttonExRankerCard ),
 				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.ESCAPE, _buttonEscape ),
-				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.SHUFFLE, _shuffleButtonCustom ),
-				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.SHUFFLE, _shuffleArrow )
+				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.SHAFFLE, _shuffleButtonCustom ),
+				new BattleCockpit.Button( MasterBattleCockpitUIButtonState.BUTTON.SHAFFLE, _shuffleArrow )
 			};
 		}
 	}

@@ -77,11 +77,11 @@ public class CockpitRealPlayerListController : AbstractPrefab, IGameMainCockpitP
 			return new GameMainCockpit.Button[]
 			{
 				new GameMainCockpit.Button(
-					MasterGameMainCockpitUIButtonState.BUTTON.BTN_REPORTER,
+					MasterGameMainCockpitUIButtonState.BUTTON.REAL_PC_LIST,
 					_openButton
 				),
 				new GameMainCockpit.Button(
-					MasterGameMainCockpitUIButtonState.BUTTON.BTN_MISSION_INFO,
+					MasterGameMainCockpitUIButtonState.BUTTON.MISSION,
 					_missionOpenButton
 				),
 			};

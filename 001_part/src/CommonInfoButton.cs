@@ -12,10 +12,10 @@ public class CommonInfoButton : AbstractPrefab, IBattleCockpitPrefab, IGameMainC
   {
     get
     {
-      // A new array is built on each access, with the info button bound to BTN_01.
+      // A new array is built on each access, with the info button bound to INFO.
       return new BattleCockpit.Button[]
       {
-        new BattleCockpit.Button(MasterBattleCockpitUIButtonState.BUTTON.BTN_01, _infoButton),
+        new BattleCockpit.Button(MasterBattleCockpitUIButtonState.BUTTON.INFO, _infoButton),
       };
     }
   }
@@ -29,7 +29,7 @@ public class CommonInfoButton : AbstractPrefab, IBattleCockpitPrefab, IGameMainC
     {
       return new GameMainCockpit.Button[]
       {
-        new GameMainCockpit.Button(MasterGameMainCockpitUIButtonState.BUTTON.BTN_01, _infoButton),
+        new GameMainCockpit.Button(MasterGameMainCockpitUIButtonState.BUTTON.INFO, _infoButton),
       };
     }
   }

@@ -22,7 +22,7 @@ public class NoticeUITopRightObject : AbstractPrefab, INoticeUIObject
 			return new NoticeUI.Button[]
 			{
 				new NoticeUI.Button(MasterNoticeUIButtonState.BUTTON.CHANGE, _changeButton),
-				new NoticeUI.Button(MasterNoticeUIButtonState.BUTTON.CLOSE, _backButton),
+				new NoticeUI.Button(MasterNoticeUIButtonState.BUTTON.BACK, _backButton),
 			};
         }
     }

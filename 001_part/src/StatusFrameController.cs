@@ -140,8 +140,8 @@ public class StatusFrameController : AbstractPrefab, IBattleCockpitPrefab, IGame
 		{
 			return new BattleCockpit.Button[]
 			{
-				new BattleCockpit.Button(MasterBattleCockpitUIButtonState.BUTTON.BUFF_INFO, _conditionButtonBuff),
-				new BattleCockpit.Button(MasterBattleCockpitUIButtonState.BUTTON.DEBUFF_INFO, _conditionButtonDebuff)
+				new BattleCockpit.Button(MasterBattleCockpitUIButtonState.BUTTON.BUFF, _conditionButtonBuff),
+				new BattleCockpit.Button(MasterBattleCockpitUIButtonState.BUTTON.DEBUFF, _conditionButtonDebuff)
 			};
 		}
 	}
@@ -152,8 +152,8 @@ public class StatusFrameController : AbstractPrefab, IBattleCockpitPrefab, IGame
 		{
 			return new GameMainCockpit.Button[]
 			{
-				new GameMainCockpit.Button(MasterGameMainCockpitUIButtonState.BUTTON.BUFF_INFO, _conditionButtonBuff),
-				new GameMainCockpit.Button(MasterGameMainCockpitUIButtonState.BUTTON.DEBUFF_INFO, _conditionButtonDebuff)
+				new GameMainCockpit.Button(MasterGameMainCockpitUIButtonState.BUTTON.BUFF, _conditionButtonBuff),
+				new GameMainCockpit.Button(MasterGameMainCockpitUIButtonState.BUTTON.DEBUFF, _conditionButtonDebuff)
 			};
 		}
 	}
