@@ -149,7 +149,7 @@ public abstract class AbstractNetworkAuthApi : AbstractNetworkApi, INetworkPreTa
 	protected override NetworkRequest createRequest() {
 		NetworkRequest request = base.createRequest();
 		request.url = NetworkConfig.URL_ROOT + connectPath;
-		request.priority = NetworkRequest.PRIORITY.MAX;
+		request.priority = NetworkRequest.PRIORITY.HIGH;
 		// Auth requests never retry.
 		request.retryCountMax = 0;
 

@@ -337,28 +337,28 @@ public class Battle2DEffectTask : ITask
 	{
 		ResourceManager instance = SingletonBaseWithGameObject<ResourceManager>.getInstance();
 		IHandle iHandle = null;
-		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleDamage", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.NORMAL, false);
+		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleDamage", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.MIDDLE0, false);
 		this._effResHdls.Add(Battle2DEffectTask.ValueInfo.TYPE.NORMAL_DAMAGE, iHandle);
-		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleBlock", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.NORMAL, false);
+		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleBlock", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.MIDDLE0, false);
 		this._effResHdls.Add(Battle2DEffectTask.ValueInfo.TYPE.GUARD_DAMAGE, iHandle);
-		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleCritical", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.NORMAL, false);
+		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleCritical", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.MIDDLE0, false);
 		this._effResHdls.Add(Battle2DEffectTask.ValueInfo.TYPE.CRITICAL_DAMAGE, iHandle);
-		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleMiss", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.NORMAL, false);
+		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleMiss", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.MIDDLE0, false);
 		this._effResHdls.Add(Battle2DEffectTask.ValueInfo.TYPE.MISS, iHandle);
-		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleHeal", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.NORMAL, false);
+		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleHeal", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.MIDDLE0, false);
 		this._effResHdls.Add(Battle2DEffectTask.ValueInfo.TYPE.HP_HEAL, iHandle);
-		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleIll", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.NORMAL, false);
+		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleIll", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.MIDDLE0, false);
 		this._effResHdls.Add(Battle2DEffectTask.ValueInfo.TYPE.HP_HEAL_IN_DISEASE, iHandle);
-		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleDeath", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.NORMAL, false);
+		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleDeath", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.MIDDLE0, false);
 		this._effResHdls.Add(Battle2DEffectTask.ValueInfo.TYPE.DEATH, iHandle);
 		// Both luck types share the status-damage prefab, but each keeps its own handle so end can
 		// unload them one by one.
-		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleStatusDamage", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.NORMAL, false);
+		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleStatusDamage", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.MIDDLE0, false);
 		this._effResHdls.Add(Battle2DEffectTask.ValueInfo.TYPE.LUCK_DAMAGE, iHandle);
-		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleStatusDamage", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.NORMAL, false);
+		iHandle = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleStatusDamage", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.MIDDLE0, false);
 		this._effResHdls.Add(Battle2DEffectTask.ValueInfo.TYPE.LUCK_CRITICAL_DAMAGE, iHandle);
 
-        this._subEffResHdl = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleInsteadTop", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.NORMAL, false);
+        this._subEffResHdl = instance.loadAsync<GameObject>(PathDef.PACK_TYPE.BATTLE, "SymbolBattleInsteadTop", null, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.MIDDLE0, false);
 	}
 
     public TaskSystem.RESULT update()

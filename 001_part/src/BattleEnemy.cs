@@ -119,7 +119,7 @@ public class BattleEnemy : AbstractBattleOneModelUnitController
 			// Puts the whole model hierarchy on layer 13 so the cameras and culling that filter by
 			// that layer treat it as the enemy model.
 			gameObject.SetLayerRecursively(13);
-		}, ResourceManager.IMPORTANCE.DEFAULT, NetworkRequest.PRIORITY.LOW, false);
+		}, ResourceManager.IMPORTANCE.DEFAULT, NetworkRequest.PRIORITY.LOW0, false);
 		this.enemy.initCard();
 	}
 

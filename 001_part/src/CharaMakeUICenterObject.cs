@@ -503,7 +503,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
         // The cell pool holds one screen of cells. With the defaults that is 4 x 4 = 16 cells, 4
         // per row.
         _scrollview.init<IOrderChoices, CharaMakePartsChoicesCell>(_cellPrefab.gameObject, (uint)(_cellCountH * _cellCountV), (uint)_cellCountH, UIScrollView.Movement.Vertical);
-      }, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.NORMAL
+      }, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.MIDDLE0
     );
 
     // 個性
@@ -519,7 +519,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
         // The personality pool uses a narrower grid. With the defaults that is 2 x 4 = 8 cells, 2
         // per row.
         _scrollviewPersonal.init<IOrderChoices, CharaMakePersonalChoicesCell>(_personalCellPrefab.gameObject, (uint)(_cellCountHPersonal * _cellCountV), (uint)_cellCountHPersonal, UIScrollView.Movement.Vertical);
-      }, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.NORMAL
+      }, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.MIDDLE0
     );
 
     // Runs only after every controller and callback table exists, because the category callbacks

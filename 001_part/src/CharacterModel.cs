@@ -790,7 +790,7 @@ public class CharacterModel : AbstractCharacterModel
 			IHandle hdl = SingletonBaseWithGameObject<ResourceManager>.getInstance().loadAsync<T>(pathType, path, (T res) =>
 			{
 				onLoadedWithCheck();
-			}, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.NORMAL);
+			}, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.MIDDLE0);
 			// Hashtable.Add throws on a duplicate key, so each handle key may be loaded only once
 			// until unload clears the table.
 			_hdls.Add(handleKey, new Hdl() { hdl = hdl, });
@@ -804,7 +804,7 @@ public class CharacterModel : AbstractCharacterModel
 			IHandle hdl = SingletonBaseWithGameObject<ResourceManager>.getInstance().loadPackAsync<T>(pathType, postfix, () =>
 			{
 				onLoadedWithCheck();
-			}, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.NORMAL);
+			}, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.MIDDLE0);
 			_hdls.Add(handleKey, new Hdl() { type = Hdl.TYPE.PACK, hdl = hdl });
 		}
 

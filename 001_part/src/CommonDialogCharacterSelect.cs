@@ -169,7 +169,7 @@ public class CommonDialogCharacterSelect : AbstractPrefab, IGameMainCockpitPrefa
             // The grid lays the new icons out on its next update.
             _characterListGrid.repositionNow = true;
         }
-        , ResourceManager.IMPORTANCE.INITIAL, NetworkRequest.PRIORITY.INITIAL);
+        , ResourceManager.IMPORTANCE.INITIAL, NetworkRequest.PRIORITY.HIGH);
     }
 
     //　キャラクターアイコン押下時の挙動

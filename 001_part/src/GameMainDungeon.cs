@@ -146,7 +146,7 @@ public class GameMainDungeon : IGameMainController
 		}
 
 		// マテリアル操作用情報をロード。
-		_styleEffMatHdl = ResourceManager.getInstance().loadAsync<Material>(PathDef.PACK_TYPE.COMMON, FLOOR_HIGHLIGHT_MATERIAL_PATH, null, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW);
+		_styleEffMatHdl = ResourceManager.getInstance().loadAsync<Material>(PathDef.PACK_TYPE.COMMON, FLOOR_HIGHLIGHT_MATERIAL_PATH, null, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW0);
 	}
 
 	public void update()
@@ -989,7 +989,7 @@ public class GameMainDungeon : IGameMainController
 				clone.transform.SetParent(scene.gameObject.transform, false);
 
 				_additive2DObjAnims.AddRange(clone.GetComponentsInChildren<TweenersPlayer>());
-			}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.LOW);
+			}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.LOW0);
 
 		_additiveHdls.Add(hdl);
 	}
@@ -1006,7 +1006,7 @@ public class GameMainDungeon : IGameMainController
 				clone.transform.SetParent(scene.cameraCtrl.camera.gameObject.transform, false);
 
 				_additive3DObjs.Add(clone);
-			}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.LOW);
+			}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.LOW0);
 
 		_additiveHdls.Add(hdl);
 	}
@@ -1025,7 +1025,7 @@ public class GameMainDungeon : IGameMainController
 					TweenersPlayer[] anims = clone.GetComponentsInChildren<TweenersPlayer>();
 					foreach (TweenersPlayer anim in anims) anim.playStartTweenerList();
 
-				}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.LOW);
+				}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.LOW0);
 
 			_additiveHdls.Add(hdl);
 		}
@@ -1049,7 +1049,7 @@ public class GameMainDungeon : IGameMainController
 					Sys.assert(clone != null, "Object.Instantiate failed. " + resPath);
 					clone.transform.SetParent(rootTrans, false);
 					clone.transform.localPosition = ESCAPE_ADDITIVE_3D_PREFAB_POS_OFFSET;
-				}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.LOW);
+				}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.LOW0);
 			_additiveHdls.Add(hdl);
 		}
 	}

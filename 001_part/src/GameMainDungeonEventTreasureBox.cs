@@ -71,7 +71,7 @@ public class GameMainDungeonEventTreasureBox : AbstractGameMainDungeonEventModel
                 _isLoaded = true;
                 if (onLoaded != null) { onLoaded(); }
             }
-        }, ResourceManager.IMPORTANCE.MINIMUM, NetworkRequest.PRIORITY.HIHIG);
+        }, ResourceManager.IMPORTANCE.MINIMUM, NetworkRequest.PRIORITY.HIGH);
 
         _disableModelHdl = rm.loadAsync<GameObject>(PathDef.TYPE.EFFECT, tbData.treasureBox.m.breakResource, delegate (GameObject go) {
             _isDisableModelLoaded = true;
@@ -79,7 +79,7 @@ public class GameMainDungeonEventTreasureBox : AbstractGameMainDungeonEventModel
                 _isLoaded = true;
                 if (onLoaded != null) { onLoaded(); }
             }
-        }, ResourceManager.IMPORTANCE.MINIMUM, NetworkRequest.PRIORITY.HIHIG);
+        }, ResourceManager.IMPORTANCE.MINIMUM, NetworkRequest.PRIORITY.HIGH);
     }
 
 

@@ -707,7 +707,7 @@ public class GameMainEliminatorUnit : IDisposable, ISceneUnit {
 				},
 				null,
 				ResourceManager.IMPORTANCE.CRITICAL,
-				NetworkRequest.PRIORITY.UNNECESSARY
+				NetworkRequest.PRIORITY.LOW2
 			);
 		}
 		else {
@@ -733,7 +733,7 @@ public class GameMainEliminatorUnit : IDisposable, ISceneUnit {
 				},
 				null,
 				ResourceManager.IMPORTANCE.CRITICAL,
-				NetworkRequest.PRIORITY.UNNECESSARY
+				NetworkRequest.PRIORITY.LOW2
 			);
 		}
 		else {

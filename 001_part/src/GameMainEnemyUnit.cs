@@ -511,7 +511,7 @@ public class GameMainEnemyUnit : IDungeonPointIconInfo, ISceneUnit {
 			// callback fires, whatever its result.
 			sm.loadAndRegisterPack(PathDef.PACK_TYPE.FIELD_ENEMY_VOICE, sndPostfixM, (bool isSuccessed) => {
 				sm.unregisterPack(PathDef.PACK_TYPE.FIELD_ENEMY_VOICE, sndPostfixM);
-			}, null, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW);
+			}, null, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW0);
 		} else {
 			_isLoadedSeMain = true;
 		}
@@ -530,7 +530,7 @@ public class GameMainEnemyUnit : IDungeonPointIconInfo, ISceneUnit {
 
 			sm.loadAndRegisterPack(PathDef.PACK_TYPE.FIELD_ENEMY_VOICE, sndPostfixS, (bool isSuccessed) => {
 				sm.unregisterPack(PathDef.PACK_TYPE.FIELD_ENEMY_VOICE, sndPostfixS);
-			}, null, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW);
+			}, null, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW0);
 		} else {
 			_isLoadedSeSub = true;
 		}
@@ -556,14 +556,14 @@ public class GameMainEnemyUnit : IDungeonPointIconInfo, ISceneUnit {
 
 		if (!string.IsNullOrEmpty(postfixM)) {
 			List<IHandle> effPackHdlsM = effMgr.loadEnemyPacks(
-				postfixM, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW);
+				postfixM, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW0);
 			// Handles keep their load order here; destroy depends on it to unload in reverse.
 			_effPackHdls.AddRange(effPackHdlsM);
 		}
 
 		if (!string.IsNullOrEmpty(postfixS)) {
 			List<IHandle> effPackHdlsS = effMgr.loadEnemyPacks(
-				postfixS, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW);
+				postfixS, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW0);
 			_effPackHdls.AddRange(effPackHdlsS);
 		}
 	}
@@ -577,12 +577,12 @@ public class GameMainEnemyUnit : IDungeonPointIconInfo, ISceneUnit {
 		Sys.assert(!string.IsNullOrEmpty(postfixM), "enemy motion postfix main is null.");
 		_animBattleEnemyMainHdl = resMgr.loadPackAsync<UnityEngine.Object>(
 			PathDef.PACK_TYPE.FIELD_ENEMY_BATTLE, postfixM, null,
-			ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW);// 仕様が決まるまでログイン優先.
+			ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW0);// 仕様が決まるまでログイン優先.
 
 		if (!string.IsNullOrEmpty(postfixS)) {
 			_animBattleEnemySubHdl = resMgr.loadPackAsync<UnityEngine.Object>(
 				PathDef.PACK_TYPE.FIELD_ENEMY_BATTLE, postfixS, null,
-				ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW);// 仕様が決まるまでログイン優先.
+				ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.LOW0);// 仕様が決まるまでログイン優先.
 		}
 	}
 

@@ -97,7 +97,7 @@ public class GameMainHeritageUnit : IDungeonPointIconInfo {
 				_isLoaded = true;
 			},
 			ResourceManager.IMPORTANCE.NORMAL,
-			NetworkRequest.PRIORITY.NORMAL,
+			NetworkRequest.PRIORITY.MIDDLE0,
 			false
 		);
 	}

@@ -111,7 +111,7 @@ public class LostArchivePanelDungeonCell : AbstractScrollObject<LostArchivePanel
 			float scale = Mathf.Min((float)this._iconTextureSizeMax.height / (float)tex.height, (float)this._iconTextureSizeMax.width / (float)tex.width);
 			this._dungeonIcon.transform.SetLocalScale(scale, scale, 1f);
 			this._loadingIcon.disp(this._dungeonIcon.mainTexture == null);
-		}, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.NORMAL, false);
+		}, ResourceManager.IMPORTANCE.NORMAL, NetworkRequest.PRIORITY.MIDDLE0, false);
 	}
 
 	private void unloadImage()

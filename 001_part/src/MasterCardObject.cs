@@ -667,7 +667,7 @@ public class MasterCardObject : MonoBehaviour {
 				_curImage.color = _frame.color;
 			}
 			_onLoaded = true;
-		}, ResourceManager.IMPORTANCE.CARD_ICON_CACHE, NetworkRequest.PRIORITY.NORMAL, false );
+		}, ResourceManager.IMPORTANCE.CARD_ICON_CACHE, NetworkRequest.PRIORITY.MIDDLE0, false );
 	}
 
 	// リソース開放

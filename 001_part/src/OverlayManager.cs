@@ -848,7 +848,7 @@ public class OverlayManager : SingletonBaseWithGameObject<OverlayManager> {
 				PathDef.PACK_TYPE.APP_SYSTEM,
 				prefab,
 				null,
-				ResourceManager.IMPORTANCE.IMMEDIATE, NetworkRequest.PRIORITY.IMMEDIATE,
+				ResourceManager.IMPORTANCE.IMMEDIATE, NetworkRequest.PRIORITY.HIGH,
 				false
 			);
 
@@ -1222,7 +1222,7 @@ public class OverlayManager : SingletonBaseWithGameObject<OverlayManager> {
 					onCreated( obj );
 				}
 			},
-			ResourceManager.IMPORTANCE.IMMEDIATE, NetworkRequest.PRIORITY.IMMEDIATE,
+			ResourceManager.IMPORTANCE.IMMEDIATE, NetworkRequest.PRIORITY.HIGH,
 			false
 		);
 		dstHdls.Add( hdl );

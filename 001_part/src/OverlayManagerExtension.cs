@@ -969,7 +969,7 @@ public static class OverlayManagerExtension
 			// onCreated may be null. The object is still created and left in the scene with no one
 			// holding a reference to it.
 			if (onCreated != null) onCreated(go);
-		}, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.MEDIUM);
+		}, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.MIDDLE0);
 	}
 
 	/// <summary>

@@ -671,7 +671,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 			// The loop variable is copied so each callback marks its own pack.
 			string v = voicePack;
 			_isSavedVoices[v] = false;
-			sm.loadAndSaveVoicePack( v, null, (bool succeed) => { if (succeed) _isSavedVoices[v] = true; }, null, ResourceManager.IMPORTANCE.MIDDLE, NetworkRequest.PRIORITY.LOW );
+			sm.loadAndSaveVoicePack( v, null, (bool succeed) => { if (succeed) _isSavedVoices[v] = true; }, null, ResourceManager.IMPORTANCE.MIDDLE, NetworkRequest.PRIORITY.LOW0 );
 		}
 	}
 

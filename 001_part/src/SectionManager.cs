@@ -1122,7 +1122,7 @@ public class SectionManager : SingletonBaseWithGameObject<SectionManager> {
 						rm.loadPacks(
 							additive2DPacks,
 							ResourceManager.IMPORTANCE.NORMAL,
-							NetworkRequest.PRIORITY.DUNGEON,
+							NetworkRequest.PRIORITY.MIDDLE1,
 							isModal:false
 						);
 					},
@@ -1169,7 +1169,7 @@ public class SectionManager : SingletonBaseWithGameObject<SectionManager> {
 								rm.loadPacks(
 									fEnvPacks,
 									ResourceManager.IMPORTANCE.NORMAL,
-									NetworkRequest.PRIORITY.DUNGEON,
+									NetworkRequest.PRIORITY.MIDDLE1,
 									isModal:false
 								);
 							}

@@ -221,7 +221,7 @@ public class StaffRollUI : AbstractUIRoot
 													onFinishedOne();
 												},
 												ResourceManager.IMPORTANCE.HIGH,
-												NetworkRequest.PRIORITY.NORMAL,
+												NetworkRequest.PRIORITY.MIDDLE0,
 												false);
 				});
 		}

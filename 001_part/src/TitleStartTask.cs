@@ -632,8 +632,8 @@ public class TitleStartTask : Task
 		ResourceManager rm = SingletonBaseWithGameObject<ResourceManager>.getInstance();
 		SoundManager sm = SingletonBaseWithGameObject<SoundManager>.getInstance();
 		EffectManager em = SingletonBaseWithGameObject<EffectManager>.getInstance();
-		NetworkRequest.PRIORITY priorityDungeon = NetworkRequest.PRIORITY.LOW;
-		NetworkRequest.PRIORITY priorityBattle = NetworkRequest.PRIORITY.LOWEST;
+		NetworkRequest.PRIORITY priorityDungeon = NetworkRequest.PRIORITY.LOW0;
+		NetworkRequest.PRIORITY priorityBattle = NetworkRequest.PRIORITY.LOW2;
 		ResourceManager.IMPORTANCE importanceDungeon = ResourceManager.IMPORTANCE.LOW;
 		ResourceManager.IMPORTANCE importanceBattle = ResourceManager.IMPORTANCE.LOW;
 		Task.TaskInit onInit = delegate()
@@ -678,7 +678,7 @@ public class TitleStartTask : Task
 		{
 			foreach (string key in voiceKeys)
 			{
-				sm.loadAndSaveVoicePack(key, null, null, null, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.LOW);
+				sm.loadAndSaveVoicePack(key, null, null, null, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.LOW0);
 			}
 		};
 		this._taskQ.add(new ITask[]
@@ -720,7 +720,7 @@ public class TitleStartTask : Task
 								return;
 							}
 							rm.unloadPack(h);
-						}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.LOW, false);
+						}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.LOW0, false);
 					}
 				}
 			}
@@ -774,7 +774,7 @@ public class TitleStartTask : Task
 			ITask[] array2 = new ITask[1];
 			Task.TaskInit onInit = delegate()
 			{
-				h = rm.loadPackAsync<UnityEngine.Object>(pack, null, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.MIDDLE, false);
+				h = rm.loadPackAsync<UnityEngine.Object>(pack, null, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.MIDDLE0, false);
 				// A handle is collected only when its init runs, so the final unload sees only the
 				// packs actually requested.
 				hdls.Add(h);
@@ -949,7 +949,7 @@ public class TitleStartTask : Task
 				}, delegate(float p)
 				{
 					loadProgs[tmp] = p;
-				}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.IMMEDIATE);
+				}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.HIGH);
 			}
 		}, delegate()
 		{
@@ -1011,7 +1011,7 @@ public class TitleStartTask : Task
 				}, delegate(float p)
 				{
 					loadProgs[tmp] = p;
-				}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.IMMEDIATE);
+				}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.HIGH);
 			}
 		}, delegate()
 		{
@@ -1057,7 +1057,7 @@ public class TitleStartTask : Task
 			}, delegate(float p)
 			{
 				this._progress = p;
-			}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.IMMEDIATE);
+			}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.HIGH);
 		}, delegate()
 		{
 			TaskSystem.RESULT result;
@@ -1092,7 +1092,7 @@ public class TitleStartTask : Task
 			ITask[] array = new ITask[1];
 			Task.TaskInit onInit = delegate()
 			{
-				h = rm.loadPackAsync<UnityEngine.Object>(packType, null, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.IMMEDIATE, false);
+				h = rm.loadPackAsync<UnityEngine.Object>(packType, null, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.HIGH, false);
 			};
 			Task.TaskUpdate onUpdate = delegate()
 			{
@@ -1127,8 +1127,8 @@ public class TitleStartTask : Task
 		IHandle hdlEnemy = null;
 		tasks.Add(new Task(delegate()
 		{
-			hdlPlayer = rm.loadPackAsync<UnityEngine.Object>(PathDef.PACK_TYPE.ANIM_CHARA_PLAYER, "Common", null, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.IMMEDIATE, false);
-			hdlEnemy = rm.loadPackAsync<UnityEngine.Object>(PathDef.PACK_TYPE.ANIM_CHARA_ENEMY, null, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.IMMEDIATE, false);
+			hdlPlayer = rm.loadPackAsync<UnityEngine.Object>(PathDef.PACK_TYPE.ANIM_CHARA_PLAYER, "Common", null, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.HIGH, false);
+			hdlEnemy = rm.loadPackAsync<UnityEngine.Object>(PathDef.PACK_TYPE.ANIM_CHARA_ENEMY, null, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.HIGH, false);
 		}, delegate()
 		{
 			this._progress = (rm.getProgress(hdlPlayer) + rm.getProgress(hdlEnemy)) * 0.5f;
