@@ -20,7 +20,7 @@ public class DeckEditScene : GameSceneRoot
   {
     get
     {
-      return CameraManager.LAYER.PC_FIXED;
+      return CameraManager.LAYER.FAR_2D;
     }
   }
 
@@ -55,8 +55,8 @@ public class DeckEditScene : GameSceneRoot
     // destroy restores the player's starting character before the queue is force-ended.
     this._deckEditUI.destroy();
     this._taskQ.forceEnd();
-    // Multi-touch on the TITLE_BASE camera is switched back on when leaving.
-    SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.TITLE_BASE).GetComponent<UICamera>().allowMultiTouch = true;
+    // Multi-touch on the FAR_2D camera is switched back on when leaving.
+    SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.FAR_2D).GetComponent<UICamera>().allowMultiTouch = true;
   }
 
   public bool moveToUnionBase()

@@ -6,7 +6,7 @@ using UnityEngine.Assertions;
 
 /// <summary>
 /// Shows one character of a player, with every ranking, class info and a 3D model rendered by the
-/// UI_3D camera.
+/// OVERLAY_3D camera.
 /// </summary>
 public class FriendDetailDialog : AbstractDialog<FriendDetailDialogParam> {
   static readonly CharacterModel.RESOURCE[] RESOURCES = new[] {
@@ -134,7 +134,7 @@ public class FriendDetailDialog : AbstractDialog<FriendDetailDialogParam> {
           }
           _avatar = model;
           _avatar.root.transform.parent = transform;
-          _avatar.root.SetLayerRecursively((int)CameraManager.LAYER.UI_3D);
+          _avatar.root.SetLayerRecursively((int)CameraManager.LAYER.OVERLAY_3D);
         },
         new CharacterModel.AdditionalResourceInfo(
           ANIM[character.avatar.gender] as string,
@@ -144,9 +144,9 @@ public class FriendDetailDialog : AbstractDialog<FriendDetailDialogParam> {
 
     _skillWindow.setData(character.avatar.classInfo);
 
-    // The UI_3D camera is shared, so its pose and viewport are set again each time this dialog
+    // The OVERLAY_3D camera is shared, so its pose and viewport are set again each time this dialog
     // opens.
-    var camera = CameraManager.getInstance().getCamera(CameraManager.LAYER.UI_3D);
+    var camera = CameraManager.getInstance().getCamera(CameraManager.LAYER.OVERLAY_3D);
     camera.transform.position = _cameraPos;
     camera.transform.rotation = Quaternion.Euler(_cameraRot);
     CameraUtils.setViewportFromUIWidget(_renderingArea, camera);
@@ -157,7 +157,7 @@ public class FriendDetailDialog : AbstractDialog<FriendDetailDialogParam> {
   protected override void preStartAnim() {
     base.preStartAnim();
 
-    _overlayNear2d.SetLayerRecursively((int)CameraManager.LAYER.UI_NEAR_2D);
+    _overlayNear2d.SetLayerRecursively((int)CameraManager.LAYER.OVERLAY_NEAR_2D);
   }
 
   protected override void onEnd() {
