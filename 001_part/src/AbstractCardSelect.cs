@@ -98,10 +98,10 @@ public class Result : ILocalSaveData, IServerSaveData
 
 	public void serializeLocalSave(Dictionary<string, object> dstData)
 	{
-		// The destination is always cleared first. Non-dungeon cards and a missing card save
+		// The destination is always cleared first. Non-dungeon cards (types after COOP) and a missing card save
 		// nothing.
 		dstData.Clear();
-		if (this.card == null || this.card.m.type != MasterCard.TYPE.DUNGEON)
+		if (this.card == null || this.card.m.type > MasterCard.TYPE.COOP)
 		{
 			return;
 		}

@@ -50,7 +50,7 @@ public abstract class AbstractHandCard : MonoBehaviour
     protected CardObject _commonCardObj = null;
 
     // 置換などで変化する持ち方
-    protected MasterCard.TYPE _type = MasterCard.TYPE.ATTACHE;
+    protected MasterCard.TYPE _type = MasterCard.TYPE.MOVE;
 
     // 表示しているカード情報
     protected PossessionCard _card = null;

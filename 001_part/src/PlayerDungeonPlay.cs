@@ -1322,21 +1322,21 @@ public class PlayerDungeonPlay : DungeonPlay, ILocalSaveData {
 		switch( type ) {
 		// Struggle cards are the player's unique cards under fixed UIDs 1 and 2. isStruggleCard
 		// relies on these same UIDs.
-		case MasterCard.TYPE.ACTION: struggle = me.getUniqueCard( ACTION_STRUGGLE_CARD_UID ); break;
+		case MasterCard.TYPE.MOVE: struggle = me.getUniqueCard( ACTION_STRUGGLE_CARD_UID ); break;
 		case MasterCard.TYPE.BATTLE: struggle = me.getUniqueCard( BATTLE_STRUGGLE_CARD_UID ); break;
 		}
 		Sys.assert( struggle != null, "unknown struggle card type. " + type );
 		return struggle;
 	}
 	/// <summary>
-	/// Struggle cards go only into the DECK ACTION and DECK BATTLE hands. If the hand already holds
+	/// Struggle cards go only into the DECK MOVE and DECK BATTLE hands. If the hand already holds
 	/// one, nothing changes. If a slot below the set count is empty, the first such slot gets it.
 	/// If no slot is empty and no card in the hand is effective, slot `index` is overwritten with
 	/// it.
 	/// </summary>
 	private void addStruggleCardWithCheck( GameSceneRoot scene, PossessionCard.TYPE posType, MasterCard.TYPE type, int index = 0 ) {
 		// ストラグルカードはデッキのアクション・バトルにのみ挿入する
-		if( ( ( type != MasterCard.TYPE.ACTION ) && ( type != MasterCard.TYPE.BATTLE ) ) || ( posType != PossessionCard.TYPE.DECK ) ) {
+		if( ( ( type != MasterCard.TYPE.MOVE ) && ( type != MasterCard.TYPE.BATTLE ) ) || ( posType != PossessionCard.TYPE.DECK ) ) {
 			return;
 		}
 
@@ -1376,7 +1376,7 @@ public class PlayerDungeonPlay : DungeonPlay, ILocalSaveData {
 	}
 	private void removeStruggleCards( PossessionCard.TYPE posType, MasterCard.TYPE type ) {
 		// ストラグルカードはデッキのアクション・バトルにのみ挿入される
-		if( ( ( type != MasterCard.TYPE.ACTION ) && ( type != MasterCard.TYPE.BATTLE ) ) || ( posType != PossessionCard.TYPE.DECK ) ) {
+		if( ( ( type != MasterCard.TYPE.MOVE ) && ( type != MasterCard.TYPE.BATTLE ) ) || ( posType != PossessionCard.TYPE.DECK ) ) {
 			return;
 		}
 		PossessionCard struggleCard = createStruggleCard( type );
@@ -1607,7 +1607,7 @@ public class PlayerDungeonPlay : DungeonPlay, ILocalSaveData {
 				return;
 			}
 			// アクションカード以外では、作成しません
-			if( card.m.type != MasterCard.TYPE.ACTION ) {
+			if( card.m.type != MasterCard.TYPE.MOVE ) {
 				return;
 			}
 			// 目標
