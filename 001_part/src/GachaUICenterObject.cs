@@ -146,7 +146,7 @@ public class GachaUICenterObject : AbstractGachaUIObject
 			() => {
 				frameOut();
 			},
-			() => _frameInOutTpl.isEndTweenerListEnded() ? TaskSystem.RESULT.ACTIVE : TaskSystem.RESULT.RUNNING
+			() => _frameInOutTpl.isEndTweenerListEnded() ? TaskSystem.RESULT.END : TaskSystem.RESULT.RUNNING
 		) );
 		return true;
 	}
@@ -159,7 +159,7 @@ public class GachaUICenterObject : AbstractGachaUIObject
 			() => {
 				frameIn();
 			},
-			() => _frameInOutTpl.isStartTweenerListEnded() ? TaskSystem.RESULT.ACTIVE : TaskSystem.RESULT.RUNNING,
+			() => _frameInOutTpl.isStartTweenerListEnded() ? TaskSystem.RESULT.END : TaskSystem.RESULT.RUNNING,
 			() => {
 				// Banners are refreshed only after the frame-in tween completes.
 				_bannerWindow.refresh();
