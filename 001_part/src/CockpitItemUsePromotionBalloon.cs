@@ -383,7 +383,7 @@ public class CockpitItemUsePromotionBalloon : MonoBehaviour
 	{
 		if (!this._animPlayer.isEndTweenerListEnded())
 		{
-			return FSMSystem.ACTION.CONTINUE;
+			return FSMSystem.ACTION.END;
 		}
 		// Leaves only after the end tween finishes, so hiding is never cut short.
 		CockpitItemUsePromotionBalloon.STATE state = (this._dispInfos.Count <= 0) ? CockpitItemUsePromotionBalloon.STATE.IDLE_UNDISP : CockpitItemUsePromotionBalloon.STATE.DISP;
@@ -412,7 +412,7 @@ public class CockpitItemUsePromotionBalloon : MonoBehaviour
 	{
 		if (!this._animPlayer.isStartTweenerListEnded())
 		{
-			return FSMSystem.ACTION.CONTINUE;
+			return FSMSystem.ACTION.END;
 		}
 		fsm.next();
 		return FSMSystem.ACTION.BREAK;
@@ -438,12 +438,12 @@ public class CockpitItemUsePromotionBalloon : MonoBehaviour
 		// the next entry once _dispTime reaches _dispChangeTime (1 second by default).
 		if (this._dispInfos.Count <= 1)
 		{
-			return FSMSystem.ACTION.CONTINUE;
+			return FSMSystem.ACTION.END;
 		}
 		this._dispTime += Time.deltaTime;
 		if (this._dispTime < this._dispChangeTime)
 		{
-			return FSMSystem.ACTION.CONTINUE;
+			return FSMSystem.ACTION.END;
 		}
 		fsm.setState<CockpitItemUsePromotionBalloon.STATE>(CockpitItemUsePromotionBalloon.STATE.UNDISP);
 		return FSMSystem.ACTION.BREAK;
@@ -459,7 +459,7 @@ public class CockpitItemUsePromotionBalloon : MonoBehaviour
 
 	private FSMSystem.ACTION executeIdleUndisp(FSMSystem fsm)
 	{
-		return FSMSystem.ACTION.CONTINUE;
+		return FSMSystem.ACTION.END;
 	}
 
 	private void exitIdleUndisp(FSMSystem fsm)

@@ -137,10 +137,10 @@ public class LogoScene : GameSceneRoot
         var sm = SectionManager.getInstance();
         // Waits for the section transition to finish as well as for the UI to load.
         if(sm.isExecuting) {
-            return FSMSystem.ACTION.CONTINUE;
+            return FSMSystem.ACTION.END;
         }
         if(!_ui.isLoaded) {
-            return FSMSystem.ACTION.CONTINUE;
+            return FSMSystem.ACTION.END;
         }
         fsm.next();
         return FSMSystem.ACTION.RETURN;
@@ -171,7 +171,7 @@ public class LogoScene : GameSceneRoot
 
     private FSMSystem.ACTION execLoadSystem(FSMSystem fsm) {
         if(!_tmpFlg) {
-            return FSMSystem.ACTION.CONTINUE;
+            return FSMSystem.ACTION.END;
         }
 
         // UUIDに従って必要な物の検索を行う
@@ -198,7 +198,7 @@ public class LogoScene : GameSceneRoot
 
     private FSMSystem.ACTION execWaitBootApi(FSMSystem fsm) {
         if(!_isEndBootApi) {
-            return FSMSystem.ACTION.CONTINUE;
+            return FSMSystem.ACTION.END;
         }
 
         if(_bootSucceed) {
@@ -244,7 +244,7 @@ public class LogoScene : GameSceneRoot
 
     private FSMSystem.ACTION execLoadResInfo(FSMSystem fsm) {
         if(!_tmpFlg) {
-            return FSMSystem.ACTION.CONTINUE;
+            return FSMSystem.ACTION.END;
         }
         fsm.next();
         return FSMSystem.ACTION.RETURN;
@@ -304,7 +304,7 @@ public class LogoScene : GameSceneRoot
 
         // ロゴモーションの状態を見て次のシーンに行く.
         if(!_logoTaskQ.isEmpty) {
-            return FSMSystem.ACTION.CONTINUE;
+            return FSMSystem.ACTION.END;
         }
 
         if(_checkComp) {
