@@ -47,7 +47,7 @@ public abstract class AbstractCharacterModel : AbstractAlphaModel
 
 				onCreate(tex);
 			},
-			CameraManager.LAYER.MY_CHARACTER
+			CameraManager.LAYER.FAR_3D
 		);
 	}
 }

@@ -228,7 +228,7 @@ public abstract class AbstractIcon : MonoBehaviour {
 
 		//カメラを取得
 		var cameraMgr = CameraManager.getInstance();
-		Camera carCamera = cameraMgr.getCamera( CameraManager.LAYER.CAR );
+		Camera carCamera = cameraMgr.getCamera( CameraManager.LAYER.FAR_2D );
 
 		//ビューポートスクリーンを求めて（0~1に2D変換した座標を取得）、サイズを求める
 		Vector3 vpPoint = carCamera.WorldToViewportPoint( targetPos );

@@ -20,7 +20,7 @@ public class AvatarCharaController : MonoBehaviour {
     public float ROTATE_SPEED = 0.3f;
 
     public void setCameraRect() {
-        Camera camera = SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.BG_MODEL2);
+        Camera camera = SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.BG);
         CameraUtils.setViewportFromUIWidget(_renderingArea, camera);
     }
 

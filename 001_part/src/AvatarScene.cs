@@ -15,7 +15,7 @@ public class AvatarScene : GameSceneRoot
 
     // UIのレイヤ.
     public override CameraManager.LAYER listenLayer
-    { get { return CameraManager.LAYER.NGUI; } }
+    { get { return CameraManager.LAYER.FAR_2D; } }
 
     /// <summary>
     /// UIが読み込みされた後に呼ばれ、シーンが開始された時に呼ばれるメソッド.

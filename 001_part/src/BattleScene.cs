@@ -184,7 +184,7 @@ public class BattleScene : GameSceneRoot
 
 	public override CameraManager.LAYER listenLayer
 	{
-		get { return CameraManager.LAYER.ALL_3D; }
+		get { return CameraManager.LAYER.FAR_3D; }
 	}
 
 	public BattlePlayer playerCtrl
@@ -1162,8 +1162,8 @@ public class BattleScene : GameSceneRoot
 		// カメラ
 		{
 			CameraManager camManager = SingletonBaseWithGameObject< CameraManager >.getInstance();
-			Camera camFar = camManager.getCamera( CameraManager.LAYER.ALL_3D );
-			Camera camNear = camManager.getCamera( CameraManager.LAYER.UI_3D );
+			Camera camFar = camManager.getCamera( CameraManager.LAYER.FAR_3D );
+			Camera camNear = camManager.getCamera( CameraManager.LAYER.NEAR_3D );
 
 			Sys.assert( camFar != null, "far 3d camera is null." );
 			Sys.assert( camNear != null, "near 3d camera is null." );

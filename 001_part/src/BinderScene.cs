@@ -18,7 +18,7 @@ public class BinderScene : GameSceneRoot
 
 	#region implement GameSceneRoot
 
-	public override CameraManager.LAYER listenLayer { get { return CameraManager.LAYER.MAIN; } }
+	public override CameraManager.LAYER listenLayer { get { return CameraManager.LAYER.FAR_2D; } }
 
 	/// <summary>
 	/// The FSM starts here and not in Start, so Update must not run before this call, or

@@ -33,7 +33,7 @@ public class BootTitleScene : GameSceneRoot
     //このシーンでリッスンするレイヤー
     public override CameraManager.LAYER listenLayer {
         get {
-            return CameraManager.LAYER.INGAME_MAIN_BG;
+            return CameraManager.LAYER.BG;
         }
     }
 

@@ -44,7 +44,7 @@ public class CharaMakeScene : GameSceneRoot
 	//-------------------------------------------------------------
 	public override CameraManager.LAYER listenLayer
 	{
-		get { return CameraManager.LAYER.UI2; }
+		get { return CameraManager.LAYER.FAR_2D; }
 	}
 
 

@@ -90,7 +90,7 @@ public class CockpitIconRealPlayer : AbstractCockpitIcon
 			// Converts the reply icon's local offset into the control object's space by applying
 			// its scale, then its position.
 			Vector3 localPos = _iconReplyTp.transform.localPosition * ctrlObj.transform.localScale.x + ctrlObj.transform.localPosition;
-			Camera camera = SingletonBaseWithGameObject< CameraManager >.getInstance().getCamera( CameraManager.LAYER.FIELD );
+			Camera camera = SingletonBaseWithGameObject< CameraManager >.getInstance().getCamera( CameraManager.LAYER.FAR_3D );
 			float distance = Vector3.Distance( followObj.position + offset, camera.transform.position );
 			// Turns that offset into screen pixels around the screen centre, using the distance to
 			// the followed point as depth, so the world point lies at the player's depth.

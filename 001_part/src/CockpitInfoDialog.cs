@@ -310,7 +310,7 @@ public class CockpitInfoDialog : AbstractDialog<CockpitInfoDialogParam>
 				dialog = go.GetComponent<SerialCodeInputDialog>();
 				onCreated(dialog);
 			});
-		}, CameraManager.LAYER.GM_FRONT_UI));
+		}, CameraManager.LAYER.OVERLAY));
 	}
 
 	private void dispSuccessSerialCodeDialog(SerialCodeInputDialog dialog)

@@ -20,7 +20,7 @@ public class DeckEditScene : GameSceneRoot
   {
     get
     {
-      return CameraManager.LAYER.PC_FIXED;
+      return CameraManager.LAYER.FAR_2D;
     }
   }
 
@@ -56,7 +56,7 @@ public class DeckEditScene : GameSceneRoot
     this._deckEditUI.destroy();
     this._taskQ.forceEnd();
     // Multi-touch on the TITLE_BASE camera is switched back on when leaving.
-    SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.TITLE_BASE).GetComponent<UICamera>().allowMultiTouch = true;
+    SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.FAR_2D).GetComponent<UICamera>().allowMultiTouch = true;
   }
 
   public bool moveToUnionBase()

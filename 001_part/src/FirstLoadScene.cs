@@ -53,7 +53,7 @@ public class FirstLoadScene: GameSceneRoot
 	public override CameraManager.LAYER listenLayer
 	{
 		// This scene takes UI input only on this camera layer.
-		get{ return CameraManager.LAYER.MIRACLE_UI_AMOEBA_ONLY; }
+		get{ return CameraManager.LAYER.FAR_2D; }
 	}
 	/**
 	 * @brief アイドル中か.

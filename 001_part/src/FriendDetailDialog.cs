@@ -134,7 +134,7 @@ public class FriendDetailDialog : AbstractDialog<FriendDetailDialogParam> {
           }
           _avatar = model;
           _avatar.root.transform.parent = transform;
-          _avatar.root.SetLayerRecursively((int)CameraManager.LAYER.UI_3D);
+          _avatar.root.SetLayerRecursively((int)CameraManager.LAYER.NEAR_3D);
         },
         new CharacterModel.AdditionalResourceInfo(
           ANIM[character.avatar.gender] as string,
@@ -146,7 +146,7 @@ public class FriendDetailDialog : AbstractDialog<FriendDetailDialogParam> {
 
     // The UI_3D camera is shared, so its pose and viewport are set again each time this dialog
     // opens.
-    var camera = CameraManager.getInstance().getCamera(CameraManager.LAYER.UI_3D);
+    var camera = CameraManager.getInstance().getCamera(CameraManager.LAYER.NEAR_3D);
     camera.transform.position = _cameraPos;
     camera.transform.rotation = Quaternion.Euler(_cameraRot);
     CameraUtils.setViewportFromUIWidget(_renderingArea, camera);
@@ -157,7 +157,7 @@ public class FriendDetailDialog : AbstractDialog<FriendDetailDialogParam> {
   protected override void preStartAnim() {
     base.preStartAnim();
 
-    _overlayNear2d.SetLayerRecursively((int)CameraManager.LAYER.UI_NEAR_2D);
+    _overlayNear2d.SetLayerRecursively((int)CameraManager.LAYER.NEAR_2D);
   }
 
   protected override void onEnd() {

@@ -61,7 +61,7 @@ public class GachaScene : GameSceneRoot, IGachaScene {
 
   // エフェクト表示レイヤー
   public override CameraManager.LAYER listenLayer {
-    get { return CameraManager.LAYER.GACHA; }
+    get { return CameraManager.LAYER.FAR_3D; }
   }
 
   /// <summary>
@@ -173,7 +173,7 @@ public class GachaScene : GameSceneRoot, IGachaScene {
     _gachaUI.init();
 
     // オブジェクトのロード開始
-    _objs = new GachaObjectController(CameraManager.getInstance().getCamera(CameraManager.LAYER.GACHA).gameObject);
+    _objs = new GachaObjectController(CameraManager.getInstance().getCamera(CameraManager.LAYER.FAR_3D).gameObject);
     _objs.init(this);
 
     // リソース読み込み

@@ -114,7 +114,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createCommonDialogScrollview,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 	
 	public GameMainWaitDialogTask(
@@ -152,7 +152,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createMissionClearBonusDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     public GameMainWaitDialogTask(
@@ -162,7 +162,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createMissionClearBonusDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     public GameMainWaitDialogTask(
@@ -172,7 +172,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createTreasureGetDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     public GameMainWaitDialogTask(PrizeConfirmationDialogParam param) {
@@ -180,7 +180,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createPrizeConfirmDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 	
 	public GameMainWaitDialogTask(PrizeSelectionDialogParam param) {
@@ -188,7 +188,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createPrizeSelectionDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 	
 	public GameMainWaitDialogTask(DungeonResultRankingDialogParam param) {
@@ -196,7 +196,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createDungeonResultRankingDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 	
 	public GameMainWaitDialogTask(GiftBoxDialogParam param) {
@@ -204,7 +204,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createGiftBoxDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 	
 	public GameMainWaitDialogTask(
@@ -214,7 +214,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createCommonDialogDungeonCharge,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 	
 	/// <summary>
@@ -242,7 +242,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createSelectGetAvatarConfirmDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     /// <note>
@@ -254,7 +254,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createMonolithRoulette,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     public GameMainWaitDialogTask(TempItemDialogParam param) {
@@ -262,7 +262,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createTempItemDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     public GameMainWaitDialogTask(MasterCardInfoDialogParam param) {
@@ -270,7 +270,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createMasterCardInfoDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     public GameMainWaitDialogTask(TreasureInfoDialogParam param) {
@@ -278,7 +278,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createTreasureInfoDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 	
 	public GameMainWaitDialogTask(DeckSelectDialogParam param) {
@@ -286,7 +286,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createDeckSelectDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 	
 	public GameMainWaitDialogTask(InputDialogParam param) {
@@ -294,7 +294,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createInputDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 	
 	/// <summary>
@@ -329,7 +329,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createFriendDetailDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 
     public GameMainWaitDialogTask(CharacterSelectDialogParam param) {
@@ -337,7 +337,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createCharacterSelectDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 	
 	public GameMainWaitDialogTask(RivalDetailDialogParam param) {
@@ -345,7 +345,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createRivalDetailDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 	
 	public GameMainWaitDialogTask(CockpitInfoDialogParam param) {
@@ -353,7 +353,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createInfoDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 	
 	public GameMainWaitDialogTask(
@@ -379,7 +379,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createShopDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 
     public GameMainWaitDialogTask(ShopBuyNonBillingDialogParam param, MessageWindowParam mwParam = null) {
@@ -424,7 +424,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createItemDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 
     // Shop->掲示板広告ミッション（購入を促すミッション）
@@ -470,7 +470,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createRankingResultListDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 	
 	public GameMainWaitDialogTask(
@@ -480,7 +480,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createNoticeDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 	
 	/// <summary>
@@ -490,7 +490,7 @@ public class GameMainWaitDialogTask : ITask {
 	/// </summary>
 	public GameMainWaitDialogTask(
         Action<Func<Action, Action>, List<IHandle>, Action<AbstractOverlay>> createDialog,
-        CameraManager.LAYER layer = CameraManager.LAYER.OVERLAY_MAIN_UI)
+        CameraManager.LAYER layer = CameraManager.LAYER.OVERLAY)
     {
         this._createDialog = (Action<AbstractOverlay> onCreated) => {
             createDialog(this.createOnEndCB, this._hdls, (AbstractOverlay o) => {
@@ -512,7 +512,7 @@ public class GameMainWaitDialogTask : ITask {
                 //エネミーダイアログはシーンの戻るボタンで閉じるためマスクだけ貼る
                 SingletonBaseWithGameObject<OverlayManager>.getInstance().dispOverlay(dialog.onClickMask, dialog);
             },
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     /// <summary>メモリアルカードゲットダイアログ </summary>
@@ -522,7 +522,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createLostGetCardDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     #endregion
@@ -533,7 +533,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createClanIdResultDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
 	public GameMainWaitDialogTask(
@@ -543,7 +543,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createRankersActionResultScrollviewDialog,
             null,
-			CameraManager.LAYER.OVERLAY_MAIN_UI);
+			CameraManager.LAYER.OVERLAY);
 	}
 
 	#region TutorialMessage
@@ -569,7 +569,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createQuestionChoiceDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     #endregion
 
@@ -581,7 +581,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createHeroQuestionnaireResultDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     #endregion
 
@@ -595,7 +595,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createHeroResultPrizeDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     /// <summary>
     /// プレゼント受け取り確認ダイアログ（動画視聴）
@@ -606,7 +606,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createHeroResultPrizeWatchDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     #endregion
 
@@ -617,7 +617,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createCommonDialogWebView,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     #endregion
 
@@ -634,7 +634,7 @@ public class GameMainWaitDialogTask : ITask {
             if(create == null) {
                 create = SingletonBaseWithGameObject<OverlayManager>.getInstance().createCommonDialogSingleOrderSelect;
             }
-            this.setup<CommonDialogSingleOrderSelect, CommonDialogSingleOrderSelectParam>(param, create, null, CameraManager.LAYER.OVERLAY_MAIN_UI);
+            this.setup<CommonDialogSingleOrderSelect, CommonDialogSingleOrderSelectParam>(param, create, null, CameraManager.LAYER.OVERLAY);
     }
     // シンプル2択ダイアログ
     public GameMainWaitDialogTask(CommonDialogDoubleOrderSelectParam param) {
@@ -642,7 +642,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createCommonDialogDoubleOrderSelect,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     // シンプル3択ダイアログ
     public GameMainWaitDialogTask(CommonDialogTripleOrderSelectParam param) {
@@ -650,7 +650,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createCommonDialogTripleOrderSelect,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     // おすすめダイアログ
     public GameMainWaitDialogTask(CommonDialogRecommendParam param) {
@@ -658,7 +658,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createRecommendDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     // ランキング結果ダイアログ
     public GameMainWaitDialogTask(RankingResultDialogParam param) {
@@ -666,7 +666,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createRankingResultDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     // コイン年齢確認ダイアログ
     public GameMainWaitDialogTask(ShopAgeInputDialogParam param) {
@@ -674,7 +674,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createShopAgeInputDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     // カード詳細ダイアログ
     public GameMainWaitDialogTask(CardInfoDialogParam param) {
@@ -682,7 +682,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createCardInfoDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     // お宝特訓取得ダイアログ
     public GameMainWaitDialogTask(FoundTreasureGetDialogParam param) {
@@ -690,7 +690,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createFoundTreasureGetDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     // subCategory:コンフィグ ダイアログ
     public GameMainWaitDialogTask(ConfigDialogParam param) {
@@ -698,7 +698,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createConfigDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     // 課金石購入確認(subCategory:ショップ(コイン)側)
@@ -707,7 +707,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createBillingStoneConfirmDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     // 休憩所ダイアログ
@@ -716,7 +716,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createRestDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     // らんクエ飛行機のメダル
@@ -725,7 +725,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createGetMasterMedalConfirmDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     // サブカテゴリに独立したウィンドウの為にOverlayManagerにコマンド追加
@@ -735,13 +735,13 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createRankingDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     // ランキング状況条件ダイアログ
     public GameMainWaitDialogTask(
         RankingPointUpConditionDialogParam param, 
-        CameraManager.LAYER layer = CameraManager.LAYER.OVERLAY_MAIN_UI) {
+        CameraManager.LAYER layer = CameraManager.LAYER.OVERLAY) {
         this.setup<RankingPointUpConditionDialog, RankingPointUpConditionDialogParam>(
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createRankingPointUpConditionDialog,
@@ -755,7 +755,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createDungeonReChallengeDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
 	public GameMainWaitDialogTask(AccountInviteCodeConfirmDialogParam param) {
@@ -763,7 +763,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createAccountInviteCodeConfirmDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
 
 	//お知らせダイアログ
@@ -772,7 +772,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createNoticeListDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     // Lostアーカイブ出現率ダイアログ
@@ -781,7 +781,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createEnemyStatusDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     public GameMainWaitDialogTask(ReloadCategorySelectDialogParam param) {
@@ -789,7 +789,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createReloadCategorySelectDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     // 二つのボタンと変化するテキストを組み合わせたダイアログ
@@ -798,7 +798,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createCommonDialogScrollviewDoubleButton,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     // 条件ダイアログ表示（ダンジョン起動時のみ対応仕様）
@@ -807,7 +807,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createConditionDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     //カード売却ダイアログ
@@ -816,7 +816,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createCardSaleDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     // LostArchiveポップアップ:
@@ -825,7 +825,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createLostPopupDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     // 遷移可能なメイン精霊のカテゴリを取得。 
@@ -834,7 +834,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createChangeAvatarCategoryDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     // コモンダイアログミニメッセージタイプ
@@ -843,7 +843,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createCommonDialogMiniMessage,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
 
     // 精霊獲得時の事後確認ダイアログ
@@ -857,9 +857,9 @@ public class GameMainWaitDialogTask : ITask {
                 // The dialog is shown through the default path first and only then moved, with its
                 // children, onto the near 2D UI layer, so it draws on that camera while the mask
                 // stays where dispOverlay placed it.
-                d.gameObject.SetLayerRecursively((int)CameraManager.LAYER.OVERLAY_NEAR_2D_UI);
+                d.gameObject.SetLayerRecursively((int)CameraManager.LAYER.OVERLAY_NEAR_2D);
             },
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     #endregion SelectGetAvatarLastConfirmParam
     #region IconInfoDialog addstart_k0060
@@ -869,7 +869,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createIconInfoDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
     #endregion addend_k0060
     #region addstart_k0123
@@ -879,7 +879,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createCommonDialogCharacterHpDoubleButton,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     #endregion addend_k0123
     #region addstart_k0135
@@ -889,7 +889,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createHelpDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     #endregion addend_k0135
 
@@ -901,7 +901,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createPrizeDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }       
     #endregion
 
@@ -915,7 +915,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createDungeonInfoDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 	}
     #endregion
 
@@ -935,7 +935,7 @@ public class GameMainWaitDialogTask : ITask {
                 }
                 SingletonBaseWithGameObject<OverlayManager>.getInstance().dispOverlay(false, null, d);
             },
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
 
     }
     #endregion
@@ -956,7 +956,7 @@ public class GameMainWaitDialogTask : ITask {
                 }
                 SingletonBaseWithGameObject<OverlayManager>.getInstance().dispOverlay(false, null, d);
             },
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     #endregion
 
@@ -970,7 +970,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createTreasureBoxDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     #endregion
 
@@ -983,7 +983,7 @@ public class GameMainWaitDialogTask : ITask {
             param,
             SingletonBaseWithGameObject<OverlayManager>.getInstance().createAvatarZoomDialog,
             null,
-            CameraManager.LAYER.OVERLAY_MAIN_UI);
+            CameraManager.LAYER.OVERLAY);
     }
     #endregion
     #endregion
@@ -1085,7 +1085,7 @@ public class GameMainWaitDialogTask : ITask {
 		Param param,
         Action<IParam, List<IHandle>, Action<Dialog>> create,
 		Action<Dialog> onCreated = null,
-		CameraManager.LAYER layer = CameraManager.LAYER.OVERLAY_MAIN_UI)
+		CameraManager.LAYER layer = CameraManager.LAYER.OVERLAY)
 	    where Dialog : AbstractOverlay
         where IParam : IDialogParam
 		where Param : AbstractDialogParam, IParam
@@ -1112,7 +1112,7 @@ public class GameMainWaitDialogTask : ITask {
 		Param param,
 		Action<Param, List<IHandle>, Action<Dialog>> create,
 		Action<Dialog> onCreated = null,
-		CameraManager.LAYER layer = CameraManager.LAYER.OVERLAY_MAIN_UI)
+		CameraManager.LAYER layer = CameraManager.LAYER.OVERLAY)
 	    where Dialog : AbstractOverlay
         where Param : AbstractDialogParam {
 		this.setup<Dialog, Param, Param>(param, create, onCreated, layer);
@@ -1165,13 +1165,13 @@ public class GameMainWaitDialogTask : ITask {
     /// </summary>
     private void dispOverlay(CameraManager.LAYER layer, params AbstractOverlay[] overlays) {
         switch (layer) {
-        case CameraManager.LAYER.OVERLAY_MAIN_UI:
+        case CameraManager.LAYER.OVERLAY:
             SingletonBaseWithGameObject<OverlayManager>.getInstance().dispOverlay(overlays);
             break;
-        case CameraManager.LAYER.OVERLAY_NEAR_2D_UI:
+        case CameraManager.LAYER.OVERLAY_NEAR_2D:
             SingletonBaseWithGameObject<OverlayManager>.getInstance().dispOverlayNear2D(overlays);
             break;
-        case CameraManager.LAYER.OVERLAY_SYSTEM_UI:
+        case CameraManager.LAYER.SYSTEM:
             SingletonBaseWithGameObject<OverlayManager>.getInstance().dispSystemOverlay(overlays);
             break;
         default:

@@ -66,7 +66,7 @@ public class GetMasterMedalConfirmDialog : CommonDialogDoubleButton {
     }
 
     var rankingDetailParam = new RankingPointUpConditionDialogParam(masterRanking);
-    tasks.Add(new GameMainWaitDialogTask(rankingDetailParam, CameraManager.LAYER.UI_CENTER));
+    tasks.Add(new GameMainWaitDialogTask(rankingDetailParam, CameraManager.LAYER.OVERLAY));
 
     return true;
   }

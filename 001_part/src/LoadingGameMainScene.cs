@@ -33,7 +33,7 @@ public class LoadingGameMainScene : GameSceneRoot
         get
         {
             // 見なくても良いのに出力しているので、Nothigを返却する
-            return CameraManager.LAYER.NOTHING;
+            return CameraManager.LAYER.FAR_2D;
         }
     }
 

@@ -33,7 +33,7 @@ public class LogoScene : GameSceneRoot
     {
         get
         {
-            return CameraManager.LAYER.INGAME_MAIN_BG;
+            return CameraManager.LAYER.BG;
         }
     }
 

@@ -22,7 +22,7 @@ public class LostArchiveScene : GameSceneRoot
     {
         get
         {
-            return CameraManager.LAYER.NOTHING;
+            return CameraManager.LAYER.FAR_2D;
         }
     }
 
@@ -81,7 +81,7 @@ public class LostArchiveScene : GameSceneRoot
         base.onSceneEnd ();
         
         // マルチタップ可にする
-        var uiCam = CameraManager.getInstance ().getCamera (CameraManager.LAYER.UI);
+        var uiCam = CameraManager.getInstance ().getCamera (CameraManager.LAYER.FAR_2D);
         // Multi-touch is turned back on when leaving, so scenes after this one get it even if the
         // tutorial changed it.
         uiCam.GetComponent<UICamera> ().allowMultiTouch = true;

@@ -11,7 +11,7 @@ public class NoticeScene : GameSceneRoot
 
     TaskQueue _taskQ = new TaskQueue();
 
-    public override CameraManager.LAYER listenLayer { get { return CameraManager.LAYER.UI; } }
+    public override CameraManager.LAYER listenLayer { get { return CameraManager.LAYER.FAR_2D; } }
 
     public override void onSceneStartAfterUiLoaded(AbstractSceneParam param)
     {

@@ -135,7 +135,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 	
 	/** intent events */
 	public override CameraManager.LAYER listenLayer { get {
-		return CameraManager.LAYER.BG_DUNGEON;
+		return CameraManager.LAYER.BG;
 	} }
 
 	// タスク実行中かどうか.
@@ -202,7 +202,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 		_sceneParam = param;
 
 		CameraManager cameraManager = SingletonBaseWithGameObject<CameraManager>.getInstance();
-		var backgroundCamera = cameraManager.getCamera( CameraManager.LAYER.LAYER24 );
+		var backgroundCamera = cameraManager.getCamera( CameraManager.LAYER.OVERLAY_3D );
 		backgroundCamera.transform.localPosition = CAMERA_POS;
 		backgroundCamera.transform.forward = CAMERA_DIR;
 

@@ -99,7 +99,7 @@ public class RankingBoardScene : GameSceneRoot {
   private const float CHARA_OFFSET = 100.0f;
 
   public override CameraManager.LAYER listenLayer {
-    get { return CameraManager.LAYER.FAR3D; }
+    get { return CameraManager.LAYER.FAR_3D; }
   }
 
   //=====================================================================================
@@ -111,7 +111,7 @@ public class RankingBoardScene : GameSceneRoot {
 
     initFsm();
 
-    _far3dCamera = CameraManager.getInstance().getCamera(CameraManager.LAYER.FAR3D);
+    _far3dCamera = CameraManager.getInstance().getCamera(CameraManager.LAYER.FAR_3D);
     _far3dCamera.transform.position = _cameraPos;
     _far3dCamera.transform.SetEulerAngles(_cameraRot.x, _cameraRot.y, _cameraRot.z);
 

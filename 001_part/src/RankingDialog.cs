@@ -204,7 +204,7 @@ public class RankingDialog : AbstractDialog<RankingDialogParam>
 					RankingPointUpConditionDialogParam param = new RankingPointUpConditionDialogParam(
 						SingletonBase<DataManager>.getInstance().masterRanking.get(_curRankingId));
 
-					_taskQ.add(new GameMainWaitDialogTask(param, CameraManager.LAYER.FRONT));
+					_taskQ.add(new GameMainWaitDialogTask(param, CameraManager.LAYER.OVERLAY));
 
 					// JP:キャラ得意指標表示中だったらしまう
 					if (_avatarSkillWindow.isView)
@@ -285,7 +285,7 @@ public class RankingDialog : AbstractDialog<RankingDialogParam>
 
 		// The avatar camera renders only inside the _renderingArea widget, so the viewport follows
 		// that widget's on-screen rectangle.
-		Camera camera = SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.RankingAvatar);
+		Camera camera = SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.NEAR_3D);
 		camera.transform.position = _cameraPos;
 	    camera.transform.rotation = Quaternion.Euler(_cameraRot);
 
@@ -304,7 +304,7 @@ public class RankingDialog : AbstractDialog<RankingDialogParam>
 	{
 		base.preStartAnim();
 		// The overlay is moved onto the FRONT layer together with the subtree under it.
-		_overlayNear2D.SetLayerRecursively((int)CameraManager.LAYER.FRONT);
+		_overlayNear2D.SetLayerRecursively((int)CameraManager.LAYER.OVERLAY);
 	}
 	
 	void Update()

@@ -90,7 +90,7 @@ public class RankingResultListDialog : AbstractDialog<RankingResultListDialogPar
 		UIInteractionUtils.clickDecideButtonProc(() => _taskQ.isEmpty, delegate
 		{
 			MasterRanking ranking = SingletonBase<DataManager>.getInstance().masterRanking.get(param.mr.rankingId);
-			_taskQ.add(new GameMainWaitDialogTask(new RankingPointUpConditionDialogParam(ranking), CameraManager.LAYER.PROGRESS));
+			_taskQ.add(new GameMainWaitDialogTask(new RankingPointUpConditionDialogParam(ranking), CameraManager.LAYER.OVERLAY));
 		});
 	}
 

@@ -313,7 +313,7 @@ public class RivalDetailDialog : AbstractDialog<RivalDetailDialogParam>
 
         // カメラセット
         Camera camera = SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(
-            CameraManager.LAYER.SCENE_CLASS_DETAIL_MODEL);
+            CameraManager.LAYER.NEAR_3D);
         camera.transform.position = _cameraPos;
         camera.transform.rotation = Quaternion.Euler(_cameraRot);
         CameraUtils.setViewportFromUIWidget(_renderingArea, camera);

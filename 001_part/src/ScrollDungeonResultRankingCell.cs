@@ -153,7 +153,7 @@ public class ScrollDungeonResultRankingCell : AbstractScrollObject<ScrollDungeon
         tasks.Add(
             new GameMainWaitDialogTask(
                 param,
-                CameraManager.LAYER.UI_DEPTH5
+                CameraManager.LAYER.OVERLAY
             )
         );
         

@@ -74,7 +74,7 @@ public class SelectGetAvatarConfirmDialog : AbstractDialog<SelectGetAvatarConfir
             _avatar.root.SetLayerRecursively(24);
 		});
 
-		Camera camera = SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.AVATAR_3D_SOLO);
+		Camera camera = SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.NEAR_3D);
 		// The camera viewport is fitted to the rendering widget so the model appears inside the
 		// dialog frame.
 		setRenderingArea(camera);

@@ -110,7 +110,7 @@ public class SelectGetAvatarDialog : AbstractDialog<SelectGetAvatarDialogParam>
 
 		tasks.Add(new NetworkApiTask(receivedAvatarPermission));
 
-		var camera = SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.AVATAR_3D_SOLO);
+		var camera = SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.NEAR_3D);
 		
 		// Order matters: request, then a wait of _effectWaitTime seconds, then the sound, then the
 		// screen effect.

@@ -484,7 +484,7 @@ public class ShopDialog :
         {
             _taskQ.add(
                 new GameMainWaitDialogTask(_billingErrDialogParam,
-                                           CameraManager.LAYER.SYSTEM_DIALOG));
+                                           CameraManager.LAYER.SYSTEM));
         }
         else
         {

@@ -82,7 +82,7 @@ public class StaffRollScene : GameSceneRoot
 	// Property
 	//******************************************************************
 	/** @override 制御するレイヤー. */
-	public override CameraManager.LAYER listenLayer { get { return CameraManager.LAYER.CAPTION; } }
+	public override CameraManager.LAYER listenLayer { get { return CameraManager.LAYER.FAR_2D; } }
 
 	//******************************************************************
 	// Public Method

@@ -54,7 +54,7 @@ public class TitleScene : GameSceneRoot {
 	//----------------------------------------.
 	// 継承.
 	//----------------------------------------.
-	public override CameraManager.LAYER listenLayer { get { return CameraManager.LAYER.TITLE; } }
+	public override CameraManager.LAYER listenLayer { get { return CameraManager.LAYER.FAR_2D; } }
 
 	public override void onSceneStartAfterUiLoaded(AbstractSceneParam param) {
 		_ui.init(this);

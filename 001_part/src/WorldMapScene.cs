@@ -7,7 +7,7 @@ public class WorldMapScene : GameSceneRoot {
 
     public override CameraManager.LAYER listenLayer {
         get {
-            return CameraManager.LAYER.WORLDMAP;
+            return CameraManager.LAYER.FAR_3D;
         }
     }
 

@@ -1494,7 +1494,7 @@ public class WorldMapUI : AbstractUIRoot
 						onCreated(dlg);
 					});
 				}
-				, CameraManager.LAYER.UI_3D_5 )
+				, CameraManager.LAYER.OVERLAY )
 			);
 		}));
 		_taskQ.add(taskQ);
@@ -1517,7 +1517,7 @@ public class WorldMapUI : AbstractUIRoot
 					onCreated(d);
 				});
 			}
-			, CameraManager.LAYER.UI_3D_5));
+			, CameraManager.LAYER.OVERLAY));
 	}
 
 	private void inputConfirmInviteCode(PreDungeonEntryDialogParam param, string inviteCode,Action rightButtonCB)
