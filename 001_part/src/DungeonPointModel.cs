@@ -431,7 +431,7 @@ public class DungeonPointModel
 					_closeEff = go.GetComponent<AbstractEffect>();
 					Sys.assert(_closeEff != null, "close wave effect is not implement AbstractEffect.");
 					onEndOne();
-				});
+				}, null);
 			});
 		}
 

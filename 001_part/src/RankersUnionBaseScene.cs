@@ -349,7 +349,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 		// カメラもとに戻す.
 		tasks.Add( new Task( () => {
 			TaskSystem.Tasks tasks2 = new TaskSystem.Tasks();
-			tasks2.Add( new Task( (object __) => {
+			tasks2.Add( new Task( () => {
 				_camera.setTarget( _playerUnit.obj.transform.position, 3500.0f, AbstractCameraController.Target.TYPE.LERP );
 			} ) );
 			_playerUnit.addResetRotateTasks( tasks2 );
