@@ -184,7 +184,7 @@ public class BattleScene : GameSceneRoot
 
 	public override CameraManager.LAYER listenLayer
 	{
-		get { return CameraManager.LAYER.ALL_3D; }
+		get { return CameraManager.LAYER.FAR_3D; }
 	}
 
 	public BattlePlayer playerCtrl
@@ -684,7 +684,7 @@ public class BattleScene : GameSceneRoot
 		// 除外以外は、プレイングカードをゴーストの取得したデータで入れ替える
 		if( !isPrize )
 		{
-			List< PossessionCard > certainCards = playerDungeon.getHandCards( posType, MasterCard.TYPE.BATTLE );
+			PossessionCard[] certainCards = playerDungeon.getHandCards( posType, MasterCard.TYPE.BATTLE );
 			foreach( PossessionCard card in certainCards )
 			{
 				if( card == null )
@@ -799,7 +799,7 @@ public class BattleScene : GameSceneRoot
 
 				case Treasure.TYPE.ITEM:
 				{
-					FoundItem foundItem = character.getTempItem( ( treasure.item as MasterItem ).itemId );
+					AbstractItem foundItem = character.getTempItem( ( treasure.item as MasterItem ).itemId );
 					treasureList.Add( foundItem );
 				}
 				break;
@@ -807,7 +807,7 @@ public class BattleScene : GameSceneRoot
 				case Treasure.TYPE.LOST_SERIES:
 				case Treasure.TYPE.LOST_ENEMY:
 				{
-					FoundLost foundLost = character.getTempLost( ( treasure.item as IMasterLost ).lostId );
+					Lost foundLost = character.getTempLost( ( treasure.item as IMasterLost ).lostId );
 					treasureList.Add( foundLost );
 				}
 				break;
@@ -1162,8 +1162,8 @@ public class BattleScene : GameSceneRoot
 		// カメラ
 		{
 			CameraManager camManager = SingletonBaseWithGameObject< CameraManager >.getInstance();
-			Camera camFar = camManager.getCamera( CameraManager.LAYER.ALL_3D );
-			Camera camNear = camManager.getCamera( CameraManager.LAYER.UI_3D );
+			Camera camFar = camManager.getCamera( CameraManager.LAYER.FAR_3D );
+			Camera camNear = camManager.getCamera( CameraManager.LAYER.NEAR_3D );
 
 			Sys.assert( camFar != null, "far 3d camera is null." );
 			Sys.assert( camNear != null, "near 3d camera is null." );
@@ -3809,7 +3809,7 @@ public class BattleScene : GameSceneRoot
 
 		// Continuing with an item closes this turn and opens a new one by hand, without the state
 		// machine, then applies the item as usual.
-		_gameTaskQ.add( new ContinueDialogTask( () => { }, () => { giveUp(); }, useItem: ( item, callback ) =>
+		_gameTaskQ.add( new ContinueDialogTask( () => { }, () => { giveUp(); }, callUse: ( item, callback ) =>
 		{
 			_cockpitCtrl.preUseItem( item );
 			turnEndProc();

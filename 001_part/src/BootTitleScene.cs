@@ -33,13 +33,13 @@ public class BootTitleScene : GameSceneRoot
     //このシーンでリッスンするレイヤー
     public override CameraManager.LAYER listenLayer {
         get {
-            return CameraManager.LAYER.INGAME_MAIN_BG;
+            return CameraManager.LAYER.BG;
         }
     }
 
-    public override void onSceneStartAfterUiLoaded()
+    public override void onSceneStartAfterUiLoaded(AbstractSceneParam param)
     {
-        base.onSceneStartAfterUiLoaded();
+        base.onSceneStartAfterUiLoaded(param);
         init();
     }
 

@@ -20,7 +20,7 @@ public class DeckEditScene : GameSceneRoot
   {
     get
     {
-      return CameraManager.LAYER.PC_FIXED;
+      return CameraManager.LAYER.FAR_2D;
     }
   }
 
@@ -40,10 +40,10 @@ public class DeckEditScene : GameSceneRoot
     SingletonBaseWithGameObject<SectionManager>.getInstance().openSection();
     // The legacy tutorial shares this scene's task queue, so its steps run in order with scene
     // tasks in Update.
-    this._tutorial.init(this, this._deckEditUI, this._taskQ, true, new TutorialMessageWindowParam.SetTargetPointIcon(this._deckEditUI.setTargetPointIcon), (TutorialMessageWindowParam.StartCallback) null);
+    this._tutorial.init(this, this._deckEditUI, this._taskQ, true, new TutorialMessageWindowParam.SetTargetPointIcon(this._deckEditUI.setTargetPointIcon), (TutorialMessageWindowParam.NotificationSpeakerExRanker) null);
     this._tutorial.addTiming(TutorialDef.LOCATION.DECK_EDIT, TutorialDef.TIMING.OPEN);
     NewTutorialManager instance = SingletonBaseWithGameObject<NewTutorialManager>.getInstance();
-    instance.init(this, new NewTutorialManager.AddTaskCb(this.addTutorialTasks), new TutorialMessageWindowParam.SetTargetPointIcon(this._deckEditUI.setTargetPointIcon), (TutorialMessageWindowParam.StartCallback) null);
+    instance.init(this, new NewTutorialManager.AddTaskCb(this.addTutorialTasks), new TutorialMessageWindowParam.SetTargetPointIcon(this._deckEditUI.setTargetPointIcon), (TutorialMessageWindowParam.NotificationSpeakerExRanker) null);
     instance.execTutorial(NewTutorialDef.TIMING.DECK_EDIT, (NewTutorialManager.AddTaskCb) null);
   }
 
@@ -56,7 +56,7 @@ public class DeckEditScene : GameSceneRoot
     this._deckEditUI.destroy();
     this._taskQ.forceEnd();
     // Multi-touch on the TITLE_BASE camera is switched back on when leaving.
-    SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.TITLE_BASE).GetComponent<UICamera>().allowMultiTouch = true;
+    SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.FAR_2D).GetComponent<UICamera>().allowMultiTouch = true;
   }
 
   public bool moveToUnionBase()

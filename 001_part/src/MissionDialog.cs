@@ -76,11 +76,11 @@ public class MissionDialog : AbstractDialog<MissionDialogParam>
 			// after it are never read.
 			for (uint j = 0; j < 5; ++j)
 			{
-				var type = (MasterDataDefineLabel.RewardType)masterMissionReward.rewardTypes[j];
+				var type = (Treasure.TYPE)masterMissionReward.rewardTypes[j];
 				var rewardItemId = masterMissionReward.rewardIds[j];
 				var rewardItemCount = masterMissionReward.rewardCounts[j];
 
-				if (type == MasterDataDefineLabel.RewardType.NONE && rewardItemId == 0 && rewardItemCount == 0)
+				if (type == Treasure.TYPE.NONE && rewardItemId == 0 && rewardItemCount == 0)
 				{
 					break;
 				}
@@ -98,7 +98,7 @@ public class MissionDialog : AbstractDialog<MissionDialogParam>
 		// Scroll to the top and lay out only when something was added.
 		if (dataCount > 0)
 		{
-			_scrollView.top();
+			_scrollView.top(0);
 			_scrollView.resetPosition();
 			_scrollView.reposition();
 			_scrollView.refresh();

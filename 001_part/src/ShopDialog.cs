@@ -484,7 +484,7 @@ public class ShopDialog :
         {
             _taskQ.add(
                 new GameMainWaitDialogTask(_billingErrDialogParam,
-                                           CameraManager.LAYER.SYSTEM_DIALOG));
+                                           CameraManager.LAYER.SYSTEM));
         }
         else
         {
@@ -583,11 +583,11 @@ public class ShopDialog :
         _billingScrollview.init<ShopBillingCell.Data, ShopBillingCell>(
             _billingCellPrefab.gameObject,
             (uint)_billingCellCount,
-			style: UIScrollView.Movement.Vertical,
-            cbUpdateInfo: (cell, i) =>
+			movement: UIScrollView.Movement.Vertical,
+            initAction: (cell, i) =>
         {
             cell.init(addBuyConfirmTasks);
-        }, dontDeletePrefab: true);
+        });
 
         // Both fields are reset, so isBillingReady stays false until a callback below, or an early
         // return with an error, sets one of them.
@@ -637,8 +637,8 @@ public class ShopDialog :
         {
             // Runs when the billing manager reports products. It relies on the master data already
             // holding the product list, so an empty result is shown as billing unavailable.
-            List<Product> products = billingMgr.createProducts();  //!< NOTE. masterDataに通販情報が保存されている前提.
-            if (products.Count <= 0)
+            List<Product> createdProducts = billingMgr.createProducts();  //!< NOTE. masterDataに通販情報が保存されている前提.
+            if (createdProducts.Count <= 0)
             {
                 MasterLocaleDriver masterLocale = SingletonBase<DataManager>.getInstance().masterLocale;
 
@@ -657,8 +657,8 @@ public class ShopDialog :
             else
             {
                 // 値段順に並べる.
-                products.Sort((a, b) => (int)(a.masterProduct.price - b.masterProduct.price));
-                _billingProducts = products;
+                createdProducts.Sort((a, b) => (int)(a.masterProduct.price - b.masterProduct.price));
+                _billingProducts = createdProducts;
             }
         });
 
@@ -700,11 +700,11 @@ public class ShopDialog :
         _categoryScrollview.init<ShopNonBillingCategoryCell.Data, ShopNonBillingCategoryCell>(
             _categoryCellPrefab.gameObject,
             (uint)_categoryCellCount,
-			style: UIScrollView.Movement.Vertical,
-            cbUpdateInfo: (cell, i) =>
+			movement: UIScrollView.Movement.Vertical,
+            initAction: (cell, i) =>
         {
             cell.init(selectNonBillingShopCategory);
-        }, dontDeletePrefab: true);
+        });
     }
 
     /// <summary>
@@ -715,11 +715,11 @@ public class ShopDialog :
         _nonBillingScrollview.init<ShopNonBillingCell.Data, ShopNonBillingCell>(
             _nonBillingCellPrefab.gameObject,
             (uint)_nonBillingCellCount,
-			style: UIScrollView.Movement.Vertical,
-            cbUpdateInfo: (cell, i) =>
+			movement: UIScrollView.Movement.Vertical,
+            initAction: (cell, i) =>
         {
             cell.init(addBuyConfirmTasks);
-        }, dontDeletePrefab: true);
+        });
     }
     #endregion // NON_BILLING_SHOP
 

@@ -354,7 +354,8 @@ public class TitleController : MonoBehaviour {
       new TitleStartTask(
         mode:TitleStartTask.MODE.MINIMUM,
         progressNotification:this.progressNotification,
-        callback:() => {
+        onInit:null,
+        onEnd:() => {
           // Entered once TitleStartTask completes; clears every remaining LOAD task so the queue
           // empties and execTaskQ advances to SAVE.
           this._taskQ.forceEnd();  // Loadと並行稼働しているのでここで強制終了.
@@ -659,18 +660,18 @@ public class TitleController : MonoBehaviour {
       // UUIDを取得.
       this._taskQ.add(
         new Task(
-          taskInit:() => {
+          init:() => {
             // Reset on each init so the update step waits for this pull even if the task runs
             // again.
             isEnd = false;
             DataManager dataMgr = SingletonBase<DataManager>.getInstance();
             dataMgr.pullUuid(
-              callback:() => {
+              onFinished:() => {
                 isEnd = true;
               }
             );
           },
-          taskUpdate:() => {
+          update:() => {
             // Keeps the task alive until the pullUuid callback sets the flag.
             return (isEnd == true) ? TaskSystem.RESULT.END : TaskSystem.RESULT.CONTINUE;
           }
@@ -682,16 +683,16 @@ public class TitleController : MonoBehaviour {
       // UUIDを保存.
       this._taskQ.add(
         new Task(
-          taskInit:() => {
+          init:() => {
             isEnd = false;
             DataManager dataMgr = SingletonBase<DataManager>.getInstance();
             dataMgr.pushAndFlushUuid(
-              callback:() => {
+              onFinished:() => {
                 isEnd = true;
               }
             );
           },
-          taskUpdate:() => {
+          update:() => {
             // The save must finish before the queue empties and SAVE moves on to FINISH.
             return (isEnd == true) ? TaskSystem.RESULT.END : TaskSystem.RESULT.CONTINUE;
           }
@@ -710,11 +711,12 @@ public class TitleController : MonoBehaviour {
     // 実行タスクを定義.
     this._taskQ.add(
       new TakeOverTask(
-        onEndEvent:() => {
+        succeedCB:null,
+        failCB:() => {
           // エラーで終了.
           SingletonBase<ErrorManager>.getInstance().error(ErrorManager.ERROR.TAKE_OVER);
         },
-        createProgressNotification:() => {
+        startLoading:() => {
           // A new notifier for each request, tied to the same progress fields as the other loads.
           return new TitleStartTask.ProgressNotification(this.progressNotification);
         },
@@ -734,7 +736,8 @@ public class TitleController : MonoBehaviour {
       new TitleStartTask(
         mode:TitleStartTask.MODE.ONLY_PRE_LOGIN,
         progressNotification:this.progressNotification,
-        callback:() => {
+        onInit:null,
+        onEnd:() => {
           // Clears the rest of the REPAYMENT queue, including the close-support request and the
           // page task, so the state moves on to IDLE.
           this._taskQ.forceEnd();  // Loadと並行稼働しているのでここで強制終了.

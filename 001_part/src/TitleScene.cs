@@ -54,7 +54,7 @@ public class TitleScene : GameSceneRoot {
 	//----------------------------------------.
 	// 継承.
 	//----------------------------------------.
-	public override CameraManager.LAYER listenLayer { get { return CameraManager.LAYER.TITLE; } }
+	public override CameraManager.LAYER listenLayer { get { return CameraManager.LAYER.FAR_2D; } }
 
 	public override void onSceneStartAfterUiLoaded(AbstractSceneParam param) {
 		_ui.init(this);
@@ -390,7 +390,7 @@ public class TitleScene : GameSceneRoot {
 		}
 
 		// キャラクター追加アイテム取得済みならキャラメイクシーンへ.
-		List<MasterItem> items = player.getItemsCurrentCharacterByEffectType(MasterItem.EFFECT_TYPE.ADD_CHARACTER);
+		Dictionary<uint, AbstractItem> items = player.getItemsCurrentCharacterByEffectType(MasterItem.EFFECT_TYPE.ADD_CHARACTER);
 		if(items.Count > 0) {
 			sectionMng.moveToCharaMake();
 			return;

@@ -1312,7 +1312,7 @@ public class WorldMapUI : AbstractUIRoot
 						var effect = go.GetComponent<RankingResultCutIn>();
 						effect.init(season);
 						screenEffectTaskQ.add(effect);
-					});
+					}, null);
 			}, ()=>
 			{
 				return createdScreenEffect ? TaskSystem.RESULT.SUCCEED : TaskSystem.RESULT.RUNNING;
@@ -1384,7 +1384,7 @@ public class WorldMapUI : AbstractUIRoot
 			{
 				continue;
 			}
-			RankingFixedStatus status = playerChara.getFixedRanking(mRanking.rankingId);
+			AbstractCharacter.MyRanking status = playerChara.getFixedRanking(mRanking.rankingId);
 			point += status.point;
 		}
 		if (point == 0)
@@ -1494,7 +1494,7 @@ public class WorldMapUI : AbstractUIRoot
 						onCreated(dlg);
 					});
 				}
-				, CameraManager.LAYER.UI_3D_5 )
+				, CameraManager.LAYER.OVERLAY )
 			);
 		}));
 		_taskQ.add(taskQ);
@@ -1517,7 +1517,7 @@ public class WorldMapUI : AbstractUIRoot
 					onCreated(d);
 				});
 			}
-			, CameraManager.LAYER.UI_3D_5));
+			, CameraManager.LAYER.OVERLAY));
 	}
 
 	private void inputConfirmInviteCode(PreDungeonEntryDialogParam param, string inviteCode,Action rightButtonCB)
