@@ -427,7 +427,7 @@ public class CockpitConditionCutIn : AbstractConditionCutIn {
             return FSMSystem.ACTION.NEXT;
         }
 
-        return FSMSystem.ACTION.CONTINUE;
+        return FSMSystem.ACTION.END;
     }
 
     //------------------------------------------------------------

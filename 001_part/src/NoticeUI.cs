@@ -375,13 +375,13 @@ public class NoticeUI : AbstractUIRoot
 		// 初期化がまだ終わっていなければ継続.
 		if (!isLoaded)
 		{
-			return FSMSystem.ACTION.CONTINUE;
+			return FSMSystem.ACTION.END;
 		}
 		foreach (var uiObj in _uiObjs)
 		{
 			if (!uiObj.isLoaded)
 			{
-				return FSMSystem.ACTION.CONTINUE;
+				return FSMSystem.ACTION.END;
 			}
 		}
 
@@ -427,7 +427,7 @@ public class NoticeUI : AbstractUIRoot
 		_taskQ.execute();
 
 		// 終了パターンがないので継続扱い.
-		return FSMSystem.ACTION.CONTINUE;
+		return FSMSystem.ACTION.END;
     }
 
 	/// <summary>

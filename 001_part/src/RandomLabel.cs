@@ -116,7 +116,7 @@ public class RandomLabel : MonoBehaviour {
 		}
 
 		maxDisp();
-		return FSMSystem.ACTION.CONTINUE;
+		return FSMSystem.ACTION.END;
 	}
 
 	/** 文字表示 */
@@ -137,7 +137,7 @@ public class RandomLabel : MonoBehaviour {
 			_curLength++;
 			_intervalCnt = 0;
 		}
-		return FSMSystem.ACTION.CONTINUE;
+		return FSMSystem.ACTION.END;
 	}
 
 	/** 終了 */
