@@ -384,6 +384,17 @@ public class OverlayManager : SingletonBaseWithGameObject<OverlayManager> {
 	}
 
 	/// <summary>
+	/// Shows or hides the waiting indicator (the system loading overlay).
+	/// </summary>
+	public void showCommonAppWait( bool isShow ) {
+		if( isShow ) {
+			dispSystemLoading();
+		} else {
+			endSystemLoading();
+		}
+	}
+
+	/// <summary>
 	/// Returns false when the system prefab is not loaded yet, for example before init has
 	/// completed. In that case nothing is shown.
 	/// </summary>
@@ -837,7 +848,7 @@ public class OverlayManager : SingletonBaseWithGameObject<OverlayManager> {
 				PathDef.PACK_TYPE.APP_SYSTEM,
 				prefab,
 				null,
-				ResourceManager.IMPORTANCE.IMMEDIATE, NetworkRequest.PRIORITY.IMMEDIATE,
+				ResourceManager.IMPORTANCE.IMMEDIATE, NetworkRequest.PRIORITY.HIGH,
 				false
 			);
 
@@ -1211,7 +1222,7 @@ public class OverlayManager : SingletonBaseWithGameObject<OverlayManager> {
 					onCreated( obj );
 				}
 			},
-			ResourceManager.IMPORTANCE.IMMEDIATE, NetworkRequest.PRIORITY.IMMEDIATE,
+			ResourceManager.IMPORTANCE.IMMEDIATE, NetworkRequest.PRIORITY.HIGH,
 			false
 		);
 		dstHdls.Add( hdl );
