@@ -12,6 +12,8 @@ public class CockpitIconDungeonPoint : AbstractCockpitIcon {
         LOCK,
 
         UNLOCK,
+        // Other names the callers use for the values above.
+        RELEASED = UNLOCK,
     }
 
     // 色付きアンダー枠の種別.

@@ -287,7 +287,7 @@ public static class EffectManagerExtension
     }
 
     // ScreenEffect エフェクトを再生する.
-    public static IHandle emitScreen(this EffectManager instance, PathDef.PACK_TYPE pack, string effectName, Transform parent, Action<AbstractEffect> preEmit, Action onFinished, float delay = 0.0f)
+    public static IHandle emitScreen(this EffectManager instance, PathDef.PACK_TYPE pack, string effectName, Transform parent, Action<AbstractEffect> preEmit, Action onFinished = null, float delay = 0.0f)
     {
         // Builds the path from the pack source root with no postfix, plus the ScreenEffect folder
         // and the effect name; it is not checked for being loaded before emitting.
@@ -313,7 +313,7 @@ public static class EffectManagerExtension
     }
 
     // キッカー名を指定してエフェクトを再生
-    public static IHandle emitByKicker(this EffectManager instance, string kickerPath, Transform parent, Action<AbstractEffect> preEmit, Action onFinished)
+    public static IHandle emitByKicker(this EffectManager instance, string kickerPath, Transform parent, Action<AbstractEffect> preEmit, Action onFinished = null)
     {
         var rm = SingletonBaseWithGameObject<ResourceManager>.getInstance();
 
