@@ -45,7 +45,7 @@ public static class ExRankerModelUtils {
 		ExRankerModel model = null;
 		dst.add(new ITask[] {
 			new Task(
-				init: () => {
+				taskInit: () => {
 					loadModel(
 						exRanker,
 						(ExRankerModel resModel) => {
@@ -56,12 +56,12 @@ public static class ExRankerModelUtils {
 						}
 					);
 				},
-				update: () => {
+				taskUpdate: () => {
 					// The task keeps reporting RUNNING until the load callback fires. If loading
 					// never completes, the task never ends.
 					return isEnd ? TaskSystem.RESULT.SUCCESS : TaskSystem.RESULT.RUNNING;
 				},
-				end: () => {
+				taskEnd: () => {
 					if (onLoaded != null) {
 						onLoaded(model);
 					}
