@@ -355,7 +355,7 @@ public class CockpitReplyChargerController : AbstractPrefab {
 
 	private bool addEntryTasks(TaskSystem.Tasks tasks) {
 		tasks.Add(new Task(
-			taskInit: delegate {
+			init: delegate {
 				_frameInOutTp.playStartTweenerList();
 			}
 		));
@@ -364,7 +364,7 @@ public class CockpitReplyChargerController : AbstractPrefab {
 
 	private bool addExitTasks(TaskSystem.Tasks tasks) {
 		tasks.Add(new Task(
-			taskInit: delegate {
+			init: delegate {
 				_frameInOutTp.playEndTweenerList();
 				return;
 			}

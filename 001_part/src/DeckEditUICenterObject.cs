@@ -1348,7 +1348,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
                     beforeSelected = null;
                 }
             },
-            taskUpdate: () =>
+            update: () =>
             {
                 if (beforeSelected == null)
                 {
@@ -1422,7 +1422,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
                     beforeSelected = null;
                 }
             },
-            taskUpdate: () =>
+            update: () =>
             {
                 if (beforeSelected == null)
                 {
@@ -1438,7 +1438,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
                 }
                 return TaskSystem.RESULT.END;
             },
-            taskEnd: () =>
+            end: () =>
             {
                 // The panels are marked dirty so NGUI redraws after the objects moved.
                 foreach (var package in _packages){

@@ -45,7 +45,7 @@ public static class ExRankerModelUtils {
 		ExRankerModel model = null;
 		dst.add(new ITask[] {
 			new Task(
-				taskInit: () => {
+				init: () => {
 					loadModel(
 						exRanker,
 						(ExRankerModel resModel) => {
@@ -56,12 +56,12 @@ public static class ExRankerModelUtils {
 						}
 					);
 				},
-				taskUpdate: () => {
+				update: () => {
 					// The task keeps reporting RUNNING until the load callback fires. If loading
 					// never completes, the task never ends.
 					return isEnd ? TaskSystem.RESULT.SUCCESS : TaskSystem.RESULT.RUNNING;
 				},
-				taskEnd: () => {
+				end: () => {
 					if (onLoaded != null) {
 						onLoaded(model);
 					}

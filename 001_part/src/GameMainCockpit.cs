@@ -514,7 +514,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		if( isBeforeMissionListOpened )
 		{
 			tasks.Add(new Task(
-				taskInit: () =>
+				init: () =>
 				{
 					// リストのコライダー設定
 					_realPCListCtrl.setCellsCollider( false );
@@ -526,7 +526,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 						_reloadWindowCtrl.switchOpen();
 					}
 				},
-				taskUpdate: () =>
+				update: () =>
 				{
 					if (_realPCListCtrl.isStartFramin()) return TaskSystem.RESULT.RETRY;
 		
@@ -539,7 +539,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			tasks.Add( new WaitTimeTask( _realPCListCtrl.changeListInterval ) );
 		}
 		tasks.Add(new Task(
-			taskInit: () =>
+			init: () =>
 			{
 				// リストの内容を依頼人リストにする
 				_rightListViewMode = CockpitRealPlayerListController.RIGHT_LIST_VIEW_MODE.REALPC_LIST;
@@ -554,7 +554,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 					_reloadWindowCtrl.switchOpen();
 				}
 			},
-			taskUpdate: () =>
+			update: () =>
 			{
 				if (_realPCListCtrl.isStartFramin()) return TaskSystem.RESULT.RETRY;
 
@@ -610,7 +610,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		if( isBeforeRealPCListOpened )
 		{
 			tasks.Add(new Task(
-				taskInit: () =>
+				init: () =>
 				{
 					// リストのコライダー設定
 					_realPCListCtrl.setCellsCollider( false );
@@ -622,7 +622,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 						_reloadWindowCtrl.switchOpen();
 					}
 				},
-				taskUpdate: () =>
+				update: () =>
 				{
 					if (_realPCListCtrl.isStartFramin()) return TaskSystem.RESULT.RETRY;
 		
@@ -635,7 +635,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			tasks.Add( new WaitTimeTask( _realPCListCtrl.changeListInterval ) );
 		}
 		tasks.Add(new Task(
-			taskInit: () =>
+			init: () =>
 			{
 				// リストの内容をミッションリストにする
 				_rightListViewMode = CockpitRealPlayerListController.RIGHT_LIST_VIEW_MODE.MISSION_LIST;
@@ -650,7 +650,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 					_reloadWindowCtrl.switchOpen();
 				}
 			},
-			taskUpdate: () =>
+			update: () =>
 			{
 				if (_realPCListCtrl.isStartFramin()) return TaskSystem.RESULT.RETRY;
 
@@ -687,7 +687,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 
 		TaskSystem.Tasks tasks = new TaskSystem.Tasks();
 		tasks.Add(new Task(
-			taskInit: () =>
+			init: () =>
 			{
 				// リストのコライダー設定
 				_reloadWindowCtrl.setObjsCollider( false );
@@ -699,7 +699,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 					_realPCListCtrl.switchOpen();
 				}
 			},
-			taskUpdate: () =>
+			update: () =>
 			{
 				if (_reloadWindowCtrl.isStartFramin()) return TaskSystem.RESULT.RETRY;
 
@@ -754,12 +754,12 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		// Waitの付け替え
 		TaskSystem.Tasks addTasks = new TaskSystem.Tasks();
 		addTasks.Add(new Task(
-			taskInit: () =>
+			init: () =>
 			{
 				playBottomEndTweenList();
 			}));
 		addTasks.Add(new Task(
-			taskInit: () =>
+			init: () =>
 			{
 				_cockpitBottomLeftObj.replyChargerCtrl.exit();
 			}));
@@ -785,7 +785,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		if (!_iconHdls.ContainsKey(iconType))
 		{
 			// ロードが終わったら呼び直し
-			_taskQ.add(new Task(taskInit: () =>
+			_taskQ.add(new Task(init: () =>
 			{
 				cockpitIconCreate(iconType, onCreated);
 			}));
@@ -829,7 +829,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			addFrameOutTasks( tasks, false, true );
 			_taskQ.add( tasks );
 		}
-		_taskQ.add(new Task(taskInit: () =>
+		_taskQ.add(new Task(init: () =>
 		{
 			// 暗幕オブジェクトをアクティブにする
 			setScreenMaskActive( true );
@@ -840,7 +840,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	/// <summary>スタンバイOKプロセスを終了したときに呼ばれる</summary>
 	public void exitReplyProcess()
 	{
-		_taskQ.add(new Task(taskInit: () =>
+		_taskQ.add(new Task(init: () =>
 		{
 			_cockpitBottomLeftObj.replyChargerCtrl.onEndReplyProcess();
 			// 暗幕オブジェクトを非アクティブにする
@@ -1285,7 +1285,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	/// <param name="tasks">ITaskHolder</param>
 	public bool addRightListUpdateTasks(ITaskHolder tasks)
 	{
-		tasks.add(new Task(taskInit: () =>
+		tasks.add(new Task(init: () =>
 		{
 			_realPCListCtrl.updateMissionList();
 			_realPCListCtrl.updateRealPCList();
@@ -1298,7 +1298,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	/// <param name="tasks">ITaskHolder</param>
 	public bool addSetEnableMissionListOpenTasks(ITaskHolder tasks)
 	{
-		tasks.add(new Task(taskInit: () =>
+		tasks.add(new Task(init: () =>
 		{
 			_enableMissionListOpen = true;
 		}));
@@ -1310,7 +1310,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	protected void loadIcon()
 	{
 		_taskQ.add(new Task(
-			taskInit: () =>
+			init: () =>
 			{
 				// ロードするリソースの取得
 				ResourceManager rm = SingletonBaseWithGameObject<ResourceManager>.getInstance();
@@ -1349,7 +1349,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 					_isLoadedIcon = true;
 				});
 			},
-			taskUpdate: () =>
+			update: () =>
 			{
 				// The task holds the queue until every icon load has called back, so everything
 				// queued after it sees the loaded icons.
@@ -1535,7 +1535,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			ctlClassButtonActive( state );
 		}
 
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 		{
 			// ボタン再操作可否データの反映
 			setButtonState( _buttonStateData );
@@ -1660,7 +1660,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	/// <param name="tasks">処理追加先</param>
 	protected bool addStateNoneTasks( TaskSystem.Tasks tasks )
 	{
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 		{
 			_cockpitBottomLeftObj.handCardCtrl.entryStateNone();
 			_state = STATE.IDLE;
@@ -1699,7 +1699,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		HandCardController handCardCtrl = _cockpitBottomLeftObj.handCardCtrl;
 		// The card data load and the frame-in run as two queued tasks: the frame-in waits until
 		// onLoadedMainTex reports the card textures are ready, so the cards never slide in blank.
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 		{
 			// フレームインする枚数はステートに依存する
 			if (!CARD_TYPE.ContainsKey(state))
@@ -1710,7 +1710,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			MasterCard.TYPE type = (MasterCard.TYPE)CARD_TYPE[state];
 			handCardCtrl.updateCardInfo( type, posType, _requests, _conditions, _tolerances);
 		},
-		taskUpdate: () =>
+		update: () =>
 		{
 			// カードのデータがまだ入っていないなら処理を行わない
 			if (!handCardCtrl.onLoadedMainTex()) return TaskSystem.RESULT.RETRY;
@@ -1718,7 +1718,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			return TaskSystem.RESULT.NEXT;
 		}));
 
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 			{
 				// カードのフレームイン開始
 				handCardCtrl.entryFrameIn(changePosType);
@@ -1734,14 +1734,14 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 				_nextState = state;
 				return;
 
-			}, taskUpdate: () =>
+			}, update: () =>
 			{
 				// カードの移動が終わるまで待つ
 				if (!handCardCtrl.isEndFrameInCards()) return TaskSystem.RESULT.RETRY;
 
 				return TaskSystem.RESULT.NEXT;
 
-			}, taskEnd: () =>
+			}, end: () =>
 				{
 					// ハンドコントローラを閉じる
 					handCardCtrl.exitFrameIn();
@@ -1786,7 +1786,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		}
 
 		HandCardController handCardCtrl = _cockpitBottomLeftObj.handCardCtrl;
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 			{
 				// カードオブジェクトフレームアウト開始
 				handCardCtrl.entryFrameOut();
@@ -1796,13 +1796,13 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 				{
 					setScreenMaskActive( true );
 				}
-			}, taskUpdate: () =>
+			}, update: () =>
 			{
 				// カードが指定位置へ戻るまで待つ
 				if (!handCardCtrl.isEndFrameOutCards()) return TaskSystem.RESULT.RETRY;
 
 				return TaskSystem.RESULT.NEXT;
-			}, taskEnd: () =>
+			}, end: () =>
 			{
 				// 暗幕を非表示
 				if (isSetScreenMask)
@@ -1837,7 +1837,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			return false;
 		}
 
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 		{
 			if( !CARD_TYPE.ContainsKey( state ) )
 			{
@@ -1847,7 +1847,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			MasterCard.TYPE type = (MasterCard.TYPE)CARD_TYPE[state];
 			scene.shuffleHandCard( type, _posType );
 		},
-		taskUpdate: () =>
+		update: () =>
 		{
 			// Polls until the shuffle API reports success. A call that never succeeds keeps this
 			// task retrying and the queue blocked.
@@ -1858,7 +1858,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 
 			return TaskSystem.RESULT.NEXT;
 		},
-		taskEnd: () =>
+		end: () =>
 		{
 			// データを受け取った後に数を再取得する
 			_cockpitBottomLeftObj.handCardCtrl.executeReloadIcon();
@@ -1889,7 +1889,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		// 使えないフォーカスになってしまわないための措置
 		bool validation = true;
 
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 			{
 				// フォーカスインと言うステートがある特定のステートで処理ができない
 				// 使えないフォーカスになってしまわないための措置
@@ -1921,7 +1921,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	 			// 条件ビットのポーリングを停止する
 				_statusFrameCtrl.setConditionBittpmEnable(false);
 
-			}, taskUpdate: () =>
+			}, update: () =>
 			{
 				// フォーカスインと言うステートがある特定のステートで処理ができない
 				// 使えないフォーカスになってしまわないための措置
@@ -1935,7 +1935,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 
 				return TaskSystem.RESULT.NEXT;
 
-			}, taskEnd: () =>
+			}, end: () =>
 				{
 					// フォーカスインと言うステートがある特定のステートで処理ができない
 					// 使えないフォーカスになってしまわないための措置
@@ -1972,7 +1972,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 		// 使えないフォーカスになってしまわないための措置
 		bool validation = true;
 
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 			{
 				// フォーカスインと言うステートがある特定のステートで処理ができない
 				// 使えないフォーカスになってしまわないための措置
@@ -2000,7 +2000,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 				// 不要なのかもしれないけど
 				_state = STATE.FOCUS;
 
-			}, taskUpdate: () =>
+			}, update: () =>
 			{
 				// フォーカスインと言うステートがある特定のステートで処理ができない
 				// 使えないフォーカスになってしまわないための措置
@@ -2014,7 +2014,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 
 				return TaskSystem.RESULT.NEXT;
 
-			}, taskEnd: () =>
+			}, end: () =>
 			{
 				// フォーカスインと言うステートがある特定のステートで処理ができない
 				// 使えないフォーカスになってしまわないための措置
@@ -2048,7 +2048,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	{
 		HandCardController handCardCtrl = _cockpitBottomLeftObj.handCardCtrl;
 
-		tasks.Add(new Task(taskInit: () =>
+		tasks.Add(new Task(init: () =>
 				{
 					// 暗幕オブジェクトをアクティブにする
 					handCardCtrl.entryAfterFocusFrameOut();
@@ -2058,13 +2058,13 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 					// back the card state saved at focus-in.
 					_nextState = STATE.IDLE;
 					_state = STATE.IDLE;
-				}, taskUpdate: () =>
+				}, update: () =>
 				{
 					// カードの移動が終わるまで待つ
 					if( !handCardCtrl.isEndFrameOutNotFocusCards() ) return TaskSystem.RESULT.RETRY;
 					
 					return TaskSystem.RESULT.NEXT;
-				}, taskEnd: () =>
+				}, end: () =>
 				{
 					// 暗幕を非表示
 					setScreenMaskActive( false );
@@ -2084,7 +2084,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 			return false;
 		}
 
-		tasks.Add( new Task(taskInit: () =>
+		tasks.Add( new Task(init: () =>
 		{
 			MasterCard.TYPE type = (MasterCard.TYPE)CARD_TYPE[state];
 			updatePrizeNum( type );
@@ -2100,7 +2100,7 @@ public class GameMainCockpit : AbstractCockpitController, IGameMainController
 	/// <returns>成功</returns>
 	protected bool addFadeOutNumLabelTasks( TaskSystem.Tasks tasks )
 	{
-		tasks.Add( new Task(taskInit: () =>
+		tasks.Add( new Task(init: () =>
 		{
 			_cockpitBottomLeftObj.playEndChangePosNumLabelTp();
 		}));

@@ -85,7 +85,7 @@ public class GetAvatarCutIn : AbstractCutInEffect, ITask
 		(
 			new Task
 			(
-				taskInit: () =>
+				init: () =>
 				{
 					_model.load
 					(
@@ -109,12 +109,12 @@ public class GetAvatarCutIn : AbstractCutInEffect, ITask
 					);
 				},
 
-				taskUpdate: () =>
+				update: () =>
 				{
 					return isLoaded ? TaskSystem.RESULT.SUCCEED : TaskSystem.RESULT.RUNNING;
 				},
 
-				taskEnd: () =>
+				end: () =>
 				{
 					// The camera is positioned only after loading finishes, so the model is never
 					// framed half-loaded.

@@ -660,7 +660,7 @@ public class TitleController : MonoBehaviour {
       // UUIDを取得.
       this._taskQ.add(
         new Task(
-          taskInit:() => {
+          init:() => {
             // Reset on each init so the update step waits for this pull even if the task runs
             // again.
             isEnd = false;
@@ -671,7 +671,7 @@ public class TitleController : MonoBehaviour {
               }
             );
           },
-          taskUpdate:() => {
+          update:() => {
             // Keeps the task alive until the pullUuid callback sets the flag.
             return (isEnd == true) ? TaskSystem.RESULT.END : TaskSystem.RESULT.CONTINUE;
           }
@@ -683,7 +683,7 @@ public class TitleController : MonoBehaviour {
       // UUIDを保存.
       this._taskQ.add(
         new Task(
-          taskInit:() => {
+          init:() => {
             isEnd = false;
             DataManager dataMgr = SingletonBase<DataManager>.getInstance();
             dataMgr.pushAndFlushUuid(
@@ -692,7 +692,7 @@ public class TitleController : MonoBehaviour {
               }
             );
           },
-          taskUpdate:() => {
+          update:() => {
             // The save must finish before the queue empties and SAVE moves on to FINISH.
             return (isEnd == true) ? TaskSystem.RESULT.END : TaskSystem.RESULT.CONTINUE;
           }
