@@ -1326,7 +1326,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
         DeckEditUICard beforeSelected = null;
         // The first task waits for the first visible card's animation before the view is rebuilt.
         _taskQ.add(new Task(
-            taskInit: () =>
+            init: () =>
             {
                 _packages[deckSet].resetPosition();
                 _packages[posession].resetPosition();
@@ -1368,7 +1368,7 @@ public class DeckEditUICenterObject : AbstractDeckEditUIObject
 
         // The switch runs inside a queued task so it happens after the earlier wait task ends.
         _taskQ.add(new Task(
-            taskInit: () =>
+            init: () =>
             {
                 _curType = type;
 
