@@ -15,7 +15,7 @@ public class BootTitleUI : AbstractPrefab {
         base.init();
         _titleScene = bootTitleScene;
 
-        _titleCtrl.init(isStartUp, false, idleNext);
+        _titleCtrl.init(idleNext);
 
         // When leaving LOAD, the next scene becomes the world map only if the player has at least
         // one enabled character.

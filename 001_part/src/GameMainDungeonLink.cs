@@ -148,7 +148,7 @@ public class GameMainDungeonLink : IDungeonPointIconInfo
         _requiredGoalEffHdl = effMgr.emitByName(PathDef.PACK_TYPE.BG, REQUIRED_EFF_LOOP_RES_PATH, _linkObjs.First().transform, ((eff) =>
         {
             eff.setColor(SEAL_EFFECT_COLOR);
-        }), null);
+        }));
     }
 
     // ゴール到達条件エフェクトを停止する

@@ -827,8 +827,7 @@ public class GameMainDungeonPoint
 				effectMng,
 				PathDef.PACK_TYPE.EFFECT_DUNGEON,
 				"ef_f_Wotw/ef_f_searh_share",
-				_pointObj.transform,
-				null 
+				_pointObj.transform
 			);
 		}
 	}

@@ -757,7 +757,7 @@ public class GameMainPlayer : AbstractPlayerController, IGameMainController, IGa
         {
             soundMgr.playSE(SoundDef.SE_DUNGEON_PLAYER.DUNGEON_PLAYER_152);
             
-            SingletonBaseWithGameObject<EffectManager>.getInstance().emitByName(PathDef.PACK_TYPE.EFFECT, "ef_f_warp_point/ef_f_warp_use", obj.transform, null);
+            SingletonBaseWithGameObject<EffectManager>.getInstance().emitByName(PathDef.PACK_TYPE.EFFECT, "ef_f_warp_point/ef_f_warp_use", obj.transform);
         }));
         
         tasks.add(new WaitTimeTask(0.33f));
@@ -772,7 +772,7 @@ public class GameMainPlayer : AbstractPlayerController, IGameMainController, IGa
         tasks.add(new Task(()=>
         {
             soundMgr.playSE(SoundDef.SE_DUNGEON_PLAYER.DUNGEON_PLAYER_153);
-            SingletonBaseWithGameObject<EffectManager>.getInstance().emitByName(PathDef.PACK_TYPE.EFFECT, "ef_f_warp_point/ef_f_warp_appear", obj.transform, null);
+            SingletonBaseWithGameObject<EffectManager>.getInstance().emitByName(PathDef.PACK_TYPE.EFFECT, "ef_f_warp_point/ef_f_warp_appear", obj.transform);
         }));
         tasks.add(new WaitTimeTask(0.33f));
         addAppearTasks(tasks);

@@ -276,7 +276,7 @@ public class LogoScene : GameSceneRoot
             if(driver == null) {
                 continue;
             }
-            paths.AddRange(driver.getResPaths());
+            paths.AddRange(driver.getResPaths(null));
         }
 
         foreach(var path in paths) {

@@ -434,7 +434,7 @@ public class NewTutorialManager : SingletonBaseWithGameObject<NewTutorialManager
 			return true;
 		}
 		var om = SingletonBaseWithGameObject<OverlayManager>.getInstance();
-		_screenMask = om.dispScreenMask( ScreenMask.ID.ONLY, AbstractScreenMask.ALPHA_TYPE.PALE, null, false );
+		_screenMask = om.dispScreenMask( ScreenMaskDef.ID.TUTORIAL, AbstractScreenMask.ALPHA_TYPE.PALE, null, false );
 		return true;
 	}
 	/// <summary>

@@ -111,7 +111,7 @@ public class TitleController : MonoBehaviour {
   //=========================================================================//
   // public関数.
   //=========================================================================//
-  public void init() {
+  public void init(STATE idleNext = STATE.LOAD) {
     // ステート毎のActionリストを初期化.
     foreach (var actions in this._entryStateActionList) {
       // Lists are created in Awake, so init must not run before Awake.
@@ -138,7 +138,7 @@ public class TitleController : MonoBehaviour {
             this.entryAllState,
             null,
             this.exitAllState
-          ), STATE.LOAD
+          ), idleNext
         )
       },
       {

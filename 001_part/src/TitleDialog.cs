@@ -26,7 +26,7 @@ public class TitleDialog : AbstractDialog<TitleDialogParam> {
 
 	protected override IEnumerator initDialog() 
 	{
-		_title.init( param.isStartUp, true, param.idleNext );
+		_title.init( param.idleNext );
 		// The dialog only closes on the FINISH state callback, so the title sequence must reach
 		// FINISH or the dialog stays open.
 		_title.setEntryCallback( TitleController.STATE.FINISH, this.close );
