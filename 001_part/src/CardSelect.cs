@@ -447,7 +447,7 @@ public class CardSelect : AbstractCardSelect
 					// The level warning applies only to normal cards, without the
 					// relaxed-restrictions skip option, and not when already in the second
 					// confirm, so "Yes" there does not loop.
-					if (!uuid.isSkip(Uuid.SKIP_OPTIONS.RELAX_RESTRICTIONS) && curState != AbstractDungeonPointSelectTask.SEQ.SECOND_CONFIRM && _card != null && _card.m.type == DungeonCard.TYPE.CARD_NORMAL)
+					if (!uuid.isSkip(Uuid.SKIP_OPTIONS.RELAX_RESTRICTIONS) && curState != AbstractDungeonPointSelectTask.SEQ.SECOND_CONFIRM && _card != null && _card.m.type == MasterCard.TYPE.SOLO)
 					{
 						List<uint> obj = new List<uint>
 						{

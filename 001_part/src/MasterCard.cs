@@ -157,6 +157,12 @@ public abstract class MasterCard : AbstractData, IMasterData, ITreasureContent {
 	public const int	HEX_16	= 16;					//16進
 	private const int	DISP_VALUE_IDX_COOP_TARGET_RANGE = 0;	// 対戦対象値インデックス
 	private const int	DISP_VALUE_IDX_SOLO_CATEGORY = 0;		// ソロカテゴリ値インデックス
+
+	// 表示値インデックス (耐性の表示は、どのカードも使わない最後の表示値)
+	public enum DISP_INDEX
+	{
+		TOLERANCES = DISP_PARAM_COUNT_MAX - 1,
+	}
 	
 	/// <summary>
 	/// Prefix of fixed-value references, as in "f3" or the token "&lt;&lt;f3&gt;&gt;".

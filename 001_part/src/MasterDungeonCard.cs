@@ -61,6 +61,25 @@ public class MasterDungeonCard : MasterCard
 	}
 
 	/// <summary>
+	/// 表示値インデックス (対象範囲は協力カードの対戦対象値と同じ先頭)
+	/// </summary>
+	public new enum DISP_INDEX
+	{
+		DISP_TARGET_RANGE = 0,
+		DISP_AREA = 1,
+		DISP_AREA_CATEGORY = 2,
+		DISP_EFFECT_TIME_LIMIT = 3,
+	}
+
+	/// <summary>
+	/// 分岐条件が UNIT_CONDITION の時、状態を問わず居るユニットを指す条件
+	/// </summary>
+	public enum CONDITION : uint
+	{
+		SITTING = 0,  // 有効なポイントは全て対象
+	}
+
+	/// <summary>
 	/// 分岐形態
 	/// </summary>
 	public enum TARGET_TYPE : uint

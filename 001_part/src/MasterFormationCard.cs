@@ -14,6 +14,14 @@ public class MasterFormationCard : MasterCard
         EXRANKER = 3  // 特殊ランカー編成
     }
 
+    // 表示値インデックス (バトルカードと同じく 0 が効果値、2 が効果値マーク)
+    public new enum DISP_INDEX
+    {
+        DISP_EFFECT_VALUE = 0,
+        DISP_CLASS_EMBLEM = 1,
+        DISP_EFFECT_VALUE_MARK = 2,
+    }
+
 	/// <summary>
 	/// キャラクター数
 	/// </summary>
