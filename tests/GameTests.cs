@@ -4,6 +4,7 @@ using Xunit;
 
 // The dungeon's moves: a unit walks its route through the scene's task queue, one engine frame
 // at a time (1/30 s a frame).
+[Collection("engine")]
 public class GameTests
 {
 	static void runFrames(TaskQueue q, int frames)
