@@ -309,7 +309,10 @@ public class ServerState
 					entry = new Dictionary<string, object> { { "seriesId", seriesId }, { "isCompleteViewed", false }, { "isNew", true } };
 					list(c.account.player, "serieses").Add(entry);
 				}
+				if (entry.ContainsKey("completed")) continue;
 				entry["completed"] = true;
+				// the series' reward (MasterSeries, a Gift.TYPE) comes with its first completion
+				give(c, ServerMaster.toUint(series, "rewardType"), ServerMaster.toUint(series, "rewardId"), ServerMaster.toUint(series, "rewardNum"));
 			}
 			return sections(c, "player");
 		};
