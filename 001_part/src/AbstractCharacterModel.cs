@@ -47,7 +47,7 @@ public abstract class AbstractCharacterModel : AbstractAlphaModel
 
 				onCreate(tex);
 			},
-			CameraManager.LAYER.FAR_3D
+			CameraManager.LAYER.RT
 		);
 	}
 }

@@ -55,7 +55,7 @@ public class DeckEditScene : GameSceneRoot
     // destroy restores the player's starting character before the queue is force-ended.
     this._deckEditUI.destroy();
     this._taskQ.forceEnd();
-    // Multi-touch on the TITLE_BASE camera is switched back on when leaving.
+    // Multi-touch on the FAR_2D camera is switched back on when leaving.
     SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.FAR_2D).GetComponent<UICamera>().allowMultiTouch = true;
   }
 

@@ -110,7 +110,7 @@ public class SelectGetAvatarDialog : AbstractDialog<SelectGetAvatarDialogParam>
 
 		tasks.Add(new NetworkApiTask(receivedAvatarPermission));
 
-		var camera = SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.NEAR_3D);
+		var camera = SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.OVERLAY_3D);
 		
 		// Order matters: request, then a wait of _effectWaitTime seconds, then the sound, then the
 		// screen effect.
