@@ -536,6 +536,8 @@ public static partial class LocaleDef
 		C005 = 1496,
 		EXECUTE = 1497,
 		SCD003 = 1498,
+		SCD009 = SAVE_CONFIRM,
+		SCD010 = SAVE_YOUR_EDIT_MSG,
 		MSG_001 = 1499,
 		result_confirm_item_result_ok = 1500,
 		SIFUDA = 1501,

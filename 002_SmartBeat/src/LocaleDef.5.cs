@@ -2387,6 +2387,8 @@ public static partial class LocaleDef
 		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
 		PURCHASE_NOT_ALLOWED = 1612,
 		PURCHASE_ERROR = 1613,
+		PURCHASE_SUCCESS = BUY_SUCCEED_MSG,
+		PURCHASE_FAILURE = BUY_FAILED_MSG,
 		DIALOG_OVER_BILLING_LIMIT = 1614,
 		BUY_CONFIRM_095_001 = DISABLE_BUY_MSG_HERO_DUNGEON,
 		BUY_CONFIRM_089_001 = DISABLE_BUY_MSG_BABEL_HIGH_FLOOR,

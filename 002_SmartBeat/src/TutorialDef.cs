@@ -1128,6 +1128,7 @@ public static class TutorialDef
 		ID_244 = D7F_ITEM_AFTER_MESSAGE,
 		ID_246 = D8F_GET_WEAK_TRAP,
 		ID_359 = TUTORIAL_END,
+		PLAY_359 = TUTORIAL_END,
 	}
 
 
