@@ -142,6 +142,9 @@ public static partial class BootApplicationUtils
         // The handle is assigned when loadAsync returns, so the onLoaded callback sees null if the
         // load completes synchronously.
         IHandle hdl = null;
+        // Set when the load has answered: onLoaded may unload the handle (createErrorManager
+        // does), after which the handle no longer reads as loaded.
+        bool isLoaded = false;
 
         tasks.add(new Task(
             () => {
@@ -149,13 +152,14 @@ public static partial class BootApplicationUtils
                         packType,
                         resName,
                         (T res)=> {
+                            isLoaded = true;
                             if (onLoaded != null) {
                                 onLoaded(hdl, res);
                             }
                         }
                     );
             },
-            () => { return rm.isLoaded(hdl) ? TaskSystem.RESULT.FINISHED : TaskSystem.RESULT.NONE; },
+            () => { return isLoaded ? TaskSystem.RESULT.FINISHED : TaskSystem.RESULT.NONE; },
             null
             ));
     }
