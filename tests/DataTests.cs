@@ -20,6 +20,10 @@ public class DataTests : IDisposable
 	{
 		StandIn.reset();
 		SingletonBase<ErrorManager>.reset();
+		SingletonBaseWithGameObject<FileManager>.reset();
+		SingletonBaseWithGameObject<ResourceManager>.reset();
+		SingletonBaseWithGameObject<NetworkProcessManager>.reset();
+		SingletonBaseWithGameObject<MasterDataManager>.reset();
 		_folder = Path.Combine(Path.GetTempPath(), "data-tests-" + Guid.NewGuid().ToString("N"));
 		StandIn.setDataFolder(_folder);
 		NetworkConfig.URL_CDN_ROOT = GameServer.start();
