@@ -14,6 +14,7 @@ public class DataTests : IDisposable
 {
 	readonly string _folder;
 	readonly List<ErrorManager.ERROR> _errors = new List<ErrorManager.ERROR>();
+	readonly string _url;
 	static readonly string PROJECT_DATA = DataBundles.root;
 
 	public DataTests()
@@ -26,7 +27,8 @@ public class DataTests : IDisposable
 		SingletonBaseWithGameObject<MasterDataManager>.reset();
 		_folder = Path.Combine(Path.GetTempPath(), "data-tests-" + Guid.NewGuid().ToString("N"));
 		StandIn.setDataFolder(_folder);
-		NetworkConfig.URL_CDN_ROOT = GameServer.start();
+		_url = GameServer.start();
+		NetworkConfig.URL_CDN_ROOT = _url;
 		SingletonBase<ErrorManager>.getInstance().init((error, option, close) => { _errors.Add(error); close(); });
 		SingletonBaseWithGameObject<FileManager>.getInstance();
 		SingletonBaseWithGameObject<ResourceManager>.getInstance();
@@ -160,5 +162,40 @@ public class DataTests : IDisposable
 		} finally {
 			Directory.Delete(root, true);
 		}
+	}
+
+	[Fact]
+	public void titleStartTaskInItsFirstModeLoadsTheIndexTheMasterDataAndThePacks()
+	{
+		NetworkConfig.URL_ROOT = _url;
+		NetworkConfig.URL_BRIDGE_ROOT = _url;
+		DataBundles.writeInApp(Application.streamingAssetsPath);
+		SingletonBase<DataManager>.reset();
+		SingletonBase<ServerSaveDataManager>.reset();
+		Application.LoadLevel("Entrance");
+		runUntil(() => UnityEngine.Object.FindObjectOfType<TitleController>() == null ? (bool?)null : true);
+		SingletonBase<ErrorManager>.getInstance().init((error, option, close) => { _errors.Add(error); close(); });
+
+		bool failed = false;
+		List<TitleStartTask.SEQ> seqs = new List<TitleStartTask.SEQ>();
+		TaskQueue tasks = new TaskQueue();
+		tasks.add(new TitleStartTask(null, null, TitleStartTask.MODE.FIRST, null, () => failed = true, seq => seqs.Add(seq)));
+		runUntil(() => {
+			tasks.execute();
+			return tasks.isEmpty ? (bool?)true : null;
+		});
+
+		Assert.False(failed);
+		Assert.Equal(TitleStartTask.SEQ.END_TRIGGER, seqs[seqs.Count - 1]);
+		Assert.Contains(TitleStartTask.SEQ.LOAD_MASTER_DATA, seqs);
+		Assert.Empty(_errors);
+		ResourceManager resMgr = SingletonBaseWithGameObject<ResourceManager>.getInstance();
+		Assert.Equal(DataBundles.revision, resMgr.resInfoVer);
+		Assert.True(resMgr.isExistsPackCache(PathDef.PACK_TYPE.UI_COMMON));
+		Assert.True(File.Exists(Application.persistentDataPath + "/" + PathDef.getPath(PathDef.TYPE.SOUND_BGM) + "TITLE.bin"));
+		DataManager dm = SingletonBase<DataManager>.getInstance();
+		Assert.Equal(csvRows("Item/MasterItem")[0]["name"], dm.masterItem.get(1).name);
+		Assert.Equal(csvRows("Avatar/MasterClass").Count, dm.masterAvatar.getFirstRankers().Count);
+		Assert.Equal("COMMON_ALL", dm.masterLocale.get("COMMON_ALL").msg);
 	}
 }
