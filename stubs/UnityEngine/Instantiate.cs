@@ -8,6 +8,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -146,7 +147,8 @@ namespace UnityEngine
 		// the component asked of a placeholder, made now; null for an ordinary object
 		internal static Component placeholderComponent(GameObject go, Type type) {
 			if (go._placeholderDepth < 0 || go._destroyed || !typeof(Component).IsAssignableFrom(type)) return null;
-			if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters) return null;
+			if (type.IsAbstract) type = blankType(type);
+			if (type == null || type.IsInterface || type.ContainsGenericParameters) return null;
 			Component c = createComponent(go, type);
 			fillPlaceholders(c, go, go._placeholderDepth);
 			awake(c);
@@ -167,7 +169,8 @@ namespace UnityEngine
 			if (type == typeof(string)) return "";
 			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
-			if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters) return null;
+			if (type.IsAbstract && typeof(Component).IsAssignableFrom(type)) type = blankType(type);
+			if (type == null || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters) return null;
 			if (typeof(Object).IsAssignableFrom(type)) {
 				if (depth >= PLACEHOLDER_DEPTH) return null;
 				if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) {
@@ -203,6 +206,82 @@ namespace UnityEngine
 			o.name = name;
 			if (o is ScriptableObject) fillPlaceholders(o, null, depth);
 			return o;
+		}
+
+		// ---- blank component classes
+
+		static readonly Dictionary<Type, Type> _blankTypes = new Dictionary<Type, Type>();
+		static ModuleBuilder _blankModule;
+
+		// A prefab that is not here does not tell which class its component of an abstract type
+		// had: a placeholder gives a blank class made at run time, "<Type>Placeholder", whose
+		// abstract members do nothing and return defaults (a coroutine that ends at once). Null
+		// where none can be made.
+		static Type blankType(Type type) {
+			Type t;
+			if (_blankTypes.TryGetValue(type, out t)) return t;
+			t = null;
+			try {
+				t = makeBlankType(type);
+			} catch (Exception e) {
+				log("No placeholder for " + type.FullName + ": " + e.Message, LogType.Warning);
+			}
+			_blankTypes[type] = t;
+			return t;
+		}
+
+		static Type makeBlankType(Type type) {
+			if (!type.IsVisible || type.ContainsGenericParameters) return null;
+			ConstructorInfo baseCtor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			if (baseCtor == null || !(baseCtor.IsPublic || baseCtor.IsFamily || baseCtor.IsFamilyOrAssembly)) return null;
+			if (_blankModule == null) {
+				_blankModule = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("StandInPlaceholders"), AssemblyBuilderAccess.Run).DefineDynamicModule("StandInPlaceholders");
+			}
+			string name = type.Name.Split('`')[0] + "Placeholder";
+			if (_blankModule.GetType(name) != null) name += _blankTypes.Count;
+			TypeBuilder tb = _blankModule.DefineType(name, TypeAttributes.Public | TypeAttributes.Class, type);
+			ILGenerator ctor = tb.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, Type.EmptyTypes).GetILGenerator();
+			ctor.Emit(OpCodes.Ldarg_0);
+			ctor.Emit(OpCodes.Call, baseCtor);
+			ctor.Emit(OpCodes.Ret);
+			HashSet<MethodInfo> done = new HashSet<MethodInfo>();
+			for (Type b = type; b != null && b.IsAbstract; b = b.BaseType) {
+				foreach (MethodInfo m in b.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (!m.IsAbstract || isOverridden(type, m) || !done.Add(m.GetBaseDefinition())) continue;
+					if (m.IsGenericMethodDefinition || m.IsAssembly || m.IsPrivate || m.IsFamilyAndAssembly) return null;
+					ParameterInfo[] ps = m.GetParameters();
+					Type[] pts = Array.ConvertAll(ps, p => p.ParameterType);
+					MethodAttributes access = m.IsPublic ? MethodAttributes.Public : MethodAttributes.Family;
+					MethodBuilder mb = tb.DefineMethod(m.Name, access | MethodAttributes.Virtual | MethodAttributes.HideBySig, m.ReturnType, pts);
+					ILGenerator il = mb.GetILGenerator();
+					for (int i = 0; i < ps.Length; i++) {
+						if (!ps[i].IsOut) continue;
+						il.Emit(OpCodes.Ldarg, i + 1);
+						il.Emit(OpCodes.Initobj, pts[i].GetElementType());
+					}
+					if (m.ReturnType == typeof(IEnumerator)) {
+						// a coroutine that ends at once
+						il.Emit(OpCodes.Call, typeof(Array).GetMethod("Empty").MakeGenericMethod(typeof(object)));
+						il.Emit(OpCodes.Callvirt, typeof(IEnumerable).GetMethod("GetEnumerator"));
+					} else if (m.ReturnType != typeof(void)) {
+						LocalBuilder r = il.DeclareLocal(m.ReturnType);
+						il.Emit(OpCodes.Ldloc, r);
+					}
+					il.Emit(OpCodes.Ret);
+					tb.DefineMethodOverride(mb, m);
+				}
+			}
+			return tb.CreateType();
+		}
+
+		// an abstract method that a class between it and the type already implements
+		static bool isOverridden(Type type, MethodInfo m) {
+			for (Type t = type; t != null && t != m.DeclaringType; t = t.BaseType) {
+				foreach (MethodInfo o in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (!o.IsAbstract && o.GetBaseDefinition() == m.GetBaseDefinition()) return true;
+				}
+			}
+			return false;
 		}
 	}
 }
