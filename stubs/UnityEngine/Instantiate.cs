@@ -2,8 +2,10 @@
 // Instantiate clones an object's hierarchy; each component gets the values of the fields the
 // engine serialises (public or [SerializeField], not [NonSerialized]), references into the
 // cloned hierarchy pointing into the clone. A placeholder (what Resources and asset bundles give
-// for an asset that is not here) gives any component asked of it, made on first ask, whose null
-// serialised fields get placeholders in turn (named after the field), to a bounded depth.
+// for an asset that is not here) gives any component asked of it (GetComponent,
+// GetComponentInChildren), made on first ask, whose null serialised fields get placeholders in
+// turn (named after the field), to a bounded depth. Asked for all components of a type
+// (GetComponents...), it gives those it has: a list of parts may well be empty.
 using System;
 using System.Collections;
 using System.Collections.Generic;
