@@ -55,9 +55,12 @@ namespace UnityEngine
 
 	public static class Handheld
 	{
-		// there is no screen to play on: the movie is logged and ends at once
+		// The device pauses the app while the movie plays and resumes it at the end. There is no
+		// screen to play on here: the movie is logged, the app pauses now and resumes next frame.
 		public static void PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode) {
 			StandIn.log("PlayFullScreenMovie: " + path, LogType.Log);
+			StandIn.applicationPause(true);
+			StandIn._resumeNextFrame = true;
 		}
 	}
 }

@@ -17,6 +17,7 @@ namespace UnityEngine
 		static readonly List<Object> _pendingDestroy = new List<Object>();
 		static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> _messages = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
 		static string _pendingScene;
+		internal static bool _resumeNextFrame;
 		static readonly List<KeyValuePair<string, AsyncOperation>> _pendingAdditive = new List<KeyValuePair<string, AsyncOperation>>();
 
 		// frames run so far
@@ -51,6 +52,7 @@ namespace UnityEngine
 			_coroutines.Clear();
 			_pendingScene = null;
 			_pendingAdditive.Clear();
+			_resumeNextFrame = false;
 			sceneLoaded = null;
 			frameCount = 0;
 			Time.reset();
@@ -64,6 +66,10 @@ namespace UnityEngine
 		public static void runFrame() {
 			frameCount++;
 			Time.advance();
+			if (_resumeNextFrame) {
+				_resumeNextFrame = false;
+				applicationPause(false);
+			}
 			// a server answers in real time: while a request is on the wire, frames keep its pace
 			if (WWW._pending > 0) System.Threading.Thread.Sleep(1000 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30));
 			foreach (MonoBehaviour b in _behaviours.ToArray()) {
@@ -303,6 +309,23 @@ namespace UnityEngine
 			}
 			_messages[key] = m;
 			return m;
+		}
+
+		// OnApplicationPause(pause) to the scripts of active objects
+		internal static void applicationPause(bool pause) {
+			foreach (MonoBehaviour b in _behaviours.ToArray()) {
+				if (b._destroyed || !b._awoken || !b._gameObject.activeInHierarchy) continue;
+				for (Type t = b.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
+					MethodInfo m = t.GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { typeof(bool) }, null);
+					if (m == null) continue;
+					try {
+						m.Invoke(b, new object[] { pause });
+					} catch (TargetInvocationException e) {
+						logException(e.InnerException ?? e);
+					}
+					break;
+				}
+			}
 		}
 
 		static object send(MonoBehaviour b, string message) {
