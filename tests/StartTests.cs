@@ -38,7 +38,7 @@ public class StartTests : IDisposable
 		StandIn.sceneLoaded += onScene;
 		try {
 			Application.LoadLevel("Entrance");
-			for (int frame = 0; frame < 900 && Object.FindObjectOfType<TitleController>() == null; ++frame) {
+			for (int frame = 0; frame < 900 && UnityEngine.Object.FindObjectOfType<TitleController>() == null; ++frame) {
 				StandIn.runFrame();
 				Thread.Sleep(1);
 			}
@@ -46,9 +46,9 @@ public class StartTests : IDisposable
 			StandIn.sceneLoaded -= onScene;
 		}
 		Assert.Equal(new[] { "Entrance", "Title" }, scenes);
-		Assert.NotNull(Object.FindObjectOfType<FileManager>());
-		Assert.NotNull(Object.FindObjectOfType<NetworkProcessManager>());
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<FileManager>());
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<NetworkProcessManager>());
 		Assert.Equal("Title", SingletonBaseWithGameObject<SceneManager>.getInstance().getCurSceneName());
-		Assert.NotNull(Object.FindObjectOfType<TitleScene>());
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<TitleScene>());
 	}
 }
