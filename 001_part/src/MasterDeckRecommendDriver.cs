@@ -47,7 +47,7 @@ public class MasterDeckRecommendDriver : AbstractDriver , IMasterDriver {
 
 		_recommend.Update<uint>("recommendId", delegate(string key) {
 			return uint.Parse(key);
-		}, delegate(CSVObj.Row r, CSVObj.Row h, uint key) {
+		}, delegate(CSVObj.Row h, CSVObj.Row r, uint key) {
 			var data = new MasterDeckRecommend(key);
 			data.deserializeMaster(h, r);
 			return data;
