@@ -19,6 +19,11 @@ public class ServerTests : IDisposable
 		SingletonBase<DataManager>.reset();
 		SingletonBase<ErrorManager>.reset();
 		SingletonBase<ServerSaveDataManager>.reset();
+		SingletonBaseWithGameObject<ResourceManager>.reset();
+		SingletonBaseWithGameObject<NetworkProcessManager>.reset();
+		SingletonBaseWithGameObject<MasterDataManager>.reset();
+		SingletonBaseWithGameObject<OverlayManager>.reset();
+		SingletonBaseWithGameObject<TimeManager>.reset();
 		_folder = Path.Combine(Path.GetTempPath(), "server-tests-" + Guid.NewGuid().ToString("N"));
 		StandIn.setDataFolder(_folder);
 		string url = GameServer.start();
@@ -45,17 +50,23 @@ public class ServerTests : IDisposable
 		api.successConnectCallback = (request, response) => result = true;
 		api.failConnectCallback = (request, response) => result = false;
 		api.addRequest();
-		for (int frame = 0; frame < 3000 && result == null; ++frame) {
+		return frames(() => result, api.GetType().Name);
+	}
+
+	static bool frames(Func<bool?> result, string what)
+	{
+		for (int frame = 0; frame < 3000 && result() == null; ++frame) {
 			StandIn.runFrame();
 			Thread.Sleep(2);
 		}
-		Assert.True(result.HasValue, "no answer from " + api.GetType().Name);
-		return result.Value;
+		Assert.True(result().HasValue, "no answer from " + what);
+		return result().Value;
 	}
 
 	static Auth auth { get { return SingletonBase<DataManager>.getInstance().auth.get(); } }
 
-	// system/boot, auth/create_nativetoken, the bridge's native/session and auth/create
+	// system/boot, auth/create_nativetoken, the bridge's native/session, the resource index and the
+	// masters from the download host (as TitleStartTask loads them), then auth/create
 	void createAccount()
 	{
 		Assert.True(run(new NetworkApiSystemBoot()));
@@ -64,6 +75,25 @@ public class ServerTests : IDisposable
 		bridge.uuid = Guid.NewGuid().ToString();
 		bridge.nativeToken = auth.nativeToken;
 		Assert.True(run(bridge));
+
+		SystemData system = SingletonBase<DataManager>.getInstance().system.getData();
+		bool? loaded = null;
+		SingletonBaseWithGameObject<ResourceManager>.getInstance().loadResInfo(system.svrResVer, system.svrResCrc, true, ok => loaded = ok);
+		Assert.True(frames(() => loaded, "the resource index"));
+		// the masters that a player's data is built from
+		List<DataManager.PullParam> masters = new List<DataManager.PullParam>();
+		foreach (DataManager.TYPE type in new[] {
+			DataManager.TYPE.MASTER_AVATAR, DataManager.TYPE.MASTER_LOCALE, DataManager.TYPE.MASTER_CARD, DataManager.TYPE.MASTER_ITEM,
+			DataManager.TYPE.MASTER_LOST, DataManager.TYPE.MASTER_PLAYER, DataManager.TYPE.MASTER_TUTORIAL, DataManager.TYPE.MASTER_RANKING,
+		}) {
+			DataManager.PullParam param = new DataManager.PullParam();
+			param.pullType = type;
+			masters.Add(param);
+		}
+		bool? pulled = null;
+		SingletonBase<DataManager>.getInstance().pull(ok => pulled = ok, null, masters.ToArray());
+		Assert.True(frames(() => pulled, "the masters"));
+
 		Assert.True(run(new NetworkApiAuthCreate()));
 	}
 
