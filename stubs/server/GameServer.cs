@@ -57,7 +57,7 @@ public static class GameServer
 			probe.Stop();
 		}
 		string baseUrl = "http://127.0.0.1:" + port + "/";
-		_state = new ServerState(new ServerMaster(DataBundles.root));
+		_state = new ServerState(new ServerMaster(DataBundles.root), new ServerMaster(DataBundles.root, "server"));
 		HttpListener listener = new HttpListener();
 		listener.Prefixes.Add(baseUrl);
 		listener.Start();

@@ -1,6 +1,7 @@
 // Part of the game server's stand-in (see GameServer.cs): the master tables the server shares with
 // the client, read from the project's data/master/<path>.csv (the path a master driver's
-// getResPaths() names; row 0 holds the column names).
+// getResPaths() names; row 0 holds the column names), and the server's own tables in
+// data/server/<name>.csv (the same form).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,9 +12,9 @@ public class ServerMaster
 	string _dir;
 	Dictionary<string, List<Dictionary<string, string>>> _tables = new Dictionary<string, List<Dictionary<string, string>>>();
 
-	public ServerMaster(string dataRoot)
+	public ServerMaster(string dataRoot, string folder = "master")
 	{
-		_dir = dataRoot == null ? null : Path.Combine(dataRoot, "master");
+		_dir = dataRoot == null ? null : Path.Combine(dataRoot, folder);
 	}
 
 	/// <summary>

@@ -1,9 +1,9 @@
 // Part of the game server's stand-in (see GameServer.cs): the accounts, sessions and what each API
 // path does to them. A player is kept in the shape the client reads from body.player (Player,
 // PlayerCharacter, DungeonPlay deserializeServerSave), so an answer hands out the state itself.
-// Ids come from the project's master tables (ServerMaster); rules that only the real server knows
-// (battle rewards, gacha odds, starter decks, floor layouts) are not made up: such calls answer with
-// what the request and the state allow.
+// Ids come from the project's master tables (ServerMaster), the floor layouts from its server tables
+// (data/server); rules that only the real server knows (battle rewards, gacha odds, starter decks)
+// are not made up: such calls answer with what the request and the state allow.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,6 +70,7 @@ public class ServerState
 	}
 
 	ServerMaster _master;
+	ServerMaster _server;
 	HashSet<string> _nativeTokens = new HashSet<string>();
 	List<NativeSession> _natives = new List<NativeSession>();
 	Dictionary<string, Session> _sessions = new Dictionary<string, Session>();
@@ -100,9 +101,10 @@ public class ServerState
 		}
 	}
 
-	public ServerState(ServerMaster master)
+	public ServerState(ServerMaster master, ServerMaster server)
 	{
 		_master = master;
+		_server = server;
 		_handlers = createHandlers();
 	}
 
@@ -560,7 +562,7 @@ public class ServerState
 	}
 
 	// every dungeon of the master, open through the stand-in's one period; the floor a character of
-	// this account plays is sent with it (floor layouts are the real server's: it has no points)
+	// this account plays is sent with it, its points and links as the server's tables lay them out
 	List<object> dungeonSection(Call c)
 	{
 		List<object> dungeons = new List<object>();
@@ -572,7 +574,7 @@ public class ServerState
 				Dictionary<string, object> play = dungeonPlay(ch);
 				if (play == null || num(play, "dungeonId") != dungeonId || floors.Cast<Dictionary<string, object>>().Any(f => num(f, "floorId") == num(play, "floorId"))) continue;
 				floors.Add(new Dictionary<string, object> {
-					{ "floorId", play["floorId"] }, { "timestamp", DateTime.UtcNow.ToString(TIME_FORMAT) }, { "points", new List<object>() }, { "links", new List<object>() },
+					{ "floorId", play["floorId"] }, { "timestamp", DateTime.UtcNow.ToString(TIME_FORMAT) }, { "points", floorRows("DungeonFloorPoints", dungeonId, play["floorId"]) }, { "links", floorRows("DungeonFloorLinks", dungeonId, play["floorId"]) },
 				});
 			}
 			dungeons.Add(new Dictionary<string, object> {
@@ -581,6 +583,26 @@ public class ServerState
 			});
 		}
 		return dungeons;
+	}
+
+	// a floor's points or links: each row's cells by column name, whole numbers as numbers, a point's
+	// event values ("value", '$'-separated) as a list, the rest as the text the client splits itself
+	List<object> floorRows(string table, uint dungeonId, object floorId)
+	{
+		List<object> ret = new List<object>();
+		foreach (Dictionary<string, string> row in _server.rows(table)) {
+			if (ServerMaster.toUint(row, "dungeonId") != dungeonId || ServerMaster.toUint(row, "floorId") != Convert.ToUInt32(floorId)) continue;
+			Dictionary<string, object> save = new Dictionary<string, object>();
+			foreach (KeyValuePair<string, string> cell in row) {
+				uint n;
+				if (cell.Key == "dungeonId" || cell.Key == "floorId") continue;
+				if (cell.Key == "value") save[cell.Key] = cell.Value.Split(new[] { '$' }, StringSplitOptions.RemoveEmptyEntries).Select(v => (object)uint.Parse(v)).ToList();
+				else if (uint.TryParse(cell.Value, out n)) save[cell.Key] = n;
+				else save[cell.Key] = cell.Value;
+			}
+			ret.Add(save);
+		}
+		return ret;
 	}
 
 	// a character's dungeons: open when the level requirements of MasterDungeonRequire hold (the other
