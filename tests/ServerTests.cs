@@ -81,11 +81,16 @@ public class ServerTests : IDisposable
 		SingletonBaseWithGameObject<ResourceManager>.getInstance().loadResInfo(system.svrResVer, system.svrResCrc, true, ok => loaded = ok);
 		Assert.True(frames(() => loaded, "the resource index"));
 		// the masters that a player's data is built from
+		pull(DataManager.TYPE.MASTER_AVATAR, DataManager.TYPE.MASTER_LOCALE, DataManager.TYPE.MASTER_CARD, DataManager.TYPE.MASTER_ITEM,
+			DataManager.TYPE.MASTER_LOST, DataManager.TYPE.MASTER_PLAYER, DataManager.TYPE.MASTER_TUTORIAL, DataManager.TYPE.MASTER_RANKING);
+
+		Assert.True(run(new NetworkApiAuthCreate()));
+	}
+
+	static void pull(params DataManager.TYPE[] types)
+	{
 		List<DataManager.PullParam> masters = new List<DataManager.PullParam>();
-		foreach (DataManager.TYPE type in new[] {
-			DataManager.TYPE.MASTER_AVATAR, DataManager.TYPE.MASTER_LOCALE, DataManager.TYPE.MASTER_CARD, DataManager.TYPE.MASTER_ITEM,
-			DataManager.TYPE.MASTER_LOST, DataManager.TYPE.MASTER_PLAYER, DataManager.TYPE.MASTER_TUTORIAL, DataManager.TYPE.MASTER_RANKING,
-		}) {
+		foreach (DataManager.TYPE type in types) {
 			DataManager.PullParam param = new DataManager.PullParam();
 			param.pullType = type;
 			masters.Add(param);
@@ -93,8 +98,6 @@ public class ServerTests : IDisposable
 		bool? pulled = null;
 		SingletonBase<DataManager>.getInstance().pull(ok => pulled = ok, null, masters.ToArray());
 		Assert.True(frames(() => pulled, "the masters"));
-
-		Assert.True(run(new NetworkApiAuthCreate()));
 	}
 
 	[Fact]
@@ -133,5 +136,31 @@ public class ServerTests : IDisposable
 		get.addDataType(DataManager.TYPE.PLAYER);
 		Assert.False(run(get));
 		Assert.Equal(new[] { ErrorManager.ERROR.SESSION_EXPIRED }, _errors);
+	}
+
+	// a new character enters dungeon 1: the floor comes laid out as the server's floor tables give it
+	[Fact]
+	public void aNewCharacterEntersTheDungeonOnItsFirstFloor()
+	{
+		createAccount();
+		pull(DataManager.TYPE.MASTER_DUNGEON, DataManager.TYPE.MASTER_DUNGEON_EVENT);
+		DataManager dm = SingletonBase<DataManager>.getInstance();
+		Player mine = dm.player.getMine();
+		PlayerCharacter chara = (PlayerCharacter)mine.findDisabledCharacter();
+		chara.name = "chara1";
+		NetworkApiCharacterAdd add = new NetworkApiCharacterAdd();
+		add.character = chara;
+		Assert.True(run(add));
+		mine.setCurrentCharacterId(chara.characterId);
+
+		NetworkApiDungeonEntry entry = new NetworkApiDungeonEntry();
+		entry.dungeonId = 1;
+		entry.floorId = 1;
+		entry.appearId = 1;
+		Assert.True(run(entry));
+		DungeonFloor floor = dm.dungeon.getFloor(1, 1);
+		Assert.Equal(29, floor.getAllPoints().Count);
+		Assert.Equal(29u, floor.getLink(28).toPointId);
+		Assert.Empty(_errors);
 	}
 }
