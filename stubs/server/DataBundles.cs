@@ -274,7 +274,7 @@ public static class DataBundles
 
 	// comma-separated values; a field in double quotes may hold commas, line breaks and "" for a
 	// quote; empty lines are skipped
-	static List<string[]> parseCsv(string text)
+	internal static List<string[]> parseCsv(string text)
 	{
 		List<string[]> lines = new List<string[]>();
 		List<string> fields = new List<string>();

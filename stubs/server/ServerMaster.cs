@@ -27,7 +27,7 @@ public class ServerMaster
 		ret = new List<Dictionary<string, string>>();
 		string file = _dir == null ? null : Path.Combine(_dir, path + ".csv");
 		if (file != null && File.Exists(file)) {
-			List<string[]> lines = parse(File.ReadAllText(file, Encoding.UTF8));
+			List<string[]> lines = DataBundles.parseCsv(File.ReadAllText(file, Encoding.UTF8));
 			for (int r = 1; r < lines.Count; ++r) {
 				Dictionary<string, string> row = new Dictionary<string, string>();
 				for (int c = 0; c < lines[0].Length && c < lines[r].Length; ++c) {
@@ -63,37 +63,5 @@ public class ServerMaster
 		uint ret;
 		if (row == null || !row.TryGetValue(column, out v) || !uint.TryParse(v, out ret)) return defaultValue;
 		return ret;
-	}
-
-	// comma-separated values; a field in double quotes may hold commas, line breaks and "" for a
-	// quote; blank lines are skipped
-	static List<string[]> parse(string text)
-	{
-		List<string[]> lines = new List<string[]>();
-		List<string> fields = new List<string>();
-		StringBuilder field = new StringBuilder();
-		bool quoted = false, any = false;
-		text = text.TrimStart('\uFEFF');
-		for (int i = 0; i < text.Length; ++i) {
-			char ch = text[i];
-			if (quoted) {
-				if (ch == '"' && i + 1 < text.Length && text[i + 1] == '"') { field.Append('"'); ++i; }
-				else if (ch == '"') quoted = false;
-				else field.Append(ch);
-			} else if (ch == '"') {
-				quoted = any = true;
-			} else if (ch == ',') {
-				fields.Add(field.ToString()); field.Clear();
-				any = true;
-			} else if (ch == '\n') {
-				if (any || field.Length > 0) { fields.Add(field.ToString()); lines.Add(fields.ToArray()); }
-				fields.Clear(); field.Clear();
-				any = false;
-			} else if (ch != '\r') {
-				field.Append(ch);
-			}
-		}
-		if (any || field.Length > 0) { fields.Add(field.ToString()); lines.Add(fields.ToArray()); }
-		return lines;
 	}
 }
