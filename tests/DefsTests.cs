@@ -4,7 +4,7 @@ using Xunit;
 public class DefsTests
 {
 	[Fact]
-	public void A_callers_text_name_finds_the_key_of_the_text_it_names()
+	public void aCallersTextNameFindsTheKeyOfTheTextItNames()
 	{
 		// x307 is 0x307 = 775, the title of the normal treasure box.
 		Assert.Equal("TREASURE_BOX_TITLE_NORMAL", LocaleDef.getValue((int)LocaleDef.TREASURE_BOX.x307));
@@ -14,14 +14,14 @@ public class DefsTests
 	}
 
 	[Fact]
-	public void The_sound_NONE_names_no_cue()
+	public void theSoundNoneNamesNoCue()
 	{
 		Assert.Equal(string.Empty, SoundDef.getValue((int)SoundDef.SE_COMMON.NONE));
 		Assert.Equal("SE_COMMON_CARD_SELECT_N", SoundDef.getValue((int)SoundDef.SE_COMMON.CARD_NORMAL));
 	}
 
 	[Fact]
-	public void Every_pack_kind_has_a_bundle_name_and_a_source_folder()
+	public void everyPackKindHasABundleNameAndASourceFolder()
 	{
 		// A kind missing from the tables makes getPackPath and getPackSrc throw.
 		foreach (PathDef.PACK_TYPE type in System.Enum.GetValues(typeof(PathDef.PACK_TYPE)))
