@@ -1,8 +1,9 @@
 // Stands in for the store plug-in's purchase side (AbstractBillingServer: product details,
-// purchases, receipts, restore). There is no store here, and nothing is paid: product details are
-// only those a caller has put in with setProduct, a purchase completes only where a caller (a
-// test) has put one in with setPurchase, and otherwise the store answers that the purchase was
-// cancelled. Answers go to the receiver object as the plug-in's numeric response codes, see
+// purchases, receipts, restore). There is no store here, and nothing is paid: the details of a
+// product asked for are its id as its title and description, a price of 0 and the currency code
+// XXX (no currency), a purchase completes
+// only where a caller (a test) has put one in with setPurchase, and otherwise the store answers
+// that the purchase was cancelled. Answers go to the receiver object as the plug-in's numeric response codes, see
 // AbstractBillingReceiver.
 using System.Collections.Generic;
 
@@ -15,14 +16,6 @@ public class AbstractBillingServer
 	private const int START_PURCHASING = 5;
 	private const int UPDATE_TRANSACTIONS = 6;
 
-	private class ProductInfo
-	{
-		public string title;
-		public string description;
-		public string price;
-		public string priceCurrency;
-	}
-
 	private class Purchase
 	{
 		public string receiptJson;
@@ -31,21 +24,12 @@ public class AbstractBillingServer
 	}
 
 	private static bool _started = false;
-	private static Dictionary<string, ProductInfo> _catalog = new Dictionary<string, ProductInfo>();
 	private static HashSet<string> _asked = new HashSet<string>();
 	private static HashSet<string> _requested = new HashSet<string>();
 	private static Dictionary<string, Purchase> _unfinished = new Dictionary<string, Purchase>();
 	private static string _lastReceiptJson = string.Empty;
 	private static string _lastTransactionId = string.Empty;
 	private static string _lastReceiptSignature = string.Empty;
-
-	/// <summary>
-	/// Puts a product into the store's catalog, with the details the store will give for it.
-	/// </summary>
-	public static void setProduct(string productId, string title, string description, string price, string priceCurrency)
-	{
-		_catalog[productId] = new ProductInfo() { title = title, description = description, price = price, priceCurrency = priceCurrency };
-	}
 
 	/// <summary>
 	/// Puts in a paid purchase of a product that the game has not finished yet: a buy of that
@@ -92,26 +76,22 @@ public class AbstractBillingServer
 
 	public static string getProductInfoTitle(string productId)
 	{
-		ProductInfo info = getInfo(productId);
-		return info != null ? info.title : null;
+		return _requested.Contains(productId) ? productId : null;
 	}
 
 	public static string getProductInfoDescription(string productId)
 	{
-		ProductInfo info = getInfo(productId);
-		return info != null ? info.description : null;
+		return _requested.Contains(productId) ? productId : null;
 	}
 
 	public static string getProductInfoPrice(string productId)
 	{
-		ProductInfo info = getInfo(productId);
-		return info != null ? info.price : null;
+		return _requested.Contains(productId) ? "0" : null;
 	}
 
 	public static string getProductInfoPriceCurrency(string productId)
 	{
-		ProductInfo info = getInfo(productId);
-		return info != null ? info.priceCurrency : null;
+		return _requested.Contains(productId) ? "XXX" : null;
 	}
 
 	public static void buy(string productId, string payload)
@@ -165,16 +145,6 @@ public class AbstractBillingServer
 	public static string getLastReceiptSignature()
 	{
 		return _lastReceiptSignature;
-	}
-
-	private static ProductInfo getInfo(string productId)
-	{
-		ProductInfo info;
-		if (!_requested.Contains(productId) || !_catalog.TryGetValue(productId, out info))
-		{
-			return null;
-		}
-		return info;
 	}
 
 	private static void setLast(Purchase purchase)
