@@ -1,10 +1,9 @@
 // Stands in for the store plug-in's purchase side (AbstractBillingServer: product details,
 // purchases, receipts, restore). There is no store here, and nothing is paid: the details of a
 // product asked for are its id as its title and description, a price of 0 and the currency code
-// XXX (no currency), a purchase completes
-// only where a caller (a test) has put one in with setPurchase, and otherwise the store answers
-// that the purchase was cancelled. Answers go to the receiver object as the plug-in's numeric response codes, see
-// AbstractBillingReceiver.
+// XXX (no currency); a purchase completes only where a caller (a test) has put one in with
+// setPurchase, and otherwise the store answers that the purchase was cancelled. Answers go to the
+// receiver object as the plug-in's numeric response codes, see AbstractBillingReceiver.
 using System.Collections.Generic;
 
 public class AbstractBillingServer
