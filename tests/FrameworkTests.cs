@@ -15,6 +15,9 @@ public class FrameworkTests : IDisposable
 	public FrameworkTests()
 	{
 		StandIn.reset();
+		SingletonBase<DataManager>.reset();
+		SingletonBase<ErrorManager>.reset();
+		SingletonBase<ServerSaveDataManager>.reset();
 		SingletonBaseWithGameObject<SceneManager>.reset();
 		SingletonBaseWithGameObject<FileManager>.reset();
 		SingletonBaseWithGameObject<LocalSaveDataManager>.reset();
@@ -221,6 +224,30 @@ public class FrameworkTests : IDisposable
 		var player2 = new ProbeDriver("player");
 		pull(mgr, player2);
 		Assert.Equal(500u, Convert.ToUInt32(player2.loaded["gold"]));
+	}
+
+	// the uuid file that the title reads and writes: DataManager over LocalSaveDataManager and
+	// FileManager, with the key that Auth holds
+	[Fact]
+	public void uuidFileKeepsTheGuidAcrossARestart()
+	{
+		DataManager dm = DataManager.getInstance();
+		Assert.False(LocalSaveDataManager.getInstance().isExistsSaveData(DataManager.uuidDataPath));
+		dm.uuid.uuid.generateGuid();
+		string guid = dm.uuid.uuid.guid;
+
+		bool saved = false;
+		dm.pushAndFlushUuid(() => saved = true);
+		runUntil(() => saved);
+		Assert.True(LocalSaveDataManager.getInstance().isExistsSaveData(DataManager.uuidDataPath));
+		Assert.DoesNotContain(guid, System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(DataManager.uuidDataPath)));
+
+		dm.uuid.uuid.clearGuid();
+		Assert.False(dm.uuid.uuid.isValid);
+		bool loaded = false;
+		dm.pullUuid(() => loaded = true);
+		runUntil(() => loaded);
+		Assert.Equal(guid, dm.uuid.uuid.guid);
 	}
 }
 
