@@ -38,15 +38,6 @@ public class UIPanel : UIRect
 	}
 
 	/// <summary>
-	/// Centre (x, y) and size (z, w) of the clipping region, before the clip offset.
-	/// </summary>
-	public Vector4 baseClipRegion
-	{
-		get { return mClipRange; }
-		set { mClipRange = value; }
-	}
-
-	/// <summary>
 	/// How far the clipping region is moved; a scroll view moves it against its own movement.
 	/// </summary>
 	public Vector2 clipOffset

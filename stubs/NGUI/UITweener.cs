@@ -131,11 +131,6 @@ public abstract class UITweener : MonoBehaviour
 		Play(true);
 	}
 
-	public void PlayReverse()
-	{
-		Play(false);
-	}
-
 	/// <summary>
 	/// Puts the tween back to its start for the direction it plays in, with the delay to wait again.
 	/// </summary>

@@ -48,12 +48,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public Vector3 MultiplyPoint(Vector3 p) {
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			Vector3 v = MultiplyPoint3x4(p);
-			return w != 0f && w != 1f ? v / w : v;
-		}
-
 		public Vector3 MultiplyPoint3x4(Vector3 p) {
 			return new Vector3(
 				m00 * p.x + m01 * p.y + m02 * p.z + m03,

@@ -85,8 +85,6 @@ namespace UnityEngine
 
 	public struct BoneWeight
 	{
-		public int boneIndex0;
-		public float weight0;
 	}
 
 	public class Mesh : Object
