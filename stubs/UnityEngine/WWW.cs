@@ -133,8 +133,8 @@ namespace UnityEngine
 
 		void store(string cached, uint crc) {
 			if (_error != null || _bytes == null) return;
-			if (crc != 0 && Caching.crc32(_bytes) != crc) {
-				_error = "CRC Mismatch. Provided " + crc + ", calculated " + Caching.crc32(_bytes) + " from data. Will not load AssetBundle";
+			if (crc != 0 && System.IO.Hashing.Crc32.HashToUInt32(_bytes) != crc) {
+				_error = "CRC Mismatch. Provided " + crc + ", calculated " + System.IO.Hashing.Crc32.HashToUInt32(_bytes) + " from data. Will not load AssetBundle";
 				return;
 			}
 			Directory.CreateDirectory(Path.GetDirectoryName(cached));
@@ -204,13 +204,5 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static uint crc32(byte[] data) {
-			uint crc = 0xFFFFFFFF;
-			foreach (byte b in data) {
-				crc ^= b;
-				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-			}
-			return ~crc;
-		}
 	}
 }

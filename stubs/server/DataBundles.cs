@@ -23,6 +23,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Hashing;
 using System.Linq;
 using System.Text;
 using System.Text.Json;
@@ -136,11 +137,12 @@ public static class DataBundles
 
 		// the index lists every downloaded bundle; its version follows all of them
 		List<string> external = bundles.Keys.Where(p => !inApp.Contains(p)).OrderBy(p => p, StringComparer.Ordinal).ToList();
-		uint all = 0;
+		Crc32 crcAll = new Crc32();
 		foreach (string managedPath in external) {
-			all = crc32(all, Encoding.UTF8.GetBytes(managedPath + "\n"));
-			all = crc32(all, bundles[managedPath]);
+			crcAll.Append(Encoding.UTF8.GetBytes(managedPath + "\n"));
+			crcAll.Append(bundles[managedPath]);
 		}
+		uint all = crcAll.GetCurrentHashAsUInt32();
 		int rev = (int)(all & 0x7fffffff);
 		if (rev == 0) rev = 1;
 		List<string[]> index = new List<string[]>();
@@ -149,7 +151,7 @@ public static class DataBundles
 			index.Add(new string[] {
 				key(managedPath),
 				rev.ToString(),
-				crc32(0, bundles[managedPath]).ToString(),
+				Crc32.HashToUInt32(bundles[managedPath]).ToString(),
 				terminal.Contains(managedPath) ? "1" : "0",
 			});
 		}
@@ -163,19 +165,8 @@ public static class DataBundles
 		_keys = keys;
 		_inApp = inApp;
 		_revision = rev;
-		_checkSum = crc32(0, resInfos);
+		_checkSum = Crc32.HashToUInt32(resInfos);
 		_builtRoot = root;
-	}
-
-	// CRC-32 (IEEE), continued from crc
-	static uint crc32(uint crc, byte[] data)
-	{
-		crc = ~crc;
-		foreach (byte b in data) {
-			crc ^= b;
-			for (int k = 0; k < 8; ++k) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
-		}
-		return ~crc;
 	}
 
 	// ResourceManager.createResInfoKey
