@@ -413,7 +413,7 @@ public class DungeonPointModel
                 eve.transform.SetParent(_openedObj.obj.transform, false);
                 _limitOpenObj = eve;
             }
-            else Sys.failedf("limit open effect load is failed yet.");
+            else Sys.err("limit open effect load is failed yet.");
         }
 
         // ループ用クローズエフェクト生成.

@@ -44,14 +44,6 @@ public static class Sys {
 
 
 	/// <summary>
-	/// Reports a failure the way a failed assert does.
-	/// </summary>
-	public static void failedf( string message ) {
-		SmartBeat.SmartBeat.throwError( message );
-	}
-
-
-	/// <summary>
 	/// Leaves a log line; the crash reports keep it as a breadcrumb.
 	/// </summary>
 	public static void lf( string message ) {
