@@ -46,7 +46,7 @@ public class ApiResult
 	public Dictionary<string, object> body = new Dictionary<string, object>();
 }
 
-public class ServerState
+public partial class ServerState
 {
 	const int INVITE_COUNT_MAX = 10;
 	const int DECK_COUNT_MAX = 4;	// PlayerCharacter.DECK_COUNT_MAX
