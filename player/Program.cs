@@ -33,20 +33,8 @@ public static class Program
 			else if(args[i] == "--server") server = args[++i];
 		}
 		if(data == null) data = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(data);
-		StandIn.setDataFolder(data);
-		DataBundles.writeInApp(Application.streamingAssetsPath);
-		if(server == null) server = GameServer.start(0);
-		if(!server.EndsWith("/")) server += "/";
-		NetworkConfig.URL_ROOT = server;
-		NetworkConfig.URL_CDN_ROOT = server;
-		NetworkConfig.URL_BRIDGE_ROOT = server;
-		Console.WriteLine("data " + data);
-		Console.WriteLine("server " + server);
-
 		StandIn.sceneLoaded += (string name) => { _scene = name; Console.WriteLine("scene " + name); };
-		Application.LoadLevel("Entrance");
-		frames(START_FRAMES);
+		start(data, server);
 
 		string line;
 		while((line = Console.ReadLine()) != null) {
@@ -55,7 +43,7 @@ public static class Program
 			Console.WriteLine("> " + line.Trim());
 			try {
 				if(words[0] == "wait" && words.Length == 2) frames(int.Parse(words[1]));
-				else if(words[0] == "tap" && words.Length == 2) { tap(words[1]); frames(1); }
+				else if(words[0] == "tap" && words.Length == 2) { if(!tap(words[1])) Console.WriteLine("nothing active called " + words[1]); frames(1); }
 				else if(words[0] == "show") show();
 				else Console.WriteLine("commands: tap NAME | tap Class.method | wait N | show");
 			} catch(Exception e) {
@@ -66,9 +54,27 @@ public static class Program
 		return 0;
 	}
 
+	// The engine's start: the data folder with the app's in-app bundles, the server (its stand-in
+	// on a loopback port unless one is named), the Entrance scene and its first frames.
+	public static void start(string data, string server)
+	{
+		Directory.CreateDirectory(data);
+		StandIn.setDataFolder(data);
+		DataBundles.writeInApp(Application.streamingAssetsPath);
+		if(server == null) server = GameServer.start(0);
+		if(!server.EndsWith("/")) server += "/";
+		NetworkConfig.URL_ROOT = server;
+		NetworkConfig.URL_CDN_ROOT = server;
+		NetworkConfig.URL_BRIDGE_ROOT = server;
+		Console.WriteLine("data " + data);
+		Console.WriteLine("server " + server);
+		Application.LoadLevel("Entrance");
+		frames(START_FRAMES);
+	}
+
 	// Frames at the fixed step; a short real pause each lets the network answer, as it would
 	// in the time a frame takes on a device.
-	private static void frames(int count)
+	public static void frames(int count)
 	{
 		for(int i = 0; i < count; i++) {
 			StandIn.runFrame();
@@ -81,7 +87,8 @@ public static class Program
 		return StandIn.allObjects().Where(o => o != null && o.activeInHierarchy).ToList();
 	}
 
-	private static void tap(string target)
+	// false where nothing active answers to the target
+	public static bool tap(string target)
 	{
 		int dot = target.LastIndexOf('.');
 		if(dot > 0) {
@@ -92,14 +99,14 @@ public static class Program
 					MethodInfo m = c.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
 					if(m == null) continue;
 					m.Invoke(c, null);
-					return;
+					return true;
 				}
 			}
 		} else {
 			GameObject o = active().FirstOrDefault(g => g.name == target);
-			if(o != null) { UICamera.tap(o); return; }
+			if(o != null) { UICamera.tap(o); return true; }
 		}
-		Console.WriteLine("nothing active called " + target);
+		return false;
 	}
 
 	private static void show()

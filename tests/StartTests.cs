@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -9,46 +7,23 @@ using Xunit;
 [Collection("engine")]
 public class StartTests : IDisposable
 {
-	readonly string _folder;
-
-	public StartTests()
-	{
-		StandIn.reset();
-		_folder = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
-		StandIn.setDataFolder(_folder);
-		DataBundles.writeInApp(Application.streamingAssetsPath);
-		string url = GameServer.start();
-		NetworkConfig.URL_ROOT = url;
-		NetworkConfig.URL_BRIDGE_ROOT = url;
-		NetworkConfig.URL_CDN_ROOT = url;
-	}
+	string _folder;
 
 	public void Dispose()
 	{
-		GameServer.stop();
-		StandIn.reset();
-		try { Directory.Delete(_folder, true); } catch (IOException) { }
+		Play.stop(_folder);
 	}
 
 	[Fact]
 	public void entranceCreatesTheManagersAndReachesTitle()
 	{
 		List<string> scenes = new List<string>();
-		Action<string> onScene = scenes.Add;
-		StandIn.sceneLoaded += onScene;
-		try {
-			Application.LoadLevel("Entrance");
-			for (int frame = 0; frame < 900 && UnityEngine.Object.FindObjectOfType<TitleController>() == null; ++frame) {
-				StandIn.runFrame();
-				Thread.Sleep(1);
-			}
-		} finally {
-			StandIn.sceneLoaded -= onScene;
-		}
+		_folder = Play.start(null, scenes.Add);
+		Play.until(() => Play.find<TitleController>() != null);
 		Assert.Equal(new[] { "Entrance", "Title" }, scenes);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<FileManager>());
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<NetworkProcessManager>());
-		Assert.Equal("Title", SingletonBaseWithGameObject<SceneManager>.getInstance().getCurSceneName());
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<TitleScene>());
+		Assert.Equal("Title", Play.scene());
+		Assert.NotNull(Play.find<TitleController>());
 	}
 }

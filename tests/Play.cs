@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The player's part in the tests: a fresh engine and fresh managers, then the program's own start
+// (player/Program.start) and its taps, so that a test goes the way a user goes.
+public static class Play
+{
+	// the program from Entrance, on a new data folder (or the one given, to come back to it);
+	// onScene hears each scene that the engine loads
+	public static string start(string folder = null, Action<string> onScene = null)
+	{
+		StandIn.reset();
+		foreach (Type t in typeof(Entrance).Assembly.GetTypes()) {
+			for (Type b = t.BaseType; b != null; b = b.BaseType) {
+				if (!b.IsGenericType || b.ContainsGenericParameters) continue;
+				Type d = b.GetGenericTypeDefinition();
+				if (d == typeof(SingletonBase<>) || d == typeof(SingletonBaseWithGameObject<>)) b.GetMethod("reset").Invoke(null, null);
+			}
+		}
+		if (onScene != null) StandIn.sceneLoaded += onScene;
+		if (folder == null) folder = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
+		Program.start(folder, null);
+		return folder;
+	}
+
+	public static void stop(string folder)
+	{
+		GameServer.stop();
+		StandIn.reset();
+		try { Directory.Delete(folder, true); } catch (IOException) { }
+	}
+
+	// frames until done, at most max
+	public static void until(Func<bool> done, int max = 3000)
+	{
+		for (int i = 0; i < max && !done(); ++i) Program.frames(1);
+		Assert.True(done(), "not done in " + max + " frames");
+	}
+
+	// a tap as the player gives it ("Class.method" or an object's name), then one frame
+	public static void tap(string target)
+	{
+		Assert.True(Program.tap(target), "nothing active called " + target);
+		Program.frames(1);
+	}
+
+	// the active component of that class, or null
+	public static T find<T>() where T : Component
+	{
+		return StandIn.allObjects().Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+	}
+
+	public static string scene()
+	{
+		return SingletonBaseWithGameObject<SceneManager>.getInstance().getCurSceneName();
+	}
+}
