@@ -143,7 +143,8 @@ public class ServerTests : IDisposable
 	public void aNewCharacterEntersTheDungeonOnItsFirstFloor()
 	{
 		createAccount();
-		pull(DataManager.TYPE.MASTER_DUNGEON, DataManager.TYPE.MASTER_DUNGEON_EVENT);
+		pull(DataManager.TYPE.MASTER_DUNGEON, DataManager.TYPE.MASTER_DUNGEON_EVENT, DataManager.TYPE.MASTER_TREASURE_BOX, DataManager.TYPE.MASTER_ENEMY,
+			DataManager.TYPE.MASTER_CONDITION, DataManager.TYPE.MASTER_CONDITION_SPEC);
 		DataManager dm = SingletonBase<DataManager>.getInstance();
 		Player mine = dm.player.getMine();
 		PlayerCharacter chara = (PlayerCharacter)mine.findDisabledCharacter();
