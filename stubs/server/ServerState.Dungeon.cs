@@ -26,10 +26,15 @@ public partial class ServerState
 	const uint EVENT_LUCK_DOWN = 10;
 	const uint EVENT_CURE = 11;
 	const uint EVENT_SHORTEN_RELOAD = 25;
-	// the events that NetworkApiDungeonEventCondition reports: the traps and seals of DungeonEventDebuff
-	// and the areas of DungeonEventBuff (DungeonEventFactory)
-	static readonly HashSet<uint> CONDITION_EVENTS = new HashSet<uint> {
-		4, 5, 12, 13, 14, 15, 16, 17, 18, 19, 20, 22, 26, 27, 28, 29, 30, 31, 32, 33, 34, 35, 36, 37, 38, 39,
+	// the events that NetworkApiDungeonEventCondition reports, each with the condition it gives
+	// (AbstractUnit.CONDITION): the traps and seals of DungeonEventDebuff, named after their condition,
+	// and the areas of DungeonEventBuff (its EVENT table); the condition's values are the event's
+	static readonly Dictionary<uint, uint> CONDITION_EVENTS = new Dictionary<uint, uint> {
+		{ 4, 3 }, { 5, 4 }, { 12, 1 }, { 13, 2 }, { 14, 5 }, { 15, 10 }, { 16, 11 }, { 17, 12 }, { 18, 13 }, { 19, 14 }, { 20, 15 },	// WEAK .. CONSTRAINT
+		{ 36, 6 }, { 37, 7 }, { 38, 8 }, { 39, 9 },		// LESSER_GOOD_LUCK, BAD_LUCK, CALAMITY, AROUND_HEAVEN
+		{ 40, 16 }, { 41, 17 }, { 42, 18 }, { 43, 19 },	// SEAL_ITEM, SEAL_ASSIST, SEAL_RELOAD, SEAL_EXIT
+		{ 45, 39 }, { 46, 40 }, { 47, 41 }, { 48, 42 }, { 49, 43 },	// SEAL_ATTR_FIRE .. SEAL_ATTR_WIND
+		{ 22, 27 }, { 26, 28 }, { 27, 22 }, { 28, 23 }, { 29, 24 }, { 30, 25 }, { 31, 26 }, { 32, 20 }, { 33, 21 }, { 34, 29 }, { 35, 30 },	// HEAL_HP_TURN .. DOWN_DAMAGE
 	};
 	const int ENEMY_APPEAR_ID = 40;	// DungeonPoint.ENEMY_PARAM_ID.APPEAR_ID
 	const int ENEMY_LEVEL = 39;		// DungeonPoint.ENEMY_PARAM_ID.LEVEL
@@ -134,9 +139,12 @@ public partial class ServerState
 		h[A + "dungeon/event_survey"] = c => atEvent(c, EVENT_SURVEY, (ch, play, point) => { point["eventEnabled"] = false; return dungeonAnswer(c, false); });
 		foreach (string path in new[] { "event_condition", "event_buff_area", "event_debuff_trap" }) {
 			h[A + "dungeon/" + path] = c => atEvent(c, 0, (ch, play, point) => {
-				if (!CONDITION_EVENTS.Contains(num(point, "eventId"))) return error(GameServer.ERROR_INVALID_ARGUMENT, "no condition event there");
+				uint condition;
+				if (!CONDITION_EVENTS.TryGetValue(num(point, "eventId"), out condition)) return error(GameServer.ERROR_INVALID_ARGUMENT, "no condition event there");
+				// the condition the event gives (AbstractUnit "enabledConditions"); the client keeps its turns
+				Dictionary<string, object> given = new Dictionary<string, object> { { "type", condition }, { "values", string.Join(",", eventValues(point)) } };
 				point["eventEnabled"] = false;
-				return dungeonAnswer(c, false);
+				return dungeonAnswer(c, false, copy => copy["enabledConditions"] = new List<object> { given });
 			});
 		}
 
@@ -268,6 +276,10 @@ public partial class ServerState
 				{ "pointId", row["pointId"] }, { "attr", row.ContainsKey("attr") ? row["attr"] : 0u }, { "eventId", row["eventId"] },
 				{ "eventValues", row["value"] }, { "eventEnabled", true },
 			};
+			uint condition;
+			if (CONDITION_EVENTS.TryGetValue(num(point, "eventId"), out condition)) {
+				point["eventParam"] = JsonSerializer.Serialize(new Dictionary<string, object> { { "condition", condition }, { "values", eventValues(point) } });
+			}
 			if (num(point, "eventId") == EVENT_TREASURE_BOX) {
 				Dictionary<string, string> box = _master.find("TreasureBox/MasterTreasureBox", "type", eventValues(point).DefaultIfEmpty(0u).First().ToString());
 				List<uint> values = eventValues(point);
@@ -467,19 +479,21 @@ public partial class ServerState
 	}
 
 	// a dungeon request's answer: the player and the dungeons; the current character's hp, exp and
-	// luck only where the request set them
-	ApiResult dungeonAnswer(Call c, bool status)
+	// luck only where the request set them, and what else the request gave it (extra)
+	ApiResult dungeonAnswer(Call c, bool status, Action<Dictionary<string, object>> extra = null)
 	{
 		ApiResult r = sections(c, "player", "dungeon");
-		if (status) return r;
 		Dictionary<string, object> player = new Dictionary<string, object>(c.account.player);
 		string code = c.get("cccode");
 		player["characters"] = chars(c.account.player).Cast<Dictionary<string, object>>().Select(ch => {
 			if ((string)ch["characterCode"] != code) return (object)ch;
 			Dictionary<string, object> copy = new Dictionary<string, object>(ch);
-			copy.Remove("hp");
-			copy.Remove("exp");
-			copy.Remove("luck");
+			if (!status) {
+				copy.Remove("hp");
+				copy.Remove("exp");
+				copy.Remove("luck");
+			}
+			if (extra != null) extra(copy);
 			return copy;
 		}).ToList();
 		r.body["player"] = new List<object> { player };
