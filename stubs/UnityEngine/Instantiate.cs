@@ -4,8 +4,10 @@
 // cloned hierarchy pointing into the clone. A placeholder (what Resources and asset bundles give
 // for an asset that is not here) gives any component asked of it (GetComponent,
 // GetComponentInChildren), made on first ask, whose null serialised fields get placeholders in
-// turn (named after the field), to a bounded depth. Asked for all components of a type
-// (GetComponents...), it gives those it has: a list of parts may well be empty.
+// turn (named after the field), to a bounded depth; asked for an abstract class or an interface,
+// it gives the game's class named as the prefab where that class fits, else a blank class. Asked
+// for all components of a type (GetComponents...), it gives those it has: a list of parts may well
+// be empty. The entries of data/layouts.txt (Layouts.cs) apply to each component made.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -148,13 +150,23 @@ namespace UnityEngine
 
 		// the component asked of a placeholder, made now; null for an ordinary object
 		internal static Component placeholderComponent(GameObject go, Type type) {
-			if (go._placeholderDepth < 0 || go._destroyed || !typeof(Component).IsAssignableFrom(type)) return null;
-			if (type.IsAbstract) type = blankType(type);
-			if (type == null || type.IsInterface || type.ContainsGenericParameters) return null;
+			if (go._placeholderDepth < 0 || go._destroyed) return null;
+			if (type.IsAbstract || type.IsInterface) type = prefabType(go, type) ?? (type.IsInterface ? null : blankType(type));
+			if (type == null || !typeof(Component).IsAssignableFrom(type) || type.ContainsGenericParameters) return null;
 			Component c = createComponent(go, type);
 			fillPlaceholders(c, go, go._placeholderDepth);
+			applyLayout(c);
 			awake(c);
 			return c;
+		}
+
+		// the game's class named as the prefab (the last part of its path), where it fits the type asked
+		static Type prefabType(GameObject go, Type type) {
+			string name = go.name;
+			while (name.EndsWith("(Clone)")) name = name.Substring(0, name.Length - "(Clone)".Length);
+			Type t = findType(name.Substring(name.LastIndexOf('/') + 1));
+			if (t == null || t.IsAbstract || !type.IsAssignableFrom(t) || !typeof(Component).IsAssignableFrom(t)) return null;
+			return t;
 		}
 
 		// the null serialised fields as the engine's loading leaves them: strings empty, arrays and
@@ -215,8 +227,8 @@ namespace UnityEngine
 		static readonly Dictionary<Type, Type> _blankTypes = new Dictionary<Type, Type>();
 		static ModuleBuilder _blankModule;
 
-		// A prefab that is not here does not tell which class its component of an abstract type
-		// had: a placeholder gives a blank class made at run time, "<Type>Placeholder", whose
+		// Where no class of the game is named as the prefab, a placeholder asked for an abstract
+		// type gives a blank class made at run time, "<Type>Placeholder", whose
 		// abstract members do nothing and return defaults (a coroutine that ends at once). Null
 		// where none can be made.
 		static Type blankType(Type type) {

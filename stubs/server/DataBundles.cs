@@ -12,7 +12,8 @@
 //                              class with no fields set
 //   data/assets.txt            single resources (managed paths, one a line) whose bundle holds only
 //                              a blank placeholder, or with " <type>" an empty asset of that type as
-//                              its main asset (e.g. a BGM saved to the device, ErrorMessages)
+//                              its main asset (e.g. a BGM saved to the device, ErrorMessages);
+//                              data/assets/<path>.json, where there is one, holds its fields
 //   data/inapp.txt             the managed paths shipped in the app (StreamingAssets/Internal/jn/);
 //                              every other bundle is downloaded and listed in the resource index
 // The resource index "_resInfos" is a HeaderCSVObj with the columns key (the managed path with "/"
@@ -127,7 +128,10 @@ public static class DataBundles
 				string managedPath = line;
 				string type = typeOf(ref managedPath);
 				if (type != null) {
-					bundles[managedPath] = bundle(assetName(managedPath), new KeyValuePair<string, KeyValuePair<string, byte[]>>[] { emptyAsset(assetName(managedPath), type) });
+					KeyValuePair<string, KeyValuePair<string, byte[]>> asset = emptyAsset(assetName(managedPath), type);
+					string fields = Path.Combine(root, "assets", managedPath + ".json");
+					if (File.Exists(fields)) asset = new KeyValuePair<string, KeyValuePair<string, byte[]>>(asset.Key, new KeyValuePair<string, byte[]>(type, File.ReadAllBytes(fields)));
+					bundles[managedPath] = bundle(assetName(managedPath), new KeyValuePair<string, KeyValuePair<string, byte[]>>[] { asset });
 				} else {
 					bundles[managedPath] = bundle(null, new KeyValuePair<string, KeyValuePair<string, byte[]>>[0]);
 				}
