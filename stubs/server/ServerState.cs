@@ -2,7 +2,7 @@
 // path does to them. A player is kept in the shape the client reads from body.player (Player,
 // PlayerCharacter, DungeonPlay deserializeServerSave), so an answer hands out the state itself.
 // Ids come from the project's master tables (ServerMaster), the floor layouts from its server tables
-// (data/server); rules that only the real server knows (battle rewards, gacha odds, starter decks)
+// (data/server); rules that only the real server knows (battle rewards, starter decks)
 // are not made up: such calls answer with what the request and the state allow.
 using System;
 using System.Collections.Generic;
@@ -214,15 +214,15 @@ public partial class ServerState
 		h[A + "character/set_class"] = c => {
 			Dictionary<string, object> ch = current(c);
 			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
-			uint classId = c.getUint("class_id"), grade = c.getUint("class_grade");
-			if (!list(ch, "classes").Cast<Dictionary<string, object>>().Any(k => num(k, "classId") == classId && num(k, "classGrade") == grade)) {
-				return error(GameServer.ERROR_INVALID_ARGUMENT, "class not possessed");
-			}
+			uint classId = c.getUint("class_id"), grade = c.getUint("class_grade"), pattern = c.getUint("class_pattern");
+			Dictionary<string, object> held = list(ch, "classes").Cast<Dictionary<string, object>>().FirstOrDefault(k => num(k, "classId") == classId && num(k, "classGrade") == grade && num(k, "classPattern") == pattern);
+			if (held == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "class not possessed");
 			Dictionary<string, object> avatar = (Dictionary<string, object>)ch["avatar"];
 			avatar["classId"] = classId;
 			avatar["classGrade"] = grade;
-			avatar["classPattern"] = c.getUint("class_pattern");
+			avatar["classPattern"] = pattern;
 			avatar["classSeason"] = c.getUint("season");
+			avatar["classRank"] = num(held, "rank");
 			if (c.get("accessories") != null) avatar["accessories"] = c.get("accessories");
 			return sections(c, "player");
 		};
@@ -299,7 +299,7 @@ public partial class ServerState
 			return sections(c, "player");
 		};
 		h[A + "gacha/entry"] = c => sections(c, "gacha", "banner");
-		h[A + "gacha/execute"] = c => error(GameServer.ERROR_INVALID_ARGUMENT, "no such gacha");
+		h[A + "gacha/execute"] = executeGacha;
 		h[A + "lost/update_completed"] = c => {
 			foreach (Dictionary<string, string> series in _master.rows("Lost/MasterSeries")) {
 				uint seriesId = ServerMaster.toUint(series, "seriesId");
@@ -557,7 +557,7 @@ public partial class ServerState
 		case "news": r.body["news"] = new List<object>(); break;
 		case "system": r.body["system"] = new Dictionary<string, object>(); break;
 		case "banner": r.body["banner"] = new Dictionary<string, object> { { "bannerList", new List<object>() }, { "bannerDetails", new List<object>() } }; break;
-		case "gacha": r.body["gacha"] = new Dictionary<string, object> { { "gachaList", new List<object>() } }; break;
+		case "gacha": r.body["gacha"] = new Dictionary<string, object> { { "gachaList", gachaList(c.account) } }; break;
 		}
 	}
 
