@@ -37,6 +37,7 @@ public class Account
 	public Dictionary<string, object> player;
 	public uint nextUid = 1;
 	public uint nextGiftId = 1;
+	public List<string> serialCodes = new List<string>();
 }
 
 public class ApiResult
@@ -53,7 +54,6 @@ public partial class ServerState
 	const int CHARACTER_COUNT_MAX = 5;	// Player's character slots
 	const string TIME_FORMAT = "yyyy-MM-dd HH:mm:ss";
 	const int PERIOD_DAYS = 30;	// the one period the stand-in runs its dungeons and ranking season over
-	const uint SEASON = 1;
 	const uint APPEAR_ID = 1;
 	const uint REQUIRE_LEVEL = 1;	// AbstractMasterDungeonRequire.REQUIRE_TYPE.LEVEL
 
@@ -172,9 +172,6 @@ public partial class ServerState
 			return r;
 		};
 		h[A + "session/keep_alive"] = c => ok();
-		h[A + "news/get_list"] = c => answer("news", new List<object>());
-		h[A + "news/get_detail"] = c => error(GameServer.ERROR_INVALID_ARGUMENT, "no such news");
-		h[A + "banner/get_detail"] = c => error(GameServer.ERROR_INVALID_ARGUMENT, "no such banner");
 		h[A + "world_map/entry"] = c => sections(c, "player", "dungeon", "ranking", "banner");
 		h[A + "world_map/delete_master_medal"] = c => {
 			items(c).RemoveAll(i => effectType(num((Dictionary<string, object>)i, "itemId")) == 7);	// MasterItem.EFFECT_TYPE.MASTER_MEDAL
@@ -206,8 +203,6 @@ public partial class ServerState
 			list((Dictionary<string, object>)rankings[0], "ranks").RemoveAll(k => num((Dictionary<string, object>)k, "rank") < start || num((Dictionary<string, object>)k, "rank") > end);
 			return answer("ranking", new List<object> { season });
 		};
-		// the stand-in's one season never ends, so no ranking is fixed
-		h[A + "ranking/get_fixed"] = c => error(GameServer.ERROR_INVALID_ARGUMENT, "no fixed ranking");
 
 		// --- characters, decks, cards, items, gifts ---
 		h[A + "character/add"] = addCharacter;
@@ -294,6 +289,7 @@ public partial class ServerState
 			Dictionary<string, object> gift = findGift(c, c.getUint("gift_id"));
 			Dictionary<string, object> ch = current(c);
 			if (gift == null || ch == null || num(gift, "received") != 0 || num(gift, "contentType") != 2) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such gift");
+			if (!offersClass(gift, c.getUint("class_id"), c.getUint("grade"), c.getUint("pattern"))) return error(GameServer.ERROR_INVALID_ARGUMENT, "class not offered");
 			addClass(ch, c.getUint("class_id"), c.getUint("grade"), c.getUint("pattern"));
 			gift["received"] = 1u;
 			return sections(c, "player");
@@ -318,7 +314,6 @@ public partial class ServerState
 			}
 			return sections(c, "player");
 		};
-		h[A + "serial_code/receive"] = c => error(201, "invalid serial code");	// the stand-in hands out no serial codes
 
 		// --- shop ---
 		h[A + "shop/update"] = c => sections(c, "player");
@@ -444,6 +439,7 @@ public partial class ServerState
 			? sections(c, "player", "dungeon") : error(108, "no hero dungeon");
 		h[A + "hero_dungeon/public_viewing_exit"] = c => sections(c, "player");
 		h[A + "hero_dungeon/finish"] = c => leaveDungeon(c, false);
+		addHubHandlers(h);
 		return h;
 	}
 
@@ -549,14 +545,14 @@ public partial class ServerState
 		switch (name) {
 		case "auth": r.body["auth"] = authSection(c.session); break;
 		case "player":
-			foreach (Dictionary<string, object> ch in chars(c.account.player)) openDungeons(ch);
+			foreach (Dictionary<string, object> ch in chars(c.account.player)) { openDungeons(ch); setFixedRankings(ch); }
 			r.body["player"] = new List<object> { c.account.player };
 			break;
 		case "dungeon": r.body["dungeon"] = dungeonSection(c); break;
-		case "ranking": r.body["ranking"] = new List<object> { rankingSeason() }; break;
-		case "news": r.body["news"] = new List<object>(); break;
+		case "ranking": r.body["ranking"] = rankingSection(); break;
+		case "news": r.body["news"] = newsSection(); break;
 		case "system": r.body["system"] = new Dictionary<string, object>(); break;
-		case "banner": r.body["banner"] = new Dictionary<string, object> { { "bannerList", new List<object>() }, { "bannerDetails", new List<object>() } }; break;
+		case "banner": r.body["banner"] = bannerSection(); break;
 		case "gacha": r.body["gacha"] = new Dictionary<string, object> { { "gachaList", new List<object>() } }; break;
 		}
 	}
@@ -643,8 +639,8 @@ public partial class ServerState
 			rankings.Add(new Dictionary<string, object> { { "rankingId", rankingId }, { "ranks", ranks }, { "joined", (uint)ordered.Count } });
 		}
 		return new Dictionary<string, object> {
-			{ "season", SEASON }, { "startTime", periodStart.ToString(TIME_FORMAT) }, { "endTime", periodEnd.ToString(TIME_FORMAT) },
-			{ "fixed", false }, { "rankings", rankings }, { "rankHighests", new List<object>() },
+			{ "season", currentSeason }, { "startTime", periodStart.ToString(TIME_FORMAT) }, { "endTime", periodEnd.ToString(TIME_FORMAT) },
+			{ "fixed", false }, { "rankings", rankings }, { "rankHighests", rankHighests() },
 		};
 	}
 
