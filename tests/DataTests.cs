@@ -195,7 +195,7 @@ public class DataTests : IDisposable
 		Assert.True(File.Exists(Application.persistentDataPath + "/" + PathDef.getPath(PathDef.TYPE.SOUND_BGM) + "TITLE.bin"));
 		DataManager dm = SingletonBase<DataManager>.getInstance();
 		Assert.Equal(csvRows("Item/MasterItem")[0]["name"], dm.masterItem.get(1).name);
-		Assert.Equal(csvRows("Avatar/MasterClass").Count, dm.masterAvatar.getFirstRankers().Count);
+		Assert.Equal(csvRows("Avatar/MasterClass").Count(r => r["grade"] == "1" && r["pattern"] == "1"), dm.masterAvatar.getFirstRankers().Count);
 		Assert.Equal("COMMON_ALL", dm.masterLocale.get("COMMON_ALL").msg);
 	}
 }
