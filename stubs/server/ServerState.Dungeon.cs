@@ -500,6 +500,17 @@ public partial class ServerState
 		return r;
 	}
 
+	// tutorial/sub_hp: a tutorial step's damage, which leaves the character alive (TutorialEventTask,
+	// ACTION.SUB_HP); the client takes it off its own hp
+	ApiResult subHp(Call c)
+	{
+		Dictionary<string, object> ch = current(c);
+		if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
+		uint hp = num(ch, "hp"), value = c.getUint("value");
+		ch["hp"] = hp <= value ? Math.Min(hp, 1u) : hp - value;
+		return dungeonAnswer(c, false);
+	}
+
 	// ------------------------------------------------------------
 	// dungeon play
 	static Dictionary<string, object> dungeonPlay(Dictionary<string, object> ch)

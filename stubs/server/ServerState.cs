@@ -357,7 +357,7 @@ public partial class ServerState
 		// --- tutorial ---
 		h[A + "tutorial/up_tutorial"] = c => { setTutorial(c.account.player, c.getUint("tutorial")); return sections(c, "player"); };
 		h[A + "tutorial/add_luck_max"] = c => changeCurrent(c, ch => ch["luckMax"] = num(ch, "luckMax") + c.getUint("value"));
-		h[A + "tutorial/sub_hp"] = c => changeCurrent(c, ch => ch["hp"] = num(ch, "hp") - Math.Min(num(ch, "hp"), c.getUint("value")));
+		h[A + "tutorial/sub_hp"] = subHp;
 
 		addDungeonHandlers(h);
 		addHubHandlers(h);
