@@ -47,10 +47,10 @@ public static class Play
 		Program.frames(1);
 	}
 
-	// the active component of that class, or null
+	// the active component of that class, or null (GetComponents: a placeholder would make one on GetComponent)
 	public static T find<T>() where T : Component
 	{
-		return StandIn.allObjects().Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+		return StandIn.allObjects().Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<T>()).FirstOrDefault();
 	}
 
 	public static string scene()

@@ -84,7 +84,8 @@ namespace UnityEngine
 				o = read(assetName, entry.Key, entry.Value);
 			}
 			if (o == null || !type.IsInstanceOfType(o)) {
-				o = StandIn.placeholderAsset(type == typeof(Object) ? typeof(GameObject) : type, assetName, 0);
+				// named as the engine names an asset: the last part of its path
+				o = StandIn.placeholderAsset(type == typeof(Object) ? typeof(GameObject) : type, assetName.Substring(assetName.LastIndexOf('/') + 1), 0);
 			}
 			_loaded[assetName] = o;
 			return o;

@@ -154,8 +154,8 @@ namespace UnityEngine
 			if (type.IsAbstract || type.IsInterface) type = prefabType(go, type) ?? (type.IsInterface ? null : blankType(type));
 			if (type == null || !typeof(Component).IsAssignableFrom(type) || type.ContainsGenericParameters) return null;
 			Component c = createComponent(go, type);
-			fillPlaceholders(c, go, go._placeholderDepth);
 			applyLayout(c);
+			fillPlaceholders(c, go, go._placeholderDepth);
 			awake(c);
 			return c;
 		}

@@ -1,11 +1,12 @@
 // Stand-in for the Unity engine: what the screens' layouts (scenes and prefabs, not in the repo)
 // hold that the code needs to open a screen, read from the plain file data/layouts.txt and applied
-// when a placeholder component is made (a scene's root, a prefab's part). One entry a line, '#'
-// starts a comment:
+// when a placeholder component is made (a scene's root, a prefab's part, a part's parameter),
+// before its other fields get placeholders. One entry a line, '#' starts a comment:
 //     <Class>.<field>[.<field>...] <value>...   that serialised field of a placeholder Class (or of
 //         a subclass), reached through the fields before it, gets: a class name -> the component of
-//         that class on the field's object or the nearest above it (a PrefabLoader's owner); paths
-//         -> a list of create params, one a path (its _path, and a blank attach point)
+//         that class on the field's object or the nearest above it (a part's root, a loader's
+//         owner); paths -> a list of create params, one a path (its _path, a blank attach point,
+//         and with ":<ParamClass>" after the path a parameter of that class)
 //     <Class> <Component>...                    a placeholder Class's object holds these too
 using System;
 using System.Collections.Generic;
@@ -43,7 +44,7 @@ namespace UnityEngine
 			return _layouts;
 		}
 
-		// the layout's entries for a placeholder component just made
+		// the layout's entries for a placeholder component just made, before its other fields are filled
 		static void applyLayout(Component c) {
 			foreach (string[] entry in layouts()) {
 				string[] fields = entry[0].Split('.');
@@ -57,16 +58,21 @@ namespace UnityEngine
 					continue;
 				}
 				object target = c;
-				for (int i = 1; i < fields.Length - 1 && target != null; i++) {
-					FieldInfo via = layoutField(target, fields[i]);
-					target = via == null ? null : via.GetValue(target);
+				GameObject holder = c.gameObject;
+				FieldInfo f = null;
+				for (int i = 1; i < fields.Length && target != null; i++) {
+					f = layoutField(target, fields[i]);
+					if (f == null || i == fields.Length - 1) break;
+					// a field on the way: as the placeholder would have it
+					if (f.GetValue(target) == null) f.SetValue(target, blankValue(f.FieldType, f.Name, holder, holder._placeholderDepth));
+					target = f.GetValue(target);
+					if (target is Component) holder = ((Component)target).gameObject;
 				}
-				FieldInfo f = target == null ? null : layoutField(target, fields[fields.Length - 1]);
-				if (f == null) {
+				if (f == null || target == null) {
 					log("Layout entry " + entry[0] + " does not reach a field", LogType.Warning);
 					continue;
 				}
-				f.SetValue(target, layoutValue(f.FieldType, entry, target is Component ? ((Component)target).gameObject : c.gameObject));
+				f.SetValue(target, layoutValue(f.FieldType, entry, holder));
 			}
 		}
 
@@ -83,7 +89,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		// a component on the object or above it, or the list of create params for the paths
+		// a component on the object or above it, or the list of create params for the parts
 		static object layoutValue(Type type, string[] entry, GameObject holder) {
 			if (!type.IsArray) {
 				Type t = layoutType(entry[1]);
@@ -97,10 +103,19 @@ namespace UnityEngine
 			Type elem = type.GetElementType();
 			Array list = Array.CreateInstance(elem, entry.Length - 1);
 			for (int i = 1; i < entry.Length; i++) {
+				string[] part = entry[i].Split(':');
 				object p = Activator.CreateInstance(elem, true);
+				elem.GetField("_path", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p, part[0]);
+				Type paramType = part.Length > 1 ? layoutType(part[1]) : null;
+				if (paramType != null) {
+					// the part's parameter: a component of that class on an object of the layout
+					object param = blankValue(paramType, part[1], holder, 0);
+					foreach (FieldInfo pf in serializedFields(elem)) {
+						if (pf.FieldType.IsAssignableFrom(paramType)) pf.SetValue(p, param);
+					}
+				}
 				// the attach point is an object of the layout: its placeholders start afresh
 				fillPlaceholders(p, holder, 0);
-				elem.GetField("_path", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(p, entry[i]);
 				list.SetValue(p, i - 1);
 			}
 			return list;
