@@ -2,7 +2,7 @@
 // path does to them. A player is kept in the shape the client reads from body.player (Player,
 // PlayerCharacter, DungeonPlay deserializeServerSave), so an answer hands out the state itself.
 // Ids come from the project's master tables (ServerMaster), the floor layouts from its server tables
-// (data/server); rules that only the real server knows (battle rewards, gacha odds, starter decks)
+// (data/server); rules that only the real server knows (battle rewards, starter decks)
 // are not made up: such calls answer with what the request and the state allow.
 using System;
 using System.Collections.Generic;
@@ -37,6 +37,7 @@ public class Account
 	public Dictionary<string, object> player;
 	public uint nextUid = 1;
 	public uint nextGiftId = 1;
+	public List<string> serialCodes = new List<string>();
 }
 
 public class ApiResult
@@ -53,7 +54,6 @@ public partial class ServerState
 	const int CHARACTER_COUNT_MAX = 5;	// Player's character slots
 	const string TIME_FORMAT = "yyyy-MM-dd HH:mm:ss";
 	const int PERIOD_DAYS = 30;	// the one period the stand-in runs its dungeons and ranking season over
-	const uint SEASON = 1;
 	const uint APPEAR_ID = 1;
 	const uint REQUIRE_LEVEL = 1;	// AbstractMasterDungeonRequire.REQUIRE_TYPE.LEVEL
 
@@ -172,9 +172,6 @@ public partial class ServerState
 			return r;
 		};
 		h[A + "session/keep_alive"] = c => ok();
-		h[A + "news/get_list"] = c => answer("news", new List<object>());
-		h[A + "news/get_detail"] = c => error(GameServer.ERROR_INVALID_ARGUMENT, "no such news");
-		h[A + "banner/get_detail"] = c => error(GameServer.ERROR_INVALID_ARGUMENT, "no such banner");
 		h[A + "world_map/entry"] = c => sections(c, "player", "dungeon", "ranking", "banner");
 		h[A + "world_map/delete_master_medal"] = c => {
 			items(c).RemoveAll(i => effectType(num((Dictionary<string, object>)i, "itemId")) == 7);	// MasterItem.EFFECT_TYPE.MASTER_MEDAL
@@ -189,7 +186,7 @@ public partial class ServerState
 			return r;
 		};
 		h[A + "rankers_union_base/entry_ranking_board"] = c => sections(c, "ranking");
-		h[A + "rankers_union_base/receive_medal"] = c => sections(c, "player", "ranking");
+		h[A + "rankers_union_base/receive_medal"] = receiveMedal;
 		h[A + "rankers_union_base/recover"] = c => {
 			Dictionary<string, object> ch = current(c);
 			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
@@ -206,23 +203,21 @@ public partial class ServerState
 			list((Dictionary<string, object>)rankings[0], "ranks").RemoveAll(k => num((Dictionary<string, object>)k, "rank") < start || num((Dictionary<string, object>)k, "rank") > end);
 			return answer("ranking", new List<object> { season });
 		};
-		// the stand-in's one season never ends, so no ranking is fixed
-		h[A + "ranking/get_fixed"] = c => error(GameServer.ERROR_INVALID_ARGUMENT, "no fixed ranking");
 
 		// --- characters, decks, cards, items, gifts ---
 		h[A + "character/add"] = addCharacter;
 		h[A + "character/set_class"] = c => {
 			Dictionary<string, object> ch = current(c);
 			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
-			uint classId = c.getUint("class_id"), grade = c.getUint("class_grade");
-			if (!list(ch, "classes").Cast<Dictionary<string, object>>().Any(k => num(k, "classId") == classId && num(k, "classGrade") == grade)) {
-				return error(GameServer.ERROR_INVALID_ARGUMENT, "class not possessed");
-			}
+			uint classId = c.getUint("class_id"), grade = c.getUint("class_grade"), pattern = c.getUint("class_pattern");
+			Dictionary<string, object> held = list(ch, "classes").Cast<Dictionary<string, object>>().FirstOrDefault(k => num(k, "classId") == classId && num(k, "classGrade") == grade && num(k, "classPattern") == pattern);
+			if (held == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "class not possessed");
 			Dictionary<string, object> avatar = (Dictionary<string, object>)ch["avatar"];
 			avatar["classId"] = classId;
 			avatar["classGrade"] = grade;
-			avatar["classPattern"] = c.getUint("class_pattern");
+			avatar["classPattern"] = pattern;
 			avatar["classSeason"] = c.getUint("season");
+			avatar["classRank"] = num(held, "rank");
 			if (c.get("accessories") != null) avatar["accessories"] = c.get("accessories");
 			return sections(c, "player");
 		};
@@ -294,12 +289,13 @@ public partial class ServerState
 			Dictionary<string, object> gift = findGift(c, c.getUint("gift_id"));
 			Dictionary<string, object> ch = current(c);
 			if (gift == null || ch == null || num(gift, "received") != 0 || num(gift, "contentType") != 2) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such gift");
+			if (!offersClass(gift, c.getUint("class_id"), c.getUint("grade"), c.getUint("pattern"))) return error(GameServer.ERROR_INVALID_ARGUMENT, "class not offered");
 			addClass(ch, c.getUint("class_id"), c.getUint("grade"), c.getUint("pattern"));
 			gift["received"] = 1u;
 			return sections(c, "player");
 		};
 		h[A + "gacha/entry"] = c => sections(c, "gacha", "banner");
-		h[A + "gacha/execute"] = c => error(GameServer.ERROR_INVALID_ARGUMENT, "no such gacha");
+		h[A + "gacha/execute"] = executeGacha;
 		h[A + "lost/update_completed"] = c => {
 			foreach (Dictionary<string, string> series in _master.rows("Lost/MasterSeries")) {
 				uint seriesId = ServerMaster.toUint(series, "seriesId");
@@ -318,7 +314,6 @@ public partial class ServerState
 			}
 			return sections(c, "player");
 		};
-		h[A + "serial_code/receive"] = c => error(201, "invalid serial code");	// the stand-in hands out no serial codes
 
 		// --- shop ---
 		h[A + "shop/update"] = c => sections(c, "player");
@@ -444,6 +439,7 @@ public partial class ServerState
 			? sections(c, "player", "dungeon") : error(108, "no hero dungeon");
 		h[A + "hero_dungeon/public_viewing_exit"] = c => sections(c, "player");
 		h[A + "hero_dungeon/finish"] = c => leaveDungeon(c, false);
+		addHubHandlers(h);
 		return h;
 	}
 
@@ -549,15 +545,15 @@ public partial class ServerState
 		switch (name) {
 		case "auth": r.body["auth"] = authSection(c.session); break;
 		case "player":
-			foreach (Dictionary<string, object> ch in chars(c.account.player)) openDungeons(ch);
+			foreach (Dictionary<string, object> ch in chars(c.account.player)) { openDungeons(ch); setFixedRankings(ch); }
 			r.body["player"] = new List<object> { c.account.player };
 			break;
 		case "dungeon": r.body["dungeon"] = dungeonSection(c); break;
-		case "ranking": r.body["ranking"] = new List<object> { rankingSeason() }; break;
-		case "news": r.body["news"] = new List<object>(); break;
+		case "ranking": r.body["ranking"] = rankingSection(); break;
+		case "news": r.body["news"] = newsSection(); break;
 		case "system": r.body["system"] = new Dictionary<string, object>(); break;
-		case "banner": r.body["banner"] = new Dictionary<string, object> { { "bannerList", new List<object>() }, { "bannerDetails", new List<object>() } }; break;
-		case "gacha": r.body["gacha"] = new Dictionary<string, object> { { "gachaList", new List<object>() } }; break;
+		case "banner": r.body["banner"] = bannerSection(); break;
+		case "gacha": r.body["gacha"] = new Dictionary<string, object> { { "gachaList", gachaList(c.account) } }; break;
 		}
 	}
 
@@ -643,8 +639,8 @@ public partial class ServerState
 			rankings.Add(new Dictionary<string, object> { { "rankingId", rankingId }, { "ranks", ranks }, { "joined", (uint)ordered.Count } });
 		}
 		return new Dictionary<string, object> {
-			{ "season", SEASON }, { "startTime", periodStart.ToString(TIME_FORMAT) }, { "endTime", periodEnd.ToString(TIME_FORMAT) },
-			{ "fixed", false }, { "rankings", rankings }, { "rankHighests", new List<object>() },
+			{ "season", currentSeason }, { "startTime", periodStart.ToString(TIME_FORMAT) }, { "endTime", periodEnd.ToString(TIME_FORMAT) },
+			{ "fixed", false }, { "rankings", rankings }, { "rankHighests", rankHighests() },
 		};
 	}
 
