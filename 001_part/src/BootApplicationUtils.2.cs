@@ -11,6 +11,11 @@ public static partial class BootApplicationUtils
     // エラーメッセージのリソース名
     private const string ERROR_MESSAGES_NAME = "ErrorMessages";
 
+    // The managers whose cameras and overlays are made: each manager makes them once, so a Title
+    // loaded again (after the cache clear) finds them made; a reset manager makes them anew.
+    private static CameraManager _initedCameraMng;
+    private static OverlayManager _initedOverlayMng;
+
     //=========================================================================
     // 初期化
     //=========================================================================
@@ -23,8 +28,14 @@ public static partial class BootApplicationUtils
         addLoadResourceTasks<ErrorMessages>(tasks, PathDef.PACK_TYPE.APP_SYSTEM, ERROR_MESSAGES_NAME, createErrorManager);
 
         // The cameras are made before the system overlays that are shown through them.
-        addInitProcTasks(tasks, CameraManager.getInstance().init);
-        addInitProcTasks(tasks, OverlayManager.getInstance().init);
+        if (_initedCameraMng != CameraManager.getInstance()) {
+            _initedCameraMng = CameraManager.getInstance();
+            addInitProcTasks(tasks, _initedCameraMng.init);
+        }
+        if (_initedOverlayMng != OverlayManager.getInstance()) {
+            _initedOverlayMng = OverlayManager.getInstance();
+            addInitProcTasks(tasks, _initedOverlayMng.init);
+        }
 
         addLoadResPackTasks(tasks, PathDef.PACK_TYPE.SHADER, warmupShader);
     }
