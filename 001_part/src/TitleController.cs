@@ -355,11 +355,7 @@ public class TitleController : MonoBehaviour {
         mode:TitleStartTask.MODE.MINIMUM,
         progressNotification:this.progressNotification,
         onInit:null,
-        onEnd:() => {
-          // Entered once TitleStartTask completes; clears every remaining LOAD task so the queue
-          // empties and execTaskQ advances to SAVE.
-          this._taskQ.forceEnd();  // Loadと並行稼働しているのでここで強制終了.
-        }
+        onEnd:null
       ),
       new NetworkApiTask(new NetworkApiAuthLogin()),
       new Task(
@@ -737,11 +733,7 @@ public class TitleController : MonoBehaviour {
         mode:TitleStartTask.MODE.ONLY_PRE_LOGIN,
         progressNotification:this.progressNotification,
         onInit:null,
-        onEnd:() => {
-          // Clears the rest of the REPAYMENT queue, including the close-support request and the
-          // page task, so the state moves on to IDLE.
-          this._taskQ.forceEnd();  // Loadと並行稼働しているのでここで強制終了.
-        }
+        onEnd:null
       )
     );
 
