@@ -61,7 +61,7 @@ public static class Program
 		Directory.CreateDirectory(data);
 		StandIn.setDataFolder(data);
 		DataBundles.writeInApp(Application.streamingAssetsPath);
-		if(server == null) server = GameServer.start(0);
+		if(server == null) server = GameServer.start(0, data);
 		if(!server.EndsWith("/")) server += "/";
 		NetworkConfig.URL_ROOT = server;
 		NetworkConfig.URL_CDN_ROOT = server;

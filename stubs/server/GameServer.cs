@@ -45,9 +45,10 @@ public static class GameServer
 
 	/// <summary>
 	/// Starts listening on 127.0.0.1 (a free port when port is 0) and returns the base URL that
-	/// serves as URL_ROOT, URL_BRIDGE_ROOT and URL_CDN_ROOT alike.
+	/// serves as URL_ROOT, URL_BRIDGE_ROOT and URL_CDN_ROOT alike. With a data folder the accounts
+	/// are kept in it from run to run (ServerState.keepIn).
 	/// </summary>
-	public static string start(int port = 0)
+	public static string start(int port = 0, string folder = null)
 	{
 		stop();
 		if (port == 0) {
@@ -57,7 +58,8 @@ public static class GameServer
 			probe.Stop();
 		}
 		string baseUrl = "http://127.0.0.1:" + port + "/";
-		_state = new ServerState(new ServerMaster(DataBundles.root), new ServerMaster(DataBundles.root, "server"));
+		_state = new ServerState(new ServerMaster(DataBundles.root), new ServerMaster(DataBundles.root, "server")) { baseUrl = baseUrl };
+		if (folder != null) _state.keepIn(folder);
 		HttpListener listener = new HttpListener();
 		listener.Prefixes.Add(baseUrl);
 		listener.Start();
@@ -110,6 +112,10 @@ public static class GameServer
 					body = answerApi(path, requestBody);
 				} else if (path == "native/session") {
 					body = answerBridge(requestBody);
+				} else if (path.StartsWith("web/")) {
+					string page = _state.page(path.Substring(4), context.Request.QueryString);
+					_state.save();
+					body = page == null ? null : Encoding.UTF8.GetBytes(page);
 				} else {
 					body = answerDownload(path);
 				}
@@ -118,7 +124,7 @@ public static class GameServer
 				response.StatusCode = 404;
 			} else {
 				response.StatusCode = 200;
-				response.ContentType = "application/octet-stream";
+				response.ContentType = path.StartsWith("web/") ? "text/html; charset=utf-8" : "application/octet-stream";
 				response.ContentLength64 = body.Length;
 				response.OutputStream.Write(body, 0, body.Length);
 			}
@@ -206,6 +212,7 @@ public static class GameServer
 		}
 
 		ApiResult result = _state.call(path, param, session);
+		_state.save();
 		Dictionary<string, object> header = result.errorCode == ERROR_NONE ? okHeader() : errorHeader(result.errorCode, result.errorMessage);
 		return encrypt(pack(header, result.errorCode == ERROR_NONE ? result.body : null), key, table);
 	}
@@ -222,7 +229,7 @@ public static class GameServer
 			{ "isEnableInvite", true },
 			{ "isEnableSCode", true },
 			{ "isEnableBilling", true },
-			{ "isEndService", false },
+			{ "isEndService", _state.isEndService },
 		};
 	}
 

@@ -34,6 +34,7 @@ public class Account
 	public string localSaveCryptKey;
 	public string saveDataBackup;
 	public string notificationId;
+	public string takeOverCode;
 	public Dictionary<string, object> player;
 	public uint nextUid = 1;
 	public uint nextGiftId = 1;
@@ -153,17 +154,17 @@ public partial class ServerState
 		h[A + "auth/login"] = c => login(c, c.get("native_session_id") == null ? null : nativeUuid(c.get("native_session_id")));
 		h["debug/api/auth/create"] = c => nativeUuid(c.get("native_session_id")) == null ? badSession() : create(c, c.get("uuid"));
 		h["debug/api/auth/login"] = c => nativeUuid(c.get("native_session_id")) == null ? badSession() : login(c, c.get("uuid"));
-		h[A + "auth/update_login"] = c => restore(c);
+		h[A + "auth/update_login"] = updateLogin;
 		h[A + "auth/savedata_restore"] = c => restore(c);
-		// web pages of the real service (take-over, register, repayment): the stand-in has none
-		h[A + "auth/get_update_login_url"] = c => error(GameServer.ERROR_INVALID_OPERATION, "no take-over page");
-		h[A + "auth/get_register_url"] = c => error(GameServer.ERROR_INVALID_OPERATION, "no register page");
-		h[A + "auth/close_support"] = c => error(GameServer.ERROR_INVALID_OPERATION, "service has not ended");
+		// the service's web pages (ServerState.Auth.cs)
+		h[A + "auth/get_update_login_url"] = c => pageUrl("updateLoginUrl", "update_login");
+		h[A + "auth/get_register_url"] = c => pageUrl("registerUrl", "register");
+		h[A + "auth/close_support"] = closeSupport;
 
 		// --- game (shared key, session) ---
 		h[A + "auth/get_deposit_detail"] = c => answer("auth", new Dictionary<string, object> {
 			{ "depositDetail", new Dictionary<string, object> { { "total", stone(c) }, { "paid", 0u }, { "free", stone(c) } } } });
-		h[A + "auth/get_support_param"] = c => error(GameServer.ERROR_INVALID_OPERATION, "no support page");
+		h[A + "auth/get_support_param"] = supportParam;
 		h[A + "auth/set_notification_data"] = c => { c.account.notificationId = c.get("notification_id"); return ok(); };
 		h[A + "auth/savedata_backup"] = c => { c.account.saveDataBackup = c.get("saveData"); return ok(); };
 		h[A + "data/get"] = c => {
@@ -494,7 +495,7 @@ public partial class ServerState
 		return r;
 	}
 
-	// auth/update_login, auth/savedata_restore: the backup that auth/savedata_backup left
+	// auth/savedata_restore: the backup that auth/savedata_backup left
 	ApiResult restore(Call c)
 	{
 		string uuid = nativeUuid(c.get("native_session_id"));
