@@ -30,7 +30,13 @@ public static class Play
 	{
 		GameServer.stop();
 		StandIn.reset();
-		try { Directory.Delete(folder, true); } catch (IOException) { }
+		// the app's in-app bundles stay where the first run wrote them: ApplicationConfig keeps
+		// that path for the process, as the engine's never changes
+		string streaming = Path.Combine(Path.GetFullPath(folder), "StreamingAssets");
+		try {
+			if (!ApplicationConfig.INT_RES_FULL_PATH_ROOT.StartsWith(streaming + "/")) Directory.Delete(folder, true);
+			else foreach (string d in Directory.GetDirectories(folder).Where(d => Path.GetFullPath(d) != streaming)) Directory.Delete(d, true);
+		} catch (IOException) { }
 	}
 
 	// frames until done, at most max
@@ -47,10 +53,11 @@ public static class Play
 		Program.frames(1);
 	}
 
-	// the active component of that class, or null
+	// the active component of that class, or null (GetComponents: a placeholder asked for a
+	// component would make one)
 	public static T find<T>() where T : Component
 	{
-		return StandIn.allObjects().Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+		return StandIn.allObjects().Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<T>()).FirstOrDefault();
 	}
 
 	public static string scene()
