@@ -4,7 +4,8 @@
 //     main <assetName>\n                          (optional: the asset that mainAsset gives)
 //     asset <assetName> <TypeName> <byteCount>\n  (then exactly byteCount bytes of body, then \n)
 //     ... more asset entries ...
-// TypeName is TextAsset (the body is its bytes) or the full name of a ScriptableObject class,
+// TypeName is TextAsset (the body is its bytes), a texture class (blank art: the body is not read)
+// or the full name of a ScriptableObject class,
 // found in the loaded assemblies, whose body is a JSON object of the fields the engine serialises
 // (public and [SerializeField] fields by name; arrays, lists and [Serializable] classes nested).
 // Load with a name the bundle lacks gives a blank placeholder; so does mainAsset without a main line.
@@ -93,6 +94,8 @@ namespace UnityEngine
 		Object read(string assetName, string typeName, byte[] body) {
 			if (typeName == "TextAsset") return new TextAsset(assetName, body);
 			Type t = StandIn.findType(typeName);
+			// art (a texture ...) is not here: a blank one of its type
+			if (t != null && typeof(Texture).IsAssignableFrom(t)) return StandIn.placeholderAsset(t, assetName, 0);
 			if (t == null || !typeof(ScriptableObject).IsAssignableFrom(t)) {
 				StandIn.log("The asset '" + assetName + "' has an unknown type " + typeName, LogType.Error);
 				return null;
