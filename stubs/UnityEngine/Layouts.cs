@@ -3,11 +3,12 @@
 // when a placeholder component is made (a scene's root, a prefab's part, a part's parameter),
 // before its other fields get placeholders. One entry a line, '#' starts a comment:
 //     <Class>.<field>[.<field>...] <value>...   that serialised field of a placeholder Class (or of
-//         a subclass), reached through the fields before it, gets: a class name -> the component of
+//         a subclass without an entry of its own for the field), reached through the fields before it, gets: a class name -> the component of
 //         that class on the field's object or the nearest above it (a part's root, a loader's
 //         owner); paths -> a list of create params, one a path (its _path, a blank attach point,
 //         and with ":<ParamClass>" after the path a parameter of that class)
-//     <Class> <Component>...                    a placeholder Class's object holds these too
+//     <Class> <Component>...                    a placeholder Class's object holds these too (the
+//         components of a subclass's entry instead, where it has one)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,7 +50,7 @@ namespace UnityEngine
 			foreach (string[] entry in layouts()) {
 				string[] fields = entry[0].Split('.');
 				Type owner = layoutType(fields[0]);
-				if (owner == null || !owner.IsInstanceOfType(c)) continue;
+				if (owner == null || !owner.IsInstanceOfType(c) || overridden(owner, entry[0], c)) continue;
 				if (fields.Length == 1) {
 					for (int i = 1; i < entry.Length; i++) {
 						Type t = layoutType(entry[i]);
@@ -74,6 +75,20 @@ namespace UnityEngine
 				}
 				f.SetValue(target, layoutValue(f.FieldType, entry, holder));
 			}
+		}
+
+		// an entry of a subclass for the same field (or for the object's components) stands instead of the base class's
+		static bool overridden(Type owner, string key, Component c) {
+			foreach (string[] e in layouts()) {
+				Type t = layoutType(e[0].Split('.')[0]);
+				if (t != null && t != owner && owner.IsAssignableFrom(t) && t.IsInstanceOfType(c) && layoutKey(e[0]) == layoutKey(key)) return true;
+			}
+			return false;
+		}
+
+		static string layoutKey(string key) {
+			int dot = key.IndexOf('.');
+			return dot < 0 ? "" : key.Substring(dot);
 		}
 
 		static Type layoutType(string name) {
@@ -101,6 +116,7 @@ namespace UnityEngine
 				return null;
 			}
 			Type elem = type.GetElementType();
+			int depth = Math.Max(holder._placeholderDepth, 0);
 			Array list = Array.CreateInstance(elem, entry.Length - 1);
 			for (int i = 1; i < entry.Length; i++) {
 				string[] part = entry[i].Split(':');
@@ -109,13 +125,12 @@ namespace UnityEngine
 				Type paramType = part.Length > 1 ? layoutType(part[1]) : null;
 				if (paramType != null) {
 					// the part's parameter: a component of that class on an object of the layout
-					object param = blankValue(paramType, part[1], holder, 0);
+					object param = blankValue(paramType, part[1], holder, depth);
 					foreach (FieldInfo pf in serializedFields(elem)) {
 						if (pf.FieldType.IsAssignableFrom(paramType)) pf.SetValue(p, param);
 					}
 				}
-				// the attach point is an object of the layout: its placeholders start afresh
-				fillPlaceholders(p, holder, 0);
+				fillPlaceholders(p, holder, depth);
 				list.SetValue(p, i - 1);
 			}
 			return list;
