@@ -34,6 +34,7 @@ public class Account
 	public string localSaveCryptKey;
 	public string saveDataBackup;
 	public string notificationId;
+	public string takeOverCode;
 	public Dictionary<string, object> player;
 	public uint nextUid = 1;
 	public uint nextGiftId = 1;
@@ -153,17 +154,17 @@ public partial class ServerState
 		h[A + "auth/login"] = c => login(c, c.get("native_session_id") == null ? null : nativeUuid(c.get("native_session_id")));
 		h["debug/api/auth/create"] = c => nativeUuid(c.get("native_session_id")) == null ? badSession() : create(c, c.get("uuid"));
 		h["debug/api/auth/login"] = c => nativeUuid(c.get("native_session_id")) == null ? badSession() : login(c, c.get("uuid"));
-		h[A + "auth/update_login"] = c => restore(c);
+		h[A + "auth/update_login"] = updateLogin;
 		h[A + "auth/savedata_restore"] = c => restore(c);
-		// web pages of the real service (take-over, register, repayment): the stand-in has none
-		h[A + "auth/get_update_login_url"] = c => error(GameServer.ERROR_INVALID_OPERATION, "no take-over page");
-		h[A + "auth/get_register_url"] = c => error(GameServer.ERROR_INVALID_OPERATION, "no register page");
-		h[A + "auth/close_support"] = c => error(GameServer.ERROR_INVALID_OPERATION, "service has not ended");
+		// the service's web pages (ServerState.Auth.cs)
+		h[A + "auth/get_update_login_url"] = c => pageUrl("updateLoginUrl", "update_login");
+		h[A + "auth/get_register_url"] = c => pageUrl("registerUrl", "register");
+		h[A + "auth/close_support"] = closeSupport;
 
 		// --- game (shared key, session) ---
 		h[A + "auth/get_deposit_detail"] = c => answer("auth", new Dictionary<string, object> {
 			{ "depositDetail", new Dictionary<string, object> { { "total", stone(c) }, { "paid", 0u }, { "free", stone(c) } } } });
-		h[A + "auth/get_support_param"] = c => error(GameServer.ERROR_INVALID_OPERATION, "no support page");
+		h[A + "auth/get_support_param"] = supportParam;
 		h[A + "auth/set_notification_data"] = c => { c.account.notificationId = c.get("notification_id"); return ok(); };
 		h[A + "auth/savedata_backup"] = c => { c.account.saveDataBackup = c.get("saveData"); return ok(); };
 		h[A + "data/get"] = c => {
@@ -359,86 +360,7 @@ public partial class ServerState
 		h[A + "tutorial/add_luck_max"] = c => changeCurrent(c, ch => ch["luckMax"] = num(ch, "luckMax") + c.getUint("value"));
 		h[A + "tutorial/sub_hp"] = c => changeCurrent(c, ch => ch["hp"] = num(ch, "hp") - Math.Min(num(ch, "hp"), c.getUint("value")));
 
-		// --- dungeon ---
-		h[A + "dungeon/entry"] = c => {
-			Dictionary<string, object> ch = current(c);
-			uint dungeonId = c.getUint("dungeon_id");
-			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
-			if (!_master.has("Dungeon/MasterDungeon", "dungeonId", dungeonId)) return error(101, "no such dungeon");	// DUNGEON_CLOSED
-			uint appearId = c.getUint("dungeon_appear_id");
-			if (appearId != APPEAR_ID) return error(103, "dungeon updated");	// DUNGEON_UPDATED
-			openDungeons(ch);
-			if (!(bool)characterDungeon(ch, dungeonId, appearId)["isOpened"]) return error(110, "dungeon requirements not met");	// DUNGEON_REQUIRE_FAILED
-			ch["dungeonPlay"] = new Dictionary<string, object> {
-				{ "dungeonId", dungeonId }, { "floorId", c.getUint("floor_id") }, { "pointId", 0u }, { "appearId", appearId },
-				{ "groupId", c.account.playerId }, { "inviteCode", c.account.inviteCode + "-" + dungeonId }, { "inviteCharacterCode", "" },
-			};
-			characterDungeon(ch, dungeonId, appearId)["isAccepted"] = true;
-			clearTemps(ch);
-			return sections(c, "player", "dungeon");
-		};
-		h[A + "dungeon/entry_from_invite"] = c => {
-			Dictionary<string, object> host = findInvite(c.get("invite_code"));
-			Dictionary<string, object> ch = current(c);
-			if (host == null) return error(104, "invalid invite code");
-			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
-			Dictionary<string, object> play = new Dictionary<string, object>(dungeonPlay(host));
-			play["pointId"] = 0u;
-			play["inviteCharacterCode"] = host["characterCode"];
-			ch["dungeonPlay"] = play;
-			ch["dungeonInviteCharacterCode"] = host["characterCode"];
-			return sections(c, "player", "dungeon");
-		};
-		h[A + "dungeon/get_invite_detail"] = c => {
-			Dictionary<string, object> host = findInvite(c.get("invite_code"));
-			if (host == null) return error(104, "invalid invite code");
-			Dictionary<string, object> ch = current(c);
-			if (ch != null) ch["dungeonInviteCharacterCode"] = host["characterCode"];
-			ApiResult r = sections(c, "player");
-			Account owner = _accounts.Values.First(a => chars(a.player).Contains(host));
-			if (owner != c.account) ((List<object>)r.body["player"]).Add(realPlayer(owner));
-			return r;
-		};
-		h[A + "dungeon/entry_next_floor"] = c => inDungeon(c, (ch, play) => {
-			uint floorCount = ServerMaster.toUint(_master.find("Dungeon/MasterDungeon", "dungeonId", num(play, "dungeonId").ToString()), "floorCount", uint.MaxValue);
-			if (num(play, "floorId") + 1 > floorCount) return error(102, "no next floor");	// DUNGEON_ENDED
-			play["floorId"] = num(play, "floorId") + 1;
-			play["pointId"] = 0u;
-			return sections(c, "player", "dungeon");
-		});
-		h[A + "dungeon/move"] = c => inDungeon(c, (ch, play) => {
-			List<uint> points = c.getUints("point_ids");
-			if (points.Count == 0) return error(GameServer.ERROR_INVALID_ARGUMENT, "no point");
-			play["pointId"] = points[points.Count - 1];
-			return sections(c, "player", "dungeon");
-		});
-		h[A + "dungeon/update_status"] = c => inDungeon(c, (ch, play) => { updateStatus(c, ch, play); return sections(c, "player"); });
-		h[A + "dungeon/create_action_log"] = c => inDungeon(c, (ch, play) => { updateStatus(c, ch, play); return sections(c, "player", "dungeon"); });
-		h[A + "dungeon/set_request"] = c => inDungeon(c, (ch, play) => { ch["dungeonRequest"] = new Dictionary<string, object> { { "type", c.getUint("type") } }; return sections(c, "player"); });
-		h[A + "dungeon/clear_request"] = c => inDungeon(c, (ch, play) => { ch["dungeonRequest"] = new Dictionary<string, object> { { "type", 0u } }; return sections(c, "player"); });
-		h[A + "dungeon/finish"] = c => leaveDungeon(c, true);
-		h[A + "dungeon/escape"] = c => leaveDungeon(c, true);
-		h[A + "dungeon/give_up"] = c => leaveDungeon(c, false);
-		h[A + "dungeon/give_up_battle"] = c => leaveDungeon(c, false);
-		h[A + "dungeon/keep_alive"] = c => inDungeon(c, (ch, play) => ok());
-		foreach (string path in new[] {
-			"turn_start", "turn_end", "share_point", "limit_open_point", "reflect_action_log", "create_replys", "receive_replys",
-			"receive_heritage", "battle_start", "kill_enemy", "escape_battle", "eliminate", "exit_mission", "event_condition",
-			"event_cure", "event_heal_area", "event_luck_up_area", "event_luck_down_area", "event_random", "event_shorten_reload",
-			"event_survey", "event_treasure_box", "event_locked_treasure_box_force_open", "update_treasure_box", "event_buff_area",
-			"event_debuff_trap", "get_result",
-		}) {
-			// what these change is the real server's dungeon rules: they answer the play as it stands
-			h[A + "dungeon/" + path] = c => inDungeon(c, (ch, play) => sections(c, "player", "dungeon"));
-		}
-		h[A + "enemy/floor_skill_warp_player"] = c => inDungeon(c, (ch, play) => { play["pointId"] = c.getUint("point_id"); return sections(c, "player", "dungeon"); });
-		foreach (string path in new[] { "enemy/floor_skill_buff", "enemy/floor_skill_set_event", "hero_dungeon/public_viewing_update" }) {
-			h[A + path] = c => inDungeon(c, (ch, play) => sections(c, "player", "dungeon"));
-		}
-		h[A + "hero_dungeon/public_viewing_entry"] = c => _master.has("Dungeon/MasterDungeon", "dungeonId", c.getUint("dungeon_id"))
-			? sections(c, "player", "dungeon") : error(108, "no hero dungeon");
-		h[A + "hero_dungeon/public_viewing_exit"] = c => sections(c, "player");
-		h[A + "hero_dungeon/finish"] = c => leaveDungeon(c, false);
+		addDungeonHandlers(h);
 		addHubHandlers(h);
 		return h;
 	}
@@ -490,7 +412,7 @@ public partial class ServerState
 		return r;
 	}
 
-	// auth/update_login, auth/savedata_restore: the backup that auth/savedata_backup left
+	// auth/savedata_restore: the backup that auth/savedata_backup left
 	ApiResult restore(Call c)
 	{
 		string uuid = nativeUuid(c.get("native_session_id"));
@@ -555,50 +477,6 @@ public partial class ServerState
 		case "banner": r.body["banner"] = bannerSection(); break;
 		case "gacha": r.body["gacha"] = new Dictionary<string, object> { { "gachaList", gachaList(c.account) } }; break;
 		}
-	}
-
-	// every dungeon of the master, open through the stand-in's one period; the floor a character of
-	// this account plays is sent with it, its points and links as the server's tables lay them out
-	List<object> dungeonSection(Call c)
-	{
-		List<object> dungeons = new List<object>();
-		foreach (Dictionary<string, string> m in _master.rows("Dungeon/MasterDungeon")) {
-			uint dungeonId = ServerMaster.toUint(m, "dungeonId");
-			if (dungeonId == 0 || dungeons.Cast<Dictionary<string, object>>().Any(d => num(d, "dungeonId") == dungeonId)) continue;
-			List<object> floors = new List<object>();
-			foreach (Dictionary<string, object> ch in chars(c.account.player)) {
-				Dictionary<string, object> play = dungeonPlay(ch);
-				if (play == null || num(play, "dungeonId") != dungeonId || floors.Cast<Dictionary<string, object>>().Any(f => num(f, "floorId") == num(play, "floorId"))) continue;
-				floors.Add(new Dictionary<string, object> {
-					{ "floorId", play["floorId"] }, { "timestamp", DateTime.UtcNow.ToString(TIME_FORMAT) }, { "points", floorRows("DungeonFloorPoints", dungeonId, play["floorId"]) }, { "links", floorRows("DungeonFloorLinks", dungeonId, play["floorId"]) },
-				});
-			}
-			dungeons.Add(new Dictionary<string, object> {
-				{ "dungeonId", dungeonId }, { "appearId", APPEAR_ID }, { "noticeTime", periodStart.ToString(TIME_FORMAT) },
-				{ "startTime", periodStart.ToString(TIME_FORMAT) }, { "closeTime", periodEnd.ToString(TIME_FORMAT) }, { "floors", floors },
-			});
-		}
-		return dungeons;
-	}
-
-	// a floor's points or links: each row's cells by column name, whole numbers as numbers, a point's
-	// event values ("value", '$'-separated) as a list, the rest as the text the client splits itself
-	List<object> floorRows(string table, uint dungeonId, object floorId)
-	{
-		List<object> ret = new List<object>();
-		foreach (Dictionary<string, string> row in _server.rows(table)) {
-			if (ServerMaster.toUint(row, "dungeonId") != dungeonId || ServerMaster.toUint(row, "floorId") != Convert.ToUInt32(floorId)) continue;
-			Dictionary<string, object> save = new Dictionary<string, object>();
-			foreach (KeyValuePair<string, string> cell in row) {
-				uint n;
-				if (cell.Key == "dungeonId" || cell.Key == "floorId") continue;
-				if (cell.Key == "value") save[cell.Key] = cell.Value.Split(new[] { '$' }, StringSplitOptions.RemoveEmptyEntries).Select(v => (object)uint.Parse(v)).ToList();
-				else if (uint.TryParse(cell.Value, out n)) save[cell.Key] = n;
-				else save[cell.Key] = cell.Value;
-			}
-			ret.Add(save);
-		}
-		return ret;
 	}
 
 	// a character's dungeons: open when the level requirements of MasterDungeonRequire hold (the other
@@ -712,91 +590,6 @@ public partial class ServerState
 		if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
 		change(ch);
 		return sections(c, "player");
-	}
-
-	// ------------------------------------------------------------
-	// dungeon play
-	static Dictionary<string, object> dungeonPlay(Dictionary<string, object> ch)
-	{
-		object play;
-		return ch.TryGetValue("dungeonPlay", out play) ? (Dictionary<string, object>)play : null;
-	}
-
-	Dictionary<string, object> characterDungeon(Dictionary<string, object> ch, uint dungeonId, uint appearId)
-	{
-		List<object> dungeons = list(ch, "dungeons");
-		Dictionary<string, object> d = dungeons.Cast<Dictionary<string, object>>().FirstOrDefault(x => num(x, "dungeonId") == dungeonId);
-		if (d == null) {
-			dungeons.Add(d = new Dictionary<string, object> { { "dungeonId", dungeonId } });
-		}
-		d["appearId"] = appearId;
-		return d;
-	}
-
-	ApiResult inDungeon(Call c, Func<Dictionary<string, object>, Dictionary<string, object>, ApiResult> action)
-	{
-		Dictionary<string, object> ch = current(c);
-		Dictionary<string, object> play = ch == null ? null : dungeonPlay(ch);
-		if (play == null || num(play, "dungeonId") == 0) return error(107, "not in a dungeon");	// DUNGEON_SESSION_EXPIRED
-		return action(ch, play);
-	}
-
-	// hp, exp and luck as the client reports them after its own dungeon rules
-	void updateStatus(Call c, Dictionary<string, object> ch, Dictionary<string, object> play)
-	{
-		if (c.get("hp") != null) ch["hp"] = c.getUint("hp");
-		if (c.get("exp") != null) ch["exp"] = c.getUint("exp");
-		if (c.get("luck") != null) ch["luck"] = c.getUint("luck");
-		if (c.get("point_id") != null) play["pointId"] = c.getUint("point_id");
-	}
-
-	// what a character carries in a dungeon goes with the play
-	static void clearTemps(Dictionary<string, object> ch)
-	{
-		ch["tempCards"] = new List<object>();
-		ch["tempItems"] = new List<object>();
-		ch["tempLosts"] = new List<object>();
-		ch["tempMoney"] = 0u;
-		ch["tempStone"] = 0u;
-	}
-
-	// finish and escape keep what the client says it carried out ("id,count,..."); giving up keeps nothing
-	ApiResult leaveDungeon(Call c, bool keep)
-	{
-		return inDungeon(c, (ch, play) => {
-			if (keep) {
-				foreach (KeyValuePair<uint, uint> p in pairs(c.get("cards"))) give(c, 4, p.Key, p.Value);
-				foreach (KeyValuePair<uint, uint> p in pairs(c.get("items"))) give(c, 3, p.Key, p.Value);
-				foreach (KeyValuePair<uint, uint> p in pairs(c.get("losts"))) give(c, 5, p.Key, p.Value);
-			}
-			ch["dungeonPlay"] = new Dictionary<string, object> { { "dungeonId", 0u }, { "floorId", 0u }, { "pointId", 0u }, { "appearId", 0u } };
-			clearTemps(ch);
-			return sections(c, "player");
-		});
-	}
-
-	static List<KeyValuePair<uint, uint>> pairs(string s)
-	{
-		List<KeyValuePair<uint, uint>> ret = new List<KeyValuePair<uint, uint>>();
-		if (string.IsNullOrEmpty(s)) return ret;
-		string[] parts = s.Split(',');
-		for (int i = 0; i + 1 < parts.Length; i += 2) {
-			uint id, count;
-			if (uint.TryParse(parts[i], out id) && uint.TryParse(parts[i + 1], out count)) ret.Add(new KeyValuePair<uint, uint>(id, count));
-		}
-		return ret;
-	}
-
-	Dictionary<string, object> findInvite(string inviteCode)
-	{
-		if (string.IsNullOrEmpty(inviteCode)) return null;
-		foreach (Account a in _accounts.Values) {
-			foreach (Dictionary<string, object> ch in chars(a.player)) {
-				Dictionary<string, object> play = dungeonPlay(ch);
-				if (play != null && num(play, "dungeonId") != 0 && (string)play["inviteCode"] == inviteCode) return ch;
-			}
-		}
-		return null;
 	}
 
 	// ------------------------------------------------------------
