@@ -53,9 +53,7 @@ namespace UnityEngine
 
 		public static string persistentDataPath { get { return Path.Combine(_dataFolder, "persistent"); } }
 		public static string temporaryCachePath { get { return Path.Combine(_dataFolder, "cache"); } }
-		// the app's own files do not move while it runs (the game keeps the path): the first data folder's
-		public static string streamingAssetsPath { get { return _streamingAssets ?? Path.Combine(_dataFolder, "StreamingAssets"); } }
-		internal static string _streamingAssets;
+		public static string streamingAssetsPath { get { return Path.Combine(_dataFolder, "StreamingAssets"); } }
 		public static string dataPath { get { return _dataFolder; } }
 
 		public static NetworkReachability internetReachability {

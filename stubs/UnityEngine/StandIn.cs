@@ -30,7 +30,6 @@ namespace UnityEngine
 		public static void setDataFolder(string dir) {
 			dir = Path.GetFullPath(dir);
 			Application._dataFolder = dir;
-			if (Application._streamingAssets == null) Application._streamingAssets = Path.Combine(dir, "StreamingAssets");
 			Directory.CreateDirectory(Application.persistentDataPath);
 			Directory.CreateDirectory(Application.temporaryCachePath);
 			Directory.CreateDirectory(Application.streamingAssetsPath);
