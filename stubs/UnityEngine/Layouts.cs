@@ -3,10 +3,11 @@
 // when a placeholder component is made (a scene's root, a prefab's part, a part's parameter),
 // before its other fields get placeholders. One entry a line, '#' starts a comment:
 //     <Class>.<field>[.<field>...] <value>...   that serialised field of a placeholder Class (or of
-//         a subclass without an entry of its own for the field), reached through the fields before it, gets: a class name -> the component of
-//         that class on the field's object or the nearest above it (a part's root, a loader's
-//         owner); paths -> a list of create params, one a path (its _path, a blank attach point,
-//         and with ":<ParamClass>" after the path a parameter of that class)
+//         a subclass without an entry of its own for the field), reached through the fields before
+//         it, gets: a class name -> the component of that class on the field's object or the
+//         nearest above it (a part's root, a loader's owner); paths -> a list of create params,
+//         one a path (its _path, a blank attach point, and with ":<ParamClass>" after the path a
+//         parameter of that class)
 //     <Class> <Component>...                    a placeholder Class's object holds these too (the
 //         components of a subclass's entry instead, where it has one)
 using System;
