@@ -7,8 +7,8 @@
 //   tap Class.method    calls that public handler of the active component of that class, as the
 //                       button that the screen's layout wires to it would
 //   wait N              runs N frames
-//   show                the current scene, and for each active screen object its labels' text
-//                       and the public onClick... handlers of its components
+//   show                the current scene, and for each active screen part (AbstractPrefab) or object with
+//                       labels or handlers its labels' text and the public onClick... handlers
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -122,7 +122,7 @@ public static class Program
 					if(m.Name.StartsWith("onClick") && m.GetParameters().Length == 0) parts.Add(c.GetType().Name + "." + m.Name);
 				}
 			}
-			if(parts.Count > 0) Console.WriteLine("  " + o.name + ": " + string.Join(" ", parts));
+			if(parts.Count > 0 || o.GetComponents<Component>().Any(c => c is AbstractPrefab)) Console.WriteLine("  " + o.name + ": " + string.Join(" ", parts));
 		}
 	}
 }
