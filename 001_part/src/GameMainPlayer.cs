@@ -959,6 +959,7 @@ public class GameMainPlayer : AbstractPlayerController, IGameMainController, IGa
             if (_scene == null || _model == null) { return; }
 
             _model.instantiate(RESOURCES);
+            _model.setAlphaModeResource(RESOURCES);
             RuntimeAnimatorController animInstance = _model.getInstance(CharacterModel.RESOURCE.ANIM) as RuntimeAnimatorController;
             GameObject gunInstance = _model.getInstance(CharacterModel.RESOURCE.L_GUN) as GameObject;
             GameObject shadowInstance = _model.getInstance(CharacterModel.RESOURCE.SHADOW) as GameObject;

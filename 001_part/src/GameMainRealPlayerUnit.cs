@@ -840,6 +840,7 @@ public class GameMainRealPlayerUnit : AbstractPlayerController
 		if (_model == null) { return; }
 
 		_model.instantiate(RESOURCES);
+		_model.setAlphaModeResource(RESOURCES);
 		var animInstance = _model.getInstance(CharacterModel.RESOURCE.ANIM) as RuntimeAnimatorController;
 		var gunInstance = _model.getInstance(CharacterModel.RESOURCE.L_GUN) as GameObject;
 		var shadowInstance = _model.getInstance(CharacterModel.RESOURCE.SHADOW) as GameObject;

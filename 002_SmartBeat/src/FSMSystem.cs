@@ -173,7 +173,8 @@ public class FSMSystem {
 
     /// <summary>
     /// Applies pending transitions (exit old, entry new) until stable, then runs execute; CONTINUE
-    /// from execute recurses and repeats, END stops after transitions.
+    /// from execute recurses and repeats, END stops after transitions. Under a TaskFSM the state
+    /// set by execute is pending in the TaskFSM, so its action goes back to the TaskFSM.
     /// </summary>
     private ACTION execute( ACTION act, FSMState cur, TaskFSM taskFsm ) {
         FSMState next = null;
@@ -208,7 +209,7 @@ public class FSMSystem {
         if( null == taskFsm ) {
             return execute( next.execute( this ), next, null );
         } else {
-            return execute( next.execute( taskFsm ), next, taskFsm );
+            return next.execute( taskFsm );
         }
     }
 

@@ -95,8 +95,8 @@ namespace UnityEngine
 		Object read(string assetName, string typeName, byte[] body) {
 			if (typeName == "TextAsset") return new TextAsset(assetName, body);
 			Type t = StandIn.findType(typeName);
-			// art (a texture ...) is not here: a blank one of its type
-			if (t != null && typeof(Texture).IsAssignableFrom(t)) return StandIn.placeholderAsset(t, assetName, 0);
+			// art (a texture, an animator controller ...) is not here: a blank one of its type
+			if (t != null && typeof(Object).IsAssignableFrom(t) && !typeof(ScriptableObject).IsAssignableFrom(t)) return StandIn.placeholderAsset(t, assetName, 0);
 			if (t == null || !typeof(ScriptableObject).IsAssignableFrom(t)) {
 				StandIn.log("The asset '" + assetName + "' has an unknown type " + typeName, LogType.Error);
 				return null;

@@ -201,7 +201,13 @@ namespace UnityEngine
 	{
 		readonly Dictionary<int, float> _blendShapeWeights = new Dictionary<int, float>();
 
-		public Mesh sharedMesh { get; set; }
+		Mesh _sharedMesh;
+
+		// a model's renderer holds its mesh: on a placeholder (a model that is not here) a blank one
+		public Mesh sharedMesh {
+			get { if (_sharedMesh == null && gameObject._placeholderDepth >= 0) _sharedMesh = new Mesh(); return _sharedMesh; }
+			set { _sharedMesh = value; }
+		}
 
 		public void SetBlendShapeWeight(int index, float value) { _blendShapeWeights[index] = value; }
 	}
