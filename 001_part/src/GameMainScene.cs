@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The dungeon (GameMain) scene: holds the controllers of the dungeon game and runs its turns.
-/// A turn runs TURN_START (turn_start), the others' turns (heritages, enemies, replies and actions
-/// of the other players, eliminators), then waits in IDLE for the player: a focused card goes
+/// A turn runs TURN_START (turn_start, the hand dealt), the others' turns (heritages, enemies,
+/// replies and actions of the other players, eliminators), then waits in IDLE for the player: a focused card goes
 /// through PLAYER_INPUT (choosing its targets) to PLAYER_PROCESS, and "standby OK" sends the
 /// replies (REPLY_PROCESS) and ends the turn (TURN_END, turn_end). A dead player is offered to
 /// continue; a reserved encounter pushes the Battle scene and waits for it to pop.
@@ -86,6 +86,11 @@ public class GameMainScene : GameSceneRoot
 		{ MasterCard.TYPE.MOVE,	DungeonActionLog.DeltaData.TYPE.USE_MOVE },
 		{ MasterCard.TYPE.COOP,	DungeonActionLog.DeltaData.TYPE.USE_COOP },
 	};
+
+	/// <summary>
+	/// The kinds of card the hand holds in the dungeon (the battle's are dealt in the battle).
+	/// </summary>
+	private static readonly MasterCard.TYPE[] DUNGEON_CARD_TYPES = new MasterCard.TYPE[] { MasterCard.TYPE.MOVE, MasterCard.TYPE.SOLO, MasterCard.TYPE.COOP };
 
 	private const float KEEP_ALIVE_INTERVAL = 60.0f;		// 待機中の生存通知間隔(秒).
 	private const float LANDING_WAIT_TIME = 0.5f;			// 着弾演出の待ち時間(秒).
@@ -682,6 +687,13 @@ public class GameMainScene : GameSceneRoot
 		tasks.Add( new NetworkApiTask( api ) );
 		tasks.Add( new Task( () => {
 			pCtrl.updateConditionByTurn( MasterCondition.ELAPSED_TURN_TRIGGER.TURN_START );
+			// The hand's empty slots are dealt from the deck, the class cards and the prizes.
+			foreach( MasterCard.TYPE type in DUNGEON_CARD_TYPES )
+			{
+				playerDungeon.reloadEmptyHandCard( this, PossessionCard.TYPE.DECK, type );
+				playerDungeon.reloadEmptyHandCard( this, PossessionCard.TYPE.CLASS, type );
+				playerDungeon.reloadEmptyHandCard( this, PossessionCard.TYPE.PRIZE, type );
+			}
 		} ) );
 		tasks.Add( new LocalSaveTask() );
 		_gameTaskQ.add( tasks );

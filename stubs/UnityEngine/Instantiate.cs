@@ -19,7 +19,7 @@ namespace UnityEngine
 {
 	public static partial class StandIn
 	{
-		const int PLACEHOLDER_DEPTH = 4;
+		const int PLACEHOLDER_DEPTH = 6;
 		const int SERIALIZE_DEPTH = 7;
 
 		internal static Object instantiate(Object original) {

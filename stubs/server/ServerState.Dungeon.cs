@@ -500,6 +500,15 @@ public partial class ServerState
 		return r;
 	}
 
+	// a card the character may play: one the player holds, one found in the dungeon, or one of the
+	// cards every player has (CardFactory.createUniques: the struggle moves 1 and 2 and the
+	// formations, whose card id is their uid)
+	bool holdsCard(Call c, uint uid)
+	{
+		return findCard(c, uid) != null || findTemp(c, "tempCards", "uid", uid) != null || uid == 1 || uid == 2
+			|| _master.has("Card/MasterCardFormationBase", "cardId", uid);
+	}
+
 	// tutorial/sub_hp: a tutorial step's damage, which leaves the character alive (TutorialEventTask,
 	// ACTION.SUB_HP); the client takes it off its own hp
 	ApiResult subHp(Call c)

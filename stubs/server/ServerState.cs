@@ -27,6 +27,10 @@ public class Session
 
 public class Account
 {
+	// the player's cards' uids start above the card ids, which the cards every player has use as
+	// their uids (CardFactory.createUniques)
+	public const uint FIRST_CARD_UID = 100001;
+
 	public string uuid;
 	public uint playerId;
 	public string inviteCode;
@@ -36,7 +40,7 @@ public class Account
 	public string notificationId;
 	public string takeOverCode;
 	public Dictionary<string, object> player;
-	public uint nextUid = 1;
+	public uint nextUid = FIRST_CARD_UID;
 	public uint nextGiftId = 1;
 	public List<string> serialCodes = new List<string>();
 }
@@ -248,9 +252,8 @@ public partial class ServerState
 			c.account.player["money"] = money;
 			return sections(c, "player");
 		};
-		h[A + "card/shuffle"] = c => c.getUints("uids").Any(u => findCard(c, u) == null) ? error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed") : sections(c, "player");
-		h[A + "card/use"] = c => findCard(c, c.getUint("uid")) == null && findTemp(c, "tempCards", "uid", c.getUint("uid")) == null
-			? error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed") : sections(c, "player");
+		h[A + "card/shuffle"] = c => c.getUints("uids").Any(u => !holdsCard(c, u)) ? error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed") : sections(c, "player");
+		h[A + "card/use"] = c => !holdsCard(c, c.getUint("uid")) ? error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed") : dungeonAnswer(c, false);
 		h[A + "item/use"] = c => {
 			// the current character's dungeon items go first, then the player's own (Player.subItem)
 			uint itemId = c.getUint("item_id"), count = Math.Max(1u, c.getUint("count"));
