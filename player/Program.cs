@@ -6,6 +6,8 @@
 //   tap NAME            a click through UICamera on the active object called NAME
 //   tap Class.method    calls that public handler of the active component of that class, as the
 //                       button that the screen's layout wires to it would
+//   tap Class.method N  the same on the N-th such component (from 0, in the order show lists them)
+//   type NAME TEXT      types TEXT into the active text field (UIInput) called NAME
 //   wait N              runs N frames
 //   show                the current scene, and for each active screen object its labels' text
 //                       and the public onClick... handlers of its components
@@ -44,8 +46,9 @@ public static class Program
 			try {
 				if(words[0] == "wait" && words.Length == 2) frames(int.Parse(words[1]));
 				else if(words[0] == "tap" && words.Length == 2) { if(!tap(words[1])) Console.WriteLine("nothing active called " + words[1]); frames(1); }
+				else if(words[0] == "type" && words.Length == 2) { string[] a = words[1].Split(new char[]{' '}, 2); if(!type(a[0], a.Length > 1 ? a[1] : "")) Console.WriteLine("no text field called " + a[0]); frames(1); }
 				else if(words[0] == "show") show();
-				else Console.WriteLine("commands: tap NAME | tap Class.method | wait N | show");
+				else Console.WriteLine("commands: tap NAME | tap Class.method [N] | type NAME TEXT | wait N | show");
 			} catch(Exception e) {
 				Console.WriteLine("error " + e);
 			}
@@ -87,9 +90,12 @@ public static class Program
 		return StandIn.allObjects().Where(o => o != null && o.activeInHierarchy).ToList();
 	}
 
-	// false where nothing active answers to the target
+	// false where nothing active answers to the target ("Class.method N": the N-th that does)
 	public static bool tap(string target)
 	{
+		int skip, space = target.LastIndexOf(' ');
+		if(space > 0 && int.TryParse(target.Substring(space + 1), out skip)) target = target.Substring(0, space);
+		else skip = 0;
 		int dot = target.LastIndexOf('.');
 		if(dot > 0) {
 			string cls = target.Substring(0, dot), method = target.Substring(dot + 1);
@@ -97,7 +103,7 @@ public static class Program
 				foreach(Component c in o.GetComponents<Component>()) {
 					if(c == null || c.GetType().Name != cls) continue;
 					MethodInfo m = c.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
-					if(m == null) continue;
+					if(m == null || skip-- > 0) continue;
 					m.Invoke(c, null);
 					return true;
 				}
@@ -107,6 +113,15 @@ public static class Program
 			if(o != null) { UICamera.tap(o); return true; }
 		}
 		return false;
+	}
+
+	// the keyboard's text into the active text field called name; false where there is none
+	public static bool type(string name, string text)
+	{
+		GameObject o = active().FirstOrDefault(g => g.name == name && g.GetComponent<UIInput>() != null);
+		if(o == null) return false;
+		o.GetComponent<UIInput>().value = text;
+		return true;
 	}
 
 	private static void show()
