@@ -722,15 +722,15 @@ public class SectionManager : SingletonBaseWithGameObject<SectionManager> {
 					_outEffHdl = null;
 				}
 
+				var overlayMgr = SingletonBaseWithGameObject<OverlayManager>.getInstance();
+				overlayMgr.endSystemLoading();
+
 				// With no in effect (no resources registered or it was never created) the
-				// transition finishes at once, and the loading overlay is not ended here.
+				// transition finishes at once.
 				if (_inEffObj == null) {
 					isEnd = true;
 					return;
 				}
-
-				var overlayMgr = SingletonBaseWithGameObject<OverlayManager>.getInstance();
-				overlayMgr.endSystemLoading();
 
 				var se = _inEffObj.GetComponent<ScreenEffect>();
 				Sys.assert(se != null, "se is not added ScreenEffect.");
