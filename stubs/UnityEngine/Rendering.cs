@@ -201,7 +201,10 @@ namespace UnityEngine
 	{
 		readonly Dictionary<int, float> _blendShapeWeights = new Dictionary<int, float>();
 
-		public Mesh sharedMesh { get; set; }
+		// serialised, as the engine keeps it: a placeholder renderer holds a blank mesh
+		[SerializeField] Mesh m_Mesh;
+
+		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
 
 		public void SetBlendShapeWeight(int index, float value) { _blendShapeWeights[index] = value; }
 	}
