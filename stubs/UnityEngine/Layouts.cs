@@ -5,7 +5,10 @@
 //     <Class>.<field>[.<field>...] <value>...   that serialised field of a placeholder Class (or of
 //         a subclass), reached through the fields before it, gets: a class name -> the component of
 //         that class on the field's object or the nearest above it (a PrefabLoader's owner); paths
-//         -> a list of create params, one a path (its _path, and a blank attach point)
+//         -> a list of create params, one a path (its _path, and a blank attach point); names, for
+//         an array of components -> the layout's parts of that class, one a name ("<field>/<name>":
+//         under the object that field of the placeholder Class holds); .<field>[...]
+//         -> what that field of the placeholder Class holds (two fields that name one part)
 //     <Class> <Component>...                    a placeholder Class's object holds these too
 using System;
 using System.Collections.Generic;
@@ -66,7 +69,16 @@ namespace UnityEngine
 					log("Layout entry " + entry[0] + " does not reach a field", LogType.Warning);
 					continue;
 				}
-				f.SetValue(target, layoutValue(f.FieldType, entry, target is Component ? ((Component)target).gameObject : c.gameObject));
+				if (entry.Length == 2 && entry[1].StartsWith(".")) {
+					object v = c;
+					foreach (string name in entry[1].Substring(1).Split('.')) {
+						FieldInfo via = v == null ? null : layoutField(v, name);
+						v = via == null ? null : via.GetValue(v);
+					}
+					f.SetValue(target, v);
+					continue;
+				}
+				f.SetValue(target, layoutValue(f.FieldType, entry, target is Component ? ((Component)target).gameObject : c.gameObject, c));
 			}
 		}
 
@@ -84,7 +96,7 @@ namespace UnityEngine
 		}
 
 		// a component on the object or above it, or the list of create params for the paths
-		static object layoutValue(Type type, string[] entry, GameObject holder) {
+		static object layoutValue(Type type, string[] entry, GameObject holder, Component owner) {
 			if (!type.IsArray) {
 				Type t = layoutType(entry[1]);
 				for (Transform p = holder._transform; p != null && t != null; p = p._parent) {
@@ -97,6 +109,15 @@ namespace UnityEngine
 			Type elem = type.GetElementType();
 			Array list = Array.CreateInstance(elem, entry.Length - 1);
 			for (int i = 1; i < entry.Length; i++) {
+				if (typeof(Component).IsAssignableFrom(elem)) {
+					// a part of the layout: its placeholders start afresh too
+					string[] under = entry[i].Split('/');
+					FieldInfo parent = under.Length == 2 ? layoutField(owner, under[0]) : null;
+					object held = parent == null ? null : parent.GetValue(owner);
+					GameObject at = held is GameObject ? (GameObject)held : held is Component ? ((Component)held).gameObject : holder;
+					list.SetValue(blankValue(elem, under[under.Length - 1], at, 0), i - 1);
+					continue;
+				}
 				object p = Activator.CreateInstance(elem, true);
 				// the attach point is an object of the layout: its placeholders start afresh
 				fillPlaceholders(p, holder, 0);
