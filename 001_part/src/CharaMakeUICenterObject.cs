@@ -398,7 +398,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
           _ui.updateAvatar(_chara);
         }
       }
-    , _chara.avatar.classInfo);
+    , _chara.avatar.classInfo, true);
     _personarityController = new SingleItemSelectChoicesController<MasterPersonality>(
       delegate (MasterPersonality personality) {
         Sys.assert(personality != null, "Cant cast to MasterPersonality.");
@@ -412,7 +412,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
           _partsTitle.text = personality.name;
         }
       }
-      , _chara.avatar.personality);
+      , _chara.avatar.personality, true);
     _hairController = new SingleItemSelectChoicesController<MasterAvatarHair>(
       delegate(MasterAvatarHair hair) {
         Sys.assert(hair != null, "Cant cast to MasterAvatarColoredHair.");
@@ -425,7 +425,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
           _ui.updateAvatar(_chara);
         }
       }
-    , _chara.avatar.hair);
+    , _chara.avatar.hair, true);
     _eyeController = new SingleItemSelectChoicesController<MasterAvatarEye>(
       delegate(MasterAvatarEye eye) {
         Sys.assert(eye != null, "Cant cast to MasterAvatarColoredEye.");
@@ -438,7 +438,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
           _ui.updateAvatar(_chara);
         }
       }
-    , _chara.avatar.eye);
+    , _chara.avatar.eye, true);
     _mouthController = new SingleItemSelectChoicesController<MasterAvatarMouth>(
       delegate(MasterAvatarMouth mouth) {
         Sys.assert(mouth != null, "Cant cast to MasterAvatarMouth.");
@@ -451,7 +451,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
           _ui.updateAvatar(_chara);
         }
       }
-    , _chara.avatar.mouth);
+    , _chara.avatar.mouth, true);
     _colorSkinController = new SingleItemSelectChoicesController<MasterAvatarColorSkin>(
       delegate(MasterAvatarColorSkin color) {
         Sys.assert(color != null, "Cant cast to MasterAvatarColorSkin.");
@@ -463,7 +463,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
           _ui.updateAvatar(_chara);
         }
       }
-    , SingletonBase<DataManager>.getInstance().masterAvatar.colorSkins.First());
+    , SingletonBase<DataManager>.getInstance().masterAvatar.colorSkins.First(), true);
     _colorHairController = new SingleItemSelectChoicesController<MasterAvatarColorHair>(
       delegate(MasterAvatarColorHair color) {
         Sys.assert(color != null, "Cant cast to MasterAvatarColorHair.");
@@ -475,7 +475,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
           _ui.updateAvatar(_chara);
         }
       }
-    , SingletonBase<DataManager>.getInstance().masterAvatar.colorHairs.First());
+    , SingletonBase<DataManager>.getInstance().masterAvatar.colorHairs.First(), true);
     _colorEyeController = new SingleItemSelectChoicesController<MasterAvatarColorEye>(
       delegate(MasterAvatarColorEye color) {
         Sys.assert(color != null, "Cant cast to MasterAvatarColorEye.");
@@ -487,7 +487,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
           _ui.updateAvatar(_chara);
         }
       }
-    , SingletonBase<DataManager>.getInstance().masterAvatar.colorEyes.First());
+    , SingletonBase<DataManager>.getInstance().masterAvatar.colorEyes.First(), true);
     
     // パーツ
     ResourceManager resMgr = SingletonBaseWithGameObject<ResourceManager>.getInstance();
