@@ -9,8 +9,8 @@
 //   tap Class.method N  the same on the N-th such component (from 0, in the order show lists them)
 //   type NAME TEXT      types TEXT into the active text field (UIInput) called NAME
 //   wait N              runs N frames
-//   show                the current scene, and for each active screen object its labels' text
-//                       and the public onClick... handlers of its components
+//   show                the current scene, and for each active screen part (AbstractPrefab) or object with
+//                       labels or handlers its labels' text and the public onClick... handlers
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -137,7 +137,7 @@ public static class Program
 					if(m.Name.StartsWith("onClick") && m.GetParameters().Length == 0) parts.Add(c.GetType().Name + "." + m.Name);
 				}
 			}
-			if(parts.Count > 0) Console.WriteLine("  " + o.name + ": " + string.Join(" ", parts));
+			if(parts.Count > 0 || o.GetComponents<Component>().Any(c => c is AbstractPrefab)) Console.WriteLine("  " + o.name + ": " + string.Join(" ", parts));
 		}
 	}
 }

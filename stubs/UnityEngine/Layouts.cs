@@ -1,15 +1,18 @@
 // Stand-in for the Unity engine: what the screens' layouts (scenes and prefabs, not in the repo)
 // hold that the code needs to open a screen, read from the plain file data/layouts.txt and applied
-// when a placeholder component is made (a scene's root, a prefab's part). One entry a line, '#'
-// starts a comment:
+// when a placeholder component is made (a scene's root, a prefab's part, a part's parameter),
+// before its other fields get placeholders. One entry a line, '#' starts a comment:
 //     <Class>.<field>[.<field>...] <value>...   that serialised field of a placeholder Class (or of
-//         a subclass), reached through the fields before it, gets: a class name -> the component of
-//         that class on the field's object or the nearest above it (a PrefabLoader's owner); paths
-//         -> a list of create params, one a path (its _path, and a blank attach point); names, for
-//         an array of components -> the layout's parts of that class, one a name ("<field>/<name>":
-//         under the object that field of the placeholder Class holds); .<field>[...]
-//         -> what that field of the placeholder Class holds (two fields that name one part)
-//     <Class> <Component>...                    a placeholder Class's object holds these too
+//         a subclass without an entry of its own for the field), reached through the fields before
+//         it, gets: a class name -> the component of that class on the field's object or the
+//         nearest above it (a part's root, a loader's owner); paths -> a list of create params,
+//         one a path (its _path, a blank attach point, and with ":<ParamClass>" after the path a
+//         parameter of that class); names, for an array of components -> the layout's parts of that
+//         class, one a name ("<field>/<name>": under the object that field of the placeholder Class
+//         holds); .<field>[.<field>...] -> what that field of the placeholder Class holds (two
+//         fields that name one part)
+//     <Class> <Component>...                    a placeholder Class's object holds these too (the
+//         components of a subclass's entry instead, where it has one)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,12 +49,12 @@ namespace UnityEngine
 			return _layouts;
 		}
 
-		// the layout's entries for a placeholder component just made
+		// the layout's entries for a placeholder component just made, before its other fields are filled
 		static void applyLayout(Component c) {
 			foreach (string[] entry in layouts()) {
 				string[] fields = entry[0].Split('.');
 				Type owner = layoutType(fields[0]);
-				if (owner == null || !owner.IsInstanceOfType(c)) continue;
+				if (owner == null || !owner.IsInstanceOfType(c) || overridden(owner, entry[0], c)) continue;
 				if (fields.Length == 1) {
 					for (int i = 1; i < entry.Length; i++) {
 						Type t = layoutType(entry[i]);
@@ -60,26 +63,48 @@ namespace UnityEngine
 					continue;
 				}
 				object target = c;
-				for (int i = 1; i < fields.Length - 1 && target != null; i++) {
-					FieldInfo via = layoutField(target, fields[i]);
-					target = via == null ? null : via.GetValue(target);
+				GameObject holder = c.gameObject;
+				FieldInfo f = null;
+				for (int i = 1; i < fields.Length && target != null; i++) {
+					f = layoutField(target, fields[i]);
+					if (f == null || i == fields.Length - 1) break;
+					// a field on the way: as the placeholder would have it
+					if (f.GetValue(target) == null) f.SetValue(target, blankValue(f.FieldType, f.Name, holder, holder._placeholderDepth));
+					target = f.GetValue(target);
+					if (target is Component) holder = ((Component)target).gameObject;
 				}
-				FieldInfo f = target == null ? null : layoutField(target, fields[fields.Length - 1]);
-				if (f == null) {
+				if (f == null || target == null) {
 					log("Layout entry " + entry[0] + " does not reach a field", LogType.Warning);
 					continue;
 				}
-				if (entry.Length == 2 && entry[1].StartsWith(".")) {
-					object v = c;
-					foreach (string name in entry[1].Substring(1).Split('.')) {
-						FieldInfo via = v == null ? null : layoutField(v, name);
-						v = via == null ? null : via.GetValue(v);
-					}
-					f.SetValue(target, v);
-					continue;
-				}
-				f.SetValue(target, layoutValue(f.FieldType, entry, target is Component ? ((Component)target).gameObject : c.gameObject, c));
+				f.SetValue(target, entry.Length == 2 && entry[1].StartsWith(".") ? layoutPart(c, entry[1].Substring(1)) : layoutValue(f.FieldType, entry, holder, c));
 			}
+		}
+
+		// what the placeholder's field (through the fields before it) holds, as the placeholder would have it
+		static object layoutPart(Component c, string fields) {
+			object v = c;
+			foreach (string name in fields.Split('.')) {
+				FieldInfo f = v == null ? null : layoutField(v, name);
+				if (f == null) return null;
+				if (f.GetValue(v) == null) f.SetValue(v, blankValue(f.FieldType, f.Name, c.gameObject, c.gameObject._placeholderDepth));
+				v = f.GetValue(v);
+			}
+			return v;
+		}
+
+		// an entry of a subclass for the same field (or for the object's components) stands instead of the base class's
+		static bool overridden(Type owner, string key, Component c) {
+			foreach (string[] e in layouts()) {
+				Type t = layoutType(e[0].Split('.')[0]);
+				if (t != null && t != owner && owner.IsAssignableFrom(t) && t.IsInstanceOfType(c) && layoutKey(e[0]) == layoutKey(key)) return true;
+			}
+			return false;
+		}
+
+		static string layoutKey(string key) {
+			int dot = key.IndexOf('.');
+			return dot < 0 ? "" : key.Substring(dot);
 		}
 
 		static Type layoutType(string name) {
@@ -95,7 +120,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		// a component on the object or above it, or the list of create params for the paths
+		// a component on the object or above it, or the list of create params (or components) for the parts
 		static object layoutValue(Type type, string[] entry, GameObject holder, Component owner) {
 			if (!type.IsArray) {
 				Type t = layoutType(entry[1]);
@@ -107,21 +132,28 @@ namespace UnityEngine
 				return null;
 			}
 			Type elem = type.GetElementType();
+			int depth = Math.Max(holder._placeholderDepth, 0);
 			Array list = Array.CreateInstance(elem, entry.Length - 1);
 			for (int i = 1; i < entry.Length; i++) {
 				if (typeof(Component).IsAssignableFrom(elem)) {
-					// a part of the layout: its placeholders start afresh too
 					string[] under = entry[i].Split('/');
-					FieldInfo parent = under.Length == 2 ? layoutField(owner, under[0]) : null;
-					object held = parent == null ? null : parent.GetValue(owner);
-					GameObject at = held is GameObject ? (GameObject)held : held is Component ? ((Component)held).gameObject : holder;
-					list.SetValue(blankValue(elem, under[under.Length - 1], at, 0), i - 1);
+					object at = under.Length == 2 ? layoutPart(owner, under[0]) : null;
+					GameObject parent = at is GameObject ? (GameObject)at : at is Component ? ((Component)at).gameObject : holder;
+					list.SetValue(blankValue(elem, under[under.Length - 1], parent, depth), i - 1);
 					continue;
 				}
+				string[] part = entry[i].Split(':');
 				object p = Activator.CreateInstance(elem, true);
-				// the attach point is an object of the layout: its placeholders start afresh
-				fillPlaceholders(p, holder, 0);
-				elem.GetField("_path", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(p, entry[i]);
+				elem.GetField("_path", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p, part[0]);
+				Type paramType = part.Length > 1 ? layoutType(part[1]) : null;
+				if (paramType != null) {
+					// the part's parameter: a component of that class on an object of the layout
+					object param = blankValue(paramType, part[1], holder, depth);
+					foreach (FieldInfo pf in serializedFields(elem)) {
+						if (pf.FieldType.IsAssignableFrom(paramType)) pf.SetValue(p, param);
+					}
+				}
+				fillPlaceholders(p, holder, depth);
 				list.SetValue(p, i - 1);
 			}
 			return list;
