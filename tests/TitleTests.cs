@@ -65,4 +65,56 @@ public class TitleTests : IDisposable
 		Play.until(() => Play.find<TitleScene>().isIdle() && Play.find<CommonDialogWebView>() == null);
 		Assert.Equal("Title", Play.scene());
 	}
+
+	// terms, FirstLoad's download and invite prompt, account creation, CharaMake: a new player with a
+	// character on the world map
+	[Fact]
+	public void aNewPlayerAgreesDownloadsMakesACharacterAndReachesTheWorldMap()
+	{
+		startAtTitle();
+		Play.tap("TitleUIObject.onClickScreen");
+		Play.until(() => Play.find<CommonDialogThreeButton>() != null);
+		Play.tap("CommonDialogThreeButton.onClickRightButton");
+		Play.until(() => Play.scene() == "FirstLoad" && Play.find<CommonDialogSingleButton>() != null);
+		Play.tap("CommonDialogSingleButton.onClick");
+		// the invite code, left empty once: asked again, then skipped
+		Play.until(() => Play.find<InputDialog>() != null);
+		Play.tap("InputDialog.onClickDecide");
+		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
+		Play.tap("CommonDialogDoubleButton.onClickLeftButton");
+		Play.until(() => Play.find<InputDialog>() != null && Play.find<CommonDialogDoubleButton>() == null);
+		Play.tap("InputDialog.onClickDecide");
+		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
+		Play.tap("CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.scene() == "CharaMake" && Play.find<CharaMakeUICenterObject>() != null && !SectionManager.getInstance().isExecuting);
+		Assert.NotNull(SingletonBase<DataManager>.getInstance().player.getMine());
+
+		// the second class, the male gender; a name refused empty and as a word of the check-word table
+		Play.tap("OrderChoicesCell.onClick 1");
+		Play.tap("CharaMakePartsChoicesCell.onClick 1");
+		Play.tap("OrderChoicesCell.onClick 0");
+		Play.tap("CharaMakePartsChoicesCell.onClick 0");
+		foreach (string refused in new[] { "", "ngword" }) {
+			Assert.True(Program.type("_inputCharaName", refused));
+			Play.tap("CharaMakeUICenterObject.onClickDecide");
+			Play.until(() => Play.find<CommonDialogSingleButton>() != null);
+			Play.tap("CommonDialogSingleButton.onClick");
+			Play.until(() => Play.find<CommonDialogSingleButton>() == null);
+		}
+		Assert.True(Program.type("_inputCharaName", "Ranker"));
+		Play.tap("CharaMakeUICenterObject.onClickDecide");
+		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
+		Play.tap("CommonDialogDoubleButton.onClickRightButton");
+		// no starter deck is handed out: the game says so, then goes on
+		Play.until(() => Play.find<CommonDialogSingleButton>() != null);
+		Play.tap("CommonDialogSingleButton.onClick");
+		Play.until(() => _scenes.Contains("WorldMap"));
+
+		Player mine = SingletonBase<DataManager>.getInstance().player.getMine();
+		PlayerCharacter chara = mine.getCurrentPlayerCharacter();
+		Assert.Equal("Ranker", chara.name);
+		Assert.Equal(2u, chara.avatar.classInfo.type);
+		Assert.Equal(AbstractMasterAvatar.GENDER.MALE, chara.avatar.gender);
+		Assert.Equal(new[] { "Entrance", "Title", "FirstLoad", "CharaMake", "WorldMap" }, _scenes);
+	}
 }
