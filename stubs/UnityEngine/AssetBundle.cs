@@ -109,7 +109,7 @@ namespace UnityEngine
 		}
 
 		// the JSON object's values into the target's serialised fields of the same names
-		static void fill(object target, JsonElement json) {
+		internal static void fill(object target, JsonElement json) {
 			foreach (FieldInfo f in StandIn.serializedFields(target.GetType())) {
 				JsonElement v;
 				if (json.TryGetProperty(f.Name, out v)) f.SetValue(target, convert(v, f.FieldType));

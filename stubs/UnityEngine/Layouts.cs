@@ -10,13 +10,15 @@
 //         parameter of that class); names, for an array of components -> the layout's parts of that
 //         class, one a name ("<field>/<name>": under the object that field of the placeholder Class
 //         holds); .<field>[.<field>...] -> what that field of the placeholder Class holds (two
-//         fields that name one part)
+//         fields that name one part); a path, for a ScriptableObject -> that asset, its fields from
+//         data/assets/<path>.json
 //     <Class> <Component>...                    a placeholder Class's object holds these too (the
 //         components of a subclass's entry instead, where it has one)
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -120,8 +122,19 @@ namespace UnityEngine
 			return null;
 		}
 
+		// an asset of the layout (a scene's text table, a character's words), as data/assets holds it
+		static Object layoutAsset(Type type, string path) {
+			Object asset = placeholderAsset(type, path.Substring(path.LastIndexOf('/') + 1), 0);
+			string file = Path.Combine(Path.GetDirectoryName(layoutFile), "assets", path + ".json");
+			if (File.Exists(file)) {
+				using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file))) AssetBundle.fill(asset, doc.RootElement);
+			}
+			return asset;
+		}
+
 		// a component on the object or above it, or the list of create params (or components) for the parts
 		static object layoutValue(Type type, string[] entry, GameObject holder, Component owner) {
+			if (typeof(ScriptableObject).IsAssignableFrom(type)) return layoutAsset(type, entry[1]);
 			if (!type.IsArray) {
 				Type t = layoutType(entry[1]);
 				for (Transform p = holder._transform; p != null && t != null; p = p._parent) {
