@@ -30,7 +30,11 @@ public class PushNotificationManager : SingletonBaseWithGameObject<PushNotificat
     private Action<string> _activatedCallback;
 
     public void activation(Action<string> onFinished)
-    { }
+    {
+        // The device token comes back through the plug-in's message to onActivate.
+        _activatedCallback = onFinished;
+        PushNotificationRegister.activatePushNotification("YOUR_PUSH_PROJECT_NUMBER");
+    }
 
     /// <summary>
     /// プッシュ通知を受信できる状態かどうか.

@@ -72,6 +72,7 @@ namespace UnityEngine
 			}
 			// a server answers in real time: while a request is on the wire, frames keep its pace
 			if (WWW._pending > 0) System.Threading.Thread.Sleep(1000 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30));
+			deliverPluginMessages();
 			foreach (MonoBehaviour b in _behaviours.ToArray()) {
 				if (!b._destroyed && !b._started && b.isActiveAndEnabled) {
 					b._started = true;

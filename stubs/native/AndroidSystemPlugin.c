@@ -4,9 +4,13 @@
  * AbstractClipBoardHelper.cs through DllImport. There is no device here: each function keeps the
  * state it is given (registration, web view URL, margins and visibility, clipboard text) and
  * reports success. Strings handed back are malloc'd copies, which the .NET marshaller frees.
+ * What the plug-in tells the game (UnitySendMessage: an object's name, a method, a text) waits in a
+ * queue that the engine's stand-in empties each frame (nextUnityMessage).
  */
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <time.h>
 
 static char *dup_or_null(const char *s)
 {
@@ -19,6 +23,50 @@ static void replace(char **dst, const char *s)
 	*dst = dup_or_null(s);
 }
 
+/* ---- messages to the game (UnitySendMessage) ---- */
+
+typedef struct message {
+	char *text;	/* "<object>\n<method>\n<argument>" */
+	struct message *next;
+} message;
+
+static message *messages_head = NULL;
+static message *messages_tail = NULL;
+
+static void unity_send_message(const char *object, const char *method, const char *argument)
+{
+	message *m = calloc(1, sizeof(message));
+	size_t n = strlen(object) + strlen(method) + strlen(argument) + 3;
+	if (!m || !(m->text = malloc(n))) {
+		free(m);
+		return;
+	}
+	snprintf(m->text, n, "%s\n%s\n%s", object, method, argument);
+	if (messages_tail) {
+		messages_tail->next = m;
+	} else {
+		messages_head = m;
+	}
+	messages_tail = m;
+}
+
+/* the oldest message not yet delivered, or NULL */
+char *nextUnityMessage(void)
+{
+	message *m = messages_head;
+	char *text;
+	if (!m) {
+		return NULL;
+	}
+	messages_head = m->next;
+	if (!messages_head) {
+		messages_tail = NULL;
+	}
+	text = m->text;
+	free(m);
+	return text;
+}
+
 /* ---- push notification ---- */
 
 static int push_active = 0;
@@ -27,8 +75,14 @@ static char *push_object_name = NULL;
 
 void activatePushNotification(const char *projectNumber)
 {
+	char token[96];
 	replace(&push_project_number, projectNumber);
 	push_active = 1;
+	/* the push service registers the device and hands its token to the object that asked */
+	snprintf(token, sizeof token, "device-%ld-%.48s", (long)time(NULL), projectNumber ? projectNumber : "");
+	if (push_object_name) {
+		unity_send_message(push_object_name, "onActivate", token);
+	}
 }
 
 int isActivePushNotification(void)
