@@ -22,6 +22,15 @@ public class TitleTests : IDisposable
 		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle() && Play.find<TitleUIObject>() != null);
 	}
 
+	// the text of the active label on the object of that name
+	static string label(string name)
+	{
+		foreach (GameObject o in StandIn.allObjects()) {
+			if (o.activeInHierarchy && o.name == name && o.GetComponents<UILabel>().Length > 0) return o.GetComponents<UILabel>()[0].text;
+		}
+		return null;
+	}
+
 	[Fact]
 	public void cacheClearReloadsTheTitleWithItsScreen()
 	{
@@ -77,8 +86,14 @@ public class TitleTests : IDisposable
 		Play.tap("CommonDialogThreeButton.onClickRightButton");
 		Play.until(() => Play.scene() == "FirstLoad" && Play.find<CommonDialogSingleButton>() != null);
 		Play.tap("CommonDialogSingleButton.onClick");
+		// the opening words, while the download runs
+		Play.until(() => Play.find<FirstLoadUIBottomObject>() != null && label("_label") == "opening1");
+		Play.tap("FirstLoadUI.onClickNextWords");
+		Assert.Equal("opening2", label("_label"));
+		Play.tap("FirstLoadUI.onClickNextWords");
 		// the invite code, left empty once: asked again, then skipped
 		Play.until(() => Play.find<InputDialog>() != null);
+		Assert.Equal(16, int.Parse(label("_cur")));
 		Play.tap("InputDialog.onClickDecide");
 		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
 		Play.tap("CommonDialogDoubleButton.onClickLeftButton");
@@ -86,6 +101,11 @@ public class TitleTests : IDisposable
 		Play.tap("InputDialog.onClickDecide");
 		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
 		Play.tap("CommonDialogDoubleButton.onClickRightButton");
+		// the account, then the closing words
+		Play.until(() => label("_label") == "closing1");
+		Assert.NotNull(SingletonBase<DataManager>.getInstance().player.getMine());
+		Play.tap("FirstLoadUI.onClickNextWords");
+		Play.tap("FirstLoadUI.onClickNextWords");
 		Play.until(() => Play.scene() == "CharaMake" && Play.find<CharaMakeUICenterObject>() != null && !SectionManager.getInstance().isExecuting);
 		Assert.NotNull(SingletonBase<DataManager>.getInstance().player.getMine());
 
