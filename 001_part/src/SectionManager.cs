@@ -111,6 +111,11 @@ public class SectionManager : SingletonBaseWithGameObject<SectionManager> {
 			PathDef.PACK_TYPE.FIRST_LOAD
 		}},
 
+		{"BootTitle", new PathDef.PACK_TYPE[] {
+			PathDef.PACK_TYPE.FONT,
+			PathDef.PACK_TYPE.ABSOLUTE
+		}},
+
 		{"Avatar", new PathDef.PACK_TYPE[] {
 			PathDef.PACK_TYPE.CORE,
 			PathDef.PACK_TYPE.COMMON,
