@@ -75,12 +75,9 @@ public class TitleTests : IDisposable
 		Assert.Equal("Title", Play.scene());
 	}
 
-	// terms, FirstLoad's download and invite prompt, account creation, CharaMake: a new player with a
-	// character on the world map
-	[Fact]
-	public void aNewPlayerAgreesDownloadsMakesACharacterAndReachesTheWorldMap()
+	// the terms agreed, the download confirmed and the opening words read: the invite code prompt
+	void agreeAndDownload()
 	{
-		startAtTitle();
 		Play.tap("TitleUIObject.onClickScreen");
 		Play.until(() => Play.find<CommonDialogThreeButton>() != null);
 		Play.tap("CommonDialogThreeButton.onClickRightButton");
@@ -91,9 +88,13 @@ public class TitleTests : IDisposable
 		Play.tap("FirstLoadUI.onClickNextWords");
 		Assert.Equal("opening2", label("_label"));
 		Play.tap("FirstLoadUI.onClickNextWords");
-		// the invite code, left empty once: asked again, then skipped
 		Play.until(() => Play.find<InputDialog>() != null);
 		Assert.Equal(16, int.Parse(label("_cur")));
+	}
+
+	// the invite code left empty once (asked again), then skipped: the account, the closing words
+	void skipInviteCode()
+	{
 		Play.tap("InputDialog.onClickDecide");
 		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
 		Play.tap("CommonDialogDoubleButton.onClickLeftButton");
@@ -101,15 +102,17 @@ public class TitleTests : IDisposable
 		Play.tap("InputDialog.onClickDecide");
 		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
 		Play.tap("CommonDialogDoubleButton.onClickRightButton");
-		// the account, then the closing words
 		Play.until(() => label("_label") == "closing1");
 		Assert.NotNull(SingletonBase<DataManager>.getInstance().player.getMine());
+	}
+
+	// the closing words read; in CharaMake the second class, the male gender, a name refused empty
+	// and as a word of the check-word table, then accepted: the world map
+	void makeCharacter()
+	{
 		Play.tap("FirstLoadUI.onClickNextWords");
 		Play.tap("FirstLoadUI.onClickNextWords");
 		Play.until(() => Play.scene() == "CharaMake" && Play.find<CharaMakeUICenterObject>() != null && !SectionManager.getInstance().isExecuting);
-		Assert.NotNull(SingletonBase<DataManager>.getInstance().player.getMine());
-
-		// the second class, the male gender; a name refused empty and as a word of the check-word table
 		Play.tap("OrderChoicesCell.onClick 1");
 		Play.tap("CharaMakePartsChoicesCell.onClick 1");
 		Play.tap("OrderChoicesCell.onClick 0");
@@ -128,13 +131,48 @@ public class TitleTests : IDisposable
 		// no starter deck is handed out: the game says so, then goes on
 		Play.until(() => Play.find<CommonDialogSingleButton>() != null);
 		Play.tap("CommonDialogSingleButton.onClick");
-		Play.until(() => _scenes.Contains("WorldMap"));
+		Play.until(() => Play.scene() == "WorldMap");
+	}
 
-		Player mine = SingletonBase<DataManager>.getInstance().player.getMine();
-		PlayerCharacter chara = mine.getCurrentPlayerCharacter();
+	// terms, FirstLoad's download and invite prompt, account creation, CharaMake: a new player with a
+	// character on the world map
+	[Fact]
+	public void aNewPlayerAgreesDownloadsMakesACharacterAndReachesTheWorldMap()
+	{
+		startAtTitle();
+		agreeAndDownload();
+		skipInviteCode();
+		makeCharacter();
+
+		PlayerCharacter chara = SingletonBase<DataManager>.getInstance().player.getMine().getCurrentPlayerCharacter();
 		Assert.Equal("Ranker", chara.name);
 		Assert.Equal(2u, chara.avatar.classInfo.type);
 		Assert.Equal(AbstractMasterAvatar.GENDER.MALE, chara.avatar.gender);
 		Assert.Equal(new[] { "Entrance", "Title", "FirstLoad", "CharaMake", "WorldMap" }, _scenes);
+	}
+
+	// a second device on the same server gives the first player's invite code
+	[Fact]
+	public void anotherPlayersInviteCodeIsTaken()
+	{
+		startAtTitle();
+		agreeAndDownload();
+		skipInviteCode();
+		string code = SingletonBase<DataManager>.getInstance().auth.get().inviteCode;
+		Assert.False(string.IsNullOrEmpty(code));
+		string second = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(second, "server"));
+		GameServer.stop();
+		File.Copy(Path.Combine(_folder, "server", "state.json"), Path.Combine(second, "server", "state.json"));
+		Play.stop(_folder);
+
+		startAtTitle(second);
+		agreeAndDownload();
+		Assert.True(Program.type("_input", code));
+		Play.tap("InputDialog.onClickDecide");
+		Play.until(() => label("_labelTitle") == "ScceedInviteCodeTitle");
+		Play.tap("CommonDialogSingleButton.onClick");
+		Play.until(() => label("_label") == "closing1");
+		Assert.NotEqual(code, SingletonBase<DataManager>.getInstance().auth.get().inviteCode);
 	}
 }

@@ -63,9 +63,11 @@ public partial class ServerState
 			{ "takeOverCode", a.takeOverCode }, { "player", a.player }, { "nextUid", a.nextUid }, { "nextGiftId", a.nextGiftId },
 		}).ToList();
 		Directory.CreateDirectory(Path.GetDirectoryName(_file));
-		File.WriteAllText(_file, JsonSerializer.Serialize(new Dictionary<string, object> {
+		// written whole, then put in place: a reader never sees half a file
+		File.WriteAllText(_file + ".new", JsonSerializer.Serialize(new Dictionary<string, object> {
 			{ "isEndService", _isEndService }, { "accounts", accounts },
 		}));
+		File.Move(_file + ".new", _file, true);
 	}
 
 	// whole numbers as uint where they fit, as the handlers keep them
