@@ -175,4 +175,105 @@ public class TitleTests : IDisposable
 		Play.until(() => label("_label") == "closing1");
 		Assert.NotEqual(code, SingletonBase<DataManager>.getInstance().auth.get().inviteCode);
 	}
+
+	// what WorldMap's entry does before its own jobs: the player saved on the device (the screen is
+	// the hub's; it stops before its save for a new player today)
+	static void saveAsWorldMapDoes()
+	{
+		TaskQueue q = new TaskQueue();
+		q.add(new LocalSaveTask());
+		Play.until(() => { q.execute(); return q.isEmpty; });
+	}
+
+	// the app started again on the same data folder: login, the data pull, the save, then the scene
+	// that GAME_START picks for a player with a character
+	[Fact]
+	public void aReturningPlayerLogsInAndGoesToTheWorldMap()
+	{
+		startAtTitle();
+		agreeAndDownload();
+		skipInviteCode();
+		makeCharacter();
+		saveAsWorldMapDoes();
+
+		_scenes.Clear();
+		startAtTitle(_folder);
+		Play.tap("TitleUIObject.onClickScreen");
+		Play.until(() => Play.scene() == "WorldMap");
+		Assert.Equal(new[] { "Entrance", "Title", "WorldMap" }, _scenes);
+		Assert.Equal("Ranker", SingletonBase<DataManager>.getInstance().player.getMine().getCurrentPlayerCharacter().name);
+	}
+
+	// a request of the game's, run until answered
+	static void request(AbstractNetworkApi api)
+	{
+		bool done = false;
+		api.successConnectCallback = (req, res) => done = true;
+		api.failConnectCallback = (req, res) => Assert.Fail(api.GetType().Name + " failed");
+		api.addRequest();
+		Play.until(() => done);
+	}
+
+	// the web page the game opens, as the device's browser gets it
+	static string browse(string url)
+	{
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient()) return http.GetStringAsync(url).Result;
+	}
+
+	// the account registered for take-over on its page, the app installed again on the same device:
+	// the take-over page given the code, auth/update_login, the backup restored, then the account's
+	// world map
+	[Fact]
+	public void aTakeOverRestoresTheRegisteredAccount()
+	{
+		startAtTitle();
+		agreeAndDownload();
+		skipInviteCode();
+		makeCharacter();
+		saveAsWorldMapDoes();
+		DataManager dm = SingletonBase<DataManager>.getInstance();
+		// the backup that WorldMap sends after its save, and the register page that the info menu opens
+		dm.requestServerBackup(() => request(new NetworkApiAuthSaveDataBackup()));
+		request(new NetworkApiAuthGetRegisterUrl());
+		bool pulled = false;
+		dm.pullUuid(() => pulled = true);
+		Play.until(() => pulled);
+		string page = browse(dm.auth.get().registerUrl + "?UUID=" + dm.uuid.uuid.guid + "&type=" + Device.CUR_TYPE_STR);
+		string code = System.Text.RegularExpressions.Regex.Match(page, "Take-over code: ([A-Z0-9]+)").Groups[1].Value;
+		Assert.NotEqual("", code);
+
+		_scenes.Clear();
+		startAtTitle(_folder);
+		Play.tap("TitleUIObject.onClickTakeOver");
+		Play.until(() => label("_labelTitle") == "TakeoverTitle");
+		Play.tap("CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => label("_labelTitle") == "TakeoverCheckDeleteTitle");
+		Play.tap("CommonDialogDoubleButton.onClickLeftButton");
+		Play.until(() => label("_labelTitle") == "TakeoverCheckFinalTitle");
+		Play.tap("CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => label("_labelTitle") == "TakeoverCheckTitle");
+		dm = SingletonBase<DataManager>.getInstance();
+		string newUuid = dm.uuid.uuid.guid;
+		Assert.Contains("goes to this device", browse(dm.auth.get().updateLoginUrl + "?UUID=" + newUuid + "&type=" + Device.CUR_TYPE_STR + "&code=" + code));
+		Play.tap("CommonDialogSingleButton.onClick");
+		Play.until(() => Play.scene() == "WorldMap");
+		Assert.Equal(new[] { "Entrance", "Title", "WorldMap" }, _scenes);
+		Assert.Equal("Ranker", dm.player.getMine().getCurrentPlayerCharacter().name);
+	}
+
+	// the download declined: BootTitle, whose touch leads a new player back to FirstLoad
+	[Fact]
+	public void aDeclinedDownloadGoesToBootTitleAndBackToFirstLoad()
+	{
+		startAtTitle();
+		Play.tap("TitleUIObject.onClickScreen");
+		Play.until(() => Play.find<CommonDialogThreeButton>() != null);
+		Play.tap("CommonDialogThreeButton.onClickRightButton");
+		Play.until(() => Play.scene() == "FirstLoad" && Play.find<CommonDialogSingleButton>() != null);
+		Play.tap("CommonDialogSingleButton.onClickClose");
+		Play.until(() => Play.scene() == "BootTitle" && Play.find<BootTitleUI>() != null && Play.find<TitleController>().getState() == TitleController.STATE.IDLE);
+		Play.tap("TitleController.finish");
+		Play.until(() => Play.scene() == "FirstLoad");
+		Assert.Equal(new[] { "Entrance", "Title", "FirstLoad", "BootTitle", "FirstLoad" }, _scenes);
+	}
 }
