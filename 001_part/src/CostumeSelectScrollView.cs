@@ -146,7 +146,7 @@ public class CostumeSelectScrollView : MonoBehaviour
             UIScrollView.Movement.Horizontal);
 
         _costumeController = new SingleItemSelectChoicesController<CostumeSelectScrollCell.Data>(
-                selectedProcess);
+                selectedProcess, null, true);
 
         var scrollCells = _scrollView.getObjs<IOrderChoices, CostumeSelectScrollCell>();
 

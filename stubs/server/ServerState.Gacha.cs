@@ -1,10 +1,11 @@
 // Part of the game server's stand-in (see GameServer.cs): the gachas. The gachas on offer, their
-// types (count, price, consumption type) and each gacha's line-up of classes are the server's own
-// tables: data/server/Gacha.csv, GachaType.csv and GachaLineUp.csv. An execute pays the type's price
-// (GachaType.CONSUMPTION_TYPE: 1 stones, 2 the gear chips, item 3001, as GachaUI.checkPosCost counts
-// them) and draws `count` results from the line-up at random for the chosen character; a class the
-// character holds already is exchanged for its MasterClass exchangeRate in gear chips, as the result
-// screen (GachaUI.initCostumeSelectScroll, GachaResultUITopObject) reckons it.
+// types (count, price, consumption type), their banners and each gacha's line-up of classes are the
+// server's own tables: data/server/Gacha.csv, GachaType.csv, GachaBanners.csv and GachaLineUp.csv.
+// An execute pays the type's price (GachaType.CONSUMPTION_TYPE: 1 stones, 2 the gear chips, item
+// 3001, as GachaUI.checkPosCost counts them) and draws `count` results from the line-up at random
+// for the chosen character; a class the character holds already is exchanged for its MasterClass
+// exchangeRate in gear chips, as the result screen (GachaUI.initCostumeSelectScroll,
+// GachaResultUITopObject) reckons it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,10 +38,19 @@ public partial class ServerState
 				{ "gachaId", gachaId }, { "name", g["name"] }, { "desc", g["desc"] }, { "attention", g["attention"] },
 				{ "subAttention", g["subAttention"] }, { "rateListUrl", g["rateListUrl"] }, { "itemListNumber", ServerMaster.toUint(g, "itemListNumber") },
 				{ "gachaTypes", types }, { "results", results != null && results.TryGetValue(gachaId, out drawn) ? drawn : new List<object>() },
-				{ "banners", new List<object>() }, { "recommendBanners", new List<object>() },
+				{ "banners", gachaBanners(gachaId, "banners") }, { "recommendBanners", gachaBanners(gachaId, "recommendBanners") },
 			});
 		}
 		return ret;
+	}
+
+	// a gacha's banners of one list (GachaBanners.csv), in the fields AbstractBanner reads
+	List<object> gachaBanners(uint gachaId, string list)
+	{
+		return _server.rows("GachaBanners").Where(b => ServerMaster.toUint(b, "gachaId") == gachaId && b["list"] == list).Select(b => (object)new Dictionary<string, object> {
+			{ "bannerId", ServerMaster.toUint(b, "bannerId") }, { "gachaId", gachaId }, { "type", ServerMaster.toUint(b, "type") }, { "option", b["option"] },
+			{ "dispSec", ServerMaster.toUint(b, "dispSec") }, { "imageUrl", b["imageUrl"] }, { "dispPriority", (int)ServerMaster.toUint(b, "dispPriority") },
+		}).ToList();
 	}
 
 	ApiResult executeGacha(Call c)
