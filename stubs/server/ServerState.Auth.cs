@@ -47,6 +47,7 @@ public partial class ServerState
 					saveDataBackup = text(a, "saveDataBackup"), notificationId = text(a, "notificationId"),
 					takeOverCode = text(a, "takeOverCode"), player = (Dictionary<string, object>)a["player"],
 					nextUid = num(a, "nextUid"), nextGiftId = num(a, "nextGiftId"),
+					serialCodes = ((List<object>)a["serialCodes"]).Cast<string>().ToList(),
 				};
 				_accounts[account.uuid] = account;
 				_nextPlayerId = Math.Max(_nextPlayerId, account.playerId + 1);
@@ -60,7 +61,7 @@ public partial class ServerState
 		List<object> accounts = _accounts.Values.Select(a => (object)new Dictionary<string, object> {
 			{ "uuid", a.uuid }, { "playerId", a.playerId }, { "inviteCode", a.inviteCode }, { "inviteCount", a.inviteCount },
 			{ "localSaveCryptKey", a.localSaveCryptKey }, { "saveDataBackup", a.saveDataBackup }, { "notificationId", a.notificationId },
-			{ "takeOverCode", a.takeOverCode }, { "player", a.player }, { "nextUid", a.nextUid }, { "nextGiftId", a.nextGiftId },
+			{ "takeOverCode", a.takeOverCode }, { "player", a.player }, { "nextUid", a.nextUid }, { "nextGiftId", a.nextGiftId }, { "serialCodes", a.serialCodes },
 		}).ToList();
 		Directory.CreateDirectory(Path.GetDirectoryName(_file));
 		File.WriteAllText(_file, JsonSerializer.Serialize(new Dictionary<string, object> {
