@@ -348,7 +348,7 @@ public class DeckSelectDialog : AbstractDialog<DeckSelectDialogParam> {
 	}
 
 	private void initCharacterSelectCtrl(PlayerCharacter currentCharacter) {
-		_characterSelectCtrl = new SingleItemSelectChoicesController<PlayerCharacter>(onSelectCharacter, currentCharacter);
+		_characterSelectCtrl = new SingleItemSelectChoicesController<PlayerCharacter>(onSelectCharacter, currentCharacter, true);
 		Player player = param.player;
 		// Exactly five character slots; _characterIcons needs at least five entries and character
 		// ids 0 to 4.
@@ -380,7 +380,7 @@ public class DeckSelectDialog : AbstractDialog<DeckSelectDialogParam> {
 	}
 
 	private void initDeckSelectCtrl(Deck currentDeck) {
-		_deckSelectCtrl = new SingleItemSelectChoicesController<DeckData>(onSelectDeck);
+		_deckSelectCtrl = new SingleItemSelectChoicesController<DeckData>(onSelectDeck, null, true);
 		for (int i = 0; i < 4; i++) {
 			DeckSelectDialogDeckIcon icon = _deckIcons[i];
 			_deckSelectCtrl.init(icon);

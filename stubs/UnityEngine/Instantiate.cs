@@ -173,7 +173,13 @@ namespace UnityEngine
 		// lists empty, serialisable classes made, and objects as placeholders named after the field
 		internal static void fillPlaceholders(object target, GameObject owner, int depth) {
 			foreach (FieldInfo f in serializedFields(target.GetType())) {
-				if (f.GetValue(target) != null) continue;
+				object cur = f.GetValue(target);
+				// an array that the class sizes itself: its empty slots, as the loading fills them
+				Array a = cur as Array;
+				for (int i = 0; a != null && !a.GetType().GetElementType().IsValueType && i < a.Length; i++) {
+					if (a.GetValue(i) == null) a.SetValue(blankValue(a.GetType().GetElementType(), f.Name + i, owner, depth), i);
+				}
+				if (cur != null) continue;
 				object v = blankValue(f.FieldType, f.Name, owner, depth);
 				if (v != null) f.SetValue(target, v);
 			}
