@@ -238,9 +238,9 @@ public class CardSaleDialog : AbstractDialog<CardSaleDialogParam>
 			commonParam.contentLabel = content + ml.get(LocaleDef.COMMON.SELL_WARNING).msg;
 			commonParam.rightButton.label = ml.get(LocaleDef.COMMON.NO).msg;
 			commonParam.leftButton.label = ml.get(LocaleDef.COMMON.YES).msg;
-			// Yes ends the current dialog task so the queue moves on; No is left to the common
-			// dialog's default handling.
-			commonParam.leftButton.callback = delegate
+			// No drops the queued sale; Yes is left to the common dialog's default handling, so
+			// the queue moves on.
+			commonParam.rightButton.callback = delegate
 			{
 				_taskQ.forceEnd();
 			};
@@ -257,7 +257,7 @@ public class CardSaleDialog : AbstractDialog<CardSaleDialogParam>
 		commonParam.rightButton.label = ml.get(LocaleDef.COMMON.NO).msg;
 		commonParam.rightButton.se = SoundDef.SE_COMMON.DIALOG_SYSTEM_CANCEL;
 		commonParam.leftButton.label = ml.get(LocaleDef.COMMON.YES).msg;
-		commonParam.leftButton.callback = delegate
+		commonParam.rightButton.callback = delegate
 		{
 			_taskQ.forceEnd();
 		};

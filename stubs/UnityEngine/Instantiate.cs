@@ -194,6 +194,8 @@ namespace UnityEngine
 			if (typeof(Object).IsAssignableFrom(type)) {
 				if (depth >= PLACEHOLDER_DEPTH) return null;
 				if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) {
+					// a prefab that the class instantiates (a field named ...Prefab) is an asset of its own
+					if (name.EndsWith("Prefab")) return placeholderAsset(type, name, 0);
 					// a child of the object, so that Instantiate takes it along
 					GameObject child = new GameObject(name, false);
 					child._placeholderDepth = depth + 1;
