@@ -22,6 +22,15 @@ public class TitleTests : IDisposable
 		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle() && Play.find<TitleUIObject>() != null);
 	}
 
+	// the text of the active label on the object of that name
+	static string label(string name)
+	{
+		foreach (GameObject o in StandIn.allObjects()) {
+			if (o.activeInHierarchy && o.name == name && o.GetComponents<UILabel>().Length > 0) return o.GetComponents<UILabel>()[0].text;
+		}
+		return null;
+	}
+
 	[Fact]
 	public void cacheClearReloadsTheTitleWithItsScreen()
 	{
@@ -64,5 +73,207 @@ public class TitleTests : IDisposable
 		Play.tap("CommonDialogWebView.onClickClose");
 		Play.until(() => Play.find<TitleScene>().isIdle() && Play.find<CommonDialogWebView>() == null);
 		Assert.Equal("Title", Play.scene());
+	}
+
+	// the terms agreed, the download confirmed and the opening words read: the invite code prompt
+	void agreeAndDownload()
+	{
+		Play.tap("TitleUIObject.onClickScreen");
+		Play.until(() => Play.find<CommonDialogThreeButton>() != null);
+		Play.tap("CommonDialogThreeButton.onClickRightButton");
+		Play.until(() => Play.scene() == "FirstLoad" && Play.find<CommonDialogSingleButton>() != null);
+		Play.tap("CommonDialogSingleButton.onClick");
+		// the opening words, while the download runs
+		Play.until(() => Play.find<FirstLoadUIBottomObject>() != null && label("_label") == "opening1");
+		Play.tap("FirstLoadUI.onClickNextWords");
+		Assert.Equal("opening2", label("_label"));
+		Play.tap("FirstLoadUI.onClickNextWords");
+		Play.until(() => Play.find<InputDialog>() != null);
+		Assert.Equal(16, int.Parse(label("_cur")));
+	}
+
+	// the invite code left empty once (asked again), then skipped: the account, the closing words
+	void skipInviteCode()
+	{
+		Play.tap("InputDialog.onClickDecide");
+		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
+		Play.tap("CommonDialogDoubleButton.onClickLeftButton");
+		Play.until(() => Play.find<InputDialog>() != null && Play.find<CommonDialogDoubleButton>() == null);
+		Play.tap("InputDialog.onClickDecide");
+		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
+		Play.tap("CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => label("_label") == "closing1");
+		Assert.NotNull(SingletonBase<DataManager>.getInstance().player.getMine());
+	}
+
+	// the closing words read; in CharaMake the second class, the male gender, a name refused empty
+	// and as a word of the check-word table, then accepted: the world map
+	void makeCharacter()
+	{
+		Play.tap("FirstLoadUI.onClickNextWords");
+		Play.tap("FirstLoadUI.onClickNextWords");
+		Play.until(() => Play.scene() == "CharaMake" && Play.find<CharaMakeUICenterObject>() != null && !SectionManager.getInstance().isExecuting);
+		Play.tap("OrderChoicesCell.onClick 1");
+		Play.tap("CharaMakePartsChoicesCell.onClick 1");
+		Play.tap("OrderChoicesCell.onClick 0");
+		Play.tap("CharaMakePartsChoicesCell.onClick 0");
+		foreach (string refused in new[] { "", "ngword" }) {
+			Assert.True(Program.type("_inputCharaName", refused));
+			Play.tap("CharaMakeUICenterObject.onClickDecide");
+			Play.until(() => Play.find<CommonDialogSingleButton>() != null);
+			Play.tap("CommonDialogSingleButton.onClick");
+			Play.until(() => Play.find<CommonDialogSingleButton>() == null);
+		}
+		Assert.True(Program.type("_inputCharaName", "Ranker"));
+		Play.tap("CharaMakeUICenterObject.onClickDecide");
+		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
+		Play.tap("CommonDialogDoubleButton.onClickRightButton");
+		// no starter deck is handed out: the game says so, then goes on
+		Play.until(() => Play.find<CommonDialogSingleButton>() != null);
+		Play.tap("CommonDialogSingleButton.onClick");
+		Play.until(() => Play.scene() == "WorldMap");
+	}
+
+	// terms, FirstLoad's download and invite prompt, account creation, CharaMake: a new player with a
+	// character on the world map
+	[Fact]
+	public void aNewPlayerAgreesDownloadsMakesACharacterAndReachesTheWorldMap()
+	{
+		startAtTitle();
+		agreeAndDownload();
+		skipInviteCode();
+		makeCharacter();
+
+		PlayerCharacter chara = SingletonBase<DataManager>.getInstance().player.getMine().getCurrentPlayerCharacter();
+		Assert.Equal("Ranker", chara.name);
+		Assert.Equal(2u, chara.avatar.classInfo.type);
+		Assert.Equal(AbstractMasterAvatar.GENDER.MALE, chara.avatar.gender);
+		Assert.Equal(new[] { "Entrance", "Title", "FirstLoad", "CharaMake", "WorldMap" }, _scenes);
+	}
+
+	// a second device on the same server gives the first player's invite code
+	[Fact]
+	public void anotherPlayersInviteCodeIsTaken()
+	{
+		startAtTitle();
+		agreeAndDownload();
+		skipInviteCode();
+		string code = SingletonBase<DataManager>.getInstance().auth.get().inviteCode;
+		Assert.False(string.IsNullOrEmpty(code));
+		string second = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(second, "server"));
+		GameServer.stop();
+		File.Copy(Path.Combine(_folder, "server", "state.json"), Path.Combine(second, "server", "state.json"));
+		Play.stop(_folder);
+
+		startAtTitle(second);
+		agreeAndDownload();
+		Assert.True(Program.type("_input", code));
+		Play.tap("InputDialog.onClickDecide");
+		Play.until(() => label("_labelTitle") == "ScceedInviteCodeTitle");
+		Play.tap("CommonDialogSingleButton.onClick");
+		Play.until(() => label("_label") == "closing1");
+		Assert.NotEqual(code, SingletonBase<DataManager>.getInstance().auth.get().inviteCode);
+	}
+
+	// what WorldMap's entry does before its own jobs: the player saved on the device (the screen is
+	// the hub's; it stops before its save for a new player today)
+	static void saveAsWorldMapDoes()
+	{
+		TaskQueue q = new TaskQueue();
+		q.add(new LocalSaveTask());
+		Play.until(() => { q.execute(); return q.isEmpty; });
+	}
+
+	// the app started again on the same data folder: login, the data pull, the save, then the scene
+	// that GAME_START picks for a player with a character
+	[Fact]
+	public void aReturningPlayerLogsInAndGoesToTheWorldMap()
+	{
+		startAtTitle();
+		agreeAndDownload();
+		skipInviteCode();
+		makeCharacter();
+		saveAsWorldMapDoes();
+
+		_scenes.Clear();
+		startAtTitle(_folder);
+		Play.tap("TitleUIObject.onClickScreen");
+		Play.until(() => Play.scene() == "WorldMap");
+		Assert.Equal(new[] { "Entrance", "Title", "WorldMap" }, _scenes);
+		Assert.Equal("Ranker", SingletonBase<DataManager>.getInstance().player.getMine().getCurrentPlayerCharacter().name);
+	}
+
+	// a request of the game's, run until answered
+	static void request(AbstractNetworkApi api)
+	{
+		bool done = false;
+		api.successConnectCallback = (req, res) => done = true;
+		api.failConnectCallback = (req, res) => Assert.Fail(api.GetType().Name + " failed");
+		api.addRequest();
+		Play.until(() => done);
+	}
+
+	// the web page the game opens, as the device's browser gets it
+	static string browse(string url)
+	{
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient()) return http.GetStringAsync(url).Result;
+	}
+
+	// the account registered for take-over on its page, the app installed again on the same device:
+	// the take-over page given the code, auth/update_login, the backup restored, then the account's
+	// world map
+	[Fact]
+	public void aTakeOverRestoresTheRegisteredAccount()
+	{
+		startAtTitle();
+		agreeAndDownload();
+		skipInviteCode();
+		makeCharacter();
+		saveAsWorldMapDoes();
+		DataManager dm = SingletonBase<DataManager>.getInstance();
+		// the backup that WorldMap sends after its save, and the register page that the info menu opens
+		dm.requestServerBackup(() => request(new NetworkApiAuthSaveDataBackup()));
+		request(new NetworkApiAuthGetRegisterUrl());
+		bool pulled = false;
+		dm.pullUuid(() => pulled = true);
+		Play.until(() => pulled);
+		string page = browse(dm.auth.get().registerUrl + "?UUID=" + dm.uuid.uuid.guid + "&type=" + Device.CUR_TYPE_STR);
+		string code = System.Text.RegularExpressions.Regex.Match(page, "Take-over code: ([A-Z0-9]+)").Groups[1].Value;
+		Assert.NotEqual("", code);
+
+		_scenes.Clear();
+		startAtTitle(_folder);
+		Play.tap("TitleUIObject.onClickTakeOver");
+		Play.until(() => label("_labelTitle") == "TakeoverTitle");
+		Play.tap("CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => label("_labelTitle") == "TakeoverCheckDeleteTitle");
+		Play.tap("CommonDialogDoubleButton.onClickLeftButton");
+		Play.until(() => label("_labelTitle") == "TakeoverCheckFinalTitle");
+		Play.tap("CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => label("_labelTitle") == "TakeoverCheckTitle");
+		dm = SingletonBase<DataManager>.getInstance();
+		string newUuid = dm.uuid.uuid.guid;
+		Assert.Contains("goes to this device", browse(dm.auth.get().updateLoginUrl + "?UUID=" + newUuid + "&type=" + Device.CUR_TYPE_STR + "&code=" + code));
+		Play.tap("CommonDialogSingleButton.onClick");
+		Play.until(() => Play.scene() == "WorldMap");
+		Assert.Equal(new[] { "Entrance", "Title", "WorldMap" }, _scenes);
+		Assert.Equal("Ranker", dm.player.getMine().getCurrentPlayerCharacter().name);
+	}
+
+	// the download declined: BootTitle, whose touch leads a new player back to FirstLoad
+	[Fact]
+	public void aDeclinedDownloadGoesToBootTitleAndBackToFirstLoad()
+	{
+		startAtTitle();
+		Play.tap("TitleUIObject.onClickScreen");
+		Play.until(() => Play.find<CommonDialogThreeButton>() != null);
+		Play.tap("CommonDialogThreeButton.onClickRightButton");
+		Play.until(() => Play.scene() == "FirstLoad" && Play.find<CommonDialogSingleButton>() != null);
+		Play.tap("CommonDialogSingleButton.onClickClose");
+		Play.until(() => Play.scene() == "BootTitle" && Play.find<BootTitleUI>() != null && Play.find<TitleController>().getState() == TitleController.STATE.IDLE);
+		Play.tap("TitleController.finish");
+		Play.until(() => Play.scene() == "FirstLoad");
+		Assert.Equal(new[] { "Entrance", "Title", "FirstLoad", "BootTitle", "FirstLoad" }, _scenes);
 	}
 }

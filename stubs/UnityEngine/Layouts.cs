@@ -7,13 +7,18 @@
 //         it, gets: a class name -> the component of that class on the field's object or the
 //         nearest above it (a part's root, a loader's owner); paths -> a list of create params,
 //         one a path (its _path, a blank attach point, and with ":<ParamClass>" after the path a
-//         parameter of that class)
+//         parameter of that class); names, for an array of components -> the layout's parts of that
+//         class, one a name ("<field>/<name>": under the object that field of the placeholder Class
+//         holds); .<field>[.<field>...] -> what that field of the placeholder Class holds (two
+//         fields that name one part); a path, for a ScriptableObject -> that asset, its fields from
+//         data/assets/<path>.json
 //     <Class> <Component>...                    a placeholder Class's object holds these too (the
 //         components of a subclass's entry instead, where it has one)
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -74,8 +79,20 @@ namespace UnityEngine
 					log("Layout entry " + entry[0] + " does not reach a field", LogType.Warning);
 					continue;
 				}
-				f.SetValue(target, layoutValue(f.FieldType, entry, holder));
+				f.SetValue(target, entry.Length == 2 && entry[1].StartsWith(".") ? layoutPart(c, entry[1].Substring(1)) : layoutValue(f.FieldType, entry, holder, c));
 			}
+		}
+
+		// what the placeholder's field (through the fields before it) holds, as the placeholder would have it
+		static object layoutPart(Component c, string fields) {
+			object v = c;
+			foreach (string name in fields.Split('.')) {
+				FieldInfo f = v == null ? null : layoutField(v, name);
+				if (f == null) return null;
+				if (f.GetValue(v) == null) f.SetValue(v, blankValue(f.FieldType, f.Name, c.gameObject, c.gameObject._placeholderDepth));
+				v = f.GetValue(v);
+			}
+			return v;
 		}
 
 		// an entry of a subclass for the same field (or for the object's components) stands instead of the base class's
@@ -105,8 +122,19 @@ namespace UnityEngine
 			return null;
 		}
 
-		// a component on the object or above it, or the list of create params for the parts
-		static object layoutValue(Type type, string[] entry, GameObject holder) {
+		// an asset of the layout (a scene's text table, a character's words), as data/assets holds it
+		static Object layoutAsset(Type type, string path) {
+			Object asset = placeholderAsset(type, path.Substring(path.LastIndexOf('/') + 1), 0);
+			string file = Path.Combine(Path.GetDirectoryName(layoutFile), "assets", path + ".json");
+			if (File.Exists(file)) {
+				using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file))) AssetBundle.fill(asset, doc.RootElement);
+			}
+			return asset;
+		}
+
+		// a component on the object or above it, or the list of create params (or components) for the parts
+		static object layoutValue(Type type, string[] entry, GameObject holder, Component owner) {
+			if (typeof(ScriptableObject).IsAssignableFrom(type)) return layoutAsset(type, entry[1]);
 			if (!type.IsArray) {
 				Type t = layoutType(entry[1]);
 				for (Transform p = holder._transform; p != null && t != null; p = p._parent) {
@@ -120,6 +148,13 @@ namespace UnityEngine
 			int depth = Math.Max(holder._placeholderDepth, 0);
 			Array list = Array.CreateInstance(elem, entry.Length - 1);
 			for (int i = 1; i < entry.Length; i++) {
+				if (typeof(Component).IsAssignableFrom(elem)) {
+					string[] under = entry[i].Split('/');
+					object at = under.Length == 2 ? layoutPart(owner, under[0]) : null;
+					GameObject parent = at is GameObject ? (GameObject)at : at is Component ? ((Component)at).gameObject : holder;
+					list.SetValue(blankValue(elem, under[under.Length - 1], parent, depth), i - 1);
+					continue;
+				}
 				string[] part = entry[i].Split(':');
 				object p = Activator.CreateInstance(elem, true);
 				elem.GetField("_path", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p, part[0]);

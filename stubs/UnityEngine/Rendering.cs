@@ -201,13 +201,10 @@ namespace UnityEngine
 	{
 		readonly Dictionary<int, float> _blendShapeWeights = new Dictionary<int, float>();
 
-		Mesh _sharedMesh;
+		// serialised, as the engine keeps it: a placeholder renderer holds a blank mesh
+		[SerializeField] Mesh m_Mesh;
 
-		// a model's renderer holds its mesh: on a placeholder (a model that is not here) a blank one
-		public Mesh sharedMesh {
-			get { if (_sharedMesh == null && gameObject._placeholderDepth >= 0) _sharedMesh = new Mesh(); return _sharedMesh; }
-			set { _sharedMesh = value; }
-		}
+		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
 
 		public void SetBlendShapeWeight(int index, float value) { _blendShapeWeights[index] = value; }
 	}
