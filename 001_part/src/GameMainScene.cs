@@ -5,10 +5,11 @@ using System.Collections.Generic;
 /// <summary>
 /// The dungeon (GameMain) scene: holds the controllers of the dungeon game and runs its turns.
 /// A turn runs TURN_START (turn_start, the hand dealt), the others' turns (heritages, enemies,
-/// replies and actions of the other players, eliminators), then waits in IDLE for the player: a focused card goes
-/// through PLAYER_INPUT (choosing its targets) to PLAYER_PROCESS, and "standby OK" sends the
-/// replies (REPLY_PROCESS) and ends the turn (TURN_END, turn_end). A dead player is offered to
-/// continue; a reserved encounter pushes the Battle scene and waits for it to pop.
+/// replies and actions of the other players, eliminators), then waits in IDLE for the player: a
+/// focused card goes through PLAYER_INPUT (choosing its targets) to PLAYER_PROCESS, after which the
+/// turn ends (TURN_END, turn_end); "standby OK" sends the replies (REPLY_PROCESS) and ends it too.
+/// A dead player is offered to continue; a reserved encounter pushes the Battle scene and waits for
+/// it to pop.
 /// </summary>
 public class GameMainScene : GameSceneRoot
 {
@@ -866,18 +867,8 @@ public class GameMainScene : GameSceneRoot
 		}
 		PlayerCharacter chara = unitCtrl.playerCtrl.chara;
 		chara.playerDungeon.clearSelectedCard();
-		if( isBattleReserved() )
-		{
-			setSceneState( SCENE_STATE.BATTLE );
-		}
-		else if( chara.isDead() )
-		{
-			setSceneState( SCENE_STATE.TURN_END );
-		}
-		else
-		{
-			setSceneState( SCENE_STATE.IDLE );
-		}
+		// A used card ends the player's turn, as its confirmation says (DUNGEON_TURN_END_CONTEXT).
+		setSceneState( isBattleReserved() ? SCENE_STATE.BATTLE : SCENE_STATE.TURN_END );
 		return FSMSystem.ACTION.END;
 	}
 

@@ -4,8 +4,9 @@
 //     main <assetName>\n                          (optional: the asset that mainAsset gives)
 //     asset <assetName> <TypeName> <byteCount>\n  (then exactly byteCount bytes of body, then \n)
 //     ... more asset entries ...
-// TypeName is TextAsset (the body is its bytes), a texture class (blank art: the body is not read)
-// or the full name of a ScriptableObject class,
+// TypeName is TextAsset (the body is its bytes), another engine asset class (blank art: the body is
+// not read), a component class (a prefab that holds it: the body is not read) or the full name of a
+// ScriptableObject class,
 // found in the loaded assemblies, whose body is a JSON object of the fields the engine serialises
 // (public and [SerializeField] fields by name; arrays, lists and [Serializable] classes nested).
 // Load with a name the bundle lacks gives a blank placeholder; so does mainAsset without a main line.
@@ -95,6 +96,8 @@ namespace UnityEngine
 		Object read(string assetName, string typeName, byte[] body) {
 			if (typeName == "TextAsset") return new TextAsset(assetName, body);
 			Type t = StandIn.findType(typeName);
+			// a prefab whose class is not the one named as it: a placeholder that holds that class
+			if (t != null && typeof(Component).IsAssignableFrom(t)) return ((Component)StandIn.placeholderAsset(t, assetName, 0)).gameObject;
 			// art (a texture, an animator controller ...) is not here: a blank one of its type
 			if (t != null && typeof(Object).IsAssignableFrom(t) && !typeof(ScriptableObject).IsAssignableFrom(t)) return StandIn.placeholderAsset(t, assetName, 0);
 			if (t == null || !typeof(ScriptableObject).IsAssignableFrom(t)) {
