@@ -199,10 +199,15 @@ public class GameMainScene : GameSceneRoot
 		}
 	}
 
+	/// <summary>
+	/// The battle comes over the dungeon: its cameras go, and with them the cockpit's icons, which
+	/// follow the dungeon through them.
+	/// </summary>
 	public override void onScenePush()
 	{
 		base.onScenePush();
 		dungeonCtrl.onScenePush();
+		cockpitCtrl.iconRoot.SetActive( false );
 	}
 
 	/// <summary>
@@ -213,6 +218,7 @@ public class GameMainScene : GameSceneRoot
 		base.onScenePop();
 		initCameras();
 		dungeonCtrl.onScenePop();
+		cockpitCtrl.iconRoot.SetActive( true );
 		if( _sceneStateSeq.getCurState<SCENE_STATE>() == SCENE_STATE.BATTLE )
 		{
 			_isBattleReturned = true;

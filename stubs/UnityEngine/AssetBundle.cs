@@ -4,9 +4,10 @@
 //     main <assetName>\n                          (optional: the asset that mainAsset gives)
 //     asset <assetName> <TypeName> <byteCount>\n  (then exactly byteCount bytes of body, then \n)
 //     ... more asset entries ...
-// TypeName is TextAsset (the body is its bytes), another engine asset class (blank art: the body is
-// not read), a component class (a prefab that holds it: the body is not read) or the full name of a
-// ScriptableObject class,
+// TypeName is TextAsset (the body is its bytes), UnityEngine.GameObject (a model: the body is a JSON
+// object whose "parts" are the names of its child objects), another engine asset class (blank art:
+// the body is not read), a component class (a prefab that holds it: the body is not read) or the full
+// name of a ScriptableObject class,
 // found in the loaded assemblies, whose body is a JSON object of the fields the engine serialises
 // (public and [SerializeField] fields by name; arrays, lists and [Serializable] classes nested).
 // Load with a name the bundle lacks gives a blank placeholder; so does mainAsset without a main line.
@@ -98,6 +99,8 @@ namespace UnityEngine
 			Type t = StandIn.findType(typeName);
 			// a prefab whose class is not the one named as it: a placeholder that holds that class
 			if (t != null && typeof(Component).IsAssignableFrom(t)) return ((Component)StandIn.placeholderAsset(t, assetName, 0)).gameObject;
+			// a model: a placeholder with the named parts (bones) that the code finds in it
+			if (t == typeof(GameObject)) return model(assetName, body);
 			// art (a texture, an animator controller ...) is not here: a blank one of its type
 			if (t != null && typeof(Object).IsAssignableFrom(t) && !typeof(ScriptableObject).IsAssignableFrom(t)) return StandIn.placeholderAsset(t, assetName, 0);
 			if (t == null || !typeof(ScriptableObject).IsAssignableFrom(t)) {
@@ -109,6 +112,17 @@ namespace UnityEngine
 				fill(so, doc.RootElement);
 			}
 			return so;
+		}
+
+		// {"parts":["Hips",...]}: a placeholder object with those children, each a placeholder too
+		static GameObject model(string assetName, byte[] body) {
+			GameObject go = StandIn.placeholder(assetName);
+			using (JsonDocument doc = JsonDocument.Parse(body)) {
+				JsonElement parts;
+				if (!doc.RootElement.TryGetProperty("parts", out parts)) return go;
+				foreach (JsonElement part in parts.EnumerateArray()) StandIn.placeholder(part.GetString()).transform.SetParent(go.transform, false);
+			}
+			return go;
 		}
 
 		// the JSON object's values into the target's serialised fields of the same names
