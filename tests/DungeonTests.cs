@@ -9,7 +9,7 @@ using Xunit;
 // The dungeon's requests as the game's own classes send them (NetworkApiDungeon*), against the
 // server's stand-in, and what the client's data then hold: a character on floor 1 of dungeon 1,
 // whose points hold one event each as data/server lays them out (2 a treasure box, 4 an enemy,
-// 7 the exit).
+// 7 the exit, 8 the goal).
 [Collection("engine")]
 public class DungeonTests : IDisposable
 {
@@ -120,14 +120,14 @@ public class DungeonTests : IDisposable
 		DungeonEventTreasureBox box = (DungeonEventTreasureBox)point(2).eve;
 		Assert.True(run(new NetworkApiDungeonUpdateTreasureBox(point(2).data)));
 		Assert.Equal(new[] { Treasure.RANK.S, Treasure.RANK.A, Treasure.RANK.B, Treasure.RANK.C }, box.treasureBox.treasures.Select(t => t.rank));
-		Assert.Empty(chara.getTempItems());
+		Assert.Empty(chara.getTempCards());
 
 		Assert.True(run(new NetworkApiDungeonEventTreasureBox(point(2).data, TreasureBoxDialog.SELECTED_TYPE.FIRST_TREASURE)));
-		Assert.Equal(1u, chara.getTempItem(1).count);
+		Assert.Equal(new[] { 2002u }, chara.getTempCards().Select(c => c.m.cardId));
 		Assert.False(point(2).eve.isEnabled);
 
 		Assert.False(run(new NetworkApiDungeonEventTreasureBox(point(2).data, TreasureBoxDialog.SELECTED_TYPE.FIRST_TREASURE)));
-		Assert.Equal(1u, chara.getTempItem(1).count);
+		Assert.Single(chara.getTempCards());
 		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
 	}
 

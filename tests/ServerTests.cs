@@ -160,7 +160,7 @@ public class ServerTests : IDisposable
 		entry.appearId = 1;
 		Assert.True(run(entry));
 		DungeonFloor floor = dm.dungeon.getFloor(1, 1);
-		Assert.Equal(29, floor.getAllPoints().Count);
+		Assert.Equal(30, floor.getAllPoints().Count);
 		Assert.Equal(29u, floor.getLink(28).toPointId);
 		Assert.Empty(_errors);
 	}

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// replies and actions of the other players, eliminators), then waits in IDLE for the player: a
 /// focused card goes through PLAYER_INPUT (choosing its targets) to PLAYER_PROCESS, after which the
 /// turn ends (TURN_END, turn_end); "standby OK" sends the replies (REPLY_PROCESS) and ends it too.
-/// A dead player is offered to continue; a reserved encounter pushes the Battle scene and waits for
+/// A turn ended on the floor's goal asks whether to go on (CHECK_GOAL). A dead player is offered to continue; a reserved encounter pushes the Battle scene and waits for
 /// it to pop.
 /// </summary>
 public class GameMainScene : GameSceneRoot
@@ -905,9 +905,22 @@ public class GameMainScene : GameSceneRoot
 		return FSMSystem.ACTION.END;
 	}
 
+	/// <summary>
+	/// A player who ends the turn on the floor's goal is asked whether to go on: to the next
+	/// floor, or out of a cleared dungeon.
+	/// </summary>
 	protected virtual void entryCheckGoal( FSMSystem fsm )
 	{
 		entryAllState( fsm );
+		GameMainPlayer pCtrl = unitCtrl.playerCtrl;
+		GameMainDungeonPoint point = dungeonCtrl.getPoint( pCtrl.chara.dungeon.pointId );
+		if( pCtrl.chara.isDead() || point == null || !point.isGoal )
+		{
+			return;
+		}
+		TaskSystem.Tasks tasks = new TaskSystem.Tasks();
+		GameMainSceneUtils.addGoalTasks( tasks, this, point, ( after ) => { _gameTaskQ.add( after ); } );
+		_gameTaskQ.add( tasks );
 	}
 
 	/// <summary>A dead player is offered to continue; otherwise the next turn starts.</summary>

@@ -1,12 +1,16 @@
 // Stand-in for the Unity engine: Animator and ParticleSystem. There are no clips or emitters
 // here: an Animator keeps its parameters and the state last played, whose normalized time runs
-// one unit a second times speed; a ParticleSystem keeps whether it plays.
+// one unit a second times speed; a ParticleSystem keeps whether it plays. A controller whose
+// data (data/assets/<path>.json) names its entry state ("_entryState": "Base Layer.idle") starts
+// its Animator there, and the transition that a trigger fires takes the trigger at the next frame
+// and, its clip having no length here, is back in the entry state.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public class RuntimeAnimatorController : Object
 	{
+		[SerializeField] internal string _entryState = null;
 	}
 
 	public enum AnimatorCullingMode
@@ -28,11 +32,21 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
+		readonly Dictionary<int, int> _triggerFrames = new Dictionary<int, int>();
 		int _stateHash;
 		float _stateStart;
 		float _startPoint;
+		RuntimeAnimatorController _controller;
 
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		public RuntimeAnimatorController runtimeAnimatorController {
+			get { return _controller; }
+			set {
+				_controller = value;
+				if (entryState != null) Play(entryState);
+			}
+		}
+
+		string entryState { get { return _controller == null || string.IsNullOrEmpty(_controller._entryState) ? null : _controller._entryState; } }
 		public AnimatorCullingMode cullingMode { get; set; }
 		public bool applyRootMotion { get; set; }
 		public float speed { get; set; } = 1f;
@@ -61,7 +75,7 @@ namespace UnityEngine
 			_startPoint = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
 		}
 
-		public void SetTrigger(string name) { _parameters[StringToHash(name)] = true; }
+		public void SetTrigger(string name) { _parameters[StringToHash(name)] = true; _triggerFrames[StringToHash(name)] = StandIn.frameCount; }
 		public void SetBool(string name, bool value) { _parameters[StringToHash(name)] = value; }
 		public void SetFloat(string name, float value) { _parameters[StringToHash(name)] = value; }
 		public void SetInteger(string name, int value) { _parameters[StringToHash(name)] = value; }
@@ -71,6 +85,12 @@ namespace UnityEngine
 
 		T get<T>(string name, T fallback) {
 			object v;
+			int h = StringToHash(name), frame;
+			if (entryState != null && _triggerFrames.TryGetValue(h, out frame) && StandIn.frameCount > frame) {
+				_triggerFrames.Remove(h);
+				_parameters.Remove(h);
+				Play(entryState);
+			}
 			return _parameters.TryGetValue(StringToHash(name), out v) && v is T ? (T)v : fallback;
 		}
 	}

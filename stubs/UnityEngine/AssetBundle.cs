@@ -6,7 +6,7 @@
 //     ... more asset entries ...
 // TypeName is TextAsset (the body is its bytes), UnityEngine.GameObject (a model: the body is a JSON
 // object whose "parts" are the names of its child objects), another engine asset class (blank art:
-// the body is not read), a component class (a prefab that holds it: the body is not read) or the full
+// the body holds the stand-in's own fields, an animator controller's entry state), a component class (a prefab that holds it: the body is not read) or the full
 // name of a ScriptableObject class,
 // found in the loaded assemblies, whose body is a JSON object of the fields the engine serialises
 // (public and [SerializeField] fields by name; arrays, lists and [Serializable] classes nested).
@@ -101,8 +101,13 @@ namespace UnityEngine
 			if (t != null && typeof(Component).IsAssignableFrom(t)) return ((Component)StandIn.placeholderAsset(t, assetName, 0)).gameObject;
 			// a model: a placeholder with the named parts (bones) that the code finds in it
 			if (t == typeof(GameObject)) return model(assetName, body);
-			// art (a texture, an animator controller ...) is not here: a blank one of its type
-			if (t != null && typeof(Object).IsAssignableFrom(t) && !typeof(ScriptableObject).IsAssignableFrom(t)) return StandIn.placeholderAsset(t, assetName, 0);
+			// art (a texture, an animator controller ...) is not here: a blank one of its type, with
+			// the fields that its data gives (a controller's entry state)
+			if (t != null && typeof(Object).IsAssignableFrom(t) && !typeof(ScriptableObject).IsAssignableFrom(t)) {
+				Object art = StandIn.placeholderAsset(t, assetName, 0);
+				using (JsonDocument doc = JsonDocument.Parse(body.Length == 0 ? new byte[] { (byte)'{', (byte)'}' } : body)) fill(art, doc.RootElement);
+				return art;
+			}
 			if (t == null || !typeof(ScriptableObject).IsAssignableFrom(t)) {
 				StandIn.log("The asset '" + assetName + "' has an unknown type " + typeName, LogType.Error);
 				return null;

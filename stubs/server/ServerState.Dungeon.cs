@@ -19,7 +19,7 @@ public partial class ServerState
 	const uint EVENT_TREASURE_BOX = 1;
 	const uint EVENT_HEAL_AREA = 2;
 	const uint EVENT_ENEMY = 3;
-	const uint EVENT_EXIT = 6;
+	const uint LINK_GOAL = 1;
 	const uint EVENT_RANDOM = 7;
 	const uint EVENT_SURVEY = 8;
 	const uint EVENT_LUCK_UP = 9;
@@ -78,8 +78,9 @@ public partial class ServerState
 		// the next floor, from the floor's exit, where the floor's requirements hold
 		h[A + "dungeon/entry_next_floor"] = c => inDungeon(c, (ch, play) => {
 			uint dungeonId = num(play, "dungeonId"), next = num(play, "floorId") + 1;
-			Dictionary<string, object> here = floorPoint(ch, play, num(play, "pointId"));
-			if (here == null || num(here, "eventId") != EVENT_EXIT) return error(GameServer.ERROR_INVALID_OPERATION, "not on the floor's exit");
+			// the floor's goal: a goal link (DungeonLink.TYPE.GOAL) at the point where the character stands
+			uint here = num(play, "pointId");
+			if (!floorRows("DungeonFloorLinks", dungeonId, num(play, "floorId")).Any(l => num(l, "linkType") == LINK_GOAL && (num(l, "point1") == here || num(l, "point2") == here))) return error(GameServer.ERROR_INVALID_OPERATION, "not on the floor's goal");
 			uint floorCount = ServerMaster.toUint(_master.find("Dungeon/MasterDungeon", "dungeonId", dungeonId.ToString()), "floorCount");
 			if (next > floorCount || floorRows("DungeonFloorPoints", dungeonId, next).Count == 0) return error(102, "no next floor");	// DUNGEON_ENDED
 			if (!floorOpen(ch, dungeonId, next)) return error(110, "floor requirements not met");	// DUNGEON_REQUIRE_FAILED
@@ -647,9 +648,10 @@ public partial class ServerState
 		return null;
 	}
 
-	// every dungeon of the master, open through the stand-in's one period; the floor a character of
-	// this account plays is sent with it, its points and links as the server's tables lay them out,
-	// and the action logs of the groups its characters play in, but those the character has replayed
+	// every dungeon of the master, open through the stand-in's one period; the floors of a dungeon that
+	// a character of this account plays are sent with it, their points and links as the server's
+	// tables lay them out, and the action logs of the groups its characters play in, but those the
+	// character has replayed
 	List<object> dungeonSection(Call c)
 	{
 		List<object> dungeons = new List<object>();
@@ -661,10 +663,13 @@ public partial class ServerState
 			foreach (Dictionary<string, object> ch in chars(c.account.player)) {
 				Dictionary<string, object> play = dungeonPlay(ch);
 				if (play == null || num(play, "dungeonId") != dungeonId) continue;
-				if (!floors.Cast<Dictionary<string, object>>().Any(f => num(f, "floorId") == num(play, "floorId"))) {
-					floors.Add(new Dictionary<string, object> {
-						{ "floorId", play["floorId"] }, { "timestamp", DateTime.UtcNow.ToString(TIME_FORMAT) }, { "points", floorRows("DungeonFloorPoints", dungeonId, play["floorId"]) }, { "links", floorRows("DungeonFloorLinks", dungeonId, play["floorId"]) },
-					});
+				// the dungeon's floors: the one played, and those its goals lead to (Dungeon.getFloor)
+				if (floors.Count == 0) {
+					foreach (uint floorId in _server.rows("DungeonFloorPoints").Where(r => ServerMaster.toUint(r, "dungeonId") == dungeonId).Select(r => ServerMaster.toUint(r, "floorId")).Distinct()) {
+						floors.Add(new Dictionary<string, object> {
+							{ "floorId", floorId }, { "timestamp", DateTime.UtcNow.ToString(TIME_FORMAT) }, { "points", floorRows("DungeonFloorPoints", dungeonId, floorId) }, { "links", floorRows("DungeonFloorLinks", dungeonId, floorId) },
+						});
+					}
 				}
 				List<object> reflected = listOf(ch, "reflectedActionLogIds");
 				groups.Add(new Dictionary<string, object> {
