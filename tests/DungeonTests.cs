@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -147,5 +148,194 @@ public class DungeonTests : IDisposable
 
 		Assert.False(run(new NetworkApiDungeonKillEnemy(enemy.appearId, log)));
 		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
+	}
+}
+
+// The dungeon as the player plays it, from Entrance: an account with a character through the
+// server's stand-in (as the title's start and CharaMake leave it), then the move into dungeon 1 that
+// the title makes for a player in a dungeon, and the player's taps on the dungeon's screens.
+[Collection("engine")]
+public class DungeonPlayTests : IDisposable
+{
+	readonly string _folder;
+	readonly List<string> _scenes = new List<string>();
+
+	public DungeonPlayTests()
+	{
+		_folder = Play.start(null, _scenes.Add);
+		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle());
+		TaskQueue q = new TaskQueue();
+		bool started = false;
+		dm.uuid.uuid.generateGuid();
+		q.add(new TitleStartTask(null, () => started = true, TitleStartTask.MODE.MINIMUM));
+		Play.until(() => { q.execute(); return started; }, 20000);
+		request(new NetworkApiAuthCreate());
+		Player mine = dm.player.getMine();
+		PlayerCharacter created = (PlayerCharacter)mine.findDisabledCharacter();
+		created.name = "chara1";
+		NetworkApiCharacterAdd add = new NetworkApiCharacterAdd();
+		add.character = created;
+		request(add);
+		mine.setCurrentCharacterId(created.characterId);
+	}
+
+	public void Dispose()
+	{
+		Play.stop(_folder);
+	}
+
+	static DataManager dm { get { return SingletonBase<DataManager>.getInstance(); } }
+	static PlayerCharacter chara { get { return dm.player.getMine().getCurrentPlayerCharacter(); } }
+
+	static void request(AbstractNetworkApi api)
+	{
+		bool done = false;
+		api.successConnectCallback = (req, res) => done = true;
+		api.failConnectCallback = (req, res) => Assert.Fail(api.GetType().Name + " failed");
+		api.addRequest();
+		Play.until(() => done);
+	}
+
+	// dungeon 1 left open on the floor and at the point given (the requests of the moves before),
+	// then entered again as the title enters it, up to the player's first turn
+	void enter(uint floorId = 1, uint pointId = 1)
+	{
+		if (pointId != 1) {
+			NetworkApiDungeonEntry entry = new NetworkApiDungeonEntry();
+			entry.dungeonId = 1;
+			entry.floorId = 1;
+			entry.appearId = 1;
+			request(entry);
+			if (floorId == 2) {
+				request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 8 } });
+				request(new NetworkApiDungeonEntryNextFloor());
+			}
+			request(new NetworkApiDungeonMove() { pointIds = new List<uint> { pointId } });
+		}
+		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, floorId, 1);
+		idle();
+	}
+
+	// frames until the dungeon waits for the player
+	void idle()
+	{
+		until(() => Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle);
+	}
+
+	// What the cockpits' layouts hold and data/layouts.txt cannot give yet (issue 14): the hand's five
+	// card slots under the hand's object, and the numbers that the status frame's labels start with.
+	static void layout()
+	{
+		foreach (AbstractHandCardController hand in UnityEngine.Object.FindObjectsOfType<AbstractHandCardController>()) {
+			GameObject cards = (GameObject)typeof(AbstractHandCardController).GetField("_handCardObj", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hand);
+			if (cards == null || cards.transform.childCount > 0) continue;
+			for (int i = 0; i < 5; ++i) {
+				// a part of the layout: a placeholder as the engine stand-in makes them
+				GameObject slot = new GameObject("HandCard" + i);
+				typeof(GameObject).GetField("_placeholderDepth", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slot, 1);
+				slot.transform.SetParent(cards.transform, false);
+				slot.GetComponent(hand is HandCardController ? typeof(HandCard) : typeof(BattleHandCard));
+			}
+		}
+		foreach (StatusFrameController frame in UnityEngine.Object.FindObjectsOfType<StatusFrameController>()) {
+			foreach (string name in new[] { "_hpLabel", "_hpMaxLabel", "_luckLabel", "_luckMaxLabel" }) {
+				UILabel label = (UILabel)typeof(StatusFrameController).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(frame);
+				if (label != null && label.text == "") label.text = "0";
+			}
+		}
+	}
+
+	// frames, the layout's parts kept in place, until done
+	static void until(Func<bool> done)
+	{
+		Play.until(() => { layout(); return done(); }, 20000);
+	}
+
+	static void tap(string target)
+	{
+		layout();
+		Play.tap(target);
+	}
+
+	// the move card in the hand, on the one point it reaches, confirmed
+	void move()
+	{
+		tap("GameMainCockpitBottomLeftObject.onClickMoveCardButton");
+		// the card list slides in before its cards take a tap
+		Program.frames(30);
+		tap("HandCard.onClick");
+		until(() => Play.find<CockpitIconSelectPoint>() != null);
+		tap("CockpitIconSelectPoint.onClick");
+		until(() => Play.find<CommonDialogDoubleButton>() != null);
+		tap("CommonDialogDoubleButton.onClickRightButton");
+	}
+
+	[Fact]
+	public void theDungeonLoadsItsPacksAndItsFirstTurnDealsTheMoveCard()
+	{
+		enter();
+		Assert.Equal(new[] { "Entrance", "Title", "LoadingGameMain", "GameMain" }, _scenes);
+		Assert.Equal(1u, chara.dungeon.pointId);
+		Assert.Equal(1u, chara.playerDungeon.getHandCards(PossessionCard.TYPE.DECK, MasterCard.TYPE.MOVE)[0].data.m.cardId);
+	}
+
+	// the shuffle asked with no card list open does nothing; the move card walks to the treasure box,
+	// whose first treasure is the character's until it leaves
+	[Fact]
+	public void aMoveCardWalksToTheTreasureBoxAndItsFirstTreasureIsKept()
+	{
+		enter();
+		tap("GameMainCockpitBottomLeftObject.onClickShuffleButton");
+		Assert.Null(Play.find<CommonDialogDoubleButton>());
+
+		move();
+		until(() => Play.find<TreasureBoxDialog>() != null);
+		tap("TreasureBoxDialog.onClickFirstTreasure");
+		until(() => Play.find<FoundTreasureGetDialog>() != null);
+		tap("FoundTreasureGetDialog.onClick");
+		idle();
+		Assert.Equal(2u, chara.dungeon.pointId);
+		Assert.Equal(new[] { 2002u }, chara.getTempCards().Select(c => c.m.cardId));
+		Assert.False(chara.getPlayingDungeonFloor().getPoint(2).eve.isEnabled);
+	}
+
+	// the enemy on point 4: three blows of the hand's battle card, the enemy's turns between them,
+	// the win reported with its log and its exp, and the dungeon again with the enemy gone
+	[Fact]
+	public void theEnemyIsBeatenWithTheHandsCardsAndTheDungeonGoesOn()
+	{
+		enter(1, 3);
+		uint exp = chara.exp;
+		move();
+		until(() => Play.find<BattleScene>() != null && Play.find<BattleScene>().isIdle);
+		while (Play.find<BattleScene>() != null) {
+			// the hand slides in at the player's turn
+			Program.frames(60);
+			tap("BattleHandCard.onClick");
+			// the card comes forward before the proceed button takes a tap
+			Program.frames(30);
+			tap("BattleObjectController.onClickProceedButton");
+			until(() => Play.find<BattleScene>() == null || !Play.find<BattleScene>().isIdle);
+			until(() => Play.find<BattleScene>() == null || Play.find<BattleScene>().isIdle);
+		}
+		idle();
+		Assert.Equal(new[] { "Entrance", "Title", "LoadingGameMain", "GameMain", "Battle" }, _scenes);
+		Assert.True(chara.exp > exp);
+		Assert.True(chara.hp < chara.hpMax);
+		Assert.False(chara.getPlayingDungeonFloor().getPoint(4).isExistsEvent);
+	}
+
+	// the turn ended on the floor's goal asks whether to go on: no stays, yes takes the next floor
+	[Fact]
+	public void theGoalLeadsToTheNextFloor()
+	{
+		enter(1, 7);
+		move();
+		until(() => Play.find<CommonDialogDoubleButton>() != null);
+		tap("CommonDialogDoubleButton.onClickRightButton");
+		until(() => Play.scene() == "GameMain" && _scenes.Count == 6);
+		idle();
+		Assert.Equal(2u, chara.dungeon.floorId);
+		Assert.Equal(1u, chara.dungeon.pointId);
 	}
 }

@@ -20,6 +20,8 @@ public static class Play
 				if (d == typeof(SingletonBase<>) || d == typeof(SingletonBaseWithGameObject<>)) b.GetMethod("reset").Invoke(null, null);
 			}
 		}
+		// the packs' load handles, which the program keeps for its whole run
+		typeof(ResourceManagerExtension).GetField("_packHdls", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new System.Collections.Hashtable());
 		if (onScene != null) StandIn.sceneLoaded += onScene;
 		if (folder == null) folder = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
 		Program.start(folder, null);
