@@ -124,10 +124,11 @@ public partial class ServerState
 	uint lastSeason { get { return _server.rows("RankingFixed").Select(r => ServerMaster.toUint(r, "season")).DefaultIfEmpty(0u).Max(); } }
 	uint currentSeason { get { return lastSeason + 1; } }
 
+	// the last season goes with its rankings' sizes; their ranks come with ranking/get_fixed
 	List<object> rankingSection()
 	{
 		List<object> seasons = new List<object> { rankingSeason() };
-		Dictionary<string, object> last = fixedSeason(0, 1, uint.MaxValue);
+		Dictionary<string, object> last = fixedSeason(0, 1, 0);
 		if (last != null) seasons.Insert(0, last);
 		return seasons;
 	}
