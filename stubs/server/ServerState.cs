@@ -297,24 +297,7 @@ public partial class ServerState
 		};
 		h[A + "gacha/entry"] = c => sections(c, "gacha", "banner");
 		h[A + "gacha/execute"] = executeGacha;
-		h[A + "lost/update_completed"] = c => {
-			foreach (Dictionary<string, string> series in _master.rows("Lost/MasterSeries")) {
-				uint seriesId = ServerMaster.toUint(series, "seriesId");
-				List<uint> needed = _master.rows("Lost/MasterLost").Where(l => ServerMaster.toUint(l, "seriesId") == seriesId).Select(l => ServerMaster.toUint(l, "lostId")).ToList();
-				bool completed = needed.Count > 0 && needed.All(id => list(c.account.player, "losts").Cast<Dictionary<string, object>>().Any(l => num(l, "lostId") == id && num(l, "count") > 0));
-				if (!completed) continue;
-				Dictionary<string, object> entry = list(c.account.player, "serieses").Cast<Dictionary<string, object>>().FirstOrDefault(s => num(s, "seriesId") == seriesId);
-				if (entry == null) {
-					entry = new Dictionary<string, object> { { "seriesId", seriesId }, { "isCompleteViewed", false }, { "isNew", true } };
-					list(c.account.player, "serieses").Add(entry);
-				}
-				if (entry.ContainsKey("completed")) continue;
-				entry["completed"] = true;
-				// the series' reward (MasterSeries, a Gift.TYPE) comes with its first completion
-				give(c, ServerMaster.toUint(series, "rewardType"), ServerMaster.toUint(series, "rewardId"), ServerMaster.toUint(series, "rewardNum"));
-			}
-			return sections(c, "player");
-		};
+		h[A + "lost/update_completed"] = updateCompletedLosts;
 
 		// --- shop ---
 		h[A + "shop/update"] = c => sections(c, "player");
