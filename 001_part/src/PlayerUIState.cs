@@ -35,9 +35,9 @@ public class PlayerUIState : AbstractData, ILocalSaveData, IServerSaveData {
 	}
 
 	public uint getUIState(AbstractMasterUIButtonStateBase.TYPE type) {
-		// Throws KeyNotFoundException for a type that was never set or loaded, since no defaults
-		// are filled in.
-		return this._state[type];
+		// A type that was never set is at the initial data's state.
+		uint id;
+		return this._state.TryGetValue(type, out id) ? id : AbstractMasterUIButtonStateBase.DEFAULT_ID;
 	}
 
 	public void updateUIState(AbstractMasterUIButtonStateBase.TYPE type , uint id) {
