@@ -206,6 +206,7 @@ public abstract class AbstractRankersUnionBasePlayerUnit<T> : AbstractPlayerCont
 				}
 
 				_model = model;
+				_model.setAlphaModeResource( RESOURCES );
 
 				// If the caller no longer has a parent to attach to, the freshly loaded model is
 				// released at once.
