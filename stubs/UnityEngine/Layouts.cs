@@ -7,8 +7,8 @@
 //         it, gets: a class name -> the component of that class on the field's object or the
 //         nearest above it (a part's root, a loader's owner); paths -> a list of create params,
 //         one a path (its _path, a blank attach point, and with ":<ParamClass>" after the path a
-//         parameter of that class); names, for an array of components -> the layout's parts of that
-//         class, one a name ("<field>/<name>": under the object that field of the placeholder Class
+//         parameter of that class); names, for an array of components (or objects) -> the layout's parts
+//         of that class, one a name ("<field>/<name>": under the object that field of the placeholder Class
 //         holds); .<field>[.<field>...] -> what that field of the placeholder Class holds (two
 //         fields that name one part); a path, for a ScriptableObject -> that asset, its fields from
 //         data/assets/<path>.json
@@ -148,7 +148,7 @@ namespace UnityEngine
 			int depth = Math.Max(holder._placeholderDepth, 0);
 			Array list = Array.CreateInstance(elem, entry.Length - 1);
 			for (int i = 1; i < entry.Length; i++) {
-				if (typeof(Component).IsAssignableFrom(elem)) {
+				if (typeof(Component).IsAssignableFrom(elem) || elem == typeof(GameObject)) {
 					string[] under = entry[i].Split('/');
 					object at = under.Length == 2 ? layoutPart(owner, under[0]) : null;
 					GameObject parent = at is GameObject ? (GameObject)at : at is Component ? ((Component)at).gameObject : holder;
