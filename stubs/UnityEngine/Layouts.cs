@@ -11,7 +11,7 @@
 //         of that class, one a name ("<field>/<name>": under the object that field of the placeholder Class
 //         holds); .<field>[.<field>...] -> what that field of the placeholder Class holds (two
 //         fields that name one part); a path, for a ScriptableObject -> that asset, its fields from
-//         data/assets/<path>.json
+//         data/assets/<path>.json; a number, an enum's member's name or a word, for such a field
 //     <Class> <Component>...                    a placeholder Class's object holds these too (the
 //         components of a subclass's entry instead, where it has one)
 using System;
@@ -132,8 +132,11 @@ namespace UnityEngine
 			return asset;
 		}
 
-		// a component on the object or above it, or the list of create params (or components) for the parts
+		// a number, an enum's member or a word; a component on the object or above it; or the list of
+		// create params (or components) for the parts
 		static object layoutValue(Type type, string[] entry, GameObject holder, Component owner) {
+			if (type.IsEnum) return Enum.Parse(type, entry[1]);
+			if (type.IsPrimitive || type == typeof(string)) return Convert.ChangeType(entry[1], type, System.Globalization.CultureInfo.InvariantCulture);
 			if (typeof(ScriptableObject).IsAssignableFrom(type)) return layoutAsset(type, entry[1]);
 			if (!type.IsArray) {
 				Type t = layoutType(entry[1]);
