@@ -56,12 +56,12 @@ public partial class ServerState
 			Dictionary<string, object> ch = current(c);
 			if (host == null) return error(104, "invalid invite code");
 			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
+			// the host's dungeon and floor, from the floor's start
 			Dictionary<string, object> play = new Dictionary<string, object>(dungeonPlay(host));
-			play["pointId"] = 0u;
 			play["inviteCharacterCode"] = host["characterCode"];
 			ch["dungeonPlay"] = play;
 			ch["dungeonInviteCharacterCode"] = host["characterCode"];
-			characterDungeon(ch, num(play, "dungeonId"), num(play, "appearId"))["floors"] = new List<object> { newFloor(num(play, "dungeonId"), num(play, "floorId")) };
+			enterFloor(ch, play, num(play, "floorId"));
 			clearTemps(ch);
 			return sections(c, "player", "dungeon");
 		};
