@@ -13,7 +13,8 @@
 //         fields that name one part); a path, for a ScriptableObject -> that asset, its fields from
 //         data/assets/<path>.json; a number, an enum's member's name or a word, for such a field
 //     <Class> <Component>...                    a placeholder Class's object holds these too (the
-//         components of a subclass's entry instead, where it has one)
+//         components of a subclass's entry instead, where it has one); <name>/<Component>[.<field>=
+//         <value>...]: a child called name holds that component, with those values in its fields
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,6 +60,8 @@ namespace UnityEngine
 				if (owner == null || !owner.IsInstanceOfType(c) || overridden(owner, entry[0], c)) continue;
 				if (fields.Length == 1) {
 					for (int i = 1; i < entry.Length; i++) {
+						int slash = entry[i].IndexOf('/');
+						if (slash > 0) { layoutChild(c, entry[i].Substring(0, slash), entry[i].Substring(slash + 1).Split('.')); continue; }
 						Type t = layoutType(entry[i]);
 						if (t != null) c.gameObject.GetComponent(t);
 					}
@@ -80,6 +83,19 @@ namespace UnityEngine
 					continue;
 				}
 				f.SetValue(target, entry.Length == 2 && entry[1].StartsWith(".") ? layoutPart(c, entry[1].Substring(1)) : layoutValue(f.FieldType, entry, holder, c));
+			}
+		}
+
+		// a child of the placeholder's object called name, holding a component of the class that spec
+		// names first, with the values "<field>=<value>" that follow
+		static void layoutChild(Component c, string name, string[] spec) {
+			GameObject child = (GameObject)blankValue(typeof(GameObject), name, c.gameObject, Math.Max(c.gameObject._placeholderDepth, 0));
+			Type t = layoutType(spec[0]);
+			Component part = child == null || t == null ? null : child.GetComponent(t);
+			for (int i = 1; i < spec.Length && part != null; i++) {
+				string[] value = spec[i].Split('=');
+				FieldInfo f = layoutField(part, value[0]);
+				if (f != null) f.SetValue(part, layoutValue(f.FieldType, value, child, part));
 			}
 		}
 
