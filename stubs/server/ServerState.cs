@@ -195,7 +195,9 @@ public partial class ServerState
 		h[A + "rankers_union_base/recover"] = c => {
 			Dictionary<string, object> ch = current(c);
 			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
+			// a rest fills the hp and spends the luck (RestDialog)
 			ch["hp"] = ServerMaster.toUint(_master.find("Player/MasterLevel", "level", num(ch, "level").ToString()), "hp", num(ch, "hp"));
+			ch["luck"] = 0u;
 			return sections(c, "player");
 		};
 		h[A + "ranking/get_current"] = c => {
