@@ -186,7 +186,7 @@ public partial class ServerState
 			}
 			return r;
 		};
-		h[A + "rankers_union_base/entry_ranking_board"] = c => sections(c, "ranking");
+		h[A + "rankers_union_base/entry_ranking_board"] = entryRankingBoard;
 		h[A + "rankers_union_base/receive_medal"] = receiveMedal;
 		h[A + "rankers_union_base/recover"] = c => {
 			Dictionary<string, object> ch = current(c);
