@@ -878,7 +878,8 @@ public class SectionManager : SingletonBaseWithGameObject<SectionManager> {
 		List<IHandle> sceneAssetHdls = new List<IHandle>();
 		// Scenes in AUTO_LOAD_INVALID_SCENES and POP moves never load packs here; if any one
 		// listed pack is missing, all listed packs are loaded again and their handles are owned by
-		// this scene.
+		// this scene. A REPLACE releases the packs that the earlier scenes hold (below), so the new
+		// scene holds its own even where they are loaded now.
 		if (!AUTO_LOAD_INVALID_SCENES.ContainsKey(nextSceneName) &&
 			SCENE_PACKS.ContainsKey(nextSceneName) && !isPop) {
 			bool isNecessaryPackLoaded = true;
@@ -894,7 +895,7 @@ public class SectionManager : SingletonBaseWithGameObject<SectionManager> {
 
 			// パックがロードされていない場合は、今回は切り替えの度にリソースをロード、
 			// 切り替えの終了後に破棄する
-			if (!isNecessaryPackLoaded) {
+			if (!isNecessaryPackLoaded || isReplace) {
 				foreach (PathDef.PACK_TYPE pack in packs) {
 					// ローカルに持っていないとクロージャで参照され続けてしまう
 					PathDef.PACK_TYPE packType = pack;
