@@ -8,8 +8,8 @@
 //         nearest above it (a part's root, a loader's owner); paths -> a list of create params,
 //         one a path (its _path, a blank attach point, and with ":<ParamClass>" after the path a
 //         parameter of that class); names, for an array of components (or objects) -> the layout's parts
-//         of that class, one a name ("<field>/<name>": under the object that field of the placeholder Class
-//         holds); .<field>[.<field>...] -> what that field of the placeholder Class holds (two
+//         of that class (or of the class a name names), one a name ("<field>/<name>": under the
+//         object that field of the placeholder Class holds); .<field>[.<field>...] -> what that field of the placeholder Class holds (two
 //         fields that name one part); a path, for a ScriptableObject -> that asset, its fields from
 //         data/assets/<path>.json; a number, an enum's member's name or a word, for such a field
 //     <Class> <Component>...                    a placeholder Class's object holds these too (the
@@ -171,7 +171,8 @@ namespace UnityEngine
 					string[] under = entry[i].Split('/');
 					object at = under.Length == 2 ? layoutPart(owner, under[0]) : null;
 					GameObject parent = at is GameObject ? (GameObject)at : at is Component ? ((Component)at).gameObject : holder;
-					list.SetValue(blankValue(elem, under[under.Length - 1], parent, depth), i - 1);
+					Type named = layoutType(under[under.Length - 1]);
+					list.SetValue(blankValue(named != null && elem.IsAssignableFrom(named) ? named : elem, under[under.Length - 1], parent, depth), i - 1);
 					continue;
 				}
 				string[] part = entry[i].Split(':');
