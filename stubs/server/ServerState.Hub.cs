@@ -42,9 +42,12 @@ public partial class ServerState
 			if (string.IsNullOrEmpty(code) || gifts.Count == 0) return error(201, "invalid serial code");	// INVALID_SERIAL_CODE
 			if (c.account.serialCodes.Contains(code)) return error(202, "used serial code");	// USED_SERIAL_CODE
 			c.account.serialCodes.Add(code);
+			// the gifts go to the character who gave the code (a gift of classes is that character's)
+			Dictionary<string, object> ch = current(c);
 			foreach (Dictionary<string, string> row in gifts) {
 				Dictionary<string, object> gift = new Dictionary<string, object> {
 					{ "giftId", c.account.nextGiftId++ }, { "received", 0u }, { "contentType", ServerMaster.toUint(row, "contentType") },
+					{ "characterCode", ch == null ? "" : ch["characterCode"] },
 					{ "contentId", ServerMaster.toUint(row, "contentId") }, { "count", ServerMaster.toUint(row, "count") },
 					{ "created", DateTime.UtcNow.ToString(TIME_FORMAT) },
 				};
