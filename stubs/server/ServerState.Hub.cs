@@ -10,6 +10,8 @@ using System.Linq;
 
 public partial class ServerState
 {
+	const uint LUCK_LIMIT = 999;	// PlayerCharacter.LUCK_MAX_LIMIT
+
 	void addHubHandlers(Dictionary<string, Func<Call, ApiResult>> h)
 	{
 		const string A = "app/api/";
@@ -56,6 +58,21 @@ public partial class ServerState
 			}
 			return sections(c, "player");
 		};
+	}
+
+	// a healing item's effect on the character, as the client's item gives it (AbstractItemHeal:
+	// value0 1 a percentage of the maximum in value1, 2 the amount in value1): hp (effect 1) up to
+	// its maximum, luck (8) up to the character's maximum, or (12) past it up to the limit
+	void healByItem(Dictionary<string, object> ch, uint itemId, uint count)
+	{
+		Dictionary<string, string> m = _master.find("Item/MasterItem", "itemId", itemId.ToString());
+		uint effect = ServerMaster.toUint(m, "effectType"), type = ServerMaster.toUint(m, "value0"), value = ServerMaster.toUint(m, "value1");
+		Func<uint, uint> gain = max => (type == 1 ? (uint)Math.Ceiling(max * value / 100.0) : type == 2 ? value : 0u) * count;
+		if (effect == 1) ch["hp"] = Math.Min(hpMax(ch), num(ch, "hp") + gain(hpMax(ch)));
+		if (effect == 8 || effect == 12) {
+			uint limit = effect == 8 ? num(ch, "luckMax") : LUCK_LIMIT;
+			if (num(ch, "luck") < limit) ch["luck"] = Math.Min(limit, num(ch, "luck") + gain(num(ch, "luckMax")));
+		}
 	}
 
 	// a gift of classes offers those its values list after the season (Gift.getPrivilegeValue:

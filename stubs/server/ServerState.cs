@@ -264,6 +264,7 @@ public partial class ServerState
 			Dictionary<string, object> temp = temps.Cast<Dictionary<string, object>>().FirstOrDefault(i => num(i, "itemId") == itemId);
 			Dictionary<string, object> item = items(c).Cast<Dictionary<string, object>>().FirstOrDefault(i => num(i, "itemId") == itemId);
 			if ((temp == null ? 0 : num(temp, "count")) + (item == null ? 0 : num(item, "count")) < count) return error(GameServer.ERROR_INVALID_ARGUMENT, "item not possessed");
+			if (ch != null) healByItem(ch, itemId, count);
 			foreach (Dictionary<string, object> from in new[] { temp, item }) {
 				if (from == null || count == 0) continue;
 				uint used = Math.Min(count, num(from, "count"));
