@@ -125,7 +125,7 @@ public class HubTests : IDisposable
 		Assert.Equal(new[] { ErrorManager.ERROR.INVALID_SERIAL_CODE, ErrorManager.ERROR.USED_SERIAL_CODE }, _errors);
 		Player mine = dm.player.getMine();
 		List<Gift> gifts = mine.getGifts();
-		Assert.Equal(4, gifts.Count);
+		Assert.Equal(5, gifts.Count);
 
 		NetworkApiGiftReceive all = new NetworkApiGiftReceive();
 		all.gifts = gifts.FindAll(g => g.type != Gift.TYPE.PRIVILEGE);
