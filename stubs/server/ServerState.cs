@@ -328,7 +328,8 @@ public partial class ServerState
 			}
 			if (bought == null) packs.Add(bought = new Dictionary<string, object> { { "saleItemId", saleItemId }, { "buyCount", 0u } });
 			bought["buyCount"] = num(bought, "buyCount") + 1;
-			return sections(c, "player");
+			// the client takes the price and adds the items itself (ShopBuyNonBillingDialog)
+			return ok();
 		};
 		h[A + "shop/register_birth"] = c => {
 			DateTime now = DateTime.UtcNow;
@@ -533,6 +534,9 @@ public partial class ServerState
 	{
 		List<object> characters = chars(c.account.player);
 		if (characters.Count >= CHARACTER_COUNT_MAX) return error(GameServer.ERROR_INVALID_OPERATION, "no free character slot");
+		// a character after the first takes the item that adds one (MasterItem.EFFECT_TYPE.ADD_CHARACTER)
+		Dictionary<string, object> ticket = items(c).Cast<Dictionary<string, object>>().FirstOrDefault(i => effectType(num(i, "itemId")) == 10 && num(i, "count") > 0);
+		if (characters.Count > 0 && ticket == null) return error(GameServer.ERROR_INVALID_OPERATION, "no item that adds a character");
 		string name = c.get("name");
 		if (string.IsNullOrEmpty(name)) return error(GameServer.ERROR_INVALID_ARGUMENT, "no name");
 		uint classId = c.getUint("class_id"), grade = c.getUint("class_grade");
@@ -556,6 +560,10 @@ public partial class ServerState
 		};
 		addClass(ch, classId, grade, 1);
 		characters.Add(ch);
+		if (characters.Count > 1) {
+			ticket["count"] = num(ticket, "count") - 1;
+			if (num(ticket, "count") == 0) items(c).Remove(ticket);
+		}
 		return sections(c, "player");
 	}
 
