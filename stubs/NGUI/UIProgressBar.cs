@@ -1,5 +1,6 @@
 // Replaces NGUI's UIProgressBar: a bar whose foreground fills the background by its value
-// (0 to 1), optionally in a number of steps; scroll views use it as their scroll bars.
+// (0 to 1), optionally in a number of steps; scroll views use it as their scroll bars; a press
+// on it sets the value where the finger is.
 using UnityEngine;
 
 public class UIProgressBar : UIWidgetContainer
@@ -37,6 +38,21 @@ public class UIProgressBar : UIWidgetContainer
 			mValue = Mathf.Clamp01(value);
 			ForceUpdate();
 		}
+	}
+
+	/// <summary>
+	/// A finger pressed on the bar sets the value where it is along the background (or the
+	/// foreground), from left (0) to right (1), as NGUI's slider takes a press or a drag.
+	/// </summary>
+	protected virtual void OnPress(bool pressed)
+	{
+		UIWidget bar = mBG != null ? mBG : mFG;
+		if (!pressed || bar == null || UICamera.currentTouch == null) return;
+		Camera cam = NGUITools.cameraFor(gameObject);
+		if (cam == null) return;
+		Vector3[] corners = bar.worldCorners;
+		float left = cam.WorldToScreenPoint(corners[0]).x, right = cam.WorldToScreenPoint(corners[3]).x;
+		if (right != left) value = (UICamera.currentTouch.pos.x - left) / (right - left);
 	}
 
 	/// <summary>
