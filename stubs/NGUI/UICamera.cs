@@ -3,6 +3,7 @@
 // drives the game, through tap(); nothing is ever pressed by itself.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using UnityEngine;
@@ -46,10 +47,14 @@ public class UICamera : MonoBehaviour
 	/// One finger goes down on the object and comes up again: the object gets OnPress(true),
 	/// OnPress(false) and OnClick, as NGUI sends them. The touch sits at the object's place on the
 	/// screen of the camera that shows it. A null object means a touch on no UI object, which
-	/// goes to fallThrough. An inactive object is under no touch and gets nothing.
+	/// goes to fallThrough. An inactive object is under no touch and gets nothing. An object of the
+	/// 3D world (a collider under no UIRoot) is no UI object either: the touch goes to fallThrough, at
+	/// the place on the screen where a camera that shows the collider sees it.
 	/// </summary>
 	public static void tap(GameObject go)
 	{
+		Collider col = go == null || !go.activeInHierarchy || NGUITools.FindInParents<UIRoot>(go.transform) != null ? null : go.GetComponentsInChildren<Collider>().FirstOrDefault();
+		if (col != null) { tap(null, screenPosOf(col)); return; }
 		GameObject target = go != null ? go : fallThrough;
 		tap(go, screenPosOf(target));
 	}
@@ -83,6 +88,20 @@ public class UICamera : MonoBehaviour
 			mTouches.Remove(touch);
 			currentTouch = null;
 		}
+	}
+
+	// the collider's centre on the screen of the first camera whose ray through it hits the collider
+	static Vector2 screenPosOf(Collider col)
+	{
+		Vector3 centre = col is CapsuleCollider ? ((CapsuleCollider)col).center : col is BoxCollider ? ((BoxCollider)col).center : Vector3.zero;
+		Vector3 world = col.transform.localToWorldMatrix.MultiplyPoint3x4(centre);
+		foreach (Camera cam in Camera.allCameras)
+		{
+			Vector3 p = cam.WorldToScreenPoint(world);
+			RaycastHit hit;
+			if (col.Raycast(cam.ScreenPointToRay(p), out hit, float.MaxValue)) return new Vector2(p.x, p.y);
+		}
+		return screenPosOf(col.gameObject);
 	}
 
 	static Vector2 screenPosOf(GameObject go)
