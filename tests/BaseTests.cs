@@ -74,7 +74,8 @@ public class BaseTests : IDisposable
 		param.networkApi = api;
 		if (pulls.Length > 0) param.pullParams = pulls.Select(t => new DataManager.PullParam { pullType = t }).ToArray();
 		SingletonBaseWithGameObject<SectionManager>.getInstance().moveSection(param);
-		Play.until(() => Play.scene() == scene && !SingletonBaseWithGameObject<SectionManager>.getInstance().isExecuting);
+		for (int i = 0; i < 3000 && !(Play.scene() == scene && !SingletonBaseWithGameObject<SectionManager>.getInstance().isExecuting); ++i) Program.frames(1);
+		Assert.True(Play.scene() == scene && !SingletonBaseWithGameObject<SectionManager>.getInstance().isExecuting, "at " + Play.scene() + " executing " + SingletonBaseWithGameObject<SectionManager>.getInstance().isExecuting);
 	}
 
 	static void wait(int frames) { Program.frames(frames); }

@@ -20,6 +20,8 @@ public static class Play
 				if (d == typeof(SingletonBase<>) || d == typeof(SingletonBaseWithGameObject<>)) b.GetMethod("reset").Invoke(null, null);
 			}
 		}
+		// the packs' handles that the resource manager's extension keeps, as the game's Reset drops them
+		ResourceManagerExtension.clearHandle();
 		if (onScene != null) StandIn.sceneLoaded += onScene;
 		if (folder == null) folder = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
 		Program.start(folder, null);
