@@ -226,6 +226,18 @@ public class BaseTests : IDisposable
 		Play.until(() => Play.scene() == "RankersUnionBase");
 	}
 
+	// the roll of MasterStaff pulled on the way (project, companies, posts and their persons), skipped
+	[Fact]
+	public void theStaffRollShowsTheStaffAndIsSkipped()
+	{
+		startPlayer();
+		open("StaffRoll", null, DataManager.TYPE.MASTER_STAFF);
+		Assert.Equal(new[] { "person1\nperson2", "person3", "person4" }, findAll<UILabel>().Where(l => l.gameObject.name == "_names").Select(l => l.text));
+		Assert.Equal(new[] { "company1", "company2" }, findAll<UILabel>().Where(l => l.gameObject.name == "_company").Select(l => l.text));
+		Play.tap("StaffRollUITopRightObject.onClickMoveToRankersUnionBase");
+		Play.until(() => Play.scene() == "RankersUnionBase");
+	}
+
 	// the last season's champions on the board; a tap on one receives its ranking's master medal
 	// (receive_medal), and a tap on the other offers to exchange it
 	[Fact]
