@@ -90,12 +90,13 @@ public class UICamera : MonoBehaviour
 		}
 	}
 
-	// the collider's centre on the screen of the first camera whose ray through it hits the collider
+	// the collider's centre on the screen of the first camera whose ray through it hits the collider,
+	// a camera on the collider's layer first (the game's cameras draw the layer that they are on)
 	static Vector2 screenPosOf(Collider col)
 	{
 		Vector3 centre = col is CapsuleCollider ? ((CapsuleCollider)col).center : col is BoxCollider ? ((BoxCollider)col).center : Vector3.zero;
 		Vector3 world = col.transform.localToWorldMatrix.MultiplyPoint3x4(centre);
-		foreach (Camera cam in Camera.allCameras)
+		foreach (Camera cam in Camera.allCameras.OrderBy(c => c.gameObject.layer == col.gameObject.layer ? 0 : 1))
 		{
 			Vector3 p = cam.WorldToScreenPoint(world);
 			RaycastHit hit;

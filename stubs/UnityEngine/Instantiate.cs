@@ -145,6 +145,7 @@ namespace UnityEngine
 		internal static GameObject placeholder(string name) {
 			GameObject go = new GameObject(name, false);
 			go._placeholderDepth = 0;
+			go.layer = layoutLayer(name);
 			return go;
 		}
 

@@ -11,10 +11,13 @@
 //         of that class (or of the class a name names), one a name ("<field>/<name>": under the
 //         object that field of the placeholder Class holds); .<field>[.<field>...] -> what that field of the placeholder Class holds (two
 //         fields that name one part); a path, for a ScriptableObject -> that asset, its fields from
-//         data/assets/<path>.json; a number, an enum's member's name or a word, for such a field
+//         data/assets/<path>.json; a number, an enum's member's name or a word, for such a field;
+//         x,y,z for a vector
 //     <Class> <Component>...                    a placeholder Class's object holds these too (the
 //         components of a subclass's entry instead, where it has one); <name>/<Component>[.<field>=
 //         <value>...]: a child called name holds that component, with those values in its fields
+//         (or its transform's: localPosition=x,y,z)
+//     <Prefab> layer <n>                        a blank prefab of that name is on that layer
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -87,7 +90,7 @@ namespace UnityEngine
 		}
 
 		// a child of the placeholder's object called name, holding a component of the class that spec
-		// names first, with the values "<field>=<value>" that follow
+		// names first, with the values "<field>=<value>" that follow (or of its transform's property)
 		static void layoutChild(Component c, string name, string[] spec) {
 			GameObject child = (GameObject)blankValue(typeof(GameObject), name, c.gameObject, Math.Max(c.gameObject._placeholderDepth, 0));
 			Type t = layoutType(spec[0]);
@@ -95,8 +98,18 @@ namespace UnityEngine
 			for (int i = 1; i < spec.Length && part != null; i++) {
 				string[] value = spec[i].Split('=');
 				FieldInfo f = layoutField(part, value[0]);
+				PropertyInfo p = f == null ? typeof(Transform).GetProperty(value[0]) : null;
 				if (f != null) f.SetValue(part, layoutValue(f.FieldType, value, child, part));
+				else if (p != null) p.SetValue(child.transform, layoutValue(p.PropertyType, value, child, part));
 			}
+		}
+
+		// the layer of a blank prefab of that name (the last part of its path), as the layout puts it
+		internal static int layoutLayer(string name) {
+			foreach (string[] entry in layouts()) {
+				if (entry.Length == 3 && entry[1] == "layer" && entry[0] == name) return int.Parse(entry[2]);
+			}
+			return 0;
 		}
 
 		// what the placeholder's field (through the fields before it) holds, as the placeholder would have it
@@ -153,6 +166,10 @@ namespace UnityEngine
 		static object layoutValue(Type type, string[] entry, GameObject holder, Component owner) {
 			if (type.IsEnum) return Enum.Parse(type, entry[1]);
 			if (type.IsPrimitive || type == typeof(string)) return Convert.ChangeType(entry[1], type, System.Globalization.CultureInfo.InvariantCulture);
+			if (type == typeof(Vector3)) {
+				float[] v = Array.ConvertAll(entry[1].Split(','), x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture));
+				return new Vector3(v[0], v[1], v[2]);
+			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type)) return layoutAsset(type, entry[1]);
 			if (!type.IsArray) {
 				Type t = layoutType(entry[1]);
