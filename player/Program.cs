@@ -8,6 +8,8 @@
 //                       button that the screen's layout wires to it would
 //   tap Class.method N  the same on the N-th such component (from 0, in the order show lists them)
 //   type NAME TEXT      types TEXT into the active text field (UIInput) called NAME
+//   open URL            the system hands the app a link to it (its URL scheme), as a message to
+//                       the app's URL scheme receiver
 //   wait N              runs N frames
 //   show                the current scene, and for each active screen part (AbstractPrefab) or object with
 //                       labels or handlers its labels' text and the public onClick... handlers
@@ -47,8 +49,9 @@ public static class Program
 				if(words[0] == "wait" && words.Length == 2) frames(int.Parse(words[1]));
 				else if(words[0] == "tap" && words.Length == 2) { if(!tap(words[1])) Console.WriteLine("nothing active called " + words[1]); frames(1); }
 				else if(words[0] == "type" && words.Length == 2) { string[] a = words[1].Split(new char[]{' '}, 2); if(!type(a[0], a.Length > 1 ? a[1] : "")) Console.WriteLine("no text field called " + a[0]); frames(1); }
+				else if(words[0] == "open" && words.Length == 2) { StandIn.sendMessage("URLSchemeReceiver", "receiveUrl", words[1]); frames(1); }
 				else if(words[0] == "show") show();
-				else Console.WriteLine("commands: tap NAME | tap Class.method [N] | type NAME TEXT | wait N | show");
+				else Console.WriteLine("commands: tap NAME | tap Class.method [N] | type NAME TEXT | open URL | wait N | show");
 			} catch(Exception e) {
 				Console.WriteLine("error " + e);
 			}

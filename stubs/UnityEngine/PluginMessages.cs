@@ -1,6 +1,7 @@
-// Stand-in for the Unity engine: the messages that a device plug-in sends to the game
-// (UnitySendMessage: a game object's name, a method, a text argument), delivered on the main thread
-// at the start of the next frame, to each component of the named object that has such a method.
+// Stand-in for the Unity engine: the messages that a device plug-in (or the system, with a link to
+// the app) sends to the game (UnitySendMessage: a game object's name, a method, a text argument),
+// delivered on the main thread at the start of the next frame, to each component of the named
+// object that has such a method.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -13,9 +14,17 @@ namespace UnityEngine
 		[DllImport("AndroidSystemPlugin")]
 		static extern string nextUnityMessage();
 
+		// what the system sends the app the same way (a link to the app: the object, the method, the
+		// link), delivered with the plug-ins' messages
+		static readonly System.Collections.Generic.Queue<string> _systemMessages = new System.Collections.Generic.Queue<string>();
+
+		public static void sendMessage(string objectName, string method, string argument) {
+			_systemMessages.Enqueue(objectName + "\n" + method + "\n" + argument);
+		}
+
 		static void deliverPluginMessages() {
 			string text;
-			while ((text = nextUnityMessage()) != null) {
+			while ((text = _systemMessages.Count > 0 ? _systemMessages.Dequeue() : nextUnityMessage()) != null) {
 				string[] m = text.Split(new[] { '\n' }, 3);
 				GameObject go = _objects.FirstOrDefault(o => o != null && !o._destroyed && o.name == m[0]);
 				if (go == null) continue;

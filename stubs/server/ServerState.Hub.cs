@@ -1,8 +1,9 @@
 // Part of the game server's stand-in (see GameServer.cs): the paths of the hub's screens and
 // dialogs that answer from the server's own tables in data/server: the news (News.csv), the
 // banners (Banners.csv), the last season's fixed ranking (RankingFixed.csv) with the ranks at which
-// each ranking grade begins (RankHighests.csv), and the serial code that the stand-in holds
-// (SerialCodes.csv: the gifts that it puts in the gift box, once an account).
+// each ranking grade begins (RankHighests.csv), the serial code that the stand-in holds
+// (SerialCodes.csv: the gifts that it puts in the gift box, once an account) and the campaigns that
+// a link to the app names (Collabos.csv).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -58,6 +59,21 @@ public partial class ServerState
 			}
 			return sections(c, "player");
 		};
+	}
+
+	// the world map's data; a link of a campaign (url_scheme, as Collabos.csv names its link) comes
+	// back as the campaign that the player receives (player.collabo), which the world map shows
+	ApiResult worldMapEntry(Call c)
+	{
+		ApiResult r = sections(c, "player", "dungeon", "ranking", "banner");
+		Dictionary<string, string> campaign = _server.rows("Collabos").FirstOrDefault(row => row["url"] == c.get("url_scheme"));
+		if (campaign != null) {
+			Dictionary<string, object> mine = new Dictionary<string, object>(c.account.player);
+			mine["collabo"] = new Dictionary<string, object> {
+				{ "receiveCampaignId", ServerMaster.toUint(campaign, "campaignId") }, { "receiveTitle", campaign["title"] }, { "receiveMessage", campaign["message"] } };
+			r.body["player"] = new List<object> { mine };
+		}
+		return r;
 	}
 
 	// a healing item's effect on the character, as the client's item gives it (AbstractItemHeal:

@@ -177,7 +177,7 @@ public partial class ServerState
 			return r;
 		};
 		h[A + "session/keep_alive"] = c => ok();
-		h[A + "world_map/entry"] = c => sections(c, "player", "dungeon", "ranking", "banner");
+		h[A + "world_map/entry"] = worldMapEntry;
 		h[A + "world_map/delete_master_medal"] = c => {
 			items(c).RemoveAll(i => effectType(num((Dictionary<string, object>)i, "itemId")) == 7);	// MasterItem.EFFECT_TYPE.MASTER_MEDAL
 			return sections(c, "player");
