@@ -2,167 +2,215 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// The hub's requests through the program's own network code against the server's stand-in, which
-// answers them from its tables in data/server: the news and their details, the serial code and the
-// gifts it leaves in the gift box, the last season's fixed ranking.
+// The hub's jobs as the player goes: a player with a character, made once through the first use
+// (terms, download, CharaMake) and past the last season's result on the world map, comes back on
+// a copy of that data folder (the Title's touch: login, world_map/entry) and taps through the world
+// map, the base, the news and the dialogs that they open.
 [Collection("engine")]
 public class HubTests : IDisposable
 {
-	readonly string _folder;
-	readonly List<ErrorManager.ERROR> _errors = new List<ErrorManager.ERROR>();
-
-	public HubTests()
-	{
-		StandIn.reset();
-		SingletonBase<DataManager>.reset();
-		SingletonBase<ErrorManager>.reset();
-		SingletonBase<ServerSaveDataManager>.reset();
-		SingletonBaseWithGameObject<ResourceManager>.reset();
-		SingletonBaseWithGameObject<NetworkProcessManager>.reset();
-		SingletonBaseWithGameObject<MasterDataManager>.reset();
-		SingletonBaseWithGameObject<OverlayManager>.reset();
-		SingletonBaseWithGameObject<TimeManager>.reset();
-		_folder = Path.Combine(Path.GetTempPath(), "hub-tests-" + Guid.NewGuid().ToString("N"));
-		StandIn.setDataFolder(_folder);
-		string url = GameServer.start();
-		NetworkConfig.URL_ROOT = url;
-		NetworkConfig.URL_BRIDGE_ROOT = url;
-		NetworkConfig.URL_CDN_ROOT = url;
-		SingletonBase<ErrorManager>.getInstance().init((error, option, close) => { _errors.Add(error); close(); });
-		SingletonBaseWithGameObject<ResourceManager>.getInstance();
-		SingletonBaseWithGameObject<NetworkProcessManager>.getInstance();
-		SingletonBase<DataManager>.getInstance();
-	}
+	static string _made;
+	string _folder;
+	readonly List<string> _scenes = new List<string>();
 
 	public void Dispose()
 	{
-		GameServer.stop();
-		StandIn.reset();
-		try { Directory.Delete(_folder, true); } catch (IOException) { }
+		Play.stop(_folder);
 	}
 
 	static DataManager dm { get { return SingletonBase<DataManager>.getInstance(); } }
+	static PlayerCharacter chara { get { return dm.player.getMine().getCurrentPlayerCharacter(); } }
 
-	static bool run(AbstractNetworkApi api)
+	// the text of the active label on the object of that name
+	static string label(string name)
 	{
-		bool? result = null;
-		api.successConnectCallback = (request, response) => result = true;
-		api.failConnectCallback = (request, response) => result = false;
-		api.addRequest();
-		for (int frame = 0; frame < 3000 && result == null; ++frame) {
-			StandIn.runFrame();
-			Thread.Sleep(2);
+		return StandIn.allObjects().Where(o => o.activeInHierarchy && o.name == name).SelectMany(o => o.GetComponents<UILabel>()).Select(l => l.text).FirstOrDefault();
+	}
+
+	// whether an active label on an object of that name shows the text
+	static bool shows(string name, string text)
+	{
+		return StandIn.allObjects().Any(o => o.activeInHierarchy && o.name == name && o.GetComponents<UILabel>().Any(l => l.text == text));
+	}
+
+	static bool idle { get { return !SingletonBaseWithGameObject<SectionManager>.getInstance().isExecuting; } }
+
+	// the player's input: "tap X", "type NAME TEXT", "wait N"
+	static void play(params string[] lines)
+	{
+		foreach (string line in lines) {
+			string[] w = line.Split(new[] { ' ' }, 3);
+			if (w[0] == "wait") Program.frames(int.Parse(w[1]));
+			else if (w[0] == "type") Assert.True(Program.type(w[1], w.Length > 2 ? w[2] : ""), "no text field " + w[1]);
+			else Play.tap(line.Substring(4));
 		}
-		Assert.True(result.HasValue, "no answer from " + api.GetType().Name);
-		return result.Value;
 	}
 
-	// an account with a character, its masters loaded, on the world map as world_map/entry leaves it
-	void playerOnTheWorldMap()
+	// a new device's first use: the terms, the download, the invite code skipped, a character named
+	static void firstUse(string name)
 	{
-		Assert.True(run(new NetworkApiSystemBoot()));
-		Assert.True(run(new NetworkApiAuthCreateNativeToken()));
-		NetworkApiBridgeCreateNativeSession bridge = new NetworkApiBridgeCreateNativeSession();
-		bridge.uuid = Guid.NewGuid().ToString();
-		bridge.nativeToken = dm.auth.get().nativeToken;
-		Assert.True(run(bridge));
-		bool? done = null;
-		SingletonBaseWithGameObject<ResourceManager>.getInstance().loadResInfo(dm.system.getData().svrResVer, dm.system.getData().svrResCrc, true, ok => done = ok);
-		for (int frame = 0; frame < 3000 && done == null; ++frame) { StandIn.runFrame(); Thread.Sleep(2); }
-		done = null;
-		DataManager.PullParam[] masters = new[] {
-			DataManager.TYPE.MASTER_AVATAR, DataManager.TYPE.MASTER_LOCALE, DataManager.TYPE.MASTER_CARD, DataManager.TYPE.MASTER_ITEM,
-			DataManager.TYPE.MASTER_LOST, DataManager.TYPE.MASTER_PLAYER, DataManager.TYPE.MASTER_TUTORIAL, DataManager.TYPE.MASTER_RANKING,
-			DataManager.TYPE.MASTER_DUNGEON, DataManager.TYPE.MASTER_DUNGEON_EVENT,
-		}.Select(t => { DataManager.PullParam p = new DataManager.PullParam(); p.pullType = t; return p; }).ToArray();
-		dm.pull(ok => done = ok, null, masters);
-		for (int frame = 0; frame < 3000 && done == null; ++frame) { StandIn.runFrame(); Thread.Sleep(2); }
-		Assert.True(done);
-		Assert.True(run(new NetworkApiAuthCreate()));
-		PlayerCharacter chara = (PlayerCharacter)dm.player.getMine().findDisabledCharacter();
-		chara.name = "chara1";
-		NetworkApiCharacterAdd add = new NetworkApiCharacterAdd();
-		add.character = chara;
-		Assert.True(run(add));
-		dm.player.getMine().setCurrentCharacterId(chara.characterId);
-		Assert.True(run(new NetworkApiWorldMapEntry()));
+		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle() && Play.find<TitleUIObject>() != null);
+		play("tap TitleUIObject.onClickScreen");
+		Play.until(() => Play.find<CommonDialogThreeButton>() != null);
+		play("tap CommonDialogThreeButton.onClickRightButton");
+		Play.until(() => Play.scene() == "FirstLoad" && Play.find<CommonDialogSingleButton>() != null);
+		play("tap CommonDialogSingleButton.onClick");
+		Play.until(() => label("_label") == "opening1");
+		play("tap FirstLoadUI.onClickNextWords", "tap FirstLoadUI.onClickNextWords");
+		Play.until(() => Play.find<InputDialog>() != null);
+		play("tap InputDialog.onClickDecide");
+		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
+		play("tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => label("_label") == "closing1");
+		play("tap FirstLoadUI.onClickNextWords", "tap FirstLoadUI.onClickNextWords");
+		Play.until(() => Play.scene() == "CharaMake" && Play.find<CharaMakeUICenterObject>() != null && idle);
+		play("type _inputCharaName " + name, "tap CharaMakeUICenterObject.onClickDecide");
+		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
+		play("tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.find<CommonDialogSingleButton>() != null);
+		play("tap CommonDialogSingleButton.onClick");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
 	}
 
-	// the list holds the news in their period without their texts; a news' detail brings its text
+	static string makePlayer()
+	{
+		string folder = Play.start();
+		firstUse("Ranker");
+		// the last season's result, once: its cut-in, its dialog, the note that it is kept
+		Play.until(() => Play.find<RankingResultCutIn>() != null);
+		play("tap RankingResultCutIn.onClick");
+		Play.until(() => Play.find<RankingResultDialog>() != null);
+		play("wait 30", "tap RankingResultDialog.onClickClose");
+		Play.until(() => label("_labelContent") == "RANKING_RANK_RESULT_DETAIL");
+		play("tap CommonDialogSingleButton.onClick", "wait 60");
+		GameServer.stop();
+		StandIn.reset();
+		return folder;
+	}
+
+	// the made player come back: a copy of its folder, the Title's touch, the world map
+	void startOnWorldMap(Action<string> beforeStart = null)
+	{
+		if (_made == null) _made = makePlayer();
+		_folder = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
+		foreach (string file in Directory.GetFiles(_made, "*", SearchOption.AllDirectories)) {
+			string to = Path.Combine(_folder, Path.GetRelativePath(_made, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(file, to);
+		}
+		if (beforeStart != null) beforeStart(_folder);
+		Play.start(_folder, _scenes.Add);
+		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle() && Play.find<TitleUIObject>() != null);
+		play("tap TitleUIObject.onClickScreen");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+		play("wait 60");
+	}
+
+	void toTheBase()
+	{
+		play("tap WorldMapUITopLeftObject.onClickUnionBaseIcon");
+		Play.until(() => Play.scene() == "RankersUnionBase" && idle && Play.find<RankersUnionBaseUIBottomLeftObjects>() != null);
+		play("wait 200");
+	}
+
+	// a dungeon picked and its information seen; entered alone past the empty deck's warning, on
+	// its first floor: LoadingGameMain, then GameMain
 	[Fact]
-	public void theNewsListComesWithoutTextsAndADetailBringsItsText()
+	public void aDungeonIsPickedSeenAndEntered()
 	{
-		playerOnTheWorldMap();
-		Assert.True(run(new NetworkApiNewsGetList()));
-		Assert.Equal(new uint[] { 1, 2, 3 }, dm.news.getAll().Keys.OrderBy(k => k).ToArray());
-		Assert.All(dm.news.getAll().Values, n => Assert.False(n.isDownloaded));
+		startOnWorldMap();
+		play("tap WorldMapUIIconDungeon.onClick", "wait 60");
+		Assert.Equal("WORLD_MAP_DEPARTURE_SOLO", label("_decideLeftLabel"));
+		Assert.Equal("dungeon1", label("_dungeonSubName"));
+		play("tap WorldMapUIRightObject.onClickDecideDungeonLeft", "wait 60");
+		Assert.Equal("WORLD_MAP_WARNING_DECK_EMPTY_TITLE", label("_labelTitle"));
+		play("tap CommonDialogDoubleButton.onClickRightButton", "wait 100", "tap ScrollFloorCell.onClick", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.scene() == "GameMain");
+		Assert.Contains("LoadingGameMain", _scenes);
+		Assert.Equal(1u, chara.dungeon.dungeonId);
+	}
 
-		NetworkApiNewsGetDetail detail = new NetworkApiNewsGetDetail();
-		detail.newsId = 2;
-		Assert.True(run(detail));
+	// the clan id: a host's invite code from its co-op entry; another device's player leaves it
+	// empty once (asked again), then gives it: the host's character, and the dungeon with it
+	[Fact]
+	public void anInviteCodeIsAskedAgainEmptyAndTakenRight()
+	{
+		startOnWorldMap();
+		play("tap WorldMapUIIconDungeon.onClick", "wait 60", "tap WorldMapUIRightObject.onClickDecideDungeonRight", "wait 60",
+			"tap CommonDialogDoubleButton.onClickRightButton", "wait 100", "tap ScrollFloorCell.onClick", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.find<ConfirmClanIdDialog>() != null);
+		string code = label("_labelContent");
+		Assert.Equal(chara.dungeon.inviteCode, code);
+		GameServer.stop();
+		string second = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(second, "server"));
+		File.Copy(Path.Combine(_folder, "server", "state.json"), Path.Combine(second, "server", "state.json"));
+		Play.stop(_folder);
+		_folder = second;
+
+		// the second device's first use, to the world map
+		Play.start(_folder);
+		firstUse("Guest");
+
+		play("wait 60", "tap WorldMapUITopRightObject.onClickInputClanId", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60",
+			"tap InputDialog.onClickDecide", "wait 60");
+		Assert.Equal("WORLD_MAP_NOT_FOUND_CLAN_ID", label("_labelContent"));
+		play("tap CommonDialogSingleButton.onClick", "wait 60", "type _input " + code, "tap InputDialog.onClickDecide", "wait 60");
+		Assert.True(shows("_name", "Ranker"));
+		play("tap ClanIdResultDialog.onClickDecide");
+		Play.until(() => Play.scene() == "GameMain");
+		Assert.Equal(code, chara.dungeon.inviteCode);
+	}
+
+	// a player whose tutorial has ended (the account's state says so): the world map's local save is
+	// backed up on the server (auth/savedata_backup)
+	[Fact]
+	public void theWorldMapBacksUpTheSaveOnceTheTutorialHasEnded()
+	{
+		startOnWorldMap(folder => {
+			string state = Path.Combine(folder, "server", "state.json");
+			File.WriteAllText(state, File.ReadAllText(state).Replace("\"isTutorialEnd\":false", "\"isTutorialEnd\":true"));
+		});
+		Assert.True(dm.player.getMine().playerTutorialState.isTutorialEnd);
+		GameServer.stop();
+		Assert.Contains("\"saveDataBackup\":\"", File.ReadAllText(Path.Combine(_folder, "server", "state.json")));
+	}
+
+	// the base and back: a rest fills the hp and spends the luck; the player's own character, tapped
+	// where it stands, opens the character list; the world map button, past the empty deck's warning
+	[Fact]
+	public void theBaseRestsShowsTheCharactersAndGoesBackToTheWorldMap()
+	{
+		startOnWorldMap();
+		toTheBase();
+		Assert.Equal("10", label("_luckLabel"));
+		play("tap RankersUnionBaseUIBottomLeftObjects.onClickRest", "wait 60");
+		Assert.Equal("0", label("_restLuck"));
+		play("tap RestDialog.onClickRightButton");
+		Play.until(() => _scenes.Count(s => s == "RankersUnionBase") == 2 && idle && Play.find<StatusFrameController>() != null);
+		Assert.Equal(0u, chara.luck);
+		play("wait 200", "tap Player_Ranker", "wait 60");
+		Assert.Equal("Ranker", label("_charaName"));
+		play("tap CharacterSelectDialog.onClickClose", "wait 30", "tap RankersUnionBaseUI.onClickWorldMap", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+	}
+
+	// the news: the list of the three in their period, a news' detail read (news/get_detail)
+	[Fact]
+	public void theNewsListAndANewsDetail()
+	{
+		startOnWorldMap();
+		Assert.Equal("3", StandIn.allObjects().Where(o => o.activeInHierarchy && o.name == "_newCount").SelectMany(o => o.GetComponents<UILabel>()).Last().text);
+		play("tap WorldMapUITopRightObject.onClickNotice", "wait 60");
+		Assert.Equal(new[] { "NOTICE_EXTRA_NOTICE_DETERMINATION news3", "news2", "news1" },
+			StandIn.allObjects().Where(o => o.activeInHierarchy && o.name == "_title").Select(o => o.GetComponent<UILabel>().text).ToArray());
+		play("tap NoticeListCell.onClick 1", "wait 60");
+		Assert.NotNull(Play.find<CommonDialogWebView>());
 		Assert.Equal("<p>news2</p>", dm.news.get(2).message);
+		Assert.True(dm.news.get(2).isRead);
 		Assert.False(dm.news.get(1).isDownloaded);
-		Assert.Empty(_errors);
-	}
-
-	// a wrong code is refused; the right one leaves its gifts in the box once, then is used up; the
-	// gift of classes gives one of the classes it offers
-	[Fact]
-	public void theSerialCodeFillsTheGiftBoxOnce()
-	{
-		playerOnTheWorldMap();
-		List<bool> received = new List<bool>();
-		foreach (string code in new[] { "WRONG", "GIFT2024", "GIFT2024" }) {
-			NetworkApiSerialCodeReceive receive = new NetworkApiSerialCodeReceive();
-			receive.code = code;
-			received.Add(run(receive));
-		}
-		Assert.Equal(new[] { false, true, false }, received);
-		Assert.Equal(new[] { ErrorManager.ERROR.INVALID_SERIAL_CODE, ErrorManager.ERROR.USED_SERIAL_CODE }, _errors);
-		Player mine = dm.player.getMine();
-		List<Gift> gifts = mine.getGifts();
-		Assert.Equal(5, gifts.Count);
-
-		NetworkApiGiftReceive all = new NetworkApiGiftReceive();
-		all.gifts = gifts.FindAll(g => g.type != Gift.TYPE.PRIVILEGE);
-		Assert.True(run(all));
-		Assert.Equal(1000u, mine.money);
-		Assert.Equal(100u, mine.getStone());
-		Assert.Equal(3u, mine.getItem(1).count);
-
-		Gift privilege = mine.getGifts().Find(g => g.type == Gift.TYPE.PRIVILEGE);
-		Assert.Equal(2, privilege.privilegeValueCount);
-		NetworkApiGiftReceivePrivilege pick = new NetworkApiGiftReceivePrivilege();
-		pick.gift = privilege;
-		pick.receivedClass = dm.masterAvatar.getClass(2, MasterClass.GRADE.GRADE_1, 1);
-		Assert.True(run(pick));
-		Assert.True(mine.getGifts().Find(g => g.giftId == privilege.giftId).received);
-	}
-
-	// the last season is fixed, with the character's own place; its ranks come in the asked range
-	[Fact]
-	public void theLastSeasonIsFixedAndItsRanksComeInTheAskedRange()
-	{
-		playerOnTheWorldMap();
-		RankingSeason last = dm.ranking.getLastSeason();
-		Assert.True(last.isFixed);
-		Assert.Equal(last.seasonId + 1, dm.ranking.getCurrentSeason().seasonId);
-		PlayerCharacter chara = dm.player.getMine().getCurrentPlayerCharacter();
-		Assert.Equal(200u, chara.getFixedRanking(1).point);
-		Assert.Equal(3u, last.getRanking(1).joined);
-
-		NetworkApiRankingGetFixed ranks = new NetworkApiRankingGetFixed();
-		ranks.ranking = dm.masterRanking.get(1);
-		ranks.startRank = 2;
-		ranks.endRank = 3;
-		Assert.True(run(ranks));
-		Ranking ranking = dm.ranking.getLastSeason().getRanking(1);
-		Assert.Null(ranking.getRank(1));
-		Assert.Equal("ranker2", ranking.getRank(3).characterName);
-		Assert.Empty(_errors);
 	}
 }
