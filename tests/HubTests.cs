@@ -213,4 +213,71 @@ public class HubTests : IDisposable
 		Assert.True(dm.news.get(2).isRead);
 		Assert.False(dm.news.get(1).isDownloaded);
 	}
+
+	void openInfo()
+	{
+		play("tap RankersUnionBaseUIBottomLeftObjects.onClickInfo", "wait 60");
+	}
+
+	// the info hub: its buttons and what each opens (the current ranking, help's pages, the friend
+	// invite code, the stones' breakdown, the rights' page and the contact page); the dungeon's and
+	// the prize's buttons stay off in the base
+	[Fact]
+	public void theInfoHubsButtonsOpenTheirDialogsAndPages()
+	{
+		startOnWorldMap();
+		toTheBase();
+		openInfo();
+		CockpitInfoDialog info = Play.find<CockpitInfoDialog>();
+		Assert.False(info.transform.Find("DUNGEON").GetComponent<UIButtonCustom>().enabled);
+		Assert.True(info.transform.Find("HELP").GetComponent<UIButtonCustom>().enabled);
+		play("tap CockpitInfoDialog.onClickRanking", "wait 90", "tap ScrollRankingDetailCell.onClick", "wait 90");
+		Assert.True(shows("_charaName", "Ranker") && shows("_rankVal", "1"));
+		play("tap RankingDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickHelp", "wait 60");
+		Assert.True(shows("_label", "help1"));
+		play("tap HelpDialog.onClickPrev", "tap HelpDialog.onClickNext", "wait 30");
+		Assert.Equal("help2", label("_titleLabel"));
+		Assert.True(shows("_label", "help2 after the image"));
+		play("tap HelpDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickInvitationCode", "wait 60");
+		Assert.Equal(dm.auth.get().inviteCode, label("_inviteCode"));
+		play("tap AccountInviteCodeConfirmDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickStoneBreakdown", "wait 60");
+		Assert.Equal("0", label("_totalCount"));
+		play("tap BillingStoneConfirmDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickRightNotation", "wait 60");
+		Assert.NotNull(Play.find<CommonDialogWebView>());
+		play("tap CommonDialogWebView.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickContactUs", "wait 60");
+		Assert.Contains("/web/support?player=", dm.auth.get().supportParam.url);
+	}
+
+	// the serial code: left empty (refused), then the one the server holds; the gift box: a gift
+	// received, the others that need no choice received at once, the received ones deleted, and the
+	// gift of classes received as the class picked
+	[Fact]
+	public void theSerialCodeFillsTheGiftBoxWhoseGiftsAreReceivedAndDeleted()
+	{
+		startOnWorldMap();
+		toTheBase();
+		openInfo();
+		play("tap CockpitInfoDialog.onClickGiftCode", "wait 60", "tap SerialCodeInputDialog.onClickDecide", "wait 30");
+		Assert.NotNull(Play.find<SerialCodeInputDialog>());
+		play("type _input GIFT2024", "tap SerialCodeInputDialog.onClickDecide", "wait 60");
+		Assert.Equal("SERIAL_CODE_RECEIVED_TITLE", label("_labelTitle"));
+		play("tap CommonDialogSingleButton.onClick", "wait 30", "tap CockpitInfoDialog.onClickClose", "wait 30",
+			"tap RankersUnionBaseUI.onClickWorldMap", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+		play("wait 60", "tap WorldMapUITopRightObject.onClickGiftBox", "wait 60");
+		Assert.Equal(5, StandIn.allObjects().Count(o => o.activeInHierarchy && o.GetComponents<GiftBoxCell>().Length > 0));
+		Player mine = dm.player.getMine();
+		play("tap GiftBoxCell.onClick 1", "wait 60");
+		Assert.Equal(2u, mine.getItem(5).count);
+		play("tap GiftBoxDialog.onClickReceivedClose", "tap GiftBoxDialog.onClickReceiveAll", "wait 60");
+		Assert.Equal(1000u, mine.money);
+		Assert.Equal(100u, mine.getStone());
+		Assert.Equal(3u, mine.getItem(1).count);
+		play("tap GiftBoxDialog.onClickReceivedClose", "tap GiftBoxDialog.onClickDelete", "wait 60");
+		Assert.Single(mine.getGifts());
+		play("tap GiftBoxCell.onClick 0", "wait 60", "tap SelectGetAvatarCell.onClick 0", "wait 60", "tap SelectGetAvatarConfirmDialog.onClickDecide", "wait 60",
+			"tap SelectGetAvatarLastConfirmDialog.onClickDecide", "wait 90");
+		Assert.True(mine.getGifts()[0].received);
+		Assert.Contains(chara.getClasses(), c => c.classId == 1);
+	}
 }
