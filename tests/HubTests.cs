@@ -94,6 +94,14 @@ public class HubTests : IDisposable
 	// the made player come back: a copy of its folder, the Title's touch, the world map
 	void startOnWorldMap(Action<string> beforeStart = null)
 	{
+		startAtTitle(beforeStart);
+		play("tap TitleUIObject.onClickScreen");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+		play("wait 60");
+	}
+
+	void startAtTitle(Action<string> beforeStart = null)
+	{
 		if (_made == null) _made = makePlayer();
 		_folder = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
 		foreach (string file in Directory.GetFiles(_made, "*", SearchOption.AllDirectories)) {
@@ -104,9 +112,6 @@ public class HubTests : IDisposable
 		if (beforeStart != null) beforeStart(_folder);
 		Play.start(_folder, _scenes.Add);
 		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle() && Play.find<TitleUIObject>() != null);
-		play("tap TitleUIObject.onClickScreen");
-		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
-		play("wait 60");
 	}
 
 	void toTheBase()
@@ -279,5 +284,105 @@ public class HubTests : IDisposable
 			"tap SelectGetAvatarLastConfirmDialog.onClickDecide", "wait 90");
 		Assert.True(mine.getGifts()[0].received);
 		Assert.Contains(chara.getClasses(), c => c.classId == 1);
+	}
+
+	// the serial code's gifts received from the box, back in the base
+	void withTheGifts()
+	{
+		startOnWorldMap();
+		toTheBase();
+		openInfo();
+		play("tap CockpitInfoDialog.onClickGiftCode", "wait 60", "type _input GIFT2024", "tap SerialCodeInputDialog.onClickDecide", "wait 60",
+			"tap CommonDialogSingleButton.onClick", "wait 30", "tap CockpitInfoDialog.onClickClose", "wait 30",
+			"tap RankersUnionBaseUI.onClickWorldMap", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+		play("wait 60", "tap WorldMapUITopRightObject.onClickGiftBox", "wait 60", "tap GiftBoxDialog.onClickReceiveAll", "wait 60", "tap GiftBoxDialog.onClickClose", "wait 30");
+		toTheBase();
+		if (Play.find<TutorialMessageWindow>() != null) play("tap TutorialMessageWindow.onClick", "wait 30");
+	}
+
+	// items: the luck item used past the luck's maximum (item/use); the heal item refused at full hp
+	[Fact]
+	public void anItemIsUsedAndAHealAtFullHpIsRefused()
+	{
+		withTheGifts();
+		play("tap RankersUnionBaseUIBottomRightObjects.onClickItemIcon", "wait 60", "tap ItemDialog.onClickUseButton", "wait 60",
+			"tap CommonDialogDoubleButton.onClickRightButton", "wait 90");
+		Assert.Equal(20u, chara.luck);
+		Assert.Equal("20", label("_luckLabel"));
+		Assert.Equal(1u, dm.player.getMine().getItem(5).count);
+		play("tap RankersUnionBaseUIBottomRightObjects.onClickItemIcon", "wait 60", "tap FoundTreasureIcon.onClick 1", "wait 30", "tap ItemDialog.onClickUseButton", "wait 60");
+		Assert.Equal("ITEM_DISABLE_MASSEGE_HPMAX", label("_labelContent"));
+		Assert.Equal(3u, dm.player.getMine().getItem(1).count);
+	}
+
+	// the shop: a pack bought with stones and the same with money (shop/buy, once each); the
+	// stones' shop answers that the store sells nothing (it holds no store key)
+	[Fact]
+	public void aPackIsBoughtWithStonesAndWithMoney()
+	{
+		withTheGifts();
+		play("tap RankersUnionBaseUIBottomLeftObjects.onClickShop", "wait 30", "tap RankersUnionBaseUIBottomLeftObjects.onClickNonBillingShop", "wait 90",
+			"tap ShopNonBillingCategoryCell.onClick", "wait 60");
+		Assert.Equal("5", label("_stonePrice"));
+		play("tap ShopNonBillingCell.onClickBuy", "wait 60", "tap ShopBuyNonBillingDialog.onClickBuyWithStone", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60");
+		Assert.Equal("SHOP_BUY_SUCCEED_TITLE", label("_labelTitle"));
+		play("tap CommonDialogSingleButton.onClick", "wait 60", "tap ShopNonBillingCell.onClickBuy", "wait 60", "tap ShopBuyNonBillingDialog.onClickBuyWithMoney", "wait 60",
+			"tap CommonDialogDoubleButton.onClickRightButton", "wait 60", "tap CommonDialogSingleButton.onClick", "wait 60");
+		Player mine = dm.player.getMine();
+		Assert.Equal(95u, mine.getStone());
+		Assert.Equal(990u, mine.money);
+		Assert.Equal(5u, mine.getItem(1).count);
+		play("tap ShopDialog.onClickBillingShop", "wait 60");
+		Assert.Equal("TITLE_TITLE_BILLING_UNAVAILABLE", label("_labelTitle"));
+	}
+
+	// the settings: the music's volume set where the slider is pressed, saved to the device, and
+	// the same after the app starts again
+	[Fact]
+	public void theSettingsAreKeptAcrossARestart()
+	{
+		startOnWorldMap();
+		toTheBase();
+		openInfo();
+		play("tap CockpitInfoDialog.onClickOption", "wait 60", "tap _bgmSlider", "tap ConfigDialog.onChangeBGMVolume", "tap ConfigDialog.onClickDecide", "wait 30",
+			"tap CommonDialogDoubleButton.onClickRightButton", "wait 60");
+		Assert.Equal(0.5f, SoundManager.getInstance().volumeBGM);
+		GameServer.stop();
+		StandIn.reset();
+		Play.start(_folder);
+		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle());
+		Assert.Equal(0.5f, SoundManager.getInstance().volumeBGM);
+	}
+
+	// a link to the app (its URL scheme) given at the Title: the world map's entry brings it, and the
+	// world map shows the campaign it names; a link of another kind is dropped
+	[Fact]
+	public void aCampaignsLinkIsShownOnTheWorldMap()
+	{
+		startAtTitle();
+		StandIn.sendMessage("URLSchemeReceiver", "receiveUrl", "game://other/campaign1");
+		StandIn.sendMessage("URLSchemeReceiver", "receiveUrl", "game://external_collabo/campaign1");
+		play("wait 1", "tap TitleUIObject.onClickScreen");
+		Play.until(() => Play.scene() == "WorldMap" && label("_labelTitle") == "campaign1");
+		Assert.Equal("campaign1 is yours", label("_labelContent"));
+		Assert.Null(SingletonBaseWithGameObject<URLSchemeManager>.getInstance().getCollaboUrlScheme());
+	}
+
+	// the last season's result, once, for a new player ranked in it: the cut-in, the character's
+	// places, a ranking's ranks (ranking/get_fixed)
+	[Fact]
+	public void theLastSeasonsResultShowsTheRanks()
+	{
+		_folder = Play.start();
+		firstUse("Ranker");
+		Play.until(() => Play.find<RankingResultCutIn>() != null);
+		play("tap RankingResultCutIn.onClick");
+		Play.until(() => Play.find<RankingResultDialog>() != null);
+		play("wait 30");
+		Assert.True(shows("_rank", "2") && shows("_point", "200"));
+		play("tap RankingResultDetailCell.onClick", "wait 60");
+		Assert.True(shows("_charaName", "ranker1") && shows("_charaName", "ranker2"));
+		Assert.Equal(3u, dm.ranking.getLastSeason().getRanking(1).joined);
 	}
 }
