@@ -385,4 +385,20 @@ public class HubTests : IDisposable
 		Assert.True(shows("_charaName", "ranker1") && shows("_charaName", "ranker2"));
 		Assert.Equal(3u, dm.ranking.getLastSeason().getRanking(1).joined);
 	}
+
+	// a master medal held while the season ends (the server's clock reports the season's end): the
+	// world map has it deleted (world_map/delete_master_medal) and says so
+	[Fact]
+	public void aMasterMedalIsDeletedWhenTheSeasonEnds()
+	{
+		startOnWorldMap(folder => {
+			string state = Path.Combine(folder, "server", "state.json");
+			File.WriteAllText(state, File.ReadAllText(state).Replace("\"items\":[]", "\"items\":[{\"itemId\":9,\"count\":1}]"));
+		});
+		Assert.NotNull(dm.player.getMine().getPossessionMasterMedal());
+		TimeManager time = TimeManager.getInstance();
+		time.setServerTimestamp((uint)(dm.ranking.getCurrentSeason().endTime - time.getUnixTimeStart()).TotalSeconds + 1);
+		Play.until(() => label("_labelContent") == "WORLD_MAP_HPTFPD_22");
+		Assert.Null(dm.player.getMine().getPossessionMasterMedal());
+	}
 }
