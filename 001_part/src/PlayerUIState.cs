@@ -35,7 +35,7 @@ public class PlayerUIState : AbstractData, ILocalSaveData, IServerSaveData {
 	}
 
 	public uint getUIState(AbstractMasterUIButtonStateBase.TYPE type) {
-		// a type that no step has set yet is in its initial state
+		// A type that was never set is at the initial data's state.
 		uint id;
 		return this._state.TryGetValue(type, out id) ? id : AbstractMasterUIButtonStateBase.DEFAULT_ID;
 	}

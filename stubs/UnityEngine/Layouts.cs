@@ -7,13 +7,17 @@
 //         it, gets: a class name -> the component of that class on the field's object or the
 //         nearest above it (a part's root, a loader's owner); paths -> a list of create params,
 //         one a path (its _path, a blank attach point, and with ":<ParamClass>" after the path a
-//         parameter of that class); names, for an array of components -> the layout's parts of that
-//         class, one a name ("<field>/<name>": under the object that field of the placeholder Class
-//         holds); .<field>[.<field>...] -> what that field of the placeholder Class holds (two
+//         parameter of that class); names, for an array of components (or objects) -> the layout's parts
+//         of that class (or of the class a name names), one a name ("<field>/<name>": under the
+//         object that field of the placeholder Class holds); .<field>[.<field>...] -> what that field of the placeholder Class holds (two
 //         fields that name one part); a path, for a ScriptableObject -> that asset, its fields from
-//         data/assets/<path>.json
+//         data/assets/<path>.json; a number, an enum's member's name or a word, for such a field;
+//         x,y,z for a vector
 //     <Class> <Component>...                    a placeholder Class's object holds these too (the
-//         components of a subclass's entry instead, where it has one)
+//         components of a subclass's entry instead, where it has one); <name>/<Component>[.<field>=
+//         <value>...]: a child called name holds that component, with those values in its fields
+//         (or its transform's: localPosition=x,y,z)
+//     <Prefab> layer <n>                        a blank prefab of that name is on that layer
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,6 +63,8 @@ namespace UnityEngine
 				if (owner == null || !owner.IsInstanceOfType(c) || overridden(owner, entry[0], c)) continue;
 				if (fields.Length == 1) {
 					for (int i = 1; i < entry.Length; i++) {
+						int slash = entry[i].IndexOf('/');
+						if (slash > 0) { layoutChild(c, entry[i].Substring(0, slash), entry[i].Substring(slash + 1).Split('.')); continue; }
 						Type t = layoutType(entry[i]);
 						if (t != null) c.gameObject.GetComponent(t);
 					}
@@ -81,6 +87,29 @@ namespace UnityEngine
 				}
 				f.SetValue(target, entry.Length == 2 && entry[1].StartsWith(".") ? layoutPart(c, entry[1].Substring(1)) : layoutValue(f.FieldType, entry, holder, c));
 			}
+		}
+
+		// a child of the placeholder's object called name, holding a component of the class that spec
+		// names first, with the values "<field>=<value>" that follow (or of its transform's property)
+		static void layoutChild(Component c, string name, string[] spec) {
+			GameObject child = (GameObject)blankValue(typeof(GameObject), name, c.gameObject, Math.Max(c.gameObject._placeholderDepth, 0));
+			Type t = layoutType(spec[0]);
+			Component part = child == null || t == null ? null : child.GetComponent(t);
+			for (int i = 1; i < spec.Length && part != null; i++) {
+				string[] value = spec[i].Split('=');
+				FieldInfo f = layoutField(part, value[0]);
+				PropertyInfo p = f == null ? typeof(Transform).GetProperty(value[0]) : null;
+				if (f != null) f.SetValue(part, layoutValue(f.FieldType, value, child, part));
+				else if (p != null) p.SetValue(child.transform, layoutValue(p.PropertyType, value, child, part));
+			}
+		}
+
+		// the layer of a blank prefab of that name (the last part of its path), as the layout puts it
+		internal static int layoutLayer(string name) {
+			foreach (string[] entry in layouts()) {
+				if (entry.Length == 3 && entry[1] == "layer" && entry[0] == name) return int.Parse(entry[2]);
+			}
+			return 0;
 		}
 
 		// what the placeholder's field (through the fields before it) holds, as the placeholder would have it
@@ -132,8 +161,15 @@ namespace UnityEngine
 			return asset;
 		}
 
-		// a component on the object or above it, or the list of create params (or components) for the parts
+		// a number, an enum's member or a word; a component on the object or above it; or the list of
+		// create params (or components) for the parts
 		static object layoutValue(Type type, string[] entry, GameObject holder, Component owner) {
+			if (type.IsEnum) return Enum.Parse(type, entry[1]);
+			if (type.IsPrimitive || type == typeof(string)) return Convert.ChangeType(entry[1], type, System.Globalization.CultureInfo.InvariantCulture);
+			if (type == typeof(Vector3)) {
+				float[] v = Array.ConvertAll(entry[1].Split(','), x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture));
+				return new Vector3(v[0], v[1], v[2]);
+			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type)) return layoutAsset(type, entry[1]);
 			if (!type.IsArray) {
 				Type t = layoutType(entry[1]);
@@ -148,11 +184,12 @@ namespace UnityEngine
 			int depth = Math.Max(holder._placeholderDepth, 0);
 			Array list = Array.CreateInstance(elem, entry.Length - 1);
 			for (int i = 1; i < entry.Length; i++) {
-				if (typeof(Component).IsAssignableFrom(elem)) {
+				if (typeof(Component).IsAssignableFrom(elem) || elem == typeof(GameObject)) {
 					string[] under = entry[i].Split('/');
 					object at = under.Length == 2 ? layoutPart(owner, under[0]) : null;
 					GameObject parent = at is GameObject ? (GameObject)at : at is Component ? ((Component)at).gameObject : holder;
-					list.SetValue(blankValue(elem, under[under.Length - 1], parent, depth), i - 1);
+					Type named = layoutType(under[under.Length - 1]);
+					list.SetValue(blankValue(named != null && elem.IsAssignableFrom(named) ? named : elem, under[under.Length - 1], parent, depth), i - 1);
 					continue;
 				}
 				string[] part = entry[i].Split(':');

@@ -177,7 +177,7 @@ public partial class ServerState
 			return r;
 		};
 		h[A + "session/keep_alive"] = c => ok();
-		h[A + "world_map/entry"] = c => sections(c, "player", "dungeon", "ranking", "banner");
+		h[A + "world_map/entry"] = worldMapEntry;
 		h[A + "world_map/delete_master_medal"] = c => {
 			items(c).RemoveAll(i => effectType(num((Dictionary<string, object>)i, "itemId")) == 7);	// MasterItem.EFFECT_TYPE.MASTER_MEDAL
 			return sections(c, "player");
@@ -190,12 +190,14 @@ public partial class ServerState
 			}
 			return r;
 		};
-		h[A + "rankers_union_base/entry_ranking_board"] = c => sections(c, "ranking");
+		h[A + "rankers_union_base/entry_ranking_board"] = entryRankingBoard;
 		h[A + "rankers_union_base/receive_medal"] = receiveMedal;
 		h[A + "rankers_union_base/recover"] = c => {
 			Dictionary<string, object> ch = current(c);
 			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
+			// a rest fills the hp and spends the luck (RestDialog)
 			ch["hp"] = ServerMaster.toUint(_master.find("Player/MasterLevel", "level", num(ch, "level").ToString()), "hp", num(ch, "hp"));
+			ch["luck"] = 0u;
 			return sections(c, "player");
 		};
 		h[A + "ranking/get_current"] = c => {
@@ -262,6 +264,7 @@ public partial class ServerState
 			Dictionary<string, object> temp = temps.Cast<Dictionary<string, object>>().FirstOrDefault(i => num(i, "itemId") == itemId);
 			Dictionary<string, object> item = items(c).Cast<Dictionary<string, object>>().FirstOrDefault(i => num(i, "itemId") == itemId);
 			if ((temp == null ? 0 : num(temp, "count")) + (item == null ? 0 : num(item, "count")) < count) return error(GameServer.ERROR_INVALID_ARGUMENT, "item not possessed");
+			if (ch != null) healByItem(ch, itemId, count);
 			foreach (Dictionary<string, object> from in new[] { temp, item }) {
 				if (from == null || count == 0) continue;
 				uint used = Math.Min(count, num(from, "count"));
@@ -300,24 +303,7 @@ public partial class ServerState
 		};
 		h[A + "gacha/entry"] = c => sections(c, "gacha", "banner");
 		h[A + "gacha/execute"] = executeGacha;
-		h[A + "lost/update_completed"] = c => {
-			foreach (Dictionary<string, string> series in _master.rows("Lost/MasterSeries")) {
-				uint seriesId = ServerMaster.toUint(series, "seriesId");
-				List<uint> needed = _master.rows("Lost/MasterLost").Where(l => ServerMaster.toUint(l, "seriesId") == seriesId).Select(l => ServerMaster.toUint(l, "lostId")).ToList();
-				bool completed = needed.Count > 0 && needed.All(id => list(c.account.player, "losts").Cast<Dictionary<string, object>>().Any(l => num(l, "lostId") == id && num(l, "count") > 0));
-				if (!completed) continue;
-				Dictionary<string, object> entry = list(c.account.player, "serieses").Cast<Dictionary<string, object>>().FirstOrDefault(s => num(s, "seriesId") == seriesId);
-				if (entry == null) {
-					entry = new Dictionary<string, object> { { "seriesId", seriesId }, { "isCompleteViewed", false }, { "isNew", true } };
-					list(c.account.player, "serieses").Add(entry);
-				}
-				if (entry.ContainsKey("completed")) continue;
-				entry["completed"] = true;
-				// the series' reward (MasterSeries, a Gift.TYPE) comes with its first completion
-				give(c, ServerMaster.toUint(series, "rewardType"), ServerMaster.toUint(series, "rewardId"), ServerMaster.toUint(series, "rewardNum"));
-			}
-			return sections(c, "player");
-		};
+		h[A + "lost/update_completed"] = updateCompletedLosts;
 
 		// --- shop ---
 		h[A + "shop/update"] = c => sections(c, "player");
@@ -342,7 +328,8 @@ public partial class ServerState
 			}
 			if (bought == null) packs.Add(bought = new Dictionary<string, object> { { "saleItemId", saleItemId }, { "buyCount", 0u } });
 			bought["buyCount"] = num(bought, "buyCount") + 1;
-			return sections(c, "player");
+			// the client takes the price and adds the items itself (ShopBuyNonBillingDialog)
+			return ok();
 		};
 		h[A + "shop/register_birth"] = c => {
 			DateTime now = DateTime.UtcNow;
@@ -547,6 +534,9 @@ public partial class ServerState
 	{
 		List<object> characters = chars(c.account.player);
 		if (characters.Count >= CHARACTER_COUNT_MAX) return error(GameServer.ERROR_INVALID_OPERATION, "no free character slot");
+		// a character after the first takes the item that adds one (MasterItem.EFFECT_TYPE.ADD_CHARACTER)
+		Dictionary<string, object> ticket = items(c).Cast<Dictionary<string, object>>().FirstOrDefault(i => effectType(num(i, "itemId")) == 10 && num(i, "count") > 0);
+		if (characters.Count > 0 && ticket == null) return error(GameServer.ERROR_INVALID_OPERATION, "no item that adds a character");
 		string name = c.get("name");
 		if (string.IsNullOrEmpty(name)) return error(GameServer.ERROR_INVALID_ARGUMENT, "no name");
 		uint classId = c.getUint("class_id"), grade = c.getUint("class_grade");
@@ -570,6 +560,10 @@ public partial class ServerState
 		};
 		addClass(ch, classId, grade, 1);
 		characters.Add(ch);
+		if (characters.Count > 1) {
+			ticket["count"] = num(ticket, "count") - 1;
+			if (num(ticket, "count") == 0) items(c).Remove(ticket);
+		}
 		return sections(c, "player");
 	}
 

@@ -1,0 +1,404 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The hub's jobs as the player goes: a player with a character, made once through the first use
+// (terms, download, CharaMake) and past the last season's result on the world map, comes back on
+// a copy of that data folder (the Title's touch: login, world_map/entry) and taps through the world
+// map, the base, the news and the dialogs that they open.
+[Collection("engine")]
+public class HubTests : IDisposable
+{
+	static string _made;
+	string _folder;
+	readonly List<string> _scenes = new List<string>();
+
+	public void Dispose()
+	{
+		Play.stop(_folder);
+	}
+
+	static DataManager dm { get { return SingletonBase<DataManager>.getInstance(); } }
+	static PlayerCharacter chara { get { return dm.player.getMine().getCurrentPlayerCharacter(); } }
+
+	// the text of the active label on the object of that name
+	static string label(string name)
+	{
+		return StandIn.allObjects().Where(o => o.activeInHierarchy && o.name == name).SelectMany(o => o.GetComponents<UILabel>()).Select(l => l.text).FirstOrDefault();
+	}
+
+	// whether an active label on an object of that name shows the text
+	static bool shows(string name, string text)
+	{
+		return StandIn.allObjects().Any(o => o.activeInHierarchy && o.name == name && o.GetComponents<UILabel>().Any(l => l.text == text));
+	}
+
+	static bool idle { get { return !SingletonBaseWithGameObject<SectionManager>.getInstance().isExecuting; } }
+
+	// the player's input: "tap X", "type NAME TEXT", "wait N"
+	static void play(params string[] lines)
+	{
+		foreach (string line in lines) {
+			string[] w = line.Split(new[] { ' ' }, 3);
+			if (w[0] == "wait") Program.frames(int.Parse(w[1]));
+			else if (w[0] == "type") Assert.True(Program.type(w[1], w.Length > 2 ? w[2] : ""), "no text field " + w[1]);
+			else Play.tap(line.Substring(4));
+		}
+	}
+
+	// a new device's first use: the terms, the download, the invite code skipped, a character named
+	static void firstUse(string name)
+	{
+		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle() && Play.find<TitleUIObject>() != null);
+		play("tap TitleUIObject.onClickScreen");
+		Play.until(() => Play.find<CommonDialogThreeButton>() != null);
+		play("tap CommonDialogThreeButton.onClickRightButton");
+		Play.until(() => Play.scene() == "FirstLoad" && Play.find<CommonDialogSingleButton>() != null);
+		play("tap CommonDialogSingleButton.onClick");
+		Play.until(() => label("_label") == "opening1");
+		play("tap FirstLoadUI.onClickNextWords", "tap FirstLoadUI.onClickNextWords");
+		Play.until(() => Play.find<InputDialog>() != null);
+		play("tap InputDialog.onClickDecide");
+		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
+		play("tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => label("_label") == "closing1");
+		play("tap FirstLoadUI.onClickNextWords", "tap FirstLoadUI.onClickNextWords");
+		Play.until(() => Play.scene() == "CharaMake" && Play.find<CharaMakeUICenterObject>() != null && idle);
+		play("type _inputCharaName " + name, "tap CharaMakeUICenterObject.onClickDecide");
+		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
+		play("tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.find<CommonDialogSingleButton>() != null);
+		play("tap CommonDialogSingleButton.onClick");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+	}
+
+	static string makePlayer()
+	{
+		string folder = Play.start();
+		firstUse("Ranker");
+		// the last season's result, once: its cut-in, its dialog, the note that it is kept
+		Play.until(() => Play.find<RankingResultCutIn>() != null);
+		play("tap RankingResultCutIn.onClick");
+		Play.until(() => Play.find<RankingResultDialog>() != null);
+		play("wait 30", "tap RankingResultDialog.onClickClose");
+		Play.until(() => label("_labelContent") == "RANKING_RANK_RESULT_DETAIL");
+		play("tap CommonDialogSingleButton.onClick", "wait 60");
+		GameServer.stop();
+		StandIn.reset();
+		return folder;
+	}
+
+	// the made player come back: a copy of its folder, the Title's touch, the world map
+	void startOnWorldMap(Action<string> beforeStart = null)
+	{
+		startAtTitle(beforeStart);
+		play("tap TitleUIObject.onClickScreen");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+		play("wait 60");
+	}
+
+	void startAtTitle(Action<string> beforeStart = null)
+	{
+		if (_made == null) _made = makePlayer();
+		_folder = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
+		foreach (string file in Directory.GetFiles(_made, "*", SearchOption.AllDirectories)) {
+			string to = Path.Combine(_folder, Path.GetRelativePath(_made, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(file, to);
+		}
+		if (beforeStart != null) beforeStart(_folder);
+		Play.start(_folder, _scenes.Add);
+		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle() && Play.find<TitleUIObject>() != null);
+	}
+
+	void toTheBase()
+	{
+		play("tap WorldMapUITopLeftObject.onClickUnionBaseIcon");
+		Play.until(() => Play.scene() == "RankersUnionBase" && idle && Play.find<RankersUnionBaseUIBottomLeftObjects>() != null);
+		play("wait 200");
+	}
+
+	// a dungeon picked and its information seen; entered alone past the empty deck's warning, on
+	// its first floor: LoadingGameMain, then GameMain
+	[Fact]
+	public void aDungeonIsPickedSeenAndEntered()
+	{
+		startOnWorldMap();
+		play("tap WorldMapUIIconDungeon.onClick", "wait 60");
+		Assert.Equal("WORLD_MAP_DEPARTURE_SOLO", label("_decideLeftLabel"));
+		Assert.Equal("dungeon1", label("_dungeonSubName"));
+		play("tap WorldMapUIRightObject.onClickDecideDungeonLeft", "wait 60");
+		Assert.Equal("WORLD_MAP_WARNING_DECK_EMPTY_TITLE", label("_labelTitle"));
+		play("tap CommonDialogDoubleButton.onClickRightButton", "wait 100", "tap ScrollFloorCell.onClick", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.scene() == "GameMain");
+		Assert.Contains("LoadingGameMain", _scenes);
+		Assert.Equal(1u, chara.dungeon.dungeonId);
+	}
+
+	// the clan id: a host's invite code from its co-op entry; another device's player leaves it
+	// empty once (asked again), then gives it: the host's character, and the dungeon with it
+	[Fact]
+	public void anInviteCodeIsAskedAgainEmptyAndTakenRight()
+	{
+		startOnWorldMap();
+		play("tap WorldMapUIIconDungeon.onClick", "wait 60", "tap WorldMapUIRightObject.onClickDecideDungeonRight", "wait 60",
+			"tap CommonDialogDoubleButton.onClickRightButton", "wait 100", "tap ScrollFloorCell.onClick", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.find<ConfirmClanIdDialog>() != null);
+		string code = label("_labelContent");
+		Assert.Equal(chara.dungeon.inviteCode, code);
+		GameServer.stop();
+		string second = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(second, "server"));
+		File.Copy(Path.Combine(_folder, "server", "state.json"), Path.Combine(second, "server", "state.json"));
+		Play.stop(_folder);
+		_folder = second;
+
+		// the second device's first use, to the world map
+		Play.start(_folder);
+		firstUse("Guest");
+
+		play("wait 60", "tap WorldMapUITopRightObject.onClickInputClanId", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60",
+			"tap InputDialog.onClickDecide", "wait 60");
+		Assert.Equal("WORLD_MAP_NOT_FOUND_CLAN_ID", label("_labelContent"));
+		play("tap CommonDialogSingleButton.onClick", "wait 60", "type _input " + code, "tap InputDialog.onClickDecide", "wait 60");
+		Assert.True(shows("_name", "Ranker"));
+		play("tap ClanIdResultDialog.onClickDecide");
+		Play.until(() => Play.scene() == "GameMain");
+		Assert.Equal(code, chara.dungeon.inviteCode);
+	}
+
+	// a player whose tutorial has ended (the account's state says so): the world map's local save is
+	// backed up on the server (auth/savedata_backup)
+	[Fact]
+	public void theWorldMapBacksUpTheSaveOnceTheTutorialHasEnded()
+	{
+		startOnWorldMap(folder => {
+			string state = Path.Combine(folder, "server", "state.json");
+			File.WriteAllText(state, File.ReadAllText(state).Replace("\"isTutorialEnd\":false", "\"isTutorialEnd\":true"));
+		});
+		Assert.True(dm.player.getMine().playerTutorialState.isTutorialEnd);
+		GameServer.stop();
+		Assert.Contains("\"saveDataBackup\":\"", File.ReadAllText(Path.Combine(_folder, "server", "state.json")));
+	}
+
+	// the base and back: a rest fills the hp and spends the luck; the player's own character, tapped
+	// where it stands, opens the character list; the world map button, past the empty deck's warning
+	[Fact]
+	public void theBaseRestsShowsTheCharactersAndGoesBackToTheWorldMap()
+	{
+		startOnWorldMap();
+		toTheBase();
+		Assert.Equal("10", label("_luckLabel"));
+		play("tap RankersUnionBaseUIBottomLeftObjects.onClickRest", "wait 60");
+		Assert.Equal("0", label("_restLuck"));
+		play("tap RestDialog.onClickRightButton");
+		Play.until(() => _scenes.Count(s => s == "RankersUnionBase") == 2 && idle && Play.find<StatusFrameController>() != null);
+		Assert.Equal(0u, chara.luck);
+		play("wait 200", "tap Player_Ranker", "wait 60");
+		Assert.Equal("Ranker", label("_charaName"));
+		play("tap CharacterSelectDialog.onClickClose", "wait 30", "tap RankersUnionBaseUI.onClickWorldMap", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+	}
+
+	// the news: the list of the three in their period, a news' detail read (news/get_detail)
+	[Fact]
+	public void theNewsListAndANewsDetail()
+	{
+		startOnWorldMap();
+		Assert.Equal("3", StandIn.allObjects().Where(o => o.activeInHierarchy && o.name == "_newCount").SelectMany(o => o.GetComponents<UILabel>()).Last().text);
+		play("tap WorldMapUITopRightObject.onClickNotice", "wait 60");
+		Assert.Equal(new[] { "NOTICE_EXTRA_NOTICE_DETERMINATION news3", "news2", "news1" },
+			StandIn.allObjects().Where(o => o.activeInHierarchy && o.name == "_title").Select(o => o.GetComponent<UILabel>().text).ToArray());
+		play("tap NoticeListCell.onClick 1", "wait 60");
+		Assert.NotNull(Play.find<CommonDialogWebView>());
+		Assert.Equal("<p>news2</p>", dm.news.get(2).message);
+		Assert.True(dm.news.get(2).isRead);
+		Assert.False(dm.news.get(1).isDownloaded);
+	}
+
+	void openInfo()
+	{
+		play("tap RankersUnionBaseUIBottomLeftObjects.onClickInfo", "wait 60");
+	}
+
+	// the info hub: its buttons and what each opens (the current ranking, help's pages, the friend
+	// invite code, the stones' breakdown, the rights' page and the contact page); the dungeon's and
+	// the prize's buttons stay off in the base
+	[Fact]
+	public void theInfoHubsButtonsOpenTheirDialogsAndPages()
+	{
+		startOnWorldMap();
+		toTheBase();
+		openInfo();
+		CockpitInfoDialog info = Play.find<CockpitInfoDialog>();
+		Assert.False(info.transform.Find("DUNGEON").GetComponent<UIButtonCustom>().enabled);
+		Assert.True(info.transform.Find("HELP").GetComponent<UIButtonCustom>().enabled);
+		play("tap CockpitInfoDialog.onClickRanking", "wait 90", "tap ScrollRankingDetailCell.onClick", "wait 90");
+		Assert.True(shows("_charaName", "Ranker") && shows("_rankVal", "1"));
+		play("tap RankingDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickHelp", "wait 60");
+		Assert.True(shows("_label", "help1"));
+		play("tap HelpDialog.onClickPrev", "tap HelpDialog.onClickNext", "wait 30");
+		Assert.Equal("help2", label("_titleLabel"));
+		Assert.True(shows("_label", "help2 after the image"));
+		play("tap HelpDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickInvitationCode", "wait 60");
+		Assert.Equal(dm.auth.get().inviteCode, label("_inviteCode"));
+		play("tap AccountInviteCodeConfirmDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickStoneBreakdown", "wait 60");
+		Assert.Equal("0", label("_totalCount"));
+		play("tap BillingStoneConfirmDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickRightNotation", "wait 60");
+		Assert.NotNull(Play.find<CommonDialogWebView>());
+		play("tap CommonDialogWebView.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickContactUs", "wait 60");
+		Assert.Contains("/web/support?player=", dm.auth.get().supportParam.url);
+	}
+
+	// the serial code: left empty (refused), then the one the server holds; the gift box: a gift
+	// received, the others that need no choice received at once, the received ones deleted, and the
+	// gift of classes received as the class picked
+	[Fact]
+	public void theSerialCodeFillsTheGiftBoxWhoseGiftsAreReceivedAndDeleted()
+	{
+		startOnWorldMap();
+		toTheBase();
+		openInfo();
+		play("tap CockpitInfoDialog.onClickGiftCode", "wait 60", "tap SerialCodeInputDialog.onClickDecide", "wait 30");
+		Assert.NotNull(Play.find<SerialCodeInputDialog>());
+		play("type _input GIFT2024", "tap SerialCodeInputDialog.onClickDecide", "wait 60");
+		Assert.Equal("SERIAL_CODE_RECEIVED_TITLE", label("_labelTitle"));
+		play("tap CommonDialogSingleButton.onClick", "wait 30", "tap CockpitInfoDialog.onClickClose", "wait 30",
+			"tap RankersUnionBaseUI.onClickWorldMap", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+		play("wait 60", "tap WorldMapUITopRightObject.onClickGiftBox", "wait 60");
+		Assert.Equal(5, StandIn.allObjects().Count(o => o.activeInHierarchy && o.GetComponents<GiftBoxCell>().Length > 0));
+		Player mine = dm.player.getMine();
+		play("tap GiftBoxCell.onClick 1", "wait 60");
+		Assert.Equal(2u, mine.getItem(5).count);
+		play("tap GiftBoxDialog.onClickReceivedClose", "tap GiftBoxDialog.onClickReceiveAll", "wait 60");
+		Assert.Equal(1000u, mine.money);
+		Assert.Equal(100u, mine.getStone());
+		Assert.Equal(3u, mine.getItem(1).count);
+		play("tap GiftBoxDialog.onClickReceivedClose", "tap GiftBoxDialog.onClickDelete", "wait 60");
+		Assert.Single(mine.getGifts());
+		play("tap GiftBoxCell.onClick 0", "wait 60", "tap SelectGetAvatarCell.onClick 0", "wait 60", "tap SelectGetAvatarConfirmDialog.onClickDecide", "wait 60",
+			"tap SelectGetAvatarLastConfirmDialog.onClickDecide", "wait 90");
+		Assert.True(mine.getGifts()[0].received);
+		Assert.Contains(chara.getClasses(), c => c.classId == 1);
+	}
+
+	// the serial code's gifts received from the box, back in the base
+	void withTheGifts()
+	{
+		startOnWorldMap();
+		toTheBase();
+		openInfo();
+		play("tap CockpitInfoDialog.onClickGiftCode", "wait 60", "type _input GIFT2024", "tap SerialCodeInputDialog.onClickDecide", "wait 60",
+			"tap CommonDialogSingleButton.onClick", "wait 30", "tap CockpitInfoDialog.onClickClose", "wait 30",
+			"tap RankersUnionBaseUI.onClickWorldMap", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+		play("wait 60", "tap WorldMapUITopRightObject.onClickGiftBox", "wait 60", "tap GiftBoxDialog.onClickReceiveAll", "wait 60", "tap GiftBoxDialog.onClickClose", "wait 30");
+		toTheBase();
+		if (Play.find<TutorialMessageWindow>() != null) play("tap TutorialMessageWindow.onClick", "wait 30");
+	}
+
+	// items: the luck item used past the luck's maximum (item/use); the heal item refused at full hp
+	[Fact]
+	public void anItemIsUsedAndAHealAtFullHpIsRefused()
+	{
+		withTheGifts();
+		play("tap RankersUnionBaseUIBottomRightObjects.onClickItemIcon", "wait 60", "tap ItemDialog.onClickUseButton", "wait 60",
+			"tap CommonDialogDoubleButton.onClickRightButton", "wait 90");
+		Assert.Equal(20u, chara.luck);
+		Assert.Equal("20", label("_luckLabel"));
+		Assert.Equal(1u, dm.player.getMine().getItem(5).count);
+		play("tap RankersUnionBaseUIBottomRightObjects.onClickItemIcon", "wait 60", "tap FoundTreasureIcon.onClick 1", "wait 30", "tap ItemDialog.onClickUseButton", "wait 60");
+		Assert.Equal("ITEM_DISABLE_MASSEGE_HPMAX", label("_labelContent"));
+		Assert.Equal(3u, dm.player.getMine().getItem(1).count);
+	}
+
+	// the shop: a pack bought with stones and the same with money (shop/buy, once each); the
+	// stones' shop answers that the store sells nothing (it holds no store key)
+	[Fact]
+	public void aPackIsBoughtWithStonesAndWithMoney()
+	{
+		withTheGifts();
+		play("tap RankersUnionBaseUIBottomLeftObjects.onClickShop", "wait 30", "tap RankersUnionBaseUIBottomLeftObjects.onClickNonBillingShop", "wait 90",
+			"tap ShopNonBillingCategoryCell.onClick", "wait 60");
+		Assert.Equal("5", label("_stonePrice"));
+		play("tap ShopNonBillingCell.onClickBuy", "wait 60", "tap ShopBuyNonBillingDialog.onClickBuyWithStone", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60");
+		Assert.Equal("SHOP_BUY_SUCCEED_TITLE", label("_labelTitle"));
+		play("tap CommonDialogSingleButton.onClick", "wait 60", "tap ShopNonBillingCell.onClickBuy", "wait 60", "tap ShopBuyNonBillingDialog.onClickBuyWithMoney", "wait 60",
+			"tap CommonDialogDoubleButton.onClickRightButton", "wait 60", "tap CommonDialogSingleButton.onClick", "wait 60");
+		Player mine = dm.player.getMine();
+		Assert.Equal(95u, mine.getStone());
+		Assert.Equal(990u, mine.money);
+		Assert.Equal(5u, mine.getItem(1).count);
+		play("tap ShopDialog.onClickBillingShop", "wait 60");
+		Assert.Equal("TITLE_TITLE_BILLING_UNAVAILABLE", label("_labelTitle"));
+	}
+
+	// the settings: the music's volume set where the slider is pressed, saved to the device, and
+	// the same after the app starts again
+	[Fact]
+	public void theSettingsAreKeptAcrossARestart()
+	{
+		startOnWorldMap();
+		toTheBase();
+		openInfo();
+		play("tap CockpitInfoDialog.onClickOption", "wait 60", "tap _bgmSlider", "tap ConfigDialog.onChangeBGMVolume", "tap ConfigDialog.onClickDecide", "wait 30",
+			"tap CommonDialogDoubleButton.onClickRightButton", "wait 60");
+		Assert.Equal(0.5f, SoundManager.getInstance().volumeBGM);
+		GameServer.stop();
+		StandIn.reset();
+		Play.start(_folder);
+		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle());
+		Assert.Equal(0.5f, SoundManager.getInstance().volumeBGM);
+	}
+
+	// a link to the app (its URL scheme) given at the Title: the world map's entry brings it, and the
+	// world map shows the campaign it names; a link of another kind is dropped
+	[Fact]
+	public void aCampaignsLinkIsShownOnTheWorldMap()
+	{
+		startAtTitle();
+		StandIn.sendMessage("URLSchemeReceiver", "receiveUrl", "game://other/campaign1");
+		StandIn.sendMessage("URLSchemeReceiver", "receiveUrl", "game://external_collabo/campaign1");
+		play("wait 1", "tap TitleUIObject.onClickScreen");
+		Play.until(() => Play.scene() == "WorldMap" && label("_labelTitle") == "campaign1");
+		Assert.Equal("campaign1 is yours", label("_labelContent"));
+		Assert.Null(SingletonBaseWithGameObject<URLSchemeManager>.getInstance().getCollaboUrlScheme());
+	}
+
+	// the last season's result, once, for a new player ranked in it: the cut-in, the character's
+	// places, a ranking's ranks (ranking/get_fixed)
+	[Fact]
+	public void theLastSeasonsResultShowsTheRanks()
+	{
+		_folder = Play.start();
+		firstUse("Ranker");
+		Play.until(() => Play.find<RankingResultCutIn>() != null);
+		play("tap RankingResultCutIn.onClick");
+		Play.until(() => Play.find<RankingResultDialog>() != null);
+		play("wait 30");
+		Assert.True(shows("_rank", "2") && shows("_point", "200"));
+		play("tap RankingResultDetailCell.onClick", "wait 60");
+		Assert.True(shows("_charaName", "ranker1") && shows("_charaName", "ranker2"));
+		Assert.Equal(3u, dm.ranking.getLastSeason().getRanking(1).joined);
+	}
+
+	// a master medal held while the season ends (the server's clock reports the season's end): the
+	// world map has it deleted (world_map/delete_master_medal) and says so
+	[Fact]
+	public void aMasterMedalIsDeletedWhenTheSeasonEnds()
+	{
+		startOnWorldMap(folder => {
+			string state = Path.Combine(folder, "server", "state.json");
+			File.WriteAllText(state, File.ReadAllText(state).Replace("\"items\":[]", "\"items\":[{\"itemId\":9,\"count\":1}]"));
+		});
+		Assert.NotNull(dm.player.getMine().getPossessionMasterMedal());
+		TimeManager time = TimeManager.getInstance();
+		time.setServerTimestamp((uint)(dm.ranking.getCurrentSeason().endTime - time.getUnixTimeStart()).TotalSeconds + 1);
+		Play.until(() => label("_labelContent") == "WORLD_MAP_HPTFPD_22");
+		Assert.Null(dm.player.getMine().getPossessionMasterMedal());
+	}
+}
