@@ -257,7 +257,8 @@ public class DungeonPlayTests : IDisposable
 		Play.tap(target);
 	}
 
-	// the move card in the hand, on the one point it reaches, confirmed
+	// the move card in the hand, on the one point it reaches, confirmed; the new player's first
+	// tutorial step shows its message at this first choice of a point, and is read
 	void move()
 	{
 		tap("GameMainCockpitBottomLeftObject.onClickMoveCardButton");
@@ -268,6 +269,15 @@ public class DungeonPlayTests : IDisposable
 		tap("CockpitIconSelectPoint.onClick");
 		until(() => Play.find<CommonDialogDoubleButton>() != null);
 		tap("CommonDialogDoubleButton.onClickRightButton");
+		read("message1");
+	}
+
+	// the tutorial's message, read
+	void read(string message)
+	{
+		until(() => Play.find<TutorialMessageWindow>() != null && Play.find<TutorialMessageWindow>().GetComponentsInChildren<UILabel>().Any(l => l.name == "_labelContent" && l.text == message));
+		tap("TutorialMessageWindow.onClick");
+		until(() => Play.find<TutorialMessageWindow>() == null);
 	}
 
 	[Fact]
@@ -293,6 +303,7 @@ public class DungeonPlayTests : IDisposable
 		tap("TreasureBoxDialog.onClickFirstTreasure");
 		until(() => Play.find<FoundTreasureGetDialog>() != null);
 		tap("FoundTreasureGetDialog.onClick");
+		read("message2");
 		idle();
 		Assert.Equal(2u, chara.dungeon.pointId);
 		Assert.Equal(new[] { 2002u }, chara.getTempCards().Select(c => c.m.cardId));
@@ -337,5 +348,22 @@ public class DungeonPlayTests : IDisposable
 		idle();
 		Assert.Equal(2u, chara.dungeon.floorId);
 		Assert.Equal(1u, chara.dungeon.pointId);
+	}
+
+	// a player past the main tutorial (the tutorial's last step reported): the dungeon's entry runs
+	// its event steps, a message, a step that the server records (tutorial/up_tutorial) and one that
+	// takes hp (tutorial/sub_hp)
+	[Fact]
+	public void aPlayerPastTheTutorialMeetsTheDungeonsEventStepsAtItsEntry()
+	{
+		request(new NetworkApiTutorialUp() { tutorialId = 3 });
+		Assert.True(dm.player.getMine().playerTutorialState.isTutorialEnd);
+		uint hp = chara.hp;
+		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, 1, 1);
+		read("message1");
+		idle();
+		Assert.Equal(hp - 10, chara.hp);
+		Assert.True(dm.player.getMine().playerTutorialState.isComplete(TutorialDef.ID.DUNGEON_IN_ADD_ITEM));
+		Assert.True(dm.player.getMine().playerTutorialState.isComplete(TutorialDef.ID.ENEMY_FIRST_APPEAR));
 	}
 }
