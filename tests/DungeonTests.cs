@@ -83,7 +83,7 @@ public class DungeonTests : IDisposable
 			DataManager.TYPE.MASTER_AVATAR, DataManager.TYPE.MASTER_LOCALE, DataManager.TYPE.MASTER_CARD, DataManager.TYPE.MASTER_ITEM,
 			DataManager.TYPE.MASTER_LOST, DataManager.TYPE.MASTER_PLAYER, DataManager.TYPE.MASTER_TUTORIAL, DataManager.TYPE.MASTER_RANKING,
 			DataManager.TYPE.MASTER_DUNGEON, DataManager.TYPE.MASTER_DUNGEON_EVENT, DataManager.TYPE.MASTER_TREASURE_BOX, DataManager.TYPE.MASTER_ENEMY,
-			DataManager.TYPE.MASTER_CONDITION, DataManager.TYPE.MASTER_CONDITION_SPEC,
+			DataManager.TYPE.MASTER_CONDITION, DataManager.TYPE.MASTER_CONDITION_SPEC, DataManager.TYPE.MASTER_QUESTION,
 		}) {
 			masters.Add(new DataManager.PullParam { pullType = type });
 		}
@@ -130,6 +130,24 @@ public class DungeonTests : IDisposable
 		Assert.False(run(new NetworkApiDungeonEventTreasureBox(point(2).data, TreasureBoxDialog.SELECTED_TYPE.FIRST_TREASURE)));
 		Assert.Single(chara.getTempCards());
 		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
+	}
+
+	// the audience's answer to the hero dungeon's open question: one of its choices, once; a closed
+	// question takes none
+	[Fact]
+	public void theAudienceAnswersTheOpenQuestionOnce()
+	{
+		NetworkApiDungeonEntry entry = new NetworkApiDungeonEntry();
+		entry.dungeonId = 3;
+		entry.floorId = 1;
+		entry.appearId = 1;
+		Assert.True(run(entry));
+		Assert.True(chara.heroDungeonEntry.isAudience);
+		Assert.False(run(new NetworkApiHeroDungeonPublicViewingUpdate() { questionNo = 2, choiceNo = 3 }));
+		Assert.False(run(new NetworkApiHeroDungeonPublicViewingUpdate() { questionNo = 1, choiceNo = 1 }));
+		Assert.True(run(new NetworkApiHeroDungeonPublicViewingUpdate() { questionNo = 2, choiceNo = 1 }));
+		Assert.False(run(new NetworkApiHeroDungeonPublicViewingUpdate() { questionNo = 2, choiceNo = 2 }));
+		Assert.Equal(3, _errors.Count);
 	}
 
 	// a won battle: the hp it ended with, the enemy's exp and money at its level, and the enemy is
@@ -366,4 +384,31 @@ public class DungeonPlayTests : IDisposable
 		Assert.True(dm.player.getMine().playerTutorialState.isComplete(TutorialDef.ID.DUNGEON_IN_ADD_ITEM));
 		Assert.True(dm.player.getMine().playerTutorialState.isComplete(TutorialDef.ID.ENEMY_FIRST_APPEAR));
 	}
+
+	// the hero dungeon, which the character watches as its audience: its opening words, the open
+	// question asked (its choices are the dialog's buttons, which the layouts cannot give yet), then
+	// the end of the viewing, to the world map, out of the dungeon
+	[Fact]
+	public void theHeroDungeonIsWatchedItsQuestionAskedAndLeft()
+	{
+		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 3, 1, 1);
+		until(() => Play.scene() == "PublicViewing" && Play.find<CommonDialogSingleButton>() != null);
+		Assert.Equal(new[] { "Entrance", "Title", "LoadingGameMain", "PublicViewing" }, _scenes);
+		Assert.True(chara.heroDungeonEntry.isAudience);
+		tap("CommonDialogSingleButton.onClick");
+		until(() => Play.find<CommonDialogSingleButton>() == null);
+		Program.frames(60);
+		tap("PublicViewingCockpitBottomRightObject.onClickRoundTableConference");
+		until(() => Play.find<QuestionChoiceDialog>() != null);
+		Assert.Equal(2u, dm.dungeon.get(3).heroDungeon.getQuestion().uid);
+		tap("QuestionChoiceDialog.onClickClose");
+		until(() => Play.find<QuestionChoiceDialog>() == null);
+
+		tap("PublicViewingCockpitBottomRightObject.onClickEndView");
+		until(() => Play.find<CommonDialogDoubleButton>() != null);
+		tap("CommonDialogDoubleButton.onClickRightButton");
+		until(() => Play.scene() == "WorldMap");
+		Assert.Equal(0u, chara.dungeon.dungeonId);
+	}
 }
+

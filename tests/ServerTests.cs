@@ -144,7 +144,7 @@ public class ServerTests : IDisposable
 	{
 		createAccount();
 		pull(DataManager.TYPE.MASTER_DUNGEON, DataManager.TYPE.MASTER_DUNGEON_EVENT, DataManager.TYPE.MASTER_TREASURE_BOX, DataManager.TYPE.MASTER_ENEMY,
-			DataManager.TYPE.MASTER_CONDITION, DataManager.TYPE.MASTER_CONDITION_SPEC);
+			DataManager.TYPE.MASTER_CONDITION, DataManager.TYPE.MASTER_CONDITION_SPEC, DataManager.TYPE.MASTER_QUESTION);
 		DataManager dm = SingletonBase<DataManager>.getInstance();
 		Player mine = dm.player.getMine();
 		PlayerCharacter chara = (PlayerCharacter)mine.findDisabledCharacter();

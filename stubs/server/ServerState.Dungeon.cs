@@ -211,12 +211,23 @@ public partial class ServerState
 			play["pointId"] = c.getUint("point_id");
 			return dungeonAnswer(c, false);
 		});
-		foreach (string path in new[] { "enemy/floor_skill_buff", "enemy/floor_skill_set_event", "hero_dungeon/public_viewing_update" }) {
+		foreach (string path in new[] { "enemy/floor_skill_buff", "enemy/floor_skill_set_event" }) {
 			h[A + path] = c => inDungeon(c, (ch, play) => dungeonAnswer(c, false));
 		}
-		h[A + "hero_dungeon/public_viewing_entry"] = c => _master.has("Dungeon/MasterDungeon", "dungeonId", c.getUint("dungeon_id"))
+		// the audience's answer to the hero dungeon's open question: one of its choices, once
+		h[A + "hero_dungeon/public_viewing_update"] = c => inDungeon(c, (ch, play) => {
+			if (c.get("question_no") == null) return dungeonAnswer(c, false);
+			uint uid = c.getUint("question_no"), choice = c.getUint("choice_no");
+			Dictionary<string, string> q = _server.rows("HeroQuestions").FirstOrDefault(r => ServerMaster.toUint(r, "uid") == uid && ServerMaster.toUint(r, "dungeonId") == num(play, "dungeonId") && r["closed"] != "1");
+			if (q == null || choice == 0 || choice > choices(q).Count) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such open question or choice");
+			Dictionary<string, object> votes = dictOf(ch, "heroVotes");
+			if (votes.ContainsKey(uid.ToString())) return error(GameServer.ERROR_INVALID_OPERATION, "answered already");
+			votes[uid.ToString()] = choice;
+			return dungeonAnswer(c, false);
+		});
+		h[A + "hero_dungeon/public_viewing_entry"] = c => heroDungeon(c.getUint("dungeon_id")) != null
 			? sections(c, "player", "dungeon") : error(108, "no hero dungeon");
-		h[A + "hero_dungeon/public_viewing_exit"] = c => sections(c, "player");
+		h[A + "hero_dungeon/public_viewing_exit"] = c => leaveDungeon(c, false);
 		h[A + "hero_dungeon/finish"] = c => leaveDungeon(c, false);
 	}
 
@@ -232,6 +243,11 @@ public partial class ServerState
 		if (appearId != APPEAR_ID) return error(103, "dungeon updated");	// DUNGEON_UPDATED
 		openDungeons(ch);
 		Dictionary<string, object> cd = characterDungeon(ch, dungeonId, appearId);
+		if (heroDungeon(dungeonId) != null) {
+			// a hero dungeon that the character comes to: its heroes play it, its audience watches
+			cd["isOpened"] = true;
+			cd["isEnabled"] = heroEntry(ch, dungeonId);
+		}
 		if (!(bool)cd["isOpened"]) return error(110, "dungeon requirements not met");	// DUNGEON_REQUIRE_FAILED
 		Dictionary<string, object> play = dungeonPlay(ch);
 		bool playing = play != null && num(play, "dungeonId") == dungeonId && num(play, "floorId") == floorId;
@@ -479,6 +495,13 @@ public partial class ServerState
 		return (List<object>)v;
 	}
 
+	static Dictionary<string, object> dictOf(Dictionary<string, object> d, string key)
+	{
+		object v;
+		if (!d.TryGetValue(key, out v) || v == null) d[key] = v = new Dictionary<string, object>();
+		return (Dictionary<string, object>)v;
+	}
+
 	// a dungeon request's answer: the player and the dungeons; the current character's hp, exp and
 	// luck only where the request set them, and what else the request gave it (extra)
 	ApiResult dungeonAnswer(Call c, bool status, Action<Dictionary<string, object>> extra = null)
@@ -678,10 +701,12 @@ public partial class ServerState
 					{ "heritages", new List<object>() },
 				});
 			}
-			dungeons.Add(new Dictionary<string, object> {
+			Dictionary<string, object> d = new Dictionary<string, object> {
 				{ "dungeonId", dungeonId }, { "appearId", APPEAR_ID }, { "noticeTime", periodStart.ToString(TIME_FORMAT) },
 				{ "startTime", periodStart.ToString(TIME_FORMAT) }, { "closeTime", periodEnd.ToString(TIME_FORMAT) }, { "floors", floors }, { "groups", groups },
-			});
+			};
+			if (heroDungeon(dungeonId) != null) d["hero"] = heroSection(dungeonId);
+			dungeons.Add(d);
 		}
 		return dungeons;
 	}
@@ -704,5 +729,76 @@ public partial class ServerState
 			ret.Add(save);
 		}
 		return ret;
+	}
+
+	// ------------------------------------------------------------
+	// hero dungeons: a dungeon that MasterDungeonRequire makes one (HERO_DUNGEON), its event as
+	// data/server/HeroDungeons.csv holds it (its uid, the seconds between the audience's updates, the
+	// characters entered as its heroes) and its questions to the audience (HeroQuestions.csv: the
+	// question, its choices' values, and whether it is closed, when its votes are counted)
+	const uint REQUIRE_HERO_DUNGEON = 5;
+
+	Dictionary<string, string> heroDungeon(uint dungeonId)
+	{
+		if (!_master.rows("Dungeon/MasterDungeonRequire").Any(q => ServerMaster.toUint(q, "dungeon_id") == dungeonId && ServerMaster.toUint(q, "require_type") == REQUIRE_HERO_DUNGEON)) return null;
+		return _server.rows("HeroDungeons").FirstOrDefault(r => ServerMaster.toUint(r, "dungeonId") == dungeonId);
+	}
+
+	// a character is a hero of the event when HeroDungeons names it, else of its audience
+	// (HeroDungeonEntry); a hero dungeon is open to its heroes alone, and watched by its audience
+	bool heroEntry(Dictionary<string, object> ch, uint dungeonId)
+	{
+		Dictionary<string, string> hero = heroDungeon(dungeonId);
+		if (hero == null) return true;
+		uint uid = ServerMaster.toUint(hero, "uid");
+		bool entered = hero["entrants"].Split('$').Contains((string)ch["characterCode"]);
+		ch["heroDungeonEntry"] = new Dictionary<string, object> { { "uid", uid }, { "entryUid", entered ? uid : 0u }, { "audienceUid", entered ? 0u : uid } };
+		// the audience is taken in to watch it (the world map's viewing button)
+		if (!entered) characterDungeon(ch, dungeonId, APPEAR_ID)["isAccepted"] = true;
+		return entered;
+	}
+
+	// a hero dungeon is the character's to see once it has come to it (an event that names no one
+	// is shown to no one beforehand)
+	bool heroDungeonKnown(Dictionary<string, object> ch, uint dungeonId)
+	{
+		return heroDungeon(dungeonId) == null || list(ch, "dungeons").Cast<Dictionary<string, object>>().Any(d => num(d, "dungeonId") == dungeonId);
+	}
+
+	static List<uint> choices(Dictionary<string, string> question)
+	{
+		return question["choices"].Split(new[] { '$' }, StringSplitOptions.RemoveEmptyEntries).Select(uint.Parse).ToList();
+	}
+
+	// HeroDungeon: the audience, the open question and the closed ones with their votes counted over
+	// every character that answered them
+	Dictionary<string, object> heroSection(uint dungeonId)
+	{
+		Dictionary<string, string> hero = heroDungeon(dungeonId);
+		List<Dictionary<string, object>> all = _accounts.Values.SelectMany(a => chars(a.player).Cast<Dictionary<string, object>>()).ToList();
+		uint audience = (uint)all.Count(ch => { Dictionary<string, object> play = dungeonPlay(ch); return play != null && num(play, "dungeonId") == dungeonId && !heroEntry(ch, dungeonId); });
+		Dictionary<string, object> section = new Dictionary<string, object> {
+			{ "audienceCount", audience }, { "displayNo", 0u }, { "finishFlag", false }, { "updateTime", ServerMaster.toUint(hero, "updateTime") },
+		};
+		List<object> results = new List<object>();
+		foreach (Dictionary<string, string> q in _server.rows("HeroQuestions").Where(r => ServerMaster.toUint(r, "dungeonId") == dungeonId)) {
+			uint uid = ServerMaster.toUint(q, "uid");
+			List<uint> values = choices(q);
+			List<object> choiceList = new List<object>();
+			for (int i = 0; i < values.Count; ++i) choiceList.Add(new Dictionary<string, object> { { "index", (uint)(i + 1) }, { "value", values[i] } });
+			Dictionary<string, object> question = new Dictionary<string, object> { { "uid", uid }, { "questionId", ServerMaster.toUint(q, "questionId") }, { "displayNo", ServerMaster.toUint(q, "displayNo") }, { "choices", choiceList } };
+			if (q["closed"] != "1") {
+				section["question"] = question;
+				continue;
+			}
+			List<object> votes = new List<object>();
+			for (uint choice = 1; choice <= values.Count; ++choice) {
+				uint count = (uint)all.Count(ch => num(dictOf(ch, "heroVotes"), uid.ToString()) == choice);
+				votes.Add(new Dictionary<string, object> { { "id", choice }, { "value", count } });
+			}
+			results.Add(new Dictionary<string, object> { { "uid", uid }, { "question", question }, { "voteValues", votes }, { "characterCodes", new List<object>() } });
+		}
+		section["questionResults"] = results;
+		return section;
 	}
 }
