@@ -7,6 +7,9 @@
 //   tap Class.method    calls that public handler of the active component of that class, as the
 //                       button that the screen's layout wires to it would
 //   tap Class.method N  the same on the N-th such component (from 0, in the order show lists them)
+//   drag NAME [N] DX DY the finger goes down on the (N-th, from 0) active object called NAME, moves by
+//                       DX, DY screen pixels in ten steps of a frame each, over what lies there,
+//                       and comes up
 //   type NAME TEXT      types TEXT into the active text field (UIInput) called NAME
 //   open URL            the system hands the app a link to it (its URL scheme), as a message to
 //                       the app's URL scheme receiver
@@ -25,6 +28,8 @@ public static class Program
 {
 	// frames run before the first command: ten seconds of game time at 30 frames a second
 	private const int START_FRAMES = 300;
+	// a drag's steps, a frame each
+	private const int DRAG_STEPS = 10;
 
 	private static string _scene = "";
 
@@ -48,10 +53,11 @@ public static class Program
 			try {
 				if(words[0] == "wait" && words.Length == 2) frames(int.Parse(words[1]));
 				else if(words[0] == "tap" && words.Length == 2) { if(!tap(words[1])) Console.WriteLine("nothing active called " + words[1]); frames(1); }
+				else if(words[0] == "drag" && words.Length == 2) { if(!drag(words[1])) Console.WriteLine("nothing active called " + words[1].Split(' ')[0]); frames(1); }
 				else if(words[0] == "type" && words.Length == 2) { string[] a = words[1].Split(new char[]{' '}, 2); if(!type(a[0], a.Length > 1 ? a[1] : "")) Console.WriteLine("no text field called " + a[0]); frames(1); }
 				else if(words[0] == "open" && words.Length == 2) { StandIn.sendMessage("URLSchemeReceiver", "receiveUrl", words[1]); frames(1); }
 				else if(words[0] == "show") show();
-				else Console.WriteLine("commands: tap NAME | tap Class.method [N] | type NAME TEXT | open URL | wait N | show");
+				else Console.WriteLine("commands: tap NAME | tap Class.method [N] | drag NAME [N] DX DY | type NAME TEXT | open URL | wait N | show");
 			} catch(Exception e) {
 				Console.WriteLine("error " + e);
 			}
@@ -116,6 +122,17 @@ public static class Program
 			if(o != null) { UICamera.tap(o); return true; }
 		}
 		return false;
+	}
+
+	// "NAME [N] DX DY": a drag from the N-th active object called NAME (from 0, in the order show
+	// lists them) by DX, DY screen pixels; false where there is none
+	public static bool drag(string args)
+	{
+		string[] a = args.Split(new char[]{' '}, StringSplitOptions.RemoveEmptyEntries);
+		GameObject o = active().Where(g => g.name == a[0]).Skip(a.Length > 3 ? int.Parse(a[1]) : 0).FirstOrDefault();
+		if(o == null) return false;
+		UICamera.drag(o, new Vector2(int.Parse(a[a.Length - 2]), int.Parse(a[a.Length - 1])), DRAG_STEPS);
+		return true;
 	}
 
 	// the keyboard's text into the active text field called name; false where there is none

@@ -133,9 +133,11 @@ public class BaseTests : IDisposable
 		Assert.Equal(2u, mine.getCurrentPlayerCharacter().avatar.classInfo.type);
 	}
 
-	// a recommended deck saved (deck/update), then the second deck renamed from the deck list
+	// a recommended deck of all five cards; its two move cards dragged down out of it, one dragged up
+	// back in, the other dragged down, away from the deck, refused; saved (deck/update) with four,
+	// then the second deck renamed from the deck list
 	[Fact]
-	public void aRecommendedDeckIsSavedAndAnotherDeckRenamed()
+	public void aRecommendedDeckIsEditedByDragsSavedAndAnotherDeckRenamed()
 	{
 		startWithGifts();
 		open("DeckEdit");
@@ -145,11 +147,16 @@ public class BaseTests : IDisposable
 		Assert.Equal(new[] { "recommend1", "recommend2" }, findAll<CommonDialogRecommendItem>().Select(i => i.GetComponentsInChildren<UILabel>().First().text).OrderBy(s => s));
 		findAll<CommonDialogRecommendItem>().First(i => i.GetComponentsInChildren<UILabel>().First().text == "recommend1").onClick();
 		wait(200);
+		Assert.Equal("[FFFFFF]5[-]", label("_setCurVal"));
+		foreach (string drag in new[] { "0 0 -200", "0 0 -200", "0 0 200", "1 0 -200" }) {
+			Assert.True(Program.drag("_deckEditUICardPrefab(Clone) " + drag));
+			wait(60);
+		}
 		Play.tap("DeckEditUICenterObject.onClickSave");
 		wait(30);
 		Play.tap("CommonDialogDoubleButton.onClickRightButton");
 		Play.until(() => Play.find<CommonDialogSingleButton>() != null);
-		Assert.Equal(5, mine.getCurrentPlayerCharacter().getDeck(0).cardCount);
+		Assert.Equal(4, mine.getCurrentPlayerCharacter().getDeck(0).cardCount);
 		Play.tap("CommonDialogSingleButton.onClick");
 		wait(60);
 

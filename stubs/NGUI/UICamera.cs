@@ -1,6 +1,6 @@
 // Replaces NGUI's UICamera: the input side of the UI. NGUI tells objects about touches by
-// sending them messages (OnPress, OnClick, ...). Here a touch only comes from the program that
-// drives the game, through tap(); nothing is ever pressed by itself.
+// sending them messages (OnPress, OnClick, OnDrag, ...). Here a touch only comes from the program
+// that drives the game, through tap() and drag(); nothing is ever pressed by itself.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -88,6 +88,69 @@ public class UICamera : MonoBehaviour
 			mTouches.Remove(touch);
 			currentTouch = null;
 		}
+	}
+
+	/// <summary>
+	/// One finger goes down on the object, moves over the screen by delta in the given number of
+	/// steps, a frame after each, and comes up, as NGUI tells it: OnPress(true) to the object; at each
+	/// step OnDragOut to what the finger leaves and OnDragOver to what it comes onto (each with the
+	/// object), then OnDrag(the step's delta) to the object; at the end OnDragOut to what the finger is
+	/// over and OnPress(false) to the object. The engine's Input holds the touch while it is down.
+	/// </summary>
+	public static void drag(GameObject go, Vector2 delta, int steps)
+	{
+		if (go == null || !go.activeInHierarchy) return;
+		MouseOrTouch touch = new MouseOrTouch();
+		touch.pos = screenPosOf(go);
+		touch.delta = delta / steps;
+		touch.pressed = go;
+		mTouches.Add(touch);
+		currentTouch = touch;
+		StandIn.touches.Add(new Touch { position = touch.pos, phase = TouchPhase.Began });
+		GameObject over = null;
+		try
+		{
+			send(go, "OnPress", true);
+			for (int i = 0; i < steps; i++)
+			{
+				touch.pos += touch.delta;
+				StandIn.touches[0] = new Touch { position = touch.pos, deltaPosition = touch.delta, phase = TouchPhase.Moved };
+				GameObject now = under(touch.pos);
+				if (now != over && over != null) send(over, "OnDragOut", go);
+				if (now != over && now != null) send(now, "OnDragOver", go);
+				over = now;
+				send(go, "OnDrag", touch.delta);
+				StandIn.runFrame();
+			}
+			if (over != null) send(over, "OnDragOut", go);
+			send(go, "OnPress", false);
+		}
+		finally
+		{
+			touch.pressed = null;
+			mTouches.Remove(touch);
+			currentTouch = null;
+			StandIn.touches.Clear();
+		}
+	}
+
+	// what lies under the screen position: the object of the nearest collider that the ray of the
+	// camera showing it hits there, or null
+	static GameObject under(Vector2 pos)
+	{
+		GameObject found = null;
+		float nearest = float.MaxValue;
+		foreach (Collider col in StandIn.findObjects(typeof(Collider)))
+		{
+			Camera cam = NGUITools.cameraFor(col.gameObject);
+			RaycastHit hit;
+			if (cam != null && col.Raycast(cam.ScreenPointToRay(pos), out hit, float.MaxValue) && hit.distance < nearest)
+			{
+				nearest = hit.distance;
+				found = col.gameObject;
+			}
+		}
+		return found;
 	}
 
 	// the collider's centre on the screen of the first camera whose ray through it hits the collider,
