@@ -53,7 +53,8 @@ public class MasterTutorialDriver : AbstractDriver, IMasterDriver
 		}, tutorialCsv);
 		uint lowestId = 0u;
 		uint highestId = 0u;
-		foreach (KeyValuePair<uint, uint> item in _idConnection)
+		// over a copy: a value set while the dictionary itself is walked ends the walk
+		foreach (KeyValuePair<uint, uint> item in new List<KeyValuePair<uint, uint>>(_idConnection))
 		{
 			// highestId is 0 only before the first entry, so an id of 0 in the CSV would break the
 			// chain.
