@@ -500,6 +500,7 @@ public class Player : AbstractPlayer
 		dstData["productId"] = _productId;
 
 		LocalSaveDataManager.serializeChild(dstData, "tutorialState", _playerTutorialState);
+		LocalSaveDataManager.serializeChild(dstData, "uiState", _playerUIState);
 		LocalSaveDataManager.serializeChild(dstData, "lostStoryState", _playerStoryState);
 
 		dstData["totalDamage"] = this._totalDamage;
@@ -591,6 +592,11 @@ public class Player : AbstractPlayer
 		DataParser.parse(srcData, "tutorialState", delegate(Dictionary<string, object> tutorialState)
 		{
 			_playerTutorialState.deserializeLocalSave(tutorialState);
+		});
+
+		DataParser.parse(srcData, "uiState", delegate(Dictionary<string, object> uiState)
+		{
+			_playerUIState.deserializeLocalSave(uiState);
 		});
 
 		DataParser.parse(srcData, "lostStoryState", delegate(Dictionary<string, object> storyState)
