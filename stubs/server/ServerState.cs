@@ -138,7 +138,9 @@ public partial class ServerState
 	{
 		Func<Call, ApiResult> handler;
 		if (!_handlers.TryGetValue(path, out handler)) return error(GameServer.ERROR_INVALID_REQUEST_PARAM, "unknown api " + path);
-		return handler(new Call { param = param, session = session });
+		Call call = new Call { param = param, session = session };
+		takeTutorialProgress(call);
+		return handler(call);
 	}
 
 	// ------------------------------------------------------------
@@ -345,7 +347,7 @@ public partial class ServerState
 		h[A + "shop/deposit_update_android"] = c => error(GameServer.ERROR_INVALID_DATA, "purchase not verified");
 
 		// --- tutorial ---
-		h[A + "tutorial/up_tutorial"] = c => { setTutorial(c.account.player, c.getUint("tutorial")); return sections(c, "player"); };
+		h[A + "tutorial/up_tutorial"] = upTutorial;
 		h[A + "tutorial/add_luck_max"] = c => changeCurrent(c, ch => ch["luckMax"] = num(ch, "luckMax") + c.getUint("value"));
 		h[A + "tutorial/sub_hp"] = subHp;
 
