@@ -179,7 +179,7 @@ public partial class ServerState
 			return r;
 		};
 		h[A + "session/keep_alive"] = c => ok();
-		h[A + "world_map/entry"] = c => sections(c, "player", "dungeon", "ranking", "banner");
+		h[A + "world_map/entry"] = worldMapEntry;
 		h[A + "world_map/delete_master_medal"] = c => {
 			items(c).RemoveAll(i => effectType(num((Dictionary<string, object>)i, "itemId")) == 7);	// MasterItem.EFFECT_TYPE.MASTER_MEDAL
 			return sections(c, "player");
@@ -330,7 +330,8 @@ public partial class ServerState
 			}
 			if (bought == null) packs.Add(bought = new Dictionary<string, object> { { "saleItemId", saleItemId }, { "buyCount", 0u } });
 			bought["buyCount"] = num(bought, "buyCount") + 1;
-			return sections(c, "player");
+			// the client takes the price and adds the items itself (ShopBuyNonBillingDialog)
+			return ok();
 		};
 		h[A + "shop/register_birth"] = c => {
 			DateTime now = DateTime.UtcNow;
@@ -535,6 +536,9 @@ public partial class ServerState
 	{
 		List<object> characters = chars(c.account.player);
 		if (characters.Count >= CHARACTER_COUNT_MAX) return error(GameServer.ERROR_INVALID_OPERATION, "no free character slot");
+		// a character after the first takes the item that adds one (MasterItem.EFFECT_TYPE.ADD_CHARACTER)
+		Dictionary<string, object> ticket = items(c).Cast<Dictionary<string, object>>().FirstOrDefault(i => effectType(num(i, "itemId")) == 10 && num(i, "count") > 0);
+		if (characters.Count > 0 && ticket == null) return error(GameServer.ERROR_INVALID_OPERATION, "no item that adds a character");
 		string name = c.get("name");
 		if (string.IsNullOrEmpty(name)) return error(GameServer.ERROR_INVALID_ARGUMENT, "no name");
 		uint classId = c.getUint("class_id"), grade = c.getUint("class_grade");
@@ -558,6 +562,10 @@ public partial class ServerState
 		};
 		addClass(ch, classId, grade, 1);
 		characters.Add(ch);
+		if (characters.Count > 1) {
+			ticket["count"] = num(ticket, "count") - 1;
+			if (num(ticket, "count") == 0) items(c).Remove(ticket);
+		}
 		return sections(c, "player");
 	}
 
