@@ -67,12 +67,23 @@ public class HubTests : IDisposable
 		Play.until(() => label("_label") == "closing1");
 		play("tap FirstLoadUI.onClickNextWords", "tap FirstLoadUI.onClickNextWords");
 		Play.until(() => Play.scene() == "CharaMake" && Play.find<CharaMakeUICenterObject>() != null && idle);
+		readTutorialMessage();
 		play("type _inputCharaName " + name, "tap CharaMakeUICenterObject.onClickDecide");
 		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
 		play("tap CommonDialogDoubleButton.onClickRightButton");
 		Play.until(() => Play.find<CommonDialogSingleButton>() != null);
 		play("tap CommonDialogSingleButton.onClick");
-		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+		Play.until(() => Play.scene() == "WorldMap" && idle);
+		readTutorialMessage();
+		Play.until(() => Play.find<WorldMapUIIconDungeon>() != null);
+	}
+
+	// the new player's tutorial: the message of its step in this screen, which holds the screen's
+	// tasks until it is read
+	static void readTutorialMessage()
+	{
+		Play.until(() => Play.find<TutorialMessageWindow>() != null);
+		play("tap TutorialMessageWindow.onClick");
 	}
 
 	static string makePlayer()
@@ -105,7 +116,10 @@ public class HubTests : IDisposable
 		Play.start(_folder, _scenes.Add);
 		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle() && Play.find<TitleUIObject>() != null);
 		play("tap TitleUIObject.onClickScreen");
-		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+		Play.until(() => Play.scene() == "WorldMap" && idle);
+		// the server has the tutorial's step before the world map's (no request went after it)
+		if (!dm.player.getMine().playerTutorialState.isTutorialEnd) readTutorialMessage();
+		Play.until(() => Play.find<WorldMapUIIconDungeon>() != null);
 		play("wait 60");
 	}
 
@@ -113,6 +127,7 @@ public class HubTests : IDisposable
 	{
 		play("tap WorldMapUITopLeftObject.onClickUnionBaseIcon");
 		Play.until(() => Play.scene() == "RankersUnionBase" && idle && Play.find<RankersUnionBaseUIBottomLeftObjects>() != null);
+		readTutorialMessage();
 		play("wait 200");
 	}
 

@@ -106,13 +106,16 @@ public class TitleTests : IDisposable
 		Assert.NotNull(SingletonBase<DataManager>.getInstance().player.getMine());
 	}
 
-	// the closing words read; in CharaMake the second class, the male gender, a name refused empty
-	// and as a word of the check-word table, then accepted: the world map
+	// the closing words read; in CharaMake the tutorial's message, the second class, the male gender,
+	// a name refused empty and as a word of the check-word table, then accepted: the world map
 	void makeCharacter()
 	{
 		Play.tap("FirstLoadUI.onClickNextWords");
 		Play.tap("FirstLoadUI.onClickNextWords");
 		Play.until(() => Play.scene() == "CharaMake" && Play.find<CharaMakeUICenterObject>() != null && !SectionManager.getInstance().isExecuting);
+		// the tutorial's first message, which holds CharaMake's tasks until it is read
+		Play.until(() => Play.find<TutorialMessageWindow>() != null);
+		Play.tap("TutorialMessageWindow.onClick");
 		Play.tap("OrderChoicesCell.onClick 1");
 		Play.tap("CharaMakePartsChoicesCell.onClick 1");
 		Play.tap("OrderChoicesCell.onClick 0");
