@@ -5,7 +5,6 @@
 // the chain's last step is done. tutorial/up_tutorial reports a step of Tutorial/MasterTutorialBase
 // whose action the server takes part in (MasterTutorialBasePack.isNeedSyncServer: a card or an
 // item added, the end), which it does as the step's row says.
-using System;
 using System.Collections.Generic;
 
 public partial class ServerState
