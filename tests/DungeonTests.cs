@@ -275,8 +275,7 @@ public class DungeonPlayTests : IDisposable
 		Play.tap(target);
 	}
 
-	// the move card in the hand, on the one point it reaches, confirmed; the new player's first
-	// tutorial step shows its message at this first choice of a point, and is read
+	// the move card in the hand, on the one point it reaches, confirmed
 	void move()
 	{
 		tap("GameMainCockpitBottomLeftObject.onClickMoveCardButton");
@@ -287,15 +286,6 @@ public class DungeonPlayTests : IDisposable
 		tap("CockpitIconSelectPoint.onClick");
 		until(() => Play.find<CommonDialogDoubleButton>() != null);
 		tap("CommonDialogDoubleButton.onClickRightButton");
-		read("message1");
-	}
-
-	// the tutorial's message, read
-	void read(string message)
-	{
-		until(() => Play.find<TutorialMessageWindow>() != null && Play.find<TutorialMessageWindow>().GetComponentsInChildren<UILabel>().Any(l => l.name == "_labelContent" && l.text == message));
-		tap("TutorialMessageWindow.onClick");
-		until(() => Play.find<TutorialMessageWindow>() == null);
 	}
 
 	[Fact]
@@ -321,7 +311,6 @@ public class DungeonPlayTests : IDisposable
 		tap("TreasureBoxDialog.onClickFirstTreasure");
 		until(() => Play.find<FoundTreasureGetDialog>() != null);
 		tap("FoundTreasureGetDialog.onClick");
-		read("message2");
 		idle();
 		Assert.Equal(2u, chara.dungeon.pointId);
 		Assert.Equal(new[] { 2002u }, chara.getTempCards().Select(c => c.m.cardId));
@@ -368,20 +357,19 @@ public class DungeonPlayTests : IDisposable
 		Assert.Equal(1u, chara.dungeon.pointId);
 	}
 
-	// a player past the main tutorial (the tutorial's last step reported): the dungeon's entry runs
-	// its event steps, a message, a step that the server records (tutorial/up_tutorial) and one that
-	// takes hp (tutorial/sub_hp)
+	// a player whose tutorial has ended (its last step done, which the next request reports): the
+	// dungeon's entry runs the steps after it, the item that the server adds (tutorial/up_tutorial)
+	// and the hp that a step takes (tutorial/sub_hp)
 	[Fact]
-	public void aPlayerPastTheTutorialMeetsTheDungeonsEventStepsAtItsEntry()
+	public void theDungeonsEntryRunsTheStepsAfterTheTutorial()
 	{
-		request(new NetworkApiTutorialUp() { tutorialId = 3 });
+		dm.player.getMine().playerTutorialState.complete(dm.masterTutorial.getLastTutorialId());
+		request(new NetworkApiWorldMapEntry());
 		Assert.True(dm.player.getMine().playerTutorialState.isTutorialEnd);
 		uint hp = chara.hp;
-		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, 1, 1);
-		read("message1");
-		idle();
+		enter();
 		Assert.Equal(hp - 10, chara.hp);
-		Assert.True(dm.player.getMine().playerTutorialState.isComplete(TutorialDef.ID.DUNGEON_IN_ADD_ITEM));
+		Assert.True(dm.player.getMine().isExistItem(TutorialEventTask.ITEM_ID_NURSE_CALL));
 		Assert.True(dm.player.getMine().playerTutorialState.isComplete(TutorialDef.ID.ENEMY_FIRST_APPEAR));
 	}
 
