@@ -400,7 +400,8 @@ public partial class ServerState
 		Session session = new Session { id = randomText(32), account = account, native = native };
 		_sessions.Add(session.id, session);
 		c.session = session;
-		ApiResult r = sections(c, "auth", "player");
+		// the dungeons come before the player, whose characters' floors in a dungeon they hold
+		ApiResult r = sections(c, "auth", "dungeon", "player");
 		return r;
 	}
 
