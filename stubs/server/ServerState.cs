@@ -400,8 +400,9 @@ public partial class ServerState
 		Session session = new Session { id = randomText(32), account = account, native = native };
 		_sessions.Add(session.id, session);
 		c.session = session;
-		// the dungeons come before the player, whose characters' floors in a dungeon they hold
-		ApiResult r = sections(c, "auth", "dungeon", "player");
+		// a character in a dungeon: the dungeons come before the player, whose floor there they hold
+		bool playing = chars(account.player).Cast<Dictionary<string, object>>().Any(ch => dungeonPlay(ch) != null && num(dungeonPlay(ch), "dungeonId") != 0);
+		ApiResult r = playing ? sections(c, "auth", "dungeon", "player") : sections(c, "auth", "player");
 		return r;
 	}
 
