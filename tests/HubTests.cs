@@ -218,6 +218,50 @@ public class HubTests : IDisposable
 		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
 	}
 
+	// the base's buttons to each screen that it moves to, and each screen's way back, once the
+	// tutorial has ended (its last steps: DeckEdit and its way back, the ranking board's note, the
+	// world map) and the steps after it are read
+	[Fact]
+	public void theBasesButtonsMoveToEachScreenAndBack()
+	{
+		startOnWorldMap();
+		toTheBase();
+		play("tap RankersUnionBaseUIBottomLeftObjects.onClickDeckEdit");
+		Play.until(() => Play.scene() == "DeckEdit" && idle);
+		readTutorialMessage();
+		Action back = () => {
+			Play.until(() => Play.scene() == "RankersUnionBase" && idle && Play.find<RankersUnionBaseUIBottomLeftObjects>() != null);
+			play("wait 200");
+			// an ex-ranker's tip, where the base shows one
+			if (Play.find<TutorialMessageWindow>() != null) play("tap TutorialMessageWindow.onClick", "wait 30");
+		};
+		play("wait 30", "tap DeckEditUITopRightObject.onClickBack");
+		back();
+		play("tap RankersUnionBaseUI.onClickRankingBoard", "wait 30", "tap CommonDialogSingleButton.onClick", "wait 30", "tap RankersUnionBaseScene.onClickWorldMap");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+		play("wait 60");
+		toTheBase();
+		readTutorialMessage();
+		play("wait 30");
+		foreach (string[] way in new[] {
+			new[] { "onClickMyRoom", "onClickClassChange", "Avatar", "AvatarUITopCenterObject.onClickBack" },
+			new[] { "onClickMyRoom", "onClickBinder", "Binder", "BinderUIBackButton.onClickBackButton" },
+			new[] { "onClickShop", "onClickGacha", "Gacha", "GachaUITopRightObject.onClickBack" },
+			new[] { "onClickArchive", "onClickSeries", "LostArchive", "LostArchiveUITopObject.onClickBack" },
+			new[] { "onClickOther", "onClickStaffRoll", "StaffRoll", "StaffRollUITopRightObject.onClickMoveToRankersUnionBase" },
+		}) {
+			play("tap RankersUnionBaseUIBottomLeftObjects." + way[0], "wait 10", "tap RankersUnionBaseUIBottomLeftObjects." + way[1]);
+			Play.until(() => Play.scene() == way[2] && idle);
+			play("wait 60", "tap " + way[3]);
+			back();
+		}
+		play("tap RankersUnionBaseUI.onClickRankingBoard");
+		Play.until(() => Play.scene() == "RankingBoard" && idle);
+		play("wait 60", "tap RankingBoardUIBackButton.onClickBackButton");
+		back();
+		Assert.Equal(9, _scenes.Count(s => s == "RankersUnionBase"));
+	}
+
 	// the news: the list of the three in their period, a news' detail read (news/get_detail)
 	[Fact]
 	public void theNewsListAndANewsDetail()
@@ -240,7 +284,7 @@ public class HubTests : IDisposable
 	}
 
 	// the info hub: its buttons and what each opens (the current ranking, help's pages, the friend
-	// invite code, the stones' breakdown, the rights' page and the contact page); the dungeon's and
+	// invite code and its copy, the stones' breakdown, the rights' page and the contact page); the dungeon's and
 	// the prize's buttons stay off in the base
 	[Fact]
 	public void theInfoHubsButtonsOpenTheirDialogsAndPages()
@@ -260,6 +304,8 @@ public class HubTests : IDisposable
 		Assert.True(shows("_label", "help2 after the image"));
 		play("tap HelpDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickInvitationCode", "wait 60");
 		Assert.Equal(dm.auth.get().inviteCode, label("_inviteCode"));
+		play("tap AccountInviteCodeConfirmDialog.onClickCopy");
+		Assert.Equal(dm.auth.get().inviteCode, SingletonBase<ClipBoardManager>.getInstance().getText());
 		play("tap AccountInviteCodeConfirmDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickStoneBreakdown", "wait 60");
 		Assert.Equal("0", label("_totalCount"));
 		play("tap BillingStoneConfirmDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickRightNotation", "wait 60");
