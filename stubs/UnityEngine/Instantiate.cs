@@ -171,7 +171,8 @@ namespace UnityEngine
 		}
 
 		// the null serialised fields as the engine's loading leaves them: strings empty, arrays and
-		// lists empty, serialisable classes made, and objects as placeholders named after the field
+		// lists empty, serialisable classes made, and objects as placeholders named after the field;
+		// a serialisable class that the class makes itself has its fields filled in turn
 		internal static void fillPlaceholders(object target, GameObject owner, int depth) {
 			foreach (FieldInfo f in serializedFields(target.GetType())) {
 				object cur = f.GetValue(target);
@@ -179,7 +180,9 @@ namespace UnityEngine
 				Array a = cur as Array;
 				for (int i = 0; a != null && !a.GetType().GetElementType().IsValueType && i < a.Length; i++) {
 					if (a.GetValue(i) == null) a.SetValue(blankValue(a.GetType().GetElementType(), f.Name + i, owner, depth), i);
+					else if (isSerializableClass(a.GetValue(i).GetType()) && depth < PLACEHOLDER_DEPTH) fillPlaceholders(a.GetValue(i), owner, depth + 1);
 				}
+				if (cur != null && a == null && isSerializableClass(cur.GetType()) && depth < PLACEHOLDER_DEPTH) fillPlaceholders(cur, owner, depth + 1);
 				if (cur != null) continue;
 				object v = blankValue(f.FieldType, f.Name, owner, depth);
 				if (v != null) f.SetValue(target, v);
@@ -208,7 +211,7 @@ namespace UnityEngine
 				}
 				return placeholderAsset(type, name, depth + 1);
 			}
-			if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type) && type.Namespace != "System.Collections.Generic") {
+			if (isSerializableClass(type)) {
 				ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 				if (ctor == null) return null;
 				object o = ctor.Invoke(null);
@@ -216,6 +219,10 @@ namespace UnityEngine
 				return o;
 			}
 			return null;
+		}
+
+		static bool isSerializableClass(Type type) {
+			return type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type) && type.Namespace != "System.Collections.Generic";
 		}
 
 		// an asset that is not a scene object (ScriptableObject, texture, material ...), blank

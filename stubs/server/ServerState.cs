@@ -428,13 +428,15 @@ public partial class ServerState
 		};
 	}
 
-	// another account as the client sees it: no owner flag, its characters' public part
+	// another account as the client sees it: no owner flag, its characters' public part (with their
+	// places in the rankings, which the base shows a rival by)
 	Dictionary<string, object> realPlayer(Account other)
 	{
 		List<object> characters = new List<object>();
 		foreach (Dictionary<string, object> ch in chars(other.player)) {
 			characters.Add(new Dictionary<string, object> {
 				{ "characterCode", ch["characterCode"] }, { "name", ch["name"] }, { "level", ch["level"] }, { "avatar", ch["avatar"] },
+				{ "rankings", ch.ContainsKey("rankings") ? ch["rankings"] : new List<object>() },
 			});
 		}
 		return new Dictionary<string, object> { { "playerId", other.playerId }, { "characters", characters } };
@@ -507,6 +509,9 @@ public partial class ServerState
 				});
 				myRanking(ordered[i], rankingId)["rank"] = rank;
 				myRanking(ordered[i], rankingId)["displayRank"] = rank;
+				// the rivals are the characters next above and below in the ranking (AbstractCharacter.MyRanking)
+				myRanking(ordered[i], rankingId)["upperRivalCode"] = i > 0 ? ordered[i - 1]["characterCode"] : "";
+				myRanking(ordered[i], rankingId)["lowerRivalCode"] = i + 1 < ordered.Count ? ordered[i + 1]["characterCode"] : "";
 			}
 			rankings.Add(new Dictionary<string, object> { { "rankingId", rankingId }, { "ranks", ranks }, { "joined", (uint)ordered.Count } });
 		}
