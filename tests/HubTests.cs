@@ -218,6 +218,35 @@ public class HubTests : IDisposable
 		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
 	}
 
+	// friends and rivals in the base: two more players made on the same server, and the step done
+	// that lets the base place them (TutorialDef.ID._ST_137, which the first dungeon's clear and
+	// the archive complete); the character next below in the ranking stands as a rival with its
+	// ranks, the other passes by with its player's detail
+	[Fact]
+	public void theBaseShowsARivalAndAPasserWithTheirDetails()
+	{
+		if (_made == null) _made = makePlayer();
+		string state = File.ReadAllText(Path.Combine(_made, "server", "state.json"));
+		foreach (string name in new[] { "Guest", "Passer" }) {
+			string other = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(other, "server"));
+			File.WriteAllText(Path.Combine(other, "server", "state.json"), state);
+			Play.start(other);
+			firstUse(name);
+			GameServer.stop();
+			state = File.ReadAllText(Path.Combine(other, "server", "state.json"));
+			Play.stop(other);
+		}
+		startOnWorldMap(folder => File.WriteAllText(Path.Combine(folder, "server", "state.json"), state));
+		dm.player.getMine().playerTutorialState.complete(TutorialDef.ID._ST_137);
+		toTheBase();
+		play("tap Player_Guest", "wait 60");
+		Assert.NotNull(Play.find<RivalDetailDialog>());
+		Assert.Equal("Guest", label("_charaName"));
+		play("tap RivalDetailDialog.onClickClose", "wait 30", "tap Player_Passer", "wait 60");
+		Assert.Equal("Passer", label("_playerName"));
+	}
+
 	// the base's buttons to each screen that it moves to, and each screen's way back, once the
 	// tutorial has ended (its last steps: DeckEdit and its way back, the ranking board's note, the
 	// world map) and the steps after it are read
@@ -396,6 +425,24 @@ public class HubTests : IDisposable
 		Assert.Equal(5u, mine.getItem(1).count);
 		play("tap ShopDialog.onClickBillingShop", "wait 60");
 		Assert.Equal("TITLE_TITLE_BILLING_UNAVAILABLE", label("_labelTitle"));
+	}
+
+	// a new character's slot bought with stones: the pack that holds the item for it is sold once
+	// the first dungeon is cleared (TutorialDef.ID.NEXT_DUNGEON, which its clear completes); bought,
+	// it leads to CharaMake, where the new character is made with the item
+	[Fact]
+	public void aCharactersSlotBoughtWithStonesLeadsToCharaMake()
+	{
+		withTheGifts();
+		dm.player.getMine().playerTutorialState.complete(TutorialDef.ID.NEXT_DUNGEON);
+		play("tap RankersUnionBaseUIBottomLeftObjects.onClickShop", "wait 30", "tap RankersUnionBaseUIBottomLeftObjects.onClickNonBillingShop", "wait 90",
+			"tap ShopNonBillingCategoryCell.onClick", "wait 60", "tap ShopNonBillingCell.onClickBuy 1", "wait 60");
+		Assert.True(shows("_desc", "itemPack2"));
+		play("tap ShopBuyNonBillingDialog.onClickBuyWithStone", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60", "tap CommonDialogSingleButton.onClick");
+		Play.until(() => Play.scene() == "CharaMake" && idle && Play.find<CharaMakeUICenterObject>() != null);
+		Assert.Equal(0u, dm.player.getMine().getStone());
+		play("wait 30", "type _inputCharaName Second", "tap CharaMakeUICenterObject.onClickDecide", "wait 30", "tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => dm.player.getMine().getEnableCharaCount() == 2u);
 	}
 
 	// the settings: the music's volume set where the slider is pressed, saved to the device, and
