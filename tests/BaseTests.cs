@@ -113,7 +113,8 @@ public class BaseTests : IDisposable
 		Play.until(() => Play.scene() == "Avatar");
 	}
 
-	// a second class picked from the gift box: the avatar wears it, and set_class keeps it on the way back
+	// a second class picked from the gift box: the avatar wears it, the filter by its class shows it
+	// alone, and set_class keeps it on the way back
 	[Fact]
 	public void theAvatarChangesClassAndKeepsItOnTheWayBack()
 	{
@@ -128,6 +129,11 @@ public class BaseTests : IDisposable
 		Play.tap("CostumeSelectScrollCell.onClick 1");
 		wait(60);
 		Assert.Equal("class2", label("_avatarName"));
+		foreach (string choice in new[] { "AvatarUICenterObject.onClickFilterDialogButton", "OrderChoicesCell.onClick 1", "OrderChoicesCell.onClick 1" }) {
+			Play.tap(choice);
+			wait(60);
+		}
+		Assert.Single(findAll<CostumeSelectScrollCell>());
 		Play.tap("AvatarUITopCenterObject.onClickBack");
 		Play.until(() => Play.scene() == "RankersUnionBase");
 		Assert.Equal(2u, mine.getCurrentPlayerCharacter().avatar.classInfo.type);
@@ -202,7 +208,7 @@ public class BaseTests : IDisposable
 	}
 
 	// lost/update_completed completes the first series with its reward; the new losts' dialogs, the
-	// dungeon's series and a series' detail
+	// dungeons sorted, the dungeon's series and a series' detail
 	[Fact]
 	public void theArchiveCompletesASeriesAndShowsItsDetail()
 	{
@@ -219,6 +225,11 @@ public class BaseTests : IDisposable
 			Play.tap("LostArchiveDialogEnemy.onClickClose");
 			wait(150);
 		}
+		foreach (string sort in new[] { "LostArchiveUICenterObject.onClickSort", "OrderChoicesCell.onClick 1", "CommonDialogSingleOrderSelect.onClickClose" }) {
+			Play.tap(sort);
+			wait(60);
+		}
+		Assert.Contains(findAll<UILabel>(), l => l.gameObject.name == "_sortLabel" && l.text == "COMMON_FINISH_RATECOMMON_SORT_ORDER_LESS");
 		Play.tap("LostArchivePanelDungeonCell.onClick");
 		wait(90);
 		Assert.Equal(2, findAll<LostArchivePanelLostCell>().Count());
