@@ -240,11 +240,11 @@ public class DungeonPlayTests : IDisposable
 		until(() => Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle);
 	}
 
-	// What the cockpits' layouts hold and data/layouts.txt cannot give yet (issue 14): the hand's five
-	// card slots under the hand's object, and the numbers that the status frame's labels start with.
+	// What the battle cockpit's layout holds and data/layouts.txt cannot give yet: the battle hand's
+	// five card slots under the hand's object.
 	static void layout()
 	{
-		foreach (AbstractHandCardController hand in UnityEngine.Object.FindObjectsOfType<AbstractHandCardController>()) {
+		foreach (BattleHandCardController hand in UnityEngine.Object.FindObjectsOfType<BattleHandCardController>()) {
 			GameObject cards = (GameObject)typeof(AbstractHandCardController).GetField("_handCardObj", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hand);
 			if (cards == null || cards.transform.childCount > 0) continue;
 			for (int i = 0; i < 5; ++i) {
@@ -252,13 +252,7 @@ public class DungeonPlayTests : IDisposable
 				GameObject slot = new GameObject("HandCard" + i);
 				typeof(GameObject).GetField("_placeholderDepth", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slot, 1);
 				slot.transform.SetParent(cards.transform, false);
-				slot.GetComponent(hand is HandCardController ? typeof(HandCard) : typeof(BattleHandCard));
-			}
-		}
-		foreach (StatusFrameController frame in UnityEngine.Object.FindObjectsOfType<StatusFrameController>()) {
-			foreach (string name in new[] { "_hpLabel", "_hpMaxLabel", "_luckLabel", "_luckMaxLabel" }) {
-				UILabel label = (UILabel)typeof(StatusFrameController).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(frame);
-				if (label != null && label.text == "") label.text = "0";
+				slot.GetComponent(typeof(BattleHandCard));
 			}
 		}
 	}

@@ -629,6 +629,7 @@ public class GameMainScene : GameSceneRoot
 		{
 			controller.onLoaded();
 		}
+		cockpitCtrl.initStatusFrameCtrl();
 		createGoodJobReceiver();
 		SingletonBaseWithGameObject<SectionManager>.getInstance().openSection();
 		fsm.next();

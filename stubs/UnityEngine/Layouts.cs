@@ -16,7 +16,8 @@
 //     <Class> <Component>...                    a placeholder Class's object holds these too (the
 //         components of a subclass's entry instead, where it has one); <name>/<Component>[.<field>=
 //         <value>...]: a child called name holds that component, with those values in its fields
-//         (or its transform's: localPosition=x,y,z)
+//         (or its transform's: localPosition=x,y,z); <field>/<name>/<Component>...: a child of the
+//         object in that field
 //     <Prefab> layer <n>                        a blank prefab of that name is on that layer
 using System;
 using System.Collections.Generic;
@@ -90,9 +91,18 @@ namespace UnityEngine
 		}
 
 		// a child of the placeholder's object called name, holding a component of the class that spec
-		// names first, with the values "<field>=<value>" that follow (or of its transform's property)
+		// names first, with the values "<field>=<value>" that follow (or of its transform's property);
+		// "<field>/<name>/<Component>": a child of the object that field holds
 		static void layoutChild(Component c, string name, string[] spec) {
-			GameObject child = (GameObject)blankValue(typeof(GameObject), name, c.gameObject, Math.Max(c.gameObject._placeholderDepth, 0));
+			GameObject parent = c.gameObject;
+			int slash = spec[0].IndexOf('/');
+			if (slash > 0) {
+				object at = layoutPart(c, name);
+				parent = at is GameObject ? (GameObject)at : at is Component ? ((Component)at).gameObject : parent;
+				name = spec[0].Substring(0, slash);
+				spec[0] = spec[0].Substring(slash + 1);
+			}
+			GameObject child = (GameObject)blankValue(typeof(GameObject), name, parent, Math.Max(parent._placeholderDepth, 0));
 			Type t = layoutType(spec[0]);
 			Component part = child == null || t == null ? null : child.GetComponent(t);
 			for (int i = 1; i < spec.Length && part != null; i++) {
