@@ -271,90 +271,14 @@ public class BaseTests : IDisposable
 // The base's requests that the server's stand-in refuses, through the program's own network code
 // (errors go to the test, not to the error dialogs, as in ServerTests).
 [Collection("engine")]
-public class BaseServerRulesTests : IDisposable
+public class BaseServerRulesTests : ServerFixture
 {
-	readonly string _folder;
-	readonly List<ErrorManager.ERROR> _errors = new List<ErrorManager.ERROR>();
-
-	public BaseServerRulesTests()
-	{
-		StandIn.reset();
-		SingletonBase<DataManager>.reset();
-		SingletonBase<ErrorManager>.reset();
-		SingletonBase<ServerSaveDataManager>.reset();
-		SingletonBaseWithGameObject<ResourceManager>.reset();
-		SingletonBaseWithGameObject<NetworkProcessManager>.reset();
-		SingletonBaseWithGameObject<MasterDataManager>.reset();
-		SingletonBaseWithGameObject<OverlayManager>.reset();
-		SingletonBaseWithGameObject<TimeManager>.reset();
-		_folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "base-tests-" + Guid.NewGuid().ToString("N"));
-		StandIn.setDataFolder(_folder);
-		string url = GameServer.start();
-		NetworkConfig.URL_ROOT = url;
-		NetworkConfig.URL_BRIDGE_ROOT = url;
-		NetworkConfig.URL_CDN_ROOT = url;
-		SingletonBase<ErrorManager>.getInstance().init((error, option, close) => { _errors.Add(error); close(); });
-		SingletonBaseWithGameObject<ResourceManager>.getInstance();
-		SingletonBaseWithGameObject<NetworkProcessManager>.getInstance();
-		SingletonBase<DataManager>.getInstance();
-	}
-
-	public void Dispose()
-	{
-		GameServer.stop();
-		StandIn.reset();
-		try { System.IO.Directory.Delete(_folder, true); } catch (System.IO.IOException) { }
-	}
-
-	static DataManager dm { get { return SingletonBase<DataManager>.getInstance(); } }
 	static Player mine { get { return dm.player.getMine(); } }
 
-	static bool run(AbstractNetworkApi api)
+	static void startPlayer()
 	{
-		bool? result = null;
-		api.successConnectCallback = (request, response) => result = true;
-		api.failConnectCallback = (request, response) => result = false;
-		api.addRequest();
-		for (int frame = 0; frame < 3000 && result == null; ++frame) {
-			StandIn.runFrame();
-			System.Threading.Thread.Sleep(2);
-		}
-		Assert.True(result.HasValue, "no answer from " + api.GetType().Name);
-		return result.Value;
-	}
-
-	static void frames(Func<bool> done)
-	{
-		for (int frame = 0; frame < 3000 && !done(); ++frame) {
-			StandIn.runFrame();
-			System.Threading.Thread.Sleep(2);
-		}
-	}
-
-	// an account with a character and the masters it needs, as the first use makes them
-	void startPlayer()
-	{
-		Assert.True(run(new NetworkApiSystemBoot()));
-		Assert.True(run(new NetworkApiAuthCreateNativeToken()));
-		NetworkApiBridgeCreateNativeSession bridge = new NetworkApiBridgeCreateNativeSession();
-		bridge.uuid = Guid.NewGuid().ToString();
-		bridge.nativeToken = dm.auth.get().nativeToken;
-		Assert.True(run(bridge));
-		bool? done = null;
-		SingletonBaseWithGameObject<ResourceManager>.getInstance().loadResInfo(dm.system.getData().svrResVer, dm.system.getData().svrResCrc, true, ok => done = ok);
-		frames(() => done != null);
-		done = null;
-		dm.pull(ok => done = ok, null, new[] {
-			DataManager.TYPE.MASTER_AVATAR, DataManager.TYPE.MASTER_LOCALE, DataManager.TYPE.MASTER_CARD, DataManager.TYPE.MASTER_ITEM,
-			DataManager.TYPE.MASTER_LOST, DataManager.TYPE.MASTER_PLAYER, DataManager.TYPE.MASTER_TUTORIAL, DataManager.TYPE.MASTER_RANKING,
-		}.Select(t => new DataManager.PullParam { pullType = t }).ToArray());
-		frames(() => done != null);
-		Assert.True(done);
-		Assert.True(run(new NetworkApiAuthCreate()));
-		PlayerCharacter chara = (PlayerCharacter)mine.findDisabledCharacter();
-		chara.name = "chara1";
-		Assert.True(run(new NetworkApiCharacterAdd { character = chara }));
-		mine.setCurrentCharacterId(chara.characterId);
+		createAccount();
+		addCharacter();
 	}
 
 	// what the player does not hold is refused and changes nothing: a draw without its stones, a

@@ -8,97 +8,9 @@ using Xunit;
 // The program's own network code (the NetworkApi classes through NetworkProcessManager, crypt,
 // MessagePack and the game-common checks, the drivers) against the server's stand-in.
 [Collection("engine")]
-public class ServerTests : IDisposable
+public class ServerTests : ServerFixture
 {
-	readonly string _folder;
-	readonly List<ErrorManager.ERROR> _errors = new List<ErrorManager.ERROR>();
-
-	public ServerTests()
-	{
-		StandIn.reset();
-		SingletonBase<DataManager>.reset();
-		SingletonBase<ErrorManager>.reset();
-		SingletonBase<ServerSaveDataManager>.reset();
-		SingletonBaseWithGameObject<ResourceManager>.reset();
-		SingletonBaseWithGameObject<NetworkProcessManager>.reset();
-		SingletonBaseWithGameObject<MasterDataManager>.reset();
-		SingletonBaseWithGameObject<OverlayManager>.reset();
-		SingletonBaseWithGameObject<TimeManager>.reset();
-		_folder = Path.Combine(Path.GetTempPath(), "server-tests-" + Guid.NewGuid().ToString("N"));
-		StandIn.setDataFolder(_folder);
-		string url = GameServer.start();
-		NetworkConfig.URL_ROOT = url;
-		NetworkConfig.URL_BRIDGE_ROOT = url;
-		NetworkConfig.URL_CDN_ROOT = url;
-		SingletonBase<ErrorManager>.getInstance().init((error, option, close) => { _errors.Add(error); close(); });
-		SingletonBaseWithGameObject<ResourceManager>.getInstance();
-		SingletonBaseWithGameObject<NetworkProcessManager>.getInstance();
-		SingletonBase<DataManager>.getInstance();
-	}
-
-	public void Dispose()
-	{
-		GameServer.stop();
-		StandIn.reset();
-		try { Directory.Delete(_folder, true); } catch (IOException) { }
-	}
-
-	// adds the request and runs frames until it has succeeded (true) or failed (false)
-	static bool run(AbstractNetworkApi api)
-	{
-		bool? result = null;
-		api.successConnectCallback = (request, response) => result = true;
-		api.failConnectCallback = (request, response) => result = false;
-		api.addRequest();
-		return frames(() => result, api.GetType().Name);
-	}
-
-	static bool frames(Func<bool?> result, string what)
-	{
-		for (int frame = 0; frame < 3000 && result() == null; ++frame) {
-			StandIn.runFrame();
-			Thread.Sleep(2);
-		}
-		Assert.True(result().HasValue, "no answer from " + what);
-		return result().Value;
-	}
-
 	static Auth auth { get { return SingletonBase<DataManager>.getInstance().auth.get(); } }
-
-	// system/boot, auth/create_nativetoken, the bridge's native/session, the resource index and the
-	// masters from the download host (as TitleStartTask loads them), then auth/create
-	void createAccount()
-	{
-		Assert.True(run(new NetworkApiSystemBoot()));
-		Assert.True(run(new NetworkApiAuthCreateNativeToken()));
-		NetworkApiBridgeCreateNativeSession bridge = new NetworkApiBridgeCreateNativeSession();
-		bridge.uuid = Guid.NewGuid().ToString();
-		bridge.nativeToken = auth.nativeToken;
-		Assert.True(run(bridge));
-
-		SystemData system = SingletonBase<DataManager>.getInstance().system.getData();
-		bool? loaded = null;
-		SingletonBaseWithGameObject<ResourceManager>.getInstance().loadResInfo(system.svrResVer, system.svrResCrc, true, ok => loaded = ok);
-		Assert.True(frames(() => loaded, "the resource index"));
-		// the masters that a player's data is built from
-		pull(DataManager.TYPE.MASTER_AVATAR, DataManager.TYPE.MASTER_LOCALE, DataManager.TYPE.MASTER_CARD, DataManager.TYPE.MASTER_ITEM,
-			DataManager.TYPE.MASTER_LOST, DataManager.TYPE.MASTER_PLAYER, DataManager.TYPE.MASTER_TUTORIAL, DataManager.TYPE.MASTER_RANKING);
-
-		Assert.True(run(new NetworkApiAuthCreate()));
-	}
-
-	static void pull(params DataManager.TYPE[] types)
-	{
-		List<DataManager.PullParam> masters = new List<DataManager.PullParam>();
-		foreach (DataManager.TYPE type in types) {
-			DataManager.PullParam param = new DataManager.PullParam();
-			param.pullType = type;
-			masters.Add(param);
-		}
-		bool? pulled = null;
-		SingletonBase<DataManager>.getInstance().pull(ok => pulled = ok, null, masters.ToArray());
-		Assert.True(frames(() => pulled, "the masters"));
-	}
 
 	[Fact]
 	public void accountIsCreatedLoggedInAndItsDataFillsTheDrivers()
