@@ -179,13 +179,15 @@ public class TitleTests : IDisposable
 		Assert.NotEqual(code, SingletonBase<DataManager>.getInstance().auth.get().inviteCode);
 	}
 
-	// what WorldMap's entry does before its own jobs: the player saved on the device (the screen is
-	// the hub's; it stops before its save for a new player today)
-	static void saveAsWorldMapDoes()
+	// the tutorial's message on the first world map read: the world map then saves the player on
+	// the device
+	static void readTheWorldMapsMessage()
 	{
-		TaskQueue q = new TaskQueue();
-		q.add(new LocalSaveTask());
-		Play.until(() => { q.execute(); return q.isEmpty; });
+		Play.until(() => Play.find<TutorialMessageWindow>() != null);
+		Play.tap("TutorialMessageWindow.onClick");
+		// the file is made empty, then written over a few frames
+		Play.until(() => File.Exists(DataManager.saveDataPath) && new FileInfo(DataManager.saveDataPath).Length > 0);
+		Program.frames(10);
 	}
 
 	// the app started again on the same data folder: login, the data pull, the save, then the scene
@@ -197,7 +199,7 @@ public class TitleTests : IDisposable
 		agreeAndDownload();
 		skipInviteCode();
 		makeCharacter();
-		saveAsWorldMapDoes();
+		readTheWorldMapsMessage();
 
 		_scenes.Clear();
 		startAtTitle(_folder);
@@ -233,7 +235,7 @@ public class TitleTests : IDisposable
 		agreeAndDownload();
 		skipInviteCode();
 		makeCharacter();
-		saveAsWorldMapDoes();
+		readTheWorldMapsMessage();
 		DataManager dm = SingletonBase<DataManager>.getInstance();
 		// the backup that WorldMap sends after its save, and the register page that the info menu opens
 		dm.requestServerBackup(() => request(new NetworkApiAuthSaveDataBackup()));
