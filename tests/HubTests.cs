@@ -151,6 +151,8 @@ public class HubTests : IDisposable
 		Play.until(() => Play.scene() == "GameMain");
 		Assert.Contains("LoadingGameMain", _scenes);
 		Assert.Equal(1u, chara.dungeon.dungeonId);
+		// the archive lists it from now on
+		Assert.Equal(new List<uint> { 1 }, SingletonBase<DataManager>.getInstance().player.getMine().challengedDungeonIDList);
 	}
 
 	// the clan id: a host's invite code from its co-op entry; another device's player leaves it

@@ -340,8 +340,10 @@ public class SectionManager : SingletonBaseWithGameObject<SectionManager> {
 
 	// ゲームメインへの遷移準備(エントリー通信の前に呼ぶ)
 	// The move into a dungeon always goes with the capture fade; initEnabled false leaves the
-	// current setting. The scene and dungeon are those the move starts from.
+	// current setting. The scene is the one the move starts from; the dungeon is the player's
+	// challenged one from then on (LostArchive lists those).
 	public void initMoveToGameMain(GameSceneRoot scene, uint dungeonId, bool isContinue, bool initEnabled) {
+		SingletonBase<DataManager>.getInstance().player.getMine().addChallengedDungeonID(dungeonId);
 		if (!initEnabled) {
 			return;
 		}
