@@ -88,10 +88,12 @@ namespace UnityEngine
 				if (!b._destroyed && b._started && b.isActiveAndEnabled) send(b, "LateUpdate");
 			}
 			stepCoroutines(true);
-			foreach (Object o in _pendingDestroy.ToArray()) {
+			// what an OnDestroy destroys in turn goes at the next frame's end, not with this list
+			Object[] dying = _pendingDestroy.ToArray();
+			_pendingDestroy.Clear();
+			foreach (Object o in dying) {
 				destroyNow(o);
 			}
-			_pendingDestroy.Clear();
 			if (_pendingScene != null) {
 				string scene = _pendingScene;
 				_pendingScene = null;
