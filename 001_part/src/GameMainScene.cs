@@ -769,6 +769,9 @@ public class GameMainScene : GameSceneRoot
 		entryAllState( fsm );
 		_keepAliveTime = 0f;
 		cameraCtrl.isAllowedInput = true;
+		// the right lists show the missions and the players as they now stand, and the mission list opens
+		cockpitCtrl.addRightListUpdateTasks( _gameTaskQ );
+		cockpitCtrl.addSetEnableMissionListOpenTasks( _gameTaskQ );
 	}
 
 	/// <summary>

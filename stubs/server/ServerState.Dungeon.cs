@@ -263,6 +263,12 @@ public partial class ServerState
 		ch["reflectedActionLogIds"] = new List<object>();
 		clearTemps(ch);
 		enterFloor(ch, play, floorId);
+		// the dungeon's lost series (MasterDungeon seriesIds), which its information lists, are the player's to collect
+		foreach (string id in _master.find("Dungeon/MasterDungeon", "dungeonId", dungeonId.ToString())["seriesIds"].Split('$')) {
+			List<object> serieses = list(c.account.player, "serieses");
+			if (id == "0" || serieses.Cast<Dictionary<string, object>>().Any(e => num(e, "seriesId").ToString() == id)) continue;
+			serieses.Add(new Dictionary<string, object> { { "seriesId", uint.Parse(id) }, { "completed", false }, { "isCompleteViewed", false }, { "isNew", true } });
+		}
 		return sections(c, "player", "dungeon");
 	}
 
