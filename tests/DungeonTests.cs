@@ -289,6 +289,56 @@ public class DungeonPlayTests : IDisposable
 		Assert.Equal(new[] { "Entrance", "Title", "LoadingGameMain", "GameMain" }, _scenes);
 		Assert.Equal(1u, chara.dungeon.pointId);
 		Assert.Equal(1u, chara.playerDungeon.getHandCards(PossessionCard.TYPE.DECK, MasterCard.TYPE.MOVE)[0].data.m.cardId);
+		// the loading's tips window went with the loading
+		Assert.Null(Play.find<MessageWindow>());
+	}
+
+	// the move cards' list open, a shuffle asked and confirmed: card/shuffle sent, and once it is
+	// answered the hand is dealt again
+	[Fact]
+	public void theHandsMoveCardsAreShuffledAndDealtAgain()
+	{
+		enter();
+		tap("GameMainCockpitBottomLeftObject.onClickMoveCardButton");
+		Program.frames(30);
+		tap("GameMainCockpitBottomLeftObject.onClickShuffleButton");
+		until(() => Play.find<CommonDialogDoubleButton>() != null);
+		tap("CommonDialogDoubleButton.onClickRightButton");
+		until(() => !Play.find<GameMainScene>().isShuffleApiSuccess);
+		until(() => Play.find<GameMainScene>().isShuffleApiSuccess);
+		Assert.Contains(chara.playerDungeon.getHandCards(PossessionCard.TYPE.DECK, MasterCard.TYPE.MOVE), c => c != null);
+	}
+
+	// the dungeon's information (its lost series, which are the player's from the entry) and the
+	// character's debuffs, a row for each category
+	[Fact]
+	public void theDungeonsInformationAndTheCharactersDebuffsAreShown()
+	{
+		enter();
+		tap("CommonInfoButton.onClickInfoButton");
+		until(() => Play.find<CockpitInfoDialog>() != null);
+		tap("CockpitInfoDialog.onClickDungeonInfo");
+		until(() => Play.find<LostArchivePanelLostCell>() != null);
+		Assert.Null(Play.find<CommonDialogSingleButton>());
+		Assert.False(dm.player.getMine().getLostSeries(1).isCompleted);
+		tap("DungeonInformationDialog.onClickClose");
+		tap("CockpitInfoDialog.onClickClose");
+		until(() => Play.find<CockpitInfoDialog>() == null);
+
+		tap("StatusFrameController.onClickDebuff");
+		until(() => Play.find<ConditionDialog>() != null);
+		Program.frames(10);
+		Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<ConditionDialogSmallCatIconScrollObject>());
+	}
+
+	// at the player's turn the right list turns to the missions
+	[Fact]
+	public void theMissionListOpensAtThePlayersTurn()
+	{
+		enter();
+		Program.frames(10);
+		tap("CockpitRealPlayerListController.onClickMissionList");
+		until(() => Play.find<CockpitRealPlayerListController>().opened);
 	}
 
 	// the shuffle asked with no card list open does nothing; the move card walks to the treasure box,
