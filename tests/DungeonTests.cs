@@ -344,6 +344,26 @@ public class DungeonPlayTests : IDisposable
 		Assert.True(dm.player.getMine().playerTutorialState.isComplete(TutorialDef.ID.ENEMY_FIRST_APPEAR));
 	}
 
+	// the item that the steps after the tutorial add, used in the dungeon on the hp that they took:
+	// chosen in the item dialog, its use confirmed (item/use), the hp back and the item gone
+	[Fact]
+	public void anItemUsedInTheDungeonHealsTheCharacter()
+	{
+		dm.player.getMine().playerTutorialState.complete(dm.masterTutorial.getLastTutorialId());
+		request(new NetworkApiWorldMapEntry());
+		enter();
+		uint hp = chara.hp;
+		Assert.True(hp < chara.hpMax);
+		tap("CockpitBottomRightObject.onClickItemButton");
+		until(() => Play.find<FoundTreasureIcon>() != null);
+		tap("FoundTreasureIcon.onClick");
+		tap("ItemDialog.onClickUseButton");
+		until(() => Play.find<CommonDialogDoubleButton>() != null);
+		tap("CommonDialogDoubleButton.onClickRightButton");
+		until(() => chara.hp > hp);
+		Assert.False(dm.player.getMine().isExistItem(TutorialEventTask.ITEM_ID_NURSE_CALL));
+	}
+
 	// the hero dungeon, which the character watches as its audience: its opening words, the open
 	// question asked (its choices are the dialog's buttons, which the layouts cannot give yet), then
 	// the end of the viewing, to the world map, out of the dungeon
