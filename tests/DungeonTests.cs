@@ -314,6 +314,31 @@ public class DungeonPlayTests : IDisposable
 		Assert.False(chara.getPlayingDungeonFloor().getPoint(4).isExistsEvent);
 	}
 
+	// past the beaten enemy of point 4, a debuff trap (point 5, a weak trap) and then a buff area
+	// (point 6, the attributes' bonus): each reported (dungeon/event_condition), its condition on the
+	// character, the event used up
+	[Fact]
+	public void aDebuffTrapAndABuffAreaGiveTheirConditions()
+	{
+		NetworkApiDungeonEntry entry = new NetworkApiDungeonEntry();
+		entry.dungeonId = 1;
+		entry.floorId = 1;
+		entry.appearId = 1;
+		request(entry);
+		request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 4 } });
+		Enemy enemy = ((DungeonEventEnemy)chara.getPlayingDungeonFloor().getPoint(4).eve).enemy;
+		request(new NetworkApiDungeonKillEnemy(enemy.appearId, "[{\"logTypeName\":\"turnStart\",\"playerHp\":100}]"));
+		enter(1, 1);
+		move();
+		until(() => !chara.getPlayingDungeonFloor().getPoint(5).eve.isEnabled);
+		idle();
+		Assert.True(chara.isCondition(AbstractUnit.CONDITION.WEAK));
+		move();
+		until(() => !chara.getPlayingDungeonFloor().getPoint(6).eve.isEnabled);
+		idle();
+		Assert.True(chara.isCondition(AbstractUnit.CONDITION.BONUS_ATTR));
+	}
+
 	// the turn ended on the floor's goal asks whether to go on: no stays, yes takes the next floor
 	[Fact]
 	public void theGoalLeadsToTheNextFloor()
