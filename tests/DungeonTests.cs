@@ -339,6 +339,23 @@ public class DungeonPlayTests : IDisposable
 		Assert.True(chara.isCondition(AbstractUnit.CONDITION.BONUS_ATTR));
 	}
 
+	// the exit (point 7) taken: its question answered yes, the dungeon's result, escape; the world
+	// map again, out of the dungeon
+	[Fact]
+	public void theExitTakesTheCharacterOutOfTheDungeon()
+	{
+		enter(1, 6);
+		move();
+		until(() => Play.find<CommonDialogDoubleButton>() != null);
+		while (Play.scene() == "GameMain") {
+			if (Play.find<CommonDialogDoubleButton>() != null) tap("CommonDialogDoubleButton.onClickRightButton");
+			else if (Play.find<CommonDialogSingleButton>() != null) tap("CommonDialogSingleButton.onClick");
+			Program.frames(30);
+		}
+		until(() => Play.scene() == "WorldMap");
+		Assert.Equal(0u, chara.dungeon.dungeonId);
+	}
+
 	// the turn ended on the floor's goal asks whether to go on: no stays, yes takes the next floor
 	[Fact]
 	public void theGoalLeadsToTheNextFloor()
