@@ -370,6 +370,23 @@ public class DungeonPlayTests : IDisposable
 		Assert.Equal(1u, chara.dungeon.pointId);
 	}
 
+	// the last floor's goal (floor 2, point 3) reached: the dungeon cleared, finished with the found
+	// treasures; the world map again, out of the dungeon
+	[Fact]
+	public void theLastFloorsGoalFinishesTheDungeon()
+	{
+		enter(2, 2);
+		move();
+		until(() => Play.find<CommonDialogDoubleButton>() != null || Play.find<CommonDialogSingleButton>() != null);
+		while (Play.scene() == "GameMain") {
+			if (Play.find<CommonDialogDoubleButton>() != null) tap("CommonDialogDoubleButton.onClickRightButton");
+			else if (Play.find<CommonDialogSingleButton>() != null) tap("CommonDialogSingleButton.onClick");
+			Program.frames(30);
+		}
+		until(() => Play.scene() == "WorldMap");
+		Assert.Equal(0u, chara.dungeon.dungeonId);
+	}
+
 	// a player whose tutorial has ended (its last step done, which the next request reports): the
 	// dungeon's entry runs the steps after it, the item that the server adds (tutorial/up_tutorial)
 	// and the hp that a step takes (tutorial/sub_hp)
