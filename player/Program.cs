@@ -146,7 +146,9 @@ public static class Program
 
 	private static void show()
 	{
-		Console.WriteLine("scene " + _scene);
+		// the scene on top, also when a pushed scene (a battle) has gone back to the one below
+		SceneManager scenes = SingletonBaseWithGameObject<SceneManager>.getInstanceOrNull();
+		Console.WriteLine("scene " + (scenes != null && scenes.getCurSceneName() != "" ? scenes.getCurSceneName() : _scene));
 		foreach(GameObject o in active()) {
 			List<string> parts = new List<string>();
 			foreach(Component c in o.GetComponents<Component>()) {
