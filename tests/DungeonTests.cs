@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -167,32 +166,14 @@ public class DungeonPlayTests : IDisposable
 		until(() => Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle);
 	}
 
-	// What the battle cockpit's layout holds and data/layouts.txt cannot give yet: the battle hand's
-	// five card slots under the hand's object.
-	static void layout()
-	{
-		foreach (BattleHandCardController hand in UnityEngine.Object.FindObjectsOfType<BattleHandCardController>()) {
-			GameObject cards = (GameObject)typeof(AbstractHandCardController).GetField("_handCardObj", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hand);
-			if (cards == null || cards.transform.childCount > 0) continue;
-			for (int i = 0; i < 5; ++i) {
-				// a part of the layout: a placeholder as the engine stand-in makes them
-				GameObject slot = new GameObject("HandCard" + i);
-				typeof(GameObject).GetField("_placeholderDepth", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slot, 1);
-				slot.transform.SetParent(cards.transform, false);
-				slot.GetComponent(typeof(BattleHandCard));
-			}
-		}
-	}
-
-	// frames, the layout's parts kept in place, until done
+	// frames until done
 	static void until(Func<bool> done)
 	{
-		Play.until(() => { layout(); return done(); }, 20000);
+		Play.until(done, 20000);
 	}
 
 	static void tap(string target)
 	{
-		layout();
 		Play.tap(target);
 	}
 
