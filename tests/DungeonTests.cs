@@ -12,94 +12,21 @@ using Xunit;
 // whose points hold one event each as data/server lays them out (2 a treasure box, 4 an enemy,
 // 7 the exit, 8 the goal).
 [Collection("engine")]
-public class DungeonTests : IDisposable
+public class DungeonTests : ServerFixture
 {
-	readonly string _folder;
-	readonly List<ErrorManager.ERROR> _errors = new List<ErrorManager.ERROR>();
-
 	public DungeonTests()
 	{
-		StandIn.reset();
-		SingletonBase<DataManager>.reset();
-		SingletonBase<ErrorManager>.reset();
-		SingletonBase<ServerSaveDataManager>.reset();
-		SingletonBaseWithGameObject<ResourceManager>.reset();
-		SingletonBaseWithGameObject<NetworkProcessManager>.reset();
-		SingletonBaseWithGameObject<MasterDataManager>.reset();
-		SingletonBaseWithGameObject<OverlayManager>.reset();
-		SingletonBaseWithGameObject<TimeManager>.reset();
-		_folder = Path.Combine(Path.GetTempPath(), "dungeon-tests-" + Guid.NewGuid().ToString("N"));
-		StandIn.setDataFolder(_folder);
-		string url = GameServer.start();
-		NetworkConfig.URL_ROOT = url;
-		NetworkConfig.URL_BRIDGE_ROOT = url;
-		NetworkConfig.URL_CDN_ROOT = url;
-		SingletonBase<ErrorManager>.getInstance().init((error, option, close) => { _errors.Add(error); close(); });
-		SingletonBaseWithGameObject<ResourceManager>.getInstance();
-		SingletonBaseWithGameObject<NetworkProcessManager>.getInstance();
-		SingletonBase<DataManager>.getInstance();
 		enterDungeon();
 	}
 
-	public void Dispose()
-	{
-		GameServer.stop();
-		StandIn.reset();
-		try { Directory.Delete(_folder, true); } catch (IOException) { }
-	}
-
-	static DataManager dm { get { return SingletonBase<DataManager>.getInstance(); } }
 	static PlayerCharacter chara { get { return dm.player.getMine().getCurrentPlayerCharacter(); } }
 
-	static bool run(AbstractNetworkApi api)
-	{
-		bool? result = null;
-		api.successConnectCallback = (request, response) => result = true;
-		api.failConnectCallback = (request, response) => result = false;
-		api.addRequest();
-		for (int frame = 0; frame < 3000 && result == null; ++frame) {
-			StandIn.runFrame();
-			Thread.Sleep(2);
-		}
-		Assert.True(result.HasValue, "no answer from " + api.GetType().Name);
-		return result.Value;
-	}
-
 	// an account (the title's requests and the masters it loads), a character, dungeon 1's floor 1
-	void enterDungeon()
+	static void enterDungeon()
 	{
-		Assert.True(run(new NetworkApiSystemBoot()));
-		Assert.True(run(new NetworkApiAuthCreateNativeToken()));
-		NetworkApiBridgeCreateNativeSession bridge = new NetworkApiBridgeCreateNativeSession();
-		bridge.uuid = Guid.NewGuid().ToString();
-		bridge.nativeToken = dm.auth.get().nativeToken;
-		Assert.True(run(bridge));
-		bool? loaded = null;
-		SystemData system = dm.system.getData();
-		SingletonBaseWithGameObject<ResourceManager>.getInstance().loadResInfo(system.svrResVer, system.svrResCrc, true, ok => loaded = ok);
-		for (int frame = 0; frame < 3000 && loaded == null; ++frame) { StandIn.runFrame(); Thread.Sleep(2); }
-		List<DataManager.PullParam> masters = new List<DataManager.PullParam>();
-		foreach (DataManager.TYPE type in new[] {
-			DataManager.TYPE.MASTER_AVATAR, DataManager.TYPE.MASTER_LOCALE, DataManager.TYPE.MASTER_CARD, DataManager.TYPE.MASTER_ITEM,
-			DataManager.TYPE.MASTER_LOST, DataManager.TYPE.MASTER_PLAYER, DataManager.TYPE.MASTER_TUTORIAL, DataManager.TYPE.MASTER_RANKING,
-			DataManager.TYPE.MASTER_DUNGEON, DataManager.TYPE.MASTER_DUNGEON_EVENT, DataManager.TYPE.MASTER_TREASURE_BOX, DataManager.TYPE.MASTER_ENEMY,
-			DataManager.TYPE.MASTER_CONDITION, DataManager.TYPE.MASTER_CONDITION_SPEC, DataManager.TYPE.MASTER_QUESTION,
-		}) {
-			masters.Add(new DataManager.PullParam { pullType = type });
-		}
-		bool? pulled = null;
-		dm.pull(ok => pulled = ok, null, masters.ToArray());
-		for (int frame = 0; frame < 3000 && pulled == null; ++frame) { StandIn.runFrame(); Thread.Sleep(2); }
-		Assert.True(pulled == true);
-		Assert.True(run(new NetworkApiAuthCreate()));
-
-		Player mine = dm.player.getMine();
-		PlayerCharacter created = (PlayerCharacter)mine.findDisabledCharacter();
-		created.name = "chara1";
-		NetworkApiCharacterAdd add = new NetworkApiCharacterAdd();
-		add.character = created;
-		Assert.True(run(add));
-		mine.setCurrentCharacterId(created.characterId);
+		createAccount(DataManager.TYPE.MASTER_DUNGEON, DataManager.TYPE.MASTER_DUNGEON_EVENT, DataManager.TYPE.MASTER_TREASURE_BOX, DataManager.TYPE.MASTER_ENEMY,
+			DataManager.TYPE.MASTER_CONDITION, DataManager.TYPE.MASTER_CONDITION_SPEC, DataManager.TYPE.MASTER_QUESTION);
+		addCharacter();
 		NetworkApiDungeonEntry entry = new NetworkApiDungeonEntry();
 		entry.dungeonId = 1;
 		entry.floorId = 1;
@@ -289,6 +216,56 @@ public class DungeonPlayTests : IDisposable
 		Assert.Equal(new[] { "Entrance", "Title", "LoadingGameMain", "GameMain" }, _scenes);
 		Assert.Equal(1u, chara.dungeon.pointId);
 		Assert.Equal(1u, chara.playerDungeon.getHandCards(PossessionCard.TYPE.DECK, MasterCard.TYPE.MOVE)[0].data.m.cardId);
+		// the loading's tips window went with the loading
+		Assert.Null(Play.find<MessageWindow>());
+	}
+
+	// the move cards' list open, a shuffle asked and confirmed: card/shuffle sent, and once it is
+	// answered the hand is dealt again
+	[Fact]
+	public void theHandsMoveCardsAreShuffledAndDealtAgain()
+	{
+		enter();
+		tap("GameMainCockpitBottomLeftObject.onClickMoveCardButton");
+		Program.frames(30);
+		tap("GameMainCockpitBottomLeftObject.onClickShuffleButton");
+		until(() => Play.find<CommonDialogDoubleButton>() != null);
+		tap("CommonDialogDoubleButton.onClickRightButton");
+		until(() => !Play.find<GameMainScene>().isShuffleApiSuccess);
+		until(() => Play.find<GameMainScene>().isShuffleApiSuccess);
+		Assert.Contains(chara.playerDungeon.getHandCards(PossessionCard.TYPE.DECK, MasterCard.TYPE.MOVE), c => c != null);
+	}
+
+	// the dungeon's information (its lost series, which are the player's from the entry) and the
+	// character's debuffs, a row for each category
+	[Fact]
+	public void theDungeonsInformationAndTheCharactersDebuffsAreShown()
+	{
+		enter();
+		tap("CommonInfoButton.onClickInfoButton");
+		until(() => Play.find<CockpitInfoDialog>() != null);
+		tap("CockpitInfoDialog.onClickDungeonInfo");
+		until(() => Play.find<LostArchivePanelLostCell>() != null);
+		Assert.Null(Play.find<CommonDialogSingleButton>());
+		Assert.False(dm.player.getMine().getLostSeries(1).isCompleted);
+		tap("DungeonInformationDialog.onClickClose");
+		tap("CockpitInfoDialog.onClickClose");
+		until(() => Play.find<CockpitInfoDialog>() == null);
+
+		tap("StatusFrameController.onClickDebuff");
+		until(() => Play.find<ConditionDialog>() != null);
+		Program.frames(10);
+		Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<ConditionDialogSmallCatIconScrollObject>());
+	}
+
+	// at the player's turn the right list turns to the missions
+	[Fact]
+	public void theMissionListOpensAtThePlayersTurn()
+	{
+		enter();
+		Program.frames(10);
+		tap("CockpitRealPlayerListController.onClickMissionList");
+		until(() => Play.find<CockpitRealPlayerListController>().opened);
 	}
 
 	// the shuffle asked with no card list open does nothing; the move card walks to the treasure box,
@@ -337,6 +314,48 @@ public class DungeonPlayTests : IDisposable
 		Assert.False(chara.getPlayingDungeonFloor().getPoint(4).isExistsEvent);
 	}
 
+	// past the beaten enemy of point 4, a debuff trap (point 5, a weak trap) and then a buff area
+	// (point 6, the attributes' bonus): each reported (dungeon/event_condition), its condition on the
+	// character, the event used up
+	[Fact]
+	public void aDebuffTrapAndABuffAreaGiveTheirConditions()
+	{
+		NetworkApiDungeonEntry entry = new NetworkApiDungeonEntry();
+		entry.dungeonId = 1;
+		entry.floorId = 1;
+		entry.appearId = 1;
+		request(entry);
+		request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 4 } });
+		Enemy enemy = ((DungeonEventEnemy)chara.getPlayingDungeonFloor().getPoint(4).eve).enemy;
+		request(new NetworkApiDungeonKillEnemy(enemy.appearId, "[{\"logTypeName\":\"turnStart\",\"playerHp\":100}]"));
+		enter(1, 1);
+		move();
+		until(() => !chara.getPlayingDungeonFloor().getPoint(5).eve.isEnabled);
+		idle();
+		Assert.True(chara.isCondition(AbstractUnit.CONDITION.WEAK));
+		move();
+		until(() => !chara.getPlayingDungeonFloor().getPoint(6).eve.isEnabled);
+		idle();
+		Assert.True(chara.isCondition(AbstractUnit.CONDITION.BONUS_ATTR));
+	}
+
+	// the exit (point 7) taken: its question answered yes, the dungeon's result, escape; the world
+	// map again, out of the dungeon
+	[Fact]
+	public void theExitTakesTheCharacterOutOfTheDungeon()
+	{
+		enter(1, 6);
+		move();
+		until(() => Play.find<CommonDialogDoubleButton>() != null);
+		while (Play.scene() == "GameMain") {
+			if (Play.find<CommonDialogDoubleButton>() != null) tap("CommonDialogDoubleButton.onClickRightButton");
+			else if (Play.find<CommonDialogSingleButton>() != null) tap("CommonDialogSingleButton.onClick");
+			Program.frames(30);
+		}
+		until(() => Play.scene() == "WorldMap");
+		Assert.Equal(0u, chara.dungeon.dungeonId);
+	}
+
 	// the turn ended on the floor's goal asks whether to go on: no stays, yes takes the next floor
 	[Fact]
 	public void theGoalLeadsToTheNextFloor()
@@ -349,6 +368,23 @@ public class DungeonPlayTests : IDisposable
 		idle();
 		Assert.Equal(2u, chara.dungeon.floorId);
 		Assert.Equal(1u, chara.dungeon.pointId);
+	}
+
+	// the last floor's goal (floor 2, point 3) reached: the dungeon cleared, finished with the found
+	// treasures; the world map again, out of the dungeon
+	[Fact]
+	public void theLastFloorsGoalFinishesTheDungeon()
+	{
+		enter(2, 2);
+		move();
+		until(() => Play.find<CommonDialogDoubleButton>() != null || Play.find<CommonDialogSingleButton>() != null);
+		while (Play.scene() == "GameMain") {
+			if (Play.find<CommonDialogDoubleButton>() != null) tap("CommonDialogDoubleButton.onClickRightButton");
+			else if (Play.find<CommonDialogSingleButton>() != null) tap("CommonDialogSingleButton.onClick");
+			Program.frames(30);
+		}
+		until(() => Play.scene() == "WorldMap");
+		Assert.Equal(0u, chara.dungeon.dungeonId);
 	}
 
 	// a player whose tutorial has ended (its last step done, which the next request reports): the
@@ -365,6 +401,26 @@ public class DungeonPlayTests : IDisposable
 		Assert.Equal(hp - 10, chara.hp);
 		Assert.True(dm.player.getMine().isExistItem(TutorialEventTask.ITEM_ID_NURSE_CALL));
 		Assert.True(dm.player.getMine().playerTutorialState.isComplete(TutorialDef.ID.ENEMY_FIRST_APPEAR));
+	}
+
+	// the item that the steps after the tutorial add, used in the dungeon on the hp that they took:
+	// chosen in the item dialog, its use confirmed (item/use), the hp back and the item gone
+	[Fact]
+	public void anItemUsedInTheDungeonHealsTheCharacter()
+	{
+		dm.player.getMine().playerTutorialState.complete(dm.masterTutorial.getLastTutorialId());
+		request(new NetworkApiWorldMapEntry());
+		enter();
+		uint hp = chara.hp;
+		Assert.True(hp < chara.hpMax);
+		tap("CockpitBottomRightObject.onClickItemButton");
+		until(() => Play.find<FoundTreasureIcon>() != null);
+		tap("FoundTreasureIcon.onClick");
+		tap("ItemDialog.onClickUseButton");
+		until(() => Play.find<CommonDialogDoubleButton>() != null);
+		tap("CommonDialogDoubleButton.onClickRightButton");
+		until(() => chara.hp > hp);
+		Assert.False(dm.player.getMine().isExistItem(TutorialEventTask.ITEM_ID_NURSE_CALL));
 	}
 
 	// the hero dungeon, which the character watches as its audience: its opening words, the open

@@ -151,6 +151,8 @@ public class HubTests : IDisposable
 		Play.until(() => Play.scene() == "GameMain");
 		Assert.Contains("LoadingGameMain", _scenes);
 		Assert.Equal(1u, chara.dungeon.dungeonId);
+		// the archive lists it from now on
+		Assert.Equal(new List<uint> { 1 }, SingletonBase<DataManager>.getInstance().player.getMine().challengedDungeonIDList);
 	}
 
 	// the clan id: a host's invite code from its co-op entry; another device's player leaves it
@@ -218,6 +220,79 @@ public class HubTests : IDisposable
 		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
 	}
 
+	// friends and rivals in the base: two more players made on the same server, and the step done
+	// that lets the base place them (TutorialDef.ID._ST_137, which the first dungeon's clear and
+	// the archive complete); the character next below in the ranking stands as a rival with its
+	// ranks, the other passes by with its player's detail
+	[Fact]
+	public void theBaseShowsARivalAndAPasserWithTheirDetails()
+	{
+		if (_made == null) _made = makePlayer();
+		string state = File.ReadAllText(Path.Combine(_made, "server", "state.json"));
+		foreach (string name in new[] { "Guest", "Passer" }) {
+			string other = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(other, "server"));
+			File.WriteAllText(Path.Combine(other, "server", "state.json"), state);
+			Play.start(other);
+			firstUse(name);
+			GameServer.stop();
+			state = File.ReadAllText(Path.Combine(other, "server", "state.json"));
+			Play.stop(other);
+		}
+		startOnWorldMap(folder => File.WriteAllText(Path.Combine(folder, "server", "state.json"), state));
+		dm.player.getMine().playerTutorialState.complete(TutorialDef.ID._ST_137);
+		toTheBase();
+		play("tap Player_Guest", "wait 60");
+		Assert.NotNull(Play.find<RivalDetailDialog>());
+		Assert.Equal("Guest", label("_charaName"));
+		play("tap RivalDetailDialog.onClickClose", "wait 30", "tap Player_Passer", "wait 60");
+		Assert.Equal("Passer", label("_playerName"));
+	}
+
+	// the base's buttons to each screen that it moves to, and each screen's way back, once the
+	// tutorial has ended (its last steps: DeckEdit and its way back, the ranking board's note, the
+	// world map) and the steps after it are read
+	[Fact]
+	public void theBasesButtonsMoveToEachScreenAndBack()
+	{
+		startOnWorldMap();
+		toTheBase();
+		play("tap RankersUnionBaseUIBottomLeftObjects.onClickDeckEdit");
+		Play.until(() => Play.scene() == "DeckEdit" && idle);
+		readTutorialMessage();
+		Action back = () => {
+			Play.until(() => Play.scene() == "RankersUnionBase" && idle && Play.find<RankersUnionBaseUIBottomLeftObjects>() != null);
+			play("wait 200");
+			// an ex-ranker's tip, where the base shows one
+			if (Play.find<TutorialMessageWindow>() != null) play("tap TutorialMessageWindow.onClick", "wait 30");
+		};
+		play("wait 30", "tap DeckEditUITopRightObject.onClickBack");
+		back();
+		play("tap RankersUnionBaseUI.onClickRankingBoard", "wait 30", "tap CommonDialogSingleButton.onClick", "wait 30", "tap RankersUnionBaseScene.onClickWorldMap");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+		play("wait 60");
+		toTheBase();
+		readTutorialMessage();
+		play("wait 30");
+		foreach (string[] way in new[] {
+			new[] { "onClickMyRoom", "onClickClassChange", "Avatar", "AvatarUITopCenterObject.onClickBack" },
+			new[] { "onClickMyRoom", "onClickBinder", "Binder", "BinderUIBackButton.onClickBackButton" },
+			new[] { "onClickShop", "onClickGacha", "Gacha", "GachaUITopRightObject.onClickBack" },
+			new[] { "onClickArchive", "onClickSeries", "LostArchive", "LostArchiveUITopObject.onClickBack" },
+			new[] { "onClickOther", "onClickStaffRoll", "StaffRoll", "StaffRollUITopRightObject.onClickMoveToRankersUnionBase" },
+		}) {
+			play("tap RankersUnionBaseUIBottomLeftObjects." + way[0], "wait 10", "tap RankersUnionBaseUIBottomLeftObjects." + way[1]);
+			Play.until(() => Play.scene() == way[2] && idle);
+			play("wait 60", "tap " + way[3]);
+			back();
+		}
+		play("tap RankersUnionBaseUI.onClickRankingBoard");
+		Play.until(() => Play.scene() == "RankingBoard" && idle);
+		play("wait 60", "tap RankingBoardUIBackButton.onClickBackButton");
+		back();
+		Assert.Equal(9, _scenes.Count(s => s == "RankersUnionBase"));
+	}
+
 	// the news: the list of the three in their period, a news' detail read (news/get_detail)
 	[Fact]
 	public void theNewsListAndANewsDetail()
@@ -240,7 +315,7 @@ public class HubTests : IDisposable
 	}
 
 	// the info hub: its buttons and what each opens (the current ranking, help's pages, the friend
-	// invite code, the stones' breakdown, the rights' page and the contact page); the dungeon's and
+	// invite code and its copy, the stones' breakdown, the rights' page and the contact page); the dungeon's and
 	// the prize's buttons stay off in the base
 	[Fact]
 	public void theInfoHubsButtonsOpenTheirDialogsAndPages()
@@ -260,6 +335,8 @@ public class HubTests : IDisposable
 		Assert.True(shows("_label", "help2 after the image"));
 		play("tap HelpDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickInvitationCode", "wait 60");
 		Assert.Equal(dm.auth.get().inviteCode, label("_inviteCode"));
+		play("tap AccountInviteCodeConfirmDialog.onClickCopy");
+		Assert.Equal(dm.auth.get().inviteCode, SingletonBase<ClipBoardManager>.getInstance().getText());
 		play("tap AccountInviteCodeConfirmDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickStoneBreakdown", "wait 60");
 		Assert.Equal("0", label("_totalCount"));
 		play("tap BillingStoneConfirmDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickRightNotation", "wait 60");
@@ -350,6 +427,24 @@ public class HubTests : IDisposable
 		Assert.Equal(5u, mine.getItem(1).count);
 		play("tap ShopDialog.onClickBillingShop", "wait 60");
 		Assert.Equal("TITLE_TITLE_BILLING_UNAVAILABLE", label("_labelTitle"));
+	}
+
+	// a new character's slot bought with stones: the pack that holds the item for it is sold once
+	// the first dungeon is cleared (TutorialDef.ID.NEXT_DUNGEON, which its clear completes); bought,
+	// it leads to CharaMake, where the new character is made with the item
+	[Fact]
+	public void aCharactersSlotBoughtWithStonesLeadsToCharaMake()
+	{
+		withTheGifts();
+		dm.player.getMine().playerTutorialState.complete(TutorialDef.ID.NEXT_DUNGEON);
+		play("tap RankersUnionBaseUIBottomLeftObjects.onClickShop", "wait 30", "tap RankersUnionBaseUIBottomLeftObjects.onClickNonBillingShop", "wait 90",
+			"tap ShopNonBillingCategoryCell.onClick", "wait 60", "tap ShopNonBillingCell.onClickBuy 1", "wait 60");
+		Assert.True(shows("_desc", "itemPack2"));
+		play("tap ShopBuyNonBillingDialog.onClickBuyWithStone", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60", "tap CommonDialogSingleButton.onClick");
+		Play.until(() => Play.scene() == "CharaMake" && idle && Play.find<CharaMakeUICenterObject>() != null);
+		Assert.Equal(0u, dm.player.getMine().getStone());
+		play("wait 30", "type _inputCharaName Second", "tap CharaMakeUICenterObject.onClickDecide", "wait 30", "tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => dm.player.getMine().getEnableCharaCount() == 2u);
 	}
 
 	// the settings: the music's volume set where the slider is pressed, saved to the device, and
