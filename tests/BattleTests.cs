@@ -61,7 +61,7 @@ public class BattleTests : IDisposable
 		Program.frames(30);
 		Play.tap("HandCard.onClick");
 		Play.until(() => Play.find<CockpitIconSelectPoint>() != null);
-		Play.tap("CockpitIconSelectPoint.onClick");
+		Play.tap("CockpitIconSelectPoint.onClick 1");
 		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
 		Play.tap("CommonDialogDoubleButton.onClickRightButton");
 		Play.until(() => Play.find<BattleScene>() != null && Play.find<BattleScene>().isIdle, 20000);
