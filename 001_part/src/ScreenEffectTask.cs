@@ -26,10 +26,8 @@ public class ScreenEffectTask : OneShotEffectTask {
 		EffectManager em = EffectManager.instance;
 		if (em != null)
 		{
-			em.emitScreen(_type, _effPath, _parent, _preEmit, onFinished, _delay);
-			// The flag is cleared after emitting; a completion fired during the emit call itself
-			// would be lost.
 			_effEnd = false;
+			em.emitScreen(_type, _effPath, _parent, _preEmit, onFinished, _delay);
 		}
 	}
 
