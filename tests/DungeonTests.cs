@@ -166,10 +166,13 @@ public class DungeonPlayTests : IDisposable
 		until(() => Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle);
 	}
 
-	// frames until done
+	// frames until done; the dungeon's mission, whose start opens at a turn's start, closed as the player closes it
 	static void until(Func<bool> done)
 	{
-		Play.until(done, 20000);
+		Play.until(() => {
+			if (Play.find<MissionDialog>() != null) Play.tap("MissionDialog.onClickClose");
+			return done();
+		}, 20000);
 	}
 
 	static void tap(string target)
@@ -239,7 +242,8 @@ public class DungeonPlayTests : IDisposable
 		Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<ConditionDialogSmallCatIconScrollObject>());
 	}
 
-	// at the player's turn the right list turns to the missions
+	// at the player's turn the right list turns to the missions: the dungeon's mission (from the
+	// server's dungeon section) with its sub-mission
 	[Fact]
 	public void theMissionListOpensAtThePlayersTurn()
 	{
@@ -247,6 +251,8 @@ public class DungeonPlayTests : IDisposable
 		Program.frames(10);
 		tap("CockpitRealPlayerListController.onClickMissionList");
 		until(() => Play.find<CockpitRealPlayerListController>().opened);
+		until(() => Play.find<MissionDataCell>() != null);
+		Assert.Equal(1u, chara.getPlayingDungeon().getCurrentMission().m.missionId);
 	}
 
 	// the shuffle asked with no card list open does nothing; the move card walks to the treasure box,

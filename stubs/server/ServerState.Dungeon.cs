@@ -710,6 +710,7 @@ public partial class ServerState
 			Dictionary<string, object> d = new Dictionary<string, object> {
 				{ "dungeonId", dungeonId }, { "appearId", APPEAR_ID }, { "noticeTime", periodStart.ToString(TIME_FORMAT) },
 				{ "startTime", periodStart.ToString(TIME_FORMAT) }, { "closeTime", periodEnd.ToString(TIME_FORMAT) }, { "floors", floors }, { "groups", groups },
+				{ "missions", missionSection(dungeonId) },
 			};
 			if (heroDungeon(dungeonId) != null) d["hero"] = heroSection(dungeonId);
 			dungeons.Add(d);
