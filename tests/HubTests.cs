@@ -97,6 +97,9 @@ public class HubTests : IDisposable
 		play("wait 30", "tap RankingResultDialog.onClickClose");
 		Play.until(() => label("_labelContent") == "RANKING_RANK_RESULT_DETAIL");
 		play("tap CommonDialogSingleButton.onClick", "wait 60");
+		// the hero dungeon's notice to its audience, once
+		Play.until(() => label("_labelContent") == "HERO_NOTICE_DIALOG_MSG_AUDIENCE");
+		play("tap CommonDialogSingleButton.onClick", "wait 60");
 		GameServer.stop();
 		StandIn.reset();
 		return folder;
@@ -176,6 +179,9 @@ public class HubTests : IDisposable
 		// the second device's first use, to the world map
 		Play.start(_folder);
 		firstUse("Guest");
+		Play.until(() => label("_labelContent") == "HERO_NOTICE_DIALOG_MSG_AUDIENCE");
+		play("tap CommonDialogSingleButton.onClick");
+		Play.until(() => !Play.find<WorldMapUI>().hasTasks);
 
 		play("wait 60", "tap WorldMapUITopRightObject.onClickInputClanId", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60",
 			"tap InputDialog.onClickDecide", "wait 60");

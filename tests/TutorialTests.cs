@@ -78,6 +78,10 @@ public class TutorialTests : IDisposable
 		read("tutorial2");
 		Play.until(() => Play.find<RankingResultCutIn>() != null);
 		tap("RankingResultCutIn.onClick", "RankingResultDialog.onClickClose", "CommonDialogSingleButton.onClick");
+		// the hero dungeon's notice to its audience
+		Play.until(() => label("_labelContent") == "HERO_NOTICE_DIALOG_MSG_AUDIENCE");
+		tap("CommonDialogSingleButton.onClick");
+		Play.until(() => !Play.find<WorldMapUI>().hasTasks);
 	}
 
 	// the world map with its dungeons, its tasks done

@@ -764,13 +764,6 @@ public partial class ServerState
 		return entered;
 	}
 
-	// a hero dungeon is the character's to see once it has come to it (an event that names no one
-	// is shown to no one beforehand)
-	bool heroDungeonKnown(Dictionary<string, object> ch, uint dungeonId)
-	{
-		return heroDungeon(dungeonId) == null || list(ch, "dungeons").Cast<Dictionary<string, object>>().Any(d => num(d, "dungeonId") == dungeonId);
-	}
-
 	static List<uint> choices(Dictionary<string, string> question)
 	{
 		return question["choices"].Split(new[] { '$' }, StringSplitOptions.RemoveEmptyEntries).Select(uint.Parse).ToList();

@@ -481,7 +481,7 @@ public partial class ServerState
 	{
 		foreach (Dictionary<string, string> m in _master.rows("Dungeon/MasterDungeon")) {
 			uint dungeonId = ServerMaster.toUint(m, "dungeonId");
-			if (dungeonId == 0 || !heroDungeonKnown(ch, dungeonId)) continue;
+			if (dungeonId == 0) continue;
 			bool open = _master.rows("Dungeon/MasterDungeonRequire").Where(q => ServerMaster.toUint(q, "dungeon_id") == dungeonId && ServerMaster.toUint(q, "require_type") == REQUIRE_LEVEL)
 				.All(q => ServerMaster.toUint(q, "require_param0") <= num(ch, "level"));
 			Dictionary<string, object> d = characterDungeon(ch, dungeonId, APPEAR_ID);
