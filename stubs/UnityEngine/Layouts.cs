@@ -172,7 +172,7 @@ namespace UnityEngine
 		}
 
 		// a number, an enum's member or a word; a component on the object or above it; or the list of
-		// create params (or components) for the parts
+		// create params (or components) for the parts, in an array or a list
 		static object layoutValue(Type type, string[] entry, GameObject holder, Component owner) {
 			if (type.IsEnum) return Enum.Parse(type, entry[1]);
 			if (type.IsPrimitive || type == typeof(string)) return Convert.ChangeType(entry[1], type, System.Globalization.CultureInfo.InvariantCulture);
@@ -181,6 +181,7 @@ namespace UnityEngine
 				return new Vector3(v[0], v[1], v[2]);
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type)) return layoutAsset(type, entry[1]);
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type, layoutValue(type.GetGenericArguments()[0].MakeArrayType(), entry, holder, owner));
 			if (!type.IsArray) {
 				Type t = layoutType(entry[1]);
 				for (Transform p = holder._transform; p != null && t != null; p = p._parent) {
