@@ -8,53 +8,16 @@ using Xunit;
 // server's stand-in (as the title's start and CharaMake leave it), dungeon 1 left open on its
 // floor 2 (the strong enemy on point 2), entered again as the title enters it, and the player's taps.
 [Collection("engine")]
-public class BattleTests : IDisposable
+public class BattleTests : NewCharacterFixture
 {
-	readonly string _folder;
-	readonly List<string> _scenes = new List<string>();
-
-	public BattleTests()
-	{
-		_folder = Play.start(null, _scenes.Add);
-		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle());
-		TaskQueue q = new TaskQueue();
-		bool started = false;
-		dm.uuid.uuid.generateGuid();
-		q.add(new TitleStartTask(null, () => started = true, TitleStartTask.MODE.MINIMUM));
-		Play.until(() => { q.execute(); return started; }, 20000);
-		request(new NetworkApiAuthCreate());
-		Player mine = dm.player.getMine();
-		PlayerCharacter created = (PlayerCharacter)mine.findDisabledCharacter();
-		created.name = "chara1";
-		request(new NetworkApiCharacterAdd() { character = created });
-		mine.setCurrentCharacterId(created.characterId);
-	}
-
-	public void Dispose()
-	{
-		Play.stop(_folder);
-	}
-
-	static DataManager dm { get { return SingletonBase<DataManager>.getInstance(); } }
-	static PlayerCharacter chara { get { return dm.player.getMine().getCurrentPlayerCharacter(); } }
-
-	static void request(AbstractNetworkApi api)
-	{
-		bool done = false;
-		api.successConnectCallback = (req, res) => done = true;
-		api.failConnectCallback = (req, res) => Assert.Fail(api.GetType().Name + " failed");
-		api.addRequest();
-		Play.until(() => done);
-	}
-
 	// beaten by the strong enemy, the player gives up instead of continuing: the battle is given up
 	// (dungeon/give_up_battle), and the character is out of the dungeon, on the world map
 	[Fact]
 	public void aBeatenPlayerGivesUpToTheWorldMap()
 	{
-		request(new NetworkApiDungeonEntry() { dungeonId = 1, floorId = 1, appearId = 1 });
-		request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 8 } });
-		request(new NetworkApiDungeonEntryNextFloor());
+		Play.request(new NetworkApiDungeonEntry() { dungeonId = 1, floorId = 1, appearId = 1 });
+		Play.request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 8 } });
+		Play.request(new NetworkApiDungeonEntryNextFloor());
 		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, 2, 1);
 		Play.until(() => Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle, 20000);
 

@@ -99,47 +99,8 @@ public class DungeonTests : ServerFixture
 // server's stand-in (as the title's start and CharaMake leave it), then the move into dungeon 1 that
 // the title makes for a player in a dungeon, and the player's taps on the dungeon's screens.
 [Collection("engine")]
-public class DungeonPlayTests : IDisposable
+public class DungeonPlayTests : NewCharacterFixture
 {
-	readonly string _folder;
-	readonly List<string> _scenes = new List<string>();
-
-	public DungeonPlayTests()
-	{
-		_folder = Play.start(null, _scenes.Add);
-		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle());
-		TaskQueue q = new TaskQueue();
-		bool started = false;
-		dm.uuid.uuid.generateGuid();
-		q.add(new TitleStartTask(null, () => started = true, TitleStartTask.MODE.MINIMUM));
-		Play.until(() => { q.execute(); return started; }, 20000);
-		request(new NetworkApiAuthCreate());
-		Player mine = dm.player.getMine();
-		PlayerCharacter created = (PlayerCharacter)mine.findDisabledCharacter();
-		created.name = "chara1";
-		NetworkApiCharacterAdd add = new NetworkApiCharacterAdd();
-		add.character = created;
-		request(add);
-		mine.setCurrentCharacterId(created.characterId);
-	}
-
-	public void Dispose()
-	{
-		Play.stop(_folder);
-	}
-
-	static DataManager dm { get { return SingletonBase<DataManager>.getInstance(); } }
-	static PlayerCharacter chara { get { return dm.player.getMine().getCurrentPlayerCharacter(); } }
-
-	static void request(AbstractNetworkApi api)
-	{
-		bool done = false;
-		api.successConnectCallback = (req, res) => done = true;
-		api.failConnectCallback = (req, res) => Assert.Fail(api.GetType().Name + " failed");
-		api.addRequest();
-		Play.until(() => done);
-	}
-
 	// dungeon 1 left open on the floor and at the point given (the requests of the moves before),
 	// then entered again as the title enters it, up to the player's first turn
 	void enter(uint floorId = 1, uint pointId = 1)
@@ -149,12 +110,12 @@ public class DungeonPlayTests : IDisposable
 			entry.dungeonId = 1;
 			entry.floorId = 1;
 			entry.appearId = 1;
-			request(entry);
+			Play.request(entry);
 			if (floorId == 2) {
-				request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 8 } });
-				request(new NetworkApiDungeonEntryNextFloor());
+				Play.request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 8 } });
+				Play.request(new NetworkApiDungeonEntryNextFloor());
 			}
-			request(new NetworkApiDungeonMove() { pointIds = new List<uint> { pointId } });
+			Play.request(new NetworkApiDungeonMove() { pointIds = new List<uint> { pointId } });
 		}
 		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, floorId, 1);
 		idle();
@@ -311,10 +272,10 @@ public class DungeonPlayTests : IDisposable
 		entry.dungeonId = 1;
 		entry.floorId = 1;
 		entry.appearId = 1;
-		request(entry);
-		request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 4 } });
+		Play.request(entry);
+		Play.request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 4 } });
 		Enemy enemy = ((DungeonEventEnemy)chara.getPlayingDungeonFloor().getPoint(4).eve).enemy;
-		request(new NetworkApiDungeonKillEnemy(enemy.appearId, "[{\"logTypeName\":\"turnStart\",\"playerHp\":100}]"));
+		Play.request(new NetworkApiDungeonKillEnemy(enemy.appearId, "[{\"logTypeName\":\"turnStart\",\"playerHp\":100}]"));
 		enter(1, 1);
 		move();
 		until(() => !chara.getPlayingDungeonFloor().getPoint(5).eve.isEnabled);
@@ -328,12 +289,9 @@ public class DungeonPlayTests : IDisposable
 
 	// the exit (point 7) taken: its question answered yes, the dungeon's result, escape; the world
 	// map again, out of the dungeon
-	[Fact]
-	public void theExitTakesTheCharacterOutOfTheDungeon()
+	// each dialog agreed to until the dungeon is left for the world map, out of the dungeon
+	void leaveToTheWorldMap()
 	{
-		enter(1, 6);
-		move();
-		until(() => Play.find<CommonDialogDoubleButton>() != null);
 		while (Play.scene() == "GameMain") {
 			if (Play.find<CommonDialogDoubleButton>() != null) tap("CommonDialogDoubleButton.onClickRightButton");
 			else if (Play.find<CommonDialogSingleButton>() != null) tap("CommonDialogSingleButton.onClick");
@@ -341,6 +299,15 @@ public class DungeonPlayTests : IDisposable
 		}
 		until(() => Play.scene() == "WorldMap");
 		Assert.Equal(0u, chara.dungeon.dungeonId);
+	}
+
+	[Fact]
+	public void theExitTakesTheCharacterOutOfTheDungeon()
+	{
+		enter(1, 6);
+		move();
+		until(() => Play.find<CommonDialogDoubleButton>() != null);
+		leaveToTheWorldMap();
 	}
 
 	// the turn ended on the floor's goal asks whether to go on: no stays, yes takes the next floor
@@ -365,13 +332,7 @@ public class DungeonPlayTests : IDisposable
 		enter(2, 2);
 		move();
 		until(() => Play.find<CommonDialogDoubleButton>() != null || Play.find<CommonDialogSingleButton>() != null);
-		while (Play.scene() == "GameMain") {
-			if (Play.find<CommonDialogDoubleButton>() != null) tap("CommonDialogDoubleButton.onClickRightButton");
-			else if (Play.find<CommonDialogSingleButton>() != null) tap("CommonDialogSingleButton.onClick");
-			Program.frames(30);
-		}
-		until(() => Play.scene() == "WorldMap");
-		Assert.Equal(0u, chara.dungeon.dungeonId);
+		leaveToTheWorldMap();
 	}
 
 	// a player whose tutorial has ended (its last step done, which the next request reports): the
@@ -381,7 +342,7 @@ public class DungeonPlayTests : IDisposable
 	public void theDungeonsEntryRunsTheStepsAfterTheTutorial()
 	{
 		dm.player.getMine().playerTutorialState.complete(dm.masterTutorial.getLastTutorialId());
-		request(new NetworkApiWorldMapEntry());
+		Play.request(new NetworkApiWorldMapEntry());
 		Assert.True(dm.player.getMine().playerTutorialState.isTutorialEnd);
 		uint hp = chara.hp;
 		enter();
@@ -396,7 +357,7 @@ public class DungeonPlayTests : IDisposable
 	public void anItemUsedInTheDungeonHealsTheCharacter()
 	{
 		dm.player.getMine().playerTutorialState.complete(dm.masterTutorial.getLastTutorialId());
-		request(new NetworkApiWorldMapEntry());
+		Play.request(new NetworkApiWorldMapEntry());
 		enter();
 		uint hp = chara.hp;
 		Assert.True(hp < chara.hpMax);

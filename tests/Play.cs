@@ -66,4 +66,55 @@ public static class Play
 	{
 		return SingletonBaseWithGameObject<SceneManager>.getInstance().getCurSceneName();
 	}
+
+	// a request of the game's, run until answered (a failure fails the test)
+	public static void request(AbstractNetworkApi api)
+	{
+		bool done = false;
+		api.successConnectCallback = (req, res) => done = true;
+		api.failConnectCallback = (req, res) => Assert.Fail(api.GetType().Name + " failed");
+		api.addRequest();
+		until(() => done);
+	}
+
+	// on the idle Title: an account with its first character "chara1", as the Title's start
+	// (TitleStartTask) and CharaMake leave them
+	public static void newCharacter()
+	{
+		until(() => find<TitleScene>() != null && find<TitleScene>().isIdle());
+		DataManager dm = SingletonBase<DataManager>.getInstance();
+		TaskQueue q = new TaskQueue();
+		bool started = false;
+		dm.uuid.uuid.generateGuid();
+		q.add(new TitleStartTask(null, () => started = true, TitleStartTask.MODE.MINIMUM));
+		until(() => { q.execute(); return started; }, 20000);
+		request(new NetworkApiAuthCreate());
+		Player mine = dm.player.getMine();
+		PlayerCharacter created = (PlayerCharacter)mine.findDisabledCharacter();
+		created.name = "chara1";
+		request(new NetworkApiCharacterAdd() { character = created });
+		mine.setCurrentCharacterId(created.characterId);
+	}
+}
+
+// A test from Entrance whose player has an account and a character (Play.newCharacter), on the idle
+// Title; the scenes that it went through
+public abstract class NewCharacterFixture : IDisposable
+{
+	protected readonly string _folder;
+	protected readonly System.Collections.Generic.List<string> _scenes = new System.Collections.Generic.List<string>();
+
+	protected NewCharacterFixture()
+	{
+		_folder = Play.start(null, _scenes.Add);
+		Play.newCharacter();
+	}
+
+	public void Dispose()
+	{
+		Play.stop(_folder);
+	}
+
+	protected static DataManager dm { get { return SingletonBase<DataManager>.getInstance(); } }
+	protected static PlayerCharacter chara { get { return dm.player.getMine().getCurrentPlayerCharacter(); } }
 }

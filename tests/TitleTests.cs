@@ -209,15 +209,6 @@ public class TitleTests : IDisposable
 		Assert.Equal("Ranker", SingletonBase<DataManager>.getInstance().player.getMine().getCurrentPlayerCharacter().name);
 	}
 
-	// a request of the game's, run until answered
-	static void request(AbstractNetworkApi api)
-	{
-		bool done = false;
-		api.successConnectCallback = (req, res) => done = true;
-		api.failConnectCallback = (req, res) => Assert.Fail(api.GetType().Name + " failed");
-		api.addRequest();
-		Play.until(() => done);
-	}
 
 	// the web page the game opens, as the device's browser gets it
 	static string browse(string url)
@@ -238,8 +229,8 @@ public class TitleTests : IDisposable
 		readTheWorldMapsMessage();
 		DataManager dm = SingletonBase<DataManager>.getInstance();
 		// the backup that WorldMap sends after its save, and the register page that the info menu opens
-		dm.requestServerBackup(() => request(new NetworkApiAuthSaveDataBackup()));
-		request(new NetworkApiAuthGetRegisterUrl());
+		dm.requestServerBackup(() => Play.request(new NetworkApiAuthSaveDataBackup()));
+		Play.request(new NetworkApiAuthGetRegisterUrl());
 		bool pulled = false;
 		dm.pullUuid(() => pulled = true);
 		Play.until(() => pulled);
