@@ -24,12 +24,6 @@ public class HubTests : IDisposable
 	static DataManager dm { get { return SingletonBase<DataManager>.getInstance(); } }
 	static PlayerCharacter chara { get { return dm.player.getMine().getCurrentPlayerCharacter(); } }
 
-	// the text of the active label on the object of that name
-	static string label(string name)
-	{
-		return StandIn.allObjects().Where(o => o.activeInHierarchy && o.name == name).SelectMany(o => o.GetComponents<UILabel>()).Select(l => l.text).FirstOrDefault();
-	}
-
 	// whether an active label on an object of that name shows the text
 	static bool shows(string name, string text)
 	{
@@ -58,13 +52,13 @@ public class HubTests : IDisposable
 		play("tap CommonDialogThreeButton.onClickRightButton");
 		Play.until(() => Play.scene() == "FirstLoad" && Play.find<CommonDialogSingleButton>() != null);
 		play("tap CommonDialogSingleButton.onClick");
-		Play.until(() => label("_label") == "opening1");
+		Play.until(() => Play.label("_label") == "opening1");
 		play("tap FirstLoadUI.onClickNextWords", "tap FirstLoadUI.onClickNextWords");
 		Play.until(() => Play.find<InputDialog>() != null);
 		play("tap InputDialog.onClickDecide");
 		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
 		play("tap CommonDialogDoubleButton.onClickRightButton");
-		Play.until(() => label("_label") == "closing1");
+		Play.until(() => Play.label("_label") == "closing1");
 		play("tap FirstLoadUI.onClickNextWords", "tap FirstLoadUI.onClickNextWords");
 		Play.until(() => Play.scene() == "CharaMake" && Play.find<CharaMakeUICenterObject>() != null && idle);
 		readTutorialMessage();
@@ -95,10 +89,10 @@ public class HubTests : IDisposable
 		play("tap RankingResultCutIn.onClick");
 		Play.until(() => Play.find<RankingResultDialog>() != null);
 		play("wait 30", "tap RankingResultDialog.onClickClose");
-		Play.until(() => label("_labelContent") == "RANKING_RANK_RESULT_DETAIL");
+		Play.until(() => Play.label("_labelContent") == "RANKING_RANK_RESULT_DETAIL");
 		play("tap CommonDialogSingleButton.onClick", "wait 60");
 		// the hero dungeon's notice to its audience, once
-		Play.until(() => label("_labelContent") == "HERO_NOTICE_DIALOG_MSG_AUDIENCE");
+		Play.until(() => Play.label("_labelContent") == "HERO_NOTICE_DIALOG_MSG_AUDIENCE");
 		play("tap CommonDialogSingleButton.onClick", "wait 60");
 		GameServer.stop();
 		StandIn.reset();
@@ -146,10 +140,10 @@ public class HubTests : IDisposable
 	{
 		startOnWorldMap();
 		play("tap WorldMapUIIconDungeon.onClick", "wait 60");
-		Assert.Equal("WORLD_MAP_DEPARTURE_SOLO", label("_decideLeftLabel"));
-		Assert.Equal("dungeon1", label("_dungeonSubName"));
+		Assert.Equal("WORLD_MAP_DEPARTURE_SOLO", Play.label("_decideLeftLabel"));
+		Assert.Equal("dungeon1", Play.label("_dungeonSubName"));
 		play("tap WorldMapUIRightObject.onClickDecideDungeonLeft", "wait 60");
-		Assert.Equal("WORLD_MAP_WARNING_DECK_EMPTY_TITLE", label("_labelTitle"));
+		Assert.Equal("WORLD_MAP_WARNING_DECK_EMPTY_TITLE", Play.label("_labelTitle"));
 		play("tap CommonDialogDoubleButton.onClickRightButton", "wait 100", "tap ScrollFloorCell.onClick", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
 		Play.until(() => Play.scene() == "GameMain");
 		Assert.Contains("LoadingGameMain", _scenes);
@@ -167,7 +161,7 @@ public class HubTests : IDisposable
 		play("tap WorldMapUIIconDungeon.onClick", "wait 60", "tap WorldMapUIRightObject.onClickDecideDungeonRight", "wait 60",
 			"tap CommonDialogDoubleButton.onClickRightButton", "wait 100", "tap ScrollFloorCell.onClick", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
 		Play.until(() => Play.find<ConfirmClanIdDialog>() != null);
-		string code = label("_labelContent");
+		string code = Play.label("_labelContent");
 		Assert.Equal(chara.dungeon.inviteCode, code);
 		GameServer.stop();
 		string second = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
@@ -179,13 +173,13 @@ public class HubTests : IDisposable
 		// the second device's first use, to the world map
 		Play.start(_folder);
 		firstUse("Guest");
-		Play.until(() => label("_labelContent") == "HERO_NOTICE_DIALOG_MSG_AUDIENCE");
+		Play.until(() => Play.label("_labelContent") == "HERO_NOTICE_DIALOG_MSG_AUDIENCE");
 		play("tap CommonDialogSingleButton.onClick");
 		Play.until(() => !Play.find<WorldMapUI>().hasTasks);
 
 		play("wait 60", "tap WorldMapUITopRightObject.onClickInputClanId", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60",
 			"tap InputDialog.onClickDecide", "wait 60");
-		Assert.Equal("WORLD_MAP_NOT_FOUND_CLAN_ID", label("_labelContent"));
+		Assert.Equal("WORLD_MAP_NOT_FOUND_CLAN_ID", Play.label("_labelContent"));
 		play("tap CommonDialogSingleButton.onClick", "wait 60", "type _input " + code, "tap InputDialog.onClickDecide", "wait 60");
 		Assert.True(shows("_name", "Ranker"));
 		play("tap ClanIdResultDialog.onClickDecide");
@@ -214,14 +208,14 @@ public class HubTests : IDisposable
 	{
 		startOnWorldMap();
 		toTheBase();
-		Assert.Equal("10", label("_luckLabel"));
+		Assert.Equal("10", Play.label("_luckLabel"));
 		play("tap RankersUnionBaseUIBottomLeftObjects.onClickRest", "wait 60");
-		Assert.Equal("0", label("_restLuck"));
+		Assert.Equal("0", Play.label("_restLuck"));
 		play("tap RestDialog.onClickRightButton");
 		Play.until(() => _scenes.Count(s => s == "RankersUnionBase") == 2 && idle && Play.find<StatusFrameController>() != null);
 		Assert.Equal(0u, chara.luck);
 		play("wait 200", "tap Player_Ranker", "wait 60");
-		Assert.Equal("Ranker", label("_charaName"));
+		Assert.Equal("Ranker", Play.label("_charaName"));
 		play("tap CharacterSelectDialog.onClickClose", "wait 30", "tap RankersUnionBaseUI.onClickWorldMap", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
 		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
 	}
@@ -250,9 +244,9 @@ public class HubTests : IDisposable
 		toTheBase();
 		play("tap Player_Guest", "wait 60");
 		Assert.NotNull(Play.find<RivalDetailDialog>());
-		Assert.Equal("Guest", label("_charaName"));
+		Assert.Equal("Guest", Play.label("_charaName"));
 		play("tap RivalDetailDialog.onClickClose", "wait 30", "tap Player_Passer", "wait 60");
-		Assert.Equal("Passer", label("_playerName"));
+		Assert.Equal("Passer", Play.label("_playerName"));
 	}
 
 	// the base's buttons to each screen that it moves to, and each screen's way back, once the
@@ -337,14 +331,14 @@ public class HubTests : IDisposable
 		play("tap RankingDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickHelp", "wait 60");
 		Assert.True(shows("_label", "help1"));
 		play("tap HelpDialog.onClickPrev", "tap HelpDialog.onClickNext", "wait 30");
-		Assert.Equal("help2", label("_titleLabel"));
+		Assert.Equal("help2", Play.label("_titleLabel"));
 		Assert.True(shows("_label", "help2 after the image"));
 		play("tap HelpDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickInvitationCode", "wait 60");
-		Assert.Equal(dm.auth.get().inviteCode, label("_inviteCode"));
+		Assert.Equal(dm.auth.get().inviteCode, Play.label("_inviteCode"));
 		play("tap AccountInviteCodeConfirmDialog.onClickCopy");
 		Assert.Equal(dm.auth.get().inviteCode, SingletonBase<ClipBoardManager>.getInstance().getText());
 		play("tap AccountInviteCodeConfirmDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickStoneBreakdown", "wait 60");
-		Assert.Equal("0", label("_totalCount"));
+		Assert.Equal("0", Play.label("_totalCount"));
 		play("tap BillingStoneConfirmDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickRightNotation", "wait 60");
 		Assert.NotNull(Play.find<CommonDialogWebView>());
 		play("tap CommonDialogWebView.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickContactUs", "wait 60");
@@ -363,7 +357,7 @@ public class HubTests : IDisposable
 		play("tap CockpitInfoDialog.onClickGiftCode", "wait 60", "tap SerialCodeInputDialog.onClickDecide", "wait 30");
 		Assert.NotNull(Play.find<SerialCodeInputDialog>());
 		play("type _input GIFT2024", "tap SerialCodeInputDialog.onClickDecide", "wait 60");
-		Assert.Equal("SERIAL_CODE_RECEIVED_TITLE", label("_labelTitle"));
+		Assert.Equal("SERIAL_CODE_RECEIVED_TITLE", Play.label("_labelTitle"));
 		play("tap CommonDialogSingleButton.onClick", "wait 30", "tap CockpitInfoDialog.onClickClose", "wait 30",
 			"tap RankersUnionBaseUI.onClickWorldMap", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
 		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
@@ -407,10 +401,10 @@ public class HubTests : IDisposable
 		play("tap RankersUnionBaseUIBottomRightObjects.onClickItemIcon", "wait 60", "tap ItemDialog.onClickUseButton", "wait 60",
 			"tap CommonDialogDoubleButton.onClickRightButton", "wait 90");
 		Assert.Equal(20u, chara.luck);
-		Assert.Equal("20", label("_luckLabel"));
+		Assert.Equal("20", Play.label("_luckLabel"));
 		Assert.Equal(1u, dm.player.getMine().getItem(5).count);
 		play("tap RankersUnionBaseUIBottomRightObjects.onClickItemIcon", "wait 60", "tap FoundTreasureIcon.onClick 1", "wait 30", "tap ItemDialog.onClickUseButton", "wait 60");
-		Assert.Equal("ITEM_DISABLE_MASSEGE_HPMAX", label("_labelContent"));
+		Assert.Equal("ITEM_DISABLE_MASSEGE_HPMAX", Play.label("_labelContent"));
 		Assert.Equal(3u, dm.player.getMine().getItem(1).count);
 	}
 
@@ -422,9 +416,9 @@ public class HubTests : IDisposable
 		withTheGifts();
 		play("tap RankersUnionBaseUIBottomLeftObjects.onClickShop", "wait 30", "tap RankersUnionBaseUIBottomLeftObjects.onClickNonBillingShop", "wait 90",
 			"tap ShopNonBillingCategoryCell.onClick", "wait 60");
-		Assert.Equal("5", label("_stonePrice"));
+		Assert.Equal("5", Play.label("_stonePrice"));
 		play("tap ShopNonBillingCell.onClickBuy", "wait 60", "tap ShopBuyNonBillingDialog.onClickBuyWithStone", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60");
-		Assert.Equal("SHOP_BUY_SUCCEED_TITLE", label("_labelTitle"));
+		Assert.Equal("SHOP_BUY_SUCCEED_TITLE", Play.label("_labelTitle"));
 		play("tap CommonDialogSingleButton.onClick", "wait 60", "tap ShopNonBillingCell.onClickBuy", "wait 60", "tap ShopBuyNonBillingDialog.onClickBuyWithMoney", "wait 60",
 			"tap CommonDialogDoubleButton.onClickRightButton", "wait 60", "tap CommonDialogSingleButton.onClick", "wait 60");
 		Player mine = dm.player.getMine();
@@ -432,7 +426,7 @@ public class HubTests : IDisposable
 		Assert.Equal(990u, mine.money);
 		Assert.Equal(5u, mine.getItem(1).count);
 		play("tap ShopDialog.onClickBillingShop", "wait 60");
-		Assert.Equal("TITLE_TITLE_BILLING_UNAVAILABLE", label("_labelTitle"));
+		Assert.Equal("TITLE_TITLE_BILLING_UNAVAILABLE", Play.label("_labelTitle"));
 	}
 
 	// a new character's slot bought with stones: the pack that holds the item for it is sold once
@@ -482,8 +476,8 @@ public class HubTests : IDisposable
 		play("wait 1", "tap TitleUIObject.onClickScreen");
 		Play.until(() => Play.scene() == "WorldMap" && idle);
 		readTutorialMessage();
-		Play.until(() => label("_labelTitle") == "campaign1");
-		Assert.Equal("campaign1 is yours", label("_labelContent"));
+		Play.until(() => Play.label("_labelTitle") == "campaign1");
+		Assert.Equal("campaign1 is yours", Play.label("_labelContent"));
 		Assert.Null(SingletonBaseWithGameObject<URLSchemeManager>.getInstance().getCollaboUrlScheme());
 	}
 
@@ -516,7 +510,7 @@ public class HubTests : IDisposable
 		Assert.NotNull(dm.player.getMine().getPossessionMasterMedal());
 		TimeManager time = TimeManager.getInstance();
 		time.setServerTimestamp((uint)(dm.ranking.getCurrentSeason().endTime - time.getUnixTimeStart()).TotalSeconds + 1);
-		Play.until(() => label("_labelContent") == "WORLD_MAP_HPTFPD_22");
+		Play.until(() => Play.label("_labelContent") == "WORLD_MAP_HPTFPD_22");
 		Assert.Null(dm.player.getMine().getPossessionMasterMedal());
 	}
 }

@@ -62,6 +62,12 @@ public static class Play
 		return StandIn.allObjects().Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<T>()).FirstOrDefault();
 	}
 
+	// the text of the active label on the object of that name
+	public static string label(string name)
+	{
+		return StandIn.allObjects().Where(o => o.activeInHierarchy && o.name == name).SelectMany(o => o.GetComponents<UILabel>()).Select(l => l.text).FirstOrDefault();
+	}
+
 	public static string scene()
 	{
 		return SingletonBaseWithGameObject<SceneManager>.getInstance().getCurSceneName();

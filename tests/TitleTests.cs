@@ -22,15 +22,6 @@ public class TitleTests : IDisposable
 		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle() && Play.find<TitleUIObject>() != null);
 	}
 
-	// the text of the active label on the object of that name
-	static string label(string name)
-	{
-		foreach (GameObject o in StandIn.allObjects()) {
-			if (o.activeInHierarchy && o.name == name && o.GetComponents<UILabel>().Length > 0) return o.GetComponents<UILabel>()[0].text;
-		}
-		return null;
-	}
-
 	[Fact]
 	public void cacheClearReloadsTheTitleWithItsScreen()
 	{
@@ -84,12 +75,12 @@ public class TitleTests : IDisposable
 		Play.until(() => Play.scene() == "FirstLoad" && Play.find<CommonDialogSingleButton>() != null);
 		Play.tap("CommonDialogSingleButton.onClick");
 		// the opening words, while the download runs
-		Play.until(() => Play.find<FirstLoadUIBottomObject>() != null && label("_label") == "opening1");
+		Play.until(() => Play.find<FirstLoadUIBottomObject>() != null && Play.label("_label") == "opening1");
 		Play.tap("FirstLoadUI.onClickNextWords");
-		Assert.Equal("opening2", label("_label"));
+		Assert.Equal("opening2", Play.label("_label"));
 		Play.tap("FirstLoadUI.onClickNextWords");
 		Play.until(() => Play.find<InputDialog>() != null);
-		Assert.Equal(16, int.Parse(label("_cur")));
+		Assert.Equal(16, int.Parse(Play.label("_cur")));
 	}
 
 	// the invite code left empty once (asked again), then skipped: the account, the closing words
@@ -102,7 +93,7 @@ public class TitleTests : IDisposable
 		Play.tap("InputDialog.onClickDecide");
 		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
 		Play.tap("CommonDialogDoubleButton.onClickRightButton");
-		Play.until(() => label("_label") == "closing1");
+		Play.until(() => Play.label("_label") == "closing1");
 		Assert.NotNull(SingletonBase<DataManager>.getInstance().player.getMine());
 	}
 
@@ -173,9 +164,9 @@ public class TitleTests : IDisposable
 		agreeAndDownload();
 		Assert.True(Program.type("_input", code));
 		Play.tap("InputDialog.onClickDecide");
-		Play.until(() => label("_labelTitle") == "ScceedInviteCodeTitle");
+		Play.until(() => Play.label("_labelTitle") == "ScceedInviteCodeTitle");
 		Play.tap("CommonDialogSingleButton.onClick");
-		Play.until(() => label("_label") == "closing1");
+		Play.until(() => Play.label("_label") == "closing1");
 		Assert.NotEqual(code, SingletonBase<DataManager>.getInstance().auth.get().inviteCode);
 	}
 
@@ -241,13 +232,13 @@ public class TitleTests : IDisposable
 		_scenes.Clear();
 		startAtTitle(_folder);
 		Play.tap("TitleUIObject.onClickTakeOver");
-		Play.until(() => label("_labelTitle") == "TakeoverTitle");
+		Play.until(() => Play.label("_labelTitle") == "TakeoverTitle");
 		Play.tap("CommonDialogDoubleButton.onClickRightButton");
-		Play.until(() => label("_labelTitle") == "TakeoverCheckDeleteTitle");
+		Play.until(() => Play.label("_labelTitle") == "TakeoverCheckDeleteTitle");
 		Play.tap("CommonDialogDoubleButton.onClickLeftButton");
-		Play.until(() => label("_labelTitle") == "TakeoverCheckFinalTitle");
+		Play.until(() => Play.label("_labelTitle") == "TakeoverCheckFinalTitle");
 		Play.tap("CommonDialogDoubleButton.onClickRightButton");
-		Play.until(() => label("_labelTitle") == "TakeoverCheckTitle");
+		Play.until(() => Play.label("_labelTitle") == "TakeoverCheckTitle");
 		dm = SingletonBase<DataManager>.getInstance();
 		string newUuid = dm.uuid.uuid.guid;
 		Assert.Contains("goes to this device", browse(dm.auth.get().updateLoginUrl + "?UUID=" + newUuid + "&type=" + Device.CUR_TYPE_STR + "&code=" + code));

@@ -23,11 +23,6 @@ public class TutorialTests : IDisposable
 	static PlayerTutorialState state { get { return dm.player.getMine().playerTutorialState; } }
 	static bool idle { get { return !SingletonBaseWithGameObject<SectionManager>.getInstance().isExecuting; } }
 
-	static string label(string name)
-	{
-		return StandIn.allObjects().Where(o => o.activeInHierarchy && o.name == name).SelectMany(o => o.GetComponents<UILabel>()).Select(l => l.text).FirstOrDefault();
-	}
-
 	static void tap(params string[] targets)
 	{
 		foreach (string target in targets) {
@@ -40,10 +35,10 @@ public class TutorialTests : IDisposable
 	static void read(string message)
 	{
 		// the window's text is set once it has come in
-		Play.until(() => Play.find<TutorialMessageWindow>() != null && label("_labelContent") != "");
-		Assert.Equal(message, label("_labelContent"));
+		Play.until(() => Play.find<TutorialMessageWindow>() != null && Play.label("_labelContent") != "");
+		Assert.Equal(message, Play.label("_labelContent"));
 		tap("TutorialMessageWindow.onClick");
-		Assert.NotEqual(message, label("_labelContent"));
+		Assert.NotEqual(message, Play.label("_labelContent"));
 	}
 
 	static void toScene(string scene)
@@ -62,11 +57,11 @@ public class TutorialTests : IDisposable
 		tap("CommonDialogThreeButton.onClickRightButton");
 		Play.until(() => Play.scene() == "FirstLoad" && Play.find<CommonDialogSingleButton>() != null);
 		tap("CommonDialogSingleButton.onClick");
-		Play.until(() => label("_label") == "opening1");
+		Play.until(() => Play.label("_label") == "opening1");
 		tap("FirstLoadUI.onClickNextWords", "FirstLoadUI.onClickNextWords");
 		Play.until(() => Play.find<InputDialog>() != null);
 		tap("InputDialog.onClickDecide", "CommonDialogDoubleButton.onClickRightButton");
-		Play.until(() => label("_label") == "closing1");
+		Play.until(() => Play.label("_label") == "closing1");
 		tap("FirstLoadUI.onClickNextWords", "FirstLoadUI.onClickNextWords");
 		Play.until(() => Play.scene() == "CharaMake" && Play.find<CharaMakeUICenterObject>() != null && idle);
 		read("tutorial1");
@@ -79,7 +74,7 @@ public class TutorialTests : IDisposable
 		Play.until(() => Play.find<RankingResultCutIn>() != null);
 		tap("RankingResultCutIn.onClick", "RankingResultDialog.onClickClose", "CommonDialogSingleButton.onClick");
 		// the hero dungeon's notice to its audience
-		Play.until(() => label("_labelContent") == "HERO_NOTICE_DIALOG_MSG_AUDIENCE");
+		Play.until(() => Play.label("_labelContent") == "HERO_NOTICE_DIALOG_MSG_AUDIENCE");
 		tap("CommonDialogSingleButton.onClick");
 		Play.until(() => !Play.find<WorldMapUI>().hasTasks);
 	}
