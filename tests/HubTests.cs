@@ -220,10 +220,10 @@ public class HubTests : IDisposable
 		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
 	}
 
-	// friends and rivals in the base: two more players made on the same server, and the step done
-	// that lets the base place them (TutorialDef.ID._ST_137, which the first dungeon's clear and
-	// the archive complete); the character next below in the ranking stands as a rival with its
-	// ranks, the other passes by with its player's detail
+	// friends and rivals in the base: two more players made on the same server; the character next
+	// below in the ranking stands as a rival with its ranks, the other passes by with its player's
+	// detail (the base places them once the old tutorial's step TutorialDef.ID._ST_137 is done, as
+	// all its steps up to ULTIMA are for a new player)
 	[Fact]
 	public void theBaseShowsARivalAndAPasserWithTheirDetails()
 	{
@@ -240,7 +240,6 @@ public class HubTests : IDisposable
 			Play.stop(other);
 		}
 		startOnWorldMap(folder => File.WriteAllText(Path.Combine(folder, "server", "state.json"), state));
-		dm.player.getMine().playerTutorialState.complete(TutorialDef.ID._ST_137);
 		toTheBase();
 		play("tap Player_Guest", "wait 60");
 		Assert.NotNull(Play.find<RivalDetailDialog>());
