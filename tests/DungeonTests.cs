@@ -236,6 +236,35 @@ public class DungeonPlayTests : NewCharacterFixture
 		Assert.False(chara.getPlayingDungeonFloor().getPoint(2).eve.isEnabled);
 	}
 
+	// two players on one server: the second enters the first one's dungeon through its invite code;
+	// its GameMain shows the first among the rankers, standing where the first moved, whose move's
+	// action log it has replayed
+	[Fact]
+	public void aPlayerWhoJoinsThroughTheInviteSeesTheOtherAndReplaysItsMove()
+	{
+		enter();
+		move();
+		until(() => Play.find<TreasureBoxDialog>() != null);
+		tap("TreasureBoxDialog.onClickFirstTreasure");
+		until(() => Play.find<FoundTreasureGetDialog>() != null);
+		tap("FoundTreasureGetDialog.onClick");
+		idle();
+		string host = chara.characterCode, code = chara.dungeon.inviteCode;
+		string other = Play.start(null, null, NetworkConfig.URL_ROOT);
+		try {
+			Play.newCharacter();
+			Play.request(new NetworkApiDungeonGetInviteDetail() { inviteCode = code });
+			Play.request(new NetworkApiDungeonEntryFromInvite() { inviteCode = code });
+			SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, 1, 1);
+			until(() => Play.label("_rankersLabel") == "1");
+			GameMainRealPlayerUnit unit = (GameMainRealPlayerUnit)Play.find<GameMainScene>().unitCtrl.realCtrl.getUnits(2).Single();
+			Assert.Equal(host, unit.chara.characterCode);
+			Assert.Equal(1u, unit.latestLogId);	// the server's first log: the first one's move
+		} finally {
+			Directory.Delete(other, true);
+		}
+	}
+
 	// the enemy on point 4: three blows of the hand's battle card, the enemy's turns between them,
 	// the win reported with its log and its exp, and the dungeon again with the enemy gone
 	[Fact]

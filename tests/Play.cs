@@ -9,8 +9,9 @@ using Xunit;
 public static class Play
 {
 	// the program from Entrance, on a new data folder (or the one given, to come back to it);
-	// onScene hears each scene that the engine loads
-	public static string start(string folder = null, Action<string> onScene = null)
+	// onScene hears each scene that the engine loads; server: another's running server, as a
+	// second device uses it
+	public static string start(string folder = null, Action<string> onScene = null, string server = null)
 	{
 		StandIn.reset();
 		foreach (Type t in typeof(Entrance).Assembly.GetTypes()) {
@@ -24,7 +25,7 @@ public static class Play
 		ResourceManagerExtension.clearHandle();
 		if (onScene != null) StandIn.sceneLoaded += onScene;
 		if (folder == null) folder = Path.Combine(Path.GetTempPath(), "play-tests-" + Guid.NewGuid().ToString("N"));
-		Program.start(folder, null);
+		Program.start(folder, server);
 		return folder;
 	}
 

@@ -352,7 +352,7 @@ public partial class ServerState
 		h[A + "tutorial/add_luck_max"] = c => changeCurrent(c, ch => ch["luckMax"] = num(ch, "luckMax") + c.getUint("value"));
 		h[A + "tutorial/sub_hp"] = subHp;
 
-		addDungeonHandlers(h);
+		addCoopHandlers(h);
 		addHubHandlers(h);
 		return h;
 	}
