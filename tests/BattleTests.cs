@@ -96,4 +96,47 @@ public class BattleTests : NewCharacterFixture
 		Assert.Equal(new[] { "Entrance", "Title", "WorldMap", "LoadingGameMain", "PublicViewing", "WorldMap" }, _scenes);
 		Assert.Equal(0u, chara.dungeon.dungeonId);
 	}
+
+	// a dungeon left open: the first character in dungeon 1, the player switches in GameMain to a
+	// second one (its slot bought with the stones of a serial code's gift), which is in none: the
+	// world map; switching back there continues the first one's dungeon (LoadingGameMain, GameMain)
+	[Fact]
+	public void switchingBackOnTheWorldMapContinuesTheDungeonLeftOpen()
+	{
+		Player mine = dm.player.getMine();
+		uint first = mine.currentCharacterId;
+		Play.request(new NetworkApiSerialCodeReceive { code = "GIFT2024" });
+		Play.request(new NetworkApiGiftReceive { gifts = mine.getGifts().FindAll(g => g.type != Gift.TYPE.PRIVILEGE) });
+		MasterShop shop = dm.masterShop.get(1);
+		Play.request(new NetworkApiShopBuy { shop = shop, saleItem = shop.saleItems.Find(s => s.saleItemId == 2) });
+		PlayerCharacter second = (PlayerCharacter)mine.findDisabledCharacter();
+		second.name = "chara2";
+		Play.request(new NetworkApiCharacterAdd { character = second });
+		mine.setCurrentCharacterId(first);
+		Play.request(new NetworkApiDungeonEntry { dungeonId = 1, floorId = 1, appearId = 1 });
+		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, 1, 1);
+		Play.until(() => Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle, 20000);
+
+		// the idle state's entry runs on the frame after the state is set
+		Program.frames(60);
+		Play.tap("CommonDialogCharacterSelectIcon.onClickIcon " + second.characterId);
+		Play.until(() => Play.scene() == "WorldMap", 20000);
+		Assert.Equal(second.characterId, mine.currentCharacterId);
+		// the map's notices, one after another, until the switch back is taken
+		Play.until(() => {
+			if (Play.find<CommonDialogDoubleButton>() != null) return true;
+			Program.tap("RankingResultCutIn.onClick");
+			Program.tap("RankingResultDialog.onClickClose");
+			Program.tap("CommonDialogSingleButton.onClick");
+			Program.tap("CommonDialogCharacterSelectIcon.onClickIcon " + first);
+			return false;
+		}, 20000);
+		Assert.Equal("COMMON_CHANGE_IP", Play.label("_labelTitle"));
+		Play.tap("CommonDialogDoubleButton.onClickRightButton");
+		// back on the floor it left, where the turn's start shows the dungeon's mission
+		Play.until(() => Play.scene() == "GameMain" && Play.find<MissionDialog>() != null, 20000);
+		Assert.Equal(new[] { "Entrance", "Title", "LoadingGameMain", "GameMain", "WorldMap", "LoadingGameMain", "GameMain" }, _scenes);
+		Assert.Equal(first, mine.currentCharacterId);
+		Assert.Equal(1u, chara.dungeon.dungeonId);
+	}
 }
