@@ -8,8 +8,8 @@ using System.Collections.Generic;
 /// replies and actions of the other players, eliminators), then waits in IDLE for the player: a
 /// focused card goes through PLAYER_INPUT (choosing its targets) to PLAYER_PROCESS, after which the
 /// turn ends (TURN_END, turn_end); "standby OK" sends the replies (REPLY_PROCESS) and ends it too.
-/// A turn ended on the floor's goal asks whether to go on (CHECK_GOAL). A dead player is offered to continue; a reserved encounter pushes the Battle scene and waits for
-/// it to pop.
+/// A turn ended on the floor's goal asks whether to go on (CHECK_GOAL). A dead player is offered to
+/// continue; a reserved encounter pushes the Battle scene and waits for it to pop.
 /// </summary>
 public class GameMainScene : GameSceneRoot
 {

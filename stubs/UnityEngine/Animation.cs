@@ -91,7 +91,7 @@ namespace UnityEngine
 				_parameters.Remove(h);
 				Play(entryState);
 			}
-			return _parameters.TryGetValue(StringToHash(name), out v) && v is T ? (T)v : fallback;
+			return _parameters.TryGetValue(h, out v) && v is T ? (T)v : fallback;
 		}
 	}
 

@@ -98,7 +98,7 @@ namespace UnityEngine
 			int slash = spec[0].IndexOf('/');
 			if (slash > 0) {
 				object at = layoutPart(c, name);
-				parent = at is GameObject ? (GameObject)at : at is Component ? ((Component)at).gameObject : parent;
+				parent = objectOf(at, parent);
 				name = spec[0].Substring(0, slash);
 				spec[0] = spec[0].Substring(slash + 1);
 			}
@@ -112,6 +112,11 @@ namespace UnityEngine
 				if (f != null) f.SetValue(part, layoutValue(f.FieldType, value, child, part));
 				else if (p != null) p.SetValue(child.transform, layoutValue(p.PropertyType, value, child, part));
 			}
+		}
+
+		// the object that a layout part is or is on, or the fallback where there is none
+		static GameObject objectOf(object at, GameObject fallback) {
+			return at is GameObject ? (GameObject)at : at is Component ? ((Component)at).gameObject : fallback;
 		}
 
 		// the layer of a blank prefab of that name (the last part of its path), as the layout puts it
@@ -198,7 +203,7 @@ namespace UnityEngine
 				if (typeof(Component).IsAssignableFrom(elem) || elem == typeof(GameObject)) {
 					string[] under = entry[i].Split('/');
 					object at = under.Length == 2 ? layoutPart(owner, under[0]) : null;
-					GameObject parent = at is GameObject ? (GameObject)at : at is Component ? ((Component)at).gameObject : holder;
+					GameObject parent = objectOf(at, holder);
 					Type named = layoutType(under[under.Length - 1]);
 					list.SetValue(blankValue(named != null && elem.IsAssignableFrom(named) ? named : elem, under[under.Length - 1], parent, depth), i - 1);
 					continue;

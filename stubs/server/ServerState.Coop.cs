@@ -26,8 +26,8 @@ public partial class ServerState
 	{
 		List<object> players = (List<object>)r.body["player"];
 		foreach (Dictionary<string, object> ch in chars(c.account.player)) {
-			Dictionary<string, object> play = dungeonPlay(ch);
-			Dictionary<string, object> floor = play == null || num(play, "dungeonId") == 0 ? null : playFloor(ch, play);
+			Dictionary<string, object> play = playing(ch);
+			Dictionary<string, object> floor = play == null ? null : playFloor(ch, play);
 			if (floor == null) continue;
 			List<object> snaps = new List<object>();
 			foreach (Account other in _accounts.Values.Where(a => a != c.account)) {

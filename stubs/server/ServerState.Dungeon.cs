@@ -558,6 +558,13 @@ public partial class ServerState
 		return ch.TryGetValue("dungeonPlay", out play) ? (Dictionary<string, object>)play : null;
 	}
 
+	// the character's dungeon play while it is in a dungeon, else null
+	static Dictionary<string, object> playing(Dictionary<string, object> ch)
+	{
+		Dictionary<string, object> play = dungeonPlay(ch);
+		return play == null || num(play, "dungeonId") == 0 ? null : play;
+	}
+
 	Dictionary<string, object> characterDungeon(Dictionary<string, object> ch, uint dungeonId, uint appearId)
 	{
 		List<object> dungeons = list(ch, "dungeons");
@@ -572,8 +579,8 @@ public partial class ServerState
 	ApiResult inDungeon(Call c, Func<Dictionary<string, object>, Dictionary<string, object>, ApiResult> action)
 	{
 		Dictionary<string, object> ch = current(c);
-		Dictionary<string, object> play = ch == null ? null : dungeonPlay(ch);
-		if (play == null || num(play, "dungeonId") == 0) return error(107, "not in a dungeon");	// DUNGEON_SESSION_EXPIRED
+		Dictionary<string, object> play = ch == null ? null : playing(ch);
+		if (play == null) return error(107, "not in a dungeon");	// DUNGEON_SESSION_EXPIRED
 		return action(ch, play);
 	}
 
@@ -670,8 +677,8 @@ public partial class ServerState
 		if (string.IsNullOrEmpty(inviteCode)) return null;
 		foreach (Account a in _accounts.Values) {
 			foreach (Dictionary<string, object> ch in chars(a.player)) {
-				Dictionary<string, object> play = dungeonPlay(ch);
-				if (play != null && num(play, "dungeonId") != 0 && (string)play["inviteCode"] == inviteCode) return ch;
+				Dictionary<string, object> play = playing(ch);
+				if (play != null && (string)play["inviteCode"] == inviteCode) return ch;
 			}
 		}
 		return null;
@@ -758,11 +765,16 @@ public partial class ServerState
 		Dictionary<string, string> hero = heroDungeon(dungeonId);
 		if (hero == null) return true;
 		uint uid = ServerMaster.toUint(hero, "uid");
-		bool entered = hero["entrants"].Split('$').Contains((string)ch["characterCode"]);
+		bool entered = isHero(hero, ch);
 		ch["heroDungeonEntry"] = new Dictionary<string, object> { { "uid", uid }, { "entryUid", entered ? uid : 0u }, { "audienceUid", entered ? 0u : uid } };
 		// the audience is taken in to watch it (the world map's viewing button)
 		if (!entered) characterDungeon(ch, dungeonId, APPEAR_ID)["isAccepted"] = true;
 		return entered;
+	}
+
+	static bool isHero(Dictionary<string, string> hero, Dictionary<string, object> ch)
+	{
+		return hero["entrants"].Split('$').Contains((string)ch["characterCode"]);
 	}
 
 	static List<uint> choices(Dictionary<string, string> question)
@@ -776,7 +788,7 @@ public partial class ServerState
 	{
 		Dictionary<string, string> hero = heroDungeon(dungeonId);
 		List<Dictionary<string, object>> all = _accounts.Values.SelectMany(a => chars(a.player).Cast<Dictionary<string, object>>()).ToList();
-		uint audience = (uint)all.Count(ch => { Dictionary<string, object> play = dungeonPlay(ch); return play != null && num(play, "dungeonId") == dungeonId && !heroEntry(ch, dungeonId); });
+		uint audience = (uint)all.Count(ch => { Dictionary<string, object> play = dungeonPlay(ch); return play != null && num(play, "dungeonId") == dungeonId && !isHero(hero, ch); });
 		Dictionary<string, object> section = new Dictionary<string, object> {
 			{ "audienceCount", audience }, { "displayNo", 0u }, { "finishFlag", false }, { "updateTime", ServerMaster.toUint(hero, "updateTime") },
 		};

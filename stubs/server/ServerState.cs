@@ -401,8 +401,8 @@ public partial class ServerState
 		_sessions.Add(session.id, session);
 		c.session = session;
 		// a character in a dungeon: the dungeons come before the player, whose floor there they hold
-		bool playing = chars(account.player).Cast<Dictionary<string, object>>().Any(ch => dungeonPlay(ch) != null && num(dungeonPlay(ch), "dungeonId") != 0);
-		ApiResult r = playing ? sections(c, "auth", "dungeon", "player") : sections(c, "auth", "player");
+		bool inADungeon = chars(account.player).Cast<Dictionary<string, object>>().Any(ch => playing(ch) != null);
+		ApiResult r = inADungeon ? sections(c, "auth", "dungeon", "player") : sections(c, "auth", "player");
 		return r;
 	}
 
