@@ -429,13 +429,12 @@ public class HubTests : IDisposable
 	}
 
 	// a new character's slot bought with stones: the pack that holds the item for it is sold once
-	// the first dungeon is cleared (TutorialDef.ID.NEXT_DUNGEON, which its clear completes); bought,
-	// it leads to CharaMake, where the new character is made with the item
+	// the next dungeon has appeared (TutorialDef.ID.NEXT_DUNGEON, the old tutorial's step that a new
+	// player has done); bought, it leads to CharaMake, where the new character is made with the item
 	[Fact]
 	public void aCharactersSlotBoughtWithStonesLeadsToCharaMake()
 	{
 		withTheGifts();
-		dm.player.getMine().playerTutorialState.complete(TutorialDef.ID.NEXT_DUNGEON);
 		play("tap RankersUnionBaseUIBottomLeftObjects.onClickShop", "wait 30", "tap RankersUnionBaseUIBottomLeftObjects.onClickNonBillingShop", "wait 90",
 			"tap ShopNonBillingCategoryCell.onClick", "wait 60", "tap ShopNonBillingCell.onClickBuy 1", "wait 60");
 		Assert.True(shows("_desc", "itemPack2"));
