@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -36,5 +37,103 @@ public class LayoutTests : IDisposable
 		Assert.Same(Play.find<FirstLoadUIBottomObject>(), field(ui, "_bottomObj"));
 		// a part's parameter leads back to its screen
 		Assert.Same(ui, ((FirstLoadUICenterObjectParam)field(Play.find<FirstLoadUICenterObject>(), "_param")).ui);
+	}
+}
+
+// The dungeon's cockpit parts (its status, its item balloon, the mission's dialog with its message
+// window) as the player sees them, from Entrance into dungeon 1 (see DungeonPlayTests).
+[Collection("engine")]
+public class LayoutPlayTests : NewCharacterFixture
+{
+	static readonly List<string> _exceptions = new List<string>();
+	static bool _listening;
+
+	static LayoutPlayTests()
+	{
+		Sys.addLogCallback((condition, stackTrace, type) => {
+			if (_listening && type == LogType.Exception) _exceptions.Add(condition);
+		});
+	}
+
+	// the character moved by the requests to the point given, then dungeon 1 entered as the title
+	// enters it, up to the player's first turn
+	void enter(uint pointId)
+	{
+		Play.request(new NetworkApiDungeonEntry() { dungeonId = 1, floorId = 1, appearId = 1 });
+		Play.request(new NetworkApiDungeonMove() { pointIds = new List<uint> { pointId } });
+		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, 1, 1);
+		idle();
+	}
+
+	static void idle()
+	{
+		Play.until(() => Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle, 20000);
+	}
+
+	// the move card in the hand, on the one point it reaches, confirmed
+	static void move()
+	{
+		Play.tap("GameMainCockpitBottomLeftObject.onClickMoveCardButton");
+		Program.frames(30);
+		Play.tap("HandCard.onClick");
+		Play.until(() => Play.find<CockpitIconSelectPoint>() != null);
+		Play.tap("CockpitIconSelectPoint.onClick");
+		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
+		Play.tap("CommonDialogDoubleButton.onClickRightButton");
+	}
+
+	// at low hp the cockpit's balloon offers the heal item (its image, not a card's) and colours it
+	// each frame without a fault
+	[Fact]
+	public void theItemBalloonOffersItsItemAtLowHp()
+	{
+		Play.request(new NetworkApiDungeonEntry() { dungeonId = 1, floorId = 1, appearId = 1 });
+		Play.request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 4 } });
+		Enemy enemy = ((DungeonEventEnemy)chara.getPlayingDungeonFloor().getPoint(4).eve).enemy;
+		Play.request(new NetworkApiDungeonKillEnemy(enemy.appearId, "[{\"logTypeName\":\"turnStart\",\"playerHp\":5}]"));
+		enter(4);
+		Assert.True(chara.isDying());
+		_exceptions.Clear();
+		_listening = true;
+		try {
+			Program.frames(60);
+		} finally {
+			_listening = false;
+		}
+		Assert.Empty(_exceptions);
+	}
+
+	// a won battle: back in the dungeon, the status shows the hp that the battle left
+	[Fact]
+	public void theStatusShowsTheHpThatTheBattleLeft()
+	{
+		enter(3);
+		move();
+		Play.until(() => Play.find<BattleScene>() != null && Play.find<BattleScene>().isIdle, 20000);
+		while (Play.find<BattleScene>() != null) {
+			Program.frames(60);
+			Play.tap("BattleHandCard.onClick");
+			Program.frames(30);
+			Play.tap("BattleObjectController.onClickProceedButton");
+			Play.until(() => Play.find<BattleScene>() == null || !Play.find<BattleScene>().isIdle, 20000);
+			Play.until(() => Play.find<BattleScene>() == null || Play.find<BattleScene>().isIdle, 20000);
+		}
+		idle();
+		Assert.True(chara.hp < chara.hpMax);
+		Assert.Equal(chara.hp.ToString(), Play.label("_hpLabel"));
+	}
+
+	// the mission's start, at the turn after the first: its message window closes with its dialog
+	[Fact]
+	public void theMissionsMessageWindowClosesWithItsDialog()
+	{
+		enter(2);
+		move();
+		Play.until(() => Play.find<MissionDialog>() != null, 20000);
+		Assert.NotNull(Play.find<MessageWindow>());
+		Play.tap("MissionDialog.onClickClose");
+		Play.until(() => Play.find<MissionDialog>() == null);
+		Program.frames(60);
+		Assert.Null(Play.find<MessageWindow>());
 	}
 }

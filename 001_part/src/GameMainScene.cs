@@ -219,6 +219,7 @@ public class GameMainScene : GameSceneRoot
 		initCameras();
 		dungeonCtrl.onScenePop();
 		cockpitCtrl.iconRoot.SetActive( true );
+		cockpitCtrl.initStatusFrameCtrl();
 		SingletonBaseWithGameObject<SectionManager>.getInstance().openSection();
 		if( _sceneStateSeq.getCurState<SCENE_STATE>() == SCENE_STATE.BATTLE )
 		{

@@ -128,6 +128,7 @@ public class GameMainWaitDialogTask : ITask {
             om.createMissionDialog(param, this._hdls, (MissionDialog d) => {
                 if (mwParam != null) {
                     om.createMessageWindow(mwParam, this._hdls, (MessageWindow mw) => {
+                        this._messageWindow = mw;
                         d.messageWindow = mw;
                         om.dispOverlay(() => {
                             d.onClickClose();

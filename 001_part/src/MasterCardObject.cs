@@ -205,6 +205,8 @@ public class MasterCardObject : MonoBehaviour {
 
 	public void setCardColor( Color color ) {
 		_frame.color = color;
+		// No card image is shown yet (an item's image, say): the image takes the frame's colour when it loads
+		if( _curImage == null ) { return; }
 		_curImage.color = color;
 	}
 
