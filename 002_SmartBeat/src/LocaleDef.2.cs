@@ -1714,6 +1714,10 @@ public static partial class LocaleDef
 		H.Add(1636, "WORLD_MAP_DUNGEON_INVITE_DETAIL_2");
 		H.Add(1637, "WORLD_MAP_DUNGEON_INVITE_TITLE_3");
 		H.Add(1638, "WORLD_MAP_DUNGEON_INVITE_DETAIL_3");
+		H.Add(1639, "COMMON_COMMON_039");
+		H.Add(1640, "COMMON_COMMON_013");
+		H.Add(1641, "COMMON_COMMON_034");
+		H.Add(1642, "COMMON_COMMON_006");
 		// DEFS is assigned only after all entries have been added. A lookup by an id with no entry
 		// gets null back from the Hashtable indexer, not an exception. Callers receive object and
 		// must cast the result to string.
