@@ -47,6 +47,48 @@ public class BattleTests : NewCharacterFixture
 		Assert.Equal(0u, chara.dungeon.dungeonId);
 	}
 
+	// the treasure box's card (2002, a burst card), in the battle with the enemy on point 4: picked
+	// from the prize list and swiped up (the drag item on the hand's card starts the card's swipe), it
+	// leaves its bet standing, which the cockpit's risk bet shows, and leaves the prize list
+	[Fact]
+	public void aBurstCardSwipedUpLeavesItsBetStanding()
+	{
+		Play.request(new NetworkApiDungeonEntry() { dungeonId = 1, floorId = 1, appearId = 1 });
+		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, 1, 1);
+		for (int point = 2; point <= 4; ++point) {
+			Play.until(() => {
+				if (Play.find<MissionDialog>() != null) Program.tap("MissionDialog.onClickClose");
+				return Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle;
+			}, 20000);
+			Program.frames(30);
+			Play.tap("GameMainCockpitBottomLeftObject.onClickMoveCardButton");
+			Program.frames(30);
+			Play.tap("HandCard.onClick");
+			Play.until(() => Play.find<CockpitIconSelectPoint>() != null);
+			Play.tap("CockpitIconSelectPoint.onClick");
+			Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
+			Play.tap("CommonDialogDoubleButton.onClickRightButton");
+			if (point != 2) continue;
+			Play.until(() => Play.find<TreasureBoxDialog>() != null, 20000);
+			Play.tap("TreasureBoxDialog.onClickFirstTreasure");
+			Play.until(() => Play.find<FoundTreasureGetDialog>() != null);
+			Play.tap("FoundTreasureGetDialog.onClick");
+		}
+		Play.until(() => Play.find<BattleScene>() != null && Play.find<BattleScene>().isIdle, 20000);
+		Program.frames(60);
+		Play.tap("BattleHandCardController.onClickPrize");
+		Program.frames(30);
+		Play.tap("BattleHandCard.onClick");
+		Program.frames(30);
+		Assert.Equal("0", Play.label("riskBet"));
+		// the battle's card0 (the dungeon's hand has a card0 too, listed first)
+		Assert.True(Program.drag("card0 1 0 300"));
+		Program.frames(60);
+		Assert.Equal("50", Play.label("riskBet"));
+		Assert.Equal(50u, chara.playerDungeon.enemyBattle.totalRiskBet);
+		Assert.Empty(chara.getTempPosCards(MasterCard.TYPE.BATTLE));
+	}
+
 	// whether an active label on an object of that name shows the text
 	static bool shows(string name, string text)
 	{

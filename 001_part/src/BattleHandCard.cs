@@ -540,8 +540,8 @@ public class BattleHandCard : AbstractHandCard {
 		protected override void Start() {
 				base.Start();
 				Sys.assert(_formationSet != null, "formationSet is null.");
-				// Stops the drag item from moving the card vertically, so the swipe distance is
-				// read from the card's own position.
+				// NONE holds back no direction: the drag item moves the card with the finger, and the
+				// swipe distance is read from the card's own position.
 				_dragItem.movement.up(UIDragItem.MOVEMENT.NONE);	// ドラックされた場合に上下移動しないようにする
 		}
 		

@@ -10,7 +10,7 @@ public class UIDragItem : MonoBehaviour {
 	//=========================================================================
 	// define
 	//=========================================================================
-	// 移動できる方向(NONEは移動しない)
+	// 移動できる方向(NONEはどちらにも)
 	public enum MOVEMENT {
 		NONE,
 		UP,
@@ -61,8 +61,8 @@ public class UIDragItem : MonoBehaviour {
 			_isDrag = true;
 			EventDelegate.Execute(_onTrigger);
 		}
-		if (_movement.isUp(MOVEMENT.NONE)) return;
-		if ((delta.y > 0.0f && _movement.isUp(MOVEMENT.UP)) || (delta.y < 0.0f && _movement.isUp(MOVEMENT.DOWN))) {
+		// NONE holds no direction back: the item follows the finger up and down
+		if (_movement.isUp(MOVEMENT.NONE) || (delta.y > 0.0f && _movement.isUp(MOVEMENT.UP)) || (delta.y < 0.0f && _movement.isUp(MOVEMENT.DOWN))) {
 			transform.localPosition += new Vector3(0.0f, delta.y, 0.0f);
 		}
 	}

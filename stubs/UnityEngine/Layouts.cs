@@ -12,7 +12,8 @@
 //         object that field of the placeholder Class holds); .<field>[.<field>...] -> what that field of the placeholder Class holds (two
 //         fields that name one part); a path, for a ScriptableObject -> that asset, its fields from
 //         data/assets/<path>.json; a number, an enum's member's name or a word, for such a field;
-//         x,y,z for a vector
+//         x,y,z for a vector; <Class>.<method>..., for a list of callbacks (EventDelegate) -> that
+//         method of the component of that class on the field's object or above it
 //     <Class> <Component>...                    a placeholder Class's object holds these too (the
 //         components of a subclass's entry instead, where it has one); <name>/<Component>[.<field>=
 //         <value>...]: a child called name holds that component, with those values in its fields
@@ -200,6 +201,8 @@ namespace UnityEngine
 			int depth = Math.Max(holder._placeholderDepth, 0);
 			Array list = Array.CreateInstance(elem, entry.Length - 1);
 			for (int i = 1; i < entry.Length; i++) {
+				// a callback (an EventDelegate): "<Class>.<method>" on the component of that class on the object or above it
+				if (elem == typeof(EventDelegate)) { string[] call = entry[i].Split('.'); list.SetValue(new EventDelegate((MonoBehaviour)layoutValue(typeof(MonoBehaviour), new[] { "", call[0] }, holder, owner), call[1]), i - 1); continue; }
 				if (typeof(Component).IsAssignableFrom(elem) || elem == typeof(GameObject)) {
 					string[] under = entry[i].Split('/');
 					object at = under.Length == 2 ? layoutPart(owner, under[0]) : null;
