@@ -170,4 +170,30 @@ public class TutorialTests : IDisposable
 		toScene("GameMain");
 		Play.until(() => state.isComplete(TutorialDef.ID.DUNGEON_IN_ADD_ITEM) && dm.player.getMine().isExistItem(TutorialEventTask.ITEM_ID_NURSE_CALL));
 	}
+
+	// a character past the tutorial poisoned by a trap in dungeon 1 (floor 1, point 13): the step
+	// that the trap queues (BATTLE_INFO10) shows its message in GameMain
+	[Fact]
+	public void aPoisonTrapInTheDungeonShowsItsStep()
+	{
+		_folder = Play.start();
+		Play.newCharacter();
+		state.complete(dm.masterTutorial.getLastTutorialId());
+		Play.request(new NetworkApiWorldMapEntry());
+		Play.request(new NetworkApiDungeonEntry() { dungeonId = 1, floorId = 1, appearId = 1 });
+		Play.request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 12 } });
+		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, 1, 1);
+		// the dungeon's mission, whose start opens at a turn's start, closed as the player closes it
+		Func<Func<bool>, bool> past = done => {
+			if (Play.find<MissionDialog>() != null) Play.tap("MissionDialog.onClickClose");
+			return done();
+		};
+		Play.until(() => past(() => Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle), 20000);
+		tap("GameMainCockpitBottomLeftObject.onClickMoveCardButton", "HandCard.onClick");
+		Play.until(() => past(() => Play.find<CockpitIconSelectPoint>() != null));
+		tap("CockpitIconSelectPoint.onClick");
+		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
+		tap("CommonDialogDoubleButton.onClickRightButton");
+		read("tutorial7");
+	}
 }
