@@ -16,7 +16,7 @@ public partial class ServerState
 			Func<Call, ApiResult> handler = h[path];
 			h[path] = c => {
 				ApiResult r = handler(c);
-				if (c.session != null && r.body.ContainsKey("player")) addGroupMembers(c, r);
+				if (c.session != null && r.body != null && r.body.ContainsKey("player")) addGroupMembers(c, r);
 				return r;
 			};
 		}

@@ -257,7 +257,7 @@ public partial class ServerState
 			return sections(c, "player");
 		};
 		h[A + "card/shuffle"] = c => c.getUints("uids").Any(u => !holdsCard(c, u)) ? error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed") : sections(c, "player");
-		h[A + "card/use"] = c => !holdsCard(c, c.getUint("uid")) ? error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed") : dungeonAnswer(c, false);
+		h[A + "card/use"] = useCard;
 		h[A + "item/use"] = c => {
 			// the current character's dungeon items go first, then the player's own (Player.subItem)
 			uint itemId = c.getUint("item_id"), count = Math.Max(1u, c.getUint("count"));
