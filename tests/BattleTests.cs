@@ -125,6 +125,9 @@ public class BattleTests : NewCharacterFixture
 		Play.tap("CommonDialogSingleButton.onClick");
 
 		Play.until(() => Play.find<QuestionChoiceDialogButton>() != null);
+		// the dialog's and the cockpit's title number is the number of the question shown
+		HeroDungeon hero = dm.dungeon.get(3).heroDungeon;
+		Assert.Equal(hero.getQuestion().displayNo, hero.displayNo);
 		Play.tap("QuestionChoiceDialogButton.onClick 1");
 		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
 		Play.tap("CommonDialogDoubleButton.onClickRightButton");

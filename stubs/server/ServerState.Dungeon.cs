@@ -790,7 +790,7 @@ public partial class ServerState
 		List<Dictionary<string, object>> all = _accounts.Values.SelectMany(a => chars(a.player).Cast<Dictionary<string, object>>()).ToList();
 		uint audience = (uint)all.Count(ch => { Dictionary<string, object> play = dungeonPlay(ch); return play != null && num(play, "dungeonId") == dungeonId && !isHero(hero, ch); });
 		Dictionary<string, object> section = new Dictionary<string, object> {
-			{ "audienceCount", audience }, { "displayNo", 0u }, { "finishFlag", false }, { "updateTime", ServerMaster.toUint(hero, "updateTime") },
+			{ "audienceCount", audience }, { "finishFlag", false }, { "updateTime", ServerMaster.toUint(hero, "updateTime") },
 		};
 		List<object> results = new List<object>();
 		foreach (Dictionary<string, string> q in _server.rows("HeroQuestions").Where(r => ServerMaster.toUint(r, "dungeonId") == dungeonId)) {
@@ -811,6 +811,8 @@ public partial class ServerState
 			results.Add(new Dictionary<string, object> { { "uid", uid }, { "question", question }, { "voteValues", votes }, { "characterCodes", new List<object>() } });
 		}
 		section["questionResults"] = results;
+		// the number of the question open (the cockpit's and the question dialog's title), else of the questions run
+		section["displayNo"] = section.ContainsKey("question") ? ((Dictionary<string, object>)section["question"])["displayNo"] : (uint)results.Count;
 		return section;
 	}
 }
