@@ -315,16 +315,20 @@ public class HubTests : IDisposable
 
 	// the info hub: its buttons and what each opens (the current ranking, help's pages, the friend
 	// invite code and its copy, the stones' breakdown, the rights' page and the contact page); the dungeon's and
-	// the prize's buttons stay off in the base
+	// the prize's buttons stay off in the base; the buttons that the old tutorial's steps gate are on
+	// for a new player, who has done them: the hub's ranking (TutorialDef.ID.INTO_THE_LIBRARY) and the
+	// base's (TO_RANKING, read from the state: the base's layout holds no button keyed RANKING)
 	[Fact]
 	public void theInfoHubsButtonsOpenTheirDialogsAndPages()
 	{
 		startOnWorldMap();
 		toTheBase();
+		Assert.True(SingletonBase<TutorialManager>.getInstance().isCompleteTutorial(TutorialDef.ID.TO_RANKING));
 		openInfo();
 		CockpitInfoDialog info = Play.find<CockpitInfoDialog>();
 		Assert.False(info.transform.Find("DUNGEON").GetComponent<UIButtonCustom>().enabled);
 		Assert.True(info.transform.Find("HELP").GetComponent<UIButtonCustom>().enabled);
+		Assert.True(info.transform.Find("RANKING").GetComponent<UIButtonCustom>().enabled);
 		play("tap CockpitInfoDialog.onClickRanking", "wait 90", "tap ScrollRankingDetailCell.onClick", "wait 90");
 		Assert.True(shows("_charaName", "Ranker") && shows("_rankVal", "1"));
 		play("tap RankingDialog.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickHelp", "wait 60");

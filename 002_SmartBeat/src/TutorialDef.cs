@@ -1102,7 +1102,7 @@ public static class TutorialDef
 		/// </summary>
 		TUTORIAL_AFTER_COMPANION,
 		// Names the callers use: values of their own, then other names of the values above.
-		INTO_THE_LIBRARY = 422,
+		INTO_THE_LIBRARY = ARCHIVE_ROOM_IN,
 		INTO_SINGLE_QUEST = 423,
 		BATTLE_INFO10 = 424,
 		ULTIMA = TUTORIAL_END,
@@ -1118,7 +1118,7 @@ public static class TutorialDef
 		RANKERS_ICON_CHECK3 = 435,
 		RANKERSICON_CHECK4 = 436,
 		RANKERS_ICON_CHECK5 = 437,
-		TO_RANKING = 438,
+		TO_RANKING = RANKING_RELEASE,
 		NEXT_DUNGEON = SECOND_DUNGEON_APPER,
 		FIRST_DUNGEON_EXPLANATION = 440,
 		FIRST_DUNGEON_EXPLANATION_2 = 441,
