@@ -96,6 +96,7 @@ public partial class ServerState
 		});
 		h[A + "dungeon/turn_start"] = c => inDungeon(c, (ch, play) => {
 			play["turn"] = num(play, "turn") + 1;
+			missionTurn(ch, play);
 			if (c.get("is_start_escape") == "True") ch["dungeonEscape"] = new Dictionary<string, object> { { "flg", true }, { "turn", num(play, "turn") } };
 			return dungeonAnswer(c, false);
 		});
@@ -174,6 +175,7 @@ public partial class ServerState
 			}
 			useItems(c, ch, c.get("item_ids"));
 			clearEvent(point);
+			missionDefeat(ch, play);
 			return dungeonAnswer(c, true);
 		});
 		h[A + "dungeon/escape_battle"] = c => inDungeon(c, (ch, play) => {
@@ -202,10 +204,11 @@ public partial class ServerState
 		h[A + "dungeon/give_up"] = c => leaveDungeon(c, false);
 
 		// --- others' moves, missions ---
-		foreach (string path in new[] { "share_point", "limit_open_point", "create_replys", "receive_replys", "receive_heritage", "eliminate", "exit_mission" }) {
+		foreach (string path in new[] { "share_point", "limit_open_point", "create_replys", "receive_replys", "receive_heritage", "eliminate" }) {
 			// what these change is kept by the real server's co-op and mission rules: they answer the play as it stands
 			h[A + "dungeon/" + path] = c => inDungeon(c, (ch, play) => dungeonAnswer(c, false));
 		}
+		addMissionHandlers(h);
 		h[A + "enemy/floor_skill_warp_player"] = c => inDungeon(c, (ch, play) => {
 			if (floorPoint(ch, play, c.getUint("point_id")) == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such point");
 			play["pointId"] = c.getUint("point_id");
