@@ -272,6 +272,17 @@ public class DungeonPlayTests : NewCharacterFixture
 	{
 		enter(1, 3);
 		uint exp = chara.exp;
+		moveAndFight();
+		Assert.Equal(new[] { "Entrance", "Title", "LoadingGameMain", "GameMain", "Battle" }, _scenes);
+		Assert.True(chara.exp > exp);
+		Assert.True(chara.hp < chara.hpMax);
+		Assert.False(chara.getPlayingDungeonFloor().getPoint(4).isExistsEvent);
+	}
+
+	// the move onto the enemy of point 4 and the battle: the hand's battle card played until the enemy
+	// falls, and the dungeon again
+	void moveAndFight()
+	{
 		move();
 		until(() => Play.find<BattleScene>() != null && Play.find<BattleScene>().isIdle);
 		while (Play.find<BattleScene>() != null) {
@@ -285,10 +296,27 @@ public class DungeonPlayTests : NewCharacterFixture
 			until(() => Play.find<BattleScene>() == null || Play.find<BattleScene>().isIdle);
 		}
 		idle();
-		Assert.Equal(new[] { "Entrance", "Title", "LoadingGameMain", "GameMain", "Battle" }, _scenes);
-		Assert.True(chara.exp > exp);
-		Assert.True(chara.hp < chara.hpMax);
-		Assert.False(chara.getPlayingDungeonFloor().getPoint(4).isExistsEvent);
+	}
+
+	// dungeon 1's mission, a DEFEAT one: its eliminator placed at the first turn, its start shown at the
+	// next (the eliminator at its gate), the enemy beaten clears it; at the start of the turn after
+	// the battle's the eliminator goes, the character's cleared mission is shown and left (dungeon/exit_mission)
+	[Fact]
+	public void theDefeatMissionIsClearedByTheBeatenEnemyAndLeft()
+	{
+		enter(1, 2);
+		move();
+		Play.until(() => Play.find<MissionDialog>() != null, 20000);
+		Assert.Equal(Eliminator.FORM.ESCAPE, Play.find<GameMainScene>().unitCtrl.eliCtrl.getEliminator(101).data.form);
+		Assert.Equal(1u, chara.playerDungeon.encounterMissionUid);
+		tap("MissionDialog.onClickClose");
+		moveAndFight();
+		Assert.Equal(AbstractMission.STATE.CLEAR, chara.getPlayingDungeon().getMission(1).state);
+		move();
+		until(() => chara.playerDungeon.encounterMissionUid == 0);
+		idle();
+		Assert.Empty(Play.find<GameMainScene>().unitCtrl.eliCtrl.getAllEliminators());
+		Assert.False(chara.playerDungeon.isDispStartMission);
 	}
 
 	// past the beaten enemy of point 4, a debuff trap (point 5, a weak trap) and then a buff area
