@@ -24,7 +24,7 @@ public class DungeonTests : ServerFixture
 	static void enterDungeon()
 	{
 		createAccount(DataManager.TYPE.MASTER_DUNGEON, DataManager.TYPE.MASTER_DUNGEON_EVENT, DataManager.TYPE.MASTER_TREASURE_BOX, DataManager.TYPE.MASTER_ENEMY,
-			DataManager.TYPE.MASTER_CONDITION, DataManager.TYPE.MASTER_CONDITION_SPEC, DataManager.TYPE.MASTER_QUESTION);
+			DataManager.TYPE.MASTER_CONDITION, DataManager.TYPE.MASTER_CONDITION_SPEC, DataManager.TYPE.MASTER_QUESTION, DataManager.TYPE.MASTER_MISSION);
 		addCharacter();
 		NetworkApiDungeonEntry entry = new NetworkApiDungeonEntry();
 		entry.dungeonId = 1;
@@ -91,6 +91,24 @@ public class DungeonTests : ServerFixture
 		Assert.False(point(4).isExistsEvent);
 
 		Assert.False(run(new NetworkApiDungeonKillEnemy(enemy.appearId, log)));
+		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
+	}
+
+	// dungeon 1's DEFEAT mission: the character's turn meets it, and leaving it is refused while it
+	// runs; the enemy beaten reaches the count it requires and clears it, and then it is left
+	[Fact]
+	public void aMetMissionIsLeftOnceTheDefeatsItRequiresHaveEndedIt()
+	{
+		Assert.True(run(new NetworkApiDungeonTurnStart()));
+		Assert.Equal(1u, chara.playerDungeon.encounterMissionUid);
+		Assert.False(run(new NetworkApiDungeonExitMission()));
+		Enemy enemy = ((DungeonEventEnemy)point(4).eve).enemy;
+		Assert.True(run(new NetworkApiDungeonKillEnemy(enemy.appearId, "[{\"logTypeName\":\"turnStart\",\"playerHp\":100}]")));
+		SubMission sub = chara.getPlayingDungeon().getMission(1).getCurrentSubMission();
+		Assert.Equal(AbstractMission.STATE.CLEAR, sub.state);
+		Assert.Equal(1u, sub.value);
+		Assert.True(run(new NetworkApiDungeonExitMission()));
+		Assert.Equal(0u, chara.playerDungeon.encounterMissionUid);
 		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
 	}
 }
