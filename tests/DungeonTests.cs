@@ -58,6 +58,22 @@ public class DungeonTests : ServerFixture
 		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
 	}
 
+	// a point not opened yet gives its luck (DungeonPoint.LUCK_UP_VALUE) as the character comes to
+	// it, before the action log reports it: the box on the point takes it; the action log, whose
+	// luck counts from before the move, leaves the luck as the client counts it
+	[Fact]
+	public void theLuckOfANewPointCountsForItsTreasureBox()
+	{
+		Assert.True(run(new NetworkApiDungeonUpdateStatus() { luck = -(int)chara.luck }));
+		Assert.Equal(0u, chara.luck);
+		Assert.True(run(new NetworkApiDungeonMove() { pointIds = new List<uint> { 2 } }));
+		Assert.True(run(new NetworkApiDungeonEventTreasureBox(point(2).data, TreasureBoxDialog.SELECTED_TYPE.FIRST_TREASURE)));
+		Assert.Equal(new[] { 2002u }, chara.getTempCards().Select(c => c.m.cardId));
+		// the point's 4 (its level 1) and the treasure's 1
+		Assert.True(run(new NetworkApiDungeonCreateActionLog(DungeonActionLog.DeltaData.TYPE.USE_MOVE, chara.characterCode) { luck = 3, pointId = 2 }));
+		Assert.Equal(3u, chara.luck);
+	}
+
 	// the audience's answer to the hero dungeon's open question: one of its choices, once; a closed
 	// question takes none
 	[Fact]
@@ -360,6 +376,25 @@ public class DungeonPlayTests : NewCharacterFixture
 		until(() => !chara.getPlayingDungeonFloor().getPoint(6).eve.isEnabled);
 		idle();
 		Assert.True(chara.isCondition(AbstractUnit.CONDITION.BONUS_ATTR));
+	}
+
+	// a faint trap (point 17): the character's next move does not move it, and the faint ends with
+	// the turn after that move (its turn counts once a card is used in a turn: a new turn has none
+	// used yet); the move after goes on
+	[Fact]
+	public void aFaintStopsOneMoveAndEnds()
+	{
+		enter(1, 16);
+		move();
+		until(() => !chara.getPlayingDungeonFloor().getPoint(17).eve.isEnabled);
+		idle();
+		Assert.True(chara.isCondition(AbstractUnit.CONDITION.FAINT));
+		move();
+		until(() => !chara.isCondition(AbstractUnit.CONDITION.FAINT));
+		idle();
+		Assert.Equal(17u, chara.dungeon.pointId);
+		move();
+		until(() => chara.dungeon.pointId == 18);
 	}
 
 	// the exit (point 7) taken: its question answered yes, the dungeon's result, escape; the world

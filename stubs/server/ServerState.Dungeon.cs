@@ -6,7 +6,8 @@
 // that name them (MasterEnemy, MasterTreasureBox, MasterLevel). The client plays a dungeon by its own
 // rules and reports what they changed of hp, exp and luck through the action log's deltas and the
 // battle log; a request that reports none leaves them out of its answer, so that the client's own
-// values stand.
+// values stand. The luck a point gives as the character first comes to it is kept at dungeon/move,
+// so that the point's event finds it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,6 +37,9 @@ public partial class ServerState
 		{ 45, 39 }, { 46, 40 }, { 47, 41 }, { 48, 42 }, { 49, 43 },	// SEAL_ATTR_FIRE .. SEAL_ATTR_WIND
 		{ 22, 27 }, { 26, 28 }, { 27, 22 }, { 28, 23 }, { 29, 24 }, { 30, 25 }, { 31, 26 }, { 32, 20 }, { 33, 21 }, { 34, 29 }, { 35, 30 },	// HEAL_HP_TURN .. DOWN_DAMAGE
 	};
+	static readonly uint[] LUCK_UP_VALUE = { 2, 4, 8, 15 };	// DungeonPoint.LUCK_UP_VALUE, by the point's level
+	const uint ATTR_FORCE_OPEN = 1;	// DungeonPointAttr.TYPE.FORCE_OPEN's bit
+	static readonly uint[] CARD_TYPES = { 0, 1, 2, 3, 4 };	// MasterCard.TYPE: MOVE, SOLO, COOP, BATTLE, FORMATION
 	const int ENEMY_APPEAR_ID = 40;	// DungeonPoint.ENEMY_PARAM_ID.APPEAR_ID
 	const int ENEMY_LEVEL = 39;		// DungeonPoint.ENEMY_PARAM_ID.LEVEL
 	// an enemy's drop: rank S to C, each type, id and count from value 2 on, at the luck DungeonEventEnemy asks
@@ -91,6 +95,16 @@ public partial class ServerState
 		h[A + "dungeon/move"] = c => inDungeon(c, (ch, play) => {
 			List<uint> points = c.getUints("point_ids");
 			if (points.Count == 0 || points.Any(p => floorPoint(ch, play, p) == null)) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such point");
+			// GameMainPlayer.onMovePoint: a point not opened yet gives its luck as the character arrives
+			// (DungeonPoint.luckUpValue by the point's level, up to luckMax as PlayerCharacter.addLuck);
+			// the action log reports it later in its luck, counted from before the move
+			foreach (uint p in points.Distinct()) {
+				if ((num(floorPoint(ch, play, p), "attr") & ATTR_FORCE_OPEN) != 0) continue;
+				uint level = num(floorRows("DungeonFloorPoints", num(play, "dungeonId"), num(play, "floorId")).First(r => num(r, "pointId") == p), "level");
+				uint luck = Math.Max(num(ch, "luck"), Math.Min(num(ch, "luckMax"), num(ch, "luck") + (level < LUCK_UP_VALUE.Length ? LUCK_UP_VALUE[level] : LUCK_UP_VALUE[0])));
+				play["arrivalLuck"] = num(play, "arrivalLuck") + luck - num(ch, "luck");
+				ch["luck"] = luck;
+			}
 			play["pointId"] = points[points.Count - 1];
 			return dungeonAnswer(c, false);
 		});
@@ -98,7 +112,8 @@ public partial class ServerState
 			play["turn"] = num(play, "turn") + 1;
 			missionTurn(ch, play);
 			if (c.get("is_start_escape") == "True") ch["dungeonEscape"] = new Dictionary<string, object> { { "flg", true }, { "turn", num(play, "turn") } };
-			return dungeonAnswer(c, false);
+			// no card of any type is used in the new turn yet (PlayerDungeonPlay "cardUseCounts"); the client counts its uses within the turn
+			return dungeonAnswer(c, false, copy => copy["cardUseCounts"] = CARD_TYPES.Select(t => (object)new Dictionary<string, object> { { "cardType", t }, { "turn", 0u } }).ToList());
 		});
 		h[A + "dungeon/turn_end"] = c => inDungeon(c, (ch, play) => dungeonAnswer(c, false));
 		h[A + "dungeon/keep_alive"] = c => inDungeon(c, (ch, play) => ok());
@@ -593,7 +608,9 @@ public partial class ServerState
 	{
 		if (c.get("exp") != null) setExp(ch, (uint)Math.Max(0L, num(ch, "exp") + (long)c.getInt("exp")));
 		if (c.get("hp") != null) ch["hp"] = (uint)Math.Min(hpMax(ch), Math.Max(0L, num(ch, "hp") + (long)c.getInt("hp")));
-		if (c.get("luck") != null) ch["luck"] = (uint)Math.Max(0L, num(ch, "luck") + (long)c.getInt("luck"));
+		// the arrival luck that dungeon/move gave is in the client's luck already
+		ch["luck"] = (uint)Math.Max(0L, num(ch, "luck") + (long)c.getInt("luck") - num(play, "arrivalLuck"));
+		play["arrivalLuck"] = 0u;
 		if (c.get("point_id") != null && floorPoint(ch, play, c.getUint("point_id")) != null) play["pointId"] = c.getUint("point_id");
 	}
 
