@@ -318,7 +318,8 @@ public class DungeonPlayTests : NewCharacterFixture
 
 	// dungeon 1's mission, a DEFEAT one: its eliminator placed at the first turn, its start shown at the
 	// next (the eliminator at its gate), the enemy beaten clears it; at the start of the turn after
-	// the battle's the eliminator goes, the character's cleared mission is shown and left (dungeon/exit_mission)
+	// the battle's the eliminator goes, the character's cleared mission is shown with the reward its
+	// turns reach (item1, as the start and the mission list showed it) and left (dungeon/exit_mission), the reward found
 	[Fact]
 	public void theDefeatMissionIsClearedByTheBeatenEnemyAndLeft()
 	{
@@ -327,14 +328,27 @@ public class DungeonPlayTests : NewCharacterFixture
 		Play.until(() => Play.find<MissionDialog>() != null, 20000);
 		Assert.Equal(Eliminator.FORM.ESCAPE, Play.find<GameMainScene>().unitCtrl.eliCtrl.getEliminator(101).data.form);
 		Assert.Equal(1u, chara.playerDungeon.encounterMissionUid);
+		Assert.Equal("item1", Play.label("_rewardName"));
 		tap("MissionDialog.onClickClose");
+		Program.frames(60);
+		// the cockpit's mission list shows it too
+		tap("CockpitRealPlayerListController.onClickMissionList");
+		Program.frames(60);
+		Assert.Equal("item1", Play.label("_rewardName"));
+		tap("CockpitRealPlayerListController.onClickOpenRealPcList");
+		Program.frames(60);
 		moveAndFight();
 		Assert.Equal(AbstractMission.STATE.CLEAR, chara.getPlayingDungeon().getMission(1).state);
 		move();
+		until(() => Play.find<MissionClearBonusDialog>() != null);
+		Assert.Equal("item1", Play.label("_rewardName"));
+		Assert.False(chara.isExistTempItem(1));
+		tap("MissionClearBonusDialog.onClickClose");
 		until(() => chara.playerDungeon.encounterMissionUid == 0);
 		idle();
 		Assert.Empty(Play.find<GameMainScene>().unitCtrl.eliCtrl.getAllEliminators());
 		Assert.False(chara.playerDungeon.isDispStartMission);
+		Assert.Equal(1u, chara.getTempItem(1).count);
 	}
 
 	// past the beaten enemy of point 4, a debuff trap (point 5, a weak trap) and then a buff area

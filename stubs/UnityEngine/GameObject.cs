@@ -15,6 +15,8 @@ namespace UnityEngine
 		internal bool _inScene;
 		// placeholder depth, -1 for an ordinary object
 		internal int _placeholderDepth = -1;
+		// has been active in the scene (an instantiated prefab's components were woken then)
+		internal bool _wasActive;
 		// kept when a scene is loaded (DontDestroyOnLoad)
 		internal bool _keepOnLoad;
 

@@ -158,6 +158,13 @@ namespace UnityEngine
 			applyLayout(c);
 			fillPlaceholders(c, go, go._placeholderDepth);
 			awake(c);
+			// one asked of a placeholder that has since gone inactive stands for a component of the
+			// prefab, woken when the prefab was instantiated active: it gets its Awake now
+			MonoBehaviour b = c as MonoBehaviour;
+			if (b != null && !b._awoken && go._inScene && go._wasActive) {
+				b._awoken = true;
+				send(b, "Awake");
+			}
 			return c;
 		}
 

@@ -221,6 +221,7 @@ namespace UnityEngine
 		}
 
 		static void changeActive(GameObject o, bool active) {
+			if (active) o._wasActive = true;
 			foreach (Component c in o._components.ToArray()) {
 				MonoBehaviour b = c as MonoBehaviour;
 				if (b == null || b._destroyed) continue;

@@ -19,6 +19,8 @@ public partial class ServerState
 {
 	const uint MISSION_PROGRESS = 1, MISSION_CLEAR = 2, MISSION_FAILED = 3;	// AbstractMission.STATE
 	const uint SUB_MISSION_DEFEAT = 3;	// MasterSubMission.TYPE.DEFEAT
+	const uint REWARD_DETAIL_TURN = 0;	// MasterMissionRewardDetail.TYPE.TURN
+	const int MISSION_REWARD_SLOTS = 5;	// MasterMissionReward(Detail).MAX_REWARD_COUNT
 
 	void addMissionHandlers(Dictionary<string, Func<Call, ApiResult>> h)
 	{
@@ -27,6 +29,7 @@ public partial class ServerState
 			Dictionary<string, string> row = missionRow(num(met, "dungeonId"), num(met, "missionAppearId"));
 			uint status = row == null ? 0 : missionStatus(row);
 			if (status != MISSION_CLEAR && status != MISSION_FAILED) return error(GameServer.ERROR_INVALID_OPERATION, "no ended mission met");
+			if (status == MISSION_CLEAR) giveMissionReward(ch, row, num(met, "missionRewardValue"));
 			ch["dungeonMission"] = new Dictionary<string, object> { { "missionAppearId", 0u }, { "subMissionAppearId", 0u }, { "isEntry", false }, { "missionRewardValue", 0u } };
 			return dungeonAnswer(c, false);
 		});
@@ -73,6 +76,28 @@ public partial class ServerState
 			{ "dungeonId", dungeonId }, { "missionAppearId", ServerMaster.toUint(row, "missionAppearId") }, { "subMissionAppearId", ServerMaster.toUint(sub, "subMissionId") },
 			{ "isEntry", num(taken, "defeats") > 0 }, { "missionRewardValue", num(taken, "turns") },
 		};
+	}
+
+	// a cleared mission's reward, as the clear's reward dialog (MissionClearBonusDialog) shows it to the
+	// character: the sub-mission's MasterMissionRewardDetail picks the reward by the character's value,
+	// TYPE.TURN by its turns (getTurnPassedRewardId: the slot of the highest threshold reached, else the
+	// first of threshold 0); each Treasure of MasterMissionReward up to the first empty slot is found
+	void giveMissionReward(Dictionary<string, object> ch, Dictionary<string, string> row, uint value)
+	{
+		Dictionary<string, string> detail = _master.find("Mission/MasterMissionRewardDetail", "rewardDetailId", subMissionDetail(row)["rewardDetailId"]);
+		if (detail == null || ServerMaster.toUint(detail, "rewardDetailType") != REWARD_DETAIL_TURN) return;
+		int slot = -1;
+		for (int i = 0; i < MISSION_REWARD_SLOTS; ++i) {
+			uint threshold = ServerMaster.toUint(detail, "value" + i);
+			if (slot < 0 && threshold == 0) slot = i;
+			else if (threshold > (slot < 0 ? 0 : ServerMaster.toUint(detail, "value" + slot)) && value >= threshold) slot = i;
+		}
+		Dictionary<string, string> reward = slot < 0 ? null : _master.find("Mission/MasterMissionReward", "rewardId", ServerMaster.toUint(detail, "rewardId" + slot).ToString());
+		for (int i = 0; reward != null && i < MISSION_REWARD_SLOTS; ++i) {
+			uint type = ServerMaster.toUint(reward, "rewardType" + i), id = ServerMaster.toUint(reward, "rewardId" + i), count = ServerMaster.toUint(reward, "rewardCount" + i);
+			if (type == 0 && id == 0 && count == 0) break;
+			giveTemp(ch, type, id, count);
+		}
 	}
 
 	Dictionary<string, string> missionRow(uint dungeonId, uint missionAppearId)
