@@ -10,7 +10,8 @@
 // 0) the mission ends as its sub-mission does. A character meets the mission that runs while it plays a
 // turn of the dungeon (PlayerDungeonPlay "dungeonMission": the mission, its sub-mission, whether the
 // character took part by a defeat, and its turns in it, by which MasterMissionRewardDetail.TYPE.TURN
-// picks its reward); once that sub-mission has ended, dungeon/exit_mission takes the character out of it.
+// picks its reward); once that sub-mission has ended, dungeon/exit_mission takes the character out of it,
+// and out of a cleared one with that reward found (the treasures of Mission/MasterMissionReward).
 using System;
 using System.Collections.Generic;
 using System.Linq;
