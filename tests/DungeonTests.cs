@@ -74,6 +74,18 @@ public class DungeonTests : ServerFixture
 		Assert.Equal(3u, chara.luck);
 	}
 
+	// a point the character walks on (GameMainPlayer.onMovePoint) and those its action log reports
+	// opened stay opened (CharacterDungeonPoint.isForceOpen) in each later answer
+	[Fact]
+	public void theOpenedPointsStayOpenedInTheAnswers()
+	{
+		Assert.True(run(new NetworkApiDungeonMove() { pointIds = new List<uint> { 2 } }));
+		Assert.True(point(2).isForceOpen);
+		Assert.True(run(new NetworkApiDungeonCreateActionLog(DungeonActionLog.DeltaData.TYPE.USE_MOVE, chara.characterCode) { pointId = 2, openedPointIds = new List<uint> { 5 } }));
+		Assert.True(run(new NetworkApiDungeonTurnStart()));
+		Assert.Equal(new[] { 2u, 5u }, chara.getPlayingDungeonFloor().getAllPoints().Where(p => p.isForceOpen).Select(p => p.data.pointId).OrderBy(id => id));
+	}
+
 	// the audience's answer to the hero dungeon's open question: one of its choices, once; a closed
 	// question takes none
 	[Fact]

@@ -95,11 +95,13 @@ public partial class ServerState
 		h[A + "dungeon/move"] = c => inDungeon(c, (ch, play) => {
 			List<uint> points = c.getUints("point_ids");
 			if (points.Count == 0 || points.Any(p => floorPoint(ch, play, p) == null)) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such point");
-			// GameMainPlayer.onMovePoint: a point not opened yet gives its luck as the character arrives
-			// (DungeonPoint.luckUpValue by the point's level, up to luckMax as PlayerCharacter.addLuck);
-			// the action log reports it later in its luck, counted from before the move
+			// GameMainPlayer.onMovePoint: a point not opened yet is opened (to.forceOpen(), kept in its
+			// attr) and gives its luck as the character arrives (DungeonPoint.luckUpValue by the point's
+			// level, up to luckMax as PlayerCharacter.addLuck); the action log reports it later in its
+			// luck, counted from before the move
 			foreach (uint p in points.Distinct()) {
 				if ((num(floorPoint(ch, play, p), "attr") & ATTR_FORCE_OPEN) != 0) continue;
+				floorPoint(ch, play, p)["attr"] = num(floorPoint(ch, play, p), "attr") | ATTR_FORCE_OPEN;
 				uint level = num(floorRows("DungeonFloorPoints", num(play, "dungeonId"), num(play, "floorId")).First(r => num(r, "pointId") == p), "level");
 				uint luck = Math.Max(num(ch, "luck"), Math.Min(num(ch, "luckMax"), num(ch, "luck") + (level < LUCK_UP_VALUE.Length ? LUCK_UP_VALUE[level] : LUCK_UP_VALUE[0])));
 				play["arrivalLuck"] = num(play, "arrivalLuck") + luck - num(ch, "luck");
@@ -121,6 +123,8 @@ public partial class ServerState
 		h[A + "dungeon/create_action_log"] = c => inDungeon(c, (ch, play) => {
 			updateStatus(c, ch, play);
 			addActionLog(c, ch, play);
+			// the points the client opened stay open on the character's floor (CharacterDungeonPoint.isForceOpen)
+			foreach (Dictionary<string, object> point in c.getUints("opened_point_ids").Select(p => floorPoint(ch, play, p)).Where(p => p != null)) point["attr"] = num(point, "attr") | ATTR_FORCE_OPEN;
 			return dungeonAnswer(c, true);
 		});
 		h[A + "dungeon/reflect_action_log"] = c => inDungeon(c, (ch, play) => {
