@@ -127,6 +127,23 @@ public class DungeonTests : ServerFixture
 		Assert.Equal(0u, chara.playerDungeon.encounterMissionUid);
 		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
 	}
+
+	// the heritage that data/server leaves on point 3 comes with the group; received, its item is
+	// the character's find, and it is neither sent nor received again
+	[Fact]
+	public void aReceivedHeritageGivesItsItemOnce()
+	{
+		DungeonHeritage heritage = chara.getPlayingDungeonGroup().getAllHeritages().Single();
+		Assert.Equal(3u, heritage.pointId);
+		NetworkApiDungeonReceiveHeritage receive = new NetworkApiDungeonReceiveHeritage();
+		receive.pointId = 3;
+		Assert.True(run(receive));
+		Assert.Equal(1u, chara.getTempItem(heritage.item.treasureId).count);
+		Assert.True(chara.playerDungeon.isReceivedHeritage(heritage.heritageId));
+		Assert.Empty(chara.getPlayingDungeonGroup().getAllHeritages());
+		Assert.False(run(receive));
+		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
+	}
 }
 
 // The dungeon as the player plays it, from Entrance: an account with a character through the
@@ -341,6 +358,11 @@ public class DungeonPlayTests : NewCharacterFixture
 	{
 		enter(1, 2);
 		move();
+		// point 3's heritage is received on the way: its dialog, then its find's
+		until(() => Play.find<CommonDialogSingleButton>() != null);
+		tap("CommonDialogSingleButton.onClick");
+		until(() => Play.find<FoundTreasureGetDialog>() != null);
+		tap("FoundTreasureGetDialog.onClick");
 		Play.until(() => Play.find<MissionDialog>() != null, 20000);
 		Assert.Equal(Eliminator.FORM.ESCAPE, Play.find<GameMainScene>().unitCtrl.eliCtrl.getEliminator(101).data.form);
 		Assert.Equal(1u, chara.playerDungeon.encounterMissionUid);

@@ -219,11 +219,12 @@ public partial class ServerState
 		h[A + "dungeon/give_up"] = c => leaveDungeon(c, false);
 
 		// --- others' moves, missions ---
-		foreach (string path in new[] { "share_point", "limit_open_point", "create_replys", "receive_replys", "receive_heritage", "eliminate" }) {
+		foreach (string path in new[] { "share_point", "limit_open_point", "create_replys", "receive_replys", "eliminate" }) {
 			// what these change is kept by the real server's co-op and mission rules: they answer the play as it stands
 			h[A + "dungeon/" + path] = c => inDungeon(c, (ch, play) => dungeonAnswer(c, false));
 		}
 		addMissionHandlers(h);
+		h[A + "dungeon/receive_heritage"] = receiveHeritage;
 		h[A + "enemy/floor_skill_warp_player"] = c => inDungeon(c, (ch, play) => {
 			if (floorPoint(ch, play, c.getUint("point_id")) == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such point");
 			play["pointId"] = c.getUint("point_id");
@@ -731,7 +732,7 @@ public partial class ServerState
 				groups.Add(new Dictionary<string, object> {
 					{ "groupId", play["groupId"] },
 					{ "actionLogs", groupLogs(dungeonId, num(play, "groupId")).Where(l => !reflected.Contains(((Dictionary<string, object>)l)["logId"])).ToList() },
-					{ "heritages", new List<object>() },
+					{ "heritages", heritageSection(ch, play) },
 				});
 			}
 			Dictionary<string, object> d = new Dictionary<string, object> {
