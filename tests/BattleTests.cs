@@ -58,6 +58,8 @@ public class BattleTests : NewCharacterFixture
 		for (int point = 2; point <= 4; ++point) {
 			Play.until(() => {
 				if (Play.find<MissionDialog>() != null) Program.tap("MissionDialog.onClickClose");
+				if (Play.find<CommonDialogSingleButton>() != null) Program.tap("CommonDialogSingleButton.onClick");	// point 3's heritage
+				if (Play.find<FoundTreasureGetDialog>() != null) Program.tap("FoundTreasureGetDialog.onClick");
 				return Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle;
 			}, 20000);
 			Program.frames(30);

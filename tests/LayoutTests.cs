@@ -129,6 +129,11 @@ public class LayoutPlayTests : NewCharacterFixture
 	{
 		enter(2);
 		move();
+		// point 3's heritage is received on the way: its dialog, then its find's
+		Play.until(() => Play.find<CommonDialogSingleButton>() != null, 20000);
+		Play.tap("CommonDialogSingleButton.onClick");
+		Play.until(() => Play.find<FoundTreasureGetDialog>() != null);
+		Play.tap("FoundTreasureGetDialog.onClick");
 		Play.until(() => Play.find<MissionDialog>() != null, 20000);
 		Assert.NotNull(Play.find<MessageWindow>());
 		Play.tap("MissionDialog.onClickClose");
