@@ -21,13 +21,7 @@ public class BattleTests : NewCharacterFixture
 		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, 2, 1);
 		Play.until(() => Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle, 20000);
 
-		Play.tap("GameMainCockpitBottomLeftObject.onClickMoveCardButton");
-		Program.frames(30);
-		Play.tap("HandCard.onClick");
-		Play.until(() => Play.find<CockpitIconSelectPoint>() != null);
-		Play.tap("CockpitIconSelectPoint.onClick 1");
-		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
-		Play.tap("CommonDialogDoubleButton.onClickRightButton");
+		Play.move("CockpitIconSelectPoint.onClick 1");
 		Play.until(() => Play.find<BattleScene>() != null && Play.find<BattleScene>().isIdle, 20000);
 		Program.frames(60);
 		Play.tap("BattleHandCard.onClick");
@@ -63,13 +57,7 @@ public class BattleTests : NewCharacterFixture
 				return Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle;
 			}, 20000);
 			Program.frames(30);
-			Play.tap("GameMainCockpitBottomLeftObject.onClickMoveCardButton");
-			Program.frames(30);
-			Play.tap("HandCard.onClick");
-			Play.until(() => Play.find<CockpitIconSelectPoint>() != null);
-			Play.tap("CockpitIconSelectPoint.onClick");
-			Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
-			Play.tap("CommonDialogDoubleButton.onClickRightButton");
+			Play.move();
 			if (point != 2) continue;
 			Play.until(() => Play.find<TreasureBoxDialog>() != null, 20000);
 			Play.tap("TreasureBoxDialog.onClickFirstTreasure");

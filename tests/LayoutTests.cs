@@ -70,18 +70,6 @@ public class LayoutPlayTests : NewCharacterFixture
 		Play.until(() => Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle, 20000);
 	}
 
-	// the move card in the hand, on the one point it reaches, confirmed
-	static void move()
-	{
-		Play.tap("GameMainCockpitBottomLeftObject.onClickMoveCardButton");
-		Program.frames(30);
-		Play.tap("HandCard.onClick");
-		Play.until(() => Play.find<CockpitIconSelectPoint>() != null);
-		Play.tap("CockpitIconSelectPoint.onClick");
-		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
-		Play.tap("CommonDialogDoubleButton.onClickRightButton");
-	}
-
 	// at low hp the cockpit's balloon offers the heal item (its image, not a card's) and colours it
 	// each frame without a fault
 	[Fact]
@@ -108,7 +96,7 @@ public class LayoutPlayTests : NewCharacterFixture
 	public void theStatusShowsTheHpThatTheBattleLeft()
 	{
 		enter(3);
-		move();
+		Play.move();
 		Play.until(() => Play.find<BattleScene>() != null && Play.find<BattleScene>().isIdle, 20000);
 		while (Play.find<BattleScene>() != null) {
 			Program.frames(60);
@@ -128,7 +116,7 @@ public class LayoutPlayTests : NewCharacterFixture
 	public void theMissionsMessageWindowClosesWithItsDialog()
 	{
 		enter(2);
-		move();
+		Play.move();
 		// point 3's heritage is received on the way: its dialog, then its find's
 		Play.until(() => Play.find<CommonDialogSingleButton>() != null, 20000);
 		Play.tap("CommonDialogSingleButton.onClick");

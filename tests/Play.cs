@@ -56,6 +56,18 @@ public static class Play
 		Program.frames(1);
 	}
 
+	// the move card in the hand, on a point it reaches (the first, or the one the tap names), confirmed
+	public static void move(string point = "CockpitIconSelectPoint.onClick")
+	{
+		tap("GameMainCockpitBottomLeftObject.onClickMoveCardButton");
+		Program.frames(30);
+		tap("HandCard.onClick");
+		until(() => find<CockpitIconSelectPoint>() != null);
+		tap(point);
+		until(() => find<CommonDialogDoubleButton>() != null);
+		tap("CommonDialogDoubleButton.onClickRightButton");
+	}
+
 	// the active component of that class, or null (GetComponents: a placeholder asked for a
 	// component would make one)
 	public static T find<T>() where T : Component
