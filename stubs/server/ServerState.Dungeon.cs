@@ -100,8 +100,9 @@ public partial class ServerState
 			// level, up to luckMax as PlayerCharacter.addLuck); the action log reports it later in its
 			// luck, counted from before the move
 			foreach (uint p in points.Distinct()) {
-				if ((num(floorPoint(ch, play, p), "attr") & ATTR_FORCE_OPEN) != 0) continue;
-				floorPoint(ch, play, p)["attr"] = num(floorPoint(ch, play, p), "attr") | ATTR_FORCE_OPEN;
+				Dictionary<string, object> point = floorPoint(ch, play, p);
+				if ((num(point, "attr") & ATTR_FORCE_OPEN) != 0) continue;
+				point["attr"] = num(point, "attr") | ATTR_FORCE_OPEN;
 				uint level = num(floorRows("DungeonFloorPoints", num(play, "dungeonId"), num(play, "floorId")).First(r => num(r, "pointId") == p), "level");
 				uint luck = Math.Max(num(ch, "luck"), Math.Min(num(ch, "luckMax"), num(ch, "luck") + (level < LUCK_UP_VALUE.Length ? LUCK_UP_VALUE[level] : LUCK_UP_VALUE[0])));
 				play["arrivalLuck"] = num(play, "arrivalLuck") + luck - num(ch, "luck");

@@ -70,7 +70,7 @@ public partial class ServerState
 		Dictionary<string, string> row = _server.rows("DungeonMissions").FirstOrDefault(r => ServerMaster.toUint(r, "dungeonId") == dungeonId && missionStatus(r) == MISSION_PROGRESS);
 		Dictionary<string, string> sub = row == null ? null : subMissionDetail(row);
 		if (sub == null) return;
-		if (counter == "defeats" && ServerMaster.toUint(_master.find("Mission/MasterSubMission", "subMissionId", sub["subMissionId"]), "type") != SUB_MISSION_DEFEAT) return;
+		if (counter == "defeats" && !isDefeat(sub)) return;
 		Dictionary<string, object> taken = dictOf(dictOf(ch, "missionValues"), dungeonId + "-" + row["missionAppearId"]);
 		taken[counter] = num(taken, counter) + 1;
 		ch["dungeonMission"] = new Dictionary<string, object> {
@@ -111,6 +111,12 @@ public partial class ServerState
 		return _master.rows("Mission/MasterSubMissionDetail").FirstOrDefault(r => r["missionId"] == row["missionId"]);
 	}
 
+	// a sub-mission of the DEFEAT kind (MasterSubMission.type)
+	bool isDefeat(Dictionary<string, string> sub)
+	{
+		return ServerMaster.toUint(_master.find("Mission/MasterSubMission", "subMissionId", sub["subMissionId"]), "type") == SUB_MISSION_DEFEAT;
+	}
+
 	// what every character of every account took of a mission: its defeats and turns
 	List<Dictionary<string, object>> missionTakers(Dictionary<string, string> row)
 	{
@@ -124,8 +130,7 @@ public partial class ServerState
 	{
 		Dictionary<string, string> sub = subMissionDetail(row);
 		uint require = ServerMaster.toUint(row, "requireValue");
-		bool defeat = sub != null && ServerMaster.toUint(_master.find("Mission/MasterSubMission", "subMissionId", sub["subMissionId"]), "type") == SUB_MISSION_DEFEAT;
-		if (defeat && require > 0 && missionTakers(row).Sum(r => (long)num(r, "defeats")) >= require) return MISSION_CLEAR;
+		if (sub != null && isDefeat(sub) && require > 0 && missionTakers(row).Sum(r => (long)num(r, "defeats")) >= require) return MISSION_CLEAR;
 		return DateTime.UtcNow < periodStart.AddSeconds(ServerMaster.toUint(row, "limitTime")) ? MISSION_PROGRESS : MISSION_FAILED;
 	}
 }
