@@ -123,6 +123,7 @@ public class GameMainScene : GameSceneRoot
 	private Card _processCard = null;
 	private List<uint> _processRoute = new List<uint>();
 	private bool _isBattleReturned = false;
+	private bool _isCardBattle = false;
 	private bool _isShuffleApiSuccess = true;
 	private float _keepAliveTime = 0f;
 
@@ -873,14 +874,21 @@ public class GameMainScene : GameSceneRoot
 	{
 		executeAllState( fsm );
 		_gameTaskQ.execute();
+		PlayerCharacter chara = unitCtrl.playerCtrl.chara;
+		// A battle ends the card's walk on the enemy's point; it comes once the rest of the card's
+		// process has run.
+		_isCardBattle = isBattleReserved();
+		if( _isCardBattle )
+		{
+			chara.playerDungeon.clearSelectedCard();
+		}
 		if( !_gameTaskQ.isEmpty )
 		{
 			return FSMSystem.ACTION.END;
 		}
-		PlayerCharacter chara = unitCtrl.playerCtrl.chara;
 		chara.playerDungeon.clearSelectedCard();
 		// A used card ends the player's turn, as its confirmation says (DUNGEON_TURN_END_CONTEXT).
-		setSceneState( isBattleReserved() ? SCENE_STATE.BATTLE : SCENE_STATE.TURN_END );
+		setSceneState( _isCardBattle ? SCENE_STATE.BATTLE : SCENE_STATE.TURN_END );
 		return FSMSystem.ACTION.END;
 	}
 
@@ -969,7 +977,7 @@ public class GameMainScene : GameSceneRoot
 
 	/// <summary>
 	/// Back from the battle: the field takes the result (beaten enemies go, an escape walks its
-	/// route) and the player's turn goes on.
+	/// route); a card's battle ends the turn, and one before the player's card leads to the player's turn.
 	/// </summary>
 	protected FSMSystem.ACTION executeBattle( FSMSystem fsm )
 	{
@@ -1002,7 +1010,7 @@ public class GameMainScene : GameSceneRoot
 		}
 		else
 		{
-			setSceneState( playerDungeon.cardSelectResult != null ? SCENE_STATE.PLAYER_PROCESS : SCENE_STATE.IDLE );
+			setSceneState( playerDungeon.cardSelectResult != null ? SCENE_STATE.PLAYER_PROCESS : ( _isCardBattle ? SCENE_STATE.TURN_END : SCENE_STATE.IDLE ) );
 		}
 		return FSMSystem.ACTION.END;
 	}
@@ -1011,6 +1019,7 @@ public class GameMainScene : GameSceneRoot
 	{
 		exitAllState( fsm );
 		_isBattleReturned = false;
+		_isCardBattle = false;
 	}
 
 	/// <summary>"Standby OK": the chosen replies are sent, and the turn ends.</summary>
