@@ -279,9 +279,10 @@ public partial class ServerState
 		if (floorRows("DungeonFloorPoints", dungeonId, floorId).Count == 0 || !floorOpen(ch, dungeonId, floorId)) return error(110, "floor requirements not met");
 		cd["isAccepted"] = true;
 		if (playing) return sections(c, "player", "dungeon");
+		// the character's own group, which those invited join: the client takes the group's logs of any other character for a partner's
 		ch["dungeonPlay"] = play = new Dictionary<string, object> {
 			{ "dungeonId", dungeonId }, { "floorId", floorId }, { "pointId", 0u }, { "appearId", appearId },
-			{ "groupId", c.account.playerId }, { "inviteCode", c.account.inviteCode + "-" + dungeonId }, { "inviteCharacterCode", "" },
+			{ "groupId", c.account.playerId * CHARACTER_COUNT_MAX + (uint)chars(c.account.player).IndexOf(ch) }, { "inviteCode", c.account.inviteCode + "-" + dungeonId }, { "inviteCharacterCode", "" },
 		};
 		ch.Remove("dungeonEscape");
 		ch["reflectedActionLogIds"] = new List<object>();
