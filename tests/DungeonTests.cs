@@ -358,7 +358,8 @@ public class DungeonPlayTests : NewCharacterFixture
 			until(() => Play.find<BattleScene>() == null || !Play.find<BattleScene>().isIdle);
 			until(() => Play.find<BattleScene>() == null || Play.find<BattleScene>().isIdle);
 		}
-		idle();
+		// the next turn, whose start shows first a mission that the battle cleared
+		until(() => Play.find<MissionClearBonusDialog>() != null || (Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle));
 	}
 
 	// dungeon 1's mission, a DEFEAT one: its eliminator placed at the first turn, its start shown at the
@@ -389,8 +390,7 @@ public class DungeonPlayTests : NewCharacterFixture
 		Program.frames(60);
 		moveAndFight();
 		Assert.Equal(AbstractMission.STATE.CLEAR, chara.getPlayingDungeon().getMission(1).state);
-		move();
-		until(() => Play.find<MissionClearBonusDialog>() != null);
+		Assert.NotNull(Play.find<MissionClearBonusDialog>());
 		Assert.Equal("item1", Play.label("_rewardName"));
 		Assert.False(chara.isExistTempItem(1));
 		tap("MissionClearBonusDialog.onClickClose");
@@ -553,6 +553,16 @@ public class DungeonPlayTests : NewCharacterFixture
 		tap("CommonDialogDoubleButton.onClickRightButton");
 		until(() => Play.scene() == "WorldMap");
 		Assert.Equal(0u, chara.dungeon.dungeonId);
+	}
+
+	// the battle on the enemy where the move card's walk stopped ends the turn: after the win the
+	// next turn has started (dungeon/turn_end, turn_start), in which no card is used yet
+	[Fact]
+	public void theBattleOfAMoveEndsTheTurn()
+	{
+		enter(1, 3);
+		moveAndFight();
+		Assert.Equal(0u, chara.playerDungeon.cardUseCountInTurn[MasterCard.TYPE.MOVE]);
 	}
 }
 
