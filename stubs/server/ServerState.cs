@@ -61,6 +61,9 @@ public partial class ServerState
 	const int PERIOD_DAYS = 30;	// the one period the stand-in runs its dungeons and ranking season over
 	const uint APPEAR_ID = 1;
 	const uint REQUIRE_LEVEL = 1;	// AbstractMasterDungeonRequire.REQUIRE_TYPE.LEVEL
+	// the key the client hands the store with its products (BillingManager.initProducts); the
+	// store's stand-in checks none, and answers unpaid
+	const string PUBLIC_KEY = "standin-store-key";
 
 	// the paths of AbstractNetworkAuthApi's own subclasses: the auth key and table crypt them
 	static readonly HashSet<string> AUTH_PATHS = new HashSet<string> {
@@ -464,6 +467,7 @@ public partial class ServerState
 		case "auth": r.body["auth"] = authSection(c.session); break;
 		case "player":
 			foreach (Dictionary<string, object> ch in chars(c.account.player)) { openDungeons(ch); setFixedRankings(ch); }
+			c.account.player["publicKey"] = PUBLIC_KEY;
 			r.body["player"] = new List<object> { c.account.player };
 			break;
 		case "dungeon": r.body["dungeon"] = dungeonSection(c); break;
