@@ -449,22 +449,23 @@ public class HubTests : IDisposable
 		Play.until(() => dm.player.getMine().getEnableCharaCount() == 2u);
 	}
 
-	// the settings: the music's volume set where the slider is pressed, saved to the device, and
-	// the same after the app starts again
+	// the settings: the music's volume dragged down the slider from the default (0.5), saved to the
+	// device, and the same after the app starts again
 	[Fact]
 	public void theSettingsAreKeptAcrossARestart()
 	{
 		startOnWorldMap();
 		toTheBase();
 		openInfo();
-		play("tap CockpitInfoDialog.onClickOption", "wait 60", "tap _bgmSlider", "tap ConfigDialog.onChangeBGMVolume", "tap ConfigDialog.onClickDecide", "wait 30",
-			"tap CommonDialogDoubleButton.onClickRightButton", "wait 60");
-		Assert.Equal(0.5f, SoundManager.getInstance().volumeBGM);
+		play("tap CockpitInfoDialog.onClickOption", "wait 60");
+		Assert.True(Program.drag("_bgmSlider -40 0"));
+		play("tap ConfigDialog.onChangeBGMVolume", "tap ConfigDialog.onClickDecide", "wait 30", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60");
+		Assert.Equal(0.1f, SoundManager.getInstance().volumeBGM, 3);
 		GameServer.stop();
 		StandIn.reset();
 		Play.start(_folder);
 		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle());
-		Assert.Equal(0.5f, SoundManager.getInstance().volumeBGM);
+		Assert.Equal(0.1f, SoundManager.getInstance().volumeBGM, 3);
 	}
 
 	// a link to the app (its URL scheme) given at the Title: the world map's entry brings it, and the

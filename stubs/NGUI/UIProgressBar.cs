@@ -1,6 +1,6 @@
 // Replaces NGUI's UIProgressBar: a bar whose foreground fills the background by its value
 // (0 to 1), optionally in a number of steps; scroll views use it as their scroll bars; a press
-// on it sets the value where the finger is.
+// on it sets the value where the finger is, and a drag takes the value along with the finger.
 using UnityEngine;
 
 public class UIProgressBar : UIWidgetContainer
@@ -53,6 +53,16 @@ public class UIProgressBar : UIWidgetContainer
 		Vector3[] corners = bar.worldCorners;
 		float left = cam.WorldToScreenPoint(corners[0]).x, right = cam.WorldToScreenPoint(corners[3]).x;
 		if (right != left) value = (UICamera.currentTouch.pos.x - left) / (right - left);
+	}
+
+	/// <summary>
+	/// A finger dragged on the bar takes the value along: its movement over the bar's width (the
+	/// UI's units are the screen's pixels, as on a pixel-perfect UI root).
+	/// </summary>
+	protected virtual void OnDrag(Vector2 delta)
+	{
+		UIWidget bar = mBG != null ? mBG : mFG;
+		if (bar != null && bar.width > 0) value = mValue + delta.x / bar.width;
 	}
 
 	/// <summary>
