@@ -1,6 +1,7 @@
 // Part of the game server's stand-in (see GameServer.cs): what the accounts need beyond a run, and
-// the service's web pages that the game opens. The accounts, and the one setting of the service
-// (isEndService: the service has ended, the game then offers the repayment), are kept in
+// the service's web pages that the game opens. The accounts, and the settings of the service
+// (isEndService: the service has ended, the game then offers the repayment; periodStart: the start
+// of the one period of the dungeons and the ranking season, in the client's time), are kept in
 // <data folder>/server/state.json, so that a player who comes back with the same data folder
 // finds the account made before. The pages: the take-over registration (auth/get_register_url,
 // opened on the old device with its UUID: it gives the account's take-over code), the take-over
@@ -28,7 +29,7 @@ public partial class ServerState
 	public bool isEndService { get { return _isEndService; } }
 
 	/// <summary>
-	/// Keeps the accounts and the setting in folder/server/state.json, reading what is there.
+	/// Keeps the accounts and the settings in folder/server/state.json, reading what is there.
 	/// </summary>
 	public void keepIn(string folder)
 	{
@@ -38,6 +39,9 @@ public partial class ServerState
 			Dictionary<string, object> state = (Dictionary<string, object>)fromJson(doc.RootElement);
 			object end;
 			_isEndService = state.TryGetValue("isEndService", out end) && end is bool && (bool)end;
+			object start;
+			DateTime from;
+			if (state.TryGetValue("periodStart", out start) && start is string && parseTime((string)start, out from)) _periodStart = from;
 			object accounts;
 			if (!state.TryGetValue("accounts", out accounts) || accounts == null) return;
 			foreach (Dictionary<string, object> a in (List<object>)accounts) {
@@ -66,7 +70,7 @@ public partial class ServerState
 		Directory.CreateDirectory(Path.GetDirectoryName(_file));
 		// written whole, then put in place: a reader never sees half a file
 		File.WriteAllText(_file + ".new", JsonSerializer.Serialize(new Dictionary<string, object> {
-			{ "isEndService", _isEndService }, { "accounts", accounts },
+			{ "isEndService", _isEndService }, { "periodStart", _periodStart.ToString(TIME_FORMAT) }, { "accounts", accounts },
 		}));
 		File.Move(_file + ".new", _file, true);
 	}

@@ -84,7 +84,7 @@ public partial class ServerState
 		DateTime from;
 		if (!c.account.player.TryGetValue("medalReceiveStartDate", out start)
 			|| !DateTime.TryParse((string)start, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out from)
-			|| from > DateTime.UtcNow) {
+			|| from > now) {
 			return error(GameServer.ERROR_INVALID_OPERATION, "no master medal to receive now");
 		}
 		items(c).RemoveAll(i => effectType(num((Dictionary<string, object>)i, "itemId")) == MASTER_MEDAL);

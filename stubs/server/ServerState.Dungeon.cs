@@ -729,7 +729,7 @@ public partial class ServerState
 				if (floors.Count == 0) {
 					foreach (uint floorId in _server.rows("DungeonFloorPoints").Where(r => ServerMaster.toUint(r, "dungeonId") == dungeonId).Select(r => ServerMaster.toUint(r, "floorId")).Distinct()) {
 						floors.Add(new Dictionary<string, object> {
-							{ "floorId", floorId }, { "timestamp", DateTime.UtcNow.ToString(TIME_FORMAT) }, { "points", floorRows("DungeonFloorPoints", dungeonId, floorId) }, { "links", floorRows("DungeonFloorLinks", dungeonId, floorId) },
+							{ "floorId", floorId }, { "timestamp", now.ToString(TIME_FORMAT) }, { "points", floorRows("DungeonFloorPoints", dungeonId, floorId) }, { "links", floorRows("DungeonFloorLinks", dungeonId, floorId) },
 						});
 					}
 				}

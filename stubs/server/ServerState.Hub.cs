@@ -52,7 +52,7 @@ public partial class ServerState
 					{ "giftId", c.account.nextGiftId++ }, { "received", 0u }, { "contentType", ServerMaster.toUint(row, "contentType") },
 					{ "characterCode", ch == null ? "" : ch["characterCode"] },
 					{ "contentId", ServerMaster.toUint(row, "contentId") }, { "count", ServerMaster.toUint(row, "count") },
-					{ "created", DateTime.UtcNow.ToString(TIME_FORMAT) },
+					{ "created", now.ToString(TIME_FORMAT) },
 				};
 				if (!string.IsNullOrEmpty(row["values"])) gift["values"] = row["values"];
 				list(c.account.player, "gifts").Add(gift);
@@ -108,7 +108,7 @@ public partial class ServerState
 	// news and banners: the rows whose period holds now (an empty time is an open end)
 	static bool inPeriod(Dictionary<string, string> row)
 	{
-		DateTime now = DateTime.UtcNow, t;
+		DateTime t;
 		if (!string.IsNullOrEmpty(row["startTime"]) && parseTime(row["startTime"], out t) && now < t) return false;
 		if (!string.IsNullOrEmpty(row["endTime"]) && parseTime(row["endTime"], out t) && t <= now) return false;
 		return true;

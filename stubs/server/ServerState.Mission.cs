@@ -131,6 +131,6 @@ public partial class ServerState
 		Dictionary<string, string> sub = subMissionDetail(row);
 		uint require = ServerMaster.toUint(row, "requireValue");
 		if (sub != null && isDefeat(sub) && require > 0 && missionTakers(row).Sum(r => (long)num(r, "defeats")) >= require) return MISSION_CLEAR;
-		return DateTime.UtcNow < periodStart.AddSeconds(ServerMaster.toUint(row, "limitTime")) ? MISSION_PROGRESS : MISSION_FAILED;
+		return now < periodStart.AddSeconds(ServerMaster.toUint(row, "limitTime")) ? MISSION_PROGRESS : MISSION_FAILED;
 	}
 }

@@ -57,7 +57,10 @@ public partial class ServerState
 	const int INVITE_COUNT_MAX = 10;
 	const int DECK_COUNT_MAX = 4;	// PlayerCharacter.DECK_COUNT_MAX
 	const int CHARACTER_COUNT_MAX = 5;	// Player's character slots
+	// the times are written as the client reads them: its own time, UTC so many hours on
+	// (TimeManager.TIME_OFFSETS, parse)
 	const string TIME_FORMAT = "yyyy-MM-dd HH:mm:ss";
+	const int TIME_OFFSET = 9;
 	const int PERIOD_DAYS = 30;	// the one period the stand-in runs its dungeons and ranking season over
 	const uint APPEAR_ID = 1;
 	const uint REQUIRE_LEVEL = 1;	// AbstractMasterDungeonRequire.REQUIRE_TYPE.LEVEL
@@ -83,7 +86,7 @@ public partial class ServerState
 	List<NativeSession> _natives = new List<NativeSession>();
 	Dictionary<string, Session> _sessions = new Dictionary<string, Session>();
 	Dictionary<string, Account> _accounts = new Dictionary<string, Account>();
-	DateTime _started = DateTime.UtcNow;
+	DateTime _periodStart = now.Date;	// kept in state.json (ServerState.Auth.cs)
 	uint _nextPlayerId = 1;
 	uint _nextBridgeTransId = 1;
 	Dictionary<string, Func<Call, ApiResult>> _handlers;
@@ -538,8 +541,11 @@ public partial class ServerState
 		return num(myRanking(ch, rankingId), "point");
 	}
 
-	DateTime periodStart { get { return _started.Date; } }
-	DateTime periodEnd { get { return _started.Date.AddDays(PERIOD_DAYS); } }
+	DateTime periodStart { get { return _periodStart; } }
+	DateTime periodEnd { get { return _periodStart.AddDays(PERIOD_DAYS); } }
+
+	// now, in the client's time
+	static DateTime now { get { return DateTime.UtcNow.AddHours(TIME_OFFSET); } }
 
 	// ------------------------------------------------------------
 	// characters
@@ -614,7 +620,7 @@ public partial class ServerState
 			// a class to choose: it waits in the gift box for gift/receive_privilege
 			list(player, "gifts").Add(new Dictionary<string, object> {
 				{ "giftId", c.account.nextGiftId++ }, { "received", 0u }, { "contentType", contentType }, { "contentId", contentId },
-				{ "count", count }, { "created", DateTime.UtcNow.ToString(TIME_FORMAT) },
+				{ "count", count }, { "created", now.ToString(TIME_FORMAT) },
 			});
 			break;
 		case 3:
