@@ -516,4 +516,60 @@ public class HubTests : IDisposable
 		Play.until(() => Play.label("_labelContent") == "WORLD_MAP_HPTFPD_22");
 		Assert.Null(dm.player.getMine().getPossessionMasterMedal());
 	}
+
+	// the paid shop: the store's products (the server hands the store's key with the player); a
+	// purchase goes past the age input (shop/register_birth, shop/deposit_create) to the store, which
+	// answers unpaid
+	[Fact]
+	public void thePaidShopListsTheProductsAndTheStoreAnswersUnpaid()
+	{
+		startOnWorldMap();
+		toTheBase();
+		play("tap RankersUnionBaseUIBottomLeftObjects.onClickBillingShop", "wait 90");
+		Assert.True(shows("_saleItemName", "product1"));
+		play("tap ShopBillingCell.onClickBuy", "wait 60", "tap ShopBuyBillingDialog.onClickBuy", "wait 60", "type yearInput 1990", "type monthInput 4",
+			"tap ShopAgeInputDialog.onClickDecide", "wait 30", "tap ShopAgeConfirmDialog.onClickDecide");
+		Play.until(() => shows("_labelContent", "PURCHASE_FAILURE"));
+		Assert.Equal(1990u, dm.player.getMine().chargeMoney.birthYear);
+		Assert.Equal(0u, dm.player.getMine().getStone());
+	}
+
+	// the prize dialog in a dungeon (the info hub's prize button): its category buttons
+	[Fact]
+	public void thePrizeDialogOpensInADungeonWithItsCategories()
+	{
+		startOnWorldMap();
+		play("tap WorldMapUIIconDungeon.onClick", "wait 60", "tap WorldMapUIRightObject.onClickDecideDungeonLeft", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 100",
+			"tap ScrollFloorCell.onClick", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
+		Play.until(() => Play.scene() == "GameMain" && Play.find<CommonInfoButton>() != null);
+		play("wait 300", "tap CommonInfoButton.onClickInfoButton", "wait 60", "tap CockpitInfoDialog.onClickPrize", "wait 60");
+		Assert.True(shows("_label", "COMMON_ITEM") && shows("_label", "COMMON_MONEY") && shows("_label", "COMMON_ALL"));
+	}
+
+	// a gift the server puts in the box now was sent now by the client's clock (the server's times
+	// are the client's: UTC nine hours on)
+	[Fact]
+	public void aGiftJustGivenWasSentNowByTheClientsClock()
+	{
+		startOnWorldMap();
+		Play.request(new NetworkApiSerialCodeReceive { code = "GIFT2024" });
+		Gift gift = dm.player.getMine().getGifts().Last();
+		Assert.InRange((TimeManager.getInstance().now() - gift.sentTime).TotalMinutes, -1, 1);
+	}
+
+	// the season's start moved back in the server's state (its end a minute away): a master medal
+	// held on the world map is deleted when the season ends, and the world map says so
+	[Fact]
+	public void aSeasonEndedInTheServersStateDeletesTheMasterMedal()
+	{
+		startOnWorldMap(folder => {
+			string state = Path.Combine(folder, "server", "state.json");
+			string start = DateTime.UtcNow.AddHours(9).AddDays(-30).AddMinutes(1).ToString("yyyy-MM-dd HH:mm:ss");
+			string text = File.ReadAllText(state).Replace("\"items\":[]", "\"items\":[{\"itemId\":9,\"count\":1}]");
+			File.WriteAllText(state, System.Text.RegularExpressions.Regex.Replace(text, "\"periodStart\":\"[^\"]*\"", "\"periodStart\":\"" + start + "\""));
+		});
+		Assert.NotNull(dm.player.getMine().getPossessionMasterMedal());
+		Play.until(() => Play.label("_labelContent") == "WORLD_MAP_HPTFPD_22");
+		Assert.Null(dm.player.getMine().getPossessionMasterMedal());
+	}
 }
