@@ -194,6 +194,7 @@ public partial class ServerState
 				giveTemp(ch, num(drops[selected], "treasure_type"), num(drops[selected], "treasure_id"), num(drops[selected], "count"));
 			}
 			useItems(c, ch, c.get("item_ids"));
+			spendLog(c, ch, c.get("battle_log"));
 			clearEvent(point);
 			missionDefeat(ch, play);
 			return dungeonAnswer(c, true);
@@ -204,12 +205,16 @@ public partial class ServerState
 			if (point == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such enemy");
 			if (log == null) return error(109, "invalid battle log");
 			ch["hp"] = logValue(log, "playerHp", num(ch, "hp"));
+			spendLog(c, ch, c.get("battle_log"));
 			// an enemy that ran away leaves its point (BattleScene.entryEnemyEscape); one the player ran from stays
 			if (logValue(log, "enemyHp", 1) == 0) clearEvent(point);
 			return dungeonAnswer(c, true);
 		});
-		h[A + "dungeon/give_up_battle"] = c => inDungeon(c, (ch, play) => enemyPoint(ch, play, c.getUint("appear_id")) == null
-			? error(GameServer.ERROR_INVALID_ARGUMENT, "no such enemy") : leaveDungeon(c, false));
+		h[A + "dungeon/give_up_battle"] = c => inDungeon(c, (ch, play) => {
+			if (enemyPoint(ch, play, c.getUint("appear_id")) == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such enemy");
+			spendLog(c, ch, c.get("battle_log"));
+			return leaveDungeon(c, false);
+		});
 
 		// --- the floor's end ---
 		h[A + "dungeon/get_result"] = c => inDungeon(c, (ch, play) => {
@@ -479,18 +484,37 @@ public partial class ServerState
 		return ServerMaster.toUint(_master.find("Player/MasterLevel", "level", num(ch, "level").ToString()), "hp", num(ch, "hp"));
 	}
 
-	// the items used after a battle (a JSON list of item ids), the character's dungeon items first
+	// the items used after a battle (a JSON list of item ids)
 	void useItems(Call c, Dictionary<string, object> ch, string json)
 	{
 		if (string.IsNullOrEmpty(json)) return;
-		foreach (JsonElement id in JsonDocument.Parse(json).RootElement.EnumerateArray()) {
-			uint itemId = id.GetUInt32();
-			foreach (List<object> from in new[] { listOf(ch, "tempItems"), items(c) }) {
-				Dictionary<string, object> item = from.Cast<Dictionary<string, object>>().FirstOrDefault(i => num(i, "itemId") == itemId && num(i, "count") > 0);
-				if (item == null) continue;
-				item["count"] = num(item, "count") - 1;
-				if (num(item, "count") == 0) from.Remove(item);
-				break;
+		foreach (JsonElement id in JsonDocument.Parse(json).RootElement.EnumerateArray()) useItem(c, ch, id.GetUInt32());
+	}
+
+	// one item used (Player.subItem), the character's dungeon items first
+	void useItem(Call c, Dictionary<string, object> ch, uint itemId)
+	{
+		foreach (List<object> from in new[] { listOf(ch, "tempItems"), items(c) }) {
+			Dictionary<string, object> item = from.Cast<Dictionary<string, object>>().FirstOrDefault(i => num(i, "itemId") == itemId && num(i, "count") > 0);
+			if (item == null) continue;
+			item["count"] = num(item, "count") - 1;
+			if (num(item, "count") == 0) from.Remove(item);
+			break;
+		}
+	}
+
+	// what the battle log spent: the items used in the battle (BattleLog.UseItem: itemId, useCount) and
+	// the cards found in the dungeon that it played (BattleLog.UseBurstCard: uid; PlayerCharacter.throwCard drops them)
+	void spendLog(Call c, Dictionary<string, object> ch, string json)
+	{
+		if (battleLog(json) == null) return;
+		foreach (JsonElement entry in JsonDocument.Parse(json).RootElement.EnumerateArray()) {
+			string type = entry.TryGetProperty("logTypeName", out JsonElement t) ? t.GetString() : null;
+			if (type == "useItem") {
+				for (uint i = 0; i < entry.GetProperty("useCount").GetUInt32(); ++i) useItem(c, ch, entry.GetProperty("itemId").GetUInt32());
+			} else if (type == "useBurstCard") {
+				uint uid = entry.GetProperty("uid").GetUInt32();
+				listOf(ch, "tempCards").RemoveAll(k => num((Dictionary<string, object>)k, "uid") == uid);
 			}
 		}
 	}
