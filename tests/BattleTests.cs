@@ -174,4 +174,80 @@ public class BattleTests : NewCharacterFixture
 		Assert.Equal(first, mine.currentCharacterId);
 		Assert.Equal(1u, chara.dungeon.dungeonId);
 	}
+
+	// dungeon 1 walked from its start to the battle with the enemy on point 4, taking point 2's
+	// treasure box (card 2002, a burst card) and point 3's heritage (item 4) on the way; the treasure
+	// box's card picked from the battle's prize list
+	static void pickTheTreasureCardInTheBattleOnPoint4()
+	{
+		Play.request(new NetworkApiDungeonEntry() { dungeonId = 1, floorId = 1, appearId = 1 });
+		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, 1, 1);
+		for (int point = 2; point <= 4; ++point) {
+			Play.until(() => {
+				if (Play.find<MissionDialog>() != null) Program.tap("MissionDialog.onClickClose");
+				if (Play.find<CommonDialogSingleButton>() != null) Program.tap("CommonDialogSingleButton.onClick");
+				if (Play.find<FoundTreasureGetDialog>() != null) Program.tap("FoundTreasureGetDialog.onClick");
+				return Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle;
+			}, 20000);
+			Program.frames(30);
+			Play.move();
+			if (point != 2) continue;
+			Play.until(() => Play.find<TreasureBoxDialog>() != null, 20000);
+			Play.tap("TreasureBoxDialog.onClickFirstTreasure");
+			Play.until(() => Play.find<FoundTreasureGetDialog>() != null);
+			Play.tap("FoundTreasureGetDialog.onClick");
+		}
+		Play.until(() => Play.find<BattleScene>() != null && Play.find<BattleScene>().isIdle, 20000);
+		Program.frames(60);
+		Play.tap("BattleHandCardController.onClickPrize");
+		Program.frames(30);
+		Play.tap("BattleHandCard.onClick");
+		Program.frames(30);
+	}
+
+	// a round of the battle with the deck's first card
+	static void fightARound()
+	{
+		Program.frames(60);
+		Program.tap("BattleHandCardController.onClickDeck");
+		Program.frames(30);
+		Program.tap("BattleHandCard.onClick");
+		Program.frames(30);
+		Program.tap("BattleObjectController.onClickProceedButton");
+		Program.frames(300);
+	}
+
+	// the treasure box's card swiped up and the heritage's item used in the battle are spent: the
+	// battle log sent with the win (dungeon/kill_enemy) names them, and the answer leaves them out of
+	// what the character found
+	[Fact]
+	public void theCardAndItemUsedInABattleAreSpentWithTheWin()
+	{
+		pickTheTreasureCardInTheBattleOnPoint4();
+		Assert.True(Program.drag("card0 1 0 300"));
+		for (int round = 0; round < 5 && chara.hp == chara.hpMax; ++round) fightARound();
+		Play.tap("CockpitBottomRightObject.onClickItemButton 1");
+		Play.until(() => Play.find<FoundTreasureIcon>() != null);
+		Play.tap("FoundTreasureIcon.onClick");
+		Play.tap("ItemDialog.onClickUseButton");
+		Play.until(() => Play.label("_labelContent") == "ITEM_USE_HPITEM_CONFIRM_MSG");
+		Play.tap("CommonDialogDoubleButton.onClickRightButton");
+		Program.frames(120);
+		for (int round = 0; round < 10 && Play.find<BattleScene>() != null; ++round) fightARound();
+		Play.until(() => Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle, 20000);
+		Assert.False(chara.isExistTempItem(4));
+		Assert.Empty(chara.getTempCards());
+	}
+
+	// a short drag of the burst card (less than a swipe) takes it back to the hand: no bet, and the
+	// card stays in the prize list
+	[Fact]
+	public void aBurstCardDraggedShortGoesBackWithoutABet()
+	{
+		pickTheTreasureCardInTheBattleOnPoint4();
+		Assert.True(Program.drag("card0 1 0 60"));
+		Program.frames(60);
+		Assert.Equal("0", Play.label("riskBet"));
+		Assert.NotEmpty(chara.getTempPosCards(MasterCard.TYPE.BATTLE));
+	}
 }
