@@ -234,7 +234,8 @@ public class BattleTests : NewCharacterFixture
 		Play.tap("CommonDialogDoubleButton.onClickRightButton");
 		Program.frames(120);
 		for (int round = 0; round < 10 && Play.find<BattleScene>() != null; ++round) fightARound();
-		Play.until(() => Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle, 20000);
+		// the next turn, whose start shows first the mission that the battle cleared
+		Play.until(() => Play.find<MissionClearBonusDialog>() != null || (Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle), 20000);
 		Assert.False(chara.isExistTempItem(4));
 		Assert.Empty(chara.getTempCards());
 	}
