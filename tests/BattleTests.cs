@@ -79,59 +79,6 @@ public class BattleTests : NewCharacterFixture
 		Assert.Empty(chara.getTempPosCards(MasterCard.TYPE.BATTLE));
 	}
 
-	// whether an active label on an object of that name shows the text
-	static bool shows(string name, string text)
-	{
-		return StandIn.allObjects().Any(o => o.activeInHierarchy && o.name == name && o.GetComponents<UILabel>().Any(l => l.text == text));
-	}
-
-	// the hero dungeon from the world map, as its audience (a character that its event does not name
-	// as a hero) sees it: the notice to its audience, the adventure refused, the viewing taken, the
-	// open question answered in the dialog that the question's turn opens (sent with the turn's
-	// hero_dungeon/public_viewing_update), and the viewing left for the world map
-	[Fact]
-	public void theAudienceWatchesTheHeroDungeonFromTheWorldMapAndAnswersItsQuestion()
-	{
-		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToWorldMap(new NetworkApiWorldMapEntry());
-		// the map's notices, one after another, up to the hero dungeon's
-		Play.until(() => {
-			if (shows("_labelContent", "HERO_NOTICE_DIALOG_MSG_AUDIENCE")) return true;
-			Program.tap("RankingResultCutIn.onClick");
-			Program.tap("RankingResultDialog.onClickClose");
-			Program.tap("CommonDialogSingleButton.onClick");
-			return false;
-		}, 20000);
-		Play.tap("CommonDialogSingleButton.onClick");
-		Assert.True(chara.heroDungeonEntry.isAudience);
-		Program.frames(90);
-		Play.tap("WorldMapUIIconDungeon.onClick 1");
-		Program.frames(60);
-		Play.tap("WorldMapUIRightObject.onClickDecideDungeonLeft");
-		Play.until(() => shows("_labelContent", "WORLD_MAP_ADVENTURE_NOT_YET_CONTINUE"));
-		Play.tap("CommonDialogSingleButton.onClick");
-		Program.frames(30);
-		Play.tap("WorldMapUIRightObject.onClickDecideDungeonRight");
-		Play.until(() => Play.scene() == "PublicViewing" && Play.find<CommonDialogSingleButton>() != null, 20000);
-		Play.tap("CommonDialogSingleButton.onClick");
-
-		Play.until(() => Play.find<QuestionChoiceDialogButton>() != null);
-		// the dialog's and the cockpit's title number is the number of the question shown
-		HeroDungeon hero = dm.dungeon.get(3).heroDungeon;
-		Assert.Equal(hero.getQuestion().displayNo, hero.displayNo);
-		Play.tap("QuestionChoiceDialogButton.onClick 1");
-		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
-		Play.tap("CommonDialogDoubleButton.onClickRightButton");
-		Play.until(() => chara.getCharacterDungeon(3).getQuestionVotes().ContainsKey(2));
-		Assert.Equal(2u, chara.getCharacterDungeon(3).getQuestionVotes()[2]);
-
-		Play.tap("PublicViewingCockpitBottomRightObject.onClickEndView");
-		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
-		Play.tap("CommonDialogDoubleButton.onClickRightButton");
-		Play.until(() => Play.scene() == "WorldMap", 20000);
-		Assert.Equal(new[] { "Entrance", "Title", "WorldMap", "LoadingGameMain", "PublicViewing", "WorldMap" }, _scenes);
-		Assert.Equal(0u, chara.dungeon.dungeonId);
-	}
-
 	// a dungeon left open: the first character in dungeon 1, the player switches in GameMain to a
 	// second one (its slot bought with the stones of a serial code's gift), which is in none: the
 	// world map; switching back there continues the first one's dungeon (LoadingGameMain, GameMain)

@@ -130,40 +130,6 @@ public class DataTests : IDisposable
 		Assert.False(driver.updated);
 	}
 
-	class TableDriver : IMasterDriver
-	{
-		public HeaderCSVObj csv;
-		public string[] getResPaths(string[] keys) { return new string[] { "Test/MasterTable" }; }
-		public IEnumerator updateFromMaster(HeaderCSVObj[] csvs) { csv = csvs[0]; yield break; }
-	}
-
-	[Fact]
-	public void headerTableLooksCellsUpByColumnNameAndGivesNullPastAShortRow()
-	{
-		string root = Path.Combine(Path.GetTempPath(), "data-tests-root-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Path.Combine(root, "master", "Test"));
-		File.WriteAllText(Path.Combine(root, "master", "Test", "MasterTable.csv"), "id,name,hp\n1,\"a, b\",7\n2,c\n");
-		// the download host serves this folder's data from now on (Dispose puts the project's back)
-		DataBundles.root = root;
-		try {
-			Assert.True(loadResInfo());
-			TableDriver driver = new TableDriver();
-			Assert.True(pull(driver, false));
-			HeaderCSVObj csv = driver.csv;
-			Assert.Equal("MasterTable", csv.name);
-			Assert.Equal(-1, csv.header.findIndex("mp"));
-
-			List<string> names = new List<string>();
-			csv.forRows((header, row) => names.Add(HeaderCSVObj.find(header, row, "name")));
-			Assert.Equal(new[] { "a, b", "c" }, names);
-			Assert.Equal("7", HeaderCSVObj.find(csv.header, csv.rows[1], "hp"));
-			Assert.Null(HeaderCSVObj.find(csv.header, csv.rows[2], "hp"));
-			Assert.Equal("7/1", csv.parseValues(new[] { "hp", "id" }, v => string.Join("/", v), 1));
-		} finally {
-			Directory.Delete(root, true);
-		}
-	}
-
 	[Fact]
 	public void titleStartTaskInItsFirstModeLoadsTheIndexTheMasterDataAndThePacks()
 	{

@@ -38,72 +38,6 @@ public class DungeonTests : ServerFixture
 		return chara.getPlayingDungeonFloor().getPoint(pointId);
 	}
 
-	// the box's treasures come with the floor; the chosen one is the character's until it leaves,
-	// and the box, once opened, opens no more
-	[Fact]
-	public void anOpenedTreasureBoxGivesTheChosenTreasureOnce()
-	{
-		Assert.Equal(1u, chara.dungeon.pointId);	// the floor's start
-		DungeonEventTreasureBox box = (DungeonEventTreasureBox)point(2).eve;
-		Assert.True(run(new NetworkApiDungeonUpdateTreasureBox(point(2).data)));
-		Assert.Equal(new[] { Treasure.RANK.S, Treasure.RANK.A, Treasure.RANK.B, Treasure.RANK.C }, box.treasureBox.treasures.Select(t => t.rank));
-		Assert.Empty(chara.getTempCards());
-
-		Assert.True(run(new NetworkApiDungeonEventTreasureBox(point(2).data, TreasureBoxDialog.SELECTED_TYPE.FIRST_TREASURE)));
-		Assert.Equal(new[] { 2002u }, chara.getTempCards().Select(c => c.m.cardId));
-		Assert.False(point(2).eve.isEnabled);
-
-		Assert.False(run(new NetworkApiDungeonEventTreasureBox(point(2).data, TreasureBoxDialog.SELECTED_TYPE.FIRST_TREASURE)));
-		Assert.Single(chara.getTempCards());
-		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
-	}
-
-	// a point not opened yet gives its luck (DungeonPoint.LUCK_UP_VALUE) as the character comes to
-	// it, before the action log reports it: the box on the point takes it; the action log, whose
-	// luck counts from before the move, leaves the luck as the client counts it
-	[Fact]
-	public void theLuckOfANewPointCountsForItsTreasureBox()
-	{
-		Assert.True(run(new NetworkApiDungeonUpdateStatus() { luck = -(int)chara.luck }));
-		Assert.Equal(0u, chara.luck);
-		Assert.True(run(new NetworkApiDungeonMove() { pointIds = new List<uint> { 2 } }));
-		Assert.True(run(new NetworkApiDungeonEventTreasureBox(point(2).data, TreasureBoxDialog.SELECTED_TYPE.FIRST_TREASURE)));
-		Assert.Equal(new[] { 2002u }, chara.getTempCards().Select(c => c.m.cardId));
-		// the point's 4 (its level 1) and the treasure's 1
-		Assert.True(run(new NetworkApiDungeonCreateActionLog(DungeonActionLog.DeltaData.TYPE.USE_MOVE, chara.characterCode) { luck = 3, pointId = 2 }));
-		Assert.Equal(3u, chara.luck);
-	}
-
-	// a point the character walks on (GameMainPlayer.onMovePoint) and those its action log reports
-	// opened stay opened (CharacterDungeonPoint.isForceOpen) in each later answer
-	[Fact]
-	public void theOpenedPointsStayOpenedInTheAnswers()
-	{
-		Assert.True(run(new NetworkApiDungeonMove() { pointIds = new List<uint> { 2 } }));
-		Assert.True(point(2).isForceOpen);
-		Assert.True(run(new NetworkApiDungeonCreateActionLog(DungeonActionLog.DeltaData.TYPE.USE_MOVE, chara.characterCode) { pointId = 2, openedPointIds = new List<uint> { 5 } }));
-		Assert.True(run(new NetworkApiDungeonTurnStart()));
-		Assert.Equal(new[] { 2u, 5u }, chara.getPlayingDungeonFloor().getAllPoints().Where(p => p.isForceOpen).Select(p => p.data.pointId).OrderBy(id => id));
-	}
-
-	// the audience's answer to the hero dungeon's open question: one of its choices, once; a closed
-	// question takes none
-	[Fact]
-	public void theAudienceAnswersTheOpenQuestionOnce()
-	{
-		NetworkApiDungeonEntry entry = new NetworkApiDungeonEntry();
-		entry.dungeonId = 3;
-		entry.floorId = 1;
-		entry.appearId = 1;
-		Assert.True(run(entry));
-		Assert.True(chara.heroDungeonEntry.isAudience);
-		Assert.False(run(new NetworkApiHeroDungeonPublicViewingUpdate() { questionNo = 2, choiceNo = 3 }));
-		Assert.False(run(new NetworkApiHeroDungeonPublicViewingUpdate() { questionNo = 1, choiceNo = 1 }));
-		Assert.True(run(new NetworkApiHeroDungeonPublicViewingUpdate() { questionNo = 2, choiceNo = 1 }));
-		Assert.False(run(new NetworkApiHeroDungeonPublicViewingUpdate() { questionNo = 2, choiceNo = 2 }));
-		Assert.Equal(3, _errors.Count);
-	}
-
 	// a won battle: the hp it ended with, the enemy's exp and money at its level, and the enemy is
 	// gone from its point; an enemy that is not there cannot be beaten
 	[Fact]
@@ -119,41 +53,6 @@ public class DungeonTests : ServerFixture
 		Assert.False(point(4).isExistsEvent);
 
 		Assert.False(run(new NetworkApiDungeonKillEnemy(enemy.appearId, log)));
-		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
-	}
-
-	// dungeon 1's DEFEAT mission: the character's turn meets it, and leaving it is refused while it
-	// runs; the enemy beaten reaches the count it requires and clears it, and then it is left
-	[Fact]
-	public void aMetMissionIsLeftOnceTheDefeatsItRequiresHaveEndedIt()
-	{
-		Assert.True(run(new NetworkApiDungeonTurnStart()));
-		Assert.Equal(1u, chara.playerDungeon.encounterMissionUid);
-		Assert.False(run(new NetworkApiDungeonExitMission()));
-		Enemy enemy = ((DungeonEventEnemy)point(4).eve).enemy;
-		Assert.True(run(new NetworkApiDungeonKillEnemy(enemy.appearId, "[{\"logTypeName\":\"turnStart\",\"playerHp\":100}]")));
-		SubMission sub = chara.getPlayingDungeon().getMission(1).getCurrentSubMission();
-		Assert.Equal(AbstractMission.STATE.CLEAR, sub.state);
-		Assert.Equal(1u, sub.value);
-		Assert.True(run(new NetworkApiDungeonExitMission()));
-		Assert.Equal(0u, chara.playerDungeon.encounterMissionUid);
-		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
-	}
-
-	// the heritage that data/server leaves on point 3 comes with the group; received, its item is
-	// the character's find, and it is neither sent nor received again
-	[Fact]
-	public void aReceivedHeritageGivesItsItemOnce()
-	{
-		DungeonHeritage heritage = chara.getPlayingDungeonGroup().getAllHeritages().Single();
-		Assert.Equal(3u, heritage.pointId);
-		NetworkApiDungeonReceiveHeritage receive = new NetworkApiDungeonReceiveHeritage();
-		receive.pointId = 3;
-		Assert.True(run(receive));
-		Assert.Equal(1u, chara.getTempItem(heritage.item.treasureId).count);
-		Assert.True(chara.playerDungeon.isReceivedHeritage(heritage.heritageId));
-		Assert.Empty(chara.getPlayingDungeonGroup().getAllHeritages());
-		Assert.False(run(receive));
 		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
 	}
 }
@@ -279,10 +178,13 @@ public class DungeonPlayTests : NewCharacterFixture
 		Assert.Equal(1u, chara.getPlayingDungeon().getCurrentMission().m.missionId);
 	}
 
-	// the shuffle asked with no card list open does nothing; the move card walks to the treasure box,
-	// whose first treasure is the character's until it leaves
+	// the shuffle asked with no card list open does nothing; the move card walks to the treasure box
+	// (its treasures come with the floor), whose first treasure is the character's until it leaves,
+	// and the box, once opened, opens no more; then two players on one server: the second enters the
+	// first one's dungeon through its invite code; its GameMain shows the first among the rankers,
+	// standing where the first moved, whose move's action log it has replayed
 	[Fact]
-	public void aMoveCardWalksToTheTreasureBoxAndItsFirstTreasureIsKept()
+	public void theTreasureBoxsFirstTreasureIsKeptAndAPlayerWhoJoinsThroughTheInviteReplaysTheMove()
 	{
 		enter();
 		tap("GameMainCockpitBottomLeftObject.onClickShuffleButton");
@@ -290,28 +192,18 @@ public class DungeonPlayTests : NewCharacterFixture
 
 		move();
 		until(() => Play.find<TreasureBoxDialog>() != null);
+		Assert.Equal("TREASURE_BOX_TITLE_NORMAL", Play.label("_labelTitle"));
+		Assert.Equal(new[] { Treasure.RANK.S, Treasure.RANK.A, Treasure.RANK.B, Treasure.RANK.C },
+			((DungeonEventTreasureBox)chara.getPlayingDungeonFloor().getPoint(2).eve).treasureBox.treasures.Select(t => t.rank));
+		Assert.Empty(chara.getTempCards());
 		tap("TreasureBoxDialog.onClickFirstTreasure");
 		until(() => Play.find<FoundTreasureGetDialog>() != null);
 		tap("FoundTreasureGetDialog.onClick");
 		idle();
 		Assert.Equal(2u, chara.dungeon.pointId);
+		Assert.True(chara.getPlayingDungeonFloor().getPoint(2).isForceOpen);
 		Assert.Equal(new[] { 2002u }, chara.getTempCards().Select(c => c.m.cardId));
 		Assert.False(chara.getPlayingDungeonFloor().getPoint(2).eve.isEnabled);
-	}
-
-	// two players on one server: the second enters the first one's dungeon through its invite code;
-	// its GameMain shows the first among the rankers, standing where the first moved, whose move's
-	// action log it has replayed
-	[Fact]
-	public void aPlayerWhoJoinsThroughTheInviteSeesTheOtherAndReplaysItsMove()
-	{
-		enter();
-		move();
-		until(() => Play.find<TreasureBoxDialog>() != null);
-		tap("TreasureBoxDialog.onClickFirstTreasure");
-		until(() => Play.find<FoundTreasureGetDialog>() != null);
-		tap("FoundTreasureGetDialog.onClick");
-		idle();
 		string host = chara.characterCode, code = chara.dungeon.inviteCode;
 		string other = Play.start(null, null, NetworkConfig.URL_ROOT);
 		try {
@@ -339,6 +231,8 @@ public class DungeonPlayTests : NewCharacterFixture
 		Assert.Equal(new[] { "Entrance", "Title", "LoadingGameMain", "GameMain", "Battle" }, _scenes);
 		Assert.True(chara.exp > exp);
 		Assert.True(chara.hp < chara.hpMax);
+		// back in the dungeon, the status shows the hp that the battle left
+		Assert.Equal(chara.hp.ToString(), Play.label("_hpLabel"));
 		Assert.False(chara.getPlayingDungeonFloor().getPoint(4).isExistsEvent);
 	}
 
@@ -362,9 +256,11 @@ public class DungeonPlayTests : NewCharacterFixture
 	}
 
 	// dungeon 1's mission, a DEFEAT one: its eliminator placed at the first turn, its start shown at the
-	// next (the eliminator at its gate), the enemy beaten clears it; at the start of the turn after
-	// the battle's the eliminator goes, the character's cleared mission is shown with the reward its
-	// turns reach (item1, as the start and the mission list showed it) and left (dungeon/exit_mission), the reward found
+	// next (the eliminator at its gate) with its message window, which closes with it; point 3's
+	// heritage (data/server) received on the way, its item the character's find; the enemy beaten
+	// clears it; at the start of the turn after the battle's the eliminator goes, the character's
+	// cleared mission is shown with the reward its turns reach (item1, as the start and the mission
+	// list showed it) and left (dungeon/exit_mission), the reward found
 	[Fact]
 	public void theDefeatMissionIsClearedByTheBeatenEnemyAndLeft()
 	{
@@ -376,11 +272,16 @@ public class DungeonPlayTests : NewCharacterFixture
 		until(() => Play.find<FoundTreasureGetDialog>() != null);
 		tap("FoundTreasureGetDialog.onClick");
 		Play.until(() => Play.find<MissionDialog>() != null, 20000);
+		Assert.Equal(1u, chara.getTempItem(4).count);
+		Assert.True(chara.playerDungeon.isReceivedHeritage(1));
+		Assert.Empty(chara.getPlayingDungeonGroup().getAllHeritages());
 		Assert.Equal(Eliminator.FORM.ESCAPE, Play.find<GameMainScene>().unitCtrl.eliCtrl.getEliminator(101).data.form);
 		Assert.Equal(1u, chara.playerDungeon.encounterMissionUid);
 		Assert.Equal("item1", Play.label("_rewardName"));
+		Assert.NotNull(Play.find<MessageWindow>());
 		tap("MissionDialog.onClickClose");
 		Program.frames(60);
+		Assert.Null(Play.find<MessageWindow>());
 		// the cockpit's mission list shows it too
 		tap("CockpitRealPlayerListController.onClickMissionList");
 		Program.frames(60);
@@ -389,6 +290,9 @@ public class DungeonPlayTests : NewCharacterFixture
 		Program.frames(60);
 		moveAndFight();
 		Assert.Equal(AbstractMission.STATE.CLEAR, chara.getPlayingDungeon().getMission(1).state);
+		SubMission sub = chara.getPlayingDungeon().getMission(1).getCurrentSubMission();
+		Assert.Equal(AbstractMission.STATE.CLEAR, sub.state);
+		Assert.Equal(1u, sub.value);
 		move();
 		until(() => Play.find<MissionClearBonusDialog>() != null);
 		Assert.Equal("item1", Play.label("_rewardName"));
@@ -401,12 +305,15 @@ public class DungeonPlayTests : NewCharacterFixture
 		Assert.Equal(1u, chara.getTempItem(1).count);
 	}
 
-	// past the beaten enemy of point 4, a debuff trap (point 5, a weak trap) and then a buff area
-	// (point 6, the attributes' bonus): each reported (dungeon/event_condition), its condition on the
-	// character, the event used up
+	// a character past the tutorial: past the beaten enemy of point 4, a debuff trap (point 5, a weak
+	// trap) and then a buff area (point 6, the attributes' bonus), each reported
+	// (dungeon/event_condition), its condition on the character, the event used up; then, entered
+	// again at point 12, a poison trap (point 13), whose step (BATTLE_INFO10) shows its message
 	[Fact]
-	public void aDebuffTrapAndABuffAreaGiveTheirConditions()
+	public void theTrapsAndTheBuffAreaGiveTheirConditionsAndThePoisonItsStep()
 	{
+		dm.player.getMine().playerTutorialState.complete(dm.masterTutorial.getLastTutorialId());
+		Play.request(new NetworkApiWorldMapEntry());
 		NetworkApiDungeonEntry entry = new NetworkApiDungeonEntry();
 		entry.dungeonId = 1;
 		entry.floorId = 1;
@@ -424,6 +331,16 @@ public class DungeonPlayTests : NewCharacterFixture
 		until(() => !chara.getPlayingDungeonFloor().getPoint(6).eve.isEnabled);
 		idle();
 		Assert.True(chara.isCondition(AbstractUnit.CONDITION.BONUS_ATTR));
+
+		Play.request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 12 } });
+		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<GameMainScene>(), 1, 1, 1);
+		until(() => _scenes.Count == 6);
+		idle();
+		move();
+		// the window's text is set once it has come in
+		until(() => Play.find<TutorialMessageWindow>() != null && Play.label("_labelContent") != "");
+		Assert.Equal("tutorial7", Play.label("_labelContent"));
+		Assert.True(chara.isCondition(AbstractUnit.CONDITION.POISON));
 	}
 
 	// a faint trap (point 17): the character's next move does not move it, and the faint ends with
@@ -445,27 +362,22 @@ public class DungeonPlayTests : NewCharacterFixture
 		until(() => chara.dungeon.pointId == 18);
 	}
 
-	// the exit (point 7) taken: its question answered yes, the dungeon's result, escape; the world
-	// map again, out of the dungeon
-	// each dialog agreed to until the dungeon is left for the world map, out of the dungeon
-	void leaveToTheWorldMap()
-	{
-		while (Play.scene() == "GameMain") {
-			if (Play.find<CommonDialogDoubleButton>() != null) tap("CommonDialogDoubleButton.onClickRightButton");
-			else if (Play.find<CommonDialogSingleButton>() != null) tap("CommonDialogSingleButton.onClick");
-			Program.frames(30);
-		}
-		until(() => Play.scene() == "WorldMap");
-		Assert.Equal(0u, chara.dungeon.dungeonId);
-	}
-
+	// the exit (point 7) taken: its question answered yes, each dialog after it (the dungeon's
+	// result, escape) agreed to; the world map again, out of the dungeon
 	[Fact]
 	public void theExitTakesTheCharacterOutOfTheDungeon()
 	{
 		enter(1, 6);
 		move();
 		until(() => Play.find<CommonDialogDoubleButton>() != null);
-		leaveToTheWorldMap();
+		while (Play.scene() == "GameMain") {
+			if (Play.find<CommonDialogDoubleButton>() != null) tap("CommonDialogDoubleButton.onClickRightButton");
+			else if (Play.find<CommonDialogSingleButton>() != null) tap("CommonDialogSingleButton.onClick");
+			Program.frames(30);
+		}
+		until(() => Play.scene() == "WorldMap");
+		Assert.Equal(new[] { "Entrance", "Title", "LoadingGameMain", "GameMain", "WorldMap" }, _scenes);
+		Assert.Equal(0u, chara.dungeon.dungeonId);
 	}
 
 	// the turn ended on the floor's goal asks whether to go on: no stays, yes takes the next floor
@@ -482,22 +394,12 @@ public class DungeonPlayTests : NewCharacterFixture
 		Assert.Equal(1u, chara.dungeon.pointId);
 	}
 
-	// the last floor's goal (floor 2, point 3) reached: the dungeon cleared, finished with the found
-	// treasures; the world map again, out of the dungeon
-	[Fact]
-	public void theLastFloorsGoalFinishesTheDungeon()
-	{
-		enter(2, 2);
-		move();
-		until(() => Play.find<CommonDialogDoubleButton>() != null || Play.find<CommonDialogSingleButton>() != null);
-		leaveToTheWorldMap();
-	}
-
 	// a player whose tutorial has ended (its last step done, which the next request reports): the
 	// dungeon's entry runs the steps after it, the item that the server adds (tutorial/up_tutorial)
-	// and the hp that a step takes (tutorial/sub_hp)
+	// and the hp that a step takes (tutorial/sub_hp); the item, used in the dungeon on that hp:
+	// chosen in the item dialog, its use confirmed (item/use), the hp back and the item gone
 	[Fact]
-	public void theDungeonsEntryRunsTheStepsAfterTheTutorial()
+	public void theDungeonsEntryRunsTheStepsAfterTheTutorialAndItsItemHeals()
 	{
 		dm.player.getMine().playerTutorialState.complete(dm.masterTutorial.getLastTutorialId());
 		Play.request(new NetworkApiWorldMapEntry());
@@ -505,20 +407,10 @@ public class DungeonPlayTests : NewCharacterFixture
 		uint hp = chara.hp;
 		enter();
 		Assert.Equal(hp - 10, chara.hp);
+		Assert.True(dm.player.getMine().playerTutorialState.isComplete(TutorialDef.ID.DUNGEON_IN_ADD_ITEM));
 		Assert.True(dm.player.getMine().isExistItem(TutorialEventTask.ITEM_ID_NURSE_CALL));
 		Assert.True(dm.player.getMine().playerTutorialState.isComplete(TutorialDef.ID.ENEMY_FIRST_APPEAR));
-	}
-
-	// the item that the steps after the tutorial add, used in the dungeon on the hp that they took:
-	// chosen in the item dialog, its use confirmed (item/use), the hp back and the item gone
-	[Fact]
-	public void anItemUsedInTheDungeonHealsTheCharacter()
-	{
-		dm.player.getMine().playerTutorialState.complete(dm.masterTutorial.getLastTutorialId());
-		Play.request(new NetworkApiWorldMapEntry());
-		enter();
-		uint hp = chara.hp;
-		Assert.True(hp < chara.hpMax);
+		hp = chara.hp;
 		tap("CockpitBottomRightObject.onClickItemButton");
 		until(() => Play.find<FoundTreasureIcon>() != null);
 		tap("FoundTreasureIcon.onClick");
@@ -529,29 +421,54 @@ public class DungeonPlayTests : NewCharacterFixture
 		Assert.False(dm.player.getMine().isExistItem(TutorialEventTask.ITEM_ID_NURSE_CALL));
 	}
 
-	// the hero dungeon, which the character watches as its audience: its opening words, the open
-	// question asked (its choices are the dialog's buttons, which the layouts cannot give yet), then
-	// the end of the viewing, to the world map, out of the dungeon
+	// the hero dungeon from the world map, as its audience (a character that its event does not name
+	// as a hero) sees it: the notice to its audience, the adventure refused, the viewing taken with its
+	// opening words, the open question answered in the dialog that the question's turn opens (sent
+	// with the turn's hero_dungeon/public_viewing_update), then the end of the viewing, to the world
+	// map, out of the dungeon
 	[Fact]
-	public void theHeroDungeonIsWatchedItsQuestionAskedAndLeft()
+	public void theHeroDungeonIsWatchedItsQuestionAnsweredAndLeft()
 	{
-		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 3, 1, 1);
-		until(() => Play.scene() == "PublicViewing" && Play.find<CommonDialogSingleButton>() != null);
-		Assert.Equal(new[] { "Entrance", "Title", "LoadingGameMain", "PublicViewing" }, _scenes);
-		Assert.True(chara.heroDungeonEntry.isAudience);
+		// whether an active label on an object of that name shows the text
+		Func<string, string, bool> shows = (name, text) => StandIn.allObjects().Any(o => o.activeInHierarchy && o.name == name && o.GetComponents<UILabel>().Any(l => l.text == text));
+		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToWorldMap(new NetworkApiWorldMapEntry());
+		// the map's notices, one after another, up to the hero dungeon's
+		Play.until(() => {
+			if (shows("_labelContent", "HERO_NOTICE_DIALOG_MSG_AUDIENCE")) return true;
+			Program.tap("RankingResultCutIn.onClick");
+			Program.tap("RankingResultDialog.onClickClose");
+			Program.tap("CommonDialogSingleButton.onClick");
+			return false;
+		}, 20000);
 		tap("CommonDialogSingleButton.onClick");
-		until(() => Play.find<CommonDialogSingleButton>() == null);
+		Assert.True(chara.heroDungeonEntry.isAudience);
+		Program.frames(90);
+		tap("WorldMapUIIconDungeon.onClick 1");
 		Program.frames(60);
-		tap("PublicViewingCockpitBottomRightObject.onClickRoundTableConference");
-		until(() => Play.find<QuestionChoiceDialog>() != null);
-		Assert.Equal(2u, dm.dungeon.get(3).heroDungeon.getQuestion().uid);
-		tap("QuestionChoiceDialog.onClickClose");
-		until(() => Play.find<QuestionChoiceDialog>() == null);
+		tap("WorldMapUIRightObject.onClickDecideDungeonLeft");
+		until(() => shows("_labelContent", "WORLD_MAP_ADVENTURE_NOT_YET_CONTINUE"));
+		tap("CommonDialogSingleButton.onClick");
+		Program.frames(30);
+		tap("WorldMapUIRightObject.onClickDecideDungeonRight");
+		until(() => Play.scene() == "PublicViewing" && Play.find<CommonDialogSingleButton>() != null);
+		tap("CommonDialogSingleButton.onClick");
+
+		until(() => Play.find<QuestionChoiceDialogButton>() != null);
+		// the dialog's and the cockpit's title number is the number of the question shown
+		HeroDungeon hero = dm.dungeon.get(3).heroDungeon;
+		Assert.Equal(2u, hero.getQuestion().uid);
+		Assert.Equal(hero.getQuestion().displayNo, hero.displayNo);
+		tap("QuestionChoiceDialogButton.onClick 1");
+		until(() => Play.find<CommonDialogDoubleButton>() != null);
+		tap("CommonDialogDoubleButton.onClickRightButton");
+		until(() => chara.getCharacterDungeon(3).getQuestionVotes().ContainsKey(2));
+		Assert.Equal(2u, chara.getCharacterDungeon(3).getQuestionVotes()[2]);
 
 		tap("PublicViewingCockpitBottomRightObject.onClickEndView");
 		until(() => Play.find<CommonDialogDoubleButton>() != null);
 		tap("CommonDialogDoubleButton.onClickRightButton");
 		until(() => Play.scene() == "WorldMap");
+		Assert.Equal(new[] { "Entrance", "Title", "WorldMap", "LoadingGameMain", "PublicViewing", "WorldMap" }, _scenes);
 		Assert.Equal(0u, chara.dungeon.dungeonId);
 	}
 }

@@ -411,35 +411,27 @@ public class HubTests : IDisposable
 		Assert.Equal(3u, dm.player.getMine().getItem(1).count);
 	}
 
-	// the shop: a pack bought with stones and the same with money (shop/buy, once each); the
-	// stones' shop answers that the store sells nothing (it holds no store key)
+	// the shop: a pack bought with money (shop/buy); the stones' shop answers that the store sells
+	// nothing (it holds no store key); a new character's slot bought with stones: the pack that holds
+	// the item for it is sold once the next dungeon has appeared (TutorialDef.ID.NEXT_DUNGEON, the old
+	// tutorial's step that a new player has done); bought, it leads to CharaMake, where the new
+	// character is made with the item
 	[Fact]
-	public void aPackIsBoughtWithStonesAndWithMoney()
+	public void aPackIsBoughtWithMoneyAndACharactersSlotWithStonesLeadsToCharaMake()
 	{
 		withTheGifts();
 		play("tap RankersUnionBaseUIBottomLeftObjects.onClickShop", "wait 30", "tap RankersUnionBaseUIBottomLeftObjects.onClickNonBillingShop", "wait 90",
 			"tap ShopNonBillingCategoryCell.onClick", "wait 60");
 		Assert.Equal("5", Play.label("_stonePrice"));
-		play("tap ShopNonBillingCell.onClickBuy", "wait 60", "tap ShopBuyNonBillingDialog.onClickBuyWithStone", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60");
+		play("tap ShopNonBillingCell.onClickBuy", "wait 60", "tap ShopBuyNonBillingDialog.onClickBuyWithMoney", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60");
 		Assert.Equal("SHOP_BUY_SUCCEED_TITLE", Play.label("_labelTitle"));
-		play("tap CommonDialogSingleButton.onClick", "wait 60", "tap ShopNonBillingCell.onClickBuy", "wait 60", "tap ShopBuyNonBillingDialog.onClickBuyWithMoney", "wait 60",
-			"tap CommonDialogDoubleButton.onClickRightButton", "wait 60", "tap CommonDialogSingleButton.onClick", "wait 60");
+		play("tap CommonDialogSingleButton.onClick", "wait 60");
 		Player mine = dm.player.getMine();
-		Assert.Equal(95u, mine.getStone());
 		Assert.Equal(990u, mine.money);
-		Assert.Equal(5u, mine.getItem(1).count);
+		Assert.Equal(4u, mine.getItem(1).count);
 		play("tap ShopDialog.onClickBillingShop", "wait 60");
 		Assert.Equal("TITLE_TITLE_BILLING_UNAVAILABLE", Play.label("_labelTitle"));
-	}
-
-	// a new character's slot bought with stones: the pack that holds the item for it is sold once
-	// the next dungeon has appeared (TutorialDef.ID.NEXT_DUNGEON, the old tutorial's step that a new
-	// player has done); bought, it leads to CharaMake, where the new character is made with the item
-	[Fact]
-	public void aCharactersSlotBoughtWithStonesLeadsToCharaMake()
-	{
-		withTheGifts();
-		play("tap RankersUnionBaseUIBottomLeftObjects.onClickShop", "wait 30", "tap RankersUnionBaseUIBottomLeftObjects.onClickNonBillingShop", "wait 90",
+		play("tap CommonDialogSingleButton.onClick", "wait 60", "tap ShopDialog.onClickNonBillingShop", "wait 90",
 			"tap ShopNonBillingCategoryCell.onClick", "wait 60", "tap ShopNonBillingCell.onClickBuy 1", "wait 60");
 		Assert.True(shows("_desc", "itemPack2"));
 		play("tap ShopBuyNonBillingDialog.onClickBuyWithStone", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60", "tap CommonDialogSingleButton.onClick");

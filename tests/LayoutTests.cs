@@ -40,8 +40,8 @@ public class LayoutTests : IDisposable
 	}
 }
 
-// The dungeon's cockpit parts (its status, its item balloon, the mission's dialog with its message
-// window) as the player sees them, from Entrance into dungeon 1 (see DungeonPlayTests).
+// The dungeon's cockpit's item balloon as the player sees it, from Entrance into dungeon 1 (the
+// status and the mission's message window: DungeonPlayTests).
 [Collection("engine")]
 public class LayoutPlayTests : NewCharacterFixture
 {
@@ -89,44 +89,5 @@ public class LayoutPlayTests : NewCharacterFixture
 			_listening = false;
 		}
 		Assert.Empty(_exceptions);
-	}
-
-	// a won battle: back in the dungeon, the status shows the hp that the battle left
-	[Fact]
-	public void theStatusShowsTheHpThatTheBattleLeft()
-	{
-		enter(3);
-		Play.move();
-		Play.until(() => Play.find<BattleScene>() != null && Play.find<BattleScene>().isIdle, 20000);
-		while (Play.find<BattleScene>() != null) {
-			Program.frames(60);
-			Play.tap("BattleHandCard.onClick");
-			Program.frames(30);
-			Play.tap("BattleObjectController.onClickProceedButton");
-			Play.until(() => Play.find<BattleScene>() == null || !Play.find<BattleScene>().isIdle, 20000);
-			Play.until(() => Play.find<BattleScene>() == null || Play.find<BattleScene>().isIdle, 20000);
-		}
-		idle();
-		Assert.True(chara.hp < chara.hpMax);
-		Assert.Equal(chara.hp.ToString(), Play.label("_hpLabel"));
-	}
-
-	// the mission's start, at the turn after the first: its message window closes with its dialog
-	[Fact]
-	public void theMissionsMessageWindowClosesWithItsDialog()
-	{
-		enter(2);
-		Play.move();
-		// point 3's heritage is received on the way: its dialog, then its find's
-		Play.until(() => Play.find<CommonDialogSingleButton>() != null, 20000);
-		Play.tap("CommonDialogSingleButton.onClick");
-		Play.until(() => Play.find<FoundTreasureGetDialog>() != null);
-		Play.tap("FoundTreasureGetDialog.onClick");
-		Play.until(() => Play.find<MissionDialog>() != null, 20000);
-		Assert.NotNull(Play.find<MessageWindow>());
-		Play.tap("MissionDialog.onClickClose");
-		Play.until(() => Play.find<MissionDialog>() == null);
-		Program.frames(60);
-		Assert.Null(Play.find<MessageWindow>());
 	}
 }

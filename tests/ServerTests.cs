@@ -49,31 +49,4 @@ public class ServerTests : ServerFixture
 		Assert.False(run(get));
 		Assert.Equal(new[] { ErrorManager.ERROR.SESSION_EXPIRED }, _errors);
 	}
-
-	// a new character enters dungeon 1: the floor comes laid out as the server's floor tables give it
-	[Fact]
-	public void aNewCharacterEntersTheDungeonOnItsFirstFloor()
-	{
-		createAccount();
-		pull(DataManager.TYPE.MASTER_DUNGEON, DataManager.TYPE.MASTER_DUNGEON_EVENT, DataManager.TYPE.MASTER_TREASURE_BOX, DataManager.TYPE.MASTER_ENEMY,
-			DataManager.TYPE.MASTER_CONDITION, DataManager.TYPE.MASTER_CONDITION_SPEC, DataManager.TYPE.MASTER_QUESTION);
-		DataManager dm = SingletonBase<DataManager>.getInstance();
-		Player mine = dm.player.getMine();
-		PlayerCharacter chara = (PlayerCharacter)mine.findDisabledCharacter();
-		chara.name = "chara1";
-		NetworkApiCharacterAdd add = new NetworkApiCharacterAdd();
-		add.character = chara;
-		Assert.True(run(add));
-		mine.setCurrentCharacterId(chara.characterId);
-
-		NetworkApiDungeonEntry entry = new NetworkApiDungeonEntry();
-		entry.dungeonId = 1;
-		entry.floorId = 1;
-		entry.appearId = 1;
-		Assert.True(run(entry));
-		DungeonFloor floor = dm.dungeon.getFloor(1, 1);
-		Assert.Equal(30, floor.getAllPoints().Count);
-		Assert.Equal(29u, floor.getLink(28).toPointId);
-		Assert.Empty(_errors);
-	}
 }

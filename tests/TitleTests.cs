@@ -37,6 +37,8 @@ public class TitleTests : IDisposable
 		Play.until(() => Play.find<CommonDialogThreeButton>() != null);
 	}
 
+	// the E-mark's page in the web view; closed, the same Title (no scene loaded) with its buttons
+	// free again: the E-mark opens its page once more
 	[Fact]
 	public void eMarkOpensItsPageAndClosesBackToTheTitle()
 	{
@@ -45,6 +47,8 @@ public class TitleTests : IDisposable
 		Play.until(() => Play.find<CommonDialogWebView>() != null);
 		Play.tap("CommonDialogWebView.onClickClose");
 		Play.until(() => Play.find<CommonDialogWebView>() == null);
+		Assert.Equal(new[] { "Entrance", "Title" }, _scenes);
+		Assert.True(Play.find<TitleScene>().isIdle());
 		Play.tap("TitleUIObject.onClickEMark");
 		Play.until(() => Play.find<CommonDialogWebView>() != null);
 	}

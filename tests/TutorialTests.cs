@@ -8,7 +8,7 @@ using Xunit;
 // The new player's tutorial as the player goes: its steps (data/master/Tutorial) in the screens
 // whose code runs them (NewTutorialManager.execTutorial), its progress sent with the requests, its
 // end, and what waits on it: DeckEdit's way back to the base, the ranking board, the save's
-// backup, the Title's unread news, the steps that the base and the dungeon run after it.
+// backup, the Title's unread news, the steps that the base runs after it (the dungeon's: DungeonPlayTests).
 [Collection("engine")]
 public class TutorialTests : IDisposable
 {
@@ -136,8 +136,7 @@ public class TutorialTests : IDisposable
 
 	// a player whose tutorial the server has ended: the base's steps after it (the gacha's, the
 	// ranking's fixed dialog); started again, the Title shows the unread news, which waits on the
-	// tutorial's end and its gacha step, and the button states that the steps set are still there;
-	// the dungeon's entry, whose step the server adds an item for (tutorial/up_tutorial)
+	// tutorial's end and its gacha step, and the button states that the steps set are still there
 	[Fact]
 	public void theStepsAfterTheTutorialRunAndTheTitleShowsTheUnreadNews()
 	{
@@ -161,39 +160,5 @@ public class TutorialTests : IDisposable
 		restart();
 		Play.until(() => Play.find<NoticeListDialog>() != null);
 		Assert.Equal(2u, dm.player.getMine().playerUIState.getUIState(AbstractMasterUIButtonStateBase.TYPE.DECK_EDIT));
-		tap("NoticeListDialog.onClickClose");
-		onTheWorldMap();
-		tap("WorldMapUIIconDungeon.onClick", "WorldMapUIRightObject.onClickDecideDungeonLeft");
-		// past the warnings (the empty deck's, the master medal's where the player may receive one)
-		while (Play.find<ScrollFloorCell>() == null) tap("CommonDialogDoubleButton.onClickRightButton");
-		tap("ScrollFloorCell.onClick", "CommonDialogDoubleButton.onClickRightButton");
-		toScene("GameMain");
-		Play.until(() => state.isComplete(TutorialDef.ID.DUNGEON_IN_ADD_ITEM) && dm.player.getMine().isExistItem(TutorialEventTask.ITEM_ID_NURSE_CALL));
-	}
-
-	// a character past the tutorial poisoned by a trap in dungeon 1 (floor 1, point 13): the step
-	// that the trap queues (BATTLE_INFO10) shows its message in GameMain
-	[Fact]
-	public void aPoisonTrapInTheDungeonShowsItsStep()
-	{
-		_folder = Play.start();
-		Play.newCharacter();
-		state.complete(dm.masterTutorial.getLastTutorialId());
-		Play.request(new NetworkApiWorldMapEntry());
-		Play.request(new NetworkApiDungeonEntry() { dungeonId = 1, floorId = 1, appearId = 1 });
-		Play.request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 12 } });
-		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, 1, 1);
-		// the dungeon's mission, whose start opens at a turn's start, closed as the player closes it
-		Func<Func<bool>, bool> past = done => {
-			if (Play.find<MissionDialog>() != null) Play.tap("MissionDialog.onClickClose");
-			return done();
-		};
-		Play.until(() => past(() => Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle), 20000);
-		tap("GameMainCockpitBottomLeftObject.onClickMoveCardButton", "HandCard.onClick");
-		Play.until(() => past(() => Play.find<CockpitIconSelectPoint>() != null));
-		tap("CockpitIconSelectPoint.onClick");
-		Play.until(() => Play.find<CommonDialogDoubleButton>() != null);
-		tap("CommonDialogDoubleButton.onClickRightButton");
-		read("tutorial7");
 	}
 }
