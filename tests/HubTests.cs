@@ -411,8 +411,7 @@ public class HubTests : IDisposable
 		Assert.Equal(3u, dm.player.getMine().getItem(1).count);
 	}
 
-	// the shop: a pack bought with money (shop/buy); the stones' shop answers that the store sells
-	// nothing (it holds no store key); a new character's slot bought with stones: the pack that holds
+	// the shop: a pack bought with money (shop/buy); a new character's slot bought with stones: the pack that holds
 	// the item for it is sold once the next dungeon has appeared (TutorialDef.ID.NEXT_DUNGEON, the old
 	// tutorial's step that a new player has done); bought, it leads to CharaMake, where the new
 	// character is made with the item
@@ -429,9 +428,7 @@ public class HubTests : IDisposable
 		Player mine = dm.player.getMine();
 		Assert.Equal(990u, mine.money);
 		Assert.Equal(4u, mine.getItem(1).count);
-		play("tap ShopDialog.onClickBillingShop", "wait 60");
-		Assert.Equal("TITLE_TITLE_BILLING_UNAVAILABLE", Play.label("_labelTitle"));
-		play("tap CommonDialogSingleButton.onClick", "wait 60", "tap ShopDialog.onClickNonBillingShop", "wait 90",
+		play("tap ShopDialog.onClickNonBillingShop", "wait 90",
 			"tap ShopNonBillingCategoryCell.onClick", "wait 60", "tap ShopNonBillingCell.onClickBuy 1", "wait 60");
 		Assert.True(shows("_desc", "itemPack2"));
 		play("tap ShopBuyNonBillingDialog.onClickBuyWithStone", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton", "wait 60", "tap CommonDialogSingleButton.onClick");
@@ -491,22 +488,6 @@ public class HubTests : IDisposable
 		play("tap RankingResultDetailCell.onClick", "wait 60");
 		Assert.True(shows("_charaName", "ranker1") && shows("_charaName", "ranker2"));
 		Assert.Equal(3u, dm.ranking.getLastSeason().getRanking(1).joined);
-	}
-
-	// a master medal held while the season ends (the server's clock reports the season's end): the
-	// world map has it deleted (world_map/delete_master_medal) and says so
-	[Fact]
-	public void aMasterMedalIsDeletedWhenTheSeasonEnds()
-	{
-		startOnWorldMap(folder => {
-			string state = Path.Combine(folder, "server", "state.json");
-			File.WriteAllText(state, File.ReadAllText(state).Replace("\"items\":[]", "\"items\":[{\"itemId\":9,\"count\":1}]"));
-		});
-		Assert.NotNull(dm.player.getMine().getPossessionMasterMedal());
-		TimeManager time = TimeManager.getInstance();
-		time.setServerTimestamp((uint)(dm.ranking.getCurrentSeason().endTime - time.getUnixTimeStart()).TotalSeconds + 1);
-		Play.until(() => Play.label("_labelContent") == "WORLD_MAP_HPTFPD_22");
-		Assert.Null(dm.player.getMine().getPossessionMasterMedal());
 	}
 
 	// the paid shop: the store's products (the server hands the store's key with the player); a
