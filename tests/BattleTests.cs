@@ -42,35 +42,18 @@ public class BattleTests : NewCharacterFixture
 	}
 
 	// the treasure box's card (2002, a burst card), in the battle with the enemy on point 4: picked
-	// from the prize list and swiped up (the drag item on the hand's card starts the card's swipe), it
-	// leaves its bet standing, which the cockpit's risk bet shows, and leaves the prize list
+	// from the prize list and dragged short (less than a swipe) it goes back to the hand, with no bet;
+	// swiped up (the drag item on the hand's card starts the card's swipe), it leaves its bet
+	// standing, which the cockpit's risk bet shows, and leaves the prize list
 	[Fact]
 	public void aBurstCardSwipedUpLeavesItsBetStanding()
 	{
-		Play.request(new NetworkApiDungeonEntry() { dungeonId = 1, floorId = 1, appearId = 1 });
-		SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, 1, 1);
-		for (int point = 2; point <= 4; ++point) {
-			Play.until(() => {
-				if (Play.find<MissionDialog>() != null) Program.tap("MissionDialog.onClickClose");
-				if (Play.find<CommonDialogSingleButton>() != null) Program.tap("CommonDialogSingleButton.onClick");	// point 3's heritage
-				if (Play.find<FoundTreasureGetDialog>() != null) Program.tap("FoundTreasureGetDialog.onClick");
-				return Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle;
-			}, 20000);
-			Program.frames(30);
-			Play.move();
-			if (point != 2) continue;
-			Play.until(() => Play.find<TreasureBoxDialog>() != null, 20000);
-			Play.tap("TreasureBoxDialog.onClickFirstTreasure");
-			Play.until(() => Play.find<FoundTreasureGetDialog>() != null);
-			Play.tap("FoundTreasureGetDialog.onClick");
-		}
-		Play.until(() => Play.find<BattleScene>() != null && Play.find<BattleScene>().isIdle, 20000);
-		Program.frames(60);
-		Play.tap("BattleHandCardController.onClickPrize");
-		Program.frames(30);
-		Play.tap("BattleHandCard.onClick");
-		Program.frames(30);
+		pickTheTreasureCardInTheBattleOnPoint4();
 		Assert.Equal("0", Play.label("riskBet"));
+		Assert.True(Program.drag("card0 1 0 60"));
+		Program.frames(60);
+		Assert.Equal("0", Play.label("riskBet"));
+		Assert.NotEmpty(chara.getTempPosCards(MasterCard.TYPE.BATTLE));
 		// the battle's card0 (the dungeon's hand has a card0 too, listed first)
 		Assert.True(Program.drag("card0 1 0 300"));
 		Program.frames(60);
@@ -185,17 +168,5 @@ public class BattleTests : NewCharacterFixture
 		Play.until(() => Play.find<MissionClearBonusDialog>() != null || (Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle), 20000);
 		Assert.False(chara.isExistTempItem(4));
 		Assert.Empty(chara.getTempCards());
-	}
-
-	// a short drag of the burst card (less than a swipe) takes it back to the hand: no bet, and the
-	// card stays in the prize list
-	[Fact]
-	public void aBurstCardDraggedShortGoesBackWithoutABet()
-	{
-		pickTheTreasureCardInTheBattleOnPoint4();
-		Assert.True(Program.drag("card0 1 0 60"));
-		Program.frames(60);
-		Assert.Equal("0", Play.label("riskBet"));
-		Assert.NotEmpty(chara.getTempPosCards(MasterCard.TYPE.BATTLE));
 	}
 }
