@@ -213,8 +213,8 @@ public class BaseTests : IDisposable
 	public void theArchiveCompletesASeriesAndShowsItsDetail()
 	{
 		startWithGifts();
-		// the dungeon the losts come from, as the dungeon's play would record it (nothing of the game
-		// calls addChallengedDungeonID yet)
+		// the dungeon the losts come from, as entering it records it (SectionManager.initMoveToGameMain),
+		// without the way into it
 		mine.addChallengedDungeonID(1);
 		open("LostArchive", new NetworkApiLostUpdateCompleted());
 		Assert.True(mine.getLostSeries(1).isCompleted);

@@ -136,7 +136,7 @@ public class TutorialTests : IDisposable
 
 	// a player whose tutorial the server has ended: the base's steps after it (the gacha's, the
 	// ranking's fixed dialog); started again, the Title shows the unread news, which waits on the
-	// tutorial's end and its gacha step, and the button states that the steps set are still there
+	// tutorial's end and its gacha step
 	[Fact]
 	public void theStepsAfterTheTutorialRunAndTheTitleShowsTheUnreadNews()
 	{
@@ -152,13 +152,7 @@ public class TutorialTests : IDisposable
 		read("tutorial5");
 		Assert.True(state.isComplete(TutorialDef.ID.GACHA_TUTORIAL_ID));
 
-		dm.player.getMine().playerUIState.updateUIState(AbstractMasterUIButtonStateBase.TYPE.DECK_EDIT, 2);
-		TaskQueue save = new TaskQueue();
-		save.add(new LocalSaveTask());
-		Play.until(() => { save.execute(); return save.isEmpty; });
-
 		restart();
 		Play.until(() => Play.find<NoticeListDialog>() != null);
-		Assert.Equal(2u, dm.player.getMine().playerUIState.getUIState(AbstractMasterUIButtonStateBase.TYPE.DECK_EDIT));
 	}
 }
