@@ -15,9 +15,10 @@ public class LayoutTests : IDisposable
 		Play.stop(_folder);
 	}
 
-	static object field(object o, string name)
+	// the field of the object's class, or of the class given that it derives from
+	internal static object field(object o, string name, Type type = null)
 	{
-		return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+		return (type ?? o.GetType()).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 	}
 
 	[Fact]
@@ -89,5 +90,11 @@ public class LayoutPlayTests : NewCharacterFixture
 			_listening = false;
 		}
 		Assert.Empty(_exceptions);
+		// the balloon's item is the heal item, 4: that item's image loaded, the card object hidden
+		MasterItem item = dm.masterItem.get(4);
+		Assert.Equal(MasterItem.EFFECT_TYPE.HEAL_HP, item.effectType);
+		TreasureImage image = (TreasureImage)LayoutTests.field(Play.find<CockpitItemUsePromotionBalloon>(), "_treasureImage");
+		Assert.False(((MasterCardObject)LayoutTests.field(image, "_masterCardObject")).gameObject.activeSelf);
+		Assert.Equal(item.imageName, ((UITexture)LayoutTests.field(image, "_iconTexture", typeof(AbstractTreasureImage))).mainTexture.name);
 	}
 }
