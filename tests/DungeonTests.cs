@@ -188,6 +188,8 @@ public class DungeonPlayTests : NewCharacterFixture
 	{
 		enter();
 		tap("GameMainCockpitBottomLeftObject.onClickShuffleButton");
+		// the frames in which a shuffle's confirmation comes, with a card list open
+		Program.frames(30);
 		Assert.Null(Play.find<CommonDialogDoubleButton>());
 
 		move();
@@ -220,10 +222,12 @@ public class DungeonPlayTests : NewCharacterFixture
 		}
 	}
 
-	// the enemy on point 4: three blows of the hand's battle card, the enemy's turns between them,
-	// the win reported with its log and its exp, and the dungeon again with the enemy gone
+	// the enemy on point 4, where the move card's walk stops: three blows of the hand's battle card,
+	// the enemy's turns between them, the win reported with its log and its exp, and the dungeon again
+	// with the enemy gone; the battle ended the move's turn: the next turn has started
+	// (dungeon/turn_end, turn_start), in which no card is used yet
 	[Fact]
-	public void theEnemyIsBeatenWithTheHandsCardsAndTheDungeonGoesOn()
+	public void theEnemyIsBeatenWithTheHandsCardsAndTheDungeonGoesOnAtTheNextTurn()
 	{
 		enter(1, 3);
 		uint exp = chara.exp;
@@ -234,6 +238,7 @@ public class DungeonPlayTests : NewCharacterFixture
 		// back in the dungeon, the status shows the hp that the battle left
 		Assert.Equal(chara.hp.ToString(), Play.label("_hpLabel"));
 		Assert.False(chara.getPlayingDungeonFloor().getPoint(4).isExistsEvent);
+		Assert.Equal(0u, chara.playerDungeon.cardUseCountInTurn[MasterCard.TYPE.MOVE]);
 	}
 
 	// the move onto the enemy of point 4 and the battle: the hand's battle card played until the enemy
@@ -470,16 +475,6 @@ public class DungeonPlayTests : NewCharacterFixture
 		until(() => Play.scene() == "WorldMap");
 		Assert.Equal(new[] { "Entrance", "Title", "WorldMap", "LoadingGameMain", "PublicViewing", "WorldMap" }, _scenes);
 		Assert.Equal(0u, chara.dungeon.dungeonId);
-	}
-
-	// the battle on the enemy where the move card's walk stopped ends the turn: after the win the
-	// next turn has started (dungeon/turn_end, turn_start), in which no card is used yet
-	[Fact]
-	public void theBattleOfAMoveEndsTheTurn()
-	{
-		enter(1, 3);
-		moveAndFight();
-		Assert.Equal(0u, chara.playerDungeon.cardUseCountInTurn[MasterCard.TYPE.MOVE]);
 	}
 }
 
