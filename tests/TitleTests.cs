@@ -211,9 +211,44 @@ public class TitleTests : IDisposable
 		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient()) return http.GetStringAsync(url).Result;
 	}
 
-	// the account registered for take-over on its page, the app installed again on the same device:
-	// the take-over page given the code, auth/update_login, the backup restored, then the account's
-	// world map
+	// the pages that the game hands to the browser, which the engine logs as "OpenURL: URL"
+	static readonly List<string> _opened = new List<string>();
+
+	static TitleTests()
+	{
+		Sys.addLogCallback((condition, stackTrace, type) => {
+			if (condition.StartsWith("OpenURL: ")) _opened.Add(condition.Substring("OpenURL: ".Length));
+		});
+	}
+
+	static bool idle { get { return !SingletonBaseWithGameObject<SectionManager>.getInstance().isExecuting; } }
+
+	// taps, each given the frames that its screen takes to answer
+	static void taps(params string[] targets)
+	{
+		foreach (string target in targets) {
+			Play.tap(target);
+			Program.frames(30);
+		}
+	}
+
+	// after the screen's own tasks, the tap that moves to the scene; the tutorial's messages that
+	// it shows, read
+	static void tapToScene(string target, string scene, int messages)
+	{
+		Program.frames(100);
+		Play.tap(target);
+		Play.until(() => Play.scene() == scene && idle);
+		for (int i = 0; i < messages; ++i) {
+			Play.until(() => Play.find<TutorialMessageWindow>() != null && Play.label("_labelContent") != "");
+			taps("TutorialMessageWindow.onClick");
+		}
+	}
+
+	// the old device's tutorial ended (DeckEdit's way back to the base, then the world map, which
+	// backs the save up); the account registered for take-over from the base's info dialog, whose
+	// page shows the code; the app installed again on the same device: the take-over page given the
+	// code, auth/update_login, the backup restored, then the account's world map
 	[Fact]
 	public void aTakeOverRestoresTheRegisteredAccount()
 	{
@@ -222,15 +257,22 @@ public class TitleTests : IDisposable
 		skipInviteCode();
 		makeCharacter();
 		readTheWorldMapsMessage();
-		DataManager dm = SingletonBase<DataManager>.getInstance();
-		// the backup that WorldMap sends after its save, and the register page that the info menu opens
-		dm.requestServerBackup(() => Play.request(new NetworkApiAuthSaveDataBackup()));
-		Play.request(new NetworkApiAuthGetRegisterUrl());
-		bool pulled = false;
-		dm.pullUuid(() => pulled = true);
-		Play.until(() => pulled);
-		string page = browse(dm.auth.get().registerUrl + "?UUID=" + dm.uuid.uuid.guid + "&type=" + Device.CUR_TYPE_STR);
-		string code = System.Text.RegularExpressions.Regex.Match(page, "Take-over code: ([A-Z0-9]+)").Groups[1].Value;
+		// the last season's result, the hero dungeon's notice
+		Play.until(() => Play.find<RankingResultCutIn>() != null);
+		taps("RankingResultCutIn.onClick", "RankingResultDialog.onClickClose", "CommonDialogSingleButton.onClick");
+		Play.until(() => Play.label("_labelContent") == "HERO_NOTICE_DIALOG_MSG_AUDIENCE");
+		taps("CommonDialogSingleButton.onClick");
+		tapToScene("WorldMapUITopLeftObject.onClickUnionBaseIcon", "RankersUnionBase", 1);
+		tapToScene("RankersUnionBaseUIBottomLeftObjects.onClickDeckEdit", "DeckEdit", 1);
+		tapToScene("DeckEditUITopRightObject.onClickBack", "RankersUnionBase", 0);
+		tapToScene("RankersUnionBaseScene.onClickWorldMap", "WorldMap", 0);
+		tapToScene("WorldMapUITopLeftObject.onClickUnionBaseIcon", "RankersUnionBase", 2);
+		Play.tap("RankersUnionBaseUIBottomLeftObjects.onClickInfo");
+		Play.until(() => Play.find<CockpitInfoDialog>() != null);
+		_opened.Clear();
+		Play.tap("CockpitInfoDialog.onClickRegisterBridge");
+		Play.until(() => _opened.Count > 0);
+		string code = System.Text.RegularExpressions.Regex.Match(browse(_opened[0]), "Take-over code: ([A-Z0-9]+)").Groups[1].Value;
 		Assert.NotEqual("", code);
 
 		_scenes.Clear();
@@ -243,7 +285,7 @@ public class TitleTests : IDisposable
 		Play.until(() => Play.label("_labelTitle") == "TakeoverCheckFinalTitle");
 		Play.tap("CommonDialogDoubleButton.onClickRightButton");
 		Play.until(() => Play.label("_labelTitle") == "TakeoverCheckTitle");
-		dm = SingletonBase<DataManager>.getInstance();
+		DataManager dm = SingletonBase<DataManager>.getInstance();
 		string newUuid = dm.uuid.uuid.guid;
 		Assert.Contains("goes to this device", browse(dm.auth.get().updateLoginUrl + "?UUID=" + newUuid + "&type=" + Device.CUR_TYPE_STR + "&code=" + code));
 		Play.tap("CommonDialogSingleButton.onClick");
