@@ -221,30 +221,6 @@ public class TitleTests : IDisposable
 		});
 	}
 
-	static bool idle { get { return !SingletonBaseWithGameObject<SectionManager>.getInstance().isExecuting; } }
-
-	// taps, each given the frames that its screen takes to answer
-	static void taps(params string[] targets)
-	{
-		foreach (string target in targets) {
-			Play.tap(target);
-			Program.frames(30);
-		}
-	}
-
-	// after the screen's own tasks, the tap that moves to the scene; the tutorial's messages that
-	// it shows, read
-	static void tapToScene(string target, string scene, int messages)
-	{
-		Program.frames(100);
-		Play.tap(target);
-		Play.until(() => Play.scene() == scene && idle);
-		for (int i = 0; i < messages; ++i) {
-			Play.until(() => Play.find<TutorialMessageWindow>() != null && Play.label("_labelContent") != "");
-			taps("TutorialMessageWindow.onClick");
-		}
-	}
-
 	// the old device's tutorial ended (DeckEdit's way back to the base, then the world map, which
 	// backs the save up); the account registered for take-over from the base's info dialog, whose
 	// page shows the code; the app installed again on the same device: the take-over page given the
@@ -259,14 +235,27 @@ public class TitleTests : IDisposable
 		readTheWorldMapsMessage();
 		// the last season's result, the hero dungeon's notice
 		Play.until(() => Play.find<RankingResultCutIn>() != null);
-		taps("RankingResultCutIn.onClick", "RankingResultDialog.onClickClose", "CommonDialogSingleButton.onClick");
+		TutorialTests.tap("RankingResultCutIn.onClick", "RankingResultDialog.onClickClose", "CommonDialogSingleButton.onClick");
 		Play.until(() => Play.label("_labelContent") == "HERO_NOTICE_DIALOG_MSG_AUDIENCE");
-		taps("CommonDialogSingleButton.onClick");
-		tapToScene("WorldMapUITopLeftObject.onClickUnionBaseIcon", "RankersUnionBase", 1);
-		tapToScene("RankersUnionBaseUIBottomLeftObjects.onClickDeckEdit", "DeckEdit", 1);
-		tapToScene("DeckEditUITopRightObject.onClickBack", "RankersUnionBase", 0);
-		tapToScene("RankersUnionBaseScene.onClickWorldMap", "WorldMap", 0);
-		tapToScene("WorldMapUITopLeftObject.onClickUnionBaseIcon", "RankersUnionBase", 2);
+		TutorialTests.tap("CommonDialogSingleButton.onClick");
+		Play.until(() => !Play.find<WorldMapUI>().hasTasks);
+		TutorialTests.tap("WorldMapUITopLeftObject.onClickUnionBaseIcon");
+		TutorialTests.toScene("RankersUnionBase");
+		TutorialTests.read("tutorial3");
+		TutorialTests.tap("RankersUnionBaseUIBottomLeftObjects.onClickDeckEdit");
+		TutorialTests.toScene("DeckEdit");
+		TutorialTests.read("tutorial4");
+		TutorialTests.tap("DeckEditUITopRightObject.onClickBack");
+		TutorialTests.toScene("RankersUnionBase");
+		// the screen's own tasks done before its taps are taken
+		Program.frames(100);
+		TutorialTests.tap("RankersUnionBaseScene.onClickWorldMap");
+		TutorialTests.toScene("WorldMap");
+		Program.frames(100);
+		TutorialTests.tap("WorldMapUITopLeftObject.onClickUnionBaseIcon");
+		TutorialTests.toScene("RankersUnionBase");
+		TutorialTests.read("tutorial6");
+		TutorialTests.read("tutorial5");
 		Play.tap("RankersUnionBaseUIBottomLeftObjects.onClickInfo");
 		Play.until(() => Play.find<CockpitInfoDialog>() != null);
 		_opened.Clear();

@@ -23,7 +23,7 @@ public class TutorialTests : IDisposable
 	static PlayerTutorialState state { get { return dm.player.getMine().playerTutorialState; } }
 	static bool idle { get { return !SingletonBaseWithGameObject<SectionManager>.getInstance().isExecuting; } }
 
-	static void tap(params string[] targets)
+	internal static void tap(params string[] targets)
 	{
 		foreach (string target in targets) {
 			Play.tap(target);
@@ -32,7 +32,7 @@ public class TutorialTests : IDisposable
 	}
 
 	// the message of the tutorial's step in this screen, read
-	static void read(string message)
+	internal static void read(string message)
 	{
 		// the window's text is set once it has come in
 		Play.until(() => Play.find<TutorialMessageWindow>() != null && Play.label("_labelContent") != "");
@@ -41,7 +41,7 @@ public class TutorialTests : IDisposable
 		Assert.NotEqual(message, Play.label("_labelContent"));
 	}
 
-	static void toScene(string scene)
+	internal static void toScene(string scene)
 	{
 		Play.until(() => Play.scene() == scene && idle);
 	}
