@@ -65,6 +65,16 @@ public abstract class AbstractBattleOneModelUnitController : AbstractBattleUnitC
 			PathDef.TYPE.COMMON_PREFAB_BATTLE_SHADOW, "p_circle_shadow",
 			(GameObject shadowPrefab) => {
 				Sys.assert(shadowPrefab != null, "prefab is null.");
+				// The model may have been destroyed before the load finished
+				if (modelObj == null)
+				{
+					addTasks(new ITask[]{
+						new Task(()=>{
+							    resMgr.unload(shadowReqHandle);
+						}, null, null)
+					});
+					return;
+				}
 				_shadow = Object.Instantiate(shadowPrefab) as GameObject;
 				_shadow.transform.parent = modelObj.transform;
 				_shadow.transform.localPosition = Vector3.zero;
