@@ -398,7 +398,7 @@ public abstract class AbstractCameraController
 	/// </summary>
 	private static Vector3 calc3DDelta(Camera cam, Vector2 screenDelta, float height)
 	{
-		var wldPlane = new Plane(Vector3.up, height);
+		var wldPlane = new Plane(Vector3.up, -height);
 		var center = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
 		var moveTo = center + screenDelta;
 		var to = screenPointToWorldPoint(cam, moveTo, wldPlane);
