@@ -231,6 +231,7 @@ public abstract class AbstractCardInfoDialog<T> : AbstractDialog<T> where T : cl
 		private UISprite _attrIcon;	// 能力アイコン.
 		[SerializeField]
 		private UILabel _attrVal;	// 能力値.
+		private float? _attrValBaseX;	// 能力値の基準X座標.
 		#endregion
 
 		#region メンバ関数
@@ -250,15 +251,20 @@ public abstract class AbstractCardInfoDialog<T> : AbstractDialog<T> where T : cl
 			_colon.gameObject.SetActive(name != string.Empty);
 
 			// 能力アイコンのサイズ分ずらして表示する.
+			if(_attrValBaseX == null)
+			{
+				_attrValBaseX = _attrVal.transform.localPosition.x;
+			}
 			if(!hideIcon)
 			{
 				_attrIcon.spriteName = icon;
+				_attrVal.transform.SetLocalPosX((float)_attrValBaseX);
 			}
 			else
 			{
-				// With no icon the value label shifts left by the icon width; this is relative, so
-				// each call without an icon moves it again.
-				_attrVal.transform.SetLocalPosX(_attrVal.transform.localPosition.x - _attrIcon.width);
+				// With no icon the value label shifts left by the icon width from its original
+				// position.
+				_attrVal.transform.SetLocalPosX((float)_attrValBaseX - _attrIcon.width);
 			}
 
 			// 能力値を設定.
