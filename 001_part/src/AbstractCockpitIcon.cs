@@ -122,9 +122,12 @@ public abstract class AbstractCockpitIcon : AbstractIcon
     public virtual void end()
     {
 		// The end callback is added before undisp plays the end tween, so onEnd runs when the
-		// tween finishes and destroys the icon. Each successful call adds one more delegate.
+		// tween finishes and destroys the icon.
 		if(this.player != null) {
 			if (this.player.isEndTweenerListEnded() == false) { return; }
+
+			// 既に非表示なら終了トゥイーンは再生されないので直接終了
+			if (!this._disp) { this.onEnd(); return; }
 
 			// 終了時コールバック登録
 			this.player.onEndTweenerFinished.Add(new EventDelegate(this.onEnd));
@@ -132,6 +135,9 @@ public abstract class AbstractCockpitIcon : AbstractIcon
 
 		// 消去
 		undisp();
+
+		// Tweenerが無い場合はその場で終了処理
+		if(this.player == null) { this.onEnd(); }
 	}
 
     /// <summary>
@@ -159,8 +165,7 @@ public abstract class AbstractCockpitIcon : AbstractIcon
 			this.player.playEndTweenerList();
 		}
 		else {
-			// Without a tweener the icon is only deactivated, so onEnd never runs and the object
-			// is not destroyed on this path.
+			// Without a tweener the icon is only deactivated here; end runs onEnd itself.
 			gameObject.SetActive(false);
 		}
     }
