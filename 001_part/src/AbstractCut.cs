@@ -295,6 +295,7 @@ public abstract partial class AbstractCut
         _currentSpeed = speed;
         cutParam.forEach((param) => {
             if (!param.isEnable) return true;
+            if (!param.isPlaying) return true;
             param.anim.speed = speed;
             return true;
         });
@@ -366,11 +367,11 @@ public abstract partial class AbstractCut
             anim.speed = 0.0f;
         }
 
+        // The controller is assigned before Play, so the seek applies to the state of the new
+        // controller.
+        anim.runtimeAnimatorController = actionAnim;
         AnimatorStateInfo info = anim.GetCurrentAnimatorStateInfo(baseLayer);
         anim.Play(info.nameHash, baseLayer, startPoint);
-        // The controller is assigned after Play, which seeks the state that is current before the
-        // swap.
-        anim.runtimeAnimatorController = actionAnim;
     }
 
     //------------------------------------------------------------.
