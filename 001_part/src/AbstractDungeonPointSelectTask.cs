@@ -171,9 +171,11 @@ public abstract class AbstractDungeonPointSelectTask : ITask {
 				}
 				
 
-				// The icon callback may run later, so it reads obj when it fires rather than the
-				// value captured for this link.
+				// The icon callback may run later, so it reads copies of obj and toPos taken for
+				// this link.
 				obj = link.objs.First();
+				var linkObj = obj;
+				var linkToPos = toPos;
 				// リンクの配置方向を考慮して、ターゲティングするidコンを変える
 				var prefabType = getTargetingPrefabType(curPoint.data.data.pos, toPos);
 				// The icon is created asynchronously. Tapping the arrow selects the point on the
@@ -181,13 +183,13 @@ public abstract class AbstractDungeonPointSelectTask : ITask {
 				_scene.cockpitCtrl.cockpitIconCreate(prefabType, icon => {
 					
 					// ポイントのオフセットを差し引き（ポイントだと提灯地震の位置が少しズレて見えるので）
-					var offset = getPointOffset(curPoint.data.data, toPos);
+					var offset = getPointOffset(curPoint.data.data, linkToPos);
 					// This is the icon's local position relative to the link object. It is shifted
 					// toward the link's side by the model offset from getPointOffset.
-					var localPos = (curPoint.data.data.pos - obj.transform.position) + offset;
+					var localPos = (curPoint.data.data.pos - linkObj.transform.position) + offset;
 					
 					// ターゲティング開始、TAP時の処理を登録
-					link.setEnabledTargetingEffect(true, obj, icon, localPos, () => selectPoint(pointId));
+					link.setEnabledTargetingEffect(true, linkObj, icon, localPos, () => selectPoint(pointId));
 				});
 			});
 		}
