@@ -157,14 +157,16 @@ public abstract class AbstractGameMainDungeonEventModel : AbstractGameMainDungeo
 		}
 
 		ResourceManager resMgr = SingletonBaseWithGameObject< ResourceManager >.getInstance();
-		// Both handles are unloaded here; the fields keep their values afterward.
+		// Both handles are unloaded here; the fields are cleared afterward.
 		if ( resMgr != null ) {		// リザルト表示時は null になる
 			if ( _modelHdl != null ) {
 				resMgr.unload( _modelHdl );
+				_modelHdl = null;
 			}
 
 			if ( _disableModelHdl != null ) {
 				resMgr.unload( _disableModelHdl );
+				_disableModelHdl = null;
 			}
 		}
 	}
