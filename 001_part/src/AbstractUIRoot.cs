@@ -188,6 +188,7 @@ public abstract class AbstractUIRoot : AbstractPrefab
         // Clearing this makes isLoaded stop waiting on the selection-icon load until init is
         // called again.
         _isInitialized = false;
+        _isLoadedTutorialDisp = false;
     }
 
     /// <summary>
