@@ -2277,12 +2277,12 @@ public abstract class AbstractUnit : AbstractData,
             // 属性吸収
             if (tolerance.tolerance == BattleAttr.TOLERANCE.ABSORPTION)
             {
-                // Under absorption, the target's own risk bet adds burst, and the target's bet is
-                // then consumed.
-                int burst = target.getBurstValue(result, null);
+                // Under absorption, the attacker's own risk bet adds burst, and the attacker's bet is
+                // then consumed, as the attacker's burst flags allow.
+                int burst = isEnableAttackerBurst ? this.getBurstValue(result, null) : 0;
 
                 // 攻撃側の死が確定
-                target.useRiskBet();
+                if (isEnableAttackerBurst && isConsumptionAttackerBurst) this.useRiskBet();
 
                 result = result + burst;
                 // The absolute value keeps the result non-negative for the unsigned return. Any
