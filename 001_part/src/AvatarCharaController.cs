@@ -81,8 +81,11 @@ public class AvatarCharaController : MonoBehaviour {
             }
         }, delegate() {
             // The task keeps polling until the load callback sets onLoaded, which never happens
-            // when the character is null or attaching fails.
+            // when attaching fails; with no character it ends at once.
             if (!onLoaded) {
+                if (playerCharacter == null) {
+                    return RESULT.SUCCESS;
+                }
                 return RESULT.CONTINUE;
             }
             charaAvatar.root.SetActive(true);
@@ -132,8 +135,8 @@ public class AvatarCharaController : MonoBehaviour {
             return;
         }
         if(_avatar.avatar != null) {
-            // Rotating by 0 on every axis leaves the transform unchanged.
-            _avatar.avatar.transform.Rotate(0f, 0f, 0f);
+            // Clearing the local rotation returns the model to its initial facing.
+            _avatar.avatar.transform.localRotation = Quaternion.identity;
         }
     }
 
