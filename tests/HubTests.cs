@@ -282,6 +282,9 @@ public class HubTests : IDisposable
 		}) {
 			play("tap RankersUnionBaseUIBottomLeftObjects." + way[0], "wait 10", "tap RankersUnionBaseUIBottomLeftObjects." + way[1]);
 			Play.until(() => Play.scene() == way[2] && idle);
+			// the class change's back, tapped while ACCE rebuilds the model, is refused; once the
+			// model is done, the back taken again goes back
+			if (way[2] == "Avatar") play("wait 60", "tap AvatarUINear2DBottomLeftObject.onClickAcce", "tap " + way[3]);
 			play("wait 60", "tap " + way[3]);
 			back();
 		}

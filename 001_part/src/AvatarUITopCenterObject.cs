@@ -7,8 +7,8 @@ public class AvatarUITopCenterObject : AbstractAvatarUIObject {
 	private AvatarUI _ui = null;
 
 	/// <summary>
-	/// Set on the first press and never reset, so later presses are ignored even if going back
-	/// fails.
+	/// Set on the first press and cleared again if going back fails, so later presses are ignored
+	/// only while going back is accepted.
 	/// </summary>
 	private bool _isBack = false;
 	
@@ -34,7 +34,11 @@ public class AvatarUITopCenterObject : AbstractAvatarUIObject {
 			() => {
 				// The result of backUnionBaseIcon chooses between the close sound and the reject
 				// sound.
-				return _ui.backUnionBaseIcon();
+				bool isBackAccepted = _ui.backUnionBaseIcon();
+				if (!isBackAccepted) {
+					_isBack = false;
+				}
+				return isBackAccepted;
 			},
 			null,
 			null,
