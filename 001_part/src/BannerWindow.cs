@@ -88,9 +88,9 @@ public class BannerWindow : AbstractPrefab, IRankersUnionBaseUIObject, IWorldMap
 					return false;
 				}
 
-				// Compares to now without checking the end time, so a banner that has already
-				// ended and is not shown still counts as a change.
-				if( banner.startTime < now ) {
+				// Compares to now with both the start and end time, so only a banner that is
+				// running and not shown counts as a change.
+				if( banner.startTime < now && banner.endTime >= now ) {
 					return true;
 				}
 			}
