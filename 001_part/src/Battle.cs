@@ -252,8 +252,8 @@ public class Battle : AbstractData, ILocalSaveData {
 					cardReloadWait = reloadWait;
 				});
 
-				// getCard is expected to find every saved uid; a uid that is no longer in the deck
-				// leaves possessionCard null here.
+				// A uid that is no longer in the deck is skipped; getCard asserts on it.
+				if (!character.curDeck.isExistCard(cardUid)) continue;
 				PossessionCard possessionCard = character.curDeck.getCard(cardUid);
 				possessionCard.reloadWait = cardReloadWait;
 			}
@@ -323,14 +323,12 @@ public class Battle : AbstractData, ILocalSaveData {
 		// アシストキャラクター設定.
 		List<AbstractCharacter> assistCharacters = playerDungeon.assistCharacters;
 		DataParser.parse<List<object>>(data, "assistCharacters", delegate(List<object> assistCodes) {
-			// The array size assumes every saved code is still present; one more code removed than
-			// the difference, or a saved code that is no longer present, puts removeCount past the
-			// array's end. Unfilled slots stay null and are passed to removeAssistPlayer.
-			AbstractCharacter[] removeCharacters = new AbstractCharacter[assistCharacters.Count - assistCodes.Count];
+			// Characters whose codes were not saved are collected first and removed after the loop.
+			List<AbstractCharacter> removeCharacters = new List<AbstractCharacter>();
 			int removeCount = 0;
 			foreach (AbstractCharacter c in assistCharacters) {
 				if (assistCodes.Contains(c.characterCode)) continue;
-				removeCharacters[removeCount] = c;
+				removeCharacters.Add(c);
 				removeCount++;
 			}
 			foreach (AbstractCharacter c in removeCharacters) {
@@ -341,12 +339,12 @@ public class Battle : AbstractData, ILocalSaveData {
 		// アシストパーティーキャラクター設定.
 		List<AbstractCharacter> assistPartyCharacters = playerDungeon.assistPartyCharacters;
 		DataParser.parse<List<object>>(data, "assistPartyCharacters", delegate(List<object> assistPartyCodes) {
-			AbstractCharacter[] removeCharacters = new AbstractCharacter[assistPartyCharacters.Count - assistPartyCodes.Count];
+			List<AbstractCharacter> removeCharacters = new List<AbstractCharacter>();
 			int removeCount = 0;
 			foreach (AbstractCharacter c in assistPartyCharacters) {
 				if (assistPartyCodes.Contains (c.characterCode))
 					continue;
-				removeCharacters [removeCount] = c;
+				removeCharacters.Add(c);
 				removeCount++;
 			}
 			foreach (AbstractCharacter c in removeCharacters) {
