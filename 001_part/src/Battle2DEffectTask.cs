@@ -113,8 +113,8 @@ public class Battle2DEffectTask : ITask
 
 		/// <summary>
 		/// Every TYPE needs an entry here, or the constructor's assert fires. RISK_DAMAGE has a row
-		/// but no prefab handle is loaded for it in init, so showing it fails at the dictionary
-		/// lookup in update.
+		/// but no prefab handle is loaded for it in init, so update shows it with the normal damage
+		/// prefab.
 		/// </summary>
 		private static readonly Hashtable SETTINGS = new Hashtable()
 		{
@@ -434,8 +434,13 @@ public class Battle2DEffectTask : ITask
 
             if (valueInfo.visible)
             {
-                // Throws KeyNotFoundException for a visible type without a loaded handle.
-                var prefab = SingletonBaseWithGameObject<ResourceManager>.getInstance().getResource<GameObject>(this._effResHdls[valueInfo.type]);
+                // A visible type without a loaded handle uses the normal damage prefab.
+                IHandle effResHdl;
+                if (!this._effResHdls.TryGetValue(valueInfo.type, out effResHdl))
+                {
+                    effResHdl = this._effResHdls[Battle2DEffectTask.ValueInfo.TYPE.NORMAL_DAMAGE];
+                }
+                var prefab = SingletonBaseWithGameObject<ResourceManager>.getInstance().getResource<GameObject>(effResHdl);
                 Sys.assert(prefab != null, "batle eff prefab is null. type : " + valueInfo.type);
                 var handle = SingletonBaseWithGameObject<EffectManager>.getInstance().emit(prefab,
                     this._scene.effectObjRoot.transform,
