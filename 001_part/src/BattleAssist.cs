@@ -629,7 +629,7 @@ public class BattleAssist : IBattleController
             }
 
             // 救援攻撃ログ用
-            foreach(var unit in _realAssistUnits)
+            foreach(var unit in realAssistTurn.units)
             {
                 var effectValue = 0;
                 effectValue = unit.character.avatar.classInfo.attackPower;
