@@ -261,8 +261,8 @@ public class BattleCut : AbstractCut {
 
         bool[] assistActionLoads = null;
         if(assistActionAnimNames != null) {
-            // The flags start false for every assist slot, including ones with empty names that
-            // are never loaded.
+            // The flags start false for every assist slot; slots with empty names are marked as
+            // loaded in the assist loop below.
             assistActionLoads = new bool[assistActionAnimNames.Length];
         }
 
@@ -350,11 +350,12 @@ public class BattleCut : AbstractCut {
             MultipleAction multAct = new MultipleAction();
             var actions = new List<Action<Action>>();
 
-            // Slots with empty names stay null here, and the Array.Copy below overwrites the
-            // clone's copied anims with those nulls.
+            // Slots with empty names stay null here, and the copy below keeps the clone's copied
+            // anims for those slots.
             RuntimeAnimatorController[] assistActionAnims = new RuntimeAnimatorController [assistActionAnimNames.Length];
             for (int i=0; i<assistActionAnimNames.Length; ++i) {
                 if(string.IsNullOrEmpty(assistActionAnimNames[i])) {
+                    assistActionLoads[i] = true;
                     continue;
                 }
 
@@ -382,9 +383,15 @@ public class BattleCut : AbstractCut {
             multAct.execute(
                 actions, 
                 () => {
-                    // This requires the clone's assist array to be at least as long as the names
-                    // array, or Array.Copy throws.
-                    Array.Copy(assistActionAnims, customCut._assistActionAnims, assistActionAnims.Length);
+                    // The clone's assist array is grown to the names array length when shorter.
+                    if (customCut._assistActionAnims == null || customCut._assistActionAnims.Length < assistActionAnims.Length) {
+                        Array.Resize(ref customCut._assistActionAnims, assistActionAnims.Length);
+                    }
+                    for (int j = 0; j < assistActionAnims.Length; ++j) {
+                        if (assistActionAnims[j] != null) {
+                            customCut._assistActionAnims[j] = assistActionAnims[j];
+                        }
+                    }
                     checkFlgAll();
                 });
         }
