@@ -396,7 +396,7 @@ public class BattleHandCardController : AbstractHandCardController, IBattleCockp
             {
                 break;
             }
-            else if (cardInfo[i].m.cardId == cardId)
+            else if (cardInfo[i] != null && cardInfo[i].m.cardId == cardId)
             {
                 cardIndex = i;
                 break;
