@@ -1009,10 +1009,12 @@ public class BattleLog {
                 return;
             }
             List<object> data = new List<object>();
-            // When the base diff wrote no enemy conditions, the burst entry goes into a new list
-            // on its own.
+            // When the base diff wrote no enemy conditions, the burst entry is added to a copy of
+            // the previous enemy conditions snapshot.
             if (dst.ContainsKey("enemyConditions")) {
                 data = dst["enemyConditions"] as List<object>;
+            } else if (logger._snapShot.ContainsKey("enemyConditions")) {
+                data = new List<object>(logger._snapShot["enemyConditions"] as List<object>);
             }
 
             Dictionary<string, object> item = new Dictionary<string, object>();
