@@ -562,8 +562,7 @@ public class BattleScene : GameSceneRoot
 
 	/// <summary>
 	/// Re-applies burst cards from saved ids on resume. Ids are looked up in owned cards first,
-	/// then in temp cards. An id found in neither is still recorded, and the effect then runs with
-	/// a null card.
+	/// then in temp cards. An id found in neither is still recorded, but no effect runs for it.
 	/// </summary>
 	public void restoreBurst( List< uint > restoreBurstCardIds )
 	{
@@ -584,6 +583,11 @@ public class BattleScene : GameSceneRoot
 			}
 
 			_usingBurstCard.Add( uid );
+
+			if( card == null )
+			{
+				continue;
+			}
 
 			// 再エフェクト発動
 			ISceneUnit attackUnit = playerCtrl;
