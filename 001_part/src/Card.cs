@@ -182,7 +182,10 @@ public abstract class Card : AbstractData, IServerSaveData {
     // 参照名解決
     public string getRandRef(string v) {
         // r(数値)
-        uint n = uint.Parse(v.Substring(1, 1));
+        uint n;
+        if (v.Length < 2 || !uint.TryParse(v.Substring(1, 1), out n)) {
+            return v;
+        }
         if (n >= _randValues.Length) {
             return v;
         }
@@ -194,7 +197,10 @@ public abstract class Card : AbstractData, IServerSaveData {
     }
     public string getRandMinRef(string v) {
         // rmin(数値)
-        uint n = uint.Parse(v.Substring(4, 1));
+        uint n;
+        if (!uint.TryParse(v.Substring(4, 1), out n)) {
+            return v;
+        }
         if (n >= _m.randValuesMin.Length) {
             return v;
         }
@@ -202,7 +208,10 @@ public abstract class Card : AbstractData, IServerSaveData {
     }
     public string getRandMaxRef(string v) {
         // rmax(数値)
-        uint n = uint.Parse(v.Substring(4, 1));
+        uint n;
+        if (!uint.TryParse(v.Substring(4, 1), out n)) {
+            return v;
+        }
         if (n >= _m.randValuesMax.Length) {
             return v;
         }
@@ -210,7 +219,10 @@ public abstract class Card : AbstractData, IServerSaveData {
     }
     public string getRandMidRef(string v) {
         // rmid(数値)
-        uint n = uint.Parse(v.Substring(4, 1));
+        uint n;
+        if (!uint.TryParse(v.Substring(4, 1), out n)) {
+            return v;
+        }
         if (n >= _m.randValuesMin.Length) {
             return v;
         }
