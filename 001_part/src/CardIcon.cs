@@ -51,6 +51,7 @@ public class CardIcon : AbstractScrollObject<CardIcon.Data>
 	/// color.
 	/// </summary>
 	private bool _selected = true;
+	private bool _colorApplied = false;
 
 	public Card card
 	{
@@ -151,10 +152,11 @@ public class CardIcon : AbstractScrollObject<CardIcon.Data>
 		}
 		Card tempCard = data.card;
 		bool selected = _isSelected(tempCard);
-		// Colors are written only when the selection changes, since this runs every frame from
-		// Update.
-		if(selected != _selected)
+		// Colors are written only on the first check and when the selection changes, since this
+		// runs every frame from Update.
+		if(!_colorApplied || selected != _selected)
 		{
+			_colorApplied = true;
 			_selected = selected;
 			_button.selected = selected;
 			// The card art takes the button's current default color so it matches the selected or
