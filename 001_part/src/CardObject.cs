@@ -779,9 +779,9 @@ public class CardObject : MasterCardObject
 
 	private void loadFormationEmblem(string emblemName)
 	{
-		// The previous handle is overwritten without being unloaded here, so only the most
-		// recently requested emblem is released by unloadFormationEmblem on destroy.
-		this._formationEmblemHdl = SingletonBaseWithGameObject<ResourceManager>.getInstance().loadAsync<Texture>(PathDef.TYPE.TxDISPLAY_CLASS_EMBLEM, emblemName, (tex) =>
+		// The previous handle is released once the new load has been requested, so only one
+		// emblem handle is held at a time.
+		IHandle newHdl = SingletonBaseWithGameObject<ResourceManager>.getInstance().loadAsync<Texture>(PathDef.TYPE.TxDISPLAY_CLASS_EMBLEM, emblemName, (tex) =>
 			{
 				string texName = tex.name;
 
@@ -803,5 +803,7 @@ public class CardObject : MasterCardObject
 				this._formationClassEmblem.mainTexture = tex;
 			}
 		);
+		this.unloadFormationEmblem();
+		this._formationEmblemHdl = newHdl;
 	}
 }
