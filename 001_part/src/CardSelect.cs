@@ -19,7 +19,7 @@ public class CardSelect : AbstractCardSelect
 
 		/// <summary>
 		/// Key is the select's andStatus; tasks sharing a key are ANDed together, and separate keys
-		/// are ORed. Tasks with DEFAULT_AND_STATUS are meant to stand alone.
+		/// are ORed. Tasks with DEFAULT_AND_STATUS share one key like any other status.
 		/// </summary>
 		private Dictionary<int, List<AbstractDungeonPointSelectTask>> _selectTasksDic = new Dictionary<int, List<AbstractDungeonPointSelectTask>>();
 
@@ -88,10 +88,9 @@ public class CardSelect : AbstractCardSelect
 					abstractDungeonPointSelectTask = new CardSelectAttrTask(scene, card, select2);
 					break;
 				}
-				// A second select with DEFAULT_AND_STATUS reaches Add with a key that is already
-				// present, and Dictionary.Add throws. The default status only works for one select
-				// per card.
-				if (select2.andStatus != MasterDungeonCard.DEFAULT_AND_STATUS && _selectTasksDic.ContainsKey(select2.andStatus))
+				// Selects with the same andStatus, including DEFAULT_AND_STATUS, join one group,
+				// matching how getEnablePointIds groups them.
+				if (_selectTasksDic.ContainsKey(select2.andStatus))
 				{
 					_selectTasksDic[select2.andStatus].Add(abstractDungeonPointSelectTask);
 				}
