@@ -76,7 +76,10 @@ public class CardSelectAllTask : AbstractDungeonPointSelectTask
 					result.units.AddRange(unitCtrl.getLivingUnits(GameMainUnit.TYPE.REAL, selectedPointId));
 					break;
 				case 3u:
-					result.units.Add(unitCtrl.playerCtrl);
+					if (!result.units.Contains(unitCtrl.playerCtrl))
+					{
+						result.units.Add(unitCtrl.playerCtrl);
+					}
 					break;
 				case 4u:
 					break;
