@@ -97,12 +97,14 @@ CharacterDungeonFloor floorData = SingletonBase< DataManager >.getInstance().pla
     result.units  = new List< ISceneUnit >();
     
     int targetAll = (int)EnumExtension.Length< AbstractUnit.DEBUFF >();
-    // Here the units are not filtered by type, so any living unit with a matching debuff on a
-    // chosen point is returned.
+    // Only living real player units with a matching debuff on a chosen point are returned.
     if( select.target == (uint)targetAll ){
       foreach( var pointId in selectedPointIds ){
         var livingRealPlayers = _scene.unitCtrl.getLivingUnits( pointId );
         foreach( var player in livingRealPlayers ){
+          if( player is GameMainRealPlayerUnit == false ){
+            continue;
+          }
           if( player.unit.isDebuff() == true ){
             result.units.Add( player );
           }
@@ -115,6 +117,9 @@ CharacterDungeonFloor floorData = SingletonBase< DataManager >.getInstance().pla
     foreach( var pointId in selectedPointIds ){
       var livingRealPlayers = _scene.unitCtrl.getLivingUnits( pointId );
       foreach( var player in livingRealPlayers ){
+        if( player is GameMainRealPlayerUnit == false ){
+          continue;
+        }
         if( player.unit.isDebuff( target ) == true ){
           result.units.Add( player );
         }
