@@ -82,8 +82,8 @@ public class CharaMakeInfoCell : AbstractCharaMakeUIObject {
     _text.MarkAsChanged();
     Sys.setLabelSizeAdjust(_text, 10);
     _text.applyGradient = text.isGradient;
-    _text.gradientBottom = text.gradientTop;
-    _text.gradientTop = text.gradientBottom;
+    _text.gradientBottom = text.gradientBottom;
+    _text.gradientTop = text.gradientTop;
     setActive(true);
   }
 
