@@ -503,6 +503,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
         // The cell pool holds one screen of cells. With the defaults that is 4 x 4 = 16 cells, 4
         // per row.
         _scrollview.init<IOrderChoices, CharaMakePartsChoicesCell>(_cellPrefab.gameObject, (uint)(_cellCountH * _cellCountV), (uint)_cellCountH, UIScrollView.Movement.Vertical);
+        _isLoaded = _cellPrefab != null && _personalCellPrefab != null;
       }, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.MIDDLE0
     );
 
@@ -519,6 +520,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
         // The personality pool uses a narrower grid. With the defaults that is 2 x 4 = 8 cells, 2
         // per row.
         _scrollviewPersonal.init<IOrderChoices, CharaMakePersonalChoicesCell>(_personalCellPrefab.gameObject, (uint)(_cellCountHPersonal * _cellCountV), (uint)_cellCountHPersonal, UIScrollView.Movement.Vertical);
+        _isLoaded = _cellPrefab != null && _personalCellPrefab != null;
       }, ResourceManager.IMPORTANCE.HIGH, NetworkRequest.PRIORITY.MIDDLE0
     );
 
