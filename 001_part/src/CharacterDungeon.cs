@@ -390,7 +390,7 @@ public class CharacterDungeon : AbstractData, ILocalSaveData, IServerSaveData
 		var unreadInformationCount = 0;
 		
 		foreach (Information information in _informations.Values) {
-			if (!information.isRead)	{ continue; }
+			if (information.isRead)	{ continue; }
 			unreadInformationCount++;
 		}
 		
