@@ -580,13 +580,15 @@ public class CharacterModel : AbstractCharacterModel
 		bool undispHair = false;
 		accs.ForEach((mAcc) =>
 		{
+			if(mAcc == null)	return;
 			// Face or hair is hidden as soon as any one accessory asks for it.
 			undispFace |= mAcc.undispFace;
 			undispHair |= mAcc.undispHair;
 			// Prefabs are read back in the same ACCE + n order they were loaded. This count goes
-			// up for every accessory, including ones that were skipped at load time, so both loops
-			// must walk the same list in the same order for each prefab to reach the right
-			// accessory.
+			// up only for accessories that were loaded, skipping the same ones the load step skips,
+			// so both loops must walk the same list in the same order for each prefab to reach the
+			// right accessory.
+			if(string.IsNullOrEmpty(mAcc.getResPath(gender)))	return;
 			GameObject prefab = r.getRes<GameObject>((int)AVATAR_RESOURCE.ACCE + accOffset++);
 			if(prefab == null)		return;
 			GameObject inst = Object.Instantiate(prefab) as GameObject;
