@@ -216,6 +216,13 @@ public class HubTests : IDisposable
 		Assert.Equal(0u, chara.luck);
 		play("wait 200", "tap Player_Ranker", "wait 60");
 		Assert.Equal("Ranker", Play.label("_charaName"));
+		// the empty second slot tapped twice, the second time before its notice shows: the
+		// character stays the current one
+		uint current = dm.player.getMine().currentCharacterId;
+		play("tap CharacterCell.onClick 1", "tap CharacterCell.onClick 1");
+		Play.until(() => Play.find<CommonDialogSingleButton>() != null);
+		Assert.Equal(current, dm.player.getMine().currentCharacterId);
+		play("tap CommonDialogSingleButton.onClick", "wait 30");
 		play("tap CharacterSelectDialog.onClickClose", "wait 30", "tap RankersUnionBaseUI.onClickWorldMap", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
 		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
 	}

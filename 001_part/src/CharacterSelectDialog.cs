@@ -90,7 +90,7 @@ public class CharacterSelectDialog : AbstractDialog<CharacterSelectDialogParam>
 		{
 			return false;
 		}
-		// A true result means a disabled character was tapped and the notice was queued, so
+		// A true result means a disabled character was tapped, so
 		// selection stops.
 		if (checkChangeCharacterEnable(character))
 		{
@@ -111,7 +111,7 @@ public class CharacterSelectDialog : AbstractDialog<CharacterSelectDialogParam>
 		TaskSystem.Tasks newTasks = new TaskSystem.Tasks();
 		if (!addDispDontChangeCharacterDialog(newTasks, character))
 		{
-			return false;
+			return true;
 		}
 		_taskQ.add(newTasks);
 		return true;
@@ -119,7 +119,7 @@ public class CharacterSelectDialog : AbstractDialog<CharacterSelectDialogParam>
 
 	private bool addDispDontChangeCharacterDialog(TaskSystem.Tasks tasks, PlayerCharacter character)
 	{
-		// While another dialog is queued no notice is added, and the tap then falls through as a
+		// While another dialog is queued no notice is added, and the tap is still not taken as a
 		// selection.
 		if (!_taskQ.isEmpty)
 		{
