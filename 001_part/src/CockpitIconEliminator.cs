@@ -95,6 +95,8 @@ public class CockpitIconEliminator : AbstractCockpitIcon {
 						dispMissionInfo();
 						break;
 					case MasterSubMission.TYPE.COLLECT:
+						setActiveAllObj( true );
+						_missionTimeLabel.gameObject.SetActive( false );
 						_cell.dispIconLabel( false );
 						_cell.dispEliminatorIcon();
 						dispMissionInfo();
@@ -155,7 +157,7 @@ public class CockpitIconEliminator : AbstractCockpitIcon {
 			_subMission			= subMission;
 		}
 		
-		uint incValue = _subMission.value - (uint)_dispGauge;
+		uint incValue = _subMission.value > (uint)_dispGauge ? _subMission.value - (uint)_dispGauge : 0;
 		if( incValue <= 0 ) {
 			return;
 		}
@@ -184,7 +186,7 @@ public class CockpitIconEliminator : AbstractCockpitIcon {
 			return message;
 		}
 
-		uint incValue = _subMission.value - (uint)_dispGauge;
+		uint incValue = _subMission.value > (uint)_dispGauge ? _subMission.value - (uint)_dispGauge : 0;
 		if( incValue <= 0 ) {
 			return message;
 		}
