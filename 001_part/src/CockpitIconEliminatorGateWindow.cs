@@ -136,6 +136,7 @@ public class CockpitIconEliminatorGateWindow : AbstractCockpitIcon {
 		{
 			return;
 		}
+		_interval = float.MaxValue;
 		//仮インデックス(制約が発生するため,退避しておく)
 		int candidateIndex = 0;
 		//--------------------------------------------------
@@ -189,6 +190,8 @@ public class CockpitIconEliminatorGateWindow : AbstractCockpitIcon {
 		//-------------------------------------------
 		//データ作成
 		//-------------------------------------------
+		if(_achives.Length == 0) return;
+		if(_dispDataIndex >= _achives.Length) _dispDataIndex = 0;
 		CockpitIconEliminatorGateWindowCell.Data data = new CockpitIconEliminatorGateWindowCell.Data(_achives[_dispDataIndex]);
 		// simulateProbability gives true at the stats rate, so isAchive is true in the remaining
 		// cases, about 90% with the default of 10.
