@@ -231,7 +231,7 @@ public class CockpitIconPlayer : AbstractCockpitIcon
 
 		foreach(TweenersPlayer tp in effects)
 		{
-			if(tp.isStartTweenerListEnded())
+			if(tp != null && tp.isStartTweenerListEnded())
 			{
 				 // 下降の場合
 				if (!isUp)
@@ -267,7 +267,7 @@ public class CockpitIconPlayer : AbstractCockpitIcon
 
 		foreach(TweenersPlayer tp in effects)
 		{
-			if(tp.isStartTweenerListEnded())
+			if(tp != null && tp.isStartTweenerListEnded())
 			{
 				// SE再生
 				soundManager.playSE(se);
