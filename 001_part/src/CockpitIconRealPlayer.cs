@@ -70,6 +70,7 @@ public class CockpitIconRealPlayer : AbstractCockpitIcon
 	bool _dispRequestIconFlg;
 	bool _dispReplyIconFlg;
 	CockpitIconReplyLock _replyLockIcon;
+	bool _replyLockIconRequesting;
 	RealPlayerCharacter _chara;
 	CharacterDungeonFloor _floor;
 	uint _rankersNo;
@@ -431,14 +432,15 @@ public class CockpitIconRealPlayer : AbstractCockpitIcon
 	private void dispReplySelectEffect()
 	{
 		// Guards against a second creation while the lock icon exists. _replyLockIcon is set only
-		// inside the asynchronous callback, so calls made before it returns can each request
-		// another icon.
-		if ( _replyLockIcon != null ) {
+		// inside the asynchronous callback, so a pending request also blocks another one.
+		if ( _replyLockIcon != null || _replyLockIconRequesting ) {
 			return;
 		}
 
+		_replyLockIconRequesting = true;
 		scene.cockpitCtrl.cockpitIconCreate( GameMainCockpit.ICON_TYPE.GOOD_JOB_LUCK,
 			( GameObject icon ) => {
+			_replyLockIconRequesting = false;
 
 			// The creation can yield null; in that case no effect is shown and the next frame
 			// tries again.
