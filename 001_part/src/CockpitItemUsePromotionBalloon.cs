@@ -256,6 +256,10 @@ public class CockpitItemUsePromotionBalloon : MonoBehaviour
 	private void Update()
 	{
 		Player mine = SingletonBase<DataManager>.getInstance().player.getMine();
+		if (mine == null)
+		{
+			return;
+		}
 		PlayerCharacter currentPlayerCharacter = mine.getCurrentPlayerCharacter();
 		// Nothing is updated or executed until there is a current character, so the FSM stays in
 		// its last state.
