@@ -43,7 +43,7 @@ public class CommonDialogScrollview : CommonDialogSingleButton {
 		_frame.width = (int)(param.scrollViewWidth + SCROLL_VIEW_MARGIN);
 
 		// The string rows load asynchronously, so they may appear after the first reposition; the
-		// delayed reposition below covers that.
+		// grid is repositioned again once they have been added.
 		StartCoroutine(createStringObjects(param));
 		updateScrollObjList(param);
 
@@ -93,6 +93,7 @@ public class CommonDialogScrollview : CommonDialogSingleButton {
 			commonScrollString.transform.SetParent(_grid.transform, false);
 			commonScrollString.transform.localScale = Vector3.one;
 		}
+		_grid.Reposition();
 	}
 
 	/// <summary>
