@@ -96,13 +96,13 @@ public class ConditionDialog : AbstractDialog<ConditionDialogParam> {
 		int index = 0;
 		foreach(T category in EnumExtension.Values<T>()) {
 			if (!bits.isUp(category)) { continue; }
-			init(category, index);
-			++index;
 
 			// デザイン側の許容を超えていたら終了。
-			if (index > _iconScrolls.Length) {
+			if (index >= _iconScrolls.Length - 1) {
 				break;
 			}
+			init(category, index);
+			++index;
 		}
 		return index;
 	}
