@@ -193,7 +193,7 @@ public class Deck : AbstractData, IServerSaveData
 				card.recoverReloadWait(recoverVal);
 
 				// 次回リロード削減がリロード時間より大きい場合、削減済み
-				if (card.reloadWait == 0)
+				if (card.reloadWait <= 0)
 				{
 					// 効果を無効化する
 					card.clearNextReloadOff();
