@@ -148,10 +148,9 @@ public class DeckRecommend
 			var newCards = new List<Card>();
 			var counts = new Dictionary<uint, int>();
 
-			// Two sorts in a row: the second is unstable, so the earlier reload order is not
-			// guaranteed to survive among equal rarities.
-			cards.Sort((a, b) => (int)(a.reload - b.reload)); // リロード時間で昇順
-			cards.Sort((a, b) => (int)(b.m.rarity.type - a.m.rarity.type)); // レアリティで降順
+			// One sort with two keys: rarity first, then reload among equal rarities.
+			cards.Sort((a, b) => (int)(b.m.rarity.type - a.m.rarity.type) != 0 ? (int)(b.m.rarity.type - a.m.rarity.type) // レアリティで降順
+				: (int)(a.reload - b.reload)); // リロード時間で昇順
 			cards.ForEach((card) =>
 			{
 				switch (card.m.type)
