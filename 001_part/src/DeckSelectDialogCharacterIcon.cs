@@ -49,11 +49,13 @@ public class DeckSelectDialogCharacterIcon : MonoBehaviour, IOrderChoicesCell {
 			gameObject.SetActive(false);
 			return;
 		}
+		gameObject.SetActive(true);
 		createCharacterIcon(character);
 		_characterId.text = character.dispCharaId.ToString();
 		// A dungeonId of 0 means the character is not on a run.
 		bool isSortie = character.dungeon.dungeonId != 0;
 		_button.isEnabled = !isSortie;
+		selected = _isSelected(_characterChoices);
 		_sortieDuring.SetActive(isSortie);
 	}
 
