@@ -55,6 +55,22 @@ public class DungeonTests : ServerFixture
 		Assert.False(run(new NetworkApiDungeonKillEnemy(enemy.appearId, log)));
 		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
 	}
+
+	// a local save of an earlier appearance, read after the server's data of the current one, is
+	// dropped, and a requirement released since stays released when the server's data come again
+	[Fact]
+	public void aStaleLocalSaveLeavesTheCurrentAppearancesReleases()
+	{
+		Dictionary<string, object> server = new Dictionary<string, object> { { "appearId", 2L }, { "floors", new List<object> { new Dictionary<string, object> {
+			{ "floorId", 1L }, { "requirements", new List<object> { new Dictionary<string, object> { { "requireType", 1L }, { "isEnabled", true } } } } } } } };
+		Dungeon dungeon = new Dungeon(dm.masterDungeon.get(1));
+		dungeon.deserializeServerSave(server);
+		dungeon.deserializeLocalSave(new Dictionary<string, object> { { "appearId", 1L } });
+		DungeonRequire require = dungeon.getFloor(1).getRequire(AbstractMasterDungeonRequire.REQUIRE_TYPE.LEVEL);
+		require.release();
+		dungeon.deserializeServerSave(server);
+		Assert.True(require.isReleased);
+	}
 }
 
 // The dungeon as the player plays it, from Entrance: an account with a character through the

@@ -188,6 +188,7 @@ public class Dungeon : AbstractData
         // Local progress is dropped when the server already reports a different appearance; when
         // the server id is still unset, as before the first server load, it is accepted.
         if( _appearId != Dungeon.INVALID_APPEAR_ID && _appearId != _localAppearId ) {
+            _localAppearId = _appearId;
             return;
         }
 
