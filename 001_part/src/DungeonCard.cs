@@ -58,8 +58,8 @@ public abstract class DungeonCard : Card, ISelectCard {
         
         CardSelect tmp = new CardSelect();
         foreach (EffectsOnSelects effectsOnSelects in effectsOnSelectsList) {
-            // Only the result of the last group is returned.
-            hasOption = tmp.addSelectTasks(tasks, scene, this, effectsOnSelects);
+            // True is returned if any group added options.
+            hasOption |= tmp.addSelectTasks(tasks, scene, this, effectsOnSelects);
         }
         
         return hasOption;
