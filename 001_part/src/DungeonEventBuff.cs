@@ -93,7 +93,7 @@ public class DungeonEventBuff : AbstractDungeonEventTrap {
 	/// </summary>
 	override public CockpitIconDungeonPoint.FRAME_TYPE frameType			{ get { return CockpitIconDungeonPoint.FRAME_TYPE.POSITIVE; } }
 
-	override public bool buff { get { return false; } }
+	override public bool buff { get { return extParam.incidence != 0; } }
 	override public bool debuff { get { return false; } }
 	public MasterConditionSpecGroup conditionGroup { get { return _conditionGroup; } }
 
