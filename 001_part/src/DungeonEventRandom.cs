@@ -135,6 +135,9 @@ public class DungeonEventRandom : AbstractDungeonEvent {
 		);
 
 		//解答の取得
+		if (randomEvent == null) {
+			return;
+		}
 		switch (randomEvent.type) {
 			case MasterDungeonRandomEvent.TYPE.DUNGEON_EVENT: {
 				DataParser.parse<string>(
