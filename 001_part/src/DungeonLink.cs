@@ -228,9 +228,9 @@ public class DungeonLink : AbstractData, IServerSaveData
 		} );
 
 		List<Vector3> crankPosList = new List<Vector3>();
-		// Throws if any crank list is absent, because the arrays stay null. An empty string still
+		// Skipped if any crank list is absent, because the arrays stay null. An empty string still
 		// splits into one empty entry.
-		if( crankXs.Length > 0 && crankYs.Length > 0 && crankZs.Length > 0 )
+		if( crankXs != null && crankYs != null && crankZs != null && crankXs.Length > 0 && crankYs.Length > 0 && crankZs.Length > 0 )
 		{
 			for( int i = 0 ; i < crankXs.Length ; i++ )
 			{
