@@ -56,6 +56,18 @@ public class DungeonTests : ServerFixture
 		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
 	}
 
+	// a point laid out with an attribute's seal trap holds that attribute's seal as its event
+	[Fact]
+	public void aSealTrapSealsItsOwnAttribute()
+	{
+		foreach (AbstractMasterDungeonEvent.EVENT_ID id in new[] { AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_FIRE, AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_ICE,
+			AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_THUNDER, AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_EARTH, AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_WIND }) {
+			DungeonPoint seal = new DungeonPoint(9);
+			seal.deserializeServerSave(new Dictionary<string, object> { { "pointId", 9L }, { "eventId", (long)id }, { "value", new List<object> { 1L } } });
+			Assert.Equal(id, seal.defaultEvent.eventId);
+		}
+	}
+
 	// a local save of an earlier appearance, read after the server's data of the current one, is
 	// dropped, and a requirement released since stays released when the server's data come again
 	[Fact]

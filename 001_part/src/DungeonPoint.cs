@@ -961,19 +961,19 @@ public class DungeonPoint : AbstractData
 	}
 	//----------------------------
 	private void setSealAttrIce( uint[] values ){
-		setDungeonEventDebuff( AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_FIRE, values );
+		setDungeonEventDebuff( AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_ICE, values );
 	}
 	//----------------------------
 	private void setSealAttrThunder( uint[] values ){
-		setDungeonEventDebuff( AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_FIRE, values );
+		setDungeonEventDebuff( AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_THUNDER, values );
 	}
 	//----------------------------
 	private void setSealAttrEarth( uint[] values ){
-		setDungeonEventDebuff( AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_FIRE, values );
+		setDungeonEventDebuff( AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_EARTH, values );
 	}
 	//----------------------------
 	private void setSealAttrWind( uint[] values ){
-		setDungeonEventDebuff( AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_FIRE, values );
+		setDungeonEventDebuff( AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_WIND, values );
 	}
 	//----------------------------
 	private void setWeakAttrBase( AbstractMasterDungeonEvent.EVENT_ID eventId, uint[] values ){
