@@ -455,7 +455,7 @@ public class DungeonPointModel
 		}
 
 		// インスタンス済みオブジェクト2つを破棄.
-		if (_closedObj != null) _closedObj.destroy();
+		if (_closedObj != null) { _closedObj.destroy(); _closedObj = null; }
         if (_limitOpenObj != null)
         {
             UnityObject.Destroy(_limitOpenObj);
@@ -464,7 +464,7 @@ public class DungeonPointModel
         _limitOpenUndisps = null;
 		_playerPoses = null;
         _playerRefugePoses = null;
-		if (_openedObj != null) _openedObj.destroy();
+		if (_openedObj != null) { _openedObj.destroy(); _openedObj = null; }
 	}
 
 	// オープン状態にする.
@@ -479,7 +479,7 @@ public class DungeonPointModel
 		_closedObj.obj.SetActive(false);
 
         // 閉じる波エフェクトは非表示化.
-        _closeEff.nodisp();
+        if(_closeEff != null) _closeEff.nodisp();
         if(_limitOpenObj != null) _limitOpenObj.SetActive(false);
         // The "h_" objects hidden by limitOpen are shown again.
         if(_limitOpenUndisps != null)
@@ -501,7 +501,7 @@ public class DungeonPointModel
         _openedObj.obj.SetActive(true);
         _closedObj.obj.SetActive(false);
         
-        _closeEff.nodisp();
+        if (_closeEff != null) _closeEff.nodisp();
         _limitOpenObj.SetActive(rate > 0f);
 
         if(_limitOpenUndisps != null)
