@@ -298,11 +298,11 @@ public class Enemy : AbstractUnit, ILocalSaveData, IServerSaveData
 			}
 		}
 
-		// Temporary tolerances override the master ones. An attribute already listed from the
-		// overrides is not checked against the master.
+		// Temporary tolerances override the master ones. An attribute that has an override is
+		// not checked against the master.
 		foreach ( BattleAttr.ATTR attr in System.Enum.GetValues( typeof( BattleAttr.ATTR ) ) )
 		{
-			if ( list.Contains( attr ) == true ) continue;
+			if ( list.Contains( attr ) == true || _tmpAttrTolerance.ContainsKey( attr ) == true ) continue;
 
 			if ( m.getAttrTolence( attr ) == tolerance )
 			{
