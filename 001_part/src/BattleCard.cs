@@ -221,14 +221,17 @@ public class BattleCard : Card {
 		
 		foreach (MasterCard.Rate t in m.rates) {
 			MasterBattleCard.BattleRate b = t as MasterBattleCard.BattleRate;
-			// Add throws if two rates share a groupNo.
+			// Only the first rate of each groupNo is kept.
+			if (dic.ContainsKey(t.groupNo)) {
+				continue;
+			}
 			dic.Add(t.groupNo, b);
 		}
 		
 		MasterBattleCard.BattleRate check = execRate;
 		for (int i = 0; i < 20; i++) {
 			// 連続判定リストが存在しない
-			if (!dic.ContainsKey (check.chainGroupNo)){  
+			if (check.chainGroupNo == NOT_CHAIN_GROUP_NO || !dic.ContainsKey (check.chainGroupNo)){  
 				// When no group matches, the remaining passes do nothing, so the chain stops
 				// there.
 				continue;

@@ -405,7 +405,10 @@ public class FormationCard : Card {
 
         foreach (MasterCard.Rate rate in m.rates) {
             MasterFormationCard.FormationRate formationRate = rate as MasterFormationCard.FormationRate;
-            // A duplicate groupNo among the rates makes Add throw.
+            // Only the first rate of each groupNo is kept.
+            if (rateDic.ContainsKey(rate.groupNo)) {
+                continue;
+            }
             rateDic.Add(rate.groupNo, formationRate);
         }
 
@@ -414,7 +417,7 @@ public class FormationCard : Card {
         //無限ループ抑止で最大20個までしか返さない
         for (int i = 0; i < 20; i++) {
             //チェイングループがなければ終了
-            if (!rateDic.ContainsKey(topRate.chainGroupNo)) {
+            if (topRate.chainGroupNo == NOT_CHAIN_GROUP_NO || !rateDic.ContainsKey(topRate.chainGroupNo)) {
                 break;
 
             }
