@@ -1024,6 +1024,7 @@ public class GameMainDungeon : IGameMainController
 					
 					TweenersPlayer[] anims = clone.GetComponentsInChildren<TweenersPlayer>();
 					foreach (TweenersPlayer anim in anims) anim.playStartTweenerList();
+					_additive2DObjAnims.AddRange(anims);
 
 				}, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.LOW0);
 
@@ -1037,6 +1038,7 @@ public class GameMainDungeon : IGameMainController
 
 		// 発光エフェクトのカメラ子オブジェクト化しないためのルートオブジェクトを生成する。
 		GameObject rootObj = new GameObject("EscapeAdditive3D_Root");
+		_additive3DObjs.Add(rootObj);
 		Sys.assert(rootObj != null, "create root object failed");
 		Transform rootTrans = rootObj.transform;
 		rootTrans.SetParent(scene.cameraCtrl.camera.gameObject.transform, false);
@@ -1353,7 +1355,7 @@ public class GameMainDungeon : IGameMainController
 			if (!material.ContainsKey(_strBuild.ToString())) continue;
 
 			// EFFECT (ダミーマテリアル)を適用すると描画順序が狂うので、修正する。
-			int curRenderQueue = renderer.material.renderQueue;
+			int curRenderQueue = renderer.sharedMaterial.renderQueue;
 
 			// The lookup key is the current shared material's name, and every cached variant keeps
 			// that same name. So a renderer can be switched from one style to another repeatedly
