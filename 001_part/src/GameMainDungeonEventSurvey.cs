@@ -181,10 +181,10 @@ public class GameMainDungeonEventSurvey : AbstractGameMainDungeonEventEffect {
 					string msg = md.get(LocaleDef.DUNGEON.MSG_FRAGMENT_COMPLETE).msg;
 					// The last argument is the gain in total fragments, counting each key as
 					// numOfComplete fragments, from values captured in the constructor and read
-					// now. The key and fragment counts are not paired alike on each side of the
+					// now. The key and fragment counts are paired alike on each side of the
 					// subtraction, so check this before changing it. If frag is null here,
 					// tmpFragCount falls back to 0, but frag.numOfComplete is still read.
-					dialogParam.contentLabel = UIFormat.replaceFragmentCompMsg(msg, compMaster.name, compMaster.effectParams[0].ToString(), keyMaster.name, _keyCount.ToString(), key.count.ToString(), _fragCount, tmpFragCount, (key.count * frag.numOfComplete + _fragCount) - (_keyCount * frag.numOfComplete + tmpFragCount));
+					dialogParam.contentLabel = UIFormat.replaceFragmentCompMsg(msg, compMaster.name, compMaster.effectParams[0].ToString(), keyMaster.name, _keyCount.ToString(), key.count.ToString(), _fragCount, tmpFragCount, (key.count * frag.numOfComplete + tmpFragCount) - (_keyCount * frag.numOfComplete + _fragCount));
 					dialogParam.button.label = md.get(LocaleDef.COMMON.CLOSE).msg;
 					tasks.Add(new GameMainWaitDialogTask(dialogParam));
 				} else {
