@@ -761,6 +761,13 @@ public class GameMainDungeonPoint
 
 		dungeonEvent.setTimeLimit( time );
 
+		// 既存のイベントモデルは破棄する.
+		if( _eve != null )
+		{
+			updateIcon( _eve.data, false );
+			destroyEventModel();
+		}
+
 		// データセット.
 		_data.setEvent( dungeonEvent );
 
