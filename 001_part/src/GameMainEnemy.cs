@@ -375,12 +375,12 @@ public class GameMainEnemy : IGameMainController
 	{
 		IDLE = 0,
 		VANISH,
-		VANISH_END,
 		VANISH_SKILL,
+		VANISH_END,
 		VANISH_SKILL_END,
 		APPEAR,
-		APPEAR_END,
 		APPEAR_SKILL,
+		APPEAR_END,
 		APPEAR_SKILL_END,
 		SKILL
 	}
@@ -463,6 +463,17 @@ public class GameMainEnemy : IGameMainController
 	void entryAppearSkill( FSMSystem fsm )
 	{
 		TaskSystem.Tasks tasks = new TaskSystem.Tasks();
+		tasks.Add( new Task( null, () =>
+			{
+				if ( !isFinishedLoadingUnits( _useSkillWhenAppearEnemy ) ) { return TaskSystem.RESULT.RUNNING; }
+				return TaskSystem.RESULT.SUCCEEDED;
+			}
+			) );
+		foreach( var enemyUnit in _useSkillWhenAppearEnemy )
+		{
+			enemyUnit.addAppearTasks( tasks );
+			_enemys.Add( enemyUnit );
+		}
 		addEnemyFloorTasks( tasks, _useSkillWhenAppearEnemy, MasterEnemyFloorSkill.TIMING.APPEARED );
 
 		tasks.Add( new Task(
