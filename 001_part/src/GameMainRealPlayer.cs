@@ -1228,9 +1228,11 @@ public class GameMainRealPlayer : IGameMainController, IGameMainUnitController
 	/// 合体結果の表示
 	/// </summary>
 	protected virtual void entryResult(TaskFSM fsm){
-		// The result stage does nothing without merge logs, so the freeze from reflect is not
-		// released on this path.
-		if (this._coopLogs.Count <= 0) return;
+		// Without merge logs the result stage only releases the freeze from reflect.
+		if (this._coopLogs.Count <= 0) {
+			this._scene.cockpitCtrl.setStopUpdateCondition (false);
+			return;
+		}
 		TaskSystem.Tasks tasks = new TaskSystem.Tasks();
 		
 		var pCtrl = scene.unitCtrl.playerCtrl;
