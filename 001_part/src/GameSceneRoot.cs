@@ -151,9 +151,9 @@ public abstract class GameSceneRoot : AbstractSceneRoot
         {
             if (_panels == null)
             {
-                // With no sleep objects gathered there is nothing to anchor, so init counts as
-                // done at once.
-                _isInitSceneRoot = true;
+                // Panels are gathered only after loading; with no sleep objects there is nothing
+                // to anchor, so init counts as done at once.
+                _isInitSceneRoot = _sleepObjects == null;
             }
             else
             {
