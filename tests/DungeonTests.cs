@@ -486,6 +486,14 @@ public class DungeonPlayTests : NewCharacterFixture
 		until(() => Play.scene() == "PublicViewing" && Play.find<CommonDialogSingleButton>() != null);
 		tap("CommonDialogSingleButton.onClick");
 
+		// the closed question's result, not yet seen (the character's data holds it unseen), which
+		// nobody voted on, this character neither: its dialog opens at the question's turn
+		chara.getCharacterDungeon(3).setQuestionResult(1, false);
+		until(() => Play.find<HeroQuestionnaireResultDialog>() != null);
+		Program.frames(30);
+		Assert.Equal("HERO_QUESTION_RESULT_CHOICED", Play.label("_labelContent"));
+		tap("HeroQuestionnaireResultDialog.onClickClose");
+
 		until(() => Play.find<QuestionChoiceDialogButton>() != null);
 		// the dialog's and the cockpit's title number is the number of the question shown
 		HeroDungeon hero = dm.dungeon.get(3).heroDungeon;

@@ -93,16 +93,15 @@ public class HeroQuestionnaireResultDialog : AbstractDialog<HeroQuestionnaireRes
 		else
 		{
 			text = ml.get(LocaleDef.HERO.HERO_RESULT__03_ADOPT_0).msg;
-			text = text.Replace("<<questionname>>", choice.getChoiceText());
+			text = text.Replace("<<questionname>>", choice != null ? choice.getChoiceText() : string.Empty);
 		}
 		PlayerCharacter player_chara = player.getMine().getCurrentPlayerCharacter();
 		CharacterDungeon dungeon_chara = player_chara.getCharacterDungeon(player_chara.dungeon.dungeonId);
 		System.Collections.Generic.Dictionary<uint, uint> votes = dungeon_chara.getQuestionVotes();
 
-		// Throws KeyNotFoundException if the player never voted on this question, since the
-		// indexer is used rather than TryGetValue.
-		uint vote_index = votes[param.questionResultList.uid];
-		if (choice.index == vote_index)
+		// If the player never voted on this question, no vote line is added.
+		uint vote_index;
+		if (votes.TryGetValue(param.questionResultList.uid, out vote_index) && choice != null && choice.index == vote_index)
 		{
 			text += "\n" + ml.get(LocaleDef.PUBLIC_VIEWING._1372_HERO_RESULT_VOTE_YOU).msg;
 			// adoptIndex is treated as 1-based: a winner with index 1 colors button 0.
@@ -115,7 +114,10 @@ public class HeroQuestionnaireResultDialog : AbstractDialog<HeroQuestionnaireRes
 		// returned.
 		this.player.onStartTweenerFinished.Add(new EventDelegate(() =>
 		{
-			_buttons[(int)adoptIndex - 1].sethighLight();
+			if (0 < adoptIndex)
+			{
+				_buttons[(int)adoptIndex - 1].sethighLight();
+			}
 		}));
 		yield break;
 	}
