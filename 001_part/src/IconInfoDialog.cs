@@ -835,9 +835,10 @@ public class IconInfoDialog : AbstractDialog<IconInfoDialogParam> {
         RealPlayerCharacter rpCharacter = icon.chara;
         Card card = icon.card;
         _title.text = ml.get(LocaleDef.DUNGEON.ICON_INFO_TITLE_REPLY).msg;
-        // An avatar is requested only while no texture is set. The texture is cleared only in
-        // initDialog, so later reply entries keep whichever avatar was loaded first. The callback
+        // An avatar is requested only while no texture is set. The texture is cleared for each
+        // reply entry, so the avatar of this entry's player is requested. The callback
         // sets the texture whenever the avatar arrives.
+        _textureRealPC.mainTexture = null;
         if (_textureRealPC.mainTexture == null) {
             AvatarIconManager avatarIconManager = AvatarIconManager.getInstance();
             avatarIconManager.create(rpCharacter, (Texture texture) => _textureRealPC.mainTexture = texture);
