@@ -92,18 +92,17 @@ public class ItemHealHpSubLuck : ItemHealHp {
 
 	protected uint getCalcSubLuckValue(uint useCount, uint maxValue = 0) {
 		uint usedLuckValue = 0;
-		// The cost uses the heal type, not subLucktype, so heal and cost are always both ratio or
-		// both fixed.
-		switch(this.type) {
-		case HEAL_TYPE.RATIO:
+		// The cost follows its own type, subLucktype, independent of the heal type.
+		switch(this.subLucktype) {
+		case SUB_LUCK_TYPE.RATIO:
 			// Same rounding as healing, e.g. max luck 50 at 15%: ceil(7.5) = 8 per use.
 			usedLuckValue = (uint)Math.Ceiling( maxValue * this.subLuckValue / 100.0f ) * useCount;
 			break;
-		case HEAL_TYPE.FIXED:
+		case SUB_LUCK_TYPE.FIXED:
 			usedLuckValue = (uint)(this.subLuckValue) * useCount;
 			break;
 		default:
-			Sys.assert(false, "unknown heal type." + this.type);
+			Sys.assert(false, "unknown sub luck type." + this.subLucktype);
 			break;
 		}
 		return usedLuckValue;
