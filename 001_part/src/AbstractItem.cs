@@ -231,9 +231,10 @@ public abstract class AbstractItem : AbstractData, ILocalSaveData, IServerSaveDa
 
 			// アニメーション終了判定.
 			PlayAnimTask.EndJudge isIceBeamEffectEnd = (float elapsedTime) => {
-				// The animation counts as finished once normalized time reaches 1, the end of the
-				// first loop.
-				return  exRankerModel.anim.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0f;
+				// The state name is checked as well, so a previous state that has already
+				// finished playing does not end the task at once.
+				AnimatorStateInfo stateInfo = exRankerModel.anim.GetCurrentAnimatorStateInfo(0);
+				return stateInfo.IsName("Base Layer.use") && stateInfo.normalizedTime >= 1.0f;
 			};
 
 			// 少し待ってから表示.

@@ -70,9 +70,10 @@ public class ItemTreasureUnlock : AbstractItem {
 			//----------------------------------------
 			//アニメーション終了判定.
 			PlayAnimTask.EndJudge endJudge = (float elapsedTime)=> {
-				// Unlike the revival item, the state name is not checked. A state that has already
-				// finished playing can end the task at once.
-				return exRankerModel.anim.GetCurrentAnimatorStateInfo( 0 ).normalizedTime >= 1.0f;
+				// The state name is checked as well, so a previous state that has already
+				// finished playing does not end the task at once.
+				AnimatorStateInfo stateInfo = exRankerModel.anim.GetCurrentAnimatorStateInfo( 0 );
+				return stateInfo.IsName( "Base Layer.use" ) && stateInfo.normalizedTime >= 1.0f;
 			};
 			Animator treasureAnim = target.gameObject.GetComponent<Animator>();
 			// The target object must carry its own Animator component.
