@@ -233,8 +233,12 @@ public class LogoScene : GameSceneRoot
             // callback whether or not it succeeded.
             NetworkProcessResourceDownloadInternal.setIgnoreDiskCapacityLack(true);
             resMgr.loadResInfo(localResVer, uu.localResCrc, false, (succeed) => {
-                _tmpFlg = true;
                 NetworkProcessResourceDownloadInternal.setIgnoreDiskCapacityLack(false);
+                if(!succeed) {
+                    fsm.setState(SEQ.GOTO_TITLE);
+                    return;
+                }
+                _tmpFlg = true;
             });
         } else {
             // なかったらGoto_title
