@@ -110,8 +110,8 @@ public class LostArchiveNoiseCell : MonoBehaviour {
 
 	/// ローディングが終わったか.
 	public bool	isEndLoading() {
-		// A hidden icon, after setIcon(null), never gets a texture, so it keeps this false.
-		return _textureIcon.mainTexture != null;
+		// A hidden icon, after setIcon(null), never gets a texture, so it counts as loaded.
+		return !_textureIcon.gameObject.activeSelf || _textureIcon.mainTexture != null;
 	}
 
 
