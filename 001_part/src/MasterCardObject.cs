@@ -473,7 +473,7 @@ public class MasterCardObject : MonoBehaviour {
 		setEnabledAllObjectWithoutCommon( false, TYPE.FORMATION );
 		setEnableFormationObject( true );
 		// Formation cards show no main art, so whichever image was last current is hidden.
-		_curImage.gameObject.SetActive( false ); 
+		if( _curImage != null ) { _curImage.gameObject.SetActive( false ); }
 	}
 
 
