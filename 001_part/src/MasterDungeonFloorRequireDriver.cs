@@ -30,9 +30,13 @@ public class MasterDungeonFloorRequireDriver : AbstractDriver, IMasterDriver
 	public override List<AbstractData> getDatas()
 	{
 		List<AbstractData> collection = new List<AbstractData>();
-		// The table is nested by key, so these casts only hold if Values yields leaf records.
-		foreach (MasterDungeonFloorRequire master in _dungeonFloorRequires.Values) {
-			collection.Add(master);
+		// The table is nested by key, so each level is walked down to the leaf records.
+		foreach (Hashtable floorHash in _dungeonFloorRequires.Values) {
+			foreach (Hashtable requireHash in floorHash.Values) {
+				foreach (MasterDungeonFloorRequire master in requireHash.Values) {
+					collection.Add(master);
+				}
+			}
 		}
 		return collection;
 	}
