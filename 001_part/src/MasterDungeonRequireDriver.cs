@@ -33,10 +33,12 @@ public class MasterDungeonRequireDriver : AbstractDriver, IMasterDriver
 	public override List<AbstractData> getDatas()
 	{
 		List<AbstractData> collection = new List<AbstractData>();
-		// The table is nested by dungeon_id then require_type, so this cast depends on what Values
-		// yields.
-		foreach (MasterDungeonRequire master in _dungeonRequires.Values) {
-			collection.Add(master);
+		// The table is nested by dungeon_id then require_type, so each inner table is walked in
+		// turn.
+		foreach (Hashtable requireHash in _dungeonRequires.Values) {
+			foreach (MasterDungeonRequire master in requireHash.Values) {
+				collection.Add(master);
+			}
 		}
 		return collection;
 	}
