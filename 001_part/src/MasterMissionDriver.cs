@@ -35,7 +35,7 @@ public class MasterMissionDriver : AbstractDriver, IMasterDriver
 	public override List<AbstractData> getDatas()
 	{
 		List<AbstractData> collection = new List<AbstractData>();
-		foreach (MasterSubMission master in _missions.Values) {
+		foreach (MasterMission master in _missions.Values) {
 			collection.Add(master);
 		}
 		return collection;
