@@ -110,12 +110,12 @@ public class AbstractMasterAvatar : AbstractData, IMasterData
 													// as 0.
 													bool exist = false;
 
-													HeaderCSVObj.find(header, data, "domPosX",		(string value)	=> { px = float.Parse(value); exist = true; });
-													HeaderCSVObj.find(header, data, "domPosY",		(string value)	=> { py = float.Parse(value); exist = true; });
-													HeaderCSVObj.find(header, data, "domPosZ",		(string value)	=> { pz = float.Parse(value); exist = true; });
-													HeaderCSVObj.find(header, data, "domRotX",		(string value)	=> { rx = float.Parse(value); exist = true; });
-													HeaderCSVObj.find(header, data, "domRotY",		(string value)	=> { ry = float.Parse(value); exist = true; });
-													HeaderCSVObj.find(header, data, "domRotZ",		(string value)	=> { rz = float.Parse(value); exist = true; });
+													HeaderCSVObj.find(header, data, "domPosX",		(string value)	=> { px = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); exist = true; });
+													HeaderCSVObj.find(header, data, "domPosY",		(string value)	=> { py = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); exist = true; });
+													HeaderCSVObj.find(header, data, "domPosZ",		(string value)	=> { pz = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); exist = true; });
+													HeaderCSVObj.find(header, data, "domRotX",		(string value)	=> { rx = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); exist = true; });
+													HeaderCSVObj.find(header, data, "domRotY",		(string value)	=> { ry = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); exist = true; });
+													HeaderCSVObj.find(header, data, "domRotZ",		(string value)	=> { rz = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); exist = true; });
 
 													// The new Offset keeps scale at one.
 													if ( exist ) {
@@ -129,12 +129,12 @@ public class AbstractMasterAvatar : AbstractData, IMasterData
 													// inherits male numbers.
 													px = py = pz = rx = ry = rz = 0.0f;
 													exist = false;
-													HeaderCSVObj.find(header, data, "dofPosX",	(string value)	=> { px = float.Parse(value); exist = true; });
-													HeaderCSVObj.find(header, data, "dofPosY",	(string value)	=> { py = float.Parse(value); exist = true; });
-													HeaderCSVObj.find(header, data, "dofPosZ",	(string value)	=> { pz = float.Parse(value); exist = true; });
-													HeaderCSVObj.find(header, data, "dofRotX",	(string value)	=> { rx = float.Parse(value); exist = true; });
-													HeaderCSVObj.find(header, data, "dofRotY",	(string value)	=> { ry = float.Parse(value); exist = true; });
-													HeaderCSVObj.find(header, data, "dofRotZ",	(string value)	=> { rz = float.Parse(value); exist = true; });
+													HeaderCSVObj.find(header, data, "dofPosX",	(string value)	=> { px = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); exist = true; });
+													HeaderCSVObj.find(header, data, "dofPosY",	(string value)	=> { py = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); exist = true; });
+													HeaderCSVObj.find(header, data, "dofPosZ",	(string value)	=> { pz = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); exist = true; });
+													HeaderCSVObj.find(header, data, "dofRotX",	(string value)	=> { rx = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); exist = true; });
+													HeaderCSVObj.find(header, data, "dofRotY",	(string value)	=> { ry = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); exist = true; });
+													HeaderCSVObj.find(header, data, "dofRotZ",	(string value)	=> { rz = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); exist = true; });
 
 													if ( exist ) {
 														_offsets[GENDER.FEMALE] = new Offset() {

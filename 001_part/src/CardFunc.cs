@@ -771,7 +771,7 @@ public static partial class CardFunc
 
         string str = values[ index ];
         // A float that fails to parse yields 0.0f.
-        if ( !float.TryParse( str, out dst ) )
+        if ( !float.TryParse( str, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out dst ) )
         {
             return false;
         }

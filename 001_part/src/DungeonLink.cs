@@ -177,11 +177,11 @@ public class DungeonLink : AbstractData, IServerSaveData
 			_pos = new Vector3[xs.Length];
 			for( int i = 0 ; i < xs.Length ; i++ )
 			{
-				// float.Parse uses the current culture, so a decimal comma locale may read these
-				// strings differently.
-				_pos[i].x = float.Parse( xs[i] );
-				_pos[i].y = float.Parse( ys[i] );
-				_pos[i].z = float.Parse( zs[i] );
+				// float.Parse uses the invariant culture, so the decimal separator is a dot whatever the
+				// device locale.
+				_pos[i].x = float.Parse( xs[i], System.Globalization.CultureInfo.InvariantCulture );
+				_pos[i].y = float.Parse( ys[i], System.Globalization.CultureInfo.InvariantCulture );
+				_pos[i].z = float.Parse( zs[i], System.Globalization.CultureInfo.InvariantCulture );
 			}
 		}
 		

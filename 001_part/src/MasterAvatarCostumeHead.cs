@@ -72,15 +72,15 @@ public class MasterAvatarCostumeHead : AbstractMasterAvatarCostume {
 			float px = 0.0f; float py = 0.0f; float pz = 0.0f;
 			float rx = 0.0f; float ry = 0.0f; float rz = 0.0f;
 			float sx = 1.0f; float sy = 1.0f; float sz = 1.0f;
-	        HeaderCSVObj.find(header, data, "uomPosX", delegate (string value) { px = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uomPosY", delegate (string value) { py = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uomPosZ", delegate (string value) { pz = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uomRotX", delegate (string value) { rx = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uomRotY", delegate (string value) { ry = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uomRotZ", delegate (string value) { rz = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uomSclX", delegate (string value) { sx = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uomSclY", delegate (string value) { sy = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uomSclZ", delegate (string value) { sz = float.Parse(value); });
+	        HeaderCSVObj.find(header, data, "uomPosX", delegate (string value) { px = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uomPosY", delegate (string value) { py = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uomPosZ", delegate (string value) { pz = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uomRotX", delegate (string value) { rx = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uomRotY", delegate (string value) { ry = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uomRotZ", delegate (string value) { rz = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uomSclX", delegate (string value) { sx = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uomSclY", delegate (string value) { sy = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uomSclZ", delegate (string value) { sz = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
 			// A non-numeric target id throws here, after the nine float columns are already
 			// parsed.
 			uint id = uint.Parse(targetId);
@@ -98,15 +98,15 @@ public class MasterAvatarCostumeHead : AbstractMasterAvatarCostume {
 			float px = 0.0f; float py = 0.0f; float pz = 0.0f;
 			float rx = 0.0f; float ry = 0.0f; float rz = 0.0f;
 			float sx = 1.0f; float sy = 1.0f; float sz = 1.0f;
-	        HeaderCSVObj.find(header, data, "uofPosX", delegate (string value) { px = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uofPosY", delegate (string value) { py = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uofPosZ", delegate (string value) { pz = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uofRotX", delegate (string value) { rx = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uofRotY", delegate (string value) { ry = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uofRotZ", delegate (string value) { rz = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uofSclX", delegate (string value) { sx = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uofSclY", delegate (string value) { sy = float.Parse(value); });
-	        HeaderCSVObj.find(header, data, "uofSclZ", delegate (string value) { sz = float.Parse(value); });
+	        HeaderCSVObj.find(header, data, "uofPosX", delegate (string value) { px = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uofPosY", delegate (string value) { py = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uofPosZ", delegate (string value) { pz = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uofRotX", delegate (string value) { rx = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uofRotY", delegate (string value) { ry = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uofRotZ", delegate (string value) { rz = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uofSclX", delegate (string value) { sx = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uofSclY", delegate (string value) { sy = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
+	        HeaderCSVObj.find(header, data, "uofSclZ", delegate (string value) { sz = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); });
 			uint id = uint.Parse(targetId);
 			AbstractMasterAvatar.Offset offset = new AbstractMasterAvatar.Offset() {
 				pos = new Vector3(px, py, pz),

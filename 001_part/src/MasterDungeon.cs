@@ -373,7 +373,7 @@ public class MasterDungeon : AbstractData, IMasterData
 									// second are ignored.
 									Sys.assert( 1 < prefabPosArr.Length, "prefab pos is invalid." );
 									
-									this._prefabPos = new Vector2( float.Parse( prefabPosArr[0] ), float.Parse( prefabPosArr[1] ) ); 										
+									this._prefabPos = new Vector2( float.Parse( prefabPosArr[0], System.Globalization.CultureInfo.InvariantCulture ), float.Parse( prefabPosArr[1], System.Globalization.CultureInfo.InvariantCulture ) ); 										
 								} ));
 								
 		// シリーズIDのデータを解析する.

@@ -390,9 +390,9 @@ public class MasterEnemy : AbstractData, IMasterData, IMasterLost, ITreasureCont
 		});
 		
 		HeaderCSVObj.find(header, data, "searchRate", (string value) => {
-			// float.Parse follows the current culture, so decimal separators depend on the device
-			// locale.
-			_searchRate = float.Parse(value);
+			// float.Parse uses the invariant culture, so the decimal separator is a dot whatever the
+			// device locale.
+			_searchRate = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 		});
 		
 		HeaderCSVObj.find(header, data, "motionPostfixMain", (string value) => {
@@ -431,11 +431,11 @@ public class MasterEnemy : AbstractData, IMasterData, IMasterLost, ITreasureCont
 		});
 
 		HeaderCSVObj.find(header, data, "tryHealFaintDamageRateBase", (string value) => {
-			_tryHealFaintDamageRateBase = float.Parse(value);
+			_tryHealFaintDamageRateBase = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 		});
 
 		HeaderCSVObj.find(header, data, "tryHealFaintDamageRateGrowth", (string value) => {
-			_tryHealFaintDamageRateGrowth = float.Parse(value);
+			_tryHealFaintDamageRateGrowth = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 		});
 
 		HeaderCSVObj.find(header, data, "iconType", (string value) => {

@@ -106,9 +106,9 @@ public class MasterSeriesLost : AbstractData, IMasterData, IMasterLost, ITreasur
 			_imageName = value;
 		});
 		HeaderCSVObj.find( header, data, "searchRate", (string value)=>{
-			// float.Parse uses the current culture, so decimal separators in the table must match
-			// it. An empty cell throws.
-			_searchRate = float.Parse( value );
+			// float.Parse uses the invariant culture, so decimal separators in the table must be
+			// a dot. An empty cell throws.
+			_searchRate = float.Parse( value, System.Globalization.CultureInfo.InvariantCulture );
 		});
 	}
 }

@@ -66,7 +66,7 @@ public class NewTutorialManager : SingletonBaseWithGameObject<NewTutorialManager
 	/// </summary>
 	public float tryParseToFloat( string val, string failedMsg ) {
 		float iVal = 0.0f;
-		float.TryParse( val, out iVal );
+		float.TryParse( val, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out iVal );
 		return iVal;
 	}
 

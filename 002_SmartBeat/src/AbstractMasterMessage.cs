@@ -43,7 +43,7 @@ public abstract class AbstractMasterMessage : AbstractData, IMasterData {
         HeaderCSVObj.find(header, data, "message"       , v => { this._message     = v; });
         // float.Parse and bool.Parse throw on bad text; bool accepts only "true" or "false" in any
         // case, so "1" throws.
-        HeaderCSVObj.find(header, data, "volumeRateBGM" , v => { this._volumeRateBGM = float.Parse(v); });
+        HeaderCSVObj.find(header, data, "volumeRateBGM" , v => { this._volumeRateBGM = float.Parse(v, System.Globalization.CultureInfo.InvariantCulture); });
         HeaderCSVObj.find(header, data, "animFaceImage" , v => { this._animFaceImage = bool.Parse(v); });
     }
 }

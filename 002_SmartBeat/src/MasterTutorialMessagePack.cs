@@ -456,9 +456,9 @@ public class MasterTutorialMessagePack : IMasterData
 				this._dispName = bool.Parse(v);
 			});
 			HeaderCSVObj.find(header, data, "volumeRateBGM", v=>{
-				// float.Parse follows the current culture, so the decimal separator in the cell
-				// must match it.
-				this._volumeRateBGM = float.Parse(v);
+				// float.Parse uses the invariant culture, so the decimal separator in the cell
+				// is a dot.
+				this._volumeRateBGM = float.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
 			});
 			HeaderCSVObj.find(header, data, "motion", v=>{
 				this._motion = v;

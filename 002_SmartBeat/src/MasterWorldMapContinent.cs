@@ -59,7 +59,7 @@ public class MasterWorldMapContinent : AbstractData, IMasterData
 			// The assert requires at least two parts. Anything after the second '$' is ignored.
 			Sys.assert(strArray.Length >= 2, "pos is invalid. " + pos);
 
-			_pos = new Vector2(float.Parse(strArray[0]), float.Parse(strArray[1]));
+			_pos = new Vector2(float.Parse(strArray[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(strArray[1], System.Globalization.CultureInfo.InvariantCulture));
 		});
 	}
 }

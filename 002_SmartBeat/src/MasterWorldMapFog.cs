@@ -68,10 +68,10 @@ public class MasterWorldMapFog : AbstractData, IMasterData
 	 ***************************************************************************************************************/
 	public void deserializeMaster(CSVObj.Row header,CSVObj.Row data)
 	{
-		// The rotation is stored as parsed, and float.Parse follows the current culture's decimal
-		// separator.
+		// The rotation is stored as parsed, and float.Parse uses the invariant culture's decimal
+		// separator, a dot.
 		HeaderCSVObj.find(header, data, "rot", (rot)=>{
-			_rot = float.Parse(rot);
+			_rot = float.Parse(rot, System.Globalization.CultureInfo.InvariantCulture);
 		});
 		HeaderCSVObj.find(header, data, "image", (image)=>{
 			_image = image;
@@ -82,7 +82,7 @@ public class MasterWorldMapFog : AbstractData, IMasterData
 			string[] strArray = pos.Split(new char[]{'$'});
 			Sys.assert(strArray.Length >= 2, "pos is invalid. " + pos);
 
-			_pos = new Vector2(float.Parse(strArray[0]), float.Parse(strArray[1]));
+			_pos = new Vector2(float.Parse(strArray[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(strArray[1], System.Globalization.CultureInfo.InvariantCulture));
 		});
 		// scale stays Vector2.zero unless this callback runs.
 		HeaderCSVObj.find(header, data, "scale", (scale)=>{
@@ -90,7 +90,7 @@ public class MasterWorldMapFog : AbstractData, IMasterData
 			// At least two '$'-separated parts are required, for example "1.5$2" gives (1.5, 2).
 			Sys.assert(strArray.Length >= 2, "pos is invalid. " + scale);
 
-			_scale = new Vector2(float.Parse(strArray[0]), float.Parse(strArray[1]));
+			_scale = new Vector2(float.Parse(strArray[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(strArray[1], System.Globalization.CultureInfo.InvariantCulture));
 		});
 	}
 }
