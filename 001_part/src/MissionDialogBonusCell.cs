@@ -69,6 +69,7 @@ public class MissionDialogBonusCell : AbstractScrollObject<MissionDialogBonusCel
 	[SerializeField]
 	private float _fixPosY = 0.0f;
 	private TreasureIcon _treasureIcon = null;
+	private Vector3? _baseRewardDefaultPos = null;
 
 	//	Method
 	private void Awake()
@@ -106,15 +107,20 @@ public class MissionDialogBonusCell : AbstractScrollObject<MissionDialogBonusCel
 		_rewardCount.text = "×" + data.rewardCount.ToString();
 
 		// A value of 0 hides the note; the base row then keeps its prefab position.
+		if (!_baseRewardDefaultPos.HasValue)
+		{
+			_baseRewardDefaultPos = _baseRewardParent.transform.localPosition;
+		}
 		if (data.value > 0)
 		{
 			_baseRewardParent.transform.localPosition = new Vector3(0, _fixPosY, 0);
+			_addRewardDesc.gameObject.SetActive(true);
 			_addRewardDesc.text = UIFormat.replaceCount(masterData.get(LocaleDef.ELIMINATOR.PLUS_BASE_REWARD).msg, data.value);
 		}
 		else
 		{
-			// Hidden but never re-shown here, so a reused cell that later gets a nonzero value
-			// keeps the note inactive.
+			// Hidden here and re-shown above when a reused cell later gets a nonzero value.
+			_baseRewardParent.transform.localPosition = _baseRewardDefaultPos.Value;
 			_addRewardDesc.gameObject.SetActive(false);
 		}
 
