@@ -695,9 +695,10 @@ public class PlayerDungeonPlay : DungeonPlay, ILocalSaveData {
 	public void initDiffStep( uint setStep ) {
 		// 移動歩数MAXとの差分を計算する
 		uint diffStep = ( _stepMax > setStep ) ? ( _stepMax - setStep ) : ( setStep - _stepMax );
+		bool isIncrease = ( setStep > _stepMax );
 		_stepMax = setStep;
-		_step -= diffStep;
-		_prevConnectStep -= diffStep;
+		_step = isIncrease ? ( _step + diffStep ) : ( _step - diffStep );
+		_prevConnectStep = isIncrease ? ( _prevConnectStep + diffStep ) : ( _prevConnectStep - diffStep );
 	}
 
 	// 現在の発動情報
