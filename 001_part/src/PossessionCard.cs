@@ -146,8 +146,8 @@ public class PossessionCard : AbstractData, IServerSaveData, IFoundTreasureConte
 	public void addNextReloadOff(uint count)
 	{
 		_nextReloadOff += (int)count;
-		// The reduction is capped at the current wait, e.g. wait 3 plus an add of 5 gives 3.
-		if (_nextReloadOff > _reloadWait)
+		// The reduction is capped at the current wait while reloading, e.g. wait 3 plus an add of 5 gives 3.
+		if (_reloadWait > 0 && _nextReloadOff > _reloadWait)
 		{
 			_nextReloadOff = _reloadWait;
 		}
