@@ -241,6 +241,8 @@ public class PrizeSelectionDialog : AbstractDialog<PrizeSelectionDialogParam>
 		if(saleCount <= 0) {
 			if(overCount > 0) {
 				dispOverMsgDialog(overCount);
+			} else {
+				end();
 			}
 			return true;
 		}
