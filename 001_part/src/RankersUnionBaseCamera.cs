@@ -105,6 +105,6 @@ public class RankersUnionBaseCamera : AbstractCameraController {
 	public ITask createWaitCameraIdleTask(){
 
 		// The task stays active while the camera is still moving and completes once it is idle.
-		return new Task( null, () => isStay ? TaskSystem.RESULT.ACTIVE : TaskSystem.RESULT.NORMAL );
+		return new Task( null, () => isStay ? TaskSystem.RESULT.NORMAL : TaskSystem.RESULT.ACTIVE );
 	}
 }
