@@ -196,7 +196,7 @@ public abstract class AbstractCockpitController : AbstractUIRoot
 		if( !_taskQ.isEmpty ){ return false; }
 		
 		// インフォダイアログで使用する機能の表示可能フラグ.
-		EnumBit32<CockpitInfoDialog.INFO> infoFlgs = DISP_ENABLE_INFOS;
+		EnumBit32<CockpitInfoDialog.INFO> infoFlgs = new EnumBit32<CockpitInfoDialog.INFO>( DISP_ENABLE_INFOS.bits );
 		if( !DataManager.getInstance().ranking.isExistCurrentSeason() )
 		{
 			// Ranking is hidden when there is no current season.

@@ -220,7 +220,7 @@ public class RankersUnionBaseUI : AbstractUIRoot
 		if (!_clickable) return false;
 		if (!_taskQ.isEmpty) return false;
 
-		var disp_infos = DISP_ENABLE_INFOS;
+		var disp_infos = new EnumBit32<CockpitInfoDialog.INFO>(DISP_ENABLE_INFOS.bits);
 		// The ranking entry is dropped when no current season exists, so the dialog never links to
 		// an empty ranking.
 		if (!DataManager.getInstance().ranking.isExistCurrentSeason()) disp_infos.drop(CockpitInfoDialog.INFO.RANKING);
