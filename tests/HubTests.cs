@@ -295,10 +295,14 @@ public class HubTests : IDisposable
 			play("wait 60", "tap " + way[3]);
 			back();
 		}
+		// the board's characters' models are released when the board is left
+		Func<List<string>> loaded = () => ((System.Collections.Hashtable)typeof(ResourceManager).GetField("_resources", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(SingletonBaseWithGameObject<ResourceManager>.getInstance())).Keys.Cast<string>().ToList();
+		List<string> before = loaded();
 		play("tap RankersUnionBaseUI.onClickRankingBoard");
 		Play.until(() => Play.scene() == "RankingBoard" && idle);
 		play("wait 60", "tap RankingBoardUIBackButton.onClickBackButton");
 		back();
+		Assert.Empty(loaded().Except(before));
 		Assert.Equal(9, _scenes.Count(s => s == "RankersUnionBase"));
 	}
 

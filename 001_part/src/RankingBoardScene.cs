@@ -164,6 +164,9 @@ public class RankingBoardScene : GameSceneRoot {
     }
     _jukeBoxs.Clear();
 
+    foreach (RankingBoardCharacter chara in _characters) {
+      chara.unloadModel();
+    }
     _characters.Clear();
 
     if (_tapCB != null) {
@@ -526,7 +529,6 @@ public class RankingBoardScene : GameSceneRoot {
               // A load that completes after the scene ended is torn down at once so nothing is
               // parented to destroyed objects.
               if (_isEndedScene) {
-                rankingBoardCharacter.destroyModel();
                 rankingBoardCharacter.unloadModel();
                 return;
               }
