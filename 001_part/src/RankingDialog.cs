@@ -383,9 +383,9 @@ public class RankingDialog : AbstractDialog<RankingDialogParam>
 		// JP:グレードの取得
 		PlayerCharacter character = param.player.getPlayerCharacter(_curCharaId);
 
-		// With no record for this ranking, rank 0 is used to look up the grade, the same value
-		// getRank shows as unranked.
-		uint rank = 0;
+		// With no record for this ranking, LOWEST_RANK is used to look up the grade, so the
+		// lowest grade is shown.
+		uint rank = LOWEST_RANK;
 
 		if (character.isExistRanking(_curRankingId))
 		{

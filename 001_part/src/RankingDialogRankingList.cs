@@ -295,13 +295,12 @@ public class RankingDialogRankingList : AbstractRankingDialogContentController {
 		ScrollRankingDetailCell.Data data
 	) {
 		uint rankingId = data.ranking.rankingId;
-		uint rank = 0;
+		uint rank = uint.MaxValue;
 		if(character.isExistRanking(rankingId)) {
 			AbstractCharacter.MyRanking r = character.getRanking(rankingId);
 			rank = r.displayRank;
 		}
-		// A character with no ranking here gets rank 0, and the grade for rank 0 is used for the
-		// icon.
+		// A character with no ranking here gets the lowest grade for the icon.
 		RankingGrade grade = RankingGrade.getByRank(data.season, rank);
 
 		//バストアイコンを設定する.

@@ -96,7 +96,10 @@ public class ScrollRankingDetailCell : AbstractScrollObject<ScrollRankingDetailC
         uint rank = uint.MaxValue;
         // The label text is the source for the numeric rank used below.
         this._rankVal.text = this._getRank(ranking.rankingId);
-        uint.TryParse(this._rankVal.text, out rank);
+        if(!uint.TryParse(this._rankVal.text, out rank))
+        {
+            rank = uint.MaxValue;
+        }
         
         this._rankPointVal.text = this._getPoint(ranking.rankingId);
         
