@@ -248,6 +248,11 @@ public class HubTests : IDisposable
 		}
 		startOnWorldMap(folder => File.WriteAllText(Path.Combine(folder, "server", "state.json"), state));
 		toTheBase();
+		// closed at once, before the rival's avatar has loaded
+		play("tap Player_Guest");
+		Play.until(() => Play.find<RivalDetailDialog>() != null);
+		play("tap RivalDetailDialog.onClickClose", "wait 60");
+		Assert.Null(Play.find<RivalDetailDialog>());
 		play("tap Player_Guest", "wait 60");
 		Assert.NotNull(Play.find<RivalDetailDialog>());
 		Assert.Equal("Guest", Play.label("_charaName"));

@@ -129,6 +129,8 @@ public class RivalDetailDialog : AbstractDialog<RivalDetailDialogParam>
 
     private CharacterModel _avatar;
 
+    private bool _isEnded = false;
+
     private static readonly CharacterModel.RESOURCE[] RESOURCES =
     {
         CharacterModel.RESOURCE.AVATAR,
@@ -167,9 +169,13 @@ public class RivalDetailDialog : AbstractDialog<RivalDetailDialogParam>
             param.onEnd();
         }
 
-        // Assumes the avatar task has finished; _avatar is only set in its model callback.
-        _avatar.destroy();
-        _avatar.unload(RESOURCES);
+        // _avatar is only set in its model callback; a model that arrives after this is released there.
+        _isEnded = true;
+        if (_avatar != null)
+        {
+            _avatar.destroy();
+            _avatar.unload(RESOURCES);
+        }
     }
 
     protected override IEnumerator initDialog()
@@ -271,6 +277,12 @@ public class RivalDetailDialog : AbstractDialog<RivalDetailDialogParam>
             AbstractCharacter.Avatar avatar = MasterAvatarDriver.createAvatarByRank(rival.avatar, season, rankingId, rivalRank);
             CharacterModelUtils.createCharacterModel(rival.name, avatar, RESOURCES, model =>
             {
+                if (_isEnded)
+                {
+                    model.destroy();
+                    model.unload(RESOURCES);
+                    return;
+                }
                 model.root.transform.parent = transform;
                 // Layer 24 is assumed to be what the class-detail camera renders.
                 model.root.SetLayerRecursively(24);
