@@ -315,7 +315,10 @@ public class ScrollBannerCell : AbstractScrollObject<ScrollBannerCell.BannerData
 	{
 		// The old handle is released before loading so each cell holds at most one banner image at
 		// a time.
-		unloadImage();
+		if (_texture.mainTexture == null || _texture.mainTexture.name != data.data.imageUrl)
+		{
+			unloadImage();
+		}
 		loadImage(data.data.imageUrl);
 	}
 
