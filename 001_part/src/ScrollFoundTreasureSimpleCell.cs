@@ -82,9 +82,10 @@ public class ScrollFoundTreasureSimpleCell : AbstractScrollObject<IFoundTreasure
 			_name.text = ((ITreasureContent)(data as Lost).m).name;
 			break;
 
-		// Money and stone have no name, so the label keeps whatever text it already had.
+		// Money and stone have no name, so the label is cleared.
 		case Treasure.TYPE.MONEY:
 		case Treasure.TYPE.STONE:
+			_name.text = string.Empty;
 			break;
 
 		default:
