@@ -936,6 +936,7 @@ public class SectionManager : SingletonBaseWithGameObject<SectionManager> {
 						if (isReplace) {
 							// 現在の画面までシーンを取得したシーンを
 							// すべて破棄
+							destroyCurSceneAssets();
 							destroySceneAssets();
 						} else {
 							// シーンで取得したリソースを破棄
