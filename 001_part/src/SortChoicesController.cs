@@ -99,9 +99,8 @@ public class SortChoicesController<EC,EO> : IOrderChoicesController where EC : s
 
 		_cells.ForEach(cell =>
 		{
-			// Cells without an order are skipped. Every other cell must hold an ISortOrder, or the
-			// assert in isSelected fires.
-			if (cell.orderChoices == null)
+			// Cells that do not hold an ISortOrder are skipped.
+			if (!(cell.orderChoices is ISortOrder<EC,EO>))
 			{
 				return;
 			}
