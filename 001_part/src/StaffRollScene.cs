@@ -136,7 +136,10 @@ public class StaffRollScene : GameSceneRoot
 
 			foreach(ResourceManagerExtension.PackTypeWithPostfix[] packs in _uniquePacks)
 			{
-				rm.unloadPacks(packs);
+				if(packs != null)
+				{
+					rm.unloadPacks(packs);
+				}
 			}
 			_uniquePacks.Clear();
 
@@ -569,26 +572,25 @@ public class StaffRollScene : GameSceneRoot
 			};
 		
 		ResourceManager rm = SingletonBaseWithGameObject<ResourceManager>.getInstance();
+		bool isLoadedPacks = rm.isLoadedPacks(reqPacks);
 		{
-			// 読み込み済みの場合は何もしない.
-			if(rm.isLoadedPacks(reqPacks))
+			// 読み込み済みの場合はパックを読み込まない.
+			if(!isLoadedPacks)
 			{
-				return;
+				_taskQ.add(
+					// 背景で使用するパック.
+					new Task(
+						() =>
+						{
+							rm.loadPacks(reqPacks);
+						},
+						() =>
+						{
+							return rm.isLoadedPacks(reqPacks) ? TaskSystem.RESULT.END : TaskSystem.RESULT.RUNNING;
+						},
+						null)
+					);
 			}
-
-			_taskQ.add(
-				// 背景で使用するパック.
-				new Task(
-					() =>
-					{
-						rm.loadPacks(reqPacks);
-					},
-					() =>
-					{
-						return rm.isLoadedPacks(reqPacks) ? TaskSystem.RESULT.END : TaskSystem.RESULT.RUNNING;
-					},
-					null)
-				);
 		}
 
 		bool isEnd = false;
@@ -651,7 +653,7 @@ public class StaffRollScene : GameSceneRoot
 		{
 			// Queued together with the handle list so entryUnloadBg releases packs and handles in
 			// the same order.
-			_uniquePacks.Enqueue(reqPacks);
+			_uniquePacks.Enqueue(isLoadedPacks ? null : reqPacks);
 		}
 	}
 }
