@@ -193,7 +193,7 @@ public class TempItemDialog : AbstractDialog<TempItemDialogParam>
 		list.Sort(sortRarity);
 		foreach (PossessionCard item in list)
 		{
-			addData(new TempItemCell.Data(item));
+			addData(new TempItemCell.Data(item, character));
 		}
 	}
 
