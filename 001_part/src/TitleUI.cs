@@ -60,7 +60,7 @@ public class TitleUI : MonoBehaviour {
 					TaskSystem.Tasks loadingTask = new TaskSystem.Tasks();
 					// Plays the start tweens, then holds until isEnd turns true.
 					loadingTask.add(new Task(() => _loadingPlayer.playStartTweenerList(), () => (isEnd() ? TaskSystem.RESULT.END : TaskSystem.RESULT.UPDATING)));
-					_loadingPlayer.addPlayStartTweenTasks(loadingTask);
+					_loadingPlayer.addPlayEndTweenTasks(loadingTask);
 					taskQ.add(loadingTask);
 				}
 			})
