@@ -134,6 +134,9 @@ public static class UICheckWord
 		ROMAN_TO_KANA.Add("sya", "しゃ");
 		ROMAN_TO_KANA.Add("syu", "しゅ");
 		ROMAN_TO_KANA.Add("syo", "しょ");
+		ROMAN_TO_KANA.Add("sha", "しゃ");
+		ROMAN_TO_KANA.Add("shu", "しゅ");
+		ROMAN_TO_KANA.Add("sho", "しょ");
 		
 		ROMAN_TO_KANA.Add("tya", "ちゃ");
 		ROMAN_TO_KANA.Add("tyi", "ちぃ");
