@@ -33,11 +33,13 @@ public class WorldMapFog : AbstractWorldMapElement
         transform.localPosition = fog.pos;
         transform.SetEulerAnglesZ(fog.rot);
         transform.localScale = scale;
-        // Scaled size is rotated by the Z angle actually applied to the transform, which gives the
-        // extent used by width and height.
-        _size = UIMathf.rotate(new Vector2(base.width * scale.x, base.height * scale.y), transform.localRotation.eulerAngles.z);
-        // Rotation can make components negative, for example at 180 degrees, so absolute values
-        // keep width and height non-negative.
+        // The bounding box of the scaled size rotated by the Z angle actually applied to the transform
+        // gives the extent used by width and height.
+        float rad = transform.localRotation.eulerAngles.z * Mathf.Deg2Rad;
+        float w = Mathf.Abs(base.width * scale.x), h = Mathf.Abs(base.height * scale.y);
+        float c = Mathf.Abs(Mathf.Cos(rad)), s = Mathf.Abs(Mathf.Sin(rad));
+        _size = new Vector2(w * c + h * s, w * s + h * c);
+        // Absolute values keep width and height non-negative.
         _size.x = Mathf.Abs(_size.x);
         _size.y = Mathf.Abs(_size.y);
     }
