@@ -345,6 +345,7 @@ public class WorldMapUIIconDungeon : AbstractWorldMapEntity
 
 	private void setupSecretIcon() {
 		destroyUniqueIcon();
+		_iconButton.SetActive(true);
 		SoundManagerExtension.playSE(
 			SingletonBaseWithGameObject<SoundManager>.getInstance(),
 			SoundDef.SE_WORLDMAP.WMAP_DUMMY_BOW);
@@ -369,6 +370,7 @@ public class WorldMapUIIconDungeon : AbstractWorldMapEntity
 
 	private void setupDungeonIcon() {
 		destroyUniqueIcon();
+		_iconButton.SetActive(true);
 		SoundManagerExtension.playSE(
 			SingletonBaseWithGameObject<SoundManager>.getInstance(),
 			SoundDef.SE_WORLDMAP.WMAP_DUMMY_BGM);
