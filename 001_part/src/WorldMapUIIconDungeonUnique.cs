@@ -76,7 +76,7 @@ public class WorldMapUIIconDungeonUnique : UnityEngine.MonoBehaviour {
 		if (resManager == null) {
 			return;
 		}
-		var prevTexture = resManager.getResource<UITexture>(_imageHdl);
+		var prevTexture = resManager.getResource<UnityEngine.Texture>(_imageHdl);
 		if (prevTexture == null) {
 			return;
 		}
@@ -101,7 +101,8 @@ public class WorldMapUIIconDungeonUnique : UnityEngine.MonoBehaviour {
 	}
 
 	private void loadImage(string imageName, Action onLoaded = null) {
-		// Only one load at a time; a request made while a handle is held is dropped.
+		// Only one load at a time; a finished image is released first, and a request made while a load is in progress is dropped.
+		unloadImage();
 		if (_imageHdl != null) {
 			return;
 		}
