@@ -61,8 +61,9 @@ public class CameraShakeEffect : AbstractEffect {
 	public override void									stop() {
 		// The callback runs once, and it is cleared before a later emit can set a new one.
 		if(_onFinished != null) {
-			_onFinished();
+			var onFinished = _onFinished;
 			_onFinished = null;
+			onFinished();
 		}
 		base.stop();
 	}
