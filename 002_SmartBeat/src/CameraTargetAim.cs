@@ -39,8 +39,8 @@ public class CameraTargetAim : MonoBehaviour
 		if (dir != Vector3.zero) {
 			rot = _fixUp ? Quaternion.LookRotation(dir, _upVec) : Quaternion.LookRotation(dir);
 		}
-		// Sets the local rotation, so a rotated parent still adds its own rotation.
-		transform.localRotation = rot;
+		// Sets the world rotation, so a rotated parent does not add its own rotation.
+		transform.rotation = rot;
 		_oldTargetPos = pos;
 	}
 
