@@ -146,11 +146,12 @@ public class EffectManager : SingletonBaseWithGameObject<EffectManager>
 	void stopEffect(IHandle h, Action<IEffect> stopAct){
 		if(h == null)
 			return;
-		// Null during delay or load, so stop then does nothing yet; emission still goes ahead
-		// later.
+		// Null during delay or load; the handle is then dropped so the pending emit is skipped.
 		var eff = getEffect(h);
-		if(eff == null)
+		if(eff == null){
+			_handles.Remove(h as Handle);
 			return;
+		}
 
 		Handle handle = h as Handle;
 		// Removed before stopAct runs, so a completion callback fired by the stop finds no handle
