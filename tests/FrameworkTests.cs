@@ -161,6 +161,18 @@ public class FrameworkTests : IDisposable
 	}
 
 	[Fact]
+	public void aWriteOverAFileTooShortForTheKeyFailsAndFreesTheFile()
+	{
+		Directory.CreateDirectory(Path.GetDirectoryName(savePath));
+		File.WriteAllBytes(savePath, new byte[] { 1, 2, 3 });
+		bool? written = null;
+		FileManager.getInstance().write(savePath, cur => new byte[] { 4 }, () => written = true, () => written = false, KEY);
+		runUntil(() => written != null);
+		Assert.False(written.Value);
+		Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(savePath));
+	}
+
+	[Fact]
 	public void pullWithoutAFileGivesTheDriverNothing()
 	{
 		LocalSaveDataManager mgr = LocalSaveDataManager.getInstance();

@@ -171,15 +171,26 @@ public class FileManager : SingletonBaseWithGameObject<FileManager>{
 
     RijndaelManaged aes = null;
     if(!string.IsNullOrEmpty(cryptKey)){
-      aes = new RijndaelManaged();
-      initAes(aes, cryptKey);
-      file = decrypt(aes, file);
+      try {
+        aes = new RijndaelManaged();
+        initAes(aes, cryptKey);
+        file = decrypt(aes, file);
+      }catch{
+        failed();
+        yield break;
+      }
       yield return null;
     }
 
     bool isWritten = false;
     AsyncCallback writeCB = (IAsyncResult writeResult) => {isWritten = true;};
-    byte[] newData = createData(file);
+    byte[] newData;
+    try {
+      newData = createData(file);
+    }catch{
+      failed();
+      yield break;
+    }
     if(newData == null){
       // Marks the write as done so nothing waits; onWritten is skipped on purpose.
       writeCB(null);
