@@ -38,11 +38,13 @@ public class MasterMessageDriver : AbstractDriver, IMasterDriver
 		List<AbstractData> ret = new List<AbstractData>();
 		foreach(Hashtable messages in _messages)
 		{
-			// Enumerating a Hashtable yields DictionaryEntry values, which are not AbstractData,
-			// so `as` gives null here.
-			foreach (object data in messages)
+			// Each table value is a list of pages, so the pages inside each list are added.
+			foreach (IList pages in messages.Values)
 			{
-				ret.Add(data as AbstractData);
+				foreach (object data in pages)
+				{
+					ret.Add(data as AbstractData);
+				}
 			}
 		}
 		
