@@ -5,6 +5,7 @@ public static class MeshExtension {
   /// meshコピー
   /// </summary>
   public static void Copy( this Mesh instance, Mesh mesh ) {
+    instance.Clear();
     instance.name = mesh.name;
     // Mesh array getters already return copies, so the added Clone is a second copy.
     instance.vertices = mesh.vertices.Clone() as Vector3[];

@@ -112,6 +112,12 @@ namespace UnityEngine
 		}
 
 		public void MarkDynamic() {}
+		// empties the vertex data and every submesh's triangles
+		public void Clear() {
+			vertices = new Vector3[0]; normals = new Vector3[0]; tangents = new Vector4[0];
+			uv = new Vector2[0]; uv2 = new Vector2[0]; colors = new Color[0]; boneWeights = new BoneWeight[0];
+			for (int i = 0; i < _triangles.Count; i++) _triangles[i] = new int[0];
+		}
 		public int[] GetTriangles(int submesh) { return (int[])_triangles[submesh].Clone(); }
 		public void SetTriangles(int[] triangles, int submesh) { _triangles[submesh] = (int[])triangles.Clone(); }
 
