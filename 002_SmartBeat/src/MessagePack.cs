@@ -450,7 +450,7 @@ public class MessagePack
 			else
 			{
 				// map to sequence IDictionaryを処理経路に含める
-				foreach (string key in map.Keys)
+				foreach (object key in map.Keys)
 				{
 					serialize(stream, key);
 					serialize(stream, map[key]);
