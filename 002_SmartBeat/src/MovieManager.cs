@@ -62,9 +62,7 @@ public class MovieManager : SingletonBase<MovieManager> {
     /// </summary>
     /// <param name="movieInfo">Movie info.</param>
     public void addMovieInfo( MoviePlayer.MovieInfo movieInfo, Action<MoviePlayer.MovieInfo> finishedMovieCallback = null ) {
-        // Movies may only be added while the queue is empty; the play(params) overload with two or
-        // more names fails this assert.
-        Sys.assert( _playList.Count <= 0, "Playlist has been omit." );
+        // Movies are appended to the queue; any number may be added before play().
         _playList.Enqueue( new PlayListContainer( movieInfo, finishedMovieCallback ) );
     }
 
