@@ -138,7 +138,7 @@ public class NetworkProcessHttp : NetworkProcess
 		Dictionary<string, string> headers = new Dictionary<string, string>
 		{
 			{ "Content-Type", "text/json" },
-			{ "Content-Length", body.Length.ToString() },
+			{ "Content-Length", System.Text.Encoding.UTF8.GetByteCount(body).ToString() },
 		};
 		attachCommonHeader(headers, request);
 		
