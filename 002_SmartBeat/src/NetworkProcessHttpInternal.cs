@@ -72,6 +72,7 @@ public class NetworkProcessHttpInternal : MonoBehaviour {
 	/// anything else is cast to byte[] and throws if it is not one.
 	/// </summary>
 	private IEnumerator connectCoroutine() {
+		_elapsedTime = 0f;
 		_isConnecting = true;
 		if(_request.body is Dictionary<string, string>) {
 			_www = createWWWForm();

@@ -103,6 +103,7 @@ public class NetworkProcessResourceDownloadInternal : MonoBehaviour {
 			yield break;
 		}
 		// Set only after the checks, so the waits above do not count toward the timeout.
+		_elapsedTime = 0f;
 		_isConnecting = true;
 		// Version and crc must be assigned before connect, since they decide whether the cached
 		// copy is used.
