@@ -118,6 +118,7 @@ public class PrefabLoader : MonoBehaviour {
         if (_prefabCreateParams == null) return;
 
         _bLoading = true;
+        _isLoadedPrefabResources = false;
 
         var resMgr = ResourceManager.getInstance();
         MultipleAction maction = new MultipleAction();
