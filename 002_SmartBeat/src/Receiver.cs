@@ -75,17 +75,22 @@ public class Receiver<T> : IReceiver<T>
 
 	public void callCB(T k, object arg)
 	{
-		if (!_typeCBs.ContainsKey(k))
+		Action<object>[] list;
+		lock (_lock)
 		{
-			return;
+			if (!_typeCBs.ContainsKey(k))
+			{
+				return;
+			}
+
+			Hashtable tid = _typeCBs[k];
+			list = new Action<object>[tid.Count];
+			tid.Values.CopyTo(list, 0);
 		}
 
-		Hashtable tid = _typeCBs[k];
-
 		// Hashtable order is unspecified, so callbacks do not run in the order they were added.
-		// Adding or removing callbacks for the same key from inside a callback throws
-		// InvalidOperationException.
-		foreach (Action<object> cb in tid.Values)
+		// Callbacks added or removed from inside a callback take effect from the next callCB.
+		foreach (Action<object> cb in list)
 		{
 			cb(arg);
 		}
