@@ -63,6 +63,15 @@ public class DataTests : IDisposable
 		return runUntil(() => loaded);
 	}
 
+	[Fact]
+	public void aResourceIndexThatFailsToDownloadAnswersFalseWithTheLoadError()
+	{
+		bool? loaded = null;
+		SingletonBaseWithGameObject<ResourceManager>.getInstance().loadResInfo(DataBundles.revision + 1, DataBundles.checkSum, true, ok => loaded = ok);
+		Assert.False(runUntil(() => loaded));
+		Assert.Equal(new[] { ErrorManager.ERROR.SYS_LOAD_FAILED }, _errors);
+	}
+
 	static bool pull(IMasterDriver driver, bool onlyCache)
 	{
 		bool? pulled = null;

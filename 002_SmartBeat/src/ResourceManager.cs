@@ -417,7 +417,7 @@ public class ResourceManager : SingletonBaseWithGameObject<ResourceManager>
 		foreach( IHandle hdl in hdls )
 		{
 			ResourcePack res	= getResource(hdl) as ResourcePack;
-			if( res == null )
+			if( res == null || res.mPaths == null )
 			{
 				continue;
 			}
@@ -771,15 +771,15 @@ public class ResourceManager : SingletonBaseWithGameObject<ResourceManager>
 	{
 		string key				= createResInfoKey(RES_INFOS_NAME);
 		Resource r				= getOrCreate(key, ()=>new Resource(RES_INFOS_NAME));
-		// The resource-info table is always loaded from external storage at high priority and
-		// marked REQUIRED, so failure also raises the system error.
+		// The resource-info table is always loaded from external storage at high priority; on
+		// failure this routine raises the system error itself.
 		r.setLoadInfo( version, crc, NetworkRequest.PRIORITY.HIGH );
 
 		bool loading			= true;
 		loadRequest(	r,
 						Resource.Request.TYPE.LOAD_EXTERNAL,
 						()=>{loading = false;},
-						IMPORTANCE.REQUIRED);
+						IMPORTANCE.NEGLECT);
 
 		while(loading)
 		{ yield return null; }
