@@ -707,12 +707,16 @@ public class SavingObjectScrollView:AbstractPrefab
 			if( sd != null ) {
 				switch( _scrollView.movement ) {
 				case UIScrollView.Movement.Horizontal:
-					// Horizontal sizes are already positive, so no Abs is needed. This subtracts
-					// for every item, while addAreaSize counts only one per row.
-					_scrollAreaSize.x -= sd.size.x;
+					// Horizontal sizes are already positive, so no Abs is needed. Like addAreaSize,
+					// only one item per row is counted, so only a removal that drops a row subtracts.
+					if( (_items.Count - 1) % _perpendicularCount == 0 ) {
+						_scrollAreaSize.x -= sd.size.x;
+					}
 					break;
 				case UIScrollView.Movement.Vertical:
-					_scrollAreaSize.y -= Math.Abs( sd.size.y );
+					if( (_items.Count - 1) % _perpendicularCount == 0 ) {
+						_scrollAreaSize.y -= Math.Abs( sd.size.y );
+					}
 					break;
 				}
 				_items.Remove( sd );
@@ -1137,18 +1141,25 @@ public class SavingObjectScrollView:AbstractPrefab
 		void displaceObj(int diff) {
 			// オフセットを補正しておく.
 			int	len = _objs.Length;
-			// The loop runs len-1 times, assuming the rotation forms a single cycle through every
-			// slot. That holds only when diff and len share no common factor; otherwise some slots
-			// are visited twice and others never.
+			// The loop runs len-1 times. When diff and len share a common factor the rotation
+			// splits into several cycles; each cycle is closed in one step and the next cycle
+			// starts at the following slot.
 			int	loopNum = len - 1;
 			U	saveObj = _objs[0];
 			int	storeIdx = 0;
+			int	cycleStart = 0;
             for (int i = 0; i < loopNum; ++i) {
                 // Rotates the pool left by diff slots in one cycle-following pass, so a positive
                 // diff moves the object that showed data startIndex+diff into slot 0. The double
                 // modulo keeps the index non-negative when diff is negative; for len 5 and diff -2
                 // it gives 3, not -2.
                 int loadIdx = ((storeIdx + diff) % len + len) % len;
+                if (loadIdx == cycleStart) {
+                    _objs [storeIdx] = saveObj;
+                    storeIdx = cycleStart = cycleStart + 1;
+                    saveObj = _objs [storeIdx];
+                    continue;
+                }
                 _objs [storeIdx] = _objs [loadIdx];
                 storeIdx = loadIdx;
 			}
