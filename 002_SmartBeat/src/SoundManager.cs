@@ -310,6 +310,12 @@ public class SoundManager : SingletonBaseWithGameObject<SoundManager>
 			 */
 			if (!_packHdls.ContainsKey(packPath))
 			{
+				if (_delPackHdls.ContainsKey(packPath))
+				{
+					ph.bankHdls = new Hashtable();
+					resMgr.unloadPack(ph.packHdl);
+					ph.packHdl = null;
+				}
 				end(false);
 				return;
 			}
