@@ -55,6 +55,34 @@ public class DungeonTests : ServerFixture
 		Assert.False(run(new NetworkApiDungeonKillEnemy(enemy.appearId, log)));
 		Assert.Equal(new[] { ErrorManager.ERROR.UNKNOWN }, _errors);
 	}
+
+	// a point laid out with an attribute's seal trap holds that attribute's seal as its event
+	[Fact]
+	public void aSealTrapSealsItsOwnAttribute()
+	{
+		foreach (AbstractMasterDungeonEvent.EVENT_ID id in new[] { AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_FIRE, AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_ICE,
+			AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_THUNDER, AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_EARTH, AbstractMasterDungeonEvent.EVENT_ID.SEAL_ATTR_WIND }) {
+			DungeonPoint seal = new DungeonPoint(9);
+			seal.deserializeServerSave(new Dictionary<string, object> { { "pointId", 9L }, { "eventId", (long)id }, { "value", new List<object> { 1L } } });
+			Assert.Equal(id, seal.defaultEvent.eventId);
+		}
+	}
+
+	// a local save of an earlier appearance, read after the server's data of the current one, is
+	// dropped, and a requirement released since stays released when the server's data come again
+	[Fact]
+	public void aStaleLocalSaveLeavesTheCurrentAppearancesReleases()
+	{
+		Dictionary<string, object> server = new Dictionary<string, object> { { "appearId", 2L }, { "floors", new List<object> { new Dictionary<string, object> {
+			{ "floorId", 1L }, { "requirements", new List<object> { new Dictionary<string, object> { { "requireType", 1L }, { "isEnabled", true } } } } } } } };
+		Dungeon dungeon = new Dungeon(dm.masterDungeon.get(1));
+		dungeon.deserializeServerSave(server);
+		dungeon.deserializeLocalSave(new Dictionary<string, object> { { "appearId", 1L } });
+		DungeonRequire require = dungeon.getFloor(1).getRequire(AbstractMasterDungeonRequire.REQUIRE_TYPE.LEVEL);
+		require.release();
+		dungeon.deserializeServerSave(server);
+		Assert.True(require.isReleased);
+	}
 }
 
 // The dungeon as the player plays it, from Entrance: an account with a character through the
@@ -457,6 +485,14 @@ public class DungeonPlayTests : NewCharacterFixture
 		tap("WorldMapUIRightObject.onClickDecideDungeonRight");
 		until(() => Play.scene() == "PublicViewing" && Play.find<CommonDialogSingleButton>() != null);
 		tap("CommonDialogSingleButton.onClick");
+
+		// the closed question's result, not yet seen (the character's data holds it unseen), which
+		// nobody voted on, this character neither: its dialog opens at the question's turn
+		chara.getCharacterDungeon(3).setQuestionResult(1, false);
+		until(() => Play.find<HeroQuestionnaireResultDialog>() != null);
+		Program.frames(30);
+		Assert.Equal("HERO_QUESTION_RESULT_CHOICED", Play.label("_labelContent"));
+		tap("HeroQuestionnaireResultDialog.onClickClose");
 
 		until(() => Play.find<QuestionChoiceDialogButton>() != null);
 		// the dialog's and the cockpit's title number is the number of the question shown

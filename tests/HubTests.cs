@@ -216,6 +216,13 @@ public class HubTests : IDisposable
 		Assert.Equal(0u, chara.luck);
 		play("wait 200", "tap Player_Ranker", "wait 60");
 		Assert.Equal("Ranker", Play.label("_charaName"));
+		// the empty second slot tapped twice, the second time before its notice shows: the
+		// character stays the current one
+		uint current = dm.player.getMine().currentCharacterId;
+		play("tap CharacterCell.onClick 1", "tap CharacterCell.onClick 1");
+		Play.until(() => Play.find<CommonDialogSingleButton>() != null);
+		Assert.Equal(current, dm.player.getMine().currentCharacterId);
+		play("tap CommonDialogSingleButton.onClick", "wait 30");
 		play("tap CharacterSelectDialog.onClickClose", "wait 30", "tap RankersUnionBaseUI.onClickWorldMap", "wait 60", "tap CommonDialogDoubleButton.onClickRightButton");
 		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
 	}
@@ -241,6 +248,11 @@ public class HubTests : IDisposable
 		}
 		startOnWorldMap(folder => File.WriteAllText(Path.Combine(folder, "server", "state.json"), state));
 		toTheBase();
+		// closed at once, before the rival's avatar has loaded
+		play("tap Player_Guest");
+		Play.until(() => Play.find<RivalDetailDialog>() != null);
+		play("tap RivalDetailDialog.onClickClose", "wait 60");
+		Assert.Null(Play.find<RivalDetailDialog>());
 		play("tap Player_Guest", "wait 60");
 		Assert.NotNull(Play.find<RivalDetailDialog>());
 		Assert.Equal("Guest", Play.label("_charaName"));
@@ -282,13 +294,20 @@ public class HubTests : IDisposable
 		}) {
 			play("tap RankersUnionBaseUIBottomLeftObjects." + way[0], "wait 10", "tap RankersUnionBaseUIBottomLeftObjects." + way[1]);
 			Play.until(() => Play.scene() == way[2] && idle);
+			// the class change's back, tapped while ACCE rebuilds the model, is refused; once the
+			// model is done, the back taken again goes back
+			if (way[2] == "Avatar") play("wait 60", "tap AvatarUINear2DBottomLeftObject.onClickAcce", "tap " + way[3]);
 			play("wait 60", "tap " + way[3]);
 			back();
 		}
+		// the board's characters' models are released when the board is left
+		Func<List<string>> loaded = () => ((System.Collections.Hashtable)typeof(ResourceManager).GetField("_resources", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(SingletonBaseWithGameObject<ResourceManager>.getInstance())).Keys.Cast<string>().ToList();
+		List<string> before = loaded();
 		play("tap RankersUnionBaseUI.onClickRankingBoard");
 		Play.until(() => Play.scene() == "RankingBoard" && idle);
 		play("wait 60", "tap RankingBoardUIBackButton.onClickBackButton");
 		back();
+		Assert.Empty(loaded().Except(before));
 		Assert.Equal(9, _scenes.Count(s => s == "RankersUnionBase"));
 	}
 
