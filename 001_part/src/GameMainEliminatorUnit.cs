@@ -2700,7 +2700,7 @@ public class GameMainEliminatorUnit : IDisposable, ISceneUnit {
 			// With no player tile (id 0) the distance filter is skipped and any unbanned,
 			// unlocked, unoccupied tile qualifies.
 			if ( cd.pointId != 0 ) {
-				uint steps = _scene.dungeonCtrl.searchSteps( cd.pointId, d.pointId, 8 );
+				uint steps = _scene.dungeonCtrl.searchSteps( cd.pointId, d.pointId, APPEAR_DIST_PLAYER_MAX );
 				// Only tiles 6 to 8 steps from the player qualify. && binds tighter than ||, so
 				// the last clause rejects a tile the search could not reach, which returns 0,
 				// unless it is the player's own tile.

@@ -35,7 +35,7 @@ public class LostArchiveSeriesList : MonoBehaviour
 	public void init(Predicate<uint> onClick)
 	{
 		// Six pooled cells in a single vertical column; each cell gets the same click handler.
-		this._seriesList.init<LostArchivePanelLostCell.Data, LostArchivePanelLostCell>(this._seriesCellPrefab, 6, 1, UIScrollView.Movement.Vertical, (LostArchivePanelLostCell cell, int i) => cell.init(onClick), true);
+		this._seriesList.init<LostArchivePanelLostCell.Data, LostArchivePanelLostCell>(this._seriesCellPrefab, SCROLL_VIEW_OBJ, 1, UIScrollView.Movement.Vertical, (LostArchivePanelLostCell cell, int i) => cell.init(onClick), true);
 	}
 
 	public void createSeriesScrollview(uint[] seriesIds)

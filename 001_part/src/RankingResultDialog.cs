@@ -273,7 +273,7 @@ public class RankingResultDialog : AbstractDialog<RankingResultDialogParam>
 		tasks.Add(new Task(null, delegate
 		{
 			entryInitWaitFrame++;
-			return (entryInitWaitFrame >= 4) ? TaskSystem.RESULT.SUCCESS : TaskSystem.RESULT.CONTINUE;
+			return (entryInitWaitFrame >= ENTRY_INITIALIZE_WAIT_FRAME) ? TaskSystem.RESULT.SUCCESS : TaskSystem.RESULT.CONTINUE;
 		}));
 		tasks.Add(new Task(delegate
 		{
