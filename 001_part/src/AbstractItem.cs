@@ -198,7 +198,7 @@ public abstract class AbstractItem : AbstractData, ILocalSaveData, IServerSaveDa
 			// exRankerModel.
 			exRankerModel.createModel(target.parent.transform);
 			exRankerModel.obj.transform.localPosition = target.localPosition;
-			exRankerModel.obj.SetLayerRecursively(13);
+			exRankerModel.obj.SetLayerRecursively(Layer.ALL_3D);
 			exRankerModel.anim.cullingMode = AnimatorCullingMode.AlwaysAnimate;
 			exRankerModel.anim.applyRootMotion = false;
 			exRankerModel.obj.SetActive(false);

@@ -118,7 +118,7 @@ public class BattleEnemy : AbstractBattleOneModelUnitController
 			base.createModel(this._enemyBattleDatas.model, gameObject.transform, BattleEnemy.SHADOW_POINT_OBJECT_NAMES, Vector3.zero, Vector3.zero, Vector3.one * this._enemyBattleDatas.modelScale, this._enemyBattleDatas.shadowScale);
 			// Puts the whole model hierarchy on layer 13 so the cameras and culling that filter by
 			// that layer treat it as the enemy model.
-			gameObject.SetLayerRecursively(13);
+			gameObject.SetLayerRecursively(Layer.ALL_3D);
 		}, ResourceManager.IMPORTANCE.DEFAULT, NetworkRequest.PRIORITY.LOW0, false);
 		this.enemy.initCard();
 	}

@@ -32,7 +32,7 @@ public class EliminatorModel : AbstractAlphaModel
 		_root = new GameObject("Eliminator_"+appearId+"_Root");
 		_root.transform.parent = parent;
 		// Puts the whole model on layer 13, and the instantiated model as well below.
-		_root.SetLayerRecursively( 13 );
+		_root.SetLayerRecursively( GameDefine.LAYER_INGAME_FIELD );
 		_root.transform.localPosition    = pos;
 		// The data scale is applied on the root. The child model stays at unit scale.
 		_root.transform.localScale       = Vector3.one * data.modelScale;
@@ -41,7 +41,7 @@ public class EliminatorModel : AbstractAlphaModel
 		GameObject obj = MonoBehaviour.Instantiate( data.model , pos , Quaternion.identity ) as GameObject;
 		
 		obj.transform.parent = _root.transform;
-		obj.SetLayerRecursively( 13 );
+		obj.SetLayerRecursively( GameDefine.LAYER_INGAME_FIELD );
 		obj.transform.localPosition    = data.posOffset;
 		obj.transform.localScale       = Vector3.one;
 		obj.transform.localEulerAngles = Vector3.zero;

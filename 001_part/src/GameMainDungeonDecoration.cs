@@ -120,7 +120,7 @@ public class GameMainDungeonDecoration
 
         // Same layer as the link models, so scenery and stairs are treated alike by anything that
         // filters on layer 13.
-        decorationObj.SetLayerRecursively(13);
+        decorationObj.SetLayerRecursively(GameDefine.LAYER_INGAME_FIELD);
 
         lock (_lock)
         {

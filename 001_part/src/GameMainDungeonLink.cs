@@ -304,7 +304,7 @@ public class GameMainDungeonLink : IDungeonPointIconInfo
                     linkObj.transform.localPosition = _data.pos[index];
                     linkObj.transform.SetLocalEulerAnglesY(_data.rot[index]);
 
-                    linkObj.SetLayerRecursively(13);
+                    linkObj.SetLayerRecursively(GameDefine.LAYER_INGAME_FIELD);
 
                     var col = linkObj.AddComponent<BoxCollider>();
                     var renderer = linkObj.GetComponentInChildren<Renderer>();

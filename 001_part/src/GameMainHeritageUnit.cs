@@ -90,7 +90,7 @@ public class GameMainHeritageUnit : IDungeonPointIconInfo {
 				_obj.transform.SetLocalEulerAngles( 0f, 0f, 0f );
 				_obj.transform.RotateAround( _obj.transform.position, Vector3.up, OBJ_ROT );
 
-				_obj.SetLayerRecursively( 13 );
+				_obj.SetLayerRecursively( GameDefine.LAYER_INGAME_FIELD );
 
 				// This is set last so that isLoaded only turns true once the object has been
 				// placed and parented.

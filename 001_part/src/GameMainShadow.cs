@@ -132,7 +132,7 @@ public class GameMainShadow : IGameMainController
 		shadow.transform.localEulerAngles = new Vector3(90.0f, 0.0f, 0.0f);
 		// Zero z scale flattens the prefab, and the 90 degree x rotation lays it on the ground.
 		shadow.transform.localScale = new Vector3(scale, scale, 0.0f);
-		shadow.SetLayerRecursively(13);
+		shadow.SetLayerRecursively(GameDefine.LAYER_INGAME_FIELD);
 		// Starts hidden; the next update shows it if the followed unit is active and low enough.
 		shadow.SetActive(false);
 

@@ -68,7 +68,7 @@ public class ItemRevival : ItemHealHp {
 			exRankerModel.createModel( target.parent.transform );
 			exRankerModel.obj.transform.localPosition = target.localPosition;
 			// Layer 13 is applied to every child as well, not just the root object.
-			exRankerModel.obj.SetLayerRecursively( 13 );
+			exRankerModel.obj.SetLayerRecursively( Layer.ALL_3D );
 			// アニメーション設定.
 			exRankerModel.anim.cullingMode = AnimatorCullingMode.AlwaysAnimate;
 			// Root motion is off so the model stays at target.localPosition while it animates.
