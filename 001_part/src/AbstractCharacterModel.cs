@@ -26,7 +26,7 @@ public abstract class AbstractCharacterModel : AbstractAlphaModel
 		Quaternion rot	= t.rotation;
 		
 		// Moves the whole hierarchy onto layer 8 so the portrait camera can see it.
-		root.SetLayerRecursively(8);
+		root.SetLayerRecursively((int)CameraManager.LAYER.RT);
 		
 		// The camera position constant assumes the model stands at the origin facing forward.
 		t.position		= Vector3.zero;

@@ -71,7 +71,7 @@ public class CharaMakeUI : AbstractUIRoot
 		_avatarChara.setCameraRect();
 
 		// Moves the near-2D tree onto layer 22, the layer its camera is expected to render.
-		GameObjectExtension.SetLayerRecursively(_near2d, 22);
+		GameObjectExtension.SetLayerRecursively(_near2d, (int)CameraManager.LAYER.NEAR_2D);
 
 		// タッチイベントハンドル登録
 		_dragHdl = SingletonBaseWithGameObject<InputReceiver>.getInstance().addCB(InputReceiver.TYPE.SINGLE_DRAG, this.onDrag);

@@ -271,7 +271,7 @@ public class CockpitRealPlayerCell : AbstractScrollObject<CockpitRealPlayerCell.
 						GameObject gameObject3 = UnityEngine.Object.Instantiate(this._conditionIconPrefab) as GameObject;
 						Sys.assert(gameObject3 != null, "Cant create the game object.");
 						gameObject3.transform.SetParent(this._iconParent.transform, false);
-						gameObject3.SetLayerRecursively(16);
+						gameObject3.SetLayerRecursively((int)CameraManager.LAYER.FAR_2D);
 						ConditionDialogMidCatIcon component2 = gameObject3.GetComponent<ConditionDialogMidCatIcon>();
 						Sys.assert(component2 != null, "Please add ConditionDialogMidCatIcon component in GameObject. : " + gameObject3.name);
 						component2.init(current, num);
@@ -289,7 +289,7 @@ public class CockpitRealPlayerCell : AbstractScrollObject<CockpitRealPlayerCell.
 			GameObject gameObject4 = UnityEngine.Object.Instantiate(this._conditionIconPrefab) as GameObject;
 			Sys.assert(gameObject4 != null, "Cant create the game object.");
 			gameObject4.transform.SetParent(this._iconParent.transform, false);
-			gameObject4.SetLayerRecursively(16);
+			gameObject4.SetLayerRecursively((int)CameraManager.LAYER.FAR_2D);
 			ConditionDialogMidCatIcon component3 = gameObject4.GetComponent<ConditionDialogMidCatIcon>();
 			Sys.assert(component3 != null, "Please add ConditionDialogMidCatIcon component in GameObject. : " + gameObject4.name);
 			component3.init(BattleAttr.TOLERANCE.WEAKNESS, toleranceCount);

@@ -97,7 +97,7 @@ public class GetAvatarCutIn : AbstractCutInEffect, ITask
 							// assigned here and not before.
 							_model.anim.runtimeAnimatorController = _model.getInstance(CharacterModel.RESOURCE.ANIM) as RuntimeAnimatorController;
 
-							GameObjectExtension.SetLayerRecursively(_model.root, 24);
+							GameObjectExtension.SetLayerRecursively(_model.root, (int)CameraManager.LAYER.OVERLAY_3D);
 							// AlwaysAnimate keeps the pose updating even if Unity culls the
 							// renderer for the overlay camera.
 							_model.anim.cullingMode = AnimatorCullingMode.AlwaysAnimate;

@@ -514,7 +514,7 @@ public class RankingDialogRankingDetail : AbstractRankingDialogContentController
 						isEnd = true;
 
 						//表示レイヤーをUIに変更.
-						GameObjectExtension.SetLayerRecursively(model.root, 24);
+						GameObjectExtension.SetLayerRecursively(model.root, (int)CameraManager.LAYER.OVERLAY_3D);
 
 						this._avatar = model;
 

@@ -71,7 +71,7 @@ public class SelectGetAvatarConfirmDialog : AbstractDialog<SelectGetAvatarConfir
             _avatar.root.transform.parent = transform;
             // Layer 24 puts the model on the layer rendered by the solo avatar camera set up
             // below.
-            _avatar.root.SetLayerRecursively(24);
+            _avatar.root.SetLayerRecursively((int)CameraManager.LAYER.OVERLAY_3D);
 		});
 
 		Camera camera = SingletonBaseWithGameObject<CameraManager>.getInstance().getCamera(CameraManager.LAYER.OVERLAY_3D);
