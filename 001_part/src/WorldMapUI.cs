@@ -63,9 +63,9 @@ public class WorldMapUI : AbstractUIRoot
 	private float _releaseAfterWait = 1.0f;
 
 	[SerializeField]
-	private float _worldScaleMin = 0.6f;
+	private float _worldScaleMin = WORLD_SCALE_MIN;
 	[SerializeField]
-	private float _worldScaleMax = 2.0f;
+	private float _worldScaleMax = WORLD_SCALE_MAX;
 	[SerializeField]
 	private float _worldScale = 1.0f;
 	[SerializeField]
