@@ -13,7 +13,7 @@ public abstract class AbstractRankersUnionBaseUIIconRival : AbstractRankersUnion
 
     public override void updateDisp() {
         var masterLocale = SingletonBase<DataManager>.getInstance().masterLocale;
-        var mapean = SingletonBase<DataManager>.getInstance().player.getMine().getCurrentPlayerCharacter();
+        var mineChara = SingletonBase<DataManager>.getInstance().player.getMine().getCurrentPlayerCharacter();
         var character = this.rivalUnit.character;
         var rankingId = this.rivalUnit.rankingId;
         // Zero means the rival has no ranking, and the rank label then keeps whatever text it had.
@@ -21,7 +21,7 @@ public abstract class AbstractRankersUnionBaseUIIconRival : AbstractRankersUnion
             // A larger displayRank number means a lower position, so the gap is a plain
             // difference. Example: player shows 120, rival shows 100, so the label gets the
             // top-fighters text plus 20.
-            var rankDispMap = mapean.getRanking(rankingId).displayRank;
+            var rankDispMap = mineChara.getRanking(rankingId).displayRank;
             var rank = character.getRanking(rankingId).displayRank;
             if (rankDispMap > rank)
                 this._rankLabel.text = masterLocale.get(LocaleDef.COMMON.RUNION_EX_TOP_FIGHTERS).msg + (rankDispMap - rank);

@@ -1917,12 +1917,12 @@ public class GameMainEliminatorUnit : IDisposable, ISceneUnit {
 		CharacterDungeonFloor floor = player.getCurrentPlayerCharacter().getPlayingDungeonFloor();
 
 		uint targetPointId = 0;
-		List<uint> fouces = new List<uint>();
-		List<uint> furtures = new List<uint>();
+		List<uint> enablePointIds = new List<uint>();
+		List<uint> disablePointIds = new List<uint>();
 		List<uint> passes = new List<uint>();
 		uint searchTargetArea = data.mEliminator.getSearchTargetArea( player.getCurrentPlayerCharacter().level );
 		// 徘徊位置決定。
-		_scene.dungeonCtrl.searchArea( charaPointId, searchTargetArea, null, out fouces, out furtures, out passes,
+		_scene.dungeonCtrl.searchArea( charaPointId, searchTargetArea, null, out enablePointIds, out disablePointIds, out passes,
 			( GameMainDungeonPoint p, uint s )=>{
 				if ( p.data.isLocked ) {
 					return true;
@@ -1931,8 +1931,8 @@ public class GameMainEliminatorUnit : IDisposable, ISceneUnit {
 			} );
 
 		// 本来パネル：主人公パネルから見えるパネルからランダムで決定する。
-		int randChoice = UnityEngine.Random.Range( 0, fouces.Count );
-		targetPointId = fouces[randChoice];
+		int randChoice = UnityEngine.Random.Range( 0, enablePointIds.Count );
+		targetPointId = enablePointIds[randChoice];
 
 		// もし地点ターゲットが居たら、その地点へ向かう.
 		if ( floor.decoys.Count > 0 ) {

@@ -1147,14 +1147,14 @@ public class GameMainPlayer : AbstractPlayerController, IGameMainController, IGa
                     addPreNotMoveProccessTasks(playerTaskCur, scene, chara.playerDungeon.effProc.target, card.m);
 
                     //カード発動直前
-                    var teps = new TaskSystem.Tasks();
-                    scene.tutorial.addTutorialEventTasks(teps, TutorialDef.LOCATION.DUNGEON, TutorialDef.TIMING.CARD_PRE_EXEC);
-                    tasks.AddRange(teps);
+                    var tutorialTasks = new TaskSystem.Tasks();
+                    scene.tutorial.addTutorialEventTasks(tutorialTasks, TutorialDef.LOCATION.DUNGEON, TutorialDef.TIMING.CARD_PRE_EXEC);
+                    tasks.AddRange(tutorialTasks);
 
                     // For SOLO and COOP cards, the card-use request wraps the pre-process tasks so
                     // they run with the connection. A local save follows only after it completes.
-                    var wef = createCardUseApi(card, selResult);
-                    tasks.add(new NetworkApiTask(wef, playerTaskCur));
+                    var cardUseApi = createCardUseApi(card, selResult);
+                    tasks.add(new NetworkApiTask(cardUseApi, playerTaskCur));
                     tasks.add(new LocalSaveTask());
                     break;
                 default:

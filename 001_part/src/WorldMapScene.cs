@@ -412,8 +412,8 @@ public class WorldMapScene : GameSceneRoot {
 
         bool isEnd = false;
         List<Action<Action>> acts = new List<Action<Action>>();
-        foreach(MasterWorldMapContinent mdp in continentDriver.getAll().Values) {
-            MasterWorldMapContinent continent = mdp;
+        foreach(MasterWorldMapContinent masterContinent in continentDriver.getAll().Values) {
+            MasterWorldMapContinent continent = masterContinent;
             acts.Add(
                 delegate (Action onFinishedOne) {
                     this._worldMapUI.addContinent(
@@ -426,8 +426,8 @@ public class WorldMapScene : GameSceneRoot {
             );
         }
         
-        foreach(MasterWorldMapFog mdp in fogDriver.getAll().Values) {
-            MasterWorldMapFog fog = mdp;
+        foreach(MasterWorldMapFog masterFog in fogDriver.getAll().Values) {
+            MasterWorldMapFog fog = masterFog;
             acts.Add(
                 delegate (Action onFinishedOne) {
                     this._worldMapUI.addFog(
