@@ -53,9 +53,9 @@ public partial class ServerState
 
 	void addDungeonHandlers(Dictionary<string, Func<Call, ApiResult>> h)
 	{
-		const string A = "app/api/";
-		h[A + "dungeon/entry"] = entry;
-		h[A + "dungeon/entry_from_invite"] = c => {
+		const string API = "app/api/";
+		h[API + "dungeon/entry"] = entry;
+		h[API + "dungeon/entry_from_invite"] = c => {
 			Dictionary<string, object> host = findInvite(c.get("invite_code"));
 			Dictionary<string, object> ch = current(c);
 			if (host == null) return error(104, "invalid invite code");
@@ -69,7 +69,7 @@ public partial class ServerState
 			clearTemps(ch);
 			return sections(c, "player", "dungeon");
 		};
-		h[A + "dungeon/get_invite_detail"] = c => {
+		h[API + "dungeon/get_invite_detail"] = c => {
 			Dictionary<string, object> host = findInvite(c.get("invite_code"));
 			if (host == null) return error(104, "invalid invite code");
 			Dictionary<string, object> ch = current(c);
@@ -80,7 +80,7 @@ public partial class ServerState
 			return r;
 		};
 		// the next floor, from the floor's exit, where the floor's requirements hold
-		h[A + "dungeon/entry_next_floor"] = c => inDungeon(c, (ch, play) => {
+		h[API + "dungeon/entry_next_floor"] = c => inDungeon(c, (ch, play) => {
 			uint dungeonId = num(play, "dungeonId"), next = num(play, "floorId") + 1;
 			// the floor's goal: a goal link (DungeonLink.TYPE.GOAL) at the point where the character stands
 			uint here = num(play, "pointId");
@@ -92,7 +92,7 @@ public partial class ServerState
 			return dungeonAnswer(c, false);
 		});
 		// the route walked: each point on the floor, the last one where the character stands
-		h[A + "dungeon/move"] = c => inDungeon(c, (ch, play) => {
+		h[API + "dungeon/move"] = c => inDungeon(c, (ch, play) => {
 			List<uint> points = c.getUints("point_ids");
 			if (points.Count == 0 || points.Any(p => floorPoint(ch, play, p) == null)) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such point");
 			// GameMainPlayer.onMovePoint: a point not opened yet is opened (to.forceOpen(), kept in its
@@ -111,35 +111,35 @@ public partial class ServerState
 			play["pointId"] = points[points.Count - 1];
 			return dungeonAnswer(c, false);
 		});
-		h[A + "dungeon/turn_start"] = c => inDungeon(c, (ch, play) => {
+		h[API + "dungeon/turn_start"] = c => inDungeon(c, (ch, play) => {
 			play["turn"] = num(play, "turn") + 1;
 			missionTurn(ch, play);
 			if (c.get("is_start_escape") == "True") ch["dungeonEscape"] = new Dictionary<string, object> { { "flg", true }, { "turn", num(play, "turn") } };
 			// no card of any type is used in the new turn yet (PlayerDungeonPlay "cardUseCounts"); the client counts its uses within the turn
 			return dungeonAnswer(c, false, copy => copy["cardUseCounts"] = CARD_TYPES.Select(t => (object)new Dictionary<string, object> { { "cardType", t }, { "turn", 0u } }).ToList());
 		});
-		h[A + "dungeon/turn_end"] = c => inDungeon(c, (ch, play) => dungeonAnswer(c, false));
-		h[A + "dungeon/keep_alive"] = c => inDungeon(c, (ch, play) => ok());
-		h[A + "dungeon/update_status"] = c => inDungeon(c, (ch, play) => { updateStatus(c, ch, play); return dungeonAnswer(c, true); });
-		h[A + "dungeon/create_action_log"] = c => inDungeon(c, (ch, play) => {
+		h[API + "dungeon/turn_end"] = c => inDungeon(c, (ch, play) => dungeonAnswer(c, false));
+		h[API + "dungeon/keep_alive"] = c => inDungeon(c, (ch, play) => ok());
+		h[API + "dungeon/update_status"] = c => inDungeon(c, (ch, play) => { updateStatus(c, ch, play); return dungeonAnswer(c, true); });
+		h[API + "dungeon/create_action_log"] = c => inDungeon(c, (ch, play) => {
 			updateStatus(c, ch, play);
 			addActionLog(c, ch, play);
 			// the points the client opened stay open on the character's floor (CharacterDungeonPoint.isForceOpen)
 			foreach (Dictionary<string, object> point in c.getUints("opened_point_ids").Select(p => floorPoint(ch, play, p)).Where(p => p != null)) point["attr"] = num(point, "attr") | ATTR_FORCE_OPEN;
 			return dungeonAnswer(c, true);
 		});
-		h[A + "dungeon/reflect_action_log"] = c => inDungeon(c, (ch, play) => {
+		h[API + "dungeon/reflect_action_log"] = c => inDungeon(c, (ch, play) => {
 			// the logs of the others that this character has replayed go from what it is sent
 			List<object> reflected = listOf(ch, "reflectedActionLogIds");
 			foreach (uint id in c.getUints("ids")) if (!reflected.Contains(id)) reflected.Add(id);
 			return dungeonAnswer(c, false);
 		});
-		h[A + "dungeon/set_request"] = c => inDungeon(c, (ch, play) => { ch["dungeonRequest"] = new Dictionary<string, object> { { "type", c.getUint("type") } }; return dungeonAnswer(c, false); });
-		h[A + "dungeon/clear_request"] = c => inDungeon(c, (ch, play) => { ch["dungeonRequest"] = new Dictionary<string, object> { { "type", 0u } }; return dungeonAnswer(c, false); });
+		h[API + "dungeon/set_request"] = c => inDungeon(c, (ch, play) => { ch["dungeonRequest"] = new Dictionary<string, object> { { "type", c.getUint("type") } }; return dungeonAnswer(c, false); });
+		h[API + "dungeon/clear_request"] = c => inDungeon(c, (ch, play) => { ch["dungeonRequest"] = new Dictionary<string, object> { { "type", 0u } }; return dungeonAnswer(c, false); });
 
 		// --- the points' events ---
-		h[A + "dungeon/update_treasure_box"] = c => atEvent(c, EVENT_TREASURE_BOX, (ch, play, point) => dungeonAnswer(c, false));
-		h[A + "dungeon/event_treasure_box"] = c => atEvent(c, EVENT_TREASURE_BOX, (ch, play, point) => {
+		h[API + "dungeon/update_treasure_box"] = c => atEvent(c, EVENT_TREASURE_BOX, (ch, play, point) => dungeonAnswer(c, false));
+		h[API + "dungeon/event_treasure_box"] = c => atEvent(c, EVENT_TREASURE_BOX, (ch, play, point) => {
 			// the chosen one of the box's treasures, in the order of the box's dialog (by rank)
 			List<Dictionary<string, object>> treasures = boxTreasures(point);
 			int selected = c.getInt("selected");
@@ -150,17 +150,17 @@ public partial class ServerState
 			point["eventEnabled"] = false;
 			return dungeonAnswer(c, false);
 		});
-		h[A + "dungeon/event_locked_treasure_box_force_open"] = c => atEvent(c, EVENT_TREASURE_BOX, (ch, play, point) => dungeonAnswer(c, false));
+		h[API + "dungeon/event_locked_treasure_box_force_open"] = c => atEvent(c, EVENT_TREASURE_BOX, (ch, play, point) => dungeonAnswer(c, false));
 		foreach (KeyValuePair<string, uint> e in new Dictionary<string, uint> {
 			{ "event_heal_area", EVENT_HEAL_AREA }, { "event_luck_up_area", EVENT_LUCK_UP }, { "event_luck_down_area", EVENT_LUCK_DOWN },
 			{ "event_cure", EVENT_CURE }, { "event_shorten_reload", EVENT_SHORTEN_RELOAD }, { "event_random", EVENT_RANDOM },
 		}) {
 			// the event is used; what it did to the character comes with the action log
-			h[A + "dungeon/" + e.Key] = c => atEvent(c, e.Value, (ch, play, point) => { point["eventEnabled"] = false; return dungeonAnswer(c, false); });
+			h[API + "dungeon/" + e.Key] = c => atEvent(c, e.Value, (ch, play, point) => { point["eventEnabled"] = false; return dungeonAnswer(c, false); });
 		}
-		h[A + "dungeon/event_survey"] = c => atEvent(c, EVENT_SURVEY, (ch, play, point) => { point["eventEnabled"] = false; return dungeonAnswer(c, false); });
+		h[API + "dungeon/event_survey"] = c => atEvent(c, EVENT_SURVEY, (ch, play, point) => { point["eventEnabled"] = false; return dungeonAnswer(c, false); });
 		foreach (string path in new[] { "event_condition", "event_buff_area", "event_debuff_trap" }) {
-			h[A + "dungeon/" + path] = c => atEvent(c, 0, (ch, play, point) => {
+			h[API + "dungeon/" + path] = c => atEvent(c, 0, (ch, play, point) => {
 				uint condition;
 				if (!CONDITION_EVENTS.TryGetValue(num(point, "eventId"), out condition)) return error(GameServer.ERROR_INVALID_ARGUMENT, "no condition event there");
 				// the condition the event gives (AbstractUnit "enabledConditions"); the client keeps its turns
@@ -171,9 +171,9 @@ public partial class ServerState
 		}
 
 		// --- battles ---
-		h[A + "dungeon/battle_start"] = c => inDungeon(c, (ch, play) => enemyPoint(ch, play, c.getUint("appear_id")) == null
+		h[API + "dungeon/battle_start"] = c => inDungeon(c, (ch, play) => enemyPoint(ch, play, c.getUint("appear_id")) == null
 			? error(GameServer.ERROR_INVALID_ARGUMENT, "no such enemy") : dungeonAnswer(c, false));
-		h[A + "dungeon/kill_enemy"] = c => inDungeon(c, (ch, play) => {
+		h[API + "dungeon/kill_enemy"] = c => inDungeon(c, (ch, play) => {
 			Dictionary<string, object> point = enemyPoint(ch, play, c.getUint("appear_id"));
 			if (point == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such enemy");
 			Dictionary<string, object> log = battleLog(c.get("battle_log"));
@@ -199,7 +199,7 @@ public partial class ServerState
 			missionDefeat(ch, play);
 			return dungeonAnswer(c, true);
 		});
-		h[A + "dungeon/escape_battle"] = c => inDungeon(c, (ch, play) => {
+		h[API + "dungeon/escape_battle"] = c => inDungeon(c, (ch, play) => {
 			Dictionary<string, object> point = enemyPoint(ch, play, c.getUint("appear_id"));
 			Dictionary<string, object> log = battleLog(c.get("battle_log"));
 			if (point == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such enemy");
@@ -210,41 +210,41 @@ public partial class ServerState
 			if (logValue(log, "enemyHp", 1) == 0) clearEvent(point);
 			return dungeonAnswer(c, true);
 		});
-		h[A + "dungeon/give_up_battle"] = c => inDungeon(c, (ch, play) => {
+		h[API + "dungeon/give_up_battle"] = c => inDungeon(c, (ch, play) => {
 			if (enemyPoint(ch, play, c.getUint("appear_id")) == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such enemy");
 			spendLog(c, ch, c.get("battle_log"));
 			return leaveDungeon(c, false);
 		});
 
 		// --- the floor's end ---
-		h[A + "dungeon/get_result"] = c => inDungeon(c, (ch, play) => {
+		h[API + "dungeon/get_result"] = c => inDungeon(c, (ch, play) => {
 			// the character's ranking points as they stand: the stand-in keeps no scoring of its own
 			List<object> points = _master.rows("Ranking/MasterRanking").Select(m => ServerMaster.toUint(m, "rankingId"))
 				.Select(id => (object)new Dictionary<string, object> { { "rankingId", id }, { "current", rankingPoint(ch, id) }, { "point", 0u } }).ToList();
 			ch["dungeonResult"] = new Dictionary<string, object> { { "rankingPoints", points } };
 			return dungeonAnswer(c, false);
 		});
-		h[A + "dungeon/finish"] = c => leaveDungeon(c, true);
-		h[A + "dungeon/escape"] = c => leaveDungeon(c, true);
-		h[A + "dungeon/give_up"] = c => leaveDungeon(c, false);
+		h[API + "dungeon/finish"] = c => leaveDungeon(c, true);
+		h[API + "dungeon/escape"] = c => leaveDungeon(c, true);
+		h[API + "dungeon/give_up"] = c => leaveDungeon(c, false);
 
 		// --- others' moves, missions ---
 		foreach (string path in new[] { "share_point", "limit_open_point", "create_replys", "receive_replys", "eliminate" }) {
 			// what these change is kept by the real server's co-op and mission rules: they answer the play as it stands
-			h[A + "dungeon/" + path] = c => inDungeon(c, (ch, play) => dungeonAnswer(c, false));
+			h[API + "dungeon/" + path] = c => inDungeon(c, (ch, play) => dungeonAnswer(c, false));
 		}
 		addMissionHandlers(h);
-		h[A + "dungeon/receive_heritage"] = receiveHeritage;
-		h[A + "enemy/floor_skill_warp_player"] = c => inDungeon(c, (ch, play) => {
+		h[API + "dungeon/receive_heritage"] = receiveHeritage;
+		h[API + "enemy/floor_skill_warp_player"] = c => inDungeon(c, (ch, play) => {
 			if (floorPoint(ch, play, c.getUint("point_id")) == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such point");
 			play["pointId"] = c.getUint("point_id");
 			return dungeonAnswer(c, false);
 		});
 		foreach (string path in new[] { "enemy/floor_skill_buff", "enemy/floor_skill_set_event" }) {
-			h[A + path] = c => inDungeon(c, (ch, play) => dungeonAnswer(c, false));
+			h[API + path] = c => inDungeon(c, (ch, play) => dungeonAnswer(c, false));
 		}
 		// the audience's answer to the hero dungeon's open question: one of its choices, once
-		h[A + "hero_dungeon/public_viewing_update"] = c => inDungeon(c, (ch, play) => {
+		h[API + "hero_dungeon/public_viewing_update"] = c => inDungeon(c, (ch, play) => {
 			if (c.get("question_no") == null) return dungeonAnswer(c, false);
 			uint uid = c.getUint("question_no"), choice = c.getUint("choice_no");
 			Dictionary<string, string> q = _server.rows("HeroQuestions").FirstOrDefault(r => ServerMaster.toUint(r, "uid") == uid && ServerMaster.toUint(r, "dungeonId") == num(play, "dungeonId") && r["closed"] != "1");
@@ -254,10 +254,10 @@ public partial class ServerState
 			votes[uid.ToString()] = choice;
 			return dungeonAnswer(c, false);
 		});
-		h[A + "hero_dungeon/public_viewing_entry"] = c => heroDungeon(c.getUint("dungeon_id")) != null
+		h[API + "hero_dungeon/public_viewing_entry"] = c => heroDungeon(c.getUint("dungeon_id")) != null
 			? sections(c, "player", "dungeon") : error(108, "no hero dungeon");
-		h[A + "hero_dungeon/public_viewing_exit"] = c => leaveDungeon(c, false);
-		h[A + "hero_dungeon/finish"] = c => leaveDungeon(c, false);
+		h[API + "hero_dungeon/public_viewing_exit"] = c => leaveDungeon(c, false);
+		h[API + "hero_dungeon/finish"] = c => leaveDungeon(c, false);
 	}
 
 	// dungeon/entry: a dungeon open to the character, on its first floor, a floor it reached before

@@ -15,10 +15,10 @@ public partial class ServerState
 
 	void addHubHandlers(Dictionary<string, Func<Call, ApiResult>> h)
 	{
-		const string A = "app/api/";
+		const string API = "app/api/";
 		// the list without the messages; a news' message comes with its detail
-		h[A + "news/get_list"] = c => answer("news", newsSection());
-		h[A + "news/get_detail"] = c => {
+		h[API + "news/get_list"] = c => answer("news", newsSection());
+		h[API + "news/get_detail"] = c => {
 			Dictionary<string, string> row = currentNews().FirstOrDefault(n => ServerMaster.toUint(n, "newsId") == c.getUint("news_id"));
 			if (row == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such news");
 			Dictionary<string, object> news = newsEntry(row);
@@ -26,20 +26,20 @@ public partial class ServerState
 			return answer("news", new List<object> { news });
 		};
 		// a banner's page comes with its detail
-		h[A + "banner/get_detail"] = c => {
+		h[API + "banner/get_detail"] = c => {
 			Dictionary<string, string> row = currentBanners().FirstOrDefault(b => ServerMaster.toUint(b, "bannerId") == c.getUint("banner_id"));
 			if (row == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such banner");
 			return answer("banner", new Dictionary<string, object> { { "bannerDetails", new List<object> {
 				new Dictionary<string, object> { { "bannerId", ServerMaster.toUint(row, "bannerId") }, { "htmlSource", row["htmlSource"] } } } } });
 		};
-		h[A + "ranking/get_fixed"] = c => {
+		h[API + "ranking/get_fixed"] = c => {
 			// the asked ranking of the last season, from start_rank to end_rank
 			uint rankingId = c.getUint("ranking_id"), start = c.getUint("start_rank"), end = c.getUint("end_rank");
 			if (!_master.has("Ranking/MasterRanking", "rankingId", rankingId)) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such ranking");
 			Dictionary<string, object> season = fixedSeason(rankingId, start, end);
 			return season == null ? error(GameServer.ERROR_INVALID_ARGUMENT, "no fixed ranking") : answer("ranking", new List<object> { season });
 		};
-		h[A + "serial_code/receive"] = c => {
+		h[API + "serial_code/receive"] = c => {
 			string code = c.get("code");
 			List<Dictionary<string, string>> gifts = _server.rows("SerialCodes").Where(r => r["code"] == code).ToList();
 			if (string.IsNullOrEmpty(code) || gifts.Count == 0) return error(201, "invalid serial code");	// INVALID_SERIAL_CODE

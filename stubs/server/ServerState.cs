@@ -153,44 +153,44 @@ public partial class ServerState
 	Dictionary<string, Func<Call, ApiResult>> createHandlers()
 	{
 		Dictionary<string, Func<Call, ApiResult>> h = new Dictionary<string, Func<Call, ApiResult>>();
-		const string A = "app/api/";
+		const string API = "app/api/";
 
 		// --- auth (auth key) ---
-		h[A + "system/boot"] = c => answer("system", new Dictionary<string, object>());
-		h[A + "auth/create_nativetoken"] = c => {
+		h[API + "system/boot"] = c => answer("system", new Dictionary<string, object>());
+		h[API + "auth/create_nativetoken"] = c => {
 			string token = randomText(40);
 			_nativeTokens.Add(token);
 			return answer("auth", new Dictionary<string, object> { { "nativeToken", token } });
 		};
-		h[A + "auth/create"] = c => create(c, c.get("native_session_id") == null ? null : nativeUuid(c.get("native_session_id")));
-		h[A + "auth/login"] = c => login(c, c.get("native_session_id") == null ? null : nativeUuid(c.get("native_session_id")));
+		h[API + "auth/create"] = c => create(c, c.get("native_session_id") == null ? null : nativeUuid(c.get("native_session_id")));
+		h[API + "auth/login"] = c => login(c, c.get("native_session_id") == null ? null : nativeUuid(c.get("native_session_id")));
 		h["debug/api/auth/create"] = c => nativeUuid(c.get("native_session_id")) == null ? badSession() : create(c, c.get("uuid"));
 		h["debug/api/auth/login"] = c => nativeUuid(c.get("native_session_id")) == null ? badSession() : login(c, c.get("uuid"));
-		h[A + "auth/update_login"] = updateLogin;
-		h[A + "auth/savedata_restore"] = c => restore(c);
+		h[API + "auth/update_login"] = updateLogin;
+		h[API + "auth/savedata_restore"] = c => restore(c);
 		// the service's web pages (ServerState.Auth.cs)
-		h[A + "auth/get_update_login_url"] = c => pageUrl("updateLoginUrl", "update_login");
-		h[A + "auth/get_register_url"] = c => pageUrl("registerUrl", "register");
-		h[A + "auth/close_support"] = closeSupport;
+		h[API + "auth/get_update_login_url"] = c => pageUrl("updateLoginUrl", "update_login");
+		h[API + "auth/get_register_url"] = c => pageUrl("registerUrl", "register");
+		h[API + "auth/close_support"] = closeSupport;
 
 		// --- game (shared key, session) ---
-		h[A + "auth/get_deposit_detail"] = c => answer("auth", new Dictionary<string, object> {
+		h[API + "auth/get_deposit_detail"] = c => answer("auth", new Dictionary<string, object> {
 			{ "depositDetail", new Dictionary<string, object> { { "total", stone(c) }, { "paid", 0u }, { "free", stone(c) } } } });
-		h[A + "auth/get_support_param"] = supportParam;
-		h[A + "auth/set_notification_data"] = c => { c.account.notificationId = c.get("notification_id"); return ok(); };
-		h[A + "auth/savedata_backup"] = c => { c.account.saveDataBackup = c.get("saveData"); return ok(); };
-		h[A + "data/get"] = c => {
+		h[API + "auth/get_support_param"] = supportParam;
+		h[API + "auth/set_notification_data"] = c => { c.account.notificationId = c.get("notification_id"); return ok(); };
+		h[API + "auth/savedata_backup"] = c => { c.account.saveDataBackup = c.get("saveData"); return ok(); };
+		h[API + "data/get"] = c => {
 			ApiResult r = ok();
 			foreach (string type in (c.get("types") ?? "").Split(',')) addSection(r, c, type.Trim());
 			return r;
 		};
-		h[A + "session/keep_alive"] = c => ok();
-		h[A + "world_map/entry"] = worldMapEntry;
-		h[A + "world_map/delete_master_medal"] = c => {
+		h[API + "session/keep_alive"] = c => ok();
+		h[API + "world_map/entry"] = worldMapEntry;
+		h[API + "world_map/delete_master_medal"] = c => {
 			items(c).RemoveAll(i => effectType(num((Dictionary<string, object>)i, "itemId")) == 7);	// MasterItem.EFFECT_TYPE.MASTER_MEDAL
 			return sections(c, "player");
 		};
-		h[A + "rankers_union_base/entry"] = c => {
+		h[API + "rankers_union_base/entry"] = c => {
 			ApiResult r = sections(c, "player", "ranking");
 			List<object> players = (List<object>)r.body["player"];
 			foreach (Account other in _accounts.Values) {
@@ -198,9 +198,9 @@ public partial class ServerState
 			}
 			return r;
 		};
-		h[A + "rankers_union_base/entry_ranking_board"] = entryRankingBoard;
-		h[A + "rankers_union_base/receive_medal"] = receiveMedal;
-		h[A + "rankers_union_base/recover"] = c => {
+		h[API + "rankers_union_base/entry_ranking_board"] = entryRankingBoard;
+		h[API + "rankers_union_base/receive_medal"] = receiveMedal;
+		h[API + "rankers_union_base/recover"] = c => {
 			Dictionary<string, object> ch = current(c);
 			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
 			// a rest fills the hp and spends the luck (RestDialog)
@@ -208,7 +208,7 @@ public partial class ServerState
 			ch["luck"] = 0u;
 			return sections(c, "player");
 		};
-		h[A + "ranking/get_current"] = c => {
+		h[API + "ranking/get_current"] = c => {
 			// the asked ranking's ranks from start_rank to end_rank
 			uint rankingId = c.getUint("ranking_id"), start = c.getUint("start_rank"), end = c.getUint("end_rank");
 			Dictionary<string, object> season = rankingSeason();
@@ -220,8 +220,8 @@ public partial class ServerState
 		};
 
 		// --- characters, decks, cards, items, gifts ---
-		h[A + "character/add"] = addCharacter;
-		h[A + "character/set_class"] = c => {
+		h[API + "character/add"] = addCharacter;
+		h[API + "character/set_class"] = c => {
 			Dictionary<string, object> ch = current(c);
 			if (ch == null) return error(GameServer.ERROR_INVALID_OPERATION, "no character");
 			uint classId = c.getUint("class_id"), grade = c.getUint("class_grade"), pattern = c.getUint("class_pattern");
@@ -236,7 +236,7 @@ public partial class ServerState
 			if (c.get("accessories") != null) avatar["accessories"] = c.get("accessories");
 			return sections(c, "player");
 		};
-		h[A + "deck/update"] = c => {
+		h[API + "deck/update"] = c => {
 			Dictionary<string, object> ch = current(c);
 			int deckId = c.getInt("deck_id");
 			if (ch == null || deckId < 0 || deckId >= DECK_COUNT_MAX) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such deck");
@@ -247,7 +247,7 @@ public partial class ServerState
 			deck["cards"] = uids.Select(u => (object)u.ToString()).ToList();
 			return sections(c, "player");
 		};
-		h[A + "card/sell"] = c => {
+		h[API + "card/sell"] = c => {
 			List<uint> uids = c.getUints("uids");
 			if (uids.Count == 0 || uids.Any(u => findCard(c, u) == null)) return error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed");
 			uint money = num(c.account.player, "money");
@@ -262,9 +262,9 @@ public partial class ServerState
 			c.account.player["money"] = money;
 			return sections(c, "player");
 		};
-		h[A + "card/shuffle"] = c => c.getUints("uids").Any(u => !holdsCard(c, u)) ? error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed") : sections(c, "player");
-		h[A + "card/use"] = useCard;
-		h[A + "item/use"] = c => {
+		h[API + "card/shuffle"] = c => c.getUints("uids").Any(u => !holdsCard(c, u)) ? error(GameServer.ERROR_INVALID_ARGUMENT, "card not possessed") : sections(c, "player");
+		h[API + "card/use"] = useCard;
+		h[API + "item/use"] = c => {
 			// the current character's dungeon items go first, then the player's own (Player.subItem)
 			uint itemId = c.getUint("item_id"), count = Math.Max(1u, c.getUint("count"));
 			Dictionary<string, object> ch = current(c);
@@ -282,7 +282,7 @@ public partial class ServerState
 			}
 			return sections(c, "player");
 		};
-		h[A + "gift/receive"] = c => {
+		h[API + "gift/receive"] = c => {
 			foreach (uint giftId in c.getUints("gift_ids")) {
 				Dictionary<string, object> gift = findGift(c, giftId);
 				if (gift == null || num(gift, "received") != 0) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such gift");
@@ -292,7 +292,7 @@ public partial class ServerState
 			}
 			return sections(c, "player");
 		};
-		h[A + "gift/delete"] = c => {
+		h[API + "gift/delete"] = c => {
 			foreach (uint giftId in c.getUints("gift_ids")) {
 				Dictionary<string, object> gift = findGift(c, giftId);
 				if (gift == null) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such gift");
@@ -300,7 +300,7 @@ public partial class ServerState
 			}
 			return sections(c, "player");
 		};
-		h[A + "gift/receive_privilege"] = c => {
+		h[API + "gift/receive_privilege"] = c => {
 			Dictionary<string, object> gift = findGift(c, c.getUint("gift_id"));
 			Dictionary<string, object> ch = current(c);
 			if (gift == null || ch == null || num(gift, "received") != 0 || num(gift, "contentType") != 2) return error(GameServer.ERROR_INVALID_ARGUMENT, "no such gift");
@@ -309,13 +309,13 @@ public partial class ServerState
 			gift["received"] = 1u;
 			return sections(c, "player");
 		};
-		h[A + "gacha/entry"] = c => sections(c, "gacha", "banner");
-		h[A + "gacha/execute"] = executeGacha;
-		h[A + "lost/update_completed"] = updateCompletedLosts;
+		h[API + "gacha/entry"] = c => sections(c, "gacha", "banner");
+		h[API + "gacha/execute"] = executeGacha;
+		h[API + "lost/update_completed"] = updateCompletedLosts;
 
 		// --- shop ---
-		h[A + "shop/update"] = c => sections(c, "player");
-		h[A + "shop/buy"] = c => {
+		h[API + "shop/update"] = c => sections(c, "player");
+		h[API + "shop/buy"] = c => {
 			// paid in the shop's currency (MasterShop.CATEGORY: 101 money, 102 stones); the pack's
 			// contents (MasterShopItemList) go to the player
 			Dictionary<string, string> shop = _master.find("Shop/MasterShopList", "shopId", c.get("shop_id"));
@@ -339,7 +339,7 @@ public partial class ServerState
 			// the client takes the price and adds the items itself (ShopBuyNonBillingDialog)
 			return ok();
 		};
-		h[A + "shop/register_birth"] = c => {
+		h[API + "shop/register_birth"] = c => {
 			DateTime now = DateTime.UtcNow;
 			int year = c.getInt("year"), month = c.getInt("month");
 			if (year <= 0 || month < 1 || month > 12) return error(GameServer.ERROR_INVALID_ARGUMENT, "invalid birth");
@@ -349,14 +349,14 @@ public partial class ServerState
 			};
 			return sections(c, "player");
 		};
-		h[A + "shop/deposit_create"] = c => { c.account.player["bridgeTransId"] = _nextBridgeTransId++; return sections(c, "player"); };
+		h[API + "shop/deposit_create"] = c => { c.account.player["bridgeTransId"] = _nextBridgeTransId++; return sections(c, "player"); };
 		// a purchase the stand-in cannot verify is not paid
-		h[A + "shop/deposit_update_android"] = c => error(GameServer.ERROR_INVALID_DATA, "purchase not verified");
+		h[API + "shop/deposit_update_android"] = c => error(GameServer.ERROR_INVALID_DATA, "purchase not verified");
 
 		// --- tutorial ---
-		h[A + "tutorial/up_tutorial"] = upTutorial;
-		h[A + "tutorial/add_luck_max"] = c => changeCurrent(c, ch => ch["luckMax"] = num(ch, "luckMax") + c.getUint("value"));
-		h[A + "tutorial/sub_hp"] = subHp;
+		h[API + "tutorial/up_tutorial"] = upTutorial;
+		h[API + "tutorial/add_luck_max"] = c => changeCurrent(c, ch => ch["luckMax"] = num(ch, "luckMax") + c.getUint("value"));
+		h[API + "tutorial/sub_hp"] = subHp;
 
 		addCoopHandlers(h);
 		addHubHandlers(h);
