@@ -91,34 +91,34 @@ public class RankersUnionBasePlayer
 		Player mine = player.getMine();
 		PlayerCharacter currentPlayerCharacter = mine.getCurrentPlayerCharacter();
 		PlayerTutorialState playerTutorialState = mine.playerTutorialState;
-		List<string> list = new List<string>();
-		List<RankersUnionBaseCharacterPlacePoint> list2 = new List<RankersUnionBaseCharacterPlacePoint>();
+		List<string> deployedCharacterCodes = new List<string>();
+		List<RankersUnionBaseCharacterPlacePoint> placedPoints = new List<RankersUnionBaseCharacterPlacePoint>();
 		// The player's own enabled characters are recorded first, so rivals and passing players
 		// that share one of those codes are skipped later on.
-		list2.AddRange(this.createMine(mine, currentPlayerCharacter, list, onLoadedModel));
+		placedPoints.AddRange(this.createMine(mine, currentPlayerCharacter, deployedCharacterCodes, onLoadedModel));
 		// Explicit guide parameters replace the random TIPS guide. The TIPS guide is placed only
 		// when no parameters are given and the _IT_359 step is complete.
 		if (null != createExRankerParams && 0 < createExRankerParams.Count)
 		{
 			foreach (RankersUnionBasePlayer.ExRankerParam current in createExRankerParams)
 			{
-				list2.AddRange(this.createExRanker(onLoadedModel, current.type, new uint?(current.exRankerId), current.placePointId, current.messageId));
+				placedPoints.AddRange(this.createExRanker(onLoadedModel, current.type, new uint?(current.exRankerId), current.placePointId, current.messageId));
 			}
 		}
 		else if (playerTutorialState.isComplete(TutorialDef.ID._IT_359))
 		{
-			list2.AddRange(this.createExRanker(onLoadedModel, RankersUnionBaseExRankerUnit.TYPE.TIPS, null, 0, 0u));
+			placedPoints.AddRange(this.createExRanker(onLoadedModel, RankersUnionBaseExRankerUnit.TYPE.TIPS, null, 0, 0u));
 		}
 		// Rivals and passing players appear only after this tutorial step is done. Primary runs
 		// before other rivals and passing, so its code is in the shared list when they check for
 		// duplicates.
 		if (playerTutorialState.isComplete(TutorialDef.ID._ST_137))
 		{
-			list2.AddRange(this.createRankingRivalPrimary(mine, currentPlayerCharacter, list, onLoadedModel));
-			list2.AddRange(this.createRankingRivalOther(mine, currentPlayerCharacter, list, onLoadedModel));
-			list2.AddRange(this.createPassing(mine, currentPlayerCharacter, list, onLoadedModel));
+			placedPoints.AddRange(this.createRankingRivalPrimary(mine, currentPlayerCharacter, deployedCharacterCodes, onLoadedModel));
+			placedPoints.AddRange(this.createRankingRivalOther(mine, currentPlayerCharacter, deployedCharacterCodes, onLoadedModel));
+			placedPoints.AddRange(this.createPassing(mine, currentPlayerCharacter, deployedCharacterCodes, onLoadedModel));
 		}
-		return list2;
+		return placedPoints;
 	}
 
 	/// <summary>
@@ -183,17 +183,17 @@ public class RankersUnionBasePlayer
 	/// </summary>
 	private List<RankersUnionBaseCharacterPlacePoint> createMine(Player player, PlayerCharacter character, List<string> deployedCharacterCodes, Action<IRankersUnionBasePlayerUnit> onLoadedModel)
 	{
-		List<RankersUnionBaseCharacterPlacePoint> list = new List<RankersUnionBaseCharacterPlacePoint>();
+		List<RankersUnionBaseCharacterPlacePoint> placedPoints = new List<RankersUnionBaseCharacterPlacePoint>();
 		// The points are copied so the random pick works on a local list. With no MINE point the
 		// avatar is not created.
-		List<RankersUnionBaseCharacterPlacePoint> list2 = new List<RankersUnionBaseCharacterPlacePoint>(this._pointRoot.getPoints(RankersUnionBaseCharacterPlacePoint.TYPE.MINE));
-		if (list2.Count <= 0)
+		List<RankersUnionBaseCharacterPlacePoint> minePoints = new List<RankersUnionBaseCharacterPlacePoint>(this._pointRoot.getPoints(RankersUnionBaseCharacterPlacePoint.TYPE.MINE));
+		if (minePoints.Count <= 0)
 		{
-			return list;
+			return placedPoints;
 		}
 		RUBPlayerUnit rUBPlayerUnit = new RUBPlayerUnit(player, character, new AbstractRankersUnionBasePlayerUnit<RUBPlayerUnit>.Callback(this._ui.onClickCharacter));
-		RankersUnionBaseCharacterPlacePoint rankersUnionBaseCharacterPlacePoint = list2.Rand<RankersUnionBaseCharacterPlacePoint>();
-		list.Add(rankersUnionBaseCharacterPlacePoint);
+		RankersUnionBaseCharacterPlacePoint rankersUnionBaseCharacterPlacePoint = minePoints.Rand<RankersUnionBaseCharacterPlacePoint>();
+		placedPoints.Add(rankersUnionBaseCharacterPlacePoint);
 		rUBPlayerUnit.init(this._charaRoot, rankersUnionBaseCharacterPlacePoint, delegate(RUBPlayerUnit playerCtrl)
 		{
 			this._ui.createIconPlayer(playerCtrl, this._iconRoot, this._camera);
@@ -206,12 +206,12 @@ public class RankersUnionBasePlayer
 		{
 			deployedCharacterCodes.Add(current.characterCode);
 		}
-		return list;
+		return placedPoints;
 	}
 
 	private List<RankersUnionBaseCharacterPlacePoint> createExRanker(Action<IRankersUnionBasePlayerUnit> onLoadedModel, RankersUnionBaseExRankerUnit.TYPE type, uint? exRankerId = null, int subId = 0, uint messageId = 0u)
 	{
-		List<RankersUnionBaseCharacterPlacePoint> list = new List<RankersUnionBaseCharacterPlacePoint>();
+		List<RankersUnionBaseCharacterPlacePoint> placedPoints = new List<RankersUnionBaseCharacterPlacePoint>();
 		RankersUnionBaseCharacterPlacePoint rankersUnionBaseCharacterPlacePoint = null;
 		if (exRankerId.HasValue)
 		{
@@ -234,17 +234,17 @@ public class RankersUnionBasePlayer
 		else
 		{
 			// Without an id, any EX_RANKER point with this subId may be chosen at random.
-			List<RankersUnionBaseCharacterPlacePoint> points2 = this._pointRoot.getPoints(RankersUnionBaseCharacterPlacePoint.TYPE.EX_RANKER, null, new int?(subId));
-			if (0 < points2.Count)
+			List<RankersUnionBaseCharacterPlacePoint> exRankerPoints = this._pointRoot.getPoints(RankersUnionBaseCharacterPlacePoint.TYPE.EX_RANKER, null, new int?(subId));
+			if (0 < exRankerPoints.Count)
 			{
-				rankersUnionBaseCharacterPlacePoint = points2.Rand<RankersUnionBaseCharacterPlacePoint>();
+				rankersUnionBaseCharacterPlacePoint = exRankerPoints.Rand<RankersUnionBaseCharacterPlacePoint>();
 			}
 		}
 		if (null == rankersUnionBaseCharacterPlacePoint)
 		{
-			return list;
+			return placedPoints;
 		}
-		list.Add(rankersUnionBaseCharacterPlacePoint);
+		placedPoints.Add(rankersUnionBaseCharacterPlacePoint);
 		// The master row is looked up by the chosen point's id, so an EX_RANKER point's id doubles
 		// as the ex-ranker id.
 		MasterExRanker dat = SingletonBase<DataManager>.getInstance().masterExRanker.get((uint)rankersUnionBaseCharacterPlacePoint.id);
@@ -260,115 +260,115 @@ public class RankersUnionBasePlayer
 			this._ui.createExRankerIcon(exRankerCtrl, this._iconRoot, this._camera, type);
 			onLoadedModel(exRankerCtrl);
 		}, onClickCallback, type, messageId));
-		return list;
+		return placedPoints;
 	}
 
 	private List<RankersUnionBaseCharacterPlacePoint> createRankingRivalPrimary(Player player, PlayerCharacter character, List<string> deployedCharacterCodes, Action<IRankersUnionBasePlayerUnit> onLoadedModel)
 	{
-		List<RankersUnionBaseCharacterPlacePoint> list = new List<RankersUnionBaseCharacterPlacePoint>();
+		List<RankersUnionBaseCharacterPlacePoint> placedPoints = new List<RankersUnionBaseCharacterPlacePoint>();
 		// Only one primary rival is placed, so the chosen point is not removed from the copy.
-		List<RankersUnionBaseCharacterPlacePoint> list2 = new List<RankersUnionBaseCharacterPlacePoint>(this._pointRoot.getPoints(RankersUnionBaseCharacterPlacePoint.TYPE.PRIMARY_RIVAL));
-		if (list2.Count <= 0)
+		List<RankersUnionBaseCharacterPlacePoint> primaryRivalPoints = new List<RankersUnionBaseCharacterPlacePoint>(this._pointRoot.getPoints(RankersUnionBaseCharacterPlacePoint.TYPE.PRIMARY_RIVAL));
+		if (primaryRivalPoints.Count <= 0)
 		{
-			return list;
+			return placedPoints;
 		}
 		MasterRanking primaryRanking = player.primaryRanking;
 		if (null == primaryRanking)
 		{
-			return list;
+			return placedPoints;
 		}
 		if (!character.isExistRanking(primaryRanking.rankingId))
 		{
-			return list;
+			return placedPoints;
 		}
 		DataManager dataManager = SingletonBase<DataManager>.getInstance();
 		RankingDriver ranking = dataManager.ranking;
 		// Without a current season no rival unit is built, because the units need the season.
 		if (!ranking.isExistCurrentSeason())
 		{
-			return list;
+			return placedPoints;
 		}
 		RankingSeason currentSeason = ranking.getCurrentSeason();
-		AbstractCharacter.MyRanking ranking2 = character.getRanking(primaryRanking.rankingId);
+		AbstractCharacter.MyRanking myRanking = character.getRanking(primaryRanking.rankingId);
 		// The upper rival is preferred and the lower one is the fallback. The same code is used
 		// both to look up the player and to find the character.
-		string text = ranking2.upperRivalCode;
-		if (string.IsNullOrEmpty(text))
+		string rivalCode = myRanking.upperRivalCode;
+		if (string.IsNullOrEmpty(rivalCode))
 		{
-			text = ranking2.lowerRivalCode;
+			rivalCode = myRanking.lowerRivalCode;
 		}
-		if (string.IsNullOrEmpty(text))
+		if (string.IsNullOrEmpty(rivalCode))
 		{
-			return list;
+			return placedPoints;
 		}
-		PlayerDriver player2 = dataManager.player;
-		if (!player2.isExist(text))
+		PlayerDriver playerDriver = dataManager.player;
+		if (!playerDriver.isExist(rivalCode))
 		{
-			return list;
+			return placedPoints;
 		}
-		AbstractPlayer abstractPlayer = player2.get(text);
-		AbstractCharacter rankingPush = abstractPlayer.findCharacterByCode(text);
+		AbstractPlayer abstractPlayer = playerDriver.get(rivalCode);
+		AbstractCharacter rankingPush = abstractPlayer.findCharacterByCode(rivalCode);
 		RankersUnionBaseRankingRivalPushingUnit rankersUnionBaseRankingRivalPushingUnit = new RankersUnionBaseRankingRivalPushingUnit(abstractPlayer, rankingPush, currentSeason, primaryRanking.rankingId, new AbstractRankersUnionBasePlayerUnit<RankersUnionBaseRankingRivalPushingUnit>.Callback(this._ui.onClickPuchRankingRival));
-		RankersUnionBaseCharacterPlacePoint rankersUnionBaseCharacterPlacePoint = list2.Rand<RankersUnionBaseCharacterPlacePoint>();
-		list.Add(rankersUnionBaseCharacterPlacePoint);
+		RankersUnionBaseCharacterPlacePoint rankersUnionBaseCharacterPlacePoint = primaryRivalPoints.Rand<RankersUnionBaseCharacterPlacePoint>();
+		placedPoints.Add(rankersUnionBaseCharacterPlacePoint);
 		rankersUnionBaseRankingRivalPushingUnit.init(this._charaRoot, rankersUnionBaseCharacterPlacePoint, delegate(RankersUnionBaseRankingRivalPushingUnit rivalCtrl)
 		{
 			this._ui.createIconPushRankingRival(rivalCtrl, this._iconRoot, this._camera);
 			onLoadedModel(rivalCtrl);
 		});
 		this._units.Add(rankersUnionBaseRankingRivalPushingUnit);
-		deployedCharacterCodes.Add(text);
-		return list;
+		deployedCharacterCodes.Add(rivalCode);
+		return placedPoints;
 	}
 
 	private List<RankersUnionBaseCharacterPlacePoint> createRankingRivalOther(Player player, PlayerCharacter character, List<string> deployedCharacterCodes, Action<IRankersUnionBasePlayerUnit> onLoadedModel)
 	{
-		List<RankersUnionBaseCharacterPlacePoint> list = new List<RankersUnionBaseCharacterPlacePoint>();
-		List<RankersUnionBaseCharacterPlacePoint> list2 = new List<RankersUnionBaseCharacterPlacePoint>(this._pointRoot.getPoints(RankersUnionBaseCharacterPlacePoint.TYPE.OTHER_RIVAL));
-		if (list2.Count <= 0)
+		List<RankersUnionBaseCharacterPlacePoint> placedPoints = new List<RankersUnionBaseCharacterPlacePoint>();
+		List<RankersUnionBaseCharacterPlacePoint> otherRivalPoints = new List<RankersUnionBaseCharacterPlacePoint>(this._pointRoot.getPoints(RankersUnionBaseCharacterPlacePoint.TYPE.OTHER_RIVAL));
+		if (otherRivalPoints.Count <= 0)
 		{
-			return list;
+			return placedPoints;
 		}
 		DataManager dataManager = SingletonBase<DataManager>.getInstance();
 		RankingDriver ranking = dataManager.ranking;
 		if (!ranking.isExistCurrentSeason())
 		{
-			return list;
+			return placedPoints;
 		}
 		RankingSeason currentSeason = ranking.getCurrentSeason();
-		PlayerDriver player2 = dataManager.player;
-		uint num = player.primaryRankingId;
+		PlayerDriver playerDriver = dataManager.player;
+		uint primaryRankingId = player.primaryRankingId;
 		// Rankings are visited in display order, so earlier rankings claim the limited OTHER_RIVAL
 		// points first. The same rival found under several rankings is placed only once.
 		foreach (MasterRanking current in dataManager.masterRanking.getAllSortedDispId())
 		{
-			if (list2.Count <= 0)
+			if (otherRivalPoints.Count <= 0)
 			{
-				return list;
+				return placedPoints;
 			}
-			if (current.rankingId != num)
+			if (current.rankingId != primaryRankingId)
 			{
 				if (character.isExistRanking(current.rankingId))
 				{
-					AbstractCharacter.MyRanking ranking2 = character.getRanking(current.rankingId);
-					string text = ranking2.upperRivalCode;
-					if (string.IsNullOrEmpty(text))
+					AbstractCharacter.MyRanking myRanking = character.getRanking(current.rankingId);
+					string rivalCode = myRanking.upperRivalCode;
+					if (string.IsNullOrEmpty(rivalCode))
 					{
-						text = ranking2.lowerRivalCode;
+						rivalCode = myRanking.lowerRivalCode;
 					}
-					if (!string.IsNullOrEmpty(text))
+					if (!string.IsNullOrEmpty(rivalCode))
 					{
-						if (player2.isExist(text))
+						if (playerDriver.isExist(rivalCode))
 						{
-							AbstractPlayer abstractPlayer = player2.get(text);
-							if (!deployedCharacterCodes.Contains(text))
+							AbstractPlayer abstractPlayer = playerDriver.get(rivalCode);
+							if (!deployedCharacterCodes.Contains(rivalCode))
 							{
-								AbstractCharacter rankingPush = abstractPlayer.findCharacterByCode(text);
-								RankersUnionBaseCharacterPlacePoint rankersUnionBaseCharacterPlacePoint = list2.Rand<RankersUnionBaseCharacterPlacePoint>();
+								AbstractCharacter rankingPush = abstractPlayer.findCharacterByCode(rivalCode);
+								RankersUnionBaseCharacterPlacePoint rankersUnionBaseCharacterPlacePoint = otherRivalPoints.Rand<RankersUnionBaseCharacterPlacePoint>();
 								// Each chosen point is removed so no two rivals share a spot. The
 								// loop ends early once points run out.
-								list2.Remove(rankersUnionBaseCharacterPlacePoint);
-								list.Add(rankersUnionBaseCharacterPlacePoint);
+								otherRivalPoints.Remove(rankersUnionBaseCharacterPlacePoint);
+								placedPoints.Add(rankersUnionBaseCharacterPlacePoint);
 								RankersUnionBaseRankingRivalOtherUnit rankersUnionBaseRankingRivalOtherUnit = new RankersUnionBaseRankingRivalOtherUnit(abstractPlayer, rankingPush, currentSeason, current.rankingId, new AbstractRankersUnionBasePlayerUnit<RankersUnionBaseRankingRivalOtherUnit>.Callback(this._ui.onClickRankingRivalOther));
 								rankersUnionBaseRankingRivalOtherUnit.init(this._charaRoot, rankersUnionBaseCharacterPlacePoint, delegate(RankersUnionBaseRankingRivalOtherUnit rivalCtrl)
 								{
@@ -376,42 +376,42 @@ public class RankersUnionBasePlayer
 									onLoadedModel(rivalCtrl);
 								});
 								this._units.Add(rankersUnionBaseRankingRivalOtherUnit);
-								deployedCharacterCodes.Add(text);
+								deployedCharacterCodes.Add(rivalCode);
 							}
 						}
 					}
 				}
 			}
 		}
-		return list;
+		return placedPoints;
 	}
 
 	private List<RankersUnionBaseCharacterPlacePoint> createPassing(Player player, PlayerCharacter character, List<string> deployedCharacterCodes, Action<IRankersUnionBasePlayerUnit> onLoadedModel)
 	{
-		List<RankersUnionBaseCharacterPlacePoint> list = new List<RankersUnionBaseCharacterPlacePoint>();
-		List<RankersUnionBaseCharacterPlacePoint> list2 = new List<RankersUnionBaseCharacterPlacePoint>(this._pointRoot.getPoints(RankersUnionBaseCharacterPlacePoint.TYPE.PASSING));
-		if (list2.Count <= 0)
+		List<RankersUnionBaseCharacterPlacePoint> placedPoints = new List<RankersUnionBaseCharacterPlacePoint>();
+		List<RankersUnionBaseCharacterPlacePoint> passingPoints = new List<RankersUnionBaseCharacterPlacePoint>(this._pointRoot.getPoints(RankersUnionBaseCharacterPlacePoint.TYPE.PASSING));
+		if (passingPoints.Count <= 0)
 		{
-			return list;
+			return placedPoints;
 		}
 		DataManager dataManager = SingletonBase<DataManager>.getInstance();
-		PlayerDriver player2 = dataManager.player;
-		foreach (AbstractPlayer current in player2.getAll().Values)
+		PlayerDriver playerDriver = dataManager.player;
+		foreach (AbstractPlayer current in playerDriver.getAll().Values)
 		{
-			if (list2.Count <= 0)
+			if (passingPoints.Count <= 0)
 			{
-				return list;
+				return placedPoints;
 			}
 			// Index 0 is taken as the passing player's main character, and only that code is
 			// checked for duplicates.
 			AbstractCharacter mainCharacter = current.getCharacter(0u);
 			if (!deployedCharacterCodes.Contains(mainCharacter.characterCode))
 			{
-				RankersUnionBaseCharacterPlacePoint rankersUnionBaseCharacterPlacePoint = list2.Rand<RankersUnionBaseCharacterPlacePoint>();
+				RankersUnionBaseCharacterPlacePoint rankersUnionBaseCharacterPlacePoint = passingPoints.Rand<RankersUnionBaseCharacterPlacePoint>();
 				// Removing the point keeps passing players on distinct spots. Players left over
 				// once the points are used up are not placed.
-				list2.Remove(rankersUnionBaseCharacterPlacePoint);
-				list.Add(rankersUnionBaseCharacterPlacePoint);
+				passingPoints.Remove(rankersUnionBaseCharacterPlacePoint);
+				placedPoints.Add(rankersUnionBaseCharacterPlacePoint);
 				RankersUnionBasePassingUnit rankersUnionBasePassingUnit = new RankersUnionBasePassingUnit(current, mainCharacter, new AbstractRankersUnionBasePlayerUnit<RankersUnionBasePassingUnit>.Callback(this._ui.onClickPassing));
 				rankersUnionBasePassingUnit.init(this._charaRoot, rankersUnionBaseCharacterPlacePoint, delegate(RankersUnionBasePassingUnit passingCtrl)
 				{
@@ -422,6 +422,6 @@ public class RankersUnionBasePlayer
 				deployedCharacterCodes.Add(mainCharacter.characterCode);
 			}
 		}
-		return list;
+		return placedPoints;
 	}
 }
