@@ -243,8 +243,8 @@ public class TitleStartTask : Task
 				this._onEndSeq(f.getCurState<TitleStartTask.SEQ>());
 			}
 		};
-		Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> dictionary = new Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>>();
-		Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> dictionary2 = new Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>>();
+		Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> states = new Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>>();
+		Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> modeStates = new Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>>();
 		// Each mode builds its own chain of next-states. The order of the Add calls does not
 		// decide the order of the steps; each LinkedState's second argument does. Keys must be
 		// unique, or Dictionary.Add throws.
@@ -252,7 +252,7 @@ public class TitleStartTask : Task
 		{
 		case TitleStartTask.MODE.FIRST:
 		{
-			dictionary.Add(TitleStartTask.SEQ.INIT, new FSMSystem.LinkedState<TitleStartTask.SEQ>(null, TitleStartTask.SEQ.CREATE_NATIVE_TOKEN));
+			states.Add(TitleStartTask.SEQ.INIT, new FSMSystem.LinkedState<TitleStartTask.SEQ>(null, TitleStartTask.SEQ.CREATE_NATIVE_TOKEN));
 			Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> dictionary3 = new Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>>();
 			dictionary3.Add(TitleStartTask.SEQ.CREATE_NATIVE_TOKEN, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateNativeToken), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.CREATE_BRIDGE_SESSION));
 			dictionary3.Add(TitleStartTask.SEQ.CREATE_BRIDGE_SESSION, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateBridgeSesion), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_RESOURCE_INFO));
@@ -272,14 +272,14 @@ public class TitleStartTask : Task
 			dictionary3.Add(TitleStartTask.SEQ.WAIT_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_VOICE));
 			dictionary3.Add(TitleStartTask.SEQ.WAIT_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.DL_CHARA_MAKE));
 			dictionary3.Add(TitleStartTask.SEQ.DL_CHARA_MAKE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryDownloadCharaMake), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.END_TRIGGER));
-			dictionary2 = dictionary3;
+			modeStates = dictionary3;
 			break;
 		}
 		// MINIMUM saves every voice pack at once instead of the tutorial subset. It skips the
 		// background voice save, the UI prefab download and the CharaMake download.
 		case TitleStartTask.MODE.MINIMUM:
 		{
-			dictionary.Add(TitleStartTask.SEQ.INIT, new FSMSystem.LinkedState<TitleStartTask.SEQ>(null, TitleStartTask.SEQ.CREATE_NATIVE_TOKEN));
+			states.Add(TitleStartTask.SEQ.INIT, new FSMSystem.LinkedState<TitleStartTask.SEQ>(null, TitleStartTask.SEQ.CREATE_NATIVE_TOKEN));
 			Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> dictionary4 = new Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>>();
 			dictionary4.Add(TitleStartTask.SEQ.CREATE_NATIVE_TOKEN, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateNativeToken), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.CREATE_BRIDGE_SESSION));
 			dictionary4.Add(TitleStartTask.SEQ.CREATE_BRIDGE_SESSION, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateBridgeSesion), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_RESOURCE_INFO));
@@ -294,14 +294,14 @@ public class TitleStartTask : Task
 			dictionary4.Add(TitleStartTask.SEQ.BLOAD_DUN_COMMON, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackLoadDungeonCommon), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_BGM));
 			dictionary4.Add(TitleStartTask.SEQ.WAIT_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_VOICE));
 			dictionary4.Add(TitleStartTask.SEQ.WAIT_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.END_TRIGGER));
-			dictionary2 = dictionary4;
+			modeStates = dictionary4;
 			break;
 		}
 		// TAKE_OVER begins at LOAD_RESOURCE_INFO. It skips the native token and the bridge
 		// session, so the auth and uuid they set up must already be in place.
 		case TitleStartTask.MODE.TAKE_OVER:
 		{
-			dictionary.Add(TitleStartTask.SEQ.INIT, new FSMSystem.LinkedState<TitleStartTask.SEQ>(null, TitleStartTask.SEQ.LOAD_RESOURCE_INFO));
+			states.Add(TitleStartTask.SEQ.INIT, new FSMSystem.LinkedState<TitleStartTask.SEQ>(null, TitleStartTask.SEQ.LOAD_RESOURCE_INFO));
 			Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> dictionary5 = new Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>>();
 			dictionary5.Add(TitleStartTask.SEQ.LOAD_RESOURCE_INFO, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadResInfo), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_SOUND_MASTER));
 			dictionary5.Add(TitleStartTask.SEQ.LOAD_SOUND_MASTER, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadSoundMaster), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.ST_SAVE_ALL_VOICE));
@@ -315,39 +315,39 @@ public class TitleStartTask : Task
 			dictionary5.Add(TitleStartTask.SEQ.BDL_ALL_UI_PREFABS, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackDownloadAllUiPrefabs), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_BGM));
 			dictionary5.Add(TitleStartTask.SEQ.WAIT_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_VOICE));
 			dictionary5.Add(TitleStartTask.SEQ.WAIT_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.END_TRIGGER));
-			dictionary2 = dictionary5;
+			modeStates = dictionary5;
 			break;
 		}
 		// ONLY_PRE_LOGIN does only the two login steps and then ends.
 		case TitleStartTask.MODE.ONLY_PRE_LOGIN:
 		{
-			dictionary.Add(TitleStartTask.SEQ.INIT, new FSMSystem.LinkedState<TitleStartTask.SEQ>(null, TitleStartTask.SEQ.CREATE_NATIVE_TOKEN));
+			states.Add(TitleStartTask.SEQ.INIT, new FSMSystem.LinkedState<TitleStartTask.SEQ>(null, TitleStartTask.SEQ.CREATE_NATIVE_TOKEN));
 			Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> dictionary6 = new Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>>();
 			dictionary6.Add(TitleStartTask.SEQ.CREATE_NATIVE_TOKEN, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateNativeToken), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.CREATE_BRIDGE_SESSION));
 			dictionary6.Add(TitleStartTask.SEQ.CREATE_BRIDGE_SESSION, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateBridgeSesion), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.END_TRIGGER));
-			dictionary2 = dictionary6;
+			modeStates = dictionary6;
 			break;
 		}
 		}
 		// The shared tail of FAILED, END_TRIGGER and END is added after the mode's states. A mode
 		// that defined any of these keys itself would make Add throw.
-		foreach (KeyValuePair<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> keyValuePair in dictionary2)
+		foreach (KeyValuePair<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> keyValuePair in modeStates)
 		{
-			dictionary.Add(keyValuePair.Key, keyValuePair.Value);
+			states.Add(keyValuePair.Key, keyValuePair.Value);
 		}
-		dictionary.Add(TitleStartTask.SEQ.FAILED, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryFailed), null, null), TitleStartTask.SEQ.END_TRIGGER));
+		states.Add(TitleStartTask.SEQ.FAILED, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryFailed), null, null), TitleStartTask.SEQ.END_TRIGGER));
 		// END_TRIGGER moves on to END at once. Its exit fires onEndSeq with END_TRIGGER, which
 		// callers can use as the end-of-work signal.
-		dictionary.Add(TitleStartTask.SEQ.END_TRIGGER, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(delegate(FSMSystem f)
+		states.Add(TitleStartTask.SEQ.END_TRIGGER, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(delegate(FSMSystem f)
 		{
 			f.next();
 		}), null, exit), TitleStartTask.SEQ.END));
 		// END links back to INIT, and update() reports SUCCEED while in END.
-		dictionary.Add(TitleStartTask.SEQ.END, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(null, null, exit), TitleStartTask.SEQ.INIT));
-		this._fsm.init<TitleStartTask.SEQ>(dictionary);
+		states.Add(TitleStartTask.SEQ.END, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(null, null, exit), TitleStartTask.SEQ.INIT));
+		this._fsm.init<TitleStartTask.SEQ>(states);
 		// Only the mode-specific states are counted; INIT, FAILED, END_TRIGGER and END add no
 		// steps.
-		return dictionary2.Count;
+		return modeStates.Count;
 	}
 
 	private void dummyReceiveProgress(int cur, int max, float progress)
@@ -765,13 +765,13 @@ public class TitleStartTask : Task
 		this.incStep();
 		ResourceManager rm = SingletonBaseWithGameObject<ResourceManager>.getInstance();
 		// The scene table must hold a "CharaMake" key whose value is a PACK_TYPE array.
-		PathDef.PACK_TYPE[] array = SectionManager.SCENE_PACKS["CharaMake"] as PathDef.PACK_TYPE[];
+		PathDef.PACK_TYPE[] packs = SectionManager.SCENE_PACKS["CharaMake"] as PathDef.PACK_TYPE[];
 		List<IHandle> hdls = new List<IHandle>();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < packs.Length; i++)
 		{
-			PathDef.PACK_TYPE pack = array[i];
+			PathDef.PACK_TYPE pack = packs[i];
 			IHandle h = null;
-			ITask[] array2 = new ITask[1];
+			ITask[] tasks = new ITask[1];
 			Task.TaskInit onInit = delegate()
 			{
 				h = rm.loadPackAsync<UnityEngine.Object>(pack, null, ResourceManager.IMPORTANCE.LOW, NetworkRequest.PRIORITY.MIDDLE0, false);
@@ -793,8 +793,8 @@ public class TitleStartTask : Task
 				return result;
 			};
 			int num = 0;
-			array2[num] = new Task(onInit, onUpdate, null);
-			this._taskQ.add(array2);
+			tasks[num] = new Task(onInit, onUpdate, null);
+			this._taskQ.add(tasks);
 		}
 		Task.TaskInit onInit2 = delegate()
 		{
