@@ -253,26 +253,24 @@ public class TitleStartTask : Task
 		case TitleStartTask.MODE.FIRST:
 		{
 			states.Add(TitleStartTask.SEQ.INIT, new FSMSystem.LinkedState<TitleStartTask.SEQ>(null, TitleStartTask.SEQ.CREATE_NATIVE_TOKEN));
-			Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> dictionary3 = new Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>>();
-			dictionary3.Add(TitleStartTask.SEQ.CREATE_NATIVE_TOKEN, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateNativeToken), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.CREATE_BRIDGE_SESSION));
-			dictionary3.Add(TitleStartTask.SEQ.CREATE_BRIDGE_SESSION, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateBridgeSesion), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_RESOURCE_INFO));
-			dictionary3.Add(TitleStartTask.SEQ.LOAD_RESOURCE_INFO, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadResInfo), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_SOUND_MASTER));
-			dictionary3.Add(TitleStartTask.SEQ.LOAD_SOUND_MASTER, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadSoundMaster), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.ST_SAVE_TUTORIAL_VOICE));
-			dictionary3.Add(TitleStartTask.SEQ.ST_SAVE_TUTORIAL_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryStartSaveTutorialVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.ST_SAVE_REGISTERED_BGM));
-			dictionary3.Add(TitleStartTask.SEQ.ST_SAVE_REGISTERED_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryStartSaveRegisteredBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_SE));
-			dictionary3.Add(TitleStartTask.SEQ.LOAD_COMMON_SE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonSe), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_MASTER_DATA));
-			dictionary3.Add(TitleStartTask.SEQ.LOAD_MASTER_DATA, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadMasterData), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_UI));
-			dictionary3.Add(TitleStartTask.SEQ.LOAD_COMMON_UI, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonUi), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_ANIM));
-			dictionary3.Add(TitleStartTask.SEQ.LOAD_COMMON_ANIM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonAnim), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.BLOAD_DUN_COMMON));
+			modeStates.Add(TitleStartTask.SEQ.CREATE_NATIVE_TOKEN, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateNativeToken), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.CREATE_BRIDGE_SESSION));
+			modeStates.Add(TitleStartTask.SEQ.CREATE_BRIDGE_SESSION, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateBridgeSesion), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_RESOURCE_INFO));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_RESOURCE_INFO, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadResInfo), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_SOUND_MASTER));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_SOUND_MASTER, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadSoundMaster), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.ST_SAVE_TUTORIAL_VOICE));
+			modeStates.Add(TitleStartTask.SEQ.ST_SAVE_TUTORIAL_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryStartSaveTutorialVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.ST_SAVE_REGISTERED_BGM));
+			modeStates.Add(TitleStartTask.SEQ.ST_SAVE_REGISTERED_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryStartSaveRegisteredBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_SE));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_COMMON_SE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonSe), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_MASTER_DATA));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_MASTER_DATA, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadMasterData), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_UI));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_COMMON_UI, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonUi), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_ANIM));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_COMMON_ANIM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonAnim), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.BLOAD_DUN_COMMON));
 			// In FIRST, all voice packs are saved in the background before the UI prefab download
 			// starts, even though the enum lists these steps the other way round.
-			dictionary3.Add(TitleStartTask.SEQ.BLOAD_DUN_COMMON, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackLoadDungeonCommon), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.BSAVE_ALL_VOICE));
-			dictionary3.Add(TitleStartTask.SEQ.BSAVE_ALL_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackSaveAllVoices), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.BDL_ALL_UI_PREFABS));
-			dictionary3.Add(TitleStartTask.SEQ.BDL_ALL_UI_PREFABS, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackDownloadAllUiPrefabs), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_BGM));
-			dictionary3.Add(TitleStartTask.SEQ.WAIT_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_VOICE));
-			dictionary3.Add(TitleStartTask.SEQ.WAIT_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.DL_CHARA_MAKE));
-			dictionary3.Add(TitleStartTask.SEQ.DL_CHARA_MAKE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryDownloadCharaMake), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.END_TRIGGER));
-			modeStates = dictionary3;
+			modeStates.Add(TitleStartTask.SEQ.BLOAD_DUN_COMMON, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackLoadDungeonCommon), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.BSAVE_ALL_VOICE));
+			modeStates.Add(TitleStartTask.SEQ.BSAVE_ALL_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackSaveAllVoices), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.BDL_ALL_UI_PREFABS));
+			modeStates.Add(TitleStartTask.SEQ.BDL_ALL_UI_PREFABS, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackDownloadAllUiPrefabs), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_BGM));
+			modeStates.Add(TitleStartTask.SEQ.WAIT_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_VOICE));
+			modeStates.Add(TitleStartTask.SEQ.WAIT_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.DL_CHARA_MAKE));
+			modeStates.Add(TitleStartTask.SEQ.DL_CHARA_MAKE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryDownloadCharaMake), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.END_TRIGGER));
 			break;
 		}
 		// MINIMUM saves every voice pack at once instead of the tutorial subset. It skips the
@@ -280,21 +278,19 @@ public class TitleStartTask : Task
 		case TitleStartTask.MODE.MINIMUM:
 		{
 			states.Add(TitleStartTask.SEQ.INIT, new FSMSystem.LinkedState<TitleStartTask.SEQ>(null, TitleStartTask.SEQ.CREATE_NATIVE_TOKEN));
-			Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> dictionary4 = new Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>>();
-			dictionary4.Add(TitleStartTask.SEQ.CREATE_NATIVE_TOKEN, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateNativeToken), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.CREATE_BRIDGE_SESSION));
-			dictionary4.Add(TitleStartTask.SEQ.CREATE_BRIDGE_SESSION, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateBridgeSesion), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_RESOURCE_INFO));
-			dictionary4.Add(TitleStartTask.SEQ.LOAD_RESOURCE_INFO, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadResInfo), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_SOUND_MASTER));
-			dictionary4.Add(TitleStartTask.SEQ.LOAD_SOUND_MASTER, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadSoundMaster), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.ST_SAVE_ALL_VOICE));
-			dictionary4.Add(TitleStartTask.SEQ.ST_SAVE_ALL_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryStartSaveAllVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.ST_SAVE_REGISTERED_BGM));
-			dictionary4.Add(TitleStartTask.SEQ.ST_SAVE_REGISTERED_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryStartSaveRegisteredBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_SE));
-			dictionary4.Add(TitleStartTask.SEQ.LOAD_COMMON_SE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonSe), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_MASTER_DATA));
-			dictionary4.Add(TitleStartTask.SEQ.LOAD_MASTER_DATA, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadMasterData), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_UI));
-			dictionary4.Add(TitleStartTask.SEQ.LOAD_COMMON_UI, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonUi), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_ANIM));
-			dictionary4.Add(TitleStartTask.SEQ.LOAD_COMMON_ANIM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonAnim), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.BLOAD_DUN_COMMON));
-			dictionary4.Add(TitleStartTask.SEQ.BLOAD_DUN_COMMON, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackLoadDungeonCommon), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_BGM));
-			dictionary4.Add(TitleStartTask.SEQ.WAIT_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_VOICE));
-			dictionary4.Add(TitleStartTask.SEQ.WAIT_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.END_TRIGGER));
-			modeStates = dictionary4;
+			modeStates.Add(TitleStartTask.SEQ.CREATE_NATIVE_TOKEN, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateNativeToken), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.CREATE_BRIDGE_SESSION));
+			modeStates.Add(TitleStartTask.SEQ.CREATE_BRIDGE_SESSION, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateBridgeSesion), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_RESOURCE_INFO));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_RESOURCE_INFO, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadResInfo), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_SOUND_MASTER));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_SOUND_MASTER, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadSoundMaster), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.ST_SAVE_ALL_VOICE));
+			modeStates.Add(TitleStartTask.SEQ.ST_SAVE_ALL_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryStartSaveAllVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.ST_SAVE_REGISTERED_BGM));
+			modeStates.Add(TitleStartTask.SEQ.ST_SAVE_REGISTERED_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryStartSaveRegisteredBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_SE));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_COMMON_SE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonSe), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_MASTER_DATA));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_MASTER_DATA, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadMasterData), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_UI));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_COMMON_UI, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonUi), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_ANIM));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_COMMON_ANIM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonAnim), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.BLOAD_DUN_COMMON));
+			modeStates.Add(TitleStartTask.SEQ.BLOAD_DUN_COMMON, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackLoadDungeonCommon), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_BGM));
+			modeStates.Add(TitleStartTask.SEQ.WAIT_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_VOICE));
+			modeStates.Add(TitleStartTask.SEQ.WAIT_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.END_TRIGGER));
 			break;
 		}
 		// TAKE_OVER begins at LOAD_RESOURCE_INFO. It skips the native token and the bridge
@@ -302,30 +298,26 @@ public class TitleStartTask : Task
 		case TitleStartTask.MODE.TAKE_OVER:
 		{
 			states.Add(TitleStartTask.SEQ.INIT, new FSMSystem.LinkedState<TitleStartTask.SEQ>(null, TitleStartTask.SEQ.LOAD_RESOURCE_INFO));
-			Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> dictionary5 = new Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>>();
-			dictionary5.Add(TitleStartTask.SEQ.LOAD_RESOURCE_INFO, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadResInfo), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_SOUND_MASTER));
-			dictionary5.Add(TitleStartTask.SEQ.LOAD_SOUND_MASTER, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadSoundMaster), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.ST_SAVE_ALL_VOICE));
-			dictionary5.Add(TitleStartTask.SEQ.ST_SAVE_ALL_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryStartSaveAllVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.ST_SAVE_REGISTERED_BGM));
-			dictionary5.Add(TitleStartTask.SEQ.ST_SAVE_REGISTERED_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryStartSaveRegisteredBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_SE));
-			dictionary5.Add(TitleStartTask.SEQ.LOAD_COMMON_SE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonSe), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_MASTER_DATA));
-			dictionary5.Add(TitleStartTask.SEQ.LOAD_MASTER_DATA, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadMasterData), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_UI));
-			dictionary5.Add(TitleStartTask.SEQ.LOAD_COMMON_UI, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonUi), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_ANIM));
-			dictionary5.Add(TitleStartTask.SEQ.LOAD_COMMON_ANIM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonAnim), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.BLOAD_DUN_COMMON));
-			dictionary5.Add(TitleStartTask.SEQ.BLOAD_DUN_COMMON, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackLoadDungeonCommon), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.BDL_ALL_UI_PREFABS));
-			dictionary5.Add(TitleStartTask.SEQ.BDL_ALL_UI_PREFABS, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackDownloadAllUiPrefabs), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_BGM));
-			dictionary5.Add(TitleStartTask.SEQ.WAIT_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_VOICE));
-			dictionary5.Add(TitleStartTask.SEQ.WAIT_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.END_TRIGGER));
-			modeStates = dictionary5;
+			modeStates.Add(TitleStartTask.SEQ.LOAD_RESOURCE_INFO, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadResInfo), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_SOUND_MASTER));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_SOUND_MASTER, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadSoundMaster), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.ST_SAVE_ALL_VOICE));
+			modeStates.Add(TitleStartTask.SEQ.ST_SAVE_ALL_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryStartSaveAllVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.ST_SAVE_REGISTERED_BGM));
+			modeStates.Add(TitleStartTask.SEQ.ST_SAVE_REGISTERED_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryStartSaveRegisteredBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_SE));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_COMMON_SE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonSe), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_MASTER_DATA));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_MASTER_DATA, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadMasterData), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_UI));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_COMMON_UI, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonUi), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.LOAD_COMMON_ANIM));
+			modeStates.Add(TitleStartTask.SEQ.LOAD_COMMON_ANIM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryLoadCommonAnim), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.BLOAD_DUN_COMMON));
+			modeStates.Add(TitleStartTask.SEQ.BLOAD_DUN_COMMON, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackLoadDungeonCommon), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.BDL_ALL_UI_PREFABS));
+			modeStates.Add(TitleStartTask.SEQ.BDL_ALL_UI_PREFABS, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryBackDownloadAllUiPrefabs), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_BGM));
+			modeStates.Add(TitleStartTask.SEQ.WAIT_BGM, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitBgm), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.WAIT_VOICE));
+			modeStates.Add(TitleStartTask.SEQ.WAIT_VOICE, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryWaitVoice), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.END_TRIGGER));
 			break;
 		}
 		// ONLY_PRE_LOGIN does only the two login steps and then ends.
 		case TitleStartTask.MODE.ONLY_PRE_LOGIN:
 		{
 			states.Add(TitleStartTask.SEQ.INIT, new FSMSystem.LinkedState<TitleStartTask.SEQ>(null, TitleStartTask.SEQ.CREATE_NATIVE_TOKEN));
-			Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>> dictionary6 = new Dictionary<TitleStartTask.SEQ, FSMSystem.LinkedState<TitleStartTask.SEQ>>();
-			dictionary6.Add(TitleStartTask.SEQ.CREATE_NATIVE_TOKEN, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateNativeToken), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.CREATE_BRIDGE_SESSION));
-			dictionary6.Add(TitleStartTask.SEQ.CREATE_BRIDGE_SESSION, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateBridgeSesion), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.END_TRIGGER));
-			modeStates = dictionary6;
+			modeStates.Add(TitleStartTask.SEQ.CREATE_NATIVE_TOKEN, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateNativeToken), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.CREATE_BRIDGE_SESSION));
+			modeStates.Add(TitleStartTask.SEQ.CREATE_BRIDGE_SESSION, new FSMSystem.LinkedState<TitleStartTask.SEQ>(new FSMState(new FSMState.FSMEntry(this.entryCreateBridgeSesion), new FSMState.FSMExecute(this.execTaskQ), exit), TitleStartTask.SEQ.END_TRIGGER));
 			break;
 		}
 		}
