@@ -31,34 +31,34 @@ public static partial class CardFunc {
 						{
 							continue;
 						}
-						using (Dictionary<PossessionCard.TYPE, Dictionary<MasterCard.TYPE, PossessionCard[]>>.Enumerator enumerator2 = playerCharacter.playerDungeon.getHandCards().GetEnumerator())
+						using (Dictionary<PossessionCard.TYPE, Dictionary<MasterCard.TYPE, PossessionCard[]>>.Enumerator handEnumerator = playerCharacter.playerDungeon.getHandCards().GetEnumerator())
 						{
-							while (enumerator2.MoveNext())
+							while (handEnumerator.MoveNext())
 							{
-								KeyValuePair<PossessionCard.TYPE, Dictionary<MasterCard.TYPE, PossessionCard[]>> current = enumerator2.Current;
+								KeyValuePair<PossessionCard.TYPE, Dictionary<MasterCard.TYPE, PossessionCard[]>> cardsByPossession = handEnumerator.Current;
 								// Prize cards are never collected, and neither are battle cards in
 								// the inner loop, so they stay in the hand.
-								if (current.Key != PossessionCard.TYPE.PRIZE)
+								if (cardsByPossession.Key != PossessionCard.TYPE.PRIZE)
 								{
-									using (Dictionary<MasterCard.TYPE, PossessionCard[]>.Enumerator enumerator3 = current.Value.GetEnumerator())
+									using (Dictionary<MasterCard.TYPE, PossessionCard[]>.Enumerator typeEnumerator = cardsByPossession.Value.GetEnumerator())
 									{
-										while (enumerator3.MoveNext())
+										while (typeEnumerator.MoveNext())
 										{
-											KeyValuePair<MasterCard.TYPE, PossessionCard[]> current2 = enumerator3.Current;
-											if (current2.Key != MasterCard.TYPE.BATTLE)
+											KeyValuePair<MasterCard.TYPE, PossessionCard[]> cardsByType = typeEnumerator.Current;
+											if (cardsByType.Key != MasterCard.TYPE.BATTLE)
 											{
-												foreach (PossessionCard current3 in current2.Value)
+												foreach (PossessionCard card in cardsByType.Value)
 												{
-													if (current3 != null)
+													if (card != null)
 													{
 														// Cards listed in ignoreCardUids are left out; null
 														// entries in a hand slot array mark empty slots and
 														// are skipped.
-														if (ignoreCardUids != null && ignoreCardUids.Contains(current3.data.uid))
+														if (ignoreCardUids != null && ignoreCardUids.Contains(card.data.uid))
 														{
 															continue;
 														}
-														list.Add(current3.data.uid);
+														list.Add(card.data.uid);
 													}
 												}
 											}
@@ -106,11 +106,11 @@ public static partial class CardFunc {
 						// the discard covers every non-prize, non-battle card even if a caller
 						// passed exclusions earlier.
 						List<uint> list = this.getTargetCardUids(scene, invoker, target, null);
-						using (List<uint>.Enumerator enumerator2 = list.GetEnumerator())
+						using (List<uint>.Enumerator uidEnumerator = list.GetEnumerator())
 						{
-							while (enumerator2.MoveNext())
+							while (uidEnumerator.MoveNext())
 							{
-								uint current = enumerator2.Current;
+								uint current = uidEnumerator.Current;
 								PossessionCard possessionCard = playerCharacter.findPosCard(current);
 								if (possessionCard != null)
 								{
@@ -540,37 +540,37 @@ public static partial class CardFunc {
 			}
 			// target.points is used with no null check here, unlike in OpenPoint.
 			List<GameMainDungeonPoint> points = target.points;
-			List<GameMainDungeonPoint> points2 = new List<GameMainDungeonPoint>();
+			List<GameMainDungeonPoint> areaPoints = new List<GameMainDungeonPoint>();
 			List<uint> ignorePointIds = new List<uint>();
 			points.ForEach(delegate(GameMainDungeonPoint point)
 			{
-				List<uint> list = new List<uint>();
-				List<uint> list2 = new List<uint>();
-				List<uint> list3 = new List<uint>();
+				List<uint> enablePointIds = new List<uint>();
+				List<uint> disablePointIds = new List<uint>();
+				List<uint> disableLinkIds = new List<uint>();
 				// The predicate passed to searchArea receives each candidate point; the shown call
 				// marks locked points through it. ignorePointIds is shared across all seed points,
 				// so later searches see what earlier ones added to it.
-				gameMainScene.dungeonCtrl.searchArea(point.data.data.pointId, this._step, ignorePointIds, out list, out list2, out list3, (GameMainDungeonPoint p, uint s) => p.data.isLocked);
-				using (List<uint>.Enumerator enumerator = list.GetEnumerator())
+				gameMainScene.dungeonCtrl.searchArea(point.data.data.pointId, this._step, ignorePointIds, out enablePointIds, out disablePointIds, out disableLinkIds, (GameMainDungeonPoint p, uint s) => p.data.isLocked);
+				using (List<uint>.Enumerator enumerator = enablePointIds.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
 						uint current = enumerator.Current;
-						GameMainDungeonPoint point2 = gameMainScene.dungeonCtrl.getPoint(current);
-						if (!points2.Contains(point2))
+						GameMainDungeonPoint enablePoint = gameMainScene.dungeonCtrl.getPoint(current);
+						if (!areaPoints.Contains(enablePoint))
 						{
-							points2.Add(point2);
+							areaPoints.Add(enablePoint);
 						}
 					}
 				}
 				// The seed point itself is always a candidate, even when searchArea returns no
 				// neighbours; the Contains checks keep each point once when areas overlap.
-				if (!points2.Contains(point))
+				if (!areaPoints.Contains(point))
 				{
-					points2.Add(point);
+					areaPoints.Add(point);
 				}
 			});
-			if (points2 == null || points2.Count <= 0)
+			if (areaPoints == null || areaPoints.Count <= 0)
 			{
 				return;
 			}
@@ -578,7 +578,7 @@ public static partial class CardFunc {
 			switch (this._eventType)
 			{
 			case CardFunc.OpenPoint.EVENT_TYPE.TRAP:
-				using (List<GameMainDungeonPoint>.Enumerator enumerator = points2.GetEnumerator())
+				using (List<GameMainDungeonPoint>.Enumerator enumerator = areaPoints.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
@@ -593,7 +593,7 @@ public static partial class CardFunc {
 			case CardFunc.OpenPoint.EVENT_TYPE.ENEMY:
 			{
 				GameMainEnemy enemyCtrl = gameMainScene.unitCtrl.enemyCtrl;
-				points2.ForEach(delegate(GameMainDungeonPoint point)
+				areaPoints.ForEach(delegate(GameMainDungeonPoint point)
 				{
 					if (enemyCtrl.isExistsEnemy(point.data.data.pointId, true))
 					{
@@ -603,18 +603,18 @@ public static partial class CardFunc {
 				break;
 			}
 			case CardFunc.OpenPoint.EVENT_TYPE.TREASURE_BOX:
-				openPoints = this.checkPointEvent(points2, AbstractMasterDungeonEvent.EVENT_ID.TREASURE_BOX);
+				openPoints = this.checkPointEvent(areaPoints, AbstractMasterDungeonEvent.EVENT_ID.TREASURE_BOX);
 				break;
 			case CardFunc.OpenPoint.EVENT_TYPE.RANDOM:
-				openPoints = this.checkPointEvent(points2, AbstractMasterDungeonEvent.EVENT_ID.RANDOM);
+				openPoints = this.checkPointEvent(areaPoints, AbstractMasterDungeonEvent.EVENT_ID.RANDOM);
 				break;
 			case CardFunc.OpenPoint.EVENT_TYPE.SURVEY:
-				openPoints = this.checkPointEvent(points2, AbstractMasterDungeonEvent.EVENT_ID.SURVEY);
+				openPoints = this.checkPointEvent(areaPoints, AbstractMasterDungeonEvent.EVENT_ID.SURVEY);
 				break;
 			case CardFunc.OpenPoint.EVENT_TYPE.HERITAGE:
 			{
 				GameMainHeritage heritageCtrl = gameMainScene.heritageCtrl;
-				using (List<GameMainDungeonPoint>.Enumerator enumerator = points2.GetEnumerator())
+				using (List<GameMainDungeonPoint>.Enumerator enumerator = areaPoints.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
@@ -628,15 +628,15 @@ public static partial class CardFunc {
 				}
 			}
 			default:
-				openPoints = points2;
+				openPoints = areaPoints;
 				break;
 			}
-			points2 = openPoints;
-			if (points2.Count <= 0)
+			areaPoints = openPoints;
+			if (areaPoints.Count <= 0)
 			{
 				return;
 			}
-			points2.ForEach(delegate(GameMainDungeonPoint point)
+			areaPoints.ForEach(delegate(GameMainDungeonPoint point)
 			{
 				point.limitOpen(this._limitTime, true);
 			});
@@ -646,7 +646,7 @@ public static partial class CardFunc {
 				return;
 			}
 			NetworkApiDungeonLimitOpenPoint networkApiDungeonLimitOpenPoint = new NetworkApiDungeonLimitOpenPoint();
-			points2.ForEach(delegate(GameMainDungeonPoint p)
+			areaPoints.ForEach(delegate(GameMainDungeonPoint p)
 			{
 				networkApiDungeonLimitOpenPoint.pointIds.Add(p.data.data.pointId);
 			});
