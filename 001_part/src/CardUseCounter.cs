@@ -15,33 +15,33 @@ public class CardUseCounter : ILocalSaveData
 
 	public void serializeLocalSave(System.Collections.Generic.Dictionary<string, object> dstData)
 	{
-		System.Collections.Generic.Dictionary<string, object> dictionary = new System.Collections.Generic.Dictionary<string, object>();
-		System.Collections.Generic.Dictionary<string, uint>.Enumerator enumerator = this._useCountsByCardName.GetEnumerator();
-		while (enumerator.MoveNext())
+		System.Collections.Generic.Dictionary<string, object> byCardName = new System.Collections.Generic.Dictionary<string, object>();
+		System.Collections.Generic.Dictionary<string, uint>.Enumerator cardNameEnumerator = this._useCountsByCardName.GetEnumerator();
+		while (cardNameEnumerator.MoveNext())
 		{
-			System.Collections.Generic.KeyValuePair<string, uint> current = enumerator.Current;
-			dictionary.Add(current.Key, current.Value);
+			System.Collections.Generic.KeyValuePair<string, uint> cardNameCount = cardNameEnumerator.Current;
+			byCardName.Add(cardNameCount.Key, cardNameCount.Value);
 		}
-		dstData["useCountsByCardName"] = dictionary;
-		System.Collections.Generic.Dictionary<string, object> dictionary2 = new System.Collections.Generic.Dictionary<string, object>();
-		System.Collections.Generic.Dictionary<string, uint>.Enumerator enumerator2 = this._useCountsByFunc.GetEnumerator();
-		while (enumerator2.MoveNext())
+		dstData["useCountsByCardName"] = byCardName;
+		System.Collections.Generic.Dictionary<string, object> byFunc = new System.Collections.Generic.Dictionary<string, object>();
+		System.Collections.Generic.Dictionary<string, uint>.Enumerator funcEnumerator = this._useCountsByFunc.GetEnumerator();
+		while (funcEnumerator.MoveNext())
 		{
-			System.Collections.Generic.KeyValuePair<string, uint> current2 = enumerator2.Current;
-			dictionary2.Add(current2.Key, current2.Value);
+			System.Collections.Generic.KeyValuePair<string, uint> funcCount = funcEnumerator.Current;
+			byFunc.Add(funcCount.Key, funcCount.Value);
 		}
-		dstData["useCountsByFunc"] = dictionary2;
-		System.Collections.Generic.Dictionary<string, object> dictionary3 = new System.Collections.Generic.Dictionary<string, object>();
-		System.Collections.Generic.Dictionary<MasterCard.TYPE, uint>.Enumerator enumerator3 = this._useCountsByMasterType.GetEnumerator();
-		while (enumerator3.MoveNext())
+		dstData["useCountsByFunc"] = byFunc;
+		System.Collections.Generic.Dictionary<string, object> byMasterType = new System.Collections.Generic.Dictionary<string, object>();
+		System.Collections.Generic.Dictionary<MasterCard.TYPE, uint>.Enumerator masterTypeEnumerator = this._useCountsByMasterType.GetEnumerator();
+		while (masterTypeEnumerator.MoveNext())
 		{
-			System.Collections.Generic.KeyValuePair<MasterCard.TYPE, uint> current3 = enumerator3.Current;
+			System.Collections.Generic.KeyValuePair<MasterCard.TYPE, uint> masterTypeCount = masterTypeEnumerator.Current;
 			// Type keys are written as the enum's integer value in decimal text, because the save
 			// dictionary uses string keys. Deserialize parses them back with the same rule.
-			int key = (int)current3.Key;
-			dictionary3.Add(key.ToString(), current3.Value);
+			int key = (int)masterTypeCount.Key;
+			byMasterType.Add(key.ToString(), masterTypeCount.Value);
 		}
-		dstData["useCountsByMasterType"] = dictionary3;
+		dstData["useCountsByMasterType"] = byMasterType;
 	}
 
 	public void deserializeLocalSave(System.Collections.Generic.Dictionary<string, object> srcData)
