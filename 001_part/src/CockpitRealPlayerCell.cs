@@ -224,15 +224,15 @@ public class CockpitRealPlayerCell : AbstractScrollObject<CockpitRealPlayerCell.
 				gameObject = null;
 				break;
 			}
-			GameObject gameObject2 = UnityEngine.Object.Instantiate(gameObject) as GameObject;
-			Sys.assert(gameObject2 != null, "Cant create the game object.");
-			gameObject2.transform.SetParent(this._iconParent.transform, false);
-			CockpitIconRequestCell component = gameObject2.GetComponent<CockpitIconRequestCell>();
+			GameObject iconObj = UnityEngine.Object.Instantiate(gameObject) as GameObject;
+			Sys.assert(iconObj != null, "Cant create the game object.");
+			iconObj.transform.SetParent(this._iconParent.transform, false);
+			CockpitIconRequestCell component = iconObj.GetComponent<CockpitIconRequestCell>();
 			CockpitIconRequestCell.IconData data = new CockpitIconRequestCell.IconData(dispRequest, true);
 			Sys.assert(component != null, string.Concat(new object[]
 			{
 				"Please add CockpitIconRequestCell component in GameObject. : ",
-				gameObject2.name,
+				iconObj.name,
 				"\nRequest:",
 				dispRequest
 			}));
@@ -254,12 +254,12 @@ public class CockpitRealPlayerCell : AbstractScrollObject<CockpitRealPlayerCell.
 					bool flag = false;
 					List<AbstractUnit.CONDITION> debuffWithCategory = AbstractUnit.getDebuffWithCategory(current, AbstractUnit.UNIT_TYPE.CHARACTER);
 					int num = 0;
-					using (List<AbstractUnit.CONDITION>.Enumerator enumerator2 = debuffWithCategory.GetEnumerator())
+					using (List<AbstractUnit.CONDITION>.Enumerator conditionEnumerator = debuffWithCategory.GetEnumerator())
 					{
-						while (enumerator2.MoveNext())
+						while (conditionEnumerator.MoveNext())
 						{
-							AbstractUnit.CONDITION current2 = enumerator2.Current;
-							if (character.isCondition(current2))
+							AbstractUnit.CONDITION condition = conditionEnumerator.Current;
+							if (character.isCondition(condition))
 							{
 								flag = true;
 								num++;
@@ -268,15 +268,15 @@ public class CockpitRealPlayerCell : AbstractScrollObject<CockpitRealPlayerCell.
 					}
 					if (flag)
 					{
-						GameObject gameObject3 = UnityEngine.Object.Instantiate(this._conditionIconPrefab) as GameObject;
-						Sys.assert(gameObject3 != null, "Cant create the game object.");
-						gameObject3.transform.SetParent(this._iconParent.transform, false);
-						gameObject3.SetLayerRecursively((int)CameraManager.LAYER.FAR_2D);
-						ConditionDialogMidCatIcon component2 = gameObject3.GetComponent<ConditionDialogMidCatIcon>();
-						Sys.assert(component2 != null, "Please add ConditionDialogMidCatIcon component in GameObject. : " + gameObject3.name);
-						component2.init(current, num);
-						component2.setIconSize(this._iconSize);
-						component2.clearName();
+						GameObject iconObj = UnityEngine.Object.Instantiate(this._conditionIconPrefab) as GameObject;
+						Sys.assert(iconObj != null, "Cant create the game object.");
+						iconObj.transform.SetParent(this._iconParent.transform, false);
+						iconObj.SetLayerRecursively((int)CameraManager.LAYER.FAR_2D);
+						ConditionDialogMidCatIcon icon = iconObj.GetComponent<ConditionDialogMidCatIcon>();
+						Sys.assert(icon != null, "Please add ConditionDialogMidCatIcon component in GameObject. : " + iconObj.name);
+						icon.init(current, num);
+						icon.setIconSize(this._iconSize);
+						icon.clearName();
 					}
 				}
 			}
@@ -286,15 +286,15 @@ public class CockpitRealPlayerCell : AbstractScrollObject<CockpitRealPlayerCell.
 		int toleranceCount = character.getTmpDebuffAttrTolerance().Count;
 		if (toleranceCount > 0)
 		{
-			GameObject gameObject4 = UnityEngine.Object.Instantiate(this._conditionIconPrefab) as GameObject;
-			Sys.assert(gameObject4 != null, "Cant create the game object.");
-			gameObject4.transform.SetParent(this._iconParent.transform, false);
-			gameObject4.SetLayerRecursively((int)CameraManager.LAYER.FAR_2D);
-			ConditionDialogMidCatIcon component3 = gameObject4.GetComponent<ConditionDialogMidCatIcon>();
-			Sys.assert(component3 != null, "Please add ConditionDialogMidCatIcon component in GameObject. : " + gameObject4.name);
-			component3.init(BattleAttr.TOLERANCE.WEAKNESS, toleranceCount);
-			component3.setIconSize(this._iconSize);
-			component3.clearName();
+			GameObject iconObj = UnityEngine.Object.Instantiate(this._conditionIconPrefab) as GameObject;
+			Sys.assert(iconObj != null, "Cant create the game object.");
+			iconObj.transform.SetParent(this._iconParent.transform, false);
+			iconObj.SetLayerRecursively((int)CameraManager.LAYER.FAR_2D);
+			ConditionDialogMidCatIcon icon = iconObj.GetComponent<ConditionDialogMidCatIcon>();
+			Sys.assert(icon != null, "Please add ConditionDialogMidCatIcon component in GameObject. : " + iconObj.name);
+			icon.init(BattleAttr.TOLERANCE.WEAKNESS, toleranceCount);
+			icon.setIconSize(this._iconSize);
+			icon.clearName();
 		}
 		// Reposition runs after every child is added, so the grid lays out the final set once.
 		this._iconParent.Reposition();
