@@ -187,22 +187,22 @@ public class RankingResultDialog : AbstractDialog<RankingResultDialogParam>
 		// shown as not ranked in.
 		for (int j = 0; j < masterRanking.getAllSortedDispId().Count; j++)
 		{
-			MasterRanking masterRanking2 = masterRanking.getAllSortedDispId()[j];
-			uint num = 0u;
-			uint num2 = 0u;
-			if (playerCharacter.isExistFixedRanking(masterRanking2.rankingId))
+			MasterRanking ranking = masterRanking.getAllSortedDispId()[j];
+			uint point = 0u;
+			uint displayRank = 0u;
+			if (playerCharacter.isExistFixedRanking(ranking.rankingId))
 			{
-				AbstractCharacter.MyRanking fixedRanking = playerCharacter.getFixedRanking(masterRanking2.rankingId);
-				num = fixedRanking.point;
-				num2 = fixedRanking.displayRank;
+				AbstractCharacter.MyRanking fixedRanking = playerCharacter.getFixedRanking(ranking.rankingId);
+				point = fixedRanking.point;
+				displayRank = fixedRanking.displayRank;
 			}
-			RankingResultDetailCell.Data data = new RankingResultDetailCell.Data(masterRanking2, num, getDispRank(num2), RankingGrade.getByRank(lastSeason, num2));
-			_emblemScrollview.addData(new RankingResultEmblemCell.Data(masterRanking2, (getDispRank(num2) ?? "") + masterLocale.get(LocaleDef.RANKING.NUMBER_CHAR).msg), _emblemCellOffset);
+			RankingResultDetailCell.Data data = new RankingResultDetailCell.Data(ranking, point, getDispRank(displayRank), RankingGrade.getByRank(lastSeason, displayRank));
+			_emblemScrollview.addData(new RankingResultEmblemCell.Data(ranking, (getDispRank(displayRank) ?? "") + masterLocale.get(LocaleDef.RANKING.NUMBER_CHAR).msg), _emblemCellOffset);
 			_detailScrollview.addData(data, _detailCellOffset);
-			string key = getKey(playerCharacter, masterRanking2);
+			string key = getKey(playerCharacter, ranking);
 			// The avatar shown depends on the rank reached in this ranking, so each row has its
 			// own icon keyed by character code and ranking id.
-			AbstractCharacter.Avatar avatar = MasterAvatarDriver.createAvatarByRank(playerCharacter.avatar, lastSeason, masterRanking2.rankingId, num2);
+			AbstractCharacter.Avatar avatar = MasterAvatarDriver.createAvatarByRank(playerCharacter.avatar, lastSeason, ranking.rankingId, displayRank);
 			_iconPool.create(key, avatar, delegate(Texture tex)
 			{
 				// The icon loads asynchronously; the row data is updated in place and the list
