@@ -443,17 +443,17 @@ public class WorldMapUI : AbstractUIRoot
 		{
 			return true;
 		}
-		int num = this._magnifySteps.Length;
-		for (int i = 0; i < num; i++)
+		int stepCount = this._magnifySteps.Length;
+		for (int i = 0; i < stepCount; i++)
 		{
-			float num2 = this._magnifySteps[i];
-			if (num2 > this._worldScale)
+			float step = this._magnifySteps[i];
+			if (step > this._worldScale)
 			{
-				this.scaleWorld(num2);
+				this.scaleWorld(step);
 				return true;
 			}
 		}
-		if (0 < num)
+		if (0 < stepCount)
 		{
 			this.scaleWorld(this._magnifySteps[0]);
 		}
