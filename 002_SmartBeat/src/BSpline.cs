@@ -36,30 +36,30 @@ public abstract class AbstractBSpline {
 		if ( this._points == null ) {
 			return Vector4.zero;
 		}
-		int num = this._points.Length;
-		if ( num <= 0 ) {
+		int pointCount = this._points.Length;
+		if ( pointCount <= 0 ) {
 			return Vector4.zero;
 		}
 		// Out-of-range t is clamped to the first or last control point.
-		if ( num == 1 || t <= 0f ) {
+		if ( pointCount == 1 || t <= 0f ) {
 			return this._points[ 0 ];
 		}
 		if ( 1f <= t ) {
-			return this._points[ num - 1 ];
+			return this._points[ pointCount - 1 ];
 		}
 		
 		Vector4 v = Vector4.zero;
 		// Example: 4 points of dimension 2 give range 3 and 10 knots, so t is scaled to 0..6.
 		t *= this._knots.Length - this._range - 1;
 		
-		int num2 = Mathf.FloorToInt( t );
-		int num3 = num2 - this._hRange;
-		int num4 = num2 + this._hRange;
+		int center = Mathf.FloorToInt( t );
+		int first = center - this._hRange;
+		int last = center + this._hRange;
 		// Sums the weighted control points within hRange on either side of the floor of t.
-		for ( int i = num3; i <= num4; i++ ) {
-			float num5 = this.coefficent( t - i );
+		for ( int i = first; i <= last; i++ ) {
+			float weight = this.coefficent( t - i );
 			// Because knot indices are clamped, neighbours off either end reuse the end point.
-			v += this._points[ this._knots[ i + this._hRange ] ] * num5;
+			v += this._points[ this._knots[ i + this._hRange ] ] * weight;
 		}
 		return v;
 	}
@@ -69,26 +69,26 @@ public abstract class AbstractBSpline {
 	/// </summary>
 	public void setPoints( params Vector4[] controlPoints ) {
 		this._points = controlPoints;
-		int num = controlPoints.Length;
+		int pointCount = controlPoints.Length;
 		this._range = this.dimension + 1;
 		// Example: 4 points of dimension 2 give knots 0,0,0,0,1,2,3,3,3,3.
-		int num2 = this._range * 2 + num;
-		this._knots = new int[ num2 ];
-		int num3 = 0;
-		while ( num3 < this._range ) {
-			this._knots[ num3 ] = 0;
-			num3++;
+		int knotCount = this._range * 2 + pointCount;
+		this._knots = new int[ knotCount ];
+		int knotIndex = 0;
+		while ( knotIndex < this._range ) {
+			this._knots[ knotIndex ] = 0;
+			knotIndex++;
 		}
-		int num4 = 0;
-		while ( num3 < this._range + num ) {
-			this._knots[ num3 ] = num4;
-			num3++;
-			num4++;
+		int pointIndex = 0;
+		while ( knotIndex < this._range + pointCount ) {
+			this._knots[ knotIndex ] = pointIndex;
+			knotIndex++;
+			pointIndex++;
 		}
-		num4--;
-		while ( num3 < num2 ) {
-			this._knots[ num3 ] = num4;
-			num3++;
+		pointIndex--;
+		while ( knotIndex < knotCount ) {
+			this._knots[ knotIndex ] = pointIndex;
+			knotIndex++;
 		}
 		// Example: range 3 gives hRange 2, a window of five neighbours.
 		this._hRange = Mathf.CeilToInt( ( float )this._range * 0.5f );
