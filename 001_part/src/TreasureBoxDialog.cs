@@ -171,19 +171,19 @@ public class TreasureBoxDialog : AbstractDialog<TreasureBoxDialogParam>
 		_treasureCells = new TreasureCell[treasures.Length];
 		// Button tags count only the affordable treasures, 1, 2, 3, so a treasure whose luck is
 		// too high gets no tag and does not use a number.
-		int num2 = 1;
-		foreach (Treasure item2 in list)
+		int tagNumber = 1;
+		foreach (Treasure treasure in list)
 		{
 			GameObject gameObject = UnityEngine.Object.Instantiate(_cellPrefab.gameObject) as GameObject;
 			gameObject.transform.SetParentKeepingLocalWithoutLayer(_grid.transform);
 			gameObject.transform.localScale = Vector3.one;
 			_treasureCells[num] = gameObject.GetComponent<TreasureCell>();
 			_treasureCells[num].init(clickProcess, onClickItemProcess, array[num], addDialogTask);
-			_treasureCells[num].setTreasure(item2);
+			_treasureCells[num].setTreasure(treasure);
 			if (currentPlayerCharacter.luck >= _treasureCells[num].treasure.needLuck)
 			{
-				_treasureCells[num].setButtonTag(num2.ToString());
-				num2++;
+				_treasureCells[num].setButtonTag(tagNumber.ToString());
+				tagNumber++;
 			}
 			num++;
 		}
@@ -368,7 +368,7 @@ public class TreasureBoxDialog : AbstractDialog<TreasureBoxDialogParam>
 			if (itemsCurrentCharacterByEffectType.Count > 0)
 			{
 				ItemHealLuckIgnoreLimit itemHealLuckIgnoreLimit = null;
-				int num2 = 0;
+				int bestHealValue = 0;
 				foreach (AbstractItem value in itemsCurrentCharacterByEffectType.Values)
 				{
 					MasterItem m = value.m;
@@ -376,16 +376,16 @@ public class TreasureBoxDialog : AbstractDialog<TreasureBoxDialogParam>
 					{
 						continue;
 					}
-					ItemHealLuckIgnoreLimit itemHealLuckIgnoreLimit2 = value as ItemHealLuckIgnoreLimit;
-					if (itemHealLuckIgnoreLimit2 == null)
+					ItemHealLuckIgnoreLimit luckItem = value as ItemHealLuckIgnoreLimit;
+					if (luckItem == null)
 					{
 						continue;
 					}
-					int healValue2 = m.healValue;
-					if (healValue2 >= num2)
+					int itemHealValue = m.healValue;
+					if (itemHealValue >= bestHealValue)
 					{
-						num2 = healValue2;
-						itemHealLuckIgnoreLimit = itemHealLuckIgnoreLimit2;
+						bestHealValue = itemHealValue;
+						itemHealLuckIgnoreLimit = luckItem;
 					}
 				}
 				// Items of the right effect type that are not ItemHealLuckIgnoreLimit are ignored,
