@@ -182,8 +182,8 @@ public class PublicViewingScene : GameMainScene {
 				return FSMSystem.ACTION.NONE;
 			}
 		}
-		foreach (IGameMainController current2 in base._controllers) {
-			current2.onLoaded();
+		foreach (IGameMainController controller in base._controllers) {
+			controller.onLoaded();
 		}
 		SingletonBaseWithGameObject<SectionManager>.getInstance().openSection();
 		fsm.next();
@@ -229,14 +229,14 @@ public class PublicViewingScene : GameMainScene {
 		// The reward notice is shown only if votes exist, at least one finish dialog was queued
 		// above, and it has not been seen yet. lookedReward is set only when the dialog closes.
 		if (characterDungeon.getQuestionVotes().Count > 0 && num > 0 && !chara.heroDungeonEntry.lookedReward) {
-			CommonDialogSingleButtonParam commonDialogSingleButtonParam2 = new CommonDialogSingleButtonParam();
-			commonDialogSingleButtonParam2.titleLabel = masterLocale.get(LocaleDef.HERO.line_34).msg;
-			commonDialogSingleButtonParam2.contentLabel = masterLocale.get(LocaleDef.HERO.line_35).msg;
-			commonDialogSingleButtonParam2.button.label = masterLocale.get(LocaleDef.COMMON.line_11).msg;
-			commonDialogSingleButtonParam2.onEnd = delegate {
+			CommonDialogSingleButtonParam rewardDialogParam = new CommonDialogSingleButtonParam();
+			rewardDialogParam.titleLabel = masterLocale.get(LocaleDef.HERO.line_34).msg;
+			rewardDialogParam.contentLabel = masterLocale.get(LocaleDef.HERO.line_35).msg;
+			rewardDialogParam.button.label = masterLocale.get(LocaleDef.COMMON.line_11).msg;
+			rewardDialogParam.onEnd = delegate {
 				chara.heroDungeonEntry.lookedReward = true;
 			};
-			tasks.Add(new GameMainWaitDialogTask(commonDialogSingleButtonParam2, null, true, false));
+			tasks.Add(new GameMainWaitDialogTask(rewardDialogParam, null, true, false));
 		}
 		this._gameTaskQ.add(tasks);
 	}
@@ -391,7 +391,7 @@ public class PublicViewingScene : GameMainScene {
 		this.entryAllState(fsm);
 	}
 	private bool addLiveTasks(TaskSystem.Tasks tasks, int num = 2147483647) {
-		int num2 = 0;
+		int shownCount = 0;
 		System.Collections.Generic.List<PublicViewingScene.LIVE_EVENT> list = new System.Collections.Generic.List<PublicViewingScene.LIVE_EVENT>();
 		// Events are taken in enum order, so OPEN_KEY outranks ELIMINATE, and so on down the list.
 		// With LIVE_DISP_NUM of 1, only the earliest pending event type is shown each round. NONE
@@ -402,8 +402,8 @@ public class PublicViewingScene : GameMainScene {
 				this.addLiveMessageTasks(tasks, liveEvent, this._liveEvents[liveEvent]);
 				tasks.Add(new WaitTimeTask(0.2f, null));
 				list.Add(liveEvent);
-				num2++;
-				if (num2 >= num) {
+				shownCount++;
+				if (shownCount >= num) {
 					break;
 				}
 			}
