@@ -33,7 +33,7 @@ public static partial class LocaleDef
 		ACCE_ONOFF,
 		SEASON,
 		DEFAULT_CLASS,
-		// Texts the callers use, with ids of their own from 1388 on (rows in LocaleDef.2.cs).
+		// Texts the callers use, with ids of their own from 1388 on (rows in LocaleDef_Table.cs).
 		AVATAR_91210 = 1392,
 		AVATAR_91211 = 1393,
 	}
@@ -81,7 +81,7 @@ public static partial class LocaleDef
 		COOP_TARGET_ALL,
 		COOP_TARGET_DESIGNATION,
 		COOP_TARGET_MULTIPLE,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		Name_Num0 = 1409,
 		CARD_MESSAGE_000165 = 1410,
 		BURST_CHARGE_VALUE = 1411,
@@ -252,7 +252,7 @@ public static partial class LocaleDef
 		AVATAR_SKILL,
 		RECOMMEND_DECK_EDIT_TITLE,
 		RECOMMEND_DECK_EDIT_CONTENT,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		CAUTION_STARTER_DECK_NOHAVE = 1420,
 		CONTENT_STARTER_DECK_NOHAVE_CHARASEL = 1421,
 		_624 = COLOR_HAIR,
@@ -458,7 +458,7 @@ public static partial class LocaleDef
 		SAVE,
 		SELECT_EMPTY_CHARACTER_SLOT_TITLE,
 		SELECT_EMPTY_CHARACTER_SLOT_CONTENT,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		CARD_UNUSABLE = 1422,
 		RUNION_EX_TOP_FIGHTERS = 1423,
 		RUNION_EX_TOP_RIVALS = 1424,
@@ -674,7 +674,7 @@ public static partial class LocaleDef
 		NOTES_TITLE,
 		NOTES_CONTENT_NOT_ACHIEVED,
 		NOTES_CONTENT_ACHIVED,
-		// Texts the callers use, with ids of their own from 1388 on (rows in LocaleDef.2.cs).
+		// Texts the callers use, with ids of their own from 1388 on (rows in LocaleDef_Table.cs).
 		MODAL_INVITE_TEXT_1_2 = 1388,
 		MODAL_INVITE_COMPLETE_TEXT_1_2 = 1389,
 		MODAL_INVITE_TEXT_7_1 = 1390,
@@ -741,7 +741,7 @@ public static partial class LocaleDef
 		RISK_DESC,
 		COUNTER_SKILL_NAME,
 		RPCLIST_ATTACK_STRING,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		RISK_MAXTEXT = 1394,
 		RISK_NAME = 1395,
 		BURST_ADVANCE = 1396,

@@ -392,7 +392,7 @@ public static partial class LocaleDef {
         /// This is the last number of the range, and it has no description rows of its own.
         /// </summary>
         INFINITY=1138,
-        // Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+        // Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
         TAIL=1534,
         CONDITION_NOTIFY_TITLE=1535,
         execution_paralysis_description=1536,
@@ -924,7 +924,7 @@ public static partial class LocaleDef {
         DECK_NAME_SAVE_MSG=343,
         DECK_INIT_COMPLETE_TITLE=344,
         DECK_INIT_COMPLETE_MSG=345,
-        // Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+        // Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
         COPY_MESSAGE_TITLE=1537,
         SAVE_COMPLETE_TITLE=1538,
         NAME_HELP_MESSAGE=DECK_NAME_INPUT_MSG,

@@ -863,7 +863,7 @@ public static partial class LocaleDef
 		/// ダンジョン脱出作戦不可能文言
 		/// </summary>
 		MOVE_ROUTE_EXIST_FEAR,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		DUNGEON_CARD_USE_FAILED = 1539,
 		DUNGEON_CARD_USE_FAILED_DESC_1 = 1540,
 		DUNGEON_TURN_END_CONTEXT_2 = 1541,
@@ -1109,7 +1109,7 @@ public static partial class LocaleDef
 		/// nothing can be appended here without overlapping that enum.
 		/// </summary>
 		TYPE_8_REMAINING,
-		// Texts the callers use, with ids of their own from 1388 on (rows in LocaleDef.2.cs).
+		// Texts the callers use, with ids of their own from 1388 on (rows in LocaleDef_Table.cs).
 		UNLOCK = 1572,
 
 	}
@@ -1352,7 +1352,7 @@ public static partial class LocaleDef
 		/// 到着フロアターン数を表示
 		/// </summary>
 		MISSION_LIST_CONDITION_VALUE_TURN,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		encounter_successcondition_text = 1573,
 		advice_first = 1574,
 		msg_reward_title = 1575,
@@ -1462,7 +1462,7 @@ public static partial class LocaleDef
 		EXECUTE_CONFIRM_TITLE,
 
 		EXECUTE_CONFIRM_MESSAGE,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		USE_CLAENDULA_CONFIRM = 1577,
 		USE_CLAENDULA_EXEC = 1578,
 		FESTIVAL_MENU_BANNER_ALT1 = 1579,
@@ -1578,7 +1578,7 @@ public static partial class LocaleDef
 		/// Value 774, the last GIFT key.
 		/// </summary>
 		UNRECEIVED_CARD_MSG,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		GIFT_PAYMENT_SEASON = 1584,
 		GIFT_TITLE_WIN = 1585,
 		GIFT_ITEM = DEFAULT,
@@ -1681,7 +1681,7 @@ public static partial class LocaleDef
 		CLEAR_DIALOG_REWARD_TITLE,
 
 		CLEAR_DIALOG_REWARD_MSG,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		HERO_QUESTIONNAIRE_NUMBER = 1586,
 		HERO_EVENT_ERR23 = 1587,
 		line_26 = 1588,
@@ -1835,7 +1835,7 @@ public static partial class LocaleDef
 		/// Value 1205. HELP.HEADER is 1212, leaving 1206 to 1211 unused by these enums.
 		/// </summary>
 		NOT_ENOUGH_OPEN_SHOP = 1205,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		ITEM_RETRY_CONFIRM = 1596,
 		COLLECT_NO_ITEM = 1597,
 		ITEM_DETAIL_PURCHASE_RESTRICTED = 1598,
@@ -1930,7 +1930,7 @@ public static partial class LocaleDef
 		TO_NORMAL_NOTICE,
 
 		COMMENT,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		EXTRA_NOTICE_SUBTITLE = 1599,
 		EXTRA_NOTICE_DETERMINATION = 1600,
 		CHANGE_NOTICE_BUTTON_NORMAL = TO_NORMAL_NOTICE,
@@ -2080,7 +2080,7 @@ public static partial class LocaleDef
 		/// ランカーズ→ガチャ
 		/// </summary>
 		GACHA = 379,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		UNION_START_TOP = 1601,
 		UNION_START_UNDER = 1602,
 		Language_0345 = 1603,
@@ -2183,7 +2183,7 @@ public static partial class LocaleDef
 		/// Value 686, the last RANKING key.
 		/// </summary>
 		GRADE_7_SHORT,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		UI_MY_RANK = 1604,
 		ID_7_HUNGRY = 1605,
 		RESULT_TITLE = 1606,
@@ -2249,7 +2249,7 @@ public static partial class LocaleDef
 		/// DUNGEON.REPLY_CHARGE_SEARCHING.
 		/// </summary>
 		NO_CANDIDATE,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		POINT_UP_NAME_2 = 1611,
 		M0380 = GET_MASTER_MEDAL_CONFIRM_TITLE,
 		M0381 = GET_MASTER_MEDAL_CONFIRM_CONTENT,
@@ -2384,7 +2384,7 @@ public static partial class LocaleDef
 		BILLING_SHOP_DISABLE_TITLE = 1253,
 
 		BILLING_SHOP_DISABLE_MSG = 1254,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		PURCHASE_NOT_ALLOWED = 1612,
 		PURCHASE_ERROR = 1613,
 		PURCHASE_SUCCESS = BUY_SUCCEED_MSG,
@@ -2430,7 +2430,7 @@ public static partial class LocaleDef
 		PERCENT,
 
 		MUL,
-		// Texts the callers use, with ids of their own from 1388 on (rows in LocaleDef.2.cs).
+		// Texts the callers use, with ids of their own from 1388 on (rows in LocaleDef_Table.cs).
 		DAT = 1615,
 		USED_NUM_MSG = 1616,
 	}
@@ -2473,7 +2473,7 @@ public static partial class LocaleDef
 		/// Value 261.
 		/// </summary>
 		BILLING_ALERT_CONTINUE,
-		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+		// Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
 		TITLE_BILLING_UNAVAILABLE = 1617,
 		DIALOG_BILLING_UNAVAILABLE = 1618,
 		TITLE_600 = 1619,

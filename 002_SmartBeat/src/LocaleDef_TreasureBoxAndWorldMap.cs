@@ -470,7 +470,7 @@ public static partial class LocaleDef
         /// 装備カードを所持可能数以上所持できません
         /// </summary>
         POS_CARD_OVER_WARNING = 322,
-        // Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef.2.cs).
+        // Names the callers use: aliases of the texts above, then texts of their own (ids from 1388 on, rows in LocaleDef_Table.cs).
         TXT_HOLD_MASTER_MEDAL_INFO = 1625,
         RE_CHALLENGE_CONFIRM_TITLE = 1626,
         GIFT_BUTTON = 1627,

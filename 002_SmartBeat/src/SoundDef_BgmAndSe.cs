@@ -40,7 +40,7 @@ public static partial class SoundDef {
         TITLE_VO = 824,
         DUNGEON_ESCAPE = 825,
         DUNGEON_TENSION = 826,
-        // Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef.2.cs).
+        // Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef_Table.cs).
         RANKERS_UNION_1 = 1371,
         COLISSEUM_BINDER_SCENE = 1372,
         SPECIAL2 = 1373,
@@ -635,7 +635,7 @@ public static partial class SoundDef {
         SPARE_13 = 550,
         SPARE_14 = 551,
         SPARE_15 = 552,
-        // Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef.2.cs).
+        // Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef_Table.cs).
         HIT_MISS = 1378,
         HIT_NORMAL = 1379,
         HIT_HARD = 1380,
@@ -734,7 +734,7 @@ public static partial class SoundDef {
         SPARE_03 = 59,
         SPARE_04 = 60,
         SPARE_05 = 61,
-        // Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef.2.cs).
+        // Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef_Table.cs).
         BACK = 1384,
         STORY_MESSAGE_WINDOW = 1385,
         TOUCH_SWITCH_COMPLETE = 1386,
@@ -961,7 +961,7 @@ public static partial class SoundDef {
         SPARE_03 = 131,
         SPARE_04 = 132,
         SPARE_05 = 133,
-        // Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef.2.cs).
+        // Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef_Table.cs).
         SELECT = 1457,
         DUNGEON_EVENT_TO_POSITIVE = 1458,
         DUNGEON_EVENT_TO_NEGATIVE = 1459,

@@ -105,7 +105,7 @@ public static partial class SoundDef
 		SPARE_08,						//予備
 		SPARE_09,						//予備
 		SPARE_10,						//予備
-		// Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef.2.cs).
+		// Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef_Table.cs).
 		E149 = TORCHES,
 		DUNGEON_PLAYER_152 = WARP_START,
 		DUNGEON_PLAYER_153 = WARP_END,
@@ -203,7 +203,7 @@ public static partial class SoundDef
 		SPARE_03,								//予備
 		SPARE_04,								//予備
 		SPARE_05,								//予備
-		// Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef.2.cs).
+		// Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef_Table.cs).
 		BUFF = 1487,
 		ENEMY_HIT = 1488,
 		NONE = -1,	// no row, so it names no sound and plays nothing
@@ -227,7 +227,7 @@ public static partial class SoundDef
 		SPARE_03,							//予備
 		SPARE_04,							//予備
 		SPARE_05,							//予備
-		// Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef.2.cs).
+		// Names the callers use: aliases of the sounds above, then sounds of their own (ids from 1371 on, rows in SoundDef_Table.cs).
 		CLICK_BACKGROUND = 1489,
 		JUMP_TO_UNIONBASE = 1490,
 		WMAP_DUMMY_BOW = 1491,
