@@ -67,7 +67,7 @@ public class AvatarCharaController : MonoBehaviour {
                         charaAvatar.root.transform.parent = _avatarParent.transform;
                         // Layer 13 is what the model camera draws, and the model stays hidden
                         // until the polling delegate turns it on.
-                        charaAvatar.avatar.SetLayerRecursively(13);
+                        charaAvatar.avatar.SetLayerRecursively(Layer.ALL_3D);
                         charaAvatar.root.SetActive(false);
                         onLoaded = true;
                     } else {

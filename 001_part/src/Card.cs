@@ -278,7 +278,7 @@ public abstract class Card : AbstractData, IServerSaveData {
             return getRandRef(v);
         case MasterCard.FIX_PREFIX:
             // A six-character f-word is taken as a colour code and never resolved.
-            if (v.Length == 6) { // fffff は色指定
+            if (v.Length == COLOR_LENGTH) { // fffff は色指定
                 return v;
             }
             return getFixRef(v);

@@ -650,7 +650,7 @@ public class CharacterModel : AbstractCharacterModel
 		}
 
 		// The avatar, gun and shadow are all put on layer 13.
-		_root.SetLayerRecursively(13);
+		_root.SetLayerRecursively(Layer.ALL_3D);
 	}
 
 	void openAvatarEye()
@@ -713,7 +713,7 @@ public class CharacterModel : AbstractCharacterModel
 		// The instance keeps the prefab's name.
 		go.name = prefab.name;
 		Sys.assert(go != null, "Object.Instantiate failed.");
-		go.SetLayerRecursively(13);
+		go.SetLayerRecursively(Layer.ALL_3D);
 		r.root = go;
 	}
 	void destroyGun(Res r)
@@ -729,7 +729,7 @@ public class CharacterModel : AbstractCharacterModel
 		Sys.assert(prefab != null, "prefab is null.");
 		GameObject go = Object.Instantiate(prefab) as GameObject;
 		Sys.assert(go != null, "Object.Instantiate failed.");
-		go.SetLayerRecursively(13);
+		go.SetLayerRecursively(Layer.ALL_3D);
 		r.root = go;
 	}
 	void destroyShadow(Res r)

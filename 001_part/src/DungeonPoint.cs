@@ -264,7 +264,7 @@ public class DungeonPoint : AbstractData
 	/// <summary>
 	/// Starts with CONNECTION_MAX slots; addConnection grows it when these are full.
 	/// </summary>
-	private Connection[] _connections = new Connection[4];
+	private Connection[] _connections = new Connection[CONNECTION_MAX];
 	private int _connectionCount = 0;
 
 	public int connectionCount{ get{ return _connectionCount; } }

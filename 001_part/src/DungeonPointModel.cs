@@ -567,7 +567,7 @@ public class DungeonPointModel
             Sys.assert(newObj != null, "Object.Instantiate failed. name : " + originObj.name);
             newObj.transform.SetParent(parent, false);
             // Puts the whole instance, children included, on layer 13.
-            newObj.SetLayerRecursively(13);
+            newObj.SetLayerRecursively(GameDefine.LAYER_INGAME_FIELD);
             _obj = newObj;
 
             // Renderers are cached once here, so objects added under the instance later are not in

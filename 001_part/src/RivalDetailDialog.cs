@@ -285,7 +285,7 @@ public class RivalDetailDialog : AbstractDialog<RivalDetailDialogParam>
                 }
                 model.root.transform.parent = transform;
                 // Layer 24 is assumed to be what the class-detail camera renders.
-                model.root.SetLayerRecursively(24);
+                model.root.SetLayerRecursively((int)CameraManager.LAYER.OVERLAY_3D);
                 _avatar = model;
                 isEndCreateRivalAvatar = true;
             },
@@ -335,7 +335,7 @@ public class RivalDetailDialog : AbstractDialog<RivalDetailDialogParam>
     protected override void preStartAnim()
     {
         // The overlay is moved to layer 25 before the opening animation starts.
-        _overlayNear2d.SetLayerRecursively(25);
+        _overlayNear2d.SetLayerRecursively((int)CameraManager.LAYER.OVERLAY_NEAR_2D);
         base.preStartAnim();
     }
 
