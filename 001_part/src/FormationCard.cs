@@ -203,8 +203,8 @@ public class FormationCard : Card {
 
             // 仲間キャラのバトルカード
             Dictionary<uint, Dictionary<MasterClass.GRADE, BattleCard>> iDictionary = new Dictionary<uint, Dictionary<MasterClass.GRADE, BattleCard>>();
-            foreach (AbstractCharacter membars in membersList) {
-                MasterClass masterClass = membars.avatar.classInfo;
+            foreach (AbstractCharacter member in membersList) {
+                MasterClass masterClass = member.avatar.classInfo;
                 uint classType = masterClass.type;
                 MasterClass.GRADE grade = masterClass.grade;
 
@@ -231,13 +231,13 @@ public class FormationCard : Card {
             while (true) {
                 int? duplicationIndex = null;
                 for (; memberIndex < membersList.Count; memberIndex++) {
-                    AbstractCharacter membars1 = membersList[memberIndex];
+                    AbstractCharacter member1 = membersList[memberIndex];
                     for (int j = 0; j < membersList.Count; j++) {
                         if (memberIndex == j) {
                             continue;
                         }
-                        AbstractCharacter membars2 = membersList[j];
-                        if (!membars1.characterCode.Equals(membars2.characterCode)) {
+                        AbstractCharacter member2 = membersList[j];
+                        if (!member1.characterCode.Equals(member2.characterCode)) {
                             continue;
                         }
                         duplicationIndex = j;

@@ -408,14 +408,14 @@ public class LoadingGameMainScene : GameSceneRoot
             }
         }
 
-        SectionManager wsm = SectionManager.getInstance () as SectionManager;
-        if (wsm == null)
+        SectionManager sectionMgr = SectionManager.getInstance () as SectionManager;
+        if (sectionMgr == null)
         {
             return FSM.STAY;
         }
 
         // カメラがロード完了するまで少し時間がかかるので、それをまってから遷移する。
-        if (wsm.isExecuting)
+        if (sectionMgr.isExecuting)
         {
             return FSM.STAY;
         }
