@@ -246,11 +246,11 @@ public class CardSelect : AbstractCardSelect
 			}
 			// Targets are limited to points that are also enabled, so getEnablePointIds must run
 			// first.
-			foreach (uint item2 in getIdsWithAndOrCondition(dictionary))
+			foreach (uint pointId in getIdsWithAndOrCondition(dictionary))
 			{
-				if (_enablePointIds.Contains(item2))
+				if (_enablePointIds.Contains(pointId))
 				{
-					list.Add(item2);
+					list.Add(pointId);
 				}
 			}
 			// If no target survives, every enabled point is highlighted instead of none.
@@ -341,17 +341,17 @@ public class CardSelect : AbstractCardSelect
 				{
 					new System.Action(delegate
 					{
-						foreach (List<AbstractCardSelect.Result> value2 in resultsDic.Values)
+						foreach (List<AbstractCardSelect.Result> results in resultsDic.Values)
 						{
-							foreach (AbstractCardSelect.Result item3 in value2)
+							foreach (AbstractCardSelect.Result routeResult in results)
 							{
-								if (item3.routes == null)
+								if (routeResult.routes == null)
 								{
 									continue;
 								}
-								result.routes = item3.routes;
-								result.moveRoute = item3.moveRoute;
-								result.isConfuse = item3.isConfuse;
+								result.routes = routeResult.routes;
+								result.moveRoute = routeResult.moveRoute;
+								result.isConfuse = routeResult.isConfuse;
 								return;
 							}
 						}
@@ -360,35 +360,35 @@ public class CardSelect : AbstractCardSelect
 				// Units are intersected within an AND group and unioned across groups. A task
 				// returning an empty list empties its whole group; a null list means the task has
 				// no unit constraint.
-				foreach (List<AbstractCardSelect.Result> value3 in resultsDic.Values)
+				foreach (List<AbstractCardSelect.Result> groupResults in resultsDic.Values)
 				{
-					List<ISceneUnit> list2 = new List<ISceneUnit>();
+					List<ISceneUnit> groupUnits = new List<ISceneUnit>();
 					bool flag = true;
-					foreach (AbstractCardSelect.Result item4 in value3)
+					foreach (AbstractCardSelect.Result groupResult in groupResults)
 					{
-						if (item4.units == null)
+						if (groupResult.units == null)
 						{
 							continue;
 						}
-						if (item4.units.Count == 0)
+						if (groupResult.units.Count == 0)
 						{
-							list2 = new List<ISceneUnit>();
+							groupUnits = new List<ISceneUnit>();
 							break;
 						}
 						if (flag)
 						{
-							list2 = item4.units;
+							groupUnits = groupResult.units;
 							flag = false;
 							continue;
 						}
-						List<ISceneUnit> list3 = list2;
-						list2 = new List<ISceneUnit>();
+						List<ISceneUnit> prevUnits = groupUnits;
+						groupUnits = new List<ISceneUnit>();
 						{
-							foreach (ISceneUnit unit in item4.units)
+							foreach (ISceneUnit unit in groupResult.units)
 							{
-								if (list3.Contains(unit))
+								if (prevUnits.Contains(unit))
 								{
-									list2.Add(unit);
+									groupUnits.Add(unit);
 								}
 							}
 							continue;
@@ -396,14 +396,14 @@ public class CardSelect : AbstractCardSelect
 					}
 					if (result.units.Count == 0)
 					{
-						result.units = list2;
+						result.units = groupUnits;
 						continue;
 					}
-					foreach (ISceneUnit item5 in list2)
+					foreach (ISceneUnit unit in groupUnits)
 					{
-						if (!result.units.Contains(item5))
+						if (!result.units.Contains(unit))
 						{
-							result.units.Add(item5);
+							result.units.Add(unit);
 						}
 					}
 				}
