@@ -60,9 +60,9 @@ public class LostArchiveScene : GameSceneRoot
         var om = OverlayManager.getInstance ();
         om.showCommonAppWait (false);
 
-        SoundManagerExtension.replaceBGM(SoundManager.getInstance() as SoundManager, SoundDef.BGM.LA_MAIN);
+        SoundManagerExtension.replaceBGM(SoundManager.getInstance(), SoundDef.BGM.LA_MAIN);
 
-        var sm = SectionManager.getInstance () as SectionManager;
+        var sm = SectionManager.getInstance ();
         sm.openSection ();
 
         // チュートリアル
@@ -96,7 +96,7 @@ public class LostArchiveScene : GameSceneRoot
     {
         SectionManager.SectionParam sectionParam = new SectionManager.SectionParam ();
         sectionParam.nextSceneName = "RankersUnionBase";
-        SectionManager sm = SectionManager.getInstance () as SectionManager;
+        SectionManager sm = SectionManager.getInstance ();
         sm.moveSection (sectionParam);
     }
 
