@@ -22,7 +22,7 @@ public abstract class AbstractDeckEditUIObject : AbstractPrefab, IDeckEditUIObje
 
   public virtual void frameIn()
   {
-    if ((UnityEngine.Object) this._player == (UnityEngine.Object) null)
+    if (this._player == null)
       return;
     // The object is activated first, since frameOut's end tween deactivates it.
     if (!this.gameObject.activeSelf)
@@ -34,7 +34,7 @@ public abstract class AbstractDeckEditUIObject : AbstractPrefab, IDeckEditUIObje
   {
     // The end tween starts only when the previous one has ended, so repeated calls do not restart
     // it.
-    if (!((UnityEngine.Object) this._player == (UnityEngine.Object) null) && this.gameObject.activeSelf && this._player.isEndTweenerListEnded())
+    if (!(this._player == null) && this.gameObject.activeSelf && this._player.isEndTweenerListEnded())
       this._player.playEndTweenerList();
   }
 
@@ -44,7 +44,7 @@ public abstract class AbstractDeckEditUIObject : AbstractPrefab, IDeckEditUIObje
 
   protected virtual void Start()
   {
-    Sys.assert((UnityEngine.Object) this._player != (UnityEngine.Object) null, "player is null.");
+    Sys.assert(this._player != null, "player is null.");
     // After the end tween the object hides itself; frameIn makes it active again.
     this._player.onEndTweenerFinished.Add(new EventDelegate((EventDelegate.Callback) (() => this.gameObject.SetActive(false))));
   }

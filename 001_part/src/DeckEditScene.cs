@@ -29,7 +29,7 @@ public class DeckEditScene : GameSceneRoot
     // The base scene setup runs before the UI is used; the assert then stops a scene whose UI
     // reference is missing.
     base.onSceneStartAfterUiLoaded(param);
-    Sys.assert((UnityEngine.Object) this._deckEditUI != (UnityEngine.Object) null, "deckEditUI is null.");
+    Sys.assert(this._deckEditUI != null, "deckEditUI is null.");
     SoundManagerExtension.pushBGM(SingletonBaseWithGameObject<SoundManager>.getInstance(), SoundDef.BGM.TITLE_LIST_BGM);
     Player mine = SingletonBase<DataManager>.getInstance().player.getMine();
     this._deckEditUI.init(mine);

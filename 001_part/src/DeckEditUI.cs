@@ -73,7 +73,7 @@ public class DeckEditUI : AbstractUIRoot
         AbstractDeckEditUIObject editUiObject = enumerator.Current as AbstractDeckEditUIObject;
         // Only objects derived from AbstractDeckEditUIObject have frameIn; other IDeckEditUIObject
         // entries are skipped.
-        if (!((UnityEngine.Object) editUiObject == (UnityEngine.Object) null))
+        if (!(editUiObject == null))
           editUiObject.frameIn();
       }
     }
@@ -149,9 +149,9 @@ public class DeckEditUI : AbstractUIRoot
   protected override void Start()
   {
     base.Start();
-    Sys.assert((UnityEngine.Object) this._scene != (UnityEngine.Object) null, "scene is null.");
-    Sys.assert((UnityEngine.Object) this._uiPanel != (UnityEngine.Object) null, "uiPanel is null.");
-    Sys.assert((UnityEngine.Object) this._tweenersPlayer != (UnityEngine.Object) null, "tweenersPlayer is null.");
+    Sys.assert(this._scene != null, "scene is null.");
+    Sys.assert(this._uiPanel != null, "uiPanel is null.");
+    Sys.assert(this._tweenersPlayer != null, "tweenersPlayer is null.");
   }
 
   protected override void Update()
@@ -168,19 +168,19 @@ public class DeckEditUI : AbstractUIRoot
     if (editUiObject != null)
       this._uiObjects.Add(editUiObject);
     DeckEditUITopLeftObject uiObject1 = go as DeckEditUITopLeftObject;
-    if ((UnityEngine.Object) uiObject1 != (UnityEngine.Object) null)
+    if (uiObject1 != null)
     {
       this._topLeftObject = uiObject1;
       this._topLeftObject.init(this);
     }
     DeckEditUITopRightObject uiObject2 = go as DeckEditUITopRightObject;
-    if ((UnityEngine.Object) uiObject2 != (UnityEngine.Object) null)
+    if (uiObject2 != null)
     {
       this._topRightObject = uiObject2;
       this._topRightObject.init(this);
     }
     DeckEditUICenterObject uiObject3 = go as DeckEditUICenterObject;
-    if (!((UnityEngine.Object) uiObject3 != (UnityEngine.Object) null))
+    if (!(uiObject3 != null))
       return;
     this._centerObject = uiObject3;
     this._centerObject.init(this);

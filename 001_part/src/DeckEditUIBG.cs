@@ -14,7 +14,7 @@ public class DeckEditUIBG : AbstractDeckEditUIObject
   {
     DeckEditUIBGParam deckEditUiBgParam = prefabParam as DeckEditUIBGParam;
     // Other parameter types are ignored and the widget anchors stay as set in the prefab.
-    if ((UnityEngine.Object) deckEditUiBgParam == (UnityEngine.Object) null)
+    if (deckEditUiBgParam == null)
       return;
     this._widget.setAncher(deckEditUiBgParam.leftAnchor, deckEditUiBgParam.rightAnchor, deckEditUiBgParam.bottomAnchor, deckEditUiBgParam.topAnchor);
   }
@@ -23,6 +23,6 @@ public class DeckEditUIBG : AbstractDeckEditUIObject
   {
     // This override does not call base.Start, so the end tween hook and the player assert of the
     // base class never run for the background.
-    Sys.assert((UnityEngine.Object) this._widget != (UnityEngine.Object) null, "widget is null.");
+    Sys.assert(this._widget != null, "widget is null.");
   }
 }

@@ -188,12 +188,12 @@ public class DeckEditUICard : MonoBehaviour
 
   private void Start()
   {
-    Sys.assert((UnityEngine.Object) this._tweenPosition != (UnityEngine.Object) null, "tweenPosition is null.");
-    Sys.assert((UnityEngine.Object) this._insertAnimation != (UnityEngine.Object) null, "insertAnimation is null.");
-    Sys.assert((UnityEngine.Object) this._button != (UnityEngine.Object) null, "button is null.");
-    Sys.assert((UnityEngine.Object) this._uiDragScrollView != (UnityEngine.Object) null, "uiDragScrollView is null.");
-    Sys.assert((UnityEngine.Object) this._uiDragItem != (UnityEngine.Object) null, "uiDragItem is null.");
-    Sys.assert((UnityEngine.Object) this._boxCollider != (UnityEngine.Object) null, "boxCollider is null.");
+    Sys.assert(this._tweenPosition != null, "tweenPosition is null.");
+    Sys.assert(this._insertAnimation != null, "insertAnimation is null.");
+    Sys.assert(this._button != null, "button is null.");
+    Sys.assert(this._uiDragScrollView != null, "uiDragScrollView is null.");
+    Sys.assert(this._uiDragItem != null, "uiDragItem is null.");
+    Sys.assert(this._boxCollider != null, "boxCollider is null.");
     ((UITweener) this._tweenPosition).onFinished.Add(new EventDelegate((EventDelegate.Callback) (() => this._tweenPosition.enabled = false)));
     this._button.onPress.Add(new Action<bool>(this.onPress));
     this._button.onLongPress.Add(new Action(this.onLongPress));

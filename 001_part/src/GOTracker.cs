@@ -23,7 +23,7 @@ public class GOTracker : MonoBehaviour
     {
       this._target = value;
       // Setting a null target deactivates this object, which also stops Update from running.
-      this.gameObject.SetActive((UnityEngine.Object) this._target != (UnityEngine.Object) null);
+      this.gameObject.SetActive(this._target != null);
       this.tracking();
     }
   }
@@ -32,7 +32,7 @@ public class GOTracker : MonoBehaviour
   {
     get
     {
-      return (UnityEngine.Object) this.target != (UnityEngine.Object) null;
+      return this.target != null;
     }
   }
 
@@ -53,7 +53,7 @@ public class GOTracker : MonoBehaviour
 
   private void tracking()
   {
-    if (!((UnityEngine.Object) this._target != (UnityEngine.Object) null))
+    if (!(this._target != null))
       return;
     this.transform.position = this._target.transform.position;
     // localScale is copied as is, so it only matches visually when both objects share the same
