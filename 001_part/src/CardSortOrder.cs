@@ -10,35 +10,35 @@ public class CardSortOrder : IOrderChoices, ISortOrder<CardSortOrder.SORT_CATEGO
   public static readonly Hashtable SORT_CATEGPRY_NAME = new Hashtable()
   {
     {
-      (object) CardSortOrder.SORT_CATEGORY.GET,
-      (object) LocaleDef.COMMON.SORT_GET
+      CardSortOrder.SORT_CATEGORY.GET,
+      LocaleDef.COMMON.SORT_GET
     },
     {
-      (object) CardSortOrder.SORT_CATEGORY.ID,
-      (object) LocaleDef.COMMON.SORT_ID
+      CardSortOrder.SORT_CATEGORY.ID,
+      LocaleDef.COMMON.SORT_ID
     },
     {
-      (object) CardSortOrder.SORT_CATEGORY.NAME,
-      (object) LocaleDef.COMMON.SORT_NAME
+      CardSortOrder.SORT_CATEGORY.NAME,
+      LocaleDef.COMMON.SORT_NAME
     },
     {
-      (object) CardSortOrder.SORT_CATEGORY.RARITY,
-      (object) LocaleDef.COMMON.SORT_RARITY
+      CardSortOrder.SORT_CATEGORY.RARITY,
+      LocaleDef.COMMON.SORT_RARITY
     },
     {
-      (object) CardSortOrder.SORT_CATEGORY.RELOAD,
-      (object) LocaleDef.COMMON.SORT_RELOAD
+      CardSortOrder.SORT_CATEGORY.RELOAD,
+      LocaleDef.COMMON.SORT_RELOAD
     }
   };
   public static readonly Hashtable SORT_ORDER_SYMBOL = new Hashtable()
   {
     {
-      (object) CardSortOrder.SORT_ORDER.GREATER,
-      (object) LocaleDef.COMMON.SORT_UP_SYMBOL
+      CardSortOrder.SORT_ORDER.GREATER,
+      LocaleDef.COMMON.SORT_UP_SYMBOL
     },
     {
-      (object) CardSortOrder.SORT_ORDER.LESS,
-      (object) LocaleDef.COMMON.SORT_DOWN_SYMBOL
+      CardSortOrder.SORT_ORDER.LESS,
+      LocaleDef.COMMON.SORT_DOWN_SYMBOL
     }
   };
   /// <summary>
@@ -48,72 +48,72 @@ public class CardSortOrder : IOrderChoices, ISortOrder<CardSortOrder.SORT_CATEGO
   public static readonly Hashtable SORT_ORDER_STRING = new Hashtable()
   {
     {
-      (object) CardSortOrder.SORT_CATEGORY.GET,
-      (object) new Hashtable()
+      CardSortOrder.SORT_CATEGORY.GET,
+      new Hashtable()
       {
         {
-          (object) CardSortOrder.SORT_ORDER.GREATER,
-          (object) LocaleDef.COMMON.SORT_NEWEST
+          CardSortOrder.SORT_ORDER.GREATER,
+          LocaleDef.COMMON.SORT_NEWEST
         },
         {
-          (object) CardSortOrder.SORT_ORDER.LESS,
-          (object) LocaleDef.COMMON.SORT_OLDEST
+          CardSortOrder.SORT_ORDER.LESS,
+          LocaleDef.COMMON.SORT_OLDEST
         }
       }
     },
     {
-      (object) CardSortOrder.SORT_CATEGORY.ID,
-      (object) new Hashtable()
+      CardSortOrder.SORT_CATEGORY.ID,
+      new Hashtable()
       {
         {
-          (object) CardSortOrder.SORT_ORDER.GREATER,
-          (object) LocaleDef.COMMON.SORT_LARGER
+          CardSortOrder.SORT_ORDER.GREATER,
+          LocaleDef.COMMON.SORT_LARGER
         },
         {
-          (object) CardSortOrder.SORT_ORDER.LESS,
-          (object) LocaleDef.COMMON.SORT_SMALLER
+          CardSortOrder.SORT_ORDER.LESS,
+          LocaleDef.COMMON.SORT_SMALLER
         }
       }
     },
     {
-      (object) CardSortOrder.SORT_CATEGORY.NAME,
-      (object) new Hashtable()
+      CardSortOrder.SORT_CATEGORY.NAME,
+      new Hashtable()
       {
         {
-          (object) CardSortOrder.SORT_ORDER.GREATER,
-          (object) LocaleDef.COMMON.SORT_ZA
+          CardSortOrder.SORT_ORDER.GREATER,
+          LocaleDef.COMMON.SORT_ZA
         },
         {
-          (object) CardSortOrder.SORT_ORDER.LESS,
-          (object) LocaleDef.COMMON.SORT_AZ
+          CardSortOrder.SORT_ORDER.LESS,
+          LocaleDef.COMMON.SORT_AZ
         }
       }
     },
     {
-      (object) CardSortOrder.SORT_CATEGORY.RARITY,
-      (object) new Hashtable()
+      CardSortOrder.SORT_CATEGORY.RARITY,
+      new Hashtable()
       {
         {
-          (object) CardSortOrder.SORT_ORDER.GREATER,
-          (object) LocaleDef.COMMON.SORT_PHT
+          CardSortOrder.SORT_ORDER.GREATER,
+          LocaleDef.COMMON.SORT_PHT
         },
         {
-          (object) CardSortOrder.SORT_ORDER.LESS,
-          (object) LocaleDef.COMMON.SORT_TPH
+          CardSortOrder.SORT_ORDER.LESS,
+          LocaleDef.COMMON.SORT_TPH
         }
       }
     },
     {
-      (object) CardSortOrder.SORT_CATEGORY.RELOAD,
-      (object) new Hashtable()
+      CardSortOrder.SORT_CATEGORY.RELOAD,
+      new Hashtable()
       {
         {
-          (object) CardSortOrder.SORT_ORDER.GREATER,
-          (object) LocaleDef.COMMON.SORT_SMALLER_TURN
+          CardSortOrder.SORT_ORDER.GREATER,
+          LocaleDef.COMMON.SORT_SMALLER_TURN
         },
         {
-          (object) CardSortOrder.SORT_ORDER.LESS,
-          (object) LocaleDef.COMMON.SORT_LARGER_TURN
+          CardSortOrder.SORT_ORDER.LESS,
+          LocaleDef.COMMON.SORT_LARGER_TURN
         }
       }
     }
@@ -125,72 +125,72 @@ public class CardSortOrder : IOrderChoices, ISortOrder<CardSortOrder.SORT_CATEGO
   public static readonly Hashtable SORT_FUNCS = new Hashtable()
   {
     {
-      (object) CardSortOrder.SORT_CATEGORY.GET,
-      (object) new Hashtable()
+      CardSortOrder.SORT_CATEGORY.GET,
+      new Hashtable()
       {
         {
-          (object) CardSortOrder.SORT_ORDER.GREATER,
-          (object) (Comparison<Card>) ((a, b) => (int) (a.uid - b.uid))
+          CardSortOrder.SORT_ORDER.GREATER,
+          (Comparison<Card>) ((a, b) => (int) (a.uid - b.uid))
         },
         {
-          (object) CardSortOrder.SORT_ORDER.LESS,
-          (object) (Comparison<Card>) ((a, b) => (int) (b.uid - a.uid))
+          CardSortOrder.SORT_ORDER.LESS,
+          (Comparison<Card>) ((a, b) => (int) (b.uid - a.uid))
         }
       }
     },
     {
-      (object) CardSortOrder.SORT_CATEGORY.ID,
-      (object) new Hashtable()
+      CardSortOrder.SORT_CATEGORY.ID,
+      new Hashtable()
       {
         {
-          (object) CardSortOrder.SORT_ORDER.GREATER,
-          (object) (Comparison<Card>) ((a, b) => (int) (a.m.cardId - b.m.cardId))
+          CardSortOrder.SORT_ORDER.GREATER,
+          (Comparison<Card>) ((a, b) => (int) (a.m.cardId - b.m.cardId))
         },
         {
-          (object) CardSortOrder.SORT_ORDER.LESS,
-          (object) (Comparison<Card>) ((a, b) => (int) (b.m.cardId - a.m.cardId))
+          CardSortOrder.SORT_ORDER.LESS,
+          (Comparison<Card>) ((a, b) => (int) (b.m.cardId - a.m.cardId))
         }
       }
     },
     {
-      (object) CardSortOrder.SORT_CATEGORY.NAME,
-      (object) new Hashtable()
+      CardSortOrder.SORT_CATEGORY.NAME,
+      new Hashtable()
       {
         {
-          (object) CardSortOrder.SORT_ORDER.GREATER,
-          (object) (Comparison<Card>) ((a, b) => string.Compare(a.m.reading, b.m.reading))
+          CardSortOrder.SORT_ORDER.GREATER,
+          (Comparison<Card>) ((a, b) => string.Compare(a.m.reading, b.m.reading))
         },
         {
-          (object) CardSortOrder.SORT_ORDER.LESS,
-          (object) (Comparison<Card>) ((a, b) => string.Compare(b.m.reading, a.m.reading))
+          CardSortOrder.SORT_ORDER.LESS,
+          (Comparison<Card>) ((a, b) => string.Compare(b.m.reading, a.m.reading))
         }
       }
     },
     {
-      (object) CardSortOrder.SORT_CATEGORY.RARITY,
-      (object) new Hashtable()
+      CardSortOrder.SORT_CATEGORY.RARITY,
+      new Hashtable()
       {
         {
-          (object) CardSortOrder.SORT_ORDER.GREATER,
-          (object) (Comparison<Card>) ((a, b) => (int) a.m.rarity.type - (int) b.m.rarity.type)
+          CardSortOrder.SORT_ORDER.GREATER,
+          (Comparison<Card>) ((a, b) => (int) a.m.rarity.type - (int) b.m.rarity.type)
         },
         {
-          (object) CardSortOrder.SORT_ORDER.LESS,
-          (object) (Comparison<Card>) ((a, b) => (int) b.m.rarity.type - (int) a.m.rarity.type)
+          CardSortOrder.SORT_ORDER.LESS,
+          (Comparison<Card>) ((a, b) => (int) b.m.rarity.type - (int) a.m.rarity.type)
         }
       }
     },
     {
-      (object) CardSortOrder.SORT_CATEGORY.RELOAD,
-      (object) new Hashtable()
+      CardSortOrder.SORT_CATEGORY.RELOAD,
+      new Hashtable()
       {
         {
-          (object) CardSortOrder.SORT_ORDER.GREATER,
-          (object) (Comparison<Card>) ((a, b) => (int) (a.reload - b.reload))
+          CardSortOrder.SORT_ORDER.GREATER,
+          (Comparison<Card>) ((a, b) => (int) (a.reload - b.reload))
         },
         {
-          (object) CardSortOrder.SORT_ORDER.LESS,
-          (object) (Comparison<Card>) ((a, b) => (int) (b.reload - a.reload))
+          CardSortOrder.SORT_ORDER.LESS,
+          (Comparison<Card>) ((a, b) => (int) (b.reload - a.reload))
         }
       }
     }
