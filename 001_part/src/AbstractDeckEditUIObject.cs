@@ -46,6 +46,6 @@ public abstract class AbstractDeckEditUIObject : AbstractPrefab, IDeckEditUIObje
   {
     Sys.assert(this._player != null, "player is null.");
     // After the end tween the object hides itself; frameIn makes it active again.
-    this._player.onEndTweenerFinished.Add(new EventDelegate((EventDelegate.Callback) (() => this.gameObject.SetActive(false))));
+    this._player.onEndTweenerFinished.Add(new EventDelegate(() => this.gameObject.SetActive(false)));
   }
 }

@@ -34,12 +34,12 @@ public class CharaMakeUINear2DCenterObject : AbstractCharaMakeUIObject
 
   public void onClickAvatarSKill()
   {
-    UIInteractionUtils.clickSwitchButtonProc((UIInteractionUtils.If) (() => {
+    UIInteractionUtils.clickSwitchButtonProc(() => {
       // The switch is handed the inverse of isView, so a shown window reads as "off" and the next
       // click closes it; a null isView stays null.
       bool? nullable = this._skillWindow.isView;
       return nullable.HasValue ? new bool?(!nullable.GetValueOrDefault()) : new bool?();
-    }), new UIInteractionUtils.Act(this._skillWindow.dispStart), new UIInteractionUtils.Act(this._skillWindow.dispEnd), (UIInteractionUtils.Act) null, SoundDef.SE_COMMON.COMMON_WINDOW_START, SoundDef.SE_COMMON.COMMON_WINDOW_END, SoundDef.SE_COMMON.COMMON_BUTTON_RETURN);
+    }, new UIInteractionUtils.Act(this._skillWindow.dispStart), new UIInteractionUtils.Act(this._skillWindow.dispEnd), null, SoundDef.SE_COMMON.COMMON_WINDOW_START, SoundDef.SE_COMMON.COMMON_WINDOW_END, SoundDef.SE_COMMON.COMMON_BUTTON_RETURN);
   }
 
   public void setAvatarSkill(MasterClass classInfo)

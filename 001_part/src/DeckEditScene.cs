@@ -9,7 +9,7 @@ public class DeckEditScene : GameSceneRoot
   private const uint KEEP_ALIVE_SPAN = 600;
   [SerializeField]
   private DeckEditUI _deckEditUI;
-  private TaskQueue _taskQ = new TaskQueue((Task.TaskInit) null, (Task.TaskEnd) null);
+  private TaskQueue _taskQ = new TaskQueue(null, null);
   private TutorialEventTask _tutorial = new TutorialEventTask();
 
   public DeckEditScene()
@@ -40,11 +40,11 @@ public class DeckEditScene : GameSceneRoot
     SingletonBaseWithGameObject<SectionManager>.getInstance().openSection();
     // The legacy tutorial shares this scene's task queue, so its steps run in order with scene
     // tasks in Update.
-    this._tutorial.init(this, this._deckEditUI, this._taskQ, true, new TutorialMessageWindowParam.SetTargetPointIcon(this._deckEditUI.setTargetPointIcon), (TutorialMessageWindowParam.NotificationSpeakerExRanker) null);
+    this._tutorial.init(this, this._deckEditUI, this._taskQ, true, new TutorialMessageWindowParam.SetTargetPointIcon(this._deckEditUI.setTargetPointIcon), null);
     this._tutorial.addTiming(TutorialDef.LOCATION.DECK_EDIT, TutorialDef.TIMING.OPEN);
     NewTutorialManager instance = SingletonBaseWithGameObject<NewTutorialManager>.getInstance();
-    instance.init(this, new NewTutorialManager.AddTaskCb(this.addTutorialTasks), new TutorialMessageWindowParam.SetTargetPointIcon(this._deckEditUI.setTargetPointIcon), (TutorialMessageWindowParam.NotificationSpeakerExRanker) null);
-    instance.execTutorial(NewTutorialDef.TIMING.DECK_EDIT, (NewTutorialManager.AddTaskCb) null);
+    instance.init(this, new NewTutorialManager.AddTaskCb(this.addTutorialTasks), new TutorialMessageWindowParam.SetTargetPointIcon(this._deckEditUI.setTargetPointIcon), null);
+    instance.execTutorial(NewTutorialDef.TIMING.DECK_EDIT, null);
   }
 
   public override void onSceneEnd()
@@ -66,15 +66,15 @@ public class DeckEditScene : GameSceneRoot
     if (!this._taskQ.isEmpty || SingletonBaseWithGameObject<SectionManager>.getInstance().isExecuting)
       return false;
     // A tutorial that declines to run here also cancels the move.
-    if (!SingletonBaseWithGameObject<NewTutorialManager>.getInstance().execTutorial(NewTutorialDef.TIMING.UNION_BASE_MODE, (NewTutorialManager.AddTaskCb) null))
+    if (!SingletonBaseWithGameObject<NewTutorialManager>.getInstance().execTutorial(NewTutorialDef.TIMING.UNION_BASE_MODE, null))
       return false;
-    this._taskQ.add((ITask) new Task((Task.TaskInit) (() => {
+    this._taskQ.add((ITask) new Task(() => {
       SectionManager.SectionParam sectionParam = new SectionManager.SectionParam();
       sectionParam.nextSceneName = "RankersUnionBase";
       // isSave asks the section manager to save on the move.
       sectionParam.isSave = true;
       SingletonBaseWithGameObject<SectionManager>.getInstance().moveSection(sectionParam);
-    }), (Task.TaskUpdate) null, (Task.TaskEnd) null));
+    }, null, null));
     return true;
   }
 

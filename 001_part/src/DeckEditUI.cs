@@ -21,7 +21,7 @@ public class DeckEditUI : AbstractUIRoot
   private DeckEditUICenterObject _centerObject;
   private DeckEditUITopLeftObject _topLeftObject;
   private DeckEditUITopRightObject _topRightObject;
-  private TaskQueue _taskQ = new TaskQueue((Task.TaskInit) null, (Task.TaskEnd) null);
+  private TaskQueue _taskQ = new TaskQueue(null, null);
   private List<IDeckEditUIObject> _uiObjects = new List<IDeckEditUIObject>();
 
   public DeckEditUI()
@@ -118,7 +118,7 @@ public class DeckEditUI : AbstractUIRoot
   {
     // Both callbacks move on, so save and discard alike leave the screen.
     if (this._isEdited)
-      return this._centerObject.createSaveConfirmDialog((Action) (() => this._scene.moveToUnionBase()), (Action) (() => this._scene.moveToUnionBase()));
+      return this._centerObject.createSaveConfirmDialog(() => this._scene.moveToUnionBase(), () => this._scene.moveToUnionBase());
     return this._scene.moveToUnionBase();
   }
 

@@ -194,7 +194,7 @@ public class DeckEditUICard : MonoBehaviour
     Sys.assert(this._uiDragScrollView != null, "uiDragScrollView is null.");
     Sys.assert(this._uiDragItem != null, "uiDragItem is null.");
     Sys.assert(this._boxCollider != null, "boxCollider is null.");
-    ((UITweener) this._tweenPosition).onFinished.Add(new EventDelegate((EventDelegate.Callback) (() => this._tweenPosition.enabled = false)));
+    ((UITweener) this._tweenPosition).onFinished.Add(new EventDelegate(() => this._tweenPosition.enabled = false));
     this._button.onPress.Add(new Action<bool>(this.onPress));
     this._button.onLongPress.Add(new Action(this.onLongPress));
     this._button.onHover.Add(new Action<bool>(this.onOver));

@@ -321,7 +321,7 @@ public class GameMainDungeonEventDebuff : AbstractGameMainDungeonEventEffect
 		// This runs when the task executes, not while tasks are being built. It plays the sound
 		// and then adds the ailment through addTurnContinueEffect whether or not canDebuff is
 		// true. executeObj is called last so the point reacts after the ailment is set.
-		retTasks.Add(new Task((Task.TaskInit)delegate()
+		retTasks.Add(new Task(delegate()
 		{
 			// SE
 			Sys.assert(SE.ContainsKey(data.m.eventId), "Unknown SE");
