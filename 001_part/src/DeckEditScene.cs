@@ -68,7 +68,7 @@ public class DeckEditScene : GameSceneRoot
     // A tutorial that declines to run here also cancels the move.
     if (!SingletonBaseWithGameObject<NewTutorialManager>.getInstance().execTutorial(NewTutorialDef.TIMING.UNION_BASE_MODE, null))
       return false;
-    this._taskQ.add((ITask) new Task(() => {
+    this._taskQ.add(new Task(() => {
       SectionManager.SectionParam sectionParam = new SectionManager.SectionParam();
       sectionParam.nextSceneName = "RankersUnionBase";
       // isSave asks the section manager to save on the move.

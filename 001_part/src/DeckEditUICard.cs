@@ -137,11 +137,11 @@ public class DeckEditUICard : MonoBehaviour
 
   public void moveInsert(Vector3 from, Vector3 to)
   {
-    ((UITweener) this._insertAnimation).tweenFactor = 0.0f;
+    this._insertAnimation.tweenFactor = 0.0f;
     this._insertAnimation.from = from;
     this._insertAnimation.to = to;
     this._insertAnimation.enabled = true;
-    ((UITweener) this._insertAnimation).PlayForward();
+    this._insertAnimation.PlayForward();
   }
 
   public void move(Vector3 from, Vector3 to)
@@ -152,12 +152,12 @@ public class DeckEditUICard : MonoBehaviour
 
   public void move(Vector3 to)
   {
-    ((UITweener) this._tweenPosition).tweenFactor = 0.0f;
+    this._tweenPosition.tweenFactor = 0.0f;
     // Starting from the current value lets a new move begin mid-flight without a jump.
     this._tweenPosition.SetStartToCurrentValue();
     this._tweenPosition.to = to;
     this._tweenPosition.enabled = true;
-    ((UITweener) this._tweenPosition).PlayForward();
+    this._tweenPosition.PlayForward();
   }
 
   public void forceMove(Vector3 to)
@@ -167,10 +167,10 @@ public class DeckEditUICard : MonoBehaviour
 
   public void move()
   {
-    ((UITweener) this._tweenPosition).tweenFactor = 0.0f;
+    this._tweenPosition.tweenFactor = 0.0f;
     this._tweenPosition.from = this.transform.localPosition;
     this._tweenPosition.enabled = true;
-    ((UITweener) this._tweenPosition).PlayForward();
+    this._tweenPosition.PlayForward();
   }
 
   public bool isEndPlay()
@@ -194,7 +194,7 @@ public class DeckEditUICard : MonoBehaviour
     Sys.assert(this._uiDragScrollView != null, "uiDragScrollView is null.");
     Sys.assert(this._uiDragItem != null, "uiDragItem is null.");
     Sys.assert(this._boxCollider != null, "boxCollider is null.");
-    ((UITweener) this._tweenPosition).onFinished.Add(new EventDelegate(() => this._tweenPosition.enabled = false));
+    this._tweenPosition.onFinished.Add(new EventDelegate(() => this._tweenPosition.enabled = false));
     this._button.onPress.Add(new Action<bool>(this.onPress));
     this._button.onLongPress.Add(new Action(this.onLongPress));
     this._button.onHover.Add(new Action<bool>(this.onOver));

@@ -164,13 +164,13 @@ public class DungeonFloor
                     // the other intros are kept per messageId for random choice.
                     if( message.firstDispFlg )
                     {
-                        _firstIntro.Add( message as AbstractDungeonMessage );
+                        _firstIntro.Add( message );
                     } else {
                         if( !_intros.ContainsKey( message.messageId ) ) {
                             _intros.Add( message.messageId, new List<AbstractDungeonMessage>() );
                         }
                         
-                        _intros[ message.messageId ].Add(message as AbstractDungeonMessage);
+                        _intros[ message.messageId ].Add(message);
                     }
                     break;
                 case AbstractDungeonMessage.TYPE.OUTRO:
@@ -181,11 +181,11 @@ public class DungeonFloor
                         _firstOutro = message;
                     } else {
                         if( !_outros.ContainsKey( message.messageId ) ) {
-                            _outros.Add( message.messageId, message as AbstractDungeonMessage );
+                            _outros.Add( message.messageId, message );
                         } else {
                             // Outros hold a single message per messageId, so later pages replace
                             // earlier ones.
-                            _outros[ message.messageId ] = message as AbstractDungeonMessage; 
+                            _outros[ message.messageId ] = message; 
                         }
                     }
                     break;
@@ -323,12 +323,12 @@ public class DungeonFloor
 
     public Dictionary< uint, DungeonPoint > getAllPoints()
     {
-        return _points.ToDictionary< uint, DungeonPoint >() as Dictionary< uint, DungeonPoint >;
+        return _points.ToDictionary< uint, DungeonPoint >();
     }
 
     public Dictionary< uint, DungeonLink > getAllLinks()
     {
-        return _links.ToDictionary< uint, DungeonLink >() as Dictionary< uint, DungeonLink >; 
+        return _links.ToDictionary< uint, DungeonLink >(); 
     }
     
     public Dictionary< uint, DungeonDecoration > getAllDecorations()
@@ -336,7 +336,7 @@ public class DungeonFloor
         if( _decorations == null ) {
             return null;
         }
-        return _decorations.ToDictionary< uint, DungeonDecoration >() as Dictionary< uint, DungeonDecoration >;
+        return _decorations.ToDictionary< uint, DungeonDecoration >();
     }
     
     public Dictionary< uint, DungeonLink > getLinksByPoints( List<DungeonPoint> points )

@@ -798,7 +798,7 @@ public class GameMainDungeonEventTreasureBox : AbstractGameMainDungeonEventModel
 
                 foundedParam.button.label = m.get(LocaleDef.COMMON.TS63).msg;
                 foundedParam.foundTreasure = ftc;
-                ((AbstractDialogParam)foundedParam).onClose = delegate ()
+                foundedParam.onClose = delegate ()
                 {
                     SingletonBaseWithGameObject<NewTutorialManager>.getInstance().setEndWaitButton();
                 };

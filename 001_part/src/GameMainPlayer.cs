@@ -596,7 +596,7 @@ public class GameMainPlayer : AbstractPlayerController, IGameMainController, IGa
         networkTask.pointId = targetPointId;
         // The tasks after the share-point request run only as its success continuation.
         tasks.add(new NetworkApiTask(networkTask, warpEndTasks));
-        scene.tutorial.addTutorialEventTasks((ITaskHolder)tasks, TutorialDef.LOCATION.DUNGEON, TutorialDef.TIMING.INFO_EXCHANGE_FINISH);
+        scene.tutorial.addTutorialEventTasks(tasks, TutorialDef.LOCATION.DUNGEON, TutorialDef.TIMING.INFO_EXCHANGE_FINISH);
         tasks.add(new Task(()=>
         {
             chara.playerDungeon.infoExchangeCharaCode = "";

@@ -559,7 +559,7 @@ public class MasterAvatarDriver : AbstractDriver, IMasterDriver
 
 		if (false == table.ContainsKey(id))
 		{
-			return null as T;
+			return null;
 		}
 
 		return table[id] as T;

@@ -147,7 +147,7 @@ public class MasterShopDriver : AbstractDriver, IMasterDriver {
 			// A shop id can list many sale items. Catalog order decides the order of each shop's
 			// sale list.
 			Sys.assert(shopSaleItems.ContainsKey(saleItemId), "unknown saleItem. "+saleItemId);
-			((List<MasterShopSaleItem>)saleItemLists [shopId]).Add ((MasterShopSaleItem)shopSaleItems [saleItemId]);
+			saleItemLists [shopId].Add ((MasterShopSaleItem)shopSaleItems [saleItemId]);
 		}
 
 		// shop

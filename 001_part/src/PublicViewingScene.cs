@@ -84,7 +84,7 @@ public class PublicViewingScene : GameMainScene {
 		instance.player.getMine().getCurrentPlayerCharacter().dungeon.pointId = 0u;
 		TaskSystem.Tasks tasks = new TaskSystem.Tasks();
 		tasks.Add(new Task(delegate {
-			((AbstractCameraController)this.cameraCtrl).setTarget(this.dungeonCtrl.dungeonCenter, 25000f, AbstractCameraController.Target.TYPE.LERP, default(float?));
+			this.cameraCtrl.setTarget(this.dungeonCtrl.dungeonCenter, 25000f, AbstractCameraController.Target.TYPE.LERP, default(float?));
 		}, null, null));
 		tasks.Add(this.cameraCtrl.createWaitCameraFixTask());
 		this._gameTaskQ.add(tasks);

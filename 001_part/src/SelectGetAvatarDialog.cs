@@ -127,7 +127,7 @@ public class SelectGetAvatarDialog : AbstractDialog<SelectGetAvatarDialogParam>
 			null, 
 			(AbstractEffect o) =>
 			{
-				var getAvatar = o.GetComponent<GetAvatarCutIn>() as GetAvatarCutIn;
+				var getAvatar = o.GetComponent<GetAvatarCutIn>();
 				// The cut-in is drawn one depth above this dialog's first panel so it appears in
 				// front of it.
 				getAvatar.setParam(character.name, character.avatar, mc, camera, uiPanels.First().depth + 1);

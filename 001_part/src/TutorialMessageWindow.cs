@@ -211,13 +211,13 @@ public class TutorialMessageWindow : AbstractMessageWindow
 		var dialogParam = new TreasureSimpleDispDialogParam(content);
 		// A dialog joins _tutorialDisps only once it has opened, so an undisp() call before then
 		// cannot close it.
-		_dialogTaskQ.add(new GameMainWaitDialogTask(dialogParam, (TreasureSimpleDispDialog dialog) => { _tutorialDisps.Add(dialog as ITutorialDisp); }));
+		_dialogTaskQ.add(new GameMainWaitDialogTask(dialogParam, (TreasureSimpleDispDialog dialog) => { _tutorialDisps.Add(dialog); }));
 	}
 	
 	private void dispImage(string imageName, uint sizeId)
 	{
 		var dialogParam = new ImageSimpleDispDialogParam(imageName, sizeId);
-		_dialogTaskQ.add(new GameMainWaitDialogTask(dialogParam, (ImageSimpleDispDialog dialog) => { _tutorialDisps.Add(dialog as ITutorialDisp); }));
+		_dialogTaskQ.add(new GameMainWaitDialogTask(dialogParam, (ImageSimpleDispDialog dialog) => { _tutorialDisps.Add(dialog); }));
 	}
 	
 	private void dispArrow(uint id)

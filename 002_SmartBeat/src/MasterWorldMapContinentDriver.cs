@@ -57,7 +57,7 @@ public class MasterWorldMapContinentDriver : AbstractDriver, IMasterDriver {
 					// so each continent knows its key.
 					var data = new MasterWorldMapContinent(key);
 					data.deserializeMaster(h, r);
-					return (IMasterData)data;
+					return data;
 				}
 				
 				,continentCsv

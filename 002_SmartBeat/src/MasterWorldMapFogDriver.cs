@@ -55,7 +55,7 @@ public class MasterWorldMapFogDriver : AbstractDriver, IMasterDriver {
 					// The fogId key is given to the constructor, then the row fills in the rest.
 					var data = new MasterWorldMapFog(key);
 					data.deserializeMaster(h, r);
-					return (IMasterData)data;
+					return data;
 				}
 				
 				,fogCsv
