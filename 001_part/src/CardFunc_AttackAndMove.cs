@@ -860,7 +860,7 @@ public static partial class CardFunc
 		// トラップが発生する可能性がある地点も確率で分岐させる
 		if (point.isOpened () && !isLast && !isStopForceEvent (point, option, isLast)) {
 			//　表示済み再訪問地点 or 未表示位置
-			uint incidenceRate = (uint)(point.data.eve.extParam.incidence > 100 ? 100 : point.data.eve.extParam.incidence);
+			uint incidenceRate = point.data.eve.extParam.incidence > 100 ? 100 : point.data.eve.extParam.incidence;
 			// 基本50% 強制表示地点で10%
             uint invalidTargetPerAtParalysis = (uint)(point.isForceOpened() ? INVALID_TARGET_PER_AT_PARALYSIS : 50);
 			uint invalidTargetPer = invalidTargetPerAtParalysis * (100 - incidenceRate) / 100;

@@ -145,7 +145,7 @@ public static partial class CardFunc
 			// never left behind.
 			if (_points != null && _points.Count > 0) {
 				List<object> savePoints = new List<object>();
-				_points.ForEach(point => savePoints.Add((uint)point.data.data.pointId));
+				_points.ForEach(point => savePoints.Add(point.data.data.pointId));
 				dstData["points"] = savePoints;
 			} else {
 				dstData.Remove("points");
@@ -160,7 +160,7 @@ public static partial class CardFunc
 								if (controller == null) return;
 								var unit2 = controller.unit as AbstractCharacter;
 								if (unit2 == null) return;
-								saveCharacterCodes.Add((string)unit2.characterCode);
+								saveCharacterCodes.Add(unit2.characterCode);
 				});
 				dstData["characterCodes"] = saveCharacterCodes;
 
@@ -170,7 +170,7 @@ public static partial class CardFunc
 								if (controller == null) return;
 								var unit2 = controller.unit as Enemy;
 								if (unit2 == null) return;
-								saveEnemyAppearIds.Add((uint)unit2.appearId);
+								saveEnemyAppearIds.Add(unit2.appearId);
 				});
 				dstData["enemyAppearIds"] = saveEnemyAppearIds;
 
@@ -180,7 +180,7 @@ public static partial class CardFunc
 								if (controller == null) return;
 								var unit2 = controller.unit as Enemy;
 								if (unit2 == null) return;
-								saveEliminatorAppearIds.Add((uint)unit2.appearId);
+								saveEliminatorAppearIds.Add(unit2.appearId);
 				});
 				dstData["eliminatorAppearIds"] = saveEliminatorAppearIds;
 
@@ -192,7 +192,7 @@ public static partial class CardFunc
 
 			if (_moveRoute != null && _moveRoute.Count > 0) {
 				List<object> saveMoveRoute = new List<object>();
-				_moveRoute.ForEach(point => saveMoveRoute.Add((uint)point));
+				_moveRoute.ForEach(point => saveMoveRoute.Add(point));
 				dstData["moveRoute"] = saveMoveRoute;
 			} else {
 				dstData.Remove("moveRoute");
@@ -202,7 +202,7 @@ public static partial class CardFunc
 				List<object> saveRoutes = new List<object>();
 				_routes.ForEach(route => {
 										List<object> saveRoute = new List<object>();
-										route.ForEach(point => saveRoute.Add((uint)point));
+										route.ForEach(point => saveRoute.Add(point));
 										saveRoutes.Add(saveRoute);
 				});
 				dstData["routes"] = saveRoutes;

@@ -44,7 +44,7 @@ CharacterDungeonFloor floorData = SingletonBase< DataManager >.getInstance().pla
       
     // The count of BUFF values is one past the last value, which makes it free to stand for "any
     // buff".
-    int targetAll = (int)EnumExtension.Length< AbstractUnit.BUFF >();
+    int targetAll = EnumExtension.Length< AbstractUnit.BUFF >();
     if( select.target == (uint)targetAll ){
       foreach( var pointId in pointIds ){
         var livingEnemys = _scene.unitCtrl.getLivingUnits( pointId );
@@ -94,7 +94,7 @@ CharacterDungeonFloor floorData = SingletonBase< DataManager >.getInstance().pla
     
     // Uses the same "any buff" rule as getEnablePointIds, so the units returned match the points
     // offered.
-    int targetAll = (int)EnumExtension.Length< AbstractUnit.BUFF >();
+    int targetAll = EnumExtension.Length< AbstractUnit.BUFF >();
     if( select.target == (uint)targetAll ){
       foreach( var pointId in selectedPointIds ){
         var livingEnemys = _scene.unitCtrl.getLivingUnits( pointId );

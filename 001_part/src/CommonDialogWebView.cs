@@ -125,11 +125,11 @@ public class CommonDialogWebView : AbstractDialog<CommonDialogWebViewParam> {
 		Vector3 pos = _viewArea.transform.localPosition;
 		float marginSizeHeight = (float)(baseHeight - _viewArea.height) * 0.5f;
 		float marginSizeWidth = (float)(baseWidth - _viewArea.width) * 0.5f;
-		margins.xMin = (marginSizeWidth + (float)pos.x) * baseScale;
-		margins.xMax = (marginSizeWidth - (float)pos.x) * baseScale;
+		margins.xMin = (marginSizeWidth + pos.x) * baseScale;
+		margins.xMax = (marginSizeWidth - pos.x) * baseScale;
 		// Layout y grows upward while screen y grows downward, so the top margin subtracts pos.y.
-		margins.yMin = (marginSizeHeight - (float)pos.y) * baseScale;
-		margins.yMax = (marginSizeHeight + (float)pos.y) * baseScale;
+		margins.yMin = (marginSizeHeight - pos.y) * baseScale;
+		margins.yMax = (marginSizeHeight + pos.y) * baseScale;
 		return margins;
 	}
 

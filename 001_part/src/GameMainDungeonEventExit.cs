@@ -331,8 +331,8 @@ public class GameMainDungeonEventExit : AbstractGameMainDungeonEventEffect
 					masterLocale.get( LocaleDef.ITEM.USE_ITEM_CONFIRM_MSG ).msg,
 					_ticket.m.name,
 					_ticket.m.desc,
-					(uint)beforeCount,
-					(uint)afterCount );
+					beforeCount,
+					afterCount );
 			p.leftButton.label = masterLocale.get( LocaleDef.COMMON.CANCEL ).msg;
 			p.leftButton.callback = ()=>
 			{

@@ -200,10 +200,10 @@ public class LostArchiveDetail : MonoBehaviour
 		MasterDungeon[] dungeonsBySeriesId = SingletonBase<DataManager>.getInstance().masterLost.getDungeonsBySeriesId(series.seriesId);
 		// With no dungeons the area label keeps its previous text; with two or more only the first
 		// name is shown, followed by the locale suffix, e.g. "A" plus suffix for dungeons A and B.
-		if ((int)dungeonsBySeriesId.Length > 0)
+		if (dungeonsBySeriesId.Length > 0)
 		{
 			string areaName = dungeonsBySeriesId[0].name;
-			if ((int)dungeonsBySeriesId.Length > 1)
+			if (dungeonsBySeriesId.Length > 1)
 			{
 				areaName = string.Concat(areaName, masterLocale.get(LocaleDef.LOST_ARCHIVE.等).msg);
 			}

@@ -47,7 +47,7 @@ public class LostArchiveSeriesList : MonoBehaviour
 		// and that dungeon list must not be empty.
 		MasterDungeon[] dungeonsBySeriesId = masterLost.getDungeonsBySeriesId(seriesIds[0]);
 		uint currentLostSeriesId = mine.getCurrentLostSeriesId(dungeonsBySeriesId[0].dungeonId);
-		for (int i = 0; i < (int)seriesIds.Length; i++)
+		for (int i = 0; i < seriesIds.Length; i++)
 		{
 			uint seriesId = seriesIds[i];
 			// A series id of 0 is skipped.

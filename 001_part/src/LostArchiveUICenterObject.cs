@@ -418,7 +418,7 @@ public class LostArchiveUICenterObject : AbstractLostArchiveUIObject {
 		ctrl.sort((a, b) => {
 			// The comparison is looked up on every compare, using the stored order.
 			LostDungeonSortOrder.Comparison f = (LostDungeonSortOrder.Comparison)funcs[this._order];
-			return (int)f(a, b);
+			return f(a, b);
 		});
 
 		this._dungeonList.reposition();

@@ -69,8 +69,8 @@ public class MasterDungeonBgm : AbstractData, IMasterData
 		Sys.assert( data != null, "data is null." );
 		
 		// An empty cell becomes 0 here, while missing or non-numeric text still throws.
-		HeaderCSVObj.find( header, data, "startFloorId", ( ( string v ) => { this._startFloorId 	= (uint)( String.IsNullOrEmpty( v ) ? 0 : uint.Parse( v ) ); } ) );
-		HeaderCSVObj.find( header, data, "endFloorId", ( ( string v ) => { this._endFloorId 		= (uint)( String.IsNullOrEmpty( v ) ? 0 : uint.Parse( v ) ); } ) );
+		HeaderCSVObj.find( header, data, "startFloorId", ( ( string v ) => { this._startFloorId 	= String.IsNullOrEmpty( v ) ? 0 : uint.Parse( v ); } ) );
+		HeaderCSVObj.find( header, data, "endFloorId", ( ( string v ) => { this._endFloorId 		= String.IsNullOrEmpty( v ) ? 0 : uint.Parse( v ); } ) );
 		// Both names default to an empty string, not null, so the IsNullOrEmpty checks in
 		// MasterDungeon skip rows whose cells are blank.
 		HeaderCSVObj.find( header, data, "bgmName", ( ( string v ) => { this._fieldBgmName 	= v; } ) );

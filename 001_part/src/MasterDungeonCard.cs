@@ -239,19 +239,19 @@ public class MasterDungeonCard : MasterCard
 					{
 						// An empty cell gives 0, which upRequest skips; the literal "ALL" gives
 						// DEBUFF_ALL; any other text must parse as uint or this throws.
-						request = (uint)(
+						request =
 							string.IsNullOrEmpty(v)?0:
 							"ALL".Equals(v)?DEBUFF_ALL:
-								uint.Parse(v));
+								uint.Parse(v);
 					}
 				);
 				HeaderCSVObj.find(header, data, "condition", 
 					(string v)=>
 					{
-						condition = (uint)(
+						condition =
 							string.IsNullOrEmpty(v)?0:
 							"ALL".Equals(v)?DEBUFF_ALL:
-								uint.Parse(v));
+								uint.Parse(v);
 					}
 				);
 				// Requests and conditions from every effect row are merged into the card's shared
@@ -363,8 +363,8 @@ public class MasterDungeonCard : MasterCard
 		switch (targetType)
 		{
 		case TARGET_TYPE.ALL:
-			return (uint)(string.IsNullOrEmpty(target)? (int)UNIT.NONE :
-			              (uint) Enum.Parse(typeof(UNIT), target));
+			return string.IsNullOrEmpty(target)? (int)UNIT.NONE :
+			              (uint) Enum.Parse(typeof(UNIT), target);
 		case TARGET_TYPE.OPEN:
 			return (uint) Enum.Parse(typeof(DungeonPoint.OPEN), target);
 		case TARGET_TYPE.EVENT_ID:

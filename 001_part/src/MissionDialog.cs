@@ -76,7 +76,7 @@ public class MissionDialog : AbstractDialog<MissionDialogParam>
 			// after it are never read.
 			for (uint j = 0; j < 5; ++j)
 			{
-				var type = (Treasure.TYPE)masterMissionReward.rewardTypes[j];
+				var type = masterMissionReward.rewardTypes[j];
 				var rewardItemId = masterMissionReward.rewardIds[j];
 				var rewardItemCount = masterMissionReward.rewardCounts[j];
 

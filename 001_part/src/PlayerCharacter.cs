@@ -898,7 +898,7 @@ public class PlayerCharacter : AbstractCharacter {
 		// them. Example: route [1,2,3,4], stepMax 5, step 2 gives [3,2,1]. If step were larger
 		// than stepMax the cast to uint would wrap to a huge count, and the loop would then stop
 		// only at the end of the route.
-		uint stepCount = (uint)( playerDungeon.stepMax - playerDungeon.step );
+		uint stepCount = playerDungeon.stepMax - playerDungeon.step;
 		for ( int i = 0; i < stepCount; ++i ) {
 			if ( _escapeRoute.Count <= i ) {
 				break;

@@ -75,7 +75,7 @@ public class PlayerTutorialState : AbstractData, ILocalSaveData, IServerSaveData
         }
     }
     public bool isComplete(TutorialDef.ID tutorialId) {
-        return (this._state.ContainsKey(tutorialId) && (bool)this._state[tutorialId]);
+        return (this._state.ContainsKey(tutorialId) && this._state[tutorialId]);
     }
     public void reset(TutorialDef.ID tutorialId) {
         if (this._state.ContainsKey(tutorialId)) {

@@ -142,7 +142,7 @@ public class SortingRenderer : IDisposable
             // queues 3000, 3000, 2450 give 3001, 3002, 3003, and the assigned values are 2976,
             // 2977, 2978.
             maxQueue = Math.Max(materialName.shader.renderQueue, maxQueue) + 1;
-			materialName.renderQueue = (int)maxQueue - 25;
+			materialName.renderQueue = maxQueue - 25;
 
 			List<Renderer> renderers = materialNameToRenderers[materialName.name] as List<Renderer>;
 			renderers.ForEach((Renderer r) =>

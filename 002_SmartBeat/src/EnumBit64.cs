@@ -160,7 +160,7 @@ public class EnumBit64<T>
 			// Goes through the name so the member's numeric value is used, e.g. member 3 gives bit
 			// 8.
 			int oi = ( int )Enum.Parse( typeof( T ), e.ToString() );
-			ulong bit = ( ulong )1 << ( int )oi;
+			ulong bit = ( ulong )1 << oi;
 			_hashEnum.Add( e.GetHashCode(), bit );
 
 			// Duplicate member values would also fail the Hashtable Add above with an exception

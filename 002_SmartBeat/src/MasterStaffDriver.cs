@@ -64,7 +64,7 @@ public class MasterStaffDriver : AbstractDriver, IMasterDriver
 	{
 		// One table per DATA value; the index is the enum value, so DATA must stay contiguous from
 		// zero.
-		_tables = new System.Collections.Hashtable[(int)EnumExtension.Length<DATA>()];
+		_tables = new System.Collections.Hashtable[EnumExtension.Length<DATA>()];
 		foreach (DATA key in EnumExtension.Values<DATA>())
 		{
 			int index = (int)key;
