@@ -160,22 +160,22 @@ public abstract partial class AbstractCut
         bool isEnd = false;
         TaskQueue execTaskQ = new TaskQueue(null, null);
         List<IHandle> handles = null;
-        Task create = new Task((Task.TaskInit)(()=> {
+        Task create = new Task(()=> {
             handles = this.createCustomCut((cut) => {
                 var playCutTask = this.getPlayCutTask(cut, scene, playInit, init, end);
                 execTaskQ.add(playCutTask);
                 isEnd = true;
             }, customCutParam);
-        }), (Task.TaskUpdate)(()=> {
+        }, ()=> {
             return isEnd ? TaskSystem.RESULT.SUCCESS : TaskSystem.RESULT.IN_PROGRESS;
-        }), (Task.TaskEnd)(()=> {
+        }, ()=> {
             var r = SingletonBaseWithGameObject<ResourceManager>.getInstance();
             // Handles from createCustomCut are unloaded when the create task ends. This loop
             // assumes the list is not null.
             foreach(var handle in handles) {
                 r.unload(handle);
             }
-        }));
+        });
         execTaskQ.add(create);
         taskQ.add(execTaskQ);
     }

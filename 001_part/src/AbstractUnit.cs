@@ -2227,7 +2227,7 @@ public abstract class AbstractUnit : AbstractData,
         }
 
         var param = this.getConditionParam(CONDITION.AVOIDANCE_DEBUFF);
-        uint rate = (uint)param.values[0]; // 絶対回避
+        uint rate = param.values[0]; // 絶対回避
         return MathExtension.simulateProbability(rate);
     }
 
@@ -2342,7 +2342,7 @@ public abstract class AbstractUnit : AbstractData,
         {
             getRiskBetProc = this.getRiskBet;
         }
-        return (int)Mathf.CeilToInt(getRiskBetProc() * baseValue * 0.01f);
+        return Mathf.CeilToInt(getRiskBetProc() * baseValue * 0.01f);
     }
     public virtual uint getRiskBet()
     {

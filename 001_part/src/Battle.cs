@@ -167,13 +167,13 @@ public class Battle : AbstractData, ILocalSaveData {
 		}
 
 		// ダンジョン内において戦闘カードを使用した回数.
-		LocalSaveDataManager.serializeChild(dstData, "cardUseCounterInDungeon", playerDungeon.cardUseCounterInDungeon as ILocalSaveData);
+		LocalSaveDataManager.serializeChild(dstData, "cardUseCounterInDungeon", playerDungeon.cardUseCounterInDungeon);
 
 		// ターン内において戦闘カードを使用した回数.
-		LocalSaveDataManager.serializeChild(dstData, "cardUseCounterInBattle", playerDungeon.cardUseCounterInBattle as ILocalSaveData);
+		LocalSaveDataManager.serializeChild(dstData, "cardUseCounterInBattle", playerDungeon.cardUseCounterInBattle);
 
 		// ダンジョン内において各ダンジョンアクションを行った回数.
-		LocalSaveDataManager.serializeChild(dstData, "actionCounterInDungeon", playerDungeon.actionCounterInDungeon as ILocalSaveData);
+		LocalSaveDataManager.serializeChild(dstData, "actionCounterInDungeon", playerDungeon.actionCounterInDungeon);
 	}
 
 	/// <summary>

@@ -384,7 +384,7 @@ public class Battle2DEffectTask : ITask
                     // sub callbacks do.
                     parentLocalPosition = effTrans.localPosition;
 
-                    var labels = ((Component)effTrans).gameObject.GetComponentsInChildren<UILabel>();
+                    var labels = effTrans.gameObject.GetComponentsInChildren<UILabel>();
                     if (valueInfo.signType == ValueInfo.SIGN_TYPE.NONE)
                     {
                         foreach (var lbl in labels)

@@ -90,7 +90,7 @@ public class BattleCard : Card {
 		// 属性
 		_attrs = new BattleAttr.ATTR[cm.attrStrs.Length];
 		for (int i = 0; i < cm.attrStrs.Length; ++i) {
-			string attrStr = (string)getRef(cm.attrStrs[i]);
+			string attrStr = getRef(cm.attrStrs[i]);
 			uint attr = 0;
 			// An attribute string that does not parse leaves that slot at the enum's zero value.
 			if (!uint.TryParse(attrStr, out attr)) continue;

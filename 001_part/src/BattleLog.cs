@@ -190,9 +190,9 @@ public class BattleLog {
 			_luck = playerCharacter.luck;
 			_money = _logger.scene.playerCtrl.player.money;
 			_tempMoney = playerCharacter.tempMoney;
-			_expGetRatio = (float)_logger.scene.enemyBattle.expGetRatio;
-			_luckGetRatio = (float)_logger.scene.enemyBattle.luckGetRatio;
-			_moneyGetRatio = (float)_logger.scene.enemyBattle.moneyGetRatio;
+			_expGetRatio = _logger.scene.enemyBattle.expGetRatio;
+			_luckGetRatio = _logger.scene.enemyBattle.luckGetRatio;
+			_moneyGetRatio = _logger.scene.enemyBattle.moneyGetRatio;
 			_gettableExp = _logger.scene.enemyBattle.gettableExp;
 			_gettableLuck = _logger.scene.enemyBattle.gettableLuck;
 			_gettableMoney = _logger.scene.enemyBattle.gettableMoney;

@@ -42,7 +42,7 @@ CharacterDungeonFloor floorData = SingletonBase< DataManager >.getInstance().pla
 
 		_enablePointIds = new List<uint>();
       
-    int targetAll = (int)EnumExtension.Length< AbstractUnit.DEBUFF >();
+    int targetAll = EnumExtension.Length< AbstractUnit.DEBUFF >();
     if( select.target == (uint)targetAll ){
       foreach( var pointId in pointIds ){
         var livingRealPlayers = _scene.unitCtrl.getLivingUnits( pointId );
@@ -96,7 +96,7 @@ CharacterDungeonFloor floorData = SingletonBase< DataManager >.getInstance().pla
 
     result.units  = new List< ISceneUnit >();
     
-    int targetAll = (int)EnumExtension.Length< AbstractUnit.DEBUFF >();
+    int targetAll = EnumExtension.Length< AbstractUnit.DEBUFF >();
     // Only living real player units with a matching debuff on a chosen point are returned.
     if( select.target == (uint)targetAll ){
       foreach( var pointId in selectedPointIds ){

@@ -603,7 +603,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
     if (uiObjectParam == null) {
       return;
     }
-    transform.localPosition = (Vector3)uiObjectParam.localPosition;
+    transform.localPosition = uiObjectParam.localPosition;
   }
 
   //--------------------------------------------------------------------------------------------------
@@ -820,7 +820,7 @@ public class CharaMakeUICenterObject : AbstractCharaMakeUIObject {
       false,
       delegate (EnumBit32<AbstractMasterAvatar.GENDER> bits) {
         // If the MALE bit is set the gender is MALE. Any other bit pattern becomes FEMALE.
-        var gender = (AbstractMasterAvatar.GENDER)(bits.isUp(AbstractMasterAvatar.GENDER.MALE) == true ? AbstractMasterAvatar.GENDER.MALE : AbstractMasterAvatar.GENDER.FEMALE);
+        var gender = bits.isUp(AbstractMasterAvatar.GENDER.MALE) == true ? AbstractMasterAvatar.GENDER.MALE : AbstractMasterAvatar.GENDER.FEMALE;
         if (_chara.avatar.gender == gender) {
           return;
         }

@@ -741,7 +741,7 @@ public class CharacterDungeonFloor : AbstractData, ILocalSaveData, IServerSaveDa
 	{
 		var floorId = DataParser.parse<uint>(srcData, "floorId");
 		// A save written for a different floor is ignored.
-		if (floorId != (uint)_data.floorId) {
+		if (floorId != _data.floorId) {
 			return;
 		}
 

@@ -47,8 +47,8 @@ public class CommonDialogScrollview : CommonDialogSingleButton {
 		StartCoroutine(createStringObjects(param));
 		updateScrollObjList(param);
 
-		_grid.cellWidth = (float)param.cellWidth;
-		_grid.cellHeight = (float)param.cellHeight;
+		_grid.cellWidth = param.cellWidth;
+		_grid.cellHeight = param.cellHeight;
 
 		_grid.onReposition = onReposition;
 		_grid.Reposition();

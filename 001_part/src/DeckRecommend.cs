@@ -149,8 +149,8 @@ public class DeckRecommend
 			var counts = new Dictionary<uint, int>();
 
 			// One sort with two keys: rarity first, then reload among equal rarities.
-			cards.Sort((a, b) => (int)(b.m.rarity.type - a.m.rarity.type) != 0 ? (int)(b.m.rarity.type - a.m.rarity.type) // レアリティで降順
-				: (int)(a.reload - b.reload)); // リロード時間で昇順
+			cards.Sort((a, b) => b.m.rarity.type - a.m.rarity.type != 0 ? b.m.rarity.type - a.m.rarity.type // レアリティで降順
+                : (int)(a.reload - b.reload)); // リロード時間で昇順
 			cards.ForEach((card) =>
 			{
 				switch (card.m.type)
@@ -231,8 +231,8 @@ public class DeckRecommend
 			{
 				MasterDeckRecommend.PARAM.RARITY, new Hashtable
 				{
-					{ MasterDeckRecommend.PRIORITY.GREATER, new Comparison<Card>((a, b) => (int)(a.m.rarity.type - b.m.rarity.type)) },
-					{ MasterDeckRecommend.PRIORITY.LESS,    new Comparison<Card>((a, b) => (int)(b.m.rarity.type - a.m.rarity.type)) }
+					{ MasterDeckRecommend.PRIORITY.GREATER, new Comparison<Card>((a, b) => a.m.rarity.type - b.m.rarity.type) },
+					{ MasterDeckRecommend.PRIORITY.LESS,    new Comparison<Card>((a, b) => b.m.rarity.type - a.m.rarity.type) }
 				}
 			},
 			{

@@ -404,7 +404,7 @@ public class DungeonPointModel
 
         if(_limitOpenHdl != null)
         {
-            var o = resMgr.getResource<GameObject>(_limitOpenHdl) as GameObject;
+            var o = resMgr.getResource<GameObject>(_limitOpenHdl);
             if(o != null)
             {
                 var eve = UnityObject.Instantiate(o) as GameObject;
@@ -424,7 +424,7 @@ public class DungeonPointModel
 		// QueueAction without waiting.
 		if(_closeEffPrefHdl != null) {
 			initTasks.Add((System.Action onEndOne) => {
-				GameObject eveObj = resMgr.getResource<GameObject>(_closeEffPrefHdl) as GameObject;
+				GameObject eveObj = resMgr.getResource<GameObject>(_closeEffPrefHdl);
 				// _closeEff is set only when the emit callback runs, and onEnd waits for that.
 				// open, limitOpen and close rely on it.
 				_closeEffHdl = effMgr.emit(eveObj, _closedObj.obj.transform, (AbstractEffect go) => {
@@ -560,7 +560,7 @@ public class DungeonPointModel
             if (_hdl == null) return;
 
             ResourceManager resMgr = SingletonBaseWithGameObject<ResourceManager>.getInstance();
-            var originObj = resMgr.getResource<GameObject>(_hdl) as GameObject;
+            var originObj = resMgr.getResource<GameObject>(_hdl);
             if (originObj == null) return;
 
             var newObj = UnityObject.Instantiate(originObj) as GameObject;

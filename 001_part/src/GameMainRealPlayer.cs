@@ -1164,7 +1164,7 @@ public class GameMainRealPlayer : IGameMainController, IGameMainUnitController
 			// 何体来るか
 			HashSet<string> distinctCharacterCodes = new HashSet<string>();
 			foreach (KeyValuePair<uint, DungeonActionLog> item in this._coopLogs) {
-				DungeonActionLog log = item.Value as DungeonActionLog;
+				DungeonActionLog log = item.Value;
 				
 				var coopOption = log.deltaData.getOption<DungeonActionLog.DeltaData.CoopCardOption>();
 				if (coopOption == null || coopOption .isInvalid)continue;
@@ -1872,8 +1872,8 @@ public class GameMainRealPlayer : IGameMainController, IGameMainUnitController
 
 		// バリデーション
 		foreach (KeyValuePair<uint, DungeonActionLog> it in logs) {
-			DungeonActionLog log = it.Value as DungeonActionLog;
-			string c = log.characterCode as string;
+			DungeonActionLog log = it.Value;
+			string c = log.characterCode;
 			// Every log in the set must belong to charaCode.
 			Sys.assert (c.Equals(charaCode), "distribute act log target character is invalid.");
 
@@ -1893,8 +1893,8 @@ public class GameMainRealPlayer : IGameMainController, IGameMainUnitController
 		// 分配
 		foreach (KeyValuePair<uint, DungeonActionLog> item in this._updateLogs)
 		{
-			DungeonActionLog log = item.Value as DungeonActionLog;
-			string charaCode = log.characterCode as string;
+			DungeonActionLog log = item.Value;
+			string charaCode = log.characterCode;
 			
 			// ユニットが存在しないキャラクターはスルー
 			if(!this._rPlayers.ContainsKey(charaCode)) continue;

@@ -38,7 +38,7 @@ public class ItemTreasureUnlock : AbstractItem {
 		taskQ.add( new Task( ()=>{
 			// カメラ位置を変更.
 			taskQ.add( new Task( ()=>{
-				GameMainSceneUtils.setCameraTargetPlayer( scene, (float)exRankerModel.data.fieldCameraDist );
+				GameMainSceneUtils.setCameraTargetPlayer( scene, exRankerModel.data.fieldCameraDist);
 			}));
 			taskQ.add( scene.cameraCtrl.createWaitCameraFixTask() );
 
@@ -56,7 +56,7 @@ public class ItemTreasureUnlock : AbstractItem {
 			//----------------------------------------
 			exRankerModel.createModel( target.parent.transform );
 			exRankerModel.obj.transform.localPosition = target.localPosition;
-			exRankerModel.obj.SetLayerRecursively( 13 );
+			exRankerModel.obj.SetLayerRecursively(Layer.ALL_3D);
 			// アニメーション設定.
 			exRankerModel.anim.cullingMode = AnimatorCullingMode.AlwaysAnimate;
 			exRankerModel.anim.applyRootMotion = false;
@@ -108,7 +108,7 @@ public class ItemTreasureUnlock : AbstractItem {
 			// reads data, which must still be valid at that point.
 			taskQ.add( new Task( ()=>{
 				// カメラ位置を戻す.
-				GameMainSceneUtils.followCameraPlayer( scene, (float)exRankerModel.data.fieldCameraDist );
+				GameMainSceneUtils.followCameraPlayer( scene, exRankerModel.data.fieldCameraDist);
 			}));
 
 			// プレイヤー戦闘開始.

@@ -93,7 +93,7 @@ public class LoadingGameMainScene : GameSceneRoot
             _resHdls.Clear ();
         }
         
-        var om = OverlayManager.getInstance () as OverlayManager;
+        var om = OverlayManager.getInstance ();
         if (om != null)
         {
             // Makes sure overlays opened during loading do not outlive this scene.
@@ -230,7 +230,7 @@ public class LoadingGameMainScene : GameSceneRoot
     ----*/
     private void entryOpenSection (FSMSystem fsm)
     {
-        var sm = SectionManager.getInstance () as SectionManager;
+        var sm = SectionManager.getInstance ();
         if (sm == null)
         {
             return;
@@ -246,7 +246,7 @@ public class LoadingGameMainScene : GameSceneRoot
     ----*/
     private FSMSystem.ACTION executeOpenSection (FSMSystem fsm)
     {
-        var om = OverlayManager.getInstance () as OverlayManager;
+        var om = OverlayManager.getInstance ();
         if (om != null)
         {
             // Waits for any earlier system loading overlay to go before entryLoading shows its
@@ -263,7 +263,7 @@ public class LoadingGameMainScene : GameSceneRoot
 
     private void entryLoading (FSMSystem fsm)
     {
-        var om = OverlayManager.getInstance () as OverlayManager;
+        var om = OverlayManager.getInstance ();
         if (om == null)
         {
             return;
@@ -292,13 +292,13 @@ public class LoadingGameMainScene : GameSceneRoot
             return;
         }
 
-        EffectManager em = EffectManager.getInstance () as EffectManager;
+        EffectManager em = EffectManager.getInstance ();
         if (em == null)
         {
             return;
         }
 
-        SoundManager sm = SoundManager.getInstance () as SoundManager;
+        SoundManager sm = SoundManager.getInstance ();
         if (sm == null)
         {
             return;
@@ -380,7 +380,7 @@ public class LoadingGameMainScene : GameSceneRoot
             return FSM.STAY;
         }
 
-        EffectManager em = EffectManager.getInstance () as EffectManager;
+        EffectManager em = EffectManager.getInstance ();
         if (em == null)
         {
             return FSM.STAY;
@@ -391,7 +391,7 @@ public class LoadingGameMainScene : GameSceneRoot
             return FSM.STAY;
         }
 
-        SoundManager sm = SoundManager.getInstance () as SoundManager;
+        SoundManager sm = SoundManager.getInstance ();
         if (sm == null)
         {
             return FSM.STAY;
@@ -408,7 +408,7 @@ public class LoadingGameMainScene : GameSceneRoot
             }
         }
 
-        SectionManager sectionMgr = SectionManager.getInstance () as SectionManager;
+        SectionManager sectionMgr = SectionManager.getInstance ();
         if (sectionMgr == null)
         {
             return FSM.STAY;
@@ -426,7 +426,7 @@ public class LoadingGameMainScene : GameSceneRoot
 
     private void entryPreEnd (FSMSystem fsm)
     {
-        var om = OverlayManager.getInstance () as OverlayManager;
+        var om = OverlayManager.getInstance ();
         if (om == null)
         {
             return;
@@ -470,7 +470,7 @@ public class LoadingGameMainScene : GameSceneRoot
         
         // 遷移
         DataManager dm = DataManager.getInstance ();
-        SectionManager sm = SectionManager.getInstance () as SectionManager;
+        SectionManager sm = SectionManager.getInstance ();
 
         // チュートリアルで1F飛び越えないよう、現在フロアでダンジョン移動する
         Player player = dm.player.getMine ();

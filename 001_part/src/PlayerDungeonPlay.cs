@@ -536,7 +536,7 @@ public class PlayerDungeonPlay : DungeonPlay, ILocalSaveData {
 				RealPlayerCharacter character = new RealPlayerCharacter( 0 );
 				Dictionary<string, object> saveCharacterInfo = save as Dictionary<string, object>;
 				character.deserializeCharacterInfo( saveCharacterInfo );
-				_assistCharacters.Add( ( AbstractCharacter )character );
+				_assistCharacters.Add(character);
 			});
 		} );
 		// バトル中遭遇時にスナップショットした再戦リスト

@@ -414,8 +414,8 @@ public class PrizeSelectionDialog : AbstractDialog<PrizeSelectionDialogParam>
 					break;
 				case SORT_CATEGORY.RARITY:
 					switch(_sortOrder) {
-						case SORT_ORDER.GREATER: subStandard = (a, b) => (int)(a.data.m.rarity.type - b.data.m.rarity.type); break;
-						case SORT_ORDER.LESS   : subStandard = (a, b) => (int)(b.data.m.rarity.type - a.data.m.rarity.type); break;
+						case SORT_ORDER.GREATER: subStandard = (a, b) => a.data.m.rarity.type - b.data.m.rarity.type; break;
+						case SORT_ORDER.LESS   : subStandard = (a, b) => b.data.m.rarity.type - a.data.m.rarity.type; break;
 					}
 					break;
 				case SORT_CATEGORY.RELOAD:

@@ -149,7 +149,7 @@ public class RankersUnionBaseUI : AbstractUIRoot
 		MultipleAction ma = new MultipleAction();
 		// Each table entry becomes one load action, so six prefabs give six actions and the
 		// completion callback runs after the sixth finishes.
-		foreach (DictionaryEntry de in (Hashtable)ICON_PREFAB_NAMES) {
+		foreach (DictionaryEntry de in ICON_PREFAB_NAMES) {
 			var prefab_type = (RankersUnionBaseCharacterPlacePoint.TYPE)(int)de.Key;
 			var prefab_name = (string)de.Value;
 			// The handle is stored when the load starts, not when it finishes, so end() can unload

@@ -79,7 +79,7 @@ public class ScrollFoundTreasureSimpleCell : AbstractScrollObject<IFoundTreasure
 
 		case Treasure.TYPE.LOST_SERIES:
 		case Treasure.TYPE.LOST_ENEMY:
-			_name.text = ((ITreasureContent)(data as Lost).m).name;
+			_name.text = (data as Lost).m.name;
 			break;
 
 		// Money and stone have no name, so the label is cleared.

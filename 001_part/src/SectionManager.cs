@@ -332,7 +332,7 @@ public class SectionManager : SingletonBaseWithGameObject<SectionManager> {
 	) {
 		initMoveToGameMain(scene, dungeonId, isContinue, initEnabled);
 		if (connected) {
-			moveToGameMain(true, dungeonId, floorId, (AbstractNetworkApi)null);
+			moveToGameMain(true, dungeonId, floorId, null);
 		} else {
 			moveToGameMain(true, dungeonId, floorId, appearId, invite, isContinue);
 		}

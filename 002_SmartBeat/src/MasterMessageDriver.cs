@@ -208,7 +208,7 @@ public class MasterMessageDriver : AbstractDriver, IMasterDriver
 		allMessages.Update<string>(
 			new string[]{"messageId", "pageNo"},
 			keys => keys[0] + "-" + keys[1],
-			(r, h, k) => (IMasterData)new T(),
+			(r, h, k) => new T(),
 			csv);
 
 		var dic = new Dictionary<uint, SortedDictionary<uint, T>>();

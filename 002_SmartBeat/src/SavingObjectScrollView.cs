@@ -959,7 +959,7 @@ public class SavingObjectScrollView:AbstractPrefab
 						obj.gameObject.SetActive(false);
 						// Clearing the data with null lets the object drop its reference to the
 						// former item.
-						obj.setData( (T)null );
+						obj.setData(null);
 					}
 					obj.transform.localPosition = Vector3.zero;
 				}

@@ -726,7 +726,7 @@ public class SoundManager : SingletonBaseWithGameObject<SoundManager>
 
 			stop(_curBgmHdl, CROSS_FADE_MSEC);
 			 
-			_curBgmHdl = playBGM(bgmPause.path, (int)bgmPause.elMSec);
+			_curBgmHdl = playBGM(bgmPause.path, bgmPause.elMSec);
 			_curBgmPath = bgmPause.path;
 		}
 		else
