@@ -325,11 +325,9 @@ public class Battle : AbstractData, ILocalSaveData {
 		DataParser.parse<List<object>>(data, "assistCharacters", delegate(List<object> assistCodes) {
 			// Characters whose codes were not saved are collected first and removed after the loop.
 			List<AbstractCharacter> removeCharacters = new List<AbstractCharacter>();
-			int removeCount = 0;
 			foreach (AbstractCharacter c in assistCharacters) {
 				if (assistCodes.Contains(c.characterCode)) continue;
 				removeCharacters.Add(c);
-				removeCount++;
 			}
 			foreach (AbstractCharacter c in removeCharacters) {
 				playerDungeon.removeAssistPlayer(c);
@@ -340,12 +338,10 @@ public class Battle : AbstractData, ILocalSaveData {
 		List<AbstractCharacter> assistPartyCharacters = playerDungeon.assistPartyCharacters;
 		DataParser.parse<List<object>>(data, "assistPartyCharacters", delegate(List<object> assistPartyCodes) {
 			List<AbstractCharacter> removeCharacters = new List<AbstractCharacter>();
-			int removeCount = 0;
 			foreach (AbstractCharacter c in assistPartyCharacters) {
 				if (assistPartyCodes.Contains (c.characterCode))
 					continue;
 				removeCharacters.Add(c);
-				removeCount++;
 			}
 			foreach (AbstractCharacter c in removeCharacters) {
 				playerDungeon.removeAssistPartyPlayer (c);

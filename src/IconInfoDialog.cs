@@ -835,14 +835,11 @@ public class IconInfoDialog : AbstractDialog<IconInfoDialogParam> {
         RealPlayerCharacter rpCharacter = icon.chara;
         Card card = icon.card;
         _title.text = ml.get(LocaleDef.DUNGEON.ICON_INFO_TITLE_REPLY).msg;
-        // An avatar is requested only while no texture is set. The texture is cleared for each
-        // reply entry, so the avatar of this entry's player is requested. The callback
-        // sets the texture whenever the avatar arrives.
+        // The texture is cleared for each reply entry and the avatar of this entry's player is
+        // requested. The callback sets the texture whenever the avatar arrives.
         _textureRealPC.mainTexture = null;
-        if (_textureRealPC.mainTexture == null) {
-            AvatarIconManager avatarIconManager = AvatarIconManager.getInstance();
-            avatarIconManager.create(rpCharacter, (Texture texture) => _textureRealPC.mainTexture = texture);
-        }
+        AvatarIconManager avatarIconManager = AvatarIconManager.getInstance();
+        avatarIconManager.create(rpCharacter, (Texture texture) => _textureRealPC.mainTexture = texture);
         _textureRealPC.gameObject.SetActive(true);
         string headerText = UIFormat.replaceCharacterName(ml.get(LocaleDef.DUNGEON.ICON_INFO_HEADER_REPLY).msg, rpCharacter.name);
         setHeaderNormal(headerText);

@@ -39,8 +39,5 @@ public class WorldMapFog : AbstractWorldMapElement
         float w = Mathf.Abs(base.width * scale.x), h = Mathf.Abs(base.height * scale.y);
         float c = Mathf.Abs(Mathf.Cos(rad)), s = Mathf.Abs(Mathf.Sin(rad));
         _size = new Vector2(w * c + h * s, w * s + h * c);
-        // Absolute values keep width and height non-negative.
-        _size.x = Mathf.Abs(_size.x);
-        _size.y = Mathf.Abs(_size.y);
     }
 }
