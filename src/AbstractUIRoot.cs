@@ -855,27 +855,27 @@ public abstract class AbstractUIRoot : AbstractPrefab
 
         bool parseFlg = false;
         // posのパーズ
-        parseFlg = float.TryParse(str[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out pos.x);
+        parseFlg = float.TryParse(str[0], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out pos.x);
         Sys.assert(parseFlg, "pos x parse error (float). " + str[0]);
-        parseFlg = float.TryParse(str[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out pos.y);
+        parseFlg = float.TryParse(str[1], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out pos.y);
         Sys.assert(parseFlg, "pos y parse error (float). " + str[1]);
-        parseFlg = float.TryParse(str[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out pos.z);
+        parseFlg = float.TryParse(str[2], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out pos.z);
         Sys.assert(parseFlg, "pos z parse error (float). " + str[2]);
 
         // rotのパーズ
-        parseFlg = float.TryParse(str[3], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out rot.x);
+        parseFlg = float.TryParse(str[3], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out rot.x);
         Sys.assert(parseFlg, "rot x parse error (float). " + str[3]);
-        parseFlg = float.TryParse(str[4], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out rot.y);
+        parseFlg = float.TryParse(str[4], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out rot.y);
         Sys.assert(parseFlg, "rot y parse error (float). " + str[4]);
-        parseFlg = float.TryParse(str[5], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out rot.z);
+        parseFlg = float.TryParse(str[5], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out rot.z);
         Sys.assert(parseFlg, "rot z parse error (float). " + str[5]);
 
         // scaleのパーズ
-        parseFlg = float.TryParse(str[6], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out scale.x);
+        parseFlg = float.TryParse(str[6], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out scale.x);
         Sys.assert(parseFlg, "scale x parse error (float). " + str[6]);
-        parseFlg = float.TryParse(str[7], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out scale.y);
+        parseFlg = float.TryParse(str[7], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out scale.y);
         Sys.assert(parseFlg, "scale y parse error (float). " + str[7]);
-        parseFlg = float.TryParse(str[8], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out scale.z);
+        parseFlg = float.TryParse(str[8], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out scale.z);
         Sys.assert(parseFlg, "scale z parse error (float). " + str[8]);
     }
 }
