@@ -301,7 +301,7 @@ public class HubTests : IDisposable
 			back();
 		}
 		// the board's characters' models are released when the board is left
-		Func<List<string>> loaded = () => ((System.Collections.Hashtable)typeof(ResourceManager).GetField("_resources", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(SingletonBaseWithGameObject<ResourceManager>.getInstance())).Keys.Cast<string>().ToList();
+		Func<List<string>> loaded = () => ((System.Collections.Hashtable)LayoutTests.field(SingletonBaseWithGameObject<ResourceManager>.getInstance(), "_resources")).Keys.Cast<string>().ToList();
 		List<string> before = loaded();
 		play("tap RankersUnionBaseUI.onClickRankingBoard");
 		Play.until(() => Play.scene() == "RankingBoard" && idle);
