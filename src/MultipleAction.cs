@@ -104,12 +104,12 @@ public class MultipleAction
 
             if (_setProgress != null)
             {
-                // Reports the share of acts finished, e.g. 3 of 4 gives 0.75.
+                // Reports the share of acts done, failed ones included, e.g. 3 of 4 gives 0.75.
                 _setProgress((float)_finishedCount / (float)_totalActCount);
             }
 
-            // Completion counts only finish calls, so an act that fails must call its fail
-            // callback first and then its finish callback, or the batch never completes.
+            // A failed act counts here too: its fail callback calls this after counting the
+            // failure.
             if (_finishedCount >= _totalActCount)
             {
                 // Any failure sends the batch to onFailed instead of onFinished. Clearing the
@@ -133,6 +133,7 @@ public class MultipleAction
         lock (_lock)
         {
             _failedCount++;
+            onFinishedOne();
         }
     }
 }

@@ -261,6 +261,25 @@ public class FrameworkTests : IDisposable
 		runUntil(() => loaded);
 		Assert.Equal(guid, dm.uuid.uuid.guid);
 	}
+
+	// ---- DataManager's pull over MultipleAction
+
+	// a master table that is neither downloaded nor in the app: the pull answers false
+	[Fact]
+	public void aPullWhoseMasterTableFailsToLoadAnswersFalse()
+	{
+		SingletonBaseWithGameObject<ResourceManager>.reset();
+		SingletonBaseWithGameObject<NetworkProcessManager>.reset();
+		SingletonBaseWithGameObject<MasterDataManager>.reset();
+		SingletonBaseWithGameObject<ResourceManager>.getInstance();
+		SingletonBaseWithGameObject<NetworkProcessManager>.getInstance();
+		SingletonBaseWithGameObject<MasterDataManager>.getInstance();
+		bool? pulled = null;
+		DataManager.getInstance().pull(ok => pulled = ok, null, new DataManager.PullParam { pullType = DataManager.TYPE.MASTER_ITEM });
+		runUntil(() => pulled != null);
+		Assert.False(pulled.Value);
+	}
+
 }
 
 // a scene parameter of no scene in particular
