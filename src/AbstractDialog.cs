@@ -156,6 +156,9 @@ public abstract class AbstractDialog<T> : AbstractOverlay, IDialog where T : cla
 			return false;
 		}
 
+		// Set before the callbacks, so a close triggered from inside one of them stops at the guard.
+		_isClosed = true;
+
 		// 閉じる直前にコールバックを呼ぶ.
 		callCallback(_param.onClose);
 		// Callbacks run before the end animation starts, while the dialog is still shown.
@@ -163,9 +166,6 @@ public abstract class AbstractDialog<T> : AbstractOverlay, IDialog where T : cla
 
 		// 終了アニメーション再生開始.
 		_dialogAnimPlayer.playEndTweenerList();
-		// Set after the animation starts; a close triggered from inside a callback above gets past
-		// this guard.
-		_isClosed = true;
 
 		return true;
 	}

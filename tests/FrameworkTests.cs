@@ -11,6 +11,7 @@ using Xunit;
 public class FrameworkTests : IDisposable
 {
 	readonly string _folder;
+	string _playFolder;
 
 	public FrameworkTests()
 	{
@@ -28,6 +29,7 @@ public class FrameworkTests : IDisposable
 
 	public void Dispose()
 	{
+		if (_playFolder != null) Play.stop(_playFolder);
 		StandIn.reset();
 		try { Directory.Delete(_folder, true); } catch (IOException) { }
 	}
@@ -278,6 +280,33 @@ public class FrameworkTests : IDisposable
 		DataManager.getInstance().pull(ok => pulled = ok, null, new DataManager.PullParam { pullType = DataManager.TYPE.MASTER_ITEM });
 		runUntil(() => pulled != null);
 		Assert.False(pulled.Value);
+	}
+
+	// ---- dialogs and prefab loaders on the Title, as the program starts it
+
+	void toTitle()
+	{
+		_playFolder = Play.start();
+		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle() && Play.find<TitleUIObject>() != null);
+	}
+
+	// a dialog whose onClose ends the dialog itself: onClose runs once and the dialog goes
+	[Fact]
+	public void aDialogEndedFromItsOnCloseClosesOnce()
+	{
+		toTitle();
+		int closes = 0;
+		CommonDialogSingleButtonParam param = new CommonDialogSingleButtonParam();
+		// (a close that let the nested one through would recurse without end: it stops at five)
+		param.onClose = () => {
+			if (++closes < 5) Play.find<CommonDialogSingleButton>().end();
+		};
+		Assert.True(OverlayManager.getInstance().dispSystemDialogSingleButton(param));
+		Play.until(() => Play.find<CommonDialogSingleButton>() != null);
+		Program.frames(30);
+		Play.tap("CommonDialogSingleButton.onClick");
+		Play.until(() => Play.find<CommonDialogSingleButton>() == null);
+		Assert.Equal(1, closes);
 	}
 
 }
