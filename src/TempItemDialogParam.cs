@@ -61,14 +61,12 @@ public class TempItemDialogParam : AbstractDialogParam
 		}
 	}
 
-	/// <summary>
-	/// onEnd is accepted but not stored here.
-	/// </summary>
 	public TempItemDialogParam(TempItemDialog.TYPE type, Action closeButtonCallback = null, Action leftButtonCallback = null, Action rightButtonCallback = null, Action onEnd = null)
 	{
 		_type = type;
 		_closeButtonCallback = closeButtonCallback;
 		_rightButtonCallback = rightButtonCallback;
 		_leftButtonCallback = leftButtonCallback;
+		_onEnd = onEnd;
 	}
 }

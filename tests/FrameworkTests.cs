@@ -309,6 +309,27 @@ public class FrameworkTests : IDisposable
 		Assert.Equal(1, closes);
 	}
 
+	// the dungeon's temporary item dialog, given its end callback with its buttons' callbacks, as
+	// the game queues it (GameMainWaitDialogTask): the end callback runs once the dialog is closed
+	[Fact]
+	public void theTempItemDialogCallsTheEndCallbackItWasGiven()
+	{
+		toTitle();
+		Play.newCharacter();
+		bool packed = false;
+		SingletonBaseWithGameObject<ResourceManager>.getInstance().loadPackAsync<UnityEngine.Object>(PathDef.PACK_TYPE.SCENE_COCKPIT, () => packed = true);
+		Play.until(() => packed);
+		bool closed = false, ended = false;
+		TaskQueue q = new TaskQueue();
+		q.add(new GameMainWaitDialogTask(new TempItemDialogParam(TempItemDialog.TYPE.NORMAL, () => closed = true, null, null, () => ended = true)));
+		Play.until(() => { q.execute(); return Play.find<TempItemDialog>() != null; });
+		Program.frames(30);
+		Play.tap("TempItemDialog.onClickCloseButton");
+		Play.until(() => { q.execute(); return q.isEmpty; });
+		Assert.True(closed);
+		Assert.True(ended);
+	}
+
 }
 
 // a scene parameter of no scene in particular
