@@ -68,7 +68,8 @@ public class PrefabLoader : MonoBehaviour {
     private PrefabCreateParam[] _prefabCreateParams;			// ロードしていくプレハブのリスト
 
     /// <summary>
-    /// Keyed by path, so entries sharing a path keep only the first handle recorded.
+    /// Keyed by path, so entries sharing a path keep only the first handle recorded; the others
+    /// are unloaded as they arrive.
     /// </summary>
     private Dictionary<string, IHandle> _uiResourceHdls = new Dictionary<string, IHandle>();	// key: path	value: IHandle
     private List<GameObject> _createdGos = new List<GameObject>();	                                            // 生成したプレハブ
@@ -144,6 +145,11 @@ public class PrefabLoader : MonoBehaviour {
                     {
                         this._uiResourceHdls.Add(path, hdl);
                     }
+                    else
+                    {
+                        // The recorded handle holds the resource; this load's reference is given back.
+                        resMgr.unload(hdl);
+                    }
                     onFinishedOne();
                 }, ResourceManager.IMPORTANCE.REQUIRED);
             });
@@ -180,6 +186,7 @@ public class PrefabLoader : MonoBehaviour {
         {
             resMgr.unload(hdl);
         }
+        _uiResourceHdls.Clear();
 
 
         _bLoading = false;

@@ -330,6 +330,26 @@ public class FrameworkTests : IDisposable
 		Assert.True(ended);
 	}
 
+	// two parts of a prefab loader from one prefab: unload gives back all that load took
+	[Fact]
+	public void aPrefabLoaderWithTwoPartsOfOnePrefabReleasesItOnUnload()
+	{
+		toTitle();
+		const string PATH = "UIs/Common/Prefabs/ErrorMessages";
+		Func<bool> held = () => ((Hashtable)LayoutTests.field(SingletonBaseWithGameObject<ResourceManager>.getInstance(), "_resources")).ContainsKey(ResourceManager.createResInfoKey(PATH));
+		Assert.False(held());
+		PrefabCreateParam[] parts = { new PrefabCreateParam(), new PrefabCreateParam() };
+		foreach (PrefabCreateParam part in parts) {
+			typeof(PrefabCreateParam).GetField("_path", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(part, PATH);
+		}
+		PrefabLoader loader = new GameObject("loader").AddComponent<PrefabLoader>();
+		typeof(PrefabLoader).GetField("_prefabCreateParams", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(loader, parts);
+		loader.load();
+		Play.until(() => loader.isLoaded);
+		Assert.True(held());
+		loader.unload();
+		Assert.False(held());
+	}
 }
 
 // a scene parameter of no scene in particular
