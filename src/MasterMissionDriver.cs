@@ -192,9 +192,9 @@ public class MasterMissionDriver : AbstractDriver, IMasterDriver
 	/// <summary>
 	/// get all subMissionDetails.
 	/// </summary>
-	public Dictionary<uint, MasterSubMissionDetail> getAllSubMissionDetails()
+	public Dictionary<string, MasterSubMissionDetail> getAllSubMissionDetails()
 	{
-		return _subMissions.ToDictionary<uint, MasterSubMissionDetail>();
+		return _subMissionDetails.ToDictionary<string, MasterSubMissionDetail>();
 	}
 
 	/// <summary>

@@ -123,6 +123,23 @@ public class DataTests : IDisposable
 		Assert.Equal(2u, driver.getMission(1).eliminatorId);
 	}
 
+	[Fact]
+	public void allSubMissionDetailsAreTheDetailTableAsGetSubMissionFindsIt()
+	{
+		Assert.True(loadResInfo());
+		MasterMissionDriver driver = new MasterMissionDriver();
+		Assert.True(pull(driver, false));
+
+		List<Dictionary<string, string>> rows = csvRows("Mission/MasterSubMissionDetail");
+		var details = driver.getAllSubMissionDetails();
+		Assert.Equal(rows.Count, details.Count);
+		foreach (Dictionary<string, string> row in rows) {
+			MasterSubMissionDetail detail = details.Values.Single(d => d.missionId == uint.Parse(row["missionId"]) && d.subMissionId == uint.Parse(row["subMissionId"]));
+			Assert.Equal(uint.Parse(row["rewardDetailId"]), detail.rewardDetailId);
+			Assert.Same(driver.getSubMission(detail.missionId, detail.subMissionId), detail);
+		}
+	}
+
 	class MissingTableDriver : IMasterDriver
 	{
 		public bool updated;
