@@ -93,8 +93,8 @@ public class DungeonGroup : AbstractData, IServerSaveData
 	}
 
 	/// <summary>
-	/// Returns every log not of a kind handled elsewhere. MOVE is excluded here, but USE_MOVE is
-	/// not, so USE_MOVE logs are also taken by this pop if popMoveActionLogs has not run first.
+	/// Returns every log not of a kind handled elsewhere. MOVE and USE_MOVE are excluded, so
+	/// USE_MOVE logs stay for popMoveActionLogs whichever of the two runs first.
 	/// </summary>
 	public SortedDungeonActLogs popUpdateActionLogs( string removeCharaCode )
 	{
@@ -102,6 +102,7 @@ public class DungeonGroup : AbstractData, IServerSaveData
 		{
 			DungeonActionLog.DeltaData.TYPE logType = log.deltaData.type;
 			return !( logType == DungeonActionLog.DeltaData.TYPE.MOVE ||
+					  logType == DungeonActionLog.DeltaData.TYPE.USE_MOVE ||
 					  logType == DungeonActionLog.DeltaData.TYPE.USE_COOP ||
 					  logType == DungeonActionLog.DeltaData.TYPE.EXIT ||
 					  logType == DungeonActionLog.DeltaData.TYPE.FINISH ||
