@@ -29,7 +29,7 @@ public class GameMainEnemyFloorSkillChangeCondition : AbstractGameMainEnemyFloor
 		}
 
 		// The server request is queued ahead of any camera or effect work.
-		tasks.Add(new NetworkApiTask(new NetworkApiEnemyFloorSkillBuff(enemy.appearId, tmpCcData.m.skillId, targets)));
+		tasks.Add(new NetworkApiTask(new NetworkApiEnemyFloorSkillBuff(enemy.appearId, tmpCcData.m.skillId, tmpCcData.condition, targets)));
 
 		// カメラ
 		tasks.Add(new Task(() =>

@@ -22,9 +22,11 @@ public class NetworkApiEnemyFloorSkillBuff : AbstractNetworkApiEnemyFloorSkill
 	/// </summary>
 	/// <param name="enemyAppearId">Enemy appear identifier.</param>
 	/// <param name="skillId">Skill identifier.</param>
+	/// <param name="condition">Condition.</param>
 	/// <param name="target">Target.</param>
-	public NetworkApiEnemyFloorSkillBuff(uint enemyAppearId, uint skillId, List<ISceneUnit> target) : base(enemyAppearId, skillId)
+	public NetworkApiEnemyFloorSkillBuff(uint enemyAppearId, uint skillId, AbstractUnit.CONDITION condition, List<ISceneUnit> target) : base(enemyAppearId, skillId)
 	{
+		_condition = condition;
 		_target = target;
 	}
 
@@ -65,8 +67,6 @@ public class NetworkApiEnemyFloorSkillBuff : AbstractNetworkApiEnemyFloorSkill
 			unitsList.Add("units", units);
 		}
 
-		// _condition is never assigned in the code shown, so it is sent as the enum's default
-		// value, cast to uint.
 		request.setUrlParam("condition", (uint)_condition);
 		request.setUrlParam<string>("target", MiniJSON.Json.Serialize(unitsList));
 
