@@ -183,8 +183,8 @@ public class GameMainDungeonEventSurvey : AbstractGameMainDungeonEventEffect {
 					// numOfComplete fragments, from values captured in the constructor and read
 					// now. The key and fragment counts are paired alike on each side of the
 					// subtraction, so check this before changing it. If frag is null here,
-					// tmpFragCount falls back to 0, but frag.numOfComplete is still read.
-					dialogParam.contentLabel = UIFormat.replaceFragmentCompMsg(msg, compMaster.name, compMaster.effectParams[0].ToString(), keyMaster.name, _keyCount.ToString(), key.count.ToString(), _fragCount, tmpFragCount, (key.count * frag.numOfComplete + tmpFragCount) - (_keyCount * frag.numOfComplete + _fragCount));
+					// tmpFragCount falls back to 0 and numOfComplete comes from the fragment's master.
+					dialogParam.contentLabel = UIFormat.replaceFragmentCompMsg(msg, compMaster.name, compMaster.effectParams[0].ToString(), keyMaster.name, _keyCount.ToString(), key.count.ToString(), _fragCount, tmpFragCount, (key.count * (uint)compMaster.effectParams[0] + tmpFragCount) - (_keyCount * (uint)compMaster.effectParams[0] + _fragCount));
 					dialogParam.button.label = md.get(LocaleDef.COMMON.CLOSE).msg;
 					tasks.Add(new GameMainWaitDialogTask(dialogParam));
 				} else {

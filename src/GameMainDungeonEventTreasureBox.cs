@@ -912,7 +912,7 @@ public class GameMainDungeonEventTreasureBox : AbstractGameMainDungeonEventModel
             mesParam.contentLabel = UIFormat.replaceFragmentCompMsg(tmpl, keyFragment.name, keyFragment.effectParams[0].ToString(), key.name,
                                                                     beforeKeyCount.ToString(), afterKeyCount.ToString()
                                                                     , beforeKeyFragCount, afterKeyFragCount
-                                                                    , (((afterKeyCount * fragmentsItem.numOfComplete) + afterKeyFragCount) - ((beforeKeyCount * fragmentsItem.numOfComplete) + beforeKeyFragCount)));
+                                                                    , (((afterKeyCount * (uint)keyFragment.effectParams[0]) + afterKeyFragCount) - ((beforeKeyCount * (uint)keyFragment.effectParams[0]) + beforeKeyFragCount)));
         mesParam.button.label = m.get(LocaleDef.COMMON.TS63).msg;
             tasks.Add(new GameMainWaitDialogTask(mesParam));
         }
