@@ -19,7 +19,7 @@ public class CockpitSimpleRPCListController : AbstractPrefab, IBattleCockpitPref
 	[SerializeField]
 	private UISprite _underArrow;
 
-	private CockpitRealPlayerCell[] _cells = null;
+	private CockpitSimpleRPCCell[] _cells = null;
 	private bool _isInit = false;
 	private Enemy _enemy = null;
 
@@ -42,7 +42,7 @@ public class CockpitSimpleRPCListController : AbstractPrefab, IBattleCockpitPref
 		base.init();
 		createRealPCList();
 		_isInit = true;
-		_cells = _grid.GetComponentsInChildren<CockpitRealPlayerCell>();
+		_cells = _grid.GetComponentsInChildren<CockpitSimpleRPCCell>();
 	}
 
 	public void frameIn() {
@@ -58,7 +58,7 @@ public class CockpitSimpleRPCListController : AbstractPrefab, IBattleCockpitPref
 	}
 
 	public void setCellsCollider(bool enable) {
-		foreach (CockpitRealPlayerCell cell in _cells) {
+		foreach (CockpitSimpleRPCCell cell in _cells) {
 			cell.setboxColliderEnable(enable);
 		}
 	}

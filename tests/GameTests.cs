@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -99,5 +100,47 @@ public class GameTests
 		runFrames(q, 16);
 		Assert.Equal(end, eff.transform.position);
 		Assert.True(q.isEmpty);
+	}
+
+	// two players on one server: the first stands on point 4, by its enemy; the second, in the
+	// first one's dungeon through its invite code, walks onto that enemy from point 3: its battle's
+	// list of the players in the fight has a row for the first, whose collider the list turns off
+	[Fact]
+	public void theBattlesPlayerListTurnsOffTheCollidersOfItsRows()
+	{
+		string host = Play.start();
+		string guest = null;
+		try {
+			Play.newCharacter();
+			Play.request(new NetworkApiDungeonEntry() { dungeonId = 1, floorId = 1, appearId = 1 });
+			Play.request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 4 } });
+			string code = SingletonBase<DataManager>.getInstance().player.getMine().getCurrentPlayerCharacter().dungeon.inviteCode;
+			guest = Play.start(null, null, NetworkConfig.URL_ROOT);
+			Play.newCharacter();
+			Play.request(new NetworkApiDungeonGetInviteDetail() { inviteCode = code });
+			Play.request(new NetworkApiDungeonEntryFromInvite() { inviteCode = code });
+			Play.request(new NetworkApiDungeonMove() { pointIds = new List<uint> { 3 } });
+			SingletonBaseWithGameObject<SectionManager>.getInstance().moveToDungeon(Play.find<TitleScene>(), 1, 1, 1);
+			Play.until(() => {
+				if (Play.find<MissionDialog>() != null) Program.tap("MissionDialog.onClickClose");
+				return Play.find<GameMainScene>() != null && Play.find<GameMainScene>().isIdle;
+			}, 20000);
+			Program.frames(30);
+			Play.move();
+			// meeting the first one there, the two exchange what they know first
+			Play.until(() => {
+				if (Play.find<CommonDialogSingleButton>() != null) Program.tap("CommonDialogSingleButton.onClick");
+				return Play.find<BattleScene>() != null && Play.find<BattleScene>().isIdle;
+			}, 20000);
+			// the idle state's entry, which builds the list, runs on the frame after the state is set
+			Program.frames(60);
+			CockpitSimpleRPCCell row = Play.find<CockpitSimpleRPCCell>();
+			Assert.NotNull(row);
+			Play.find<CockpitSimpleRPCListController>().setCellsCollider(false);
+			Assert.False(((BoxCollider)LayoutTests.field(row, "_collider")).enabled);
+		} finally {
+			if (guest != null) Directory.Delete(guest, true);
+			Play.stop(host);
+		}
 	}
 }
