@@ -860,10 +860,8 @@ public static partial class CardFunc
 					int thrownNum = 0;
 					foreach (PossessionCard card in dungeon.getHandCards(_posType, MasterCard.TYPE.BATTLE))
 					{
-						// count includes null slots, so the loop stops after _num slots are
-						// examined, not after _num cards are thrown.
-						++count;
 						if (card == null) continue;
+						++count;
                         player.throwCard(card, true, false);
 						++thrownNum;
 						if (count == _num) break;

@@ -169,4 +169,43 @@ public class BattleTests : NewCharacterFixture
 		Assert.False(chara.isExistTempItem(4));
 		Assert.Empty(chara.getTempCards());
 	}
+
+	// the serial code's battle card (2001) saved into the deck; in the battle on point 4 the deck's
+	// hand holds it and the struggle card, the first slot empty before them (the card left it and
+	// came back into the third slot)
+	static void aHandWithAnEmptySlotBeforeTwoCardsInTheBattleOnPoint4()
+	{
+		Player mine = dm.player.getMine();
+		Play.request(new NetworkApiSerialCodeReceive { code = "BASE2024" });
+		Play.request(new NetworkApiGiftReceive { gifts = mine.getGifts().FindAll(g => g.type != Gift.TYPE.PRIVILEGE) });
+		chara.curDeck.addCard(new PossessionCard(mine.cards.First(c => c.m.cardId == 2001), PossessionCard.TYPE.DECK));
+		Play.request(new NetworkApiDeckUpdate { deckId = chara.curDeckId, deck = chara.curDeck });
+		pickTheTreasureCardInTheBattleOnPoint4();
+		chara.playerDungeon.removeHandCard(PossessionCard.TYPE.DECK, MasterCard.TYPE.BATTLE, 0);
+		chara.playerDungeon.reloadHandCard(Play.find<BattleScene>(), PossessionCard.TYPE.DECK, MasterCard.TYPE.BATTLE, 2);
+	}
+
+	// the enemy's card effect on the player, as the battle runs a card's effects
+	static void enemyEffect(string name, params string[] values)
+	{
+		BattleScene scene = Play.find<BattleScene>();
+		scene.enemyCtrl.unit.isHit = true;
+		CardFunc.ExecOnlyUpdate(name, scene, scene.enemyCtrl, new CardFunc.Target(null, new List<ISceneUnit> { scene.playerCtrl }), values, 0);
+	}
+
+	// the deck's battle hand, slot by slot: card ids, "-" for an empty slot
+	static string hand()
+	{
+		return string.Join(",", chara.playerDungeon.getHandCards(PossessionCard.TYPE.DECK, MasterCard.TYPE.BATTLE).Select(c => c == null ? "-" : c.data.m.cardId.ToString()));
+	}
+
+	// an enemy's effect that throws two of the deck's hand cards throws both cards after the empty slot
+	[Fact]
+	public void throwingTwoHandCardsThrowsTwoCardsPastAnEmptySlot()
+	{
+		aHandWithAnEmptySlotBeforeTwoCardsInTheBattleOnPoint4();
+		Assert.Equal("-,2,2001,-,-", hand());
+		enemyEffect("throwHandCard", "2", "DECK");
+		Assert.Equal("-,-,-,-,-", hand());
+	}
 }
