@@ -911,8 +911,8 @@ public static partial class CardFunc
                     int thrownNum = 0;
                     foreach (PossessionCard card in dungeon.getHandCards(_posType, MasterCard.TYPE.BATTLE))
                     {
-                        ++count;
                         if (card == null) continue;
+                        ++count;
                         // The second argument is false here but true in ThrowHandCard. That is the
                         // only difference in how the two effects throw cards.
                         player.throwCard(card, false, false);

@@ -208,4 +208,15 @@ public class BattleTests : NewCharacterFixture
 		enemyEffect("throwHandCard", "2", "DECK");
 		Assert.Equal("-,-,-,-,-", hand());
 	}
+
+	// an enemy's effect that shuffles two of the deck's hand cards away throws both cards after the
+	// empty slot, and the hand is refilled from its first slot: the deck's card, then the struggle card
+	[Fact]
+	public void shufflingTwoHandCardsAwayThrowsTwoCardsPastAnEmptySlot()
+	{
+		aHandWithAnEmptySlotBeforeTwoCardsInTheBattleOnPoint4();
+		Assert.Equal("-,2,2001,-,-", hand());
+		enemyEffect("forceShuffleCard", "2", "DECK");
+		Assert.Equal("2001,2,-,-,-", hand());
+	}
 }
