@@ -340,6 +340,17 @@ public class BattleCut : AbstractCut {
                 });
             handles.Add(hdl);
         }
+        if (!supportCharaLoad) {
+            IHandle hdl = resMgr.loadAsync<GameObject>(
+                PathDef.TYPE.MODEL_CHARA_W,
+                supportCharaModelName,
+                (model) => {
+                    customCut._supportCharaModel = model;
+                    supportCharaLoad = true;
+                    checkFlgAll();
+                });
+            handles.Add(hdl);
+        }
 
         //----------------------------------------------------------
         // 助っ人

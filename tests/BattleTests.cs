@@ -219,4 +219,18 @@ public class BattleTests : NewCharacterFixture
 		enemyEffect("forceShuffleCard", "2", "DECK");
 		Assert.Equal("2001,2,-,-,-", hand());
 	}
+
+	// a battle cut made again with a support character's model named: the model is loaded and the
+	// new cut is made
+	[Fact]
+	public void aCustomBattleCutWithASupportModelIsMade()
+	{
+		pickTheTreasureCardInTheBattleOnPoint4();
+		BattleCutData data = null;
+		SingletonBaseWithGameObject<ResourceManager>.getInstance().loadAsync<BattleCutData>(PathDef.TYPE.BATTLE_CUT, "p_battle/Common/p_c08_cut", d => data = d);
+		Play.until(() => data != null);
+		AbstractCut made = null;
+		new BattleCut(Play.find<BattleScene>(), data).createCustomCut(c => made = c, new BattleCut.CustomCutParam("", "", "", "s_chara", null, ""));
+		Play.until(() => made != null);
+	}
 }
