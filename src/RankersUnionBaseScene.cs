@@ -663,7 +663,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 		_isSavedVoices.Clear();
 		SoundManager sm = SingletonBaseWithGameObject<SoundManager>.getInstance();
 		// Packs already saved are skipped. Each missing pack is tracked as false until its load
-		// succeeds; a failed load stays false, and loading then waits forever.
+		// and save end, failed or not; a failed pack is loaded again on the next entry.
 		foreach( string voicePack in TitleStartTask.VOICE_PACKS_ALL ) {
 			if ( sm.isSavedVoicePack(voicePack) ) {
 				continue;
@@ -671,7 +671,7 @@ public class RankersUnionBaseScene : GameSceneRoot {
 			// The loop variable is copied so each callback marks its own pack.
 			string v = voicePack;
 			_isSavedVoices[v] = false;
-			sm.loadAndSaveVoicePack( v, null, (bool succeed) => { if (succeed) _isSavedVoices[v] = true; }, null, ResourceManager.IMPORTANCE.MIDDLE, NetworkRequest.PRIORITY.LOW0 );
+			sm.loadAndSaveVoicePack( v, null, (bool succeed) => { _isSavedVoices[v] = true; }, null, ResourceManager.IMPORTANCE.MIDDLE, NetworkRequest.PRIORITY.LOW0 );
 		}
 	}
 

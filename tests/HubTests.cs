@@ -227,6 +227,18 @@ public class HubTests : IDisposable
 		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
 	}
 
+	// a voice pack that the base saves fails to download (its saved copy gone since the Title, its
+	// cached download broken): the base opens all the same, the pack left unsaved
+	[Fact]
+	public void theBaseOpensWhenAVoicePacksDownloadFails()
+	{
+		startOnWorldMap();
+		File.Delete(Path.Combine(_folder, "persistent", "PackVoice_flor.bin"));
+		foreach (string file in Directory.GetFiles(Path.Combine(_folder, "wwwcache"), "PackVoice_flor_*")) File.WriteAllText(file, "broken");
+		toTheBase();
+		Assert.False(SingletonBaseWithGameObject<SoundManager>.getInstance().isSavedVoicePack("flor"));
+	}
+
 	// friends and rivals in the base: two more players made on the same server; the character next
 	// below in the ranking stands as a rival with its ranks, the other passes by with its player's
 	// detail (the base places them once the old tutorial's step TutorialDef.ID._ST_137 is done, as
