@@ -18,9 +18,8 @@ public class RankingBoardBG : AbstractPrefab, IRankingBoardUIObject
 
 	public override void setParam(AbstractPrefabParam prefabParam)
 	{
-		// Expects a BinderBGParam, not RankingBoardBGParam; any other param type leaves the
-		// anchors as set in the prefab.
-		var param = prefabParam as BinderBGParam;
+		// Any other param type leaves the anchors as set in the prefab.
+		var param = prefabParam as RankingBoardBGParam;
 		if (param == null) { return; }
 
 		_widget.setAncher(param.leftAnchor, param.rightAnchor, param.bottomAnchor, param.topAnchor);
