@@ -236,7 +236,7 @@ public class RankingDialogRankingDetail : AbstractRankingDialogContentController
 		this._rankingDesc.text = mr.desc;
 		this._rankingVal.text = rank;
 
-		this._emblem.setData(new ScrollRankingEmblemCell.Data(mr));
+		this._emblem.setData(new ScrollRankingEmblemCell.Data(mr, mr.rankingId == dataMng.player.getMine().primaryRankingId));
 	}
 
 	protected override void Start() {
@@ -369,7 +369,7 @@ public class RankingDialogRankingDetail : AbstractRankingDialogContentController
 					this._rankingDesc.text = mr.desc;
 					this._rankingVal.text = rank;
 
-					this._emblem.setData(new ScrollRankingEmblemCell.Data(mr));
+					this._emblem.setData(new ScrollRankingEmblemCell.Data(mr, mr.rankingId == dataMng.player.getMine().primaryRankingId));
 
 					//--------------------
 

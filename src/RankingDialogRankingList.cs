@@ -160,7 +160,7 @@ public class RankingDialogRankingList : AbstractRankingDialogContentController {
 						var ranking = mr;
 						ScrollRankingDetailCell.Data detailData = new ScrollRankingDetailCell.Data(season, ranking);
 						this._emblemList.addData<ScrollRankingEmblemCell.Data>(
-							new ScrollRankingEmblemCell.Data(ranking),
+							new ScrollRankingEmblemCell.Data(ranking, ranking.rankingId == dataMng.player.getMine().primaryRankingId),
 							this._emblemOffset);
 						this._detailList.addData<ScrollRankingDetailCell.Data>(
 							detailData,

@@ -110,10 +110,10 @@ public class ScrollRankingEmblemCell : AbstractScrollObject<ScrollRankingEmblemC
         /*************************************************************************/
         /* Constructor                                                            */
         /*************************************************************************/
-        public Data(MasterRanking ranking)
+        public Data(MasterRanking ranking, bool isBonus)
         {
-            // Only the ranking is set here. The bonus flag stays at its default.
             this._ranking = ranking;
+            this._isBonus = isBonus;
         }
     }
 }

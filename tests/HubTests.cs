@@ -404,6 +404,23 @@ public class HubTests : IDisposable
 		Assert.Contains("/web/support?player=", dm.auth.get().supportParam.url);
 	}
 
+	// a master medal held: the ranking that it raises shows its bonus in the ranking's list
+	[Fact]
+	public void theRankingListShowsTheBonusOfTheMasterMedalsRanking()
+	{
+		startOnWorldMap(folder => {
+			string state = Path.Combine(folder, "server", "state.json");
+			File.WriteAllText(state, File.ReadAllText(state).Replace("\"items\":[]", "\"items\":[{\"itemId\":9,\"count\":1}]"));
+		});
+		toTheBase();
+		openInfo();
+		play("tap CockpitInfoDialog.onClickRanking", "wait 90");
+		uint medal = dm.player.getMine().primaryRankingId;
+		Assert.NotEqual(0u, medal);
+		ScrollRankingEmblemCell cell = StandIn.allObjects().Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<ScrollRankingEmblemCell>()).First(c => c.data != null && c.data.ranking.rankingId == medal);
+		Assert.True(((TweenersPlayer)LayoutTests.field(cell, "_bonusPlayer")).gameObject.activeSelf);
+	}
+
 	// the serial code: left empty (refused), then the one the server holds; the gift box: a gift
 	// received, the others that need no choice received at once, the received ones deleted, and the
 	// gift of classes received as the class picked
