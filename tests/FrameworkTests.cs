@@ -11,6 +11,7 @@ using Xunit;
 public class FrameworkTests : IDisposable
 {
 	readonly string _folder;
+	string _playFolder;
 
 	public FrameworkTests()
 	{
@@ -28,6 +29,7 @@ public class FrameworkTests : IDisposable
 
 	public void Dispose()
 	{
+		if (_playFolder != null) Play.stop(_playFolder);
 		StandIn.reset();
 		try { Directory.Delete(_folder, true); } catch (IOException) { }
 	}
@@ -260,6 +262,93 @@ public class FrameworkTests : IDisposable
 		dm.pullUuid(() => loaded = true);
 		runUntil(() => loaded);
 		Assert.Equal(guid, dm.uuid.uuid.guid);
+	}
+
+	// ---- DataManager's pull over MultipleAction
+
+	// a master table that is neither downloaded nor in the app: the pull answers false
+	[Fact]
+	public void aPullWhoseMasterTableFailsToLoadAnswersFalse()
+	{
+		SingletonBaseWithGameObject<ResourceManager>.reset();
+		SingletonBaseWithGameObject<NetworkProcessManager>.reset();
+		SingletonBaseWithGameObject<MasterDataManager>.reset();
+		SingletonBaseWithGameObject<ResourceManager>.getInstance();
+		SingletonBaseWithGameObject<NetworkProcessManager>.getInstance();
+		SingletonBaseWithGameObject<MasterDataManager>.getInstance();
+		bool? pulled = null;
+		DataManager.getInstance().pull(ok => pulled = ok, null, new DataManager.PullParam { pullType = DataManager.TYPE.MASTER_ITEM });
+		runUntil(() => pulled != null);
+		Assert.False(pulled.Value);
+	}
+
+	// ---- dialogs and prefab loaders on the Title, as the program starts it
+
+	void toTitle()
+	{
+		_playFolder = Play.start();
+		Play.until(() => Play.find<TitleScene>() != null && Play.find<TitleScene>().isIdle() && Play.find<TitleUIObject>() != null);
+	}
+
+	// a dialog whose onClose ends the dialog itself: onClose runs once and the dialog goes
+	[Fact]
+	public void aDialogEndedFromItsOnCloseClosesOnce()
+	{
+		toTitle();
+		int closes = 0;
+		CommonDialogSingleButtonParam param = new CommonDialogSingleButtonParam();
+		// (a close that let the nested one through would recurse without end: it stops at five)
+		param.onClose = () => {
+			if (++closes < 5) Play.find<CommonDialogSingleButton>().end();
+		};
+		Assert.True(OverlayManager.getInstance().dispSystemDialogSingleButton(param));
+		Play.until(() => Play.find<CommonDialogSingleButton>() != null);
+		Program.frames(30);
+		Play.tap("CommonDialogSingleButton.onClick");
+		Play.until(() => Play.find<CommonDialogSingleButton>() == null);
+		Assert.Equal(1, closes);
+	}
+
+	// the dungeon's temporary item dialog, given its end callback with its buttons' callbacks, as
+	// the game queues it (GameMainWaitDialogTask): the end callback runs once the dialog is closed
+	[Fact]
+	public void theTempItemDialogCallsTheEndCallbackItWasGiven()
+	{
+		toTitle();
+		Play.newCharacter();
+		bool packed = false;
+		SingletonBaseWithGameObject<ResourceManager>.getInstance().loadPackAsync<UnityEngine.Object>(PathDef.PACK_TYPE.SCENE_COCKPIT, () => packed = true);
+		Play.until(() => packed);
+		bool closed = false, ended = false;
+		TaskQueue q = new TaskQueue();
+		q.add(new GameMainWaitDialogTask(new TempItemDialogParam(TempItemDialog.TYPE.NORMAL, () => closed = true, null, null, () => ended = true)));
+		Play.until(() => { q.execute(); return Play.find<TempItemDialog>() != null; });
+		Program.frames(30);
+		Play.tap("TempItemDialog.onClickCloseButton");
+		Play.until(() => { q.execute(); return q.isEmpty; });
+		Assert.True(closed);
+		Assert.True(ended);
+	}
+
+	// two parts of a prefab loader from one prefab: unload gives back all that load took
+	[Fact]
+	public void aPrefabLoaderWithTwoPartsOfOnePrefabReleasesItOnUnload()
+	{
+		toTitle();
+		const string PATH = "UIs/Common/Prefabs/ErrorMessages";
+		Func<bool> held = () => ((Hashtable)LayoutTests.field(SingletonBaseWithGameObject<ResourceManager>.getInstance(), "_resources")).ContainsKey(ResourceManager.createResInfoKey(PATH));
+		Assert.False(held());
+		PrefabCreateParam[] parts = { new PrefabCreateParam(), new PrefabCreateParam() };
+		foreach (PrefabCreateParam part in parts) {
+			typeof(PrefabCreateParam).GetField("_path", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(part, PATH);
+		}
+		PrefabLoader loader = new GameObject("loader").AddComponent<PrefabLoader>();
+		typeof(PrefabLoader).GetField("_prefabCreateParams", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(loader, parts);
+		loader.load();
+		Play.until(() => loader.isLoaded);
+		Assert.True(held());
+		loader.unload();
+		Assert.False(held());
 	}
 }
 

@@ -227,6 +227,18 @@ public class HubTests : IDisposable
 		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
 	}
 
+	// a voice pack that the base saves fails to download (its saved copy gone since the Title, its
+	// cached download broken): the base opens all the same, the pack left unsaved
+	[Fact]
+	public void theBaseOpensWhenAVoicePacksDownloadFails()
+	{
+		startOnWorldMap();
+		File.Delete(Path.Combine(_folder, "persistent", "PackVoice_flor.bin"));
+		foreach (string file in Directory.GetFiles(Path.Combine(_folder, "wwwcache"), "PackVoice_flor_*")) File.WriteAllText(file, "broken");
+		toTheBase();
+		Assert.False(SingletonBaseWithGameObject<SoundManager>.getInstance().isSavedVoicePack("flor"));
+	}
+
 	// friends and rivals in the base: two more players made on the same server; the character next
 	// below in the ranking stands as a rival with its ranks, the other passes by with its player's
 	// detail (the base places them once the old tutorial's step TutorialDef.ID._ST_137 is done, as
@@ -311,6 +323,31 @@ public class HubTests : IDisposable
 		Assert.Equal(9, _scenes.Count(s => s == "RankersUnionBase"));
 	}
 
+	// the ranking board, opened once the tutorial has ended: its background takes the anchors of
+	// its part's parameter
+	[Fact]
+	public void theRankingBoardsBackgroundTakesItsParametersAnchors()
+	{
+		startOnWorldMap();
+		toTheBase();
+		play("tap RankersUnionBaseUIBottomLeftObjects.onClickDeckEdit");
+		Play.until(() => Play.scene() == "DeckEdit" && idle);
+		readTutorialMessage();
+		play("wait 30", "tap DeckEditUITopRightObject.onClickBack");
+		Play.until(() => Play.scene() == "RankersUnionBase" && idle && Play.find<RankersUnionBaseUIBottomLeftObjects>() != null);
+		play("wait 200", "tap RankersUnionBaseUI.onClickRankingBoard", "wait 30", "tap CommonDialogSingleButton.onClick", "wait 30", "tap RankersUnionBaseScene.onClickWorldMap");
+		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
+		play("wait 60");
+		toTheBase();
+		readTutorialMessage();
+		play("wait 30", "tap RankersUnionBaseUI.onClickRankingBoard");
+		Play.until(() => Play.scene() == "RankingBoard" && idle && Play.find<RankingBoardBG>() != null);
+		RankingBoardBGParam param = StandIn.allObjects().SelectMany(o => o.GetComponents<RankingBoardBGParam>()).First();
+		UIWidget widget = (UIWidget)LayoutTests.field(Play.find<RankingBoardBG>(), "_widget");
+		Assert.Equal(param.rightAnchor.relative, widget.rightAnchor.relative);
+		Assert.Equal(param.topAnchor.relative, widget.topAnchor.relative);
+	}
+
 	// the news: the list of the three in their period, a news' detail read (news/get_detail)
 	[Fact]
 	public void theNewsListAndANewsDetail()
@@ -365,6 +402,23 @@ public class HubTests : IDisposable
 		Assert.NotNull(Play.find<CommonDialogWebView>());
 		play("tap CommonDialogWebView.onClickClose", "wait 30", "tap CockpitInfoDialog.onClickContactUs", "wait 60");
 		Assert.Contains("/web/support?player=", dm.auth.get().supportParam.url);
+	}
+
+	// a master medal held: the ranking that it raises shows its bonus in the ranking's list
+	[Fact]
+	public void theRankingListShowsTheBonusOfTheMasterMedalsRanking()
+	{
+		startOnWorldMap(folder => {
+			string state = Path.Combine(folder, "server", "state.json");
+			File.WriteAllText(state, File.ReadAllText(state).Replace("\"items\":[]", "\"items\":[{\"itemId\":9,\"count\":1}]"));
+		});
+		toTheBase();
+		openInfo();
+		play("tap CockpitInfoDialog.onClickRanking", "wait 90");
+		uint medal = dm.player.getMine().primaryRankingId;
+		Assert.NotEqual(0u, medal);
+		ScrollRankingEmblemCell cell = StandIn.allObjects().Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<ScrollRankingEmblemCell>()).First(c => c.data != null && c.data.ranking.rankingId == medal);
+		Assert.True(((TweenersPlayer)LayoutTests.field(cell, "_bonusPlayer")).gameObject.activeSelf);
 	}
 
 	// the serial code: left empty (refused), then the one the server holds; the gift box: a gift
