@@ -316,36 +316,16 @@ public class HubTests : IDisposable
 		Func<List<string>> loaded = () => ((System.Collections.Hashtable)LayoutTests.field(SingletonBaseWithGameObject<ResourceManager>.getInstance(), "_resources")).Keys.Cast<string>().ToList();
 		List<string> before = loaded();
 		play("tap RankersUnionBaseUI.onClickRankingBoard");
-		Play.until(() => Play.scene() == "RankingBoard" && idle);
-		play("wait 60", "tap RankingBoardUIBackButton.onClickBackButton");
-		back();
-		Assert.Empty(loaded().Except(before));
-		Assert.Equal(9, _scenes.Count(s => s == "RankersUnionBase"));
-	}
-
-	// the ranking board, opened once the tutorial has ended: its background takes the anchors of
-	// its part's parameter
-	[Fact]
-	public void theRankingBoardsBackgroundTakesItsParametersAnchors()
-	{
-		startOnWorldMap();
-		toTheBase();
-		play("tap RankersUnionBaseUIBottomLeftObjects.onClickDeckEdit");
-		Play.until(() => Play.scene() == "DeckEdit" && idle);
-		readTutorialMessage();
-		play("wait 30", "tap DeckEditUITopRightObject.onClickBack");
-		Play.until(() => Play.scene() == "RankersUnionBase" && idle && Play.find<RankersUnionBaseUIBottomLeftObjects>() != null);
-		play("wait 200", "tap RankersUnionBaseUI.onClickRankingBoard", "wait 30", "tap CommonDialogSingleButton.onClick", "wait 30", "tap RankersUnionBaseScene.onClickWorldMap");
-		Play.until(() => Play.scene() == "WorldMap" && idle && Play.find<WorldMapUIIconDungeon>() != null);
-		play("wait 60");
-		toTheBase();
-		readTutorialMessage();
-		play("wait 30", "tap RankersUnionBaseUI.onClickRankingBoard");
 		Play.until(() => Play.scene() == "RankingBoard" && idle && Play.find<RankingBoardBG>() != null);
+		// its background takes the anchors of its part's parameter
 		RankingBoardBGParam param = StandIn.allObjects().SelectMany(o => o.GetComponents<RankingBoardBGParam>()).First();
 		UIWidget widget = (UIWidget)LayoutTests.field(Play.find<RankingBoardBG>(), "_widget");
 		Assert.Equal(param.rightAnchor.relative, widget.rightAnchor.relative);
 		Assert.Equal(param.topAnchor.relative, widget.topAnchor.relative);
+		play("wait 60", "tap RankingBoardUIBackButton.onClickBackButton");
+		back();
+		Assert.Empty(loaded().Except(before));
+		Assert.Equal(9, _scenes.Count(s => s == "RankersUnionBase"));
 	}
 
 	// the news: the list of the three in their period, a news' detail read (news/get_detail)
